@@ -1,0 +1,16 @@
+using UnityEngine;
+
+using SWFPRO;
+
+public class GachaResultScroll : MonoBehaviour
+{
+    // Use this for initialization 
+    void Start()
+    {
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Empty placeholder type with no state.
+/// </summary>
+public class MPlayer
+{
+	public MPlayer ()
+	{
+	}
+}
