@@ -1,19 +1,77 @@
-// The start: does the Unity player's part (see README). Reads typed commands from standard input.
+// The start: does the Unity player's part for the game. It registers the levels, makes the main
+// camera and the first level's object (StartScript), runs frames and reads typed commands from
+// standard input, one a line: tap NAME, type TEXT, key NAME, wait N, dump, quit.
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
 
 namespace Player
 {
 	public static class Program
 	{
+		// Frames run after a tap, a key or a typed text, so the game takes it in.
+		const int StepFrames = 10;
+
 		public static int Main(string[] args)
 		{
+			Boot();
 			string line;
 			while ((line = Console.ReadLine()) != null) {
-				if (line.Trim() == "quit") {
+				if (!Run(line)) {
 					break;
 				}
 			}
 			return 0;
+		}
+
+		// Registers every level whose class is in the build and starts the first level.
+		public static void Boot()
+		{
+			foreach (KeyValuePair<string, Type> level in Levels.InBuild()) {
+				EngineHost.RegisterLevel(level.Key, level.Value);
+			}
+			GameObject camera = new GameObject("Main Camera");
+			camera.tag = "MainCamera";
+			camera.AddComponent<Camera>();
+			Application.LoadLevel(Levels.First);
+			EngineHost.Frame();
+		}
+
+		// Runs one typed command; false on quit.
+		public static bool Run(string line)
+		{
+			line = line.Trim();
+			int space = line.IndexOf(' ');
+			string verb = space < 0 ? line : line.Substring(0, space);
+			string arg = space < 0 ? string.Empty : line.Substring(space + 1).Trim();
+			switch (verb) {
+			case "":
+				return true;
+			case "quit":
+				return false;
+			case "tap":
+				EngineHost.Tap(arg.StartsWith("e_") ? arg.Substring(2) : arg);
+				EngineHost.Frames(StepFrames);
+				return true;
+			case "type":
+				EngineHost.SetKeyboardText(arg);
+				EngineHost.Frames(StepFrames);
+				return true;
+			case "key":
+				EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+				EngineHost.Frames(StepFrames);
+				return true;
+			case "wait":
+				EngineHost.Frames(arg.Length == 0 ? 1 : int.Parse(arg));
+				return true;
+			case "dump":
+				Dump.Print();
+				return true;
+			default:
+				Console.Error.WriteLine("unknown command: " + line);
+				return true;
+			}
 		}
 	}
 }

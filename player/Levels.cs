@@ -1,0 +1,91 @@
+// The levels of the game: each level name the game changes scene to, and the class of the level's
+// root object (the one the game expects there with GetComponent<SceneBase>()). Scene files are not
+// written: loading a level makes its root object with this component (see the engine stand-in).
+using System;
+using System.Collections.Generic;
+
+namespace Player
+{
+	public static class Levels
+	{
+		// The first level's name is not in the game's code; the start calls it "start".
+		public const string First = "start";
+
+		static readonly string[,] Table = {
+			{ First, "StartScript" },
+			{ "userHome", "UserHomeScene" },
+			{ "tutorial", "StartTutorialScene" },
+			{ "tutorialGachaResult", "TutorialGachaResultScene" },
+			{ "tutorialQuestLesson", "TutorialQuestLesson" },
+			{ "tutorialQuestRestTime", "TutorialQuestRestTime" },
+			{ "tutorialEndScene", "TutorialEndScene" },
+			{ "storyPlayer", "StoryPlayerScene" },
+			{ "album", "AlbumScene" },
+			{ "album_detail", "AlbumDetailScene" },
+			{ "album_bonus", "AlbumBonusScene" },
+			{ "blessList", "BlessListScene" },
+			{ "blog", "BlogScene" },
+			{ "cardList", "CardListScene" },
+			{ "combine", "CombineScene" },
+			{ "deck", "DeckScene" },
+			{ "friend", "FriendScene" },
+			{ "story", "StoryScene" },
+			{ "gacha", "GachaScene" },
+			{ "gachaResult", "GachaResultScene" },
+			{ "help", "HelpScene" },
+			{ "serialCode", "SerialCodeScene" },
+			{ "newsInfo", "NewsInfoScene" },
+			{ "option", "OptionScene" },
+			{ "othersPage", "OthersPageScene" },
+			{ "playerStatus", "PlayerStatusScene" },
+			{ "PresentBox", "PresentBoxScene" },
+			{ "referral", "ReferralScene" },
+			{ "shop", "ShopScene" },
+			{ "subject", "SubjectScene" },
+			{ "treasure", "TreasureScene" },
+			{ "loginBonusList", "LoginBonusListScene" },
+			{ "ranking", "RankingScene" },
+			{ "rankingAnnounce", "RankingAnnounceScene" },
+			{ "skillTree", "SkillTreeScene" },
+			{ "freeGuild", "FreeGuildScene" },
+			{ "guildInfo", "GuildInfoScene" },
+			{ "guildManage", "GuildManageScene" },
+			{ "guildStructure", "GuildStructureScene" },
+			{ "guildTop", "GuildTopScene" },
+			{ "otherGuild", "OtherGuildScene" },
+			{ "gvgTop", "GvgTopScene" },
+			{ "GvgBattle", "GvgBattle" },
+			{ "gvgQuest", "GvgQuestScene" },
+			{ "pvpTop", "PvpTopScene" },
+			{ "pvpPrepare", "PvpPrepareScene" },
+			{ "pvpResult", "PvpResultScene" },
+			{ "questSelect", "QuestSelectScene" },
+			{ "questLesson", "QuestLesson" },
+			{ "questRestTime", "QuestRestTimeScene" },
+			{ "questResult", "QuestResult" },
+			{ "questBattlePrepare", "QuestBattlePrepare" },
+			{ "raidBattle", "RaidBattleScene" },
+			{ "raidPrepare", "RaidPrepareScene" },
+			{ "raidGoHelp", "RaidGoHelpScene" },
+			{ "raidCallHelp", "RaidCallHelpScene" },
+			{ "raidRecordList", "RaidRecordListScene" },
+			{ "raidRecordDetail", "RaidRecordDetailScene" },
+			{ "recommendApp", "RecommendAppScene" },
+			{ "scenarioSelect", "ScenarioSelectScene" },
+			{ "scenarioQuest", "ScenarioQuestScene" },
+			{ "scenarioQuestEvent", "ScenarioQuestEventScene" },
+		};
+
+		// The levels whose class is in the game's assembly now.
+		public static IEnumerable<KeyValuePair<string, Type>> InBuild()
+		{
+			var game = typeof(Singleton<>).Assembly;
+			for (int i = 0; i < Table.GetLength(0); i++) {
+				Type type = game.GetType(Table[i, 1]);
+				if (type != null) {
+					yield return new KeyValuePair<string, Type>(Table[i, 0], type);
+				}
+			}
+		}
+	}
+}
