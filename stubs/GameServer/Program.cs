@@ -1,4 +1,152 @@
 // Stand-in for the game's server: not the real server, it answers the paths the client calls
 // from the plain JSON files under data/ (see README). Listens where --urls says, on 127.0.0.1.
-var app = WebApplication.CreateBuilder(args).Build();
-app.Run();
+using System.Collections.Concurrent;
+using System.IO.Compression;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+
+namespace GameServer
+{
+	public static class Program
+	{
+		static readonly string DataDir = Path.Combine(AppContext.BaseDirectory, "data");
+
+		// The client refuses shorter transfer codes itself (StartScript.MIGRATECODE_LENGTH).
+		const int MigrateCodeLength = 6;
+
+		// Paths whose data file leaves out the locale and version the client names.
+		static readonly (Regex Path, string File)[] Routes = {
+			(new Regex(@"^data/latest/[^/]+/([^/]+)$"), "data/latest/$1"),
+			(new Regex(@"^data/resource/(?:diff|latest)/[^/]+/([^/]+)(?:/.*)?$"), "data/resource/$1"),
+		};
+
+		// The player's status travels with these paths' answers as the interrupt event the client
+		// reads (HTTP/InterruptDispatcher.cs).
+		static readonly Dictionary<string, string> StatusEvents = new Dictionary<string, string> {
+			["api/user/status"] = "update_muser",
+			["api/wallet/query"] = "update_wallet",
+		};
+
+		// The live host's paths: the client reads their file at the top level, without the envelope.
+		static readonly string[] LivePaths = { "accounts/", "push_notification/", "wallet/" };
+
+		public static void Main(string[] args)
+		{
+			Build(args).Run();
+		}
+
+		/// <summary>Starts the server in-process (tests): "http://127.0.0.1:0" takes a free port,
+		/// which the returned app's Urls then names.</summary>
+		public static WebApplication Start(string url)
+		{
+			WebApplication app = Build(new[] { "--urls", url });
+			app.StartAsync().GetAwaiter().GetResult();
+			return app;
+		}
+
+		static WebApplication Build(string[] args)
+		{
+			WebApplicationBuilder builder = WebApplication.CreateBuilder(args);
+			builder.Logging.SetMinimumLevel(LogLevel.Warning);
+			WebApplication app = builder.Build();
+
+			// What /api/user/data/set/<key> stores, starting from data/userdata.json.
+			var userData = new ConcurrentDictionary<string, JsonNode>();
+			foreach (KeyValuePair<string, JsonNode> kv in Read("userdata").AsObject()) {
+				userData[kv.Key] = kv.Value.DeepClone();
+			}
+			// Each folder under data/packages/ is a DLC package's zip on the static host.
+			var zips = Directory.GetDirectories(Path.Combine(DataDir, "packages"))
+				.ToDictionary(dir => "packages/" + Path.GetFileName(dir) + ".zip", Zip);
+
+			app.Run(async context => {
+				string path = context.Request.Path.Value.Trim('/');
+				context.Response.Headers["X-Application-Status"] = "1";
+				if (zips.TryGetValue(path, out byte[] zip)) {
+					context.Response.ContentType = "application/zip";
+					await context.Response.Body.WriteAsync(zip);
+					return;
+				}
+				string text = await new StreamReader(context.Request.Body).ReadToEndAsync();
+				var events = new JsonArray();
+				(int status, JsonNode data) = Answer(path, text.Length > 0 ? JsonNode.Parse(text) : null, userData, events);
+				if (status == 200 && !LivePaths.Any(path.StartsWith)) {
+					data = new JsonObject { ["data"] = data, ["interrupt_events"] = events };
+				}
+				context.Response.StatusCode = status;
+				context.Response.ContentType = "application/json";
+				await context.Response.WriteAsync(data?.ToJsonString() ?? "{}");
+			});
+			return app;
+		}
+
+		/// <summary>The status and data of one request; a bulk request answers each of its
+		/// requests in order, the player's status events of all of them gathered in EVENTS.</summary>
+		static (int, JsonNode) Answer(string path, JsonNode body, ConcurrentDictionary<string, JsonNode> userData, JsonArray events)
+		{
+			if (path == "api/bulk") {
+				var results = new JsonArray();
+				foreach (JsonNode request in body["requests"].AsArray()) {
+					string api = (string)request["api"];
+					results.Add(Answer(api.Substring(api.IndexOf(' ') + 1).Trim('/'), request["data"], userData, events).Item2);
+				}
+				return (200, new JsonObject { ["results"] = results });
+			}
+			Match user = Regex.Match(path, "^api/user/data/(get|set)/(.+)$");
+			if (user.Success) {
+				string key = user.Groups[2].Value;
+				if (user.Groups[1].Value == "set") {
+					userData[key] = body["set_data"].DeepClone();
+					return (200, new JsonObject());
+				}
+				return (200, new JsonObject { ["userdata"] = userData.TryGetValue(key, out JsonNode value) ? value.DeepClone() : new JsonObject() });
+			}
+			if (path == "device/migrate" && ((string)body?["migrate_code"] ?? string.Empty).Length < MigrateCodeLength) {
+				return (406, Read("device/migrate_refused"));
+			}
+
+			string file = path;
+			foreach ((Regex pattern, string target) in Routes) {
+				if (pattern.IsMatch(path)) {
+					file = pattern.Replace(path, target);
+					break;
+				}
+			}
+			// Trailing ids (digits, commas) name what the request asks for; the file is the path
+			// without them.
+			while (!File.Exists(FileOf(file)) && Regex.IsMatch(file, "/[0-9,]+$")) {
+				file = file.Substring(0, file.LastIndexOf('/'));
+			}
+			if (!File.Exists(FileOf(file))) {
+				Console.Error.WriteLine("GameServer: no data for /" + path);
+				return (404, null);
+			}
+			JsonNode data = Read(file);
+			if (StatusEvents.TryGetValue(file, out string eventName)) {
+				events.Add(new JsonObject { ["event_name"] = eventName, ["data"] = data.DeepClone() });
+			}
+			return (200, data);
+		}
+
+		static string FileOf(string name)
+		{
+			return Path.Combine(DataDir, name + ".json");
+		}
+
+		static JsonNode Read(string name)
+		{
+			return JsonNode.Parse(File.ReadAllText(FileOf(name)));
+		}
+
+		static byte[] Zip(string dir)
+		{
+			var stream = new MemoryStream();
+			using (var archive = new ZipArchive(stream, ZipArchiveMode.Create, true)) {
+				foreach (string file in Directory.GetFiles(dir, "*", SearchOption.AllDirectories)) {
+					archive.CreateEntryFromFile(file, Path.GetRelativePath(dir, file).Replace('\\', '/'));
+				}
+			}
+			return stream.ToArray();
+		}
+	}
+}
