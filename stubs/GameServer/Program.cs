@@ -87,7 +87,7 @@ namespace GameServer
 			if (path == "api/bulk") {
 				var results = new JsonArray();
 				foreach (JsonNode request in body["requests"].AsArray()) {
-					string api = (string)request["api"];
+					string api = ((string)request["api"]).Split('?')[0];
 					results.Add(Answer(api.Substring(api.IndexOf(' ') + 1).Trim('/'), request["data"], userData, events).Item2);
 				}
 				return (200, new JsonObject { ["results"] = results });
