@@ -1,0 +1,377 @@
+// Stand-in for the Unity engine: the player loop (frames, messages, coroutines, destroys, levels)
+// and the host API that the start, the tests and the plug-in stand-ins drive it with.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public static class EngineHost
+	{
+		internal const float frameTime = 1f / 30f;
+		internal static readonly List<GameObject> objects = new List<GameObject>();
+		static readonly List<Coroutine> coroutines = new List<Coroutine>();
+		static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
+		static readonly Dictionary<string, Type> levels = new Dictionary<string, Type>();
+		internal static readonly List<AsyncOperation> loads = new List<AsyncOperation>();
+		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		static readonly Queue<Action> touchSteps = new Queue<Action>(), keySteps = new Queue<Action>();
+		static bool clearTouchTarget;
+
+		public static int frameCount { get; private set; }
+		internal static float time;
+		internal static Touch[] touches = new Touch[0];
+		internal static KeyCode keyDown = KeyCode.None, keyUp = KeyCode.None;
+		internal static TouchScreenKeyboard keyboard;
+
+		public static Action<string> Output = Console.WriteLine;
+		public static void Report(string line) { Output(line); }
+		public static IEnumerable<GameObject> AllObjects { get { return objects.Where(o => !o.destroyed).ToArray(); } }
+		public static string TouchTarget { get; set; }
+
+		public static void RegisterLevel(string name, Type rootComponent) { levels[name] = rootComponent; }
+
+		public static void Tap(string buttonName)
+		{
+			TouchTarget = buttonName;
+			touchSteps.Enqueue(() => { TouchTarget = buttonName; SetTouch(TouchPhase.Began); });
+			touchSteps.Enqueue(() => { SetTouch(TouchPhase.Ended); clearTouchTarget = true; });
+		}
+		static void SetTouch(TouchPhase phase)
+		{
+			touches = new[] { new Touch { fingerId = 0, phase = phase, position = new Vector2(Screen.width / 2f, Screen.height / 2f) } };
+		}
+		public static void PressKey(KeyCode key)
+		{
+			keySteps.Enqueue(() => keyDown = key);
+			keySteps.Enqueue(() => keyUp = key);
+		}
+		public static void SetKeyboardText(string text)
+		{
+			if (keyboard == null) return;
+			keyboard.text = text;
+			keyboard.done = true;
+			keyboard.active = false;
+		}
+
+		// A URL on a host that src/HTTP/ServerManager.cs names goes to GAME_SERVER; any other gives null.
+		static readonly string[] gameHosts = { "app.example", "staging-app.example", "static.example", "staging-static.example", "live-api.example", "live-staging.example" };
+		public static string MapUrl(string url)
+		{
+			Uri u, server;
+			string target = Environment.GetEnvironmentVariable("GAME_SERVER");
+			if (!Uri.TryCreate(url, UriKind.Absolute, out u) || !gameHosts.Contains(u.Host) || string.IsNullOrEmpty(target)
+				|| !Uri.TryCreate(target, UriKind.Absolute, out server)) return null;
+			return server.GetLeftPart(UriPartial.Authority) + u.PathAndQuery;
+		}
+
+		public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
+
+		public static void Frame()
+		{
+			frameCount++;
+			time = frameCount * frameTime;
+			touches = new Touch[0];
+			keyDown = keyUp = KeyCode.None;
+			if (touchSteps.Count > 0) touchSteps.Dequeue()();
+			if (keySteps.Count > 0) keySteps.Dequeue()();
+
+			foreach (MonoBehaviour b in Behaviours())
+				if (!b.started) { b.started = true; Call(b, "Start", null); }
+			foreach (MonoBehaviour b in Behaviours()) if (b.started) Call(b, "Update", null);
+			foreach (Coroutine c in coroutines.ToArray()) if (!c.done && Ready(c)) Step(c);
+			foreach (MonoBehaviour b in Behaviours()) if (b.started) Call(b, "LateUpdate", null);
+			foreach (Coroutine c in coroutines.ToArray()) if (!c.done && c.waitFor is WaitForEndOfFrame) Step(c);
+
+			foreach (AsyncOperation op in loads.ToArray()) {
+				op.progress = 0.9f;
+				if (!op.allowSceneActivation) continue;
+				loads.Remove(op);
+				Load(op.levelName, op.additive);
+				op.progress = 1f;
+				op.isDone = true;
+			}
+			foreach (KeyValuePair<Object, float> d in destroyQueue.ToArray())
+				if (d.Value <= time + 1e-4f) { destroyQueue.Remove(d); DestroyNow(d.Key); }
+			if (clearTouchTarget) { TouchTarget = null; clearTouchTarget = false; }
+		}
+
+		// Behaviours that take part in the frame: awake, enabled, on active objects.
+		static IEnumerable<MonoBehaviour> Behaviours()
+		{
+			foreach (GameObject go in objects.ToArray())
+				if (!go.destroyed && go.activeInHierarchy)
+					foreach (Component c in go.components.ToArray()) {
+						MonoBehaviour b = c as MonoBehaviour;
+						if (b != null && b.awoken && b.enabled && !b.destroyed && go.activeInHierarchy) yield return b;
+					}
+		}
+
+		public static void Reset()
+		{
+			foreach (GameObject go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
+			objects.Clear(); coroutines.Clear(); destroyQueue.Clear(); levels.Clear(); loads.Clear();
+			touchSteps.Clear(); keySteps.Clear();
+			touches = new Touch[0];
+			keyDown = keyUp = KeyCode.None;
+			keyboard = null;
+			TouchTarget = null;
+			frameCount = 0;
+			time = 0;
+			Application.loadedLevelName = null;
+			Random.Reset();
+		}
+
+		// ---- messages ----
+
+		static MethodInfo Method(Type type, string name, object arg)
+		{
+			string key = type.FullName + ":" + name + ":" + (arg == null);
+			MethodInfo m;
+			if (methods.TryGetValue(key, out m)) return m;
+			for (Type t = type; t != null && m == null && t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (MethodInfo c in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+					int n = c.GetParameters().Length;
+					if (c.Name == name && !c.IsGenericMethodDefinition && (n == 0 || n == 1 && (arg == null || c.GetParameters()[0].ParameterType.IsInstanceOfType(arg)))) {
+						if (m == null || n == (arg == null ? 0 : 1)) m = c;
+					}
+				}
+			methods[key] = m;
+			return m;
+		}
+
+		// Calls the method NAME (public or not) on a behaviour; an IEnumerator result runs as a coroutine.
+		internal static bool Call(Component c, string name, object arg)
+		{
+			MonoBehaviour b = c as MonoBehaviour;
+			if (b == null || Method(c.GetType(), name, arg) == null) return false;
+			IEnumerator routine = Invoke(b, name, arg) as IEnumerator;
+			if (routine != null) StartCoroutine(b, routine, name);
+			return true;
+		}
+
+		internal static object Invoke(MonoBehaviour b, string name, object arg)
+		{
+			MethodInfo m = Method(b.GetType(), name, arg);
+			if (m == null) { Debug.LogError("Method " + name + " not found in " + b.GetType().Name); return null; }
+			try {
+				return m.Invoke(b, m.GetParameters().Length == 0 ? null : new[] { arg });
+			} catch (TargetInvocationException e) {
+				LogException(e.InnerException);
+				return null;
+			}
+		}
+
+		static void LogException(Exception e) { Console.Error.WriteLine("[Exception] " + e); }
+
+		internal static void Awaken(Component c)
+		{
+			MonoBehaviour b = c as MonoBehaviour;
+			if (b == null || b.awoken || !c.gameObject.activeInHierarchy) return;
+			b.awoken = true;
+			Call(b, "Awake", null);
+			if (b.enabled && !b.destroyed && c.gameObject.activeInHierarchy) Call(b, "OnEnable", null);
+		}
+
+		// GO's place in the hierarchy turned active or inactive: Awake/OnEnable or OnDisable below it.
+		internal static void ActiveChanged(GameObject go, bool nowActive)
+		{
+			foreach (Component c in go.components.ToArray()) {
+				MonoBehaviour b = c as MonoBehaviour;
+				if (b == null) continue;
+				if (!nowActive) {
+					StopCoroutines(b, co => true);
+					if (b.awoken && b.enabled) Call(b, "OnDisable", null);
+				} else if (!b.awoken) Awaken(b);
+				else if (b.enabled) Call(b, "OnEnable", null);
+			}
+			foreach (Transform child in go.transform.children.ToArray())
+				if (child.gameObject.activeSelf) ActiveChanged(child.gameObject, nowActive);
+		}
+
+		// ---- coroutines ----
+
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		{
+			Coroutine c = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+			coroutines.Add(c);
+			Step(c);
+			return c;
+		}
+
+		internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> which)
+		{
+			foreach (Coroutine c in coroutines.ToArray())
+				if (c.owner == (object)owner && which(c)) { c.done = true; coroutines.Remove(c); }
+		}
+
+		static bool Ready(Coroutine c)
+		{
+			object w = c.waitFor;
+			if (w is WaitForEndOfFrame) return false;
+			if (w is WaitForSeconds) return time + 1e-4f >= c.waitUntil;
+			if (w is Coroutine) return ((Coroutine)w).done;
+			if (w is WWW) return ((WWW)w).isDone;
+			if (w is AsyncOperation) return ((AsyncOperation)w).isDone;
+			return frameCount > c.waitFrame;
+		}
+
+		// Runs the coroutine to its next yield and notes what it waits for.
+		static void Step(Coroutine c)
+		{
+			bool more;
+			try {
+				more = !c.done && c.owner && c.routine.MoveNext();
+			} catch (Exception e) {
+				LogException(e);
+				more = false;
+			}
+			if (!more) { Finish(c); return; }
+			object w = c.routine.Current;
+			c.waitFrame = frameCount;
+			if (w is WaitForSeconds) c.waitUntil = time + ((WaitForSeconds)w).seconds;
+			if (w is IEnumerator) w = StartCoroutine(c.owner, (IEnumerator)w, null);
+			c.waitFor = w;
+			if (w is Coroutine && ((Coroutine)w).done) Step(c);
+		}
+
+		static void Finish(Coroutine c)
+		{
+			c.done = true;
+			coroutines.Remove(c);
+			foreach (Coroutine waiting in coroutines.ToArray())
+				if (waiting.waitFor == c && !waiting.done) Step(waiting);
+		}
+
+		// ---- destroy and copy ----
+
+		internal static void Destroy(Object obj, float t)
+		{
+			if (obj) destroyQueue.Add(new KeyValuePair<Object, float>(obj, time + t));
+		}
+
+		internal static void DestroyNow(Object obj)
+		{
+			if (!obj) return;
+			GameObject go = obj as GameObject;
+			Component comp = obj as Component;
+			if (comp is Transform) go = comp.gameObject;
+			if (go != null) {
+				foreach (Transform child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
+				foreach (Component c in go.components.ToArray()) Detach(c);
+				go.transform.parent?.children.Remove(go.transform);
+				objects.Remove(go);
+				go.destroyed = true;
+			} else if (comp != null) {
+				Detach(comp);
+				comp.gameObject.components.Remove(comp);
+			} else obj.destroyed = true;
+		}
+
+		static void Detach(Component c)
+		{
+			MonoBehaviour b = c as MonoBehaviour;
+			if (b != null) {
+				StopCoroutines(b, co => true);
+				if (b.awoken && b.enabled && c.gameObject.activeInHierarchy) Call(b, "OnDisable", null);
+				if (b.awoken) Call(b, "OnDestroy", null);
+			}
+			c.destroyed = true;
+		}
+
+		// Instantiate: copies an object tree (scene-file fields, with references inside the tree
+		// pointing to the copies), or a plain object such as a material.
+		internal static Object Copy(Object original)
+		{
+			GameObject go = original as GameObject ?? (original as Component)?.gameObject;
+			if (go == null) return original.CloneObject();
+			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
+			GameObject copy = CopyTree(go, null, map);
+			copy.name = go.name + "(Clone)";
+			foreach (KeyValuePair<Object, Object> p in map) if (p.Key is Component) CopyFields(p.Key, p.Value, map);
+			if (copy.activeInHierarchy) Wake(copy);
+			return map[original];
+		}
+
+		static GameObject CopyTree(GameObject go, Transform parent, Dictionary<Object, Object> map)
+		{
+			GameObject copy = new GameObject(go.name) { layer = go.layer, tag = go.tag };
+			map[go] = copy;
+			map[go.transform] = copy.transform;
+			copy.SetActive(go.activeSelf);
+			copy.transform.localPosition = go.transform.localPosition;
+			copy.transform.localRotation = go.transform.localRotation;
+			copy.transform.localScale = go.transform.localScale;
+			if (parent != null) { parent.children.Add(copy.transform); SetParentField(copy.transform, parent); }
+			foreach (Component c in go.components.Skip(1)) {
+				Component n = (Component)Activator.CreateInstance(c.GetType(), true);
+				copy.Attach(n);
+				map[c] = n;
+			}
+			foreach (Transform child in go.transform.children) CopyTree(child.gameObject, copy.transform, map);
+			return copy;
+		}
+
+		static readonly FieldInfo parentField = typeof(Transform).GetField("parentValue", BindingFlags.Instance | BindingFlags.NonPublic);
+		static void SetParentField(Transform t, Transform parent) { parentField.SetValue(t, parent); }
+
+		static void Wake(GameObject go)
+		{
+			foreach (Component c in go.components.ToArray()) Awaken(c);
+			foreach (Transform child in go.transform.children.ToArray())
+				if (child.gameObject.activeSelf) Wake(child.gameObject);
+		}
+
+		static void CopyFields(Object from, Object to, Dictionary<Object, Object> map)
+		{
+			for (Type t = from.GetType(); t != typeof(MonoBehaviour) && t != typeof(Component) && t != typeof(Object); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+					bool engine = t.Assembly == typeof(Object).Assembly;
+					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !engine && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
+					object v = f.GetValue(from);
+					Object o = v as Object, mapped;
+					if (o != null && map.TryGetValue(o, out mapped)) v = mapped;
+					f.SetValue(to, v);
+				}
+			if (from is MonoBehaviour) ((MonoBehaviour)to).enabled = ((MonoBehaviour)from).enabled;
+		}
+
+		// ---- levels ----
+
+		static void Load(string name, bool additive)
+		{
+			Report("level " + name);
+			if (!additive) {
+				foreach (GameObject go in objects.ToArray())
+					if (go.transform.parent == null && !go.keepOnLoad) DestroyNow(go);
+				Application.loadedLevelName = name;
+			}
+			Type type;
+			if (!levels.TryGetValue(name, out type)) {
+				Console.Error.WriteLine("level " + name + " is not registered: loaded an empty level");
+				return;
+			}
+			GameObject root = new GameObject(name);
+			Component main = (Component)Activator.CreateInstance(type, true);
+			root.Attach(main);
+			// What the scene file would have set: a blank object carrying the field's component.
+			List<Component> blanks = new List<Component>();
+			for (Type t = type; t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+					bool field = f.IsPublic || f.GetCustomAttribute<SerializeField>() != null;
+					bool typed = f.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract;
+					if (!field || !typed || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || f.GetValue(main) != null) continue;
+					GameObject blank = new GameObject(f.Name);
+					blank.transform.parent = root.transform;
+					Component c = f.FieldType == typeof(GameObject) ? null
+						: f.FieldType == typeof(Transform) ? blank.transform : (Component)Activator.CreateInstance(f.FieldType, true);
+					if (c != null && c != blank.transform) { blank.Attach(c); blanks.Add(c); }
+					f.SetValue(main, c == null ? (object)blank : c);
+				}
+			foreach (Component c in blanks) Awaken(c);
+			Awaken(main);
+		}
+	}
+}
