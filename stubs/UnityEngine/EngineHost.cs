@@ -210,12 +210,12 @@ namespace UnityEngine
 		static bool Ready(Coroutine c)
 		{
 			object w = c.waitFor;
-			if (w is WaitForEndOfFrame) return false;
+			if (w is WaitForEndOfFrame || frameCount <= c.waitFrame) return false;
 			if (w is WaitForSeconds) return time + 1e-4f >= c.waitUntil;
 			if (w is Coroutine) return ((Coroutine)w).done;
 			if (w is WWW) return ((WWW)w).isDone;
 			if (w is AsyncOperation) return ((AsyncOperation)w).isDone;
-			return frameCount > c.waitFrame;
+			return true;
 		}
 
 		// Runs the coroutine to its next yield and notes what it waits for.
