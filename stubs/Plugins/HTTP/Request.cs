@@ -30,15 +30,13 @@ namespace HTTP
 			this.uri = uri;
 		}
 
-		// Done once the answer (or the failure) is in. The request's report line is written the
-		// first time the frame loop sees it done, so it keeps its place among the other lines.
+		// Done once the answer (or the failure) is in. An answer's report line is written the first
+		// time the frame loop sees it done, so it keeps its place among the other lines.
 		public bool isDone {
 			get {
-				if (finished && !reported) {
+				if (finished && !reported && response != null) {
 					reported = true;
-					Uri u;
-					string path = Uri.TryCreate(uri, UriKind.Absolute, out u) ? u.AbsolutePath : uri;
-					EngineHost.Report("request " + method + " " + path + " " + (response != null ? response.status.ToString() : "error"));
+					EngineHost.Report("request " + method + " " + new Uri(uri).AbsolutePath + " " + response.status);
 				}
 				return finished;
 			}
