@@ -6,12 +6,12 @@ namespace FiveRocksUnity
 {
 	public static class FiveRocks
 	{
-		public static event Action<string> OnPlacementContentNone;
-		public static event Action<string> OnPlacementContentReady;
-		public static event Action<string> OnPlacementContentShow;
-		public static event Action<string> OnPlacementContentClose;
-		public static event Action<string, FiveRocksActionRequest> OnPlacementContentClick;
-		public static event Action<string, FiveRocksActionRequest> OnPlacementContentDismiss;
+		public static event Action<string> OnPlacementContentNone { add { } remove { } }
+		public static event Action<string> OnPlacementContentReady { add { } remove { } }
+		public static event Action<string> OnPlacementContentShow { add { } remove { } }
+		public static event Action<string> OnPlacementContentClose { add { } remove { } }
+		public static event Action<string, FiveRocksActionRequest> OnPlacementContentClick { add { } remove { } }
+		public static event Action<string, FiveRocksActionRequest> OnPlacementContentDismiss { add { } remove { } }
 
 		public static void SetAppDataVersion(string version) { }
 		public static void SetUserId(string userId) { }

@@ -15,8 +15,7 @@ namespace HTTP
 	{
 		static readonly HttpClient client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, UseCookies = false });
 
-		public string method;
-		public string uri;
+		readonly string method, uri;
 		public string Text;
 		public Exception exception;
 		public Response response;

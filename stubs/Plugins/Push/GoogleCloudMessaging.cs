@@ -11,9 +11,9 @@ public static class GoogleCloudMessaging
 
 public static class GoogleCloudMessagingManager
 {
-	public static event Action<Dictionary<string, object>> notificationReceivedEvent;
-	public static event Action<string> registrationSucceededEvent;
-	public static event Action<string> registrationFailedEvent;
-	public static event Action<string> unregistrationFailedEvent;
-	public static event Action unregistrationSucceededEvent;
+	public static event Action<Dictionary<string, object>> notificationReceivedEvent { add { } remove { } }
+	public static event Action<string> registrationSucceededEvent { add { } remove { } }
+	public static event Action<string> registrationFailedEvent { add { } remove { } }
+	public static event Action<string> unregistrationFailedEvent { add { } remove { } }
+	public static event Action unregistrationSucceededEvent { add { } remove { } }
 }

@@ -12,11 +12,12 @@ public class GalnovoWebView : MonoBehaviour
 	public bool transparentBackground;
 	public bool shown;
 
-	public event Action<GalnovoWebView, GalnovoWebViewMessage> OnReceivedMessage;
 	public event Action<GalnovoWebView, GalnovoWebViewMessage> OnLoadBegin;
 	public event Action<GalnovoWebView, bool, string> OnLoadComplete;
-	public event Func<GalnovoWebView, bool> OnWebViewShouldClose;
-	public event Action<GalnovoWebView, string> OnEvalJavaScriptFinished;
+	// No page sends a message, asks to close or runs a script, so these three never fire.
+	public event Action<GalnovoWebView, GalnovoWebViewMessage> OnReceivedMessage { add { } remove { } }
+	public event Func<GalnovoWebView, bool> OnWebViewShouldClose { add { } remove { } }
+	public event Action<GalnovoWebView, string> OnEvalJavaScriptFinished { add { } remove { } }
 
 	public void SetShowSpinnerWhenLoading(bool show) { showSpinnerWhenLoading = show; }
 	public void SetTransparentBackground(bool transparent) { transparentBackground = transparent; }
