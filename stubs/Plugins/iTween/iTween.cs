@@ -135,7 +135,7 @@ public class iTween : MonoBehaviour
 	{
 		switch (kind) {
 		case "scale": return tr.localScale;
-		case "rotate": return tr.localEulerAngles;
+		case "rotate": return local ? tr.localEulerAngles : tr.rotation.eulerAngles;
 		case "moveby": return tr.position;
 		default: return local ? tr.localPosition : tr.position;
 		}
@@ -145,7 +145,7 @@ public class iTween : MonoBehaviour
 	{
 		switch (kind) {
 		case "scale": tr.localScale = v; break;
-		case "rotate": tr.localEulerAngles = v; break;
+		case "rotate": if (local) tr.localEulerAngles = v; else tr.rotation = Quaternion.Euler(v.x, v.y, v.z); break;
 		case "moveby": tr.position = v; break;
 		default: if (local) tr.localPosition = v; else tr.position = v; break;
 		}
