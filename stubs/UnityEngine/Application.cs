@@ -53,7 +53,7 @@ namespace UnityEngine
 		// blank placeholder of the kind the path's folder holds.
 		public static Object Load(string path)
 		{
-			string dir = Path.Combine(AppContext.BaseDirectory, "Resources"), file = null;
+			string dir = null, file = null;
 			for (string d = Directory.GetCurrentDirectory(); d != null && !Directory.Exists(dir); d = Path.GetDirectoryName(d))
 				dir = Path.Combine(d, "src", "Resources");
 			if (Directory.Exists(dir)) {
