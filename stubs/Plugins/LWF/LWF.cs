@@ -1,0 +1,137 @@
+// Stand-in for the LWF animation runtime: an LWF instance over blank data, its matrix and color types.
+using System;
+using UnityEngine;
+
+namespace LWF
+{
+	/// <summary>
+	/// No .lwf file exists (that is art), so every LWF is blank: its movies and buttons are made
+	/// when the code looks them up, and a touch hits the button the start names.
+	/// </summary>
+	public class LWF
+	{
+		public Data data;
+		public string name;
+		public float width;
+		public float height;
+		public bool interactive;
+		public float scaleByStage = 1;
+		public UnityRenderer.Factory rendererFactory;
+		public Movie rootMovie;
+
+		internal int m_objectCount;
+		// The first movie that reached its end since LWFObject last looked.
+		internal Movie m_endedMovie;
+
+		public LWF(Data lwfData, UnityRenderer.Factory factory)
+		{
+			data = lwfData;
+			name = lwfData.name;
+			rendererFactory = factory;
+			Init();
+		}
+
+		public void Init()
+		{
+			m_objectCount = 0;
+			m_endedMovie = null;
+			rootMovie = new Movie { lwf = this, name = "_root" };
+		}
+
+		public void ForceExec(Matrix matrix = null, ColorTransform colorTransform = null)
+		{
+			rootMovie.Exec();
+		}
+
+		public Movie SearchMovieInstance(string instanceName)
+		{
+			return instanceName == rootMovie.name ? rootMovie : rootMovie.SearchMovieInstance(instanceName, true);
+		}
+
+		public Button SearchButtonInstance(string instanceName)
+		{
+			return rootMovie.SearchButtonInstance(instanceName);
+		}
+
+		public int SearchFrame(Movie movie, string label)
+		{
+			return movie.SearchFrame(label);
+		}
+
+		/// <summary>
+		/// A blank movie has no shapes to hit, so the button under the touch is the one the start
+		/// named for it (EngineHost.TouchTarget, without the game's "e_" prefix).
+		/// </summary>
+		public Button InputPoint(int x, int y)
+		{
+			string target = EngineHost.TouchTarget;
+			if (!interactive || string.IsNullOrEmpty(target))
+				return null;
+			return SearchButtonInstance(target);
+		}
+	}
+
+	/// <summary>
+	/// Blank LWF data: a name and no objects.
+	/// </summary>
+	public class Data
+	{
+		public string name;
+		public Format.Bitmap[] bitmaps = new Format.Bitmap[0];
+		public Format.BitmapEx[] bitmapExs = new Format.BitmapEx[0];
+		public Format.Text[] texts = new Format.Text[0];
+		public Format.TextProperty[] textProperties = new Format.TextProperty[0];
+		public Format.TextureFragment[] textureFragments = new Format.TextureFragment[0];
+		public Format.Texture[] textures = new Format.Texture[0];
+		public string[] strings = new string[0];
+
+		public Data(string dataName)
+		{
+			name = dataName;
+		}
+
+		public bool Check()
+		{
+			return true;
+		}
+	}
+
+	public class Matrix
+	{
+		public float scaleX = 1;
+		public float scaleY = 1;
+		public float skew0;
+		public float skew1;
+		public float translateX;
+		public float translateY;
+
+		public Matrix Set(Matrix m)
+		{
+			scaleX = m.scaleX;
+			scaleY = m.scaleY;
+			skew0 = m.skew0;
+			skew1 = m.skew1;
+			translateX = m.translateX;
+			translateY = m.translateY;
+			return this;
+		}
+	}
+
+	public class ColorTransform
+	{
+		public class Multiplier
+		{
+			public float red;
+			public float green;
+			public float blue;
+			public float alpha;
+		}
+
+		public Multiplier multi;
+
+		public ColorTransform(float red, float green, float blue, float alpha)
+		{
+			multi = new Multiplier { red = red, green = green, blue = blue, alpha = alpha };
+		}
+	}
+}

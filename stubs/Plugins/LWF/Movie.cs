@@ -1,0 +1,234 @@
+// Stand-in for the LWF animation runtime: the object tree (movies, buttons), kept as the code builds it on demand.
+using System;
+using System.Collections.Generic;
+
+namespace LWF
+{
+	public class IObject
+	{
+		public string name;
+		public int objectId;
+		public LWF lwf;
+		public Movie parent;
+		public IObject linkInstance;
+
+		public virtual bool IsMovie()
+		{
+			return false;
+		}
+	}
+
+	public class Button : IObject
+	{
+	}
+
+	public class Bitmap : IObject
+	{
+	}
+
+	public class BitmapEx : IObject
+	{
+	}
+
+	public class Text : IObject
+	{
+	}
+
+	/// <summary>
+	/// A blank movie clip: children are made on first lookup and kept; a frame or label asked for
+	/// exists (labels get the next frame number); a played movie steps to its last frame within
+	/// three execs, then stops and tells its LWF that it ended.
+	/// </summary>
+	public class Movie : IObject
+	{
+		public float x;
+		public float y;
+		public float scaleX = 1;
+		public float scaleY = 1;
+		public bool visible = true;
+
+		private int m_currentFrame = 1;
+		private int m_totalFrames = 1;
+		private int m_step;
+		private bool m_playing;
+		private Dictionary<string, int> m_labels = new Dictionary<string, int>();
+		// Children, linked through linkInstance, and attached movies by depth (Calc.Walk reads both).
+		private IObject m_instanceHead;
+		private SortedDictionary<int, Movie> m_attachedMovieList = new SortedDictionary<int, Movie>();
+
+		public int currentFrame { get { return m_currentFrame; } }
+		public int totalFrames { get { return m_totalFrames; } }
+		public bool playing { get { return m_playing; } }
+
+		public override bool IsMovie()
+		{
+			return true;
+		}
+
+		public Movie SearchMovieInstance(string instanceName, bool recursive = false)
+		{
+			return Find<Movie>(instanceName, recursive) ?? Link(Adopt(new Movie(), instanceName));
+		}
+
+		internal Button SearchButtonInstance(string instanceName)
+		{
+			return Find<Button>(instanceName, true) ?? Link(Adopt(new Button(), instanceName));
+		}
+
+		public Movie AttachMovie(string linkageName, string attachName)
+		{
+			foreach (Movie attached in m_attachedMovieList.Values)
+			{
+				if (attached.name == attachName)
+					return attached;
+			}
+			Movie movie = Adopt(new Movie(), attachName);
+			m_attachedMovieList[m_attachedMovieList.Count] = movie;
+			return movie;
+		}
+
+		public int SearchFrame(string label)
+		{
+			int frame;
+			if (!m_labels.TryGetValue(label, out frame))
+			{
+				frame = ++m_totalFrames;
+				m_labels[label] = frame;
+			}
+			return frame;
+		}
+
+		public Movie GotoFrame(int frame)
+		{
+			m_currentFrame = Math.Max(1, frame);
+			m_totalFrames = Math.Max(m_totalFrames, m_currentFrame);
+			return this;
+		}
+
+		public Movie GotoAndStop(int frame)
+		{
+			m_playing = false;
+			return GotoFrame(frame);
+		}
+
+		public Movie GotoAndStop(string label)
+		{
+			return GotoAndStop(SearchFrame(label));
+		}
+
+		public Movie GotoAndPlay(int frame)
+		{
+			return GotoFrame(frame).Play();
+		}
+
+		public Movie GotoAndPlay(string label)
+		{
+			return GotoAndPlay(SearchFrame(label));
+		}
+
+		public Movie Play()
+		{
+			m_playing = true;
+			m_step = Math.Max(1, (m_totalFrames - m_currentFrame + 2) / 3);
+			return this;
+		}
+
+		public Movie Stop()
+		{
+			m_playing = false;
+			return this;
+		}
+
+		public Movie SetVisible(bool visibility)
+		{
+			visible = visibility;
+			return this;
+		}
+
+		public Movie Move(float vx, float vy)
+		{
+			x += vx;
+			y += vy;
+			return this;
+		}
+
+		public Movie ScaleTo(float vx, float vy)
+		{
+			scaleX = vx;
+			scaleY = vy;
+			return this;
+		}
+
+		// One exec: every playing movie in the tree steps on; the first to reach its end is noted.
+		internal void Exec()
+		{
+			if (m_playing)
+			{
+				m_currentFrame = Math.Min(m_totalFrames, m_currentFrame + m_step);
+				if (m_currentFrame == m_totalFrames)
+				{
+					m_playing = false;
+					if (lwf.m_endedMovie == null)
+						lwf.m_endedMovie = this;
+				}
+			}
+			foreach (IObject child in Children())
+			{
+				Movie movie = child as Movie;
+				if (movie != null)
+					movie.Exec();
+			}
+		}
+
+		private IEnumerable<IObject> Children()
+		{
+			for (IObject o = m_instanceHead; o != null; o = o.linkInstance)
+				yield return o;
+			foreach (Movie attached in m_attachedMovieList.Values)
+				yield return attached;
+		}
+
+		private T Find<T>(string instanceName, bool recursive) where T : IObject
+		{
+			foreach (IObject child in Children())
+			{
+				if (child is T && child.name == instanceName)
+					return (T)child;
+			}
+			if (recursive)
+			{
+				foreach (IObject child in Children())
+				{
+					Movie movie = child as Movie;
+					T found = movie == null ? null : movie.Find<T>(instanceName, true);
+					if (found != null)
+						return found;
+				}
+			}
+			return null;
+		}
+
+		private T Adopt<T>(T child, string instanceName) where T : IObject
+		{
+			child.name = instanceName;
+			child.lwf = lwf;
+			child.parent = this;
+			child.objectId = ++lwf.m_objectCount;
+			return child;
+		}
+
+		private T Link<T>(T child) where T : IObject
+		{
+			if (m_instanceHead == null)
+			{
+				m_instanceHead = child;
+				return child;
+			}
+			IObject last = m_instanceHead;
+			while (last.linkInstance != null)
+				last = last.linkInstance;
+			last.linkInstance = child;
+			return child;
+		}
+	}
+}
