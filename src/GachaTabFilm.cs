@@ -301,7 +301,7 @@ public class GachaTabFilm : AbstractGachaTab {
 		foreach(JSON.JsonParse card in detail) {
 			int rarity = card["rarity"].ToInt();
 			// Rarities at or below HN are skipped, so the N and HN labels are always blank.
-			if(rarity <= (int)M_CARD.RARITY.HN) {
+			if(rarity <= CommonConst.RARITY_HIGH_NOMAL) {
 				continue;
 			}
 			
@@ -312,12 +312,12 @@ public class GachaTabFilm : AbstractGachaTab {
 		Array.Sort(rarityListA);
 		
 		Dictionary<int, string> RarityToName = new Dictionary<int, string>(){
-			{(int)M_CARD.RARITY.N, "N"},
-			{(int)M_CARD.RARITY.HN, "HN"},
-			{(int)M_CARD.RARITY.R, "R"},
-			{(int)M_CARD.RARITY.SR, "SR"},
-			{(int)M_CARD.RARITY.UR, "UR"},
-			{(int)M_CARD.RARITY.PR, "PR"},
+			{CommonConst.RARITY_NOMAL, "N"},
+			{CommonConst.RARITY_HIGH_NOMAL, "HN"},
+			{CommonConst.RARITY_RARE, "R"},
+			{CommonConst.RARITY_S_RARE, "SR"},
+			{CommonConst.RARITY_U_RARE, "UR"},
+			{CommonConst.RARITY_P_RARE, "PR"},
 		};
 		
 		GetText.Value countText = m_textDict["RARITY_COUNT_TEXT"];
