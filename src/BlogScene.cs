@@ -5,7 +5,6 @@ using System.Linq;
 using UnityEngine;
 using LWF;
 using HTTP;
-using TouchScript.Gestures;
 
 /// <summary>
 /// Character list screen with a detail page per character. It keeps read, listened and new flags in

@@ -7,7 +7,6 @@ using	System.Security.Cryptography;
 using	UnityEngine;
 
 
-using Coroutines			= FiveRocks.Coroutines;
 
 
 using JSON;

@@ -6,7 +6,6 @@ using System.IO;
 
 using UnityEngine;
 
-using Coroutines	= FiveRocks.Coroutines;
 
 using JSON;
 using HTTP;

@@ -4,8 +4,6 @@ using	System.Collections.Generic;
 
 using	UnityEngine;
 
-using	FiveRocks;
-using	Coroutines				= FiveRocks.Coroutines;
 
 using	JSON;
 using	HTTP;

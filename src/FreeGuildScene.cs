@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using HTTP;
 using LWF;
-using MiniJSON;
-using Popup;
-using UI;
 using UnityEngine;
 using JSON;
 

@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-using SWFPRO;
 
 /// <summary>
 /// Row for one ticket kind in the ticket list: shows name, count and icon, sets up the one-ticket

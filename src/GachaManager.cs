@@ -1,8 +1,6 @@
-using OneRaycaster;
 using System.Collections.Generic;
 using UnityEngine;
 
-using SWFPRO;
 
 #region MasterData
 

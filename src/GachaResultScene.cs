@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using SWFPRO;
 
 /// <summary>
 /// Shows the draw result: a list sorted by rarity when there is more than one reward, otherwise

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using SWFPRO;
 
 public class GachaResultScroll : MonoBehaviour
 {

@@ -1,6 +1,5 @@
 using LWF.UnityRenderer;
 using UnityEngine;
-using UnitySteer2D;
 
 public class GlobalHeader : MonoBehaviour, UIReceiver {
 	

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Master;
 
 /// <summary>
 /// One guild board post in the board scroll list.

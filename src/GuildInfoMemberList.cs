@@ -1,5 +1,4 @@
 using UnityEngine;
-using Earthquake.ResourcesLoad;
 
 // ギルド情報シーンのメンバーリスト
 public class GuildInfoMemberList : MonoBehaviour {

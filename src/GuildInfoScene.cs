@@ -1,13 +1,10 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using NUnit.Framework;
 using JSON;
-using Earthquake.ResourcesLoad;
 using Utils;
 
 using HTTP;
-using ZALVOZA.EMXLib;
 
 // ギルド情報シーン
 public class GuildInfoScene : SceneBase, UIReceiver

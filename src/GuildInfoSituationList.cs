@@ -1,5 +1,4 @@
 using UnityEngine;
-using Earthquake.ResourcesLoad;
 using Utils;
 using JSON;
 

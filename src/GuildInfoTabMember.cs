@@ -1,9 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using NUnit.Framework;
 using JSON;
-using Earthquake.ResourcesLoad;
 using Utils;
 using HTTP;
 

@@ -2,12 +2,9 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using NUnit.Framework;
 using JSON;
-using Earthquake.ResourcesLoad;
 using Utils;
 using HTTP;
-using GameMessage;
 
 // ギルド情報シーン_基本情報タブ
 public class GuildInfoTabTop : MonoBehaviour, IGuildInfoTab

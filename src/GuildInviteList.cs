@@ -1,5 +1,4 @@
 using UnityEngine;
-using Master;
 
 /// <summary>
 /// One unaffiliated player row in the invite list.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using JSON;
-using Earthquake.ResourcesLoad;
 
 // ギルド設定シーンの候補リスト（お気に入りのカード）
 public class GuildManageChoiceFavoriteList : MonoBehaviour {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using JSON;
-using Earthquake.ResourcesLoad;
 
 // ギルド設定シーンの加入条件用のメンバー一覧
 public class GuildManageGreementList : MonoBehaviour {

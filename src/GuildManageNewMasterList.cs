@@ -1,6 +1,5 @@
 using UnityEngine;
 using JSON;
-using Earthquake.ResourcesLoad;
 
 // ギルド設定シーンの新会長リスト
 public class GuildManageNewMasterList : MonoBehaviour {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using HTTP;
 using JSON;
-using UI.Common;
 using UnityEngine;
 
 /// <summary>

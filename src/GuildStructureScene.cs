@@ -1,5 +1,4 @@
 using UnityEngine;
-using Master;
 
 /// <summary>
 /// Guild building screen: a top view with each building's level, and a detail view opened per

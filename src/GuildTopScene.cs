@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Master;
 
 /// <summary>
 /// Guild top scene; switches between the top, invite and board pages by tab.

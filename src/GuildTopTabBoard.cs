@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using Master;
 
 /// <summary>
 /// Guild board tab: lists posts, posts a new message and deletes a post after confirmation.

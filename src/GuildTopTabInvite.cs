@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 
-using Master;
 
 /// <summary>
 /// Invite tab: searches unaffiliated players by level and sends guild invitations.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Linq;
-using S31.ObjectExtensions;
 using LWF;
 using JSON;
 using HTTP;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Collections;
-using FiveRocks.Unity3D;
 
 
     public partial class GvgBattle : SceneBase, UIReceiver 

@@ -2,10 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CommonDialog;
-using Gvg;
 using LWF;
-using MotionData;
 
 public partial class GvgBattle : SceneBase, UIReceiver
 {

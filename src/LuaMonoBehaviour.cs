@@ -1,4 +1,3 @@
-using LuaInterface;
 using UnityEngine;
 
 public class LuaMonoBehaviour : MonoBehaviour

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using P31API;
 using Utils;
 using JSON;
 

@@ -1,5 +1,4 @@
 using System;
-using P31API;
 using Utils;
 using JSON;
 

@@ -1,4 +1,3 @@
-using P31API;
 using JSON;
 using Utils;
 

@@ -1,5 +1,4 @@
 using System.Collections;
-using P31API;
 using Utils;
 using JSON;
 using UnityEngine;

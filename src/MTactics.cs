@@ -1,4 +1,3 @@
-using P31API;
 using Utils;
 using JSON;
 using UnityEngine;

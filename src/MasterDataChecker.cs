@@ -5,7 +5,6 @@ using	System.IO;
 
 using	UnityEngine;
 
-using	Coroutines				= FiveRocks.Coroutines;
 
 using	JSON;
 using	HTTP;

@@ -5,12 +5,9 @@ using	System.IO;
 
 using	UnityEngine;
 
-using	FiveRocks;
-
-using	ICSharpCode.SharpZipLib.Zip;
 
 
-using	Coroutines				= FiveRocks.Coroutines;
+
 
 using	JSON;
 using	HTTP;

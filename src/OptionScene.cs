@@ -1,15 +1,9 @@
 using UnityEngine;
-using Master;
 using LWF;
 
 using System;
 using System.Collections.Generic;
 
-using PopupParts;
-using PopupParts.Complex;
-using PopupParts.Generic;
-using GameDataEdit;
-using TouchState = UIEventControllerBase.EventState.TouchState;
 
 public class OptionScene : SceneBase,UIReceiver
 {

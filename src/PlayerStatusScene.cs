@@ -1,10 +1,8 @@
 using UnityEngine;
 using System.Collections;
-using MiniJSON;
 using System.Collections.Generic;
 using System;
 using System.Linq;
-using SimpleJSON;
 
 // 状態遷移とか制御するガワ
 public class PlayerStatusScene : SceneBase , UIReceiver

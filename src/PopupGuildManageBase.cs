@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using JSON;
-using UI.Common;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,4 @@
 using UnityEngine;
-using SgLib;
-using Live2DRender;
 
 public class PopupPlayerCardDetail : MonoBehaviour {
 	public	LWFParts			lwfBase;

@@ -3,7 +3,6 @@ using System.Collections;
 using LWF;
 using JSON;
 using Quest;
-using iBoardGUI;
 
 /// <summary>
 /// Break-time scene: shows a question, takes one of up to four answers, plays the reaction, then

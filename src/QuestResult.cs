@@ -2,12 +2,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using UnityEngine;
-using FiveRocks.VoltageSDK;
 using Quest;
 using JSON;
-using Network.API;
-using Network.API.Request;
-using Network.API.Response;
 
 /// <summary>
 /// クエスト結果画面.

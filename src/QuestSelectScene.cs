@@ -2,12 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using CommonConst;
 using UnityEngine;
 using HTTP;
 using JSON;
 using Quest;
-using Wizard;
 
 public class QuestSelectScene : SceneBase, UIReceiver
 {

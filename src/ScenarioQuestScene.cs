@@ -1,4 +1,3 @@
-using MasterDataTable;
 using System;
 using System.Collections;
 using System.Collections.Generic;

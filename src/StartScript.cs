@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using HTTP;
 using JSON;
 using System;
-using MiniJSON;
 
 //*********************************************************
 public class StartScript : SceneBase , UIReceiver {

@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using JSON;
 using HTTP;
-using P31RestKit;
-using Net;
 
 public class TreasureScene : SceneBase,UIReceiver
 {

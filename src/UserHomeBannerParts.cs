@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GarbeZo.UserData;
 
 /// <summary>
 /// ホーム画面のバナーパーツ

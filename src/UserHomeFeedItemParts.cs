@@ -1,5 +1,4 @@
 using UnityEngine;
-using GarbeZo.Movie;
 
 public class UserHomeFeedItemParts : TextParts
 {

@@ -1,4 +1,3 @@
-using SocketIO;
 
 /// <summary>
 /// An empty MonoBehaviour with no behaviour yet.
