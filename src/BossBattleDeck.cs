@@ -309,7 +309,7 @@ public class BossBattleDeck : MonoBehaviour
 		if(isEmpty)
 			return;
 		if( (!isAlive()) ||
-			(parameter.statusID == BossBattleUtils.CharactorStatus.CharactorStatus_Normal) )
+			(parameter.statusID == BossBattleUtils.CharactorStatus.CharactorStatus_None) )
 		{
 			lwfParts.lwfSearchMovieInstance("healthMCanim").SetVisible(false);
 		}

@@ -1028,7 +1028,7 @@ public class CardDetail : MonoBehaviour, UIReceiver
 		MCard card = playerCard.Card;
 		
 		// 対象カードの設定
-		this.largeCardParts.changeType ((int)CardParts.CardType.Card, false);
+		this.largeCardParts.changeType ((int)CardType.TYPE_CARD, false);
 		this.largeCardParts.changeId (card.pk.ToString (), false);
 		this.largeCardParts.changeQuality (CardParts.Quality.Large, false);
 		this.largeCardParts.changeRank (playerCard.Data["rank_id"].ToInt(), false);
@@ -1042,7 +1042,7 @@ public class CardDetail : MonoBehaviour, UIReceiver
 	private void setLargeCard(MCard card)
 	{
 		// 対象カードの設定
-		this.largeCardParts.changeType ((int)CardParts.CardType.Card, false);
+		this.largeCardParts.changeType ((int)CardType.TYPE_CARD, false);
 		this.largeCardParts.changeId (card.pk.ToString (), false);
 		this.largeCardParts.changeQuality (CardParts.Quality.Large, false);
 		this.largeCardParts.changeRank (CardParts.Rank.Rank1, false);
@@ -1055,7 +1055,7 @@ public class CardDetail : MonoBehaviour, UIReceiver
 	private void setLargeCard(MBuildupMaterial material)
 	{
 		// 対象カードの設定
-		this.largeCardParts.changeType ((int)CardParts.CardType.BuildupMaterial, false);
+		this.largeCardParts.changeType ((int)CardType.TYPE_BUILDUP_MATERIAL, false);
 		this.largeCardParts.changeId (material.pk.ToString (), false);
 		this.largeCardParts.changeQuality (CardParts.Quality.Large, false);
 	}

@@ -578,8 +578,8 @@ public class CharactorParam
 			if(statusID != BossBattleUtils.CharactorStatus.CharactorStatus_None) {
 				/*書き換え後の状態の方が重複され無い状態 or 書き換え後の効果の方が低い、効果は良い になる状態は変更不可*/
 				if(statusLV > new_statusLV || 
-					(statusLV == new_statusLV && (int)new_status >= BossBattleParam.STATUS_BUFF_THRESHOLD &&
-					(int)statusID <(int)BossBattleParam.STATUS_BUFF_THRESHOLD)) {
+					(statusLV == new_statusLV && (int)new_status >= (int)BossBattleUtils.CharactorStatus.CharactorStatus_Buff &&
+					(int)statusID <(int)BossBattleUtils.CharactorStatus.CharactorStatus_Buff)) {
 					return;
 				}
 			}

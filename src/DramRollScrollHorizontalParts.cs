@@ -28,7 +28,7 @@ public class DramRollScrollHorizontalParts : HScrollParts
 
 	public override bool onCancel(Vector2 pos)
 	{
-		if (this.status == UIParts.Status.none)
+		if (this.status == ScrollParts.Status.none)
 		{
 			this.scrollEndCallback();
 		}

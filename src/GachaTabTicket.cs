@@ -41,7 +41,7 @@ public class GachaTabTicket : AbstractGachaTab {
         TicketData[] ticketAry =
             Array.ConvertAll(
                 data["possession_ticket"].Items,
-                obj => new TicketData( (int)MEntity.TYPE.TICKET, int.Parse(obj.Key), obj.Value.ToInt() ));
+                obj => new TicketData( (int)ENTITY_TYPE.ENTITY_TYPE_GASHAPON_TICKET, int.Parse(obj.Key), obj.Value.ToInt() ));
 
         // Orders by the display_order of the ticket's gashapon, then by the display_order of the
         // gashapon whose id equals the ticket pk, then by pk. Subtraction is safe only while the
@@ -67,7 +67,7 @@ public class GachaTabTicket : AbstractGachaTab {
         TicketData[] raidTicketAry =
             Array.ConvertAll(
                 data[ "possession_raidgacha_ticket" ].Items,
-                obj => new TicketData( (int)MEntity.TYPE.RAID_TICKET, int.Parse( obj.Key ), obj.Value.ToInt() ) );
+                obj => new TicketData( (int)ENTITY_TYPE.ENTITY_TYPE_RAID_GASHAPON_TICKET, int.Parse( obj.Key ), obj.Value.ToInt() ) );
 
         Array.Sort( raidTicketAry, ( x, y ) => {
                 return x.entity.pk - y.entity.pk;
@@ -80,7 +80,7 @@ public class GachaTabTicket : AbstractGachaTab {
         TicketData[] guildTicketAry =
             Array.ConvertAll(
                 data[ "possession_gvggacha_ticket" ].Items,
-                obj => new TicketData( (int)MEntity.TYPE.GVG_TICKET, int.Parse( obj.Key ), obj.Value.ToInt() ) );
+                obj => new TicketData( (int)ENTITY_TYPE.ENTITY_TYPE_GVG_GASHAPON_TICKET, int.Parse( obj.Key ), obj.Value.ToInt() ) );
 
         Array.Sort( guildTicketAry, ( x, y ) => {
                 return x.entity.pk - y.entity.pk;

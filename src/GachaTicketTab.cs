@@ -53,7 +53,7 @@ public class GachaTicketTab : UnityEngine.MonoBehaviour, UIReceiver {
 		TicketData[] ticketAry =
 			System.Array.ConvertAll(
                 possessionTicket.Items,
-				obj => new TicketData( (int)MEntity.TYPE.RAID_TICKET, int.Parse(obj.Key), obj.Value.ToInt() ));
+				obj => new TicketData( (int)ENTITY_TYPE.ENTITY_TYPE_RAID_GASHAPON_TICKET, int.Parse(obj.Key), obj.Value.ToInt() ));
 				
 				
 		// ソートして

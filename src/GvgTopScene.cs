@@ -1355,7 +1355,7 @@ public class GvgTopScene : SceneBase, UIReceiver
             // ギルド内GVG人気値
             StartCoroutine("resultSpecialSkillAnimation");
             _eResultDispType = GvgBattle.eResultDispType.ResultLeaderExpAnimStart;
-        }else if(_eResultDispType == GvgBattle.eResultDispType.NONE)
+        }else if(_eResultDispType == GvgBattle.eResultDispType.ResultStart)
         {
             // GVGバトル結果
             StopCoroutine("resultAnimation");

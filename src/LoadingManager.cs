@@ -104,7 +104,7 @@ public class LoadingManager : Singleton<LoadingManager>
 		// type indexes both name tables, so each LOADING_TYPE value must stay below their length
 		// of four.
 		loadingObjectScript.CreateLWF(loadingDir[(int)type], loading_Lwf_name[(int)type]);
-		if (type == LOADING_TYPE.LOADING_SMALL)
+		if (type == LOADING_TYPE.LOADING)
         {
 			//アニメーションを設定する
 			loadingObjectScript.SetFrame("connecting");

@@ -71,6 +71,6 @@ public class MRaidGachaTicket : MAEntityModel<MRaidGachaTicket>
 		} else { 
 			num = 2;
 		}
-		return string.Format ("Images/RaidGashaponTicket/{0}/{1}", MEntity.sizeStringList [(int)size], num);
+		return string.Format ("Images/RaidGashaponTicket/{0}/{1}", sizeStringList [(int)size], num);
 	}
 }

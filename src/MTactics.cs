@@ -17,11 +17,11 @@ public class MTactics : MAEntityModel<MTactics>
 
 	public override string GetImagePath(ImageSize size)
 	{
-		return string.Format("Images/Tactics/{0}/{1}", MEntity.sizeStringList[(int)size], pk);
+		return string.Format("Images/Tactics/{0}/{1}", sizeStringList[(int)size], pk);
 	}
 
 	public override string GetThumbnailPath(ImageSize size)
 	{
-		return string.Format("Images/TacticsIcon/{0}/{1}", MEntity.sizeStringList[(int)size], pk);
+		return string.Format("Images/TacticsIcon/{0}/{1}", sizeStringList[(int)size], pk);
 	}
 }

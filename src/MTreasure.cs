@@ -43,7 +43,7 @@ public class MTreasure : MAEntityModel<MTreasure>
 
 	public override string GetImagePath(ImageSize size)
 	{
-		return string.Format("Images/Treasure/{0}/{1}",  MEntity.sizeStringList[(int)size], pk);
+		return string.Format("Images/Treasure/{0}/{1}",  sizeStringList[(int)size], pk);
 	}
 
 	public string seriesName {

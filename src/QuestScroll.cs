@@ -18,9 +18,9 @@ public class QuestScroll : VScrollParts
 
 	private float scrollObjectHeight;
 	private Dictionary<int, string> TypeToFrameDict = new Dictionary<int, string>{
-		{QuestManager.QuestSubjectType.DIARY, "dairy"},
-		{QuestManager.QuestSubjectType.TIME, "time"},
-		{QuestManager.QuestSubjectType.EVENT, "event"}};
+		{(int)QuestType.DailyQuest, "dairy"},
+		{(int)QuestType.TimeQuest, "time"},
+		{(int)QuestType.EventQuest, "event"}};
 	
 	private int itemCounter;
 	private float totalHeight;
@@ -123,7 +123,7 @@ public class QuestScroll : VScrollParts
 			this.charactor_id = int.Parse(pair.Key);
 			this.json = pair.Value;
 			this.isPickup = pickup_charactor.Contains(this.charactor_id);
-			this.display_order = QuestManager.instance.GetSubjectDisplayOrder(QuestManager.QuestSubjectType.NORMAL, json["group_id"].ToInt());
+			this.display_order = QuestManager.instance.GetSubjectDisplayOrder((int)QuestType.NormalQuest, json["group_id"].ToInt());
 		}
 	}
 
@@ -240,7 +240,7 @@ public class QuestScroll : VScrollParts
 				parts.SetText ("text_limitTime",clearrate + "%");
 			}else{
 				if(listBaseMC!=null) listBaseMC.GotoAndStop ("lock");
-				parts.SetTextFit ("text_unlock",QuestManager.instance.GetConditionText(QuestManager.QuestSubjectType.NORMAL,sortdata.json["group_id"].ToInt() ) );
+				parts.SetTextFit ("text_unlock",QuestManager.instance.GetConditionText((int)QuestType.NormalQuest,sortdata.json["group_id"].ToInt() ) );
 			}
 			// ピックアップ中の場合はArrowを出す
 			if(sortdata.isPickup){
@@ -261,7 +261,7 @@ public class QuestScroll : VScrollParts
 			go.GetComponent<QuestMainList> ().questData = sortdata.json["list"];
 			go.GetComponent<QuestMainList> ().isUnlocked = sortdata.json["unlocked"].ToBoolean();
 			go.GetComponent<QuestMainList> ().charactorID = sortdata.charactor_id;
-			go.GetComponent<QuestMainList> ().subListType = (int)Quest.QuestManager.QuestSubjectType.NORMAL;
+			go.GetComponent<QuestMainList> ().subListType = (int)QuestType.NormalQuest;
 		}
 
 		this.createScrollBar();

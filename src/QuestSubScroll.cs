@@ -21,16 +21,16 @@ public class QuestSubScroll : MonoBehaviour
 	{
 		GameObject prefab = null;
 		switch(subListType){
-		case QuestManager.QuestSubjectType.NORMAL:
+		case (int)QuestType.NormalQuest:
 			prefab = normalQuestList;
 			break;
-		case QuestManager.QuestSubjectType.EVENT:
+		case (int)QuestType.EventQuest:
 			prefab = eventQuestList;
 			break;
-		case QuestManager.QuestSubjectType.DIARY:
+		case (int)QuestType.DailyQuest:
 			prefab = dailyQuestList;
 			break;
-		case QuestManager.QuestSubjectType.TIME:
+		case (int)QuestType.TimeQuest:
 			prefab = timeQuestList;
 			break;
 		}
