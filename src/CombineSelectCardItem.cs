@@ -19,7 +19,7 @@ public class CombineSelectCardItem : MonoBehaviour {
 
     public void setItem(SELECT_CARD_MODE bootMode, CombineData data) {
         // カード画像
-        lwfParts.SetTexture("0_cardImg_small", data.PlayerCard.GetThumbnailPath(), null);
+        lwfParts.SetTexture("0_cardImg_small", data.PlayerCard.GetThumbnailPath(ImageSize.Small), null);
         
         // 陳列補助画像
         LWF.Movie grayOutMC = lwfParts.lwfSearchMovieInstance("grayOutMC");

@@ -22,7 +22,7 @@ public class CombineSelectTeacherItem : MonoBehaviour {
         MBuildupMaterial BuildupMaterial = data.BuildupMaterial;
         
         // カード画像
-        lwfParts.SetTexture("0_cardImg_middle", BuildupMaterial.GetImagePath());
+        lwfParts.SetTexture("0_cardImg_middle", BuildupMaterial.GetImagePath(ImageSize.Medium));
         
         // テキスト
         lwfParts.SetTextFit("text_teacherName", BuildupMaterial.Name);

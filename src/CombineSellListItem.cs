@@ -30,7 +30,7 @@ public class CombineSellListItem : MonoBehaviour {
             }
         }
         // カード画像
-        lwfParts.SetTexture("0_cardImg_small", data.PlayerCard.GetThumbnailPath(), null);
+        lwfParts.SetTexture("0_cardImg_small", data.PlayerCard.GetThumbnailPath(ImageSize.Small), null);
 		
 		// テキスト
 		lwfParts.SetTextFit("text_name", data.PlayerCard.Card.Name);

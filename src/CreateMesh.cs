@@ -9,7 +9,7 @@ public class CreateMesh
 		/**
 		 * 矩形のメッシュを作る
 		 */
-		public static Mesh createBoxMesh (Mesh mesh, Vector3[] box, Vector3[] hole, Vector2[] uv)
+		public static Mesh createBoxMesh (Mesh mesh, Vector3[] box, Vector3[] hole, Vector2[] uv = null)
 		{
 				if (mesh == null) {
 						mesh = new Mesh ();

@@ -335,7 +335,7 @@ public class LWFObjectEx : LWFObject
 		return transMat;
 	}
 
-	public void SetText(string name, string text, LWF.Movie movie)
+	public void SetText(string name, string text, LWF.Movie movie = null)
 	{
 		string targetName = name;
 		string movieName = null;

@@ -1008,7 +1008,7 @@ public class LWFParts : UIParts
     /// <param name="name"></param>
     /// <param name="enable"></param>
     /// <param name="frame"></param>
-    public void SetEnableButtonMC(string name, bool enable, int frame)
+    public void SetEnableButtonMC(string name, bool enable = true, int frame = 1)
     {
         if (lwfObject == null || lwfObject.lwf == null)
         {

@@ -69,6 +69,6 @@ public class RaidRecordListItem : MonoBehaviour
         // The raid counts as won when the boss HP is at or below zero.
         lwfParts.SetText("text_comment", data["hp"].ToInt() <= 0 ? "win" : "lose");
 
-        lwfParts.SetTexture("0_rewardCardImg", card.GetImagePathNF(), null);
+        lwfParts.SetTexture("0_rewardCardImg", card.GetImagePathNF(ImageSize.Medium), null);
     }
 }

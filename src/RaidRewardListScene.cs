@@ -160,7 +160,7 @@ public class RaidRewardListScene : SceneBase, UIReceiver
         // case.
         RaidRewardData data = raidRewardData[index];
         MCard card = MCard.Get(data.cardID);
-        SetTexture("0_rewardCardImg", card.GetImagePath());
+        SetTexture("0_rewardCardImg", card.GetImagePath(ImageSize.Medium));
         SetText("text_cardCharaName", card.Name);
         SetText("text_sports", card.Data["p_vit"].ToString());
         SetText("text_knowledge", card.Data["p_int"].ToString());
