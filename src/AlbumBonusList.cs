@@ -5,7 +5,7 @@ public class AlbumBonusList : MonoBehaviour
 {
 	/**変数設定**/
 	public LWFParts lwfParts = null;
-	public AlbumBonusScene.AlbumBonusData myData = null;
+	public AlbumBonusScene.AlbumBonusData myData = default;
 
 	/// <summary>
 	/// Indexed by data.type; slot 0 is empty, so types start at 1.

@@ -177,7 +177,7 @@ public class BlessListScene : SceneBase, UIReceiver
 	{
 		Singleton<LWFManager>.instance.SetPushedButton (); 
 		var item = ev.parts.gameObject.GetComponent<BlessListItem>();
-		Singleton<SceneManager>.instance.changeScene("othersPage",  item.data["from_player_id"].ToString());
+		Singleton<SceneManager>.instance.changeScene("othersPage",  new object[]{ item.data["from_player_id"].ToString() });
 	}
 
 	private void e_cancelvBT(UIEvent ev)

@@ -712,7 +712,7 @@ public class BlogScene : SceneBase, UIReceiver
 			}
 			
 			scroll.setItemBlogTag(item);
-			scroll.OnSingleTapCallback = showDetail;
+			scroll.OnSingleTapCallback = (row) => showDetail(row);
 		});
 
 		var titleText = m_uiTexts["LABEL_TAG"].Trans(new Hashtable() {{"name", label}});
@@ -1244,7 +1244,7 @@ public class BlogScene : SceneBase, UIReceiver
 			var rand = new System.Random();
 			// On focus a random pose is chosen, and current is set to the focused row. A character
 			// with an empty poseList would throw here.
-			var pos = rand.Next(charactorList[currentRowIndex].poseList.Length);
+			var pos = rand.Next(charactorList[currentRowIndex].poseList.Count);
 			var chara = charactorList[currentRowIndex].Charactor;
 			setCharactorParts(chara.pk, charactorList[currentRowIndex].poseList[pos]);
 			current = charactorList[currentRowIndex];
@@ -1441,7 +1441,7 @@ public class BlogScene : SceneBase, UIReceiver
 		leftArrowBtnMC.SetVisible((poseIndex > 0));
 		// For example, with 3 poses the right arrow shows for indices 0 and 1 and the left arrow
 		// for indices 1 and 2.
-		rightArrowBtnMC.SetVisible((poseIndex < charactorList[currentRowIndex].poseList.Length - 1));
+		rightArrowBtnMC.SetVisible((poseIndex < charactorList[currentRowIndex].poseList.Count - 1));
 	}
 
 	private void setVoiceScroll() {

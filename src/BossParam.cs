@@ -30,7 +30,7 @@ public class BossParam
 		this.isClear = false;
 		this.skill_list = new List<BossSkillParam> ();
 
-		foreach (var data in json["skill_list"]) {
+		foreach (JsonParse data in json["skill_list"]) {
 			this.skill_list.Add (new BossSkillParam (data));
 		}
 

@@ -569,7 +569,7 @@ public class CombineTabKakusei : MonoBehaviour, ICombineTab
                 // A popup also tells the player.
                 lwfRightInfo.SetTextFit("text_afterYen", "<color=red>" + (leftMoney - m_consume_money).ToString() + this._unitDict["UNIT_YEN"] + "</color>");
                 lwfRightInfo.SetText("text_useYen", "-" + m_consume_money.ToString());
-                Singleton<PopupManager>.instance.showPopup(this.textDict["MESSAGE_ERROR_MONEY_POPUP"], Popup_notification.POPUPNOTIFICATION_BUTTON.BTN_OK,
+                Singleton<PopupManager>.instance.showPopup(this.textDict["MESSAGE_ERROR_MONEY_POPUP"].ToString(), Popup_notification.POPUPNOTIFICATION_BUTTON.BTN_OK,
                     string.Empty);
             }
         });
@@ -577,7 +577,7 @@ public class CombineTabKakusei : MonoBehaviour, ICombineTab
 
     public string getConfirmTitle()
     {
-        return this.textDict["CAUTION_POPUP_TITLE_KAKUSEI"];
+        return this.textDict["CAUTION_POPUP_TITLE_KAKUSEI"].ToString();
     }
 
     public bool isIncludeRare()

@@ -352,7 +352,7 @@ public class CombineTabTeacher : MonoBehaviour, ICombineTab {
 		}
 
 		HTTP.RequestMessage request = HTTP.RequestManager.API.post("/api/card/limitbreak");
-		request.SetData<string>("basecard_id", baseCard.PlayerCard.Data["id"].ToString());
+		request.SetData("basecard_id", baseCard.PlayerCard.Data["id"].ToString());
 		request.SetData("materialcard_list", new List<string>());
 		request.SetData("buildup_material_list", buildupMaterialDict);
 		// execute=false asks the server only for a preview of the gains and the cost; nothing is
@@ -556,7 +556,7 @@ public class CombineTabTeacher : MonoBehaviour, ICombineTab {
 
 		List<AbstractMovie> cutinMovieList = new List<AbstractMovie>();
 
-		request.SetData<string>("basecard_id", baseCard.PlayerCard.Data["id"].ToString());
+		request.SetData("basecard_id", baseCard.PlayerCard.Data["id"].ToString());
 		request.SetData("materialcard_list", new List<string>());
 		request.SetData("buildup_material_list", buildupMaterialDict);
 		// execute=true actually performs the training, using the same basecard_id and material

@@ -83,7 +83,7 @@ public class GachaMovie : AbstractMovie {
     {
 		// Rebuilt from resultData, so the order matches the slot numbers cardImgMc1..N used by
 		// every handler.
-		List<ICardModel> rewardList = resultData["reward_list"].ToList().ConvertAll<ICardModel>(obj => MEntity.Get(obj["entity_type"].ToInt(), obj["entity_id"].ToInt()));
+		List<ICardModel> rewardList = resultData["reward_list"].ToList().ConvertAll<ICardModel>(obj => (ICardModel)MEntity.Get(obj["entity_type"].ToInt(), obj["entity_id"].ToInt()));
 
         // カードIDの取得
         m_newCardIdList.Clear();
@@ -773,7 +773,7 @@ public class GachaMovie : AbstractMovie {
 	/// </summary>
 	private void StartCardAnimation(LWFParts lwfParts)
     {
-        List<ICardModel> rewardList = resultData["reward_list"].ToList().ConvertAll<ICardModel>(obj => MEntity.Get(obj["entity_type"].ToInt(), obj["entity_id"].ToInt()));
+        List<ICardModel> rewardList = resultData["reward_list"].ToList().ConvertAll<ICardModel>(obj => (ICardModel)MEntity.Get(obj["entity_type"].ToInt(), obj["entity_id"].ToInt()));
 
         m_isWaitNewCardMCOut = false;
         m_isWaitNewCardOpen = true;
@@ -881,7 +881,7 @@ public class GachaMovie : AbstractMovie {
     {
         //ガシャムービーからカードガシャの結果一覧に移動する
         //アニメーション飛ばす
-        List<ICardModel> rewardList = resultData["reward_list"].ToList().ConvertAll<ICardModel>(obj => MEntity.Get(obj["entity_type"].ToInt(), obj["entity_id"].ToInt()));
+        List<ICardModel> rewardList = resultData["reward_list"].ToList().ConvertAll<ICardModel>(obj => (ICardModel)MEntity.Get(obj["entity_type"].ToInt(), obj["entity_id"].ToInt()));
 
         SetEvent("skipBT", (UIEvent ev, MovieLWFParts lwfParts) => {
 

@@ -129,7 +129,7 @@ public partial class GvgBattle : SceneBase ,UIReceiver
                 }
                 else
                 {
-                    commandBtnLwf.SetEnableButtonMC(movieClipName, false, this._COMMAND_BTN_DEACTIVATE);
+                    commandBtnLwf.SetEnableButtonMC(movieClipName, false, _COMMAND_BTN_DEACTIVATE);
                 }
             }
         }
@@ -256,13 +256,13 @@ public partial class GvgBattle : SceneBase ,UIReceiver
 			// back to its base position.
 			enemyTextLwfMc.GotoAndStop( "before");
 			this.setPerformanceTimeText(false, Mathf.RoundToInt( this._enemyGuildPerformancePreTime));
-			enemyPos.x = this._TARGET_PERFORMANCE_X_POS;
+			enemyPos.x = _TARGET_PERFORMANCE_X_POS;
 		}
 		else if(this._enemyGuildPerformanceDoneTime > 0)
 		{
 			enemyTextLwfMc.GotoAndStop( "left");
 			this.setPerformanceTimeText(false, Mathf.RoundToInt( this._enemyGuildPerformanceDoneTime));
-			enemyPos.x = this._TARGET_PERFORMANCE_X_POS;
+			enemyPos.x = _TARGET_PERFORMANCE_X_POS;
 
 			this._doneEnemyGuildPerformanceInfo = true;
 		}
@@ -297,13 +297,13 @@ public partial class GvgBattle : SceneBase ,UIReceiver
 		{
 			playerTextLwfMc.GotoAndStop("before");
 			this.setPerformanceTimeText(true, Mathf.RoundToInt( this._myGuildPerformancePreTime));
-			playerPos.x = this._MY_PERFORMANCE_X_POS;
+			playerPos.x = _MY_PERFORMANCE_X_POS;
 		}
 		else if (this._myGuildPerformanceDoneTime > 0)
 		{
 			playerTextLwfMc.GotoAndStop("left");
 			this.setPerformanceTimeText(true, Mathf.RoundToInt( this._myGuildPerformanceDoneTime));
-			playerPos.x = this._MY_PERFORMANCE_X_POS;
+			playerPos.x = _MY_PERFORMANCE_X_POS;
 
 			this._doneMyGuildPerformanceInfo = true;
 		}

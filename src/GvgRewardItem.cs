@@ -1,3 +1,4 @@
+using UnityEngine;
 public class GvgRewardItem : MonoBehaviour
 {
     public LWFParts lwfParts;

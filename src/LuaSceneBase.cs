@@ -14,7 +14,7 @@ public class LuaSceneBase : SceneBase
         Lua l = new Lua();
         l.NewTable("logging");
         // Exposes Logger.debug to Lua as logging.debug; the logging table must be created first.
-        l["logging.debug"] = new System.Action<string>(Logger.debug);
+        l["logging.debug"] = new System.Action<string>((str) => Logger.debug(str));
 
         // Application.dataPath is the APK file on Android, so the jar:file URL with !/assets/
         // reads scripts packed inside it.

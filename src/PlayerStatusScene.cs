@@ -277,7 +277,7 @@ public class PlayerStatusScene : SceneBase , UIReceiver
 		
 		string text_next_reward = string.Empty;
 		// Every next_rank entry is listed as one reward line, each followed by a newline.
-		foreach (var reward in nextRank) {
+		foreach (JSON.JsonParse reward in nextRank) {
 			IEntityModel rewardModel = MEntity.Get(reward["entity_type"].ToInt(), reward["entity_id"].ToInt());
 
 			text_next_reward += rewardModel.GetNameWithQuantity(reward["quantity"].ToInt()) + "\n";

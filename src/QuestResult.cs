@@ -933,7 +933,7 @@ public class QuestResult : SceneBase, UIReceiver
 	private void e_teacherSkillBT(UIEvent ev)
 	{
 		// ストーリー演出が残っているなら一気に演出を再生する
-		Quest.MovieChainer mc = Singleton<Quest.QuestManager>.instance.getMovieChainer();
+		MovieChainer mc = Singleton<Quest.QuestManager>.instance.getMovieChainer();
 		if(mc == null) {
 			Singleton<LWFManager>.instance.SetPushedButton ();
 			Singleton<SceneManager>.instance.changeScene("skillTree");

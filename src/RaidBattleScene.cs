@@ -379,7 +379,7 @@ public class RaidBattleScene : SceneBase, UIReceiver
                 chain_list.Add(zokuseiAnimData);
 
                 // パラメータ強化アニメ追加
-                foreach (var indexData in data["battle_data"]["param_type_bonus_index_list"])
+                foreach (JSON.JsonParse indexData in data["battle_data"]["param_type_bonus_index_list"])
                 {
                     int targetPosition = BattleSkillCommon.GetTargetPosition(indexData.ToInt());
                     // Bonus index lists hold player deck keys. A key missing from playerDeck
@@ -405,7 +405,7 @@ public class RaidBattleScene : SceneBase, UIReceiver
                 chain_list = new List<ChainData>();
 
                 // node上昇アニメ追加
-                foreach (var indexData in data["battle_data"]["element_bonus_index_list"])
+                foreach (JSON.JsonParse indexData in data["battle_data"]["element_bonus_index_list"])
                 {
                     int targetPosition = BattleSkillCommon.GetTargetPosition(indexData.ToInt());
                     BattleDeckData deck = playerDeck[indexData.ToInt()];
@@ -434,7 +434,7 @@ public class RaidBattleScene : SceneBase, UIReceiver
                 chain_list.Add(new ChainData(lwfParts_raidBattle.lwfSearchMovieInstance("bossContainer"), "subject"));
 
                 // node上昇アニメ追加
-                foreach (var indexData in data["battle_data"]["good_subject_bonus_index_list"])
+                foreach (JSON.JsonParse indexData in data["battle_data"]["good_subject_bonus_index_list"])
                 {
                     int targetPosition = BattleSkillCommon.GetTargetPosition(indexData.ToInt());
                     BattleDeckData deck = playerDeck[indexData.ToInt()];
@@ -518,7 +518,7 @@ public class RaidBattleScene : SceneBase, UIReceiver
         // Only chain skills with a "target" key are queued, each followed by a skip point.
         if (data["chain_list"].ToArray().Length > 0)
         {
-            foreach (var chain in data["chain_list"])
+            foreach (JSON.JsonParse chain in data["chain_list"])
             {
                 if (chain.Contains("target"))
                 {
@@ -531,7 +531,7 @@ public class RaidBattleScene : SceneBase, UIReceiver
         if (data["skill_list"].ToArray().Length > 0)
         {
             // スキル
-            foreach (var skill in data["skill_list"])
+            foreach (JSON.JsonParse skill in data["skill_list"])
             {
                 setCardSkillAnime(lwfParts_raidBattle, skill);
                 lwfParts_raidBattle.SetSkipPoint();

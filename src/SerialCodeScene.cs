@@ -271,9 +271,7 @@ public class SerialCodeScene : SceneBase, UIReceiver
         message.Send((response) =>
         {
             PopupManager.instance.showGetRewardPopup(response.data["reward_list"]
-                , successCallback: null
-                , parent:null
-                , blur:true);
+                , okHandler: null);
 
             LWF.Movie inputMovie = lwfMain.lwfSearchMovieInstance("inputIdMC");
             if (m_campaignList[m_index]["is_duplicate"].ToBoolean())

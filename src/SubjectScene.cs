@@ -119,7 +119,7 @@ public class SubjectScene : SceneBase, UIReceiver{
     private void SetScroll()
     {
         // Rows without a SubjectList component are skipped and stay unbound.
-        ScrollParts.setScroll<JsonParse>(name:"ScrollArea", list: subjects, action: delegate(JsonParse subject, UIParts parts) {
+        ScrollParts.setScroll<JsonParse>(name:"ScrollArea", items: subjects, callback: delegate(JsonParse subject, UIParts parts) {
             SubjectList listParts = parts.gameObject.GetComponent<SubjectList>();
             if (listParts == null) return;
             listParts.setItem(subject);

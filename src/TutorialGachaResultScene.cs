@@ -57,7 +57,7 @@ public class TutorialGachaResultScene : GachaResultScene
 			});
 			// Cleared before refilling so new-card flags from an earlier call do not carry over.
 			m_newIdList.Clear();
-			JSON.JsonParse[] rewards = resultData["reward_list"].ToList();
+			JSON.JsonParse[] rewards = resultData["reward_list"].ToArray();
 			foreach (JSON.JsonParse reward in rewards)
 			{
 				if (reward["is_new_card"].ToBoolean())

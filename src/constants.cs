@@ -51,14 +51,6 @@ public enum ImageSize {
     Huge,
 }
 
-public enum LoggerLevel
-{
-	DEBUG,
-	INFO,
-	WARN,
-	ERROR
-};
-
 /// <summary>
 /// NONE is set to -1, which keeps it apart from the types counted from 0.
 /// </summary>

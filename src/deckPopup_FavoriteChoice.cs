@@ -89,7 +89,7 @@ public class DeckPopup_FavoriteChoice : MonoBehaviour, UIReceiver {
 			}
 		});
 		VScrollParts scrollParts = m_favoriteScrollObject.GetComponent<VScrollParts>();
-		scrollParts.selectChild();
+		scrollParts.selectChild(0);
 	}
 
 	private void ButtonBase(UIEvent ev, int filterKey) {
