@@ -1,5 +1,4 @@
 using System.Collections;
-using P31API;
 using Utils;
 using JSON;
 using UnityEngine;
@@ -72,6 +71,6 @@ public class MRaidGachaTicket : MAEntityModel<MRaidGachaTicket>
 		} else { 
 			num = 2;
 		}
-		return string.Format ("Images/RaidGashaponTicket/{0}/{1}", MEntity.sizeStringList [(int)size], num);
+		return string.Format ("Images/RaidGashaponTicket/{0}/{1}", sizeStringList [(int)size], num);
 	}
 }

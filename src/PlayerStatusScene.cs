@@ -1,10 +1,8 @@
 using UnityEngine;
 using System.Collections;
-using MiniJSON;
 using System.Collections.Generic;
 using System;
 using System.Linq;
-using SimpleJSON;
 
 // 状態遷移とか制御するガワ
 public class PlayerStatusScene : SceneBase , UIReceiver
@@ -279,7 +277,7 @@ public class PlayerStatusScene : SceneBase , UIReceiver
 		
 		string text_next_reward = string.Empty;
 		// Every next_rank entry is listed as one reward line, each followed by a newline.
-		foreach (var reward in nextRank) {
+		foreach (JSON.JsonParse reward in nextRank) {
 			IEntityModel rewardModel = MEntity.Get(reward["entity_type"].ToInt(), reward["entity_id"].ToInt());
 
 			text_next_reward += rewardModel.GetNameWithQuantity(reward["quantity"].ToInt()) + "\n";

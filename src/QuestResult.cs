@@ -2,12 +2,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using UnityEngine;
-using FiveRocks.VoltageSDK;
 using Quest;
 using JSON;
-using Network.API;
-using Network.API.Request;
-using Network.API.Response;
 
 /// <summary>
 /// クエスト結果画面.
@@ -937,7 +933,7 @@ public class QuestResult : SceneBase, UIReceiver
 	private void e_teacherSkillBT(UIEvent ev)
 	{
 		// ストーリー演出が残っているなら一気に演出を再生する
-		Quest.MovieChainer mc = Singleton<Quest.QuestManager>.instance.getMovieChainer();
+		MovieChainer mc = Singleton<Quest.QuestManager>.instance.getMovieChainer();
 		if(mc == null) {
 			Singleton<LWFManager>.instance.SetPushedButton ();
 			Singleton<SceneManager>.instance.changeScene("skillTree");
