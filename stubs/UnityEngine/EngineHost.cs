@@ -128,7 +128,7 @@ namespace UnityEngine
 
 		static MethodInfo Method(Type type, string name, object arg)
 		{
-			string key = type.FullName + ":" + name + ":" + (arg == null);
+			string key = type.FullName + ":" + name + ":" + arg?.GetType().FullName;
 			MethodInfo m;
 			if (methods.TryGetValue(key, out m)) return m;
 			for (Type t = type; t != null && m == null && t != typeof(MonoBehaviour); t = t.BaseType)
@@ -158,8 +158,8 @@ namespace UnityEngine
 			if (m == null) { Debug.LogError("Method " + name + " not found in " + b.GetType().Name); return null; }
 			try {
 				return m.Invoke(b, m.GetParameters().Length == 0 ? null : new[] { arg });
-			} catch (TargetInvocationException e) {
-				LogException(e.InnerException);
+			} catch (Exception e) {
+				LogException(e is TargetInvocationException ? e.InnerException : e);
 				return null;
 			}
 		}
