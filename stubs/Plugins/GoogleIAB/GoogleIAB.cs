@@ -1,5 +1,5 @@
-// Stand-in for Prime31's Google In-App Billing plugin (GoogleIAB): answers unpaid; no purchase
-// succeeds and no inventory arrives.
+// Stand-in for Prime31's Google In-App Billing plugin (GoogleIAB): answers unpaid.
+// No purchase succeeds and no inventory arrives.
 public static class GoogleIAB
 {
 	public static void init(string publicKey) { }

@@ -1,6 +1,6 @@
-// Stand-in for UnityHTTP (HTTP.Request, HTTP.Response): a working HTTP client over HttpClient. Only
-// URLs that the engine's host swap (EngineHost.MapUrl) maps to GAME_SERVER are called; redirects
-// are not followed.
+// Stand-in for UnityHTTP (HTTP.Request, HTTP.Response): a working HTTP client over HttpClient.
+// Only URLs that the engine's host swap (EngineHost.MapUrl) maps to GAME_SERVER are called;
+// redirects are not followed.
 using System;
 using System.Collections.Generic;
 using System.Linq;

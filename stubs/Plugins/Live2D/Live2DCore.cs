@@ -1,6 +1,6 @@
-// Stand-in for the Live2D Cubism 2 SDK core (namespace live2d): state only, draws nothing. A model
-// loads blank (its .moc data is art) and keeps the parameters and part opacities set on it;
-// a motion keeps the length its .mtn text gives.
+// Stand-in for the Live2D Cubism 2 SDK core (namespace live2d): state only, draws nothing.
+// A model loads blank (its .moc data is art) and keeps the parameters set on it; a motion keeps
+// the length its .mtn text gives.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

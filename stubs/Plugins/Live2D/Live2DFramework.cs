@@ -1,6 +1,6 @@
-// Stand-in for the Live2D Cubism 2 Unity framework (BaseModelUnity, L2D*, AccelHelper): state
-// only, draws nothing. Motions end after their length on the engine's clock; L2DMatrix44 and
-// L2DTargetPoint do their arithmetic.
+// Stand-in for the Live2D Cubism 2 Unity framework (BaseModelUnity, L2D*, AccelHelper): state only.
+// Motions end after their length on the engine's clock; L2DMatrix44 and L2DTargetPoint do their
+// arithmetic; nothing is drawn.
 using System;
 using System.Collections.Generic;
 using live2d;

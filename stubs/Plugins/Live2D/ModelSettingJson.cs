@@ -1,9 +1,9 @@
-// Stand-in for the Live2D Cubism 2 Unity framework's ModelSettingJson: reads the model settings
-// text it is given (a blank or missing text gives empty settings). Keys as in Cubism 2's
-// model.json: "model", "textures", "physics", "pose", "expressions" [{name, file}], "motions"
-// {group: [{file, sound, fade_in, fade_out}]}, "init_param" and "init_parts_visible" [{id, value}];
-// the game's own additions are read from "loop" (in a motion), "eye_center" {x, y} and
-// "reactions" [{motion, position {x, y}, rect {x, y, width, height}}].
+// Stand-in for the Live2D Cubism 2 Unity framework's ModelSettingJson: reads the settings text it is given.
+// A blank or missing text gives empty settings. Keys as in Cubism 2's model.json: "model",
+// "textures", "physics", "pose", "expressions" [{name, file}], "motions" {group: [{file, sound,
+// fade_in, fade_out}]}, "init_param" and "init_parts_visible" [{id, value}]; the game's own
+// additions are read from "loop" (in a motion), "eye_center" {x, y} and "reactions" [{motion,
+// position {x, y}, rect {x, y, width, height}}].
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,5 @@
-// Stand-in for Prime31's Google Cloud Messaging plugin (GoogleCloudMessaging, GoogleCloudMessagingManager):
-// registration never answers, so no push token ever arrives.
+// Stand-in for Prime31's Google Cloud Messaging plugin (GoogleCloudMessaging, GoogleCloudMessagingManager): no push token ever arrives.
+// Registration never answers, so none of the manager's events fires.
 using System;
 using System.Collections.Generic;
 

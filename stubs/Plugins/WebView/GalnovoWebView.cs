@@ -1,5 +1,5 @@
-// Stand-in for the Galnovo native web view plugin (GalnovoWebView and its helpers): keeps the URL,
-// insets and flags, reports each load as begun and complete, and renders nothing.
+// Stand-in for the Galnovo native web view plugin (GalnovoWebView and its helpers): renders nothing.
+// It keeps the URL, insets and flags, and reports each load as begun and complete.
 using System;
 using UnityEngine;
 

@@ -1,6 +1,6 @@
-// Stand-in for the iTween tween library: a working replacement. Each tween is an iTween component
-// on its target that moves the named values over `time` (after `delay`) on the frame loop and
-// sends onstart/onupdate/oncomplete to their targets by name.
+// Stand-in for the iTween tween library: a working replacement that tweens on the frame loop.
+// Each tween is an iTween component on its target that moves the named values over `time` (after
+// `delay`) and sends onstart/onupdate/oncomplete to their targets by name.
 using System;
 using System.Collections;
 using System.Collections.Generic;
