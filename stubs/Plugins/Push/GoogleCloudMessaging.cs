@@ -1,5 +1,5 @@
-// Stand-in for Prime31's Google Cloud Messaging plugin (GoogleCloudMessaging, GoogleCloudMessagingManager):
-// registration never answers, so no push token ever arrives.
+// Stand-in for Prime31's Google Cloud Messaging plugin (GoogleCloudMessaging, GoogleCloudMessagingManager): no push token ever arrives.
+// Registration never answers, so none of the manager's events fires.
 using System;
 using System.Collections.Generic;
 
@@ -11,9 +11,9 @@ public static class GoogleCloudMessaging
 
 public static class GoogleCloudMessagingManager
 {
-	public static event Action<Dictionary<string, object>> notificationReceivedEvent;
-	public static event Action<string> registrationSucceededEvent;
-	public static event Action<string> registrationFailedEvent;
-	public static event Action<string> unregistrationFailedEvent;
-	public static event Action unregistrationSucceededEvent;
+	public static event Action<Dictionary<string, object>> notificationReceivedEvent { add { } remove { } }
+	public static event Action<string> registrationSucceededEvent { add { } remove { } }
+	public static event Action<string> registrationFailedEvent { add { } remove { } }
+	public static event Action<string> unregistrationFailedEvent { add { } remove { } }
+	public static event Action unregistrationSucceededEvent { add { } remove { } }
 }

@@ -1,6 +1,6 @@
-// Stand-in for the iTween tween library: a working replacement. Each tween is an iTween component
-// on its target that moves the named values over `time` (after `delay`) on the frame loop and
-// sends onstart/onupdate/oncomplete to their targets by name.
+// Stand-in for the iTween tween library: a working replacement that tweens on the frame loop.
+// Each tween is an iTween component on its target that moves the named values over `time` (after
+// `delay`) and sends onstart/onupdate/oncomplete to their targets by name.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -135,7 +135,7 @@ public class iTween : MonoBehaviour
 	{
 		switch (kind) {
 		case "scale": return tr.localScale;
-		case "rotate": return tr.localEulerAngles;
+		case "rotate": return local ? tr.localEulerAngles : tr.rotation.eulerAngles;
 		case "moveby": return tr.position;
 		default: return local ? tr.localPosition : tr.position;
 		}
@@ -145,7 +145,7 @@ public class iTween : MonoBehaviour
 	{
 		switch (kind) {
 		case "scale": tr.localScale = v; break;
-		case "rotate": tr.localEulerAngles = v; break;
+		case "rotate": if (local) tr.localEulerAngles = v; else tr.rotation = Quaternion.Euler(v.x, v.y, v.z); break;
 		case "moveby": tr.position = v; break;
 		default: if (local) tr.localPosition = v; else tr.position = v; break;
 		}
