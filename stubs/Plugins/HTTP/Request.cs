@@ -1,6 +1,6 @@
-// Stand-in for UnityHTTP (HTTP.Request, HTTP.Response): a working HTTP client over HttpClient. Only
-// URLs that the engine's host swap (EngineHost.MapUrl) maps to GAME_SERVER are called; redirects
-// are not followed.
+// Stand-in for UnityHTTP (HTTP.Request, HTTP.Response): a working HTTP client over HttpClient.
+// Only URLs that the engine's host swap (EngineHost.MapUrl) maps to GAME_SERVER are called;
+// redirects are not followed.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,8 +15,7 @@ namespace HTTP
 	{
 		static readonly HttpClient client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, UseCookies = false });
 
-		public string method;
-		public string uri;
+		readonly string method, uri;
 		public string Text;
 		public Exception exception;
 		public Response response;
