@@ -128,7 +128,7 @@ namespace UnityEngine
 
 		static MethodInfo Method(Type type, string name, object arg)
 		{
-			string key = type.FullName + ":" + name + ":" + (arg == null);
+			string key = type.FullName + ":" + name + ":" + arg?.GetType().FullName;
 			MethodInfo m;
 			if (methods.TryGetValue(key, out m)) return m;
 			for (Type t = type; t != null && m == null && t != typeof(MonoBehaviour); t = t.BaseType)
@@ -158,8 +158,8 @@ namespace UnityEngine
 			if (m == null) { Debug.LogError("Method " + name + " not found in " + b.GetType().Name); return null; }
 			try {
 				return m.Invoke(b, m.GetParameters().Length == 0 ? null : new[] { arg });
-			} catch (TargetInvocationException e) {
-				LogException(e.InnerException);
+			} catch (Exception e) {
+				LogException(e is TargetInvocationException ? e.InnerException : e);
 				return null;
 			}
 		}
@@ -210,12 +210,12 @@ namespace UnityEngine
 		static bool Ready(Coroutine c)
 		{
 			object w = c.waitFor;
-			if (w is WaitForEndOfFrame) return false;
+			if (w is WaitForEndOfFrame || frameCount <= c.waitFrame) return false;
 			if (w is WaitForSeconds) return time + 1e-4f >= c.waitUntil;
 			if (w is Coroutine) return ((Coroutine)w).done;
 			if (w is WWW) return ((WWW)w).isDone;
 			if (w is AsyncOperation) return ((AsyncOperation)w).isDone;
-			return frameCount > c.waitFrame;
+			return true;
 		}
 
 		// Runs the coroutine to its next yield and notes what it waits for.
