@@ -92,11 +92,11 @@ public class SceneBase : MonoBehaviour
 	}
 
 	/// <summary>
-	/// UIReceiverの初期化を走らせる（activeになった時に自動で実行されないため）
+	/// go以下のアクティブなUIReceiverの初期化を走らせる（activeになった時に自動で実行されないため）
 	/// </summary>
 	public void resetRecivers(GameObject go)
 	{
-		foreach (MonoBehaviour mb in go.GetComponentsInChildren<MonoBehaviour>(true)) {
+		foreach (MonoBehaviour mb in go.GetComponentsInChildren<MonoBehaviour>()) {
 			UIReceiver receiver = mb as UIReceiver;
 			if (receiver != null) {
 				receiver.UIReceiverReset();
