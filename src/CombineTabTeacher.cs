@@ -5,7 +5,6 @@ using System;
 using UnityEngine;
 using JSON;
 using HTTP;
-using menu;
 using System.Linq;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using live2d;
 
 /// Live2DModelクラスに依存するランダムモーション発生のサンプル
 
