@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using HTTP;
 using JSON;
-using UI.Common;
 using UnityEngine;
 
 /// <summary>
