@@ -16,6 +16,7 @@ namespace UnityEngine
 				return null;
 			}
 		}
+		public float depth { get; set; }
 		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 		public Color backgroundColor { get; set; }
 		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;

@@ -1,10 +1,48 @@
 // Stand-in for Prime31's Google In-App Billing plugin (GoogleIAB): answers unpaid.
-// No purchase succeeds and no inventory arrives.
+// No purchase succeeds and the inventory is empty.
+using System;
+using System.Collections.Generic;
+
 public static class GoogleIAB
 {
 	public static void init(string publicKey) { }
 	public static void setAutoVerifySignatures(bool shouldVerify) { }
-	public static void queryInventory(string[] skus) { }
-	public static void purchaseProduct(string sku) { }
+	public static void queryInventory(string[] skus) { GoogleIABManager.Answer(null); }
+	public static void purchaseProduct(string sku) { GoogleIABManager.Answer(sku); }
+	public static void consumeProduct(string sku) { }
 	public static void unbindService() { }
+}
+
+public class GooglePurchase
+{
+	public string productId;
+	public string originalJson;
+	public string signature;
+}
+
+public class GoogleSkuInfo
+{
+	public string productId;
+	public string title;
+	public string price;
+	public string priceCurrencyCode;
+	public long priceAmountMicros;
+}
+
+// The billing answers: an inventory query gets an empty inventory, a purchase fails.
+public static class GoogleIABManager
+{
+	public static event Action<List<GooglePurchase>, List<GoogleSkuInfo>> queryInventorySucceededEvent;
+	public static event Action<string> queryInventoryFailedEvent;
+	public static event Action<GooglePurchase> purchaseSucceededEvent;
+	public static event Action<string, int> purchaseFailedEvent;
+
+	internal static void Answer(string purchasedSku)
+	{
+		if (purchasedSku == null) {
+			queryInventorySucceededEvent?.Invoke(new List<GooglePurchase>(), new List<GoogleSkuInfo>());
+		} else {
+			purchaseFailedEvent?.Invoke("unpaid: " + purchasedSku, 1);
+		}
+	}
 }

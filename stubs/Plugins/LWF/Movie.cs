@@ -139,9 +139,9 @@ namespace LWF
 			return this;
 		}
 
-		public Movie SetVisible(bool visibility)
+		public Movie SetVisible(bool visible)
 		{
-			visible = visibility;
+			this.visible = visible;
 			return this;
 		}
 
