@@ -34,7 +34,8 @@ namespace Player
 			GameObject camera = new GameObject("Main Camera");
 			camera.tag = "MainCamera";
 			camera.AddComponent<Camera>();
-			Application.LoadLevel(Levels.First);
+			// Additive, so the camera made here stays, as in the first level's scene file.
+			Application.LoadLevelAdditiveAsync(Levels.First);
 			EngineHost.Frame();
 		}
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-public abstract class UIParts : MonoBehaviour, GestureObserver.IGestureListener, IComparable<GestureObserver.IGestureListener>
+public abstract class UIParts : MonoBehaviour, GestureObserver.IGestureListener, IComparable<GestureObserver.IGestureListener>, IComparable
 {
 	/// <summary>
 	/// 自分からイベントリスナーの登録・削除を行うか
@@ -240,6 +240,12 @@ public abstract class UIParts : MonoBehaviour, GestureObserver.IGestureListener,
 	public virtual int CompareTo (GestureObserver.IGestureListener obj)
 	{
 		return getPriority() - obj.getPriority ();
+	}
+
+	// List<IGestureListener>.Sort() compares through the non-generic interface on .NET.
+	int IComparable.CompareTo (object obj)
+	{
+		return CompareTo ((GestureObserver.IGestureListener)obj);
 	}
 
 	/// <summary>

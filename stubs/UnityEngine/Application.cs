@@ -64,7 +64,7 @@ namespace UnityEngine
 			}
 			if (file != null) return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) };
 			string top = path.Split('/')[0];
-			Object blank = top == "Prefabs" ? new GameObject(Path.GetFileName(path), true)
+			Object blank = top == "Prefabs" ? new GameObject(Path.GetFileName(path), true) { blankPrefab = true }
 				: top == "Images" ? new Texture2D(1, 1)
 				: top == "Sound" ? new AudioClip()
 				: top == "Material" ? new Material((Shader)null)

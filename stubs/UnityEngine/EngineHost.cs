@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 
 namespace UnityEngine
 {
@@ -17,6 +18,9 @@ namespace UnityEngine
 		static readonly Dictionary<string, Type> levels = new Dictionary<string, Type>();
 		internal static readonly List<AsyncOperation> loads = new List<AsyncOperation>();
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		// Requests in flight: the next frame starts once they are answered, so every run repeats.
+		static readonly List<Task> inFlight = new List<Task>();
+		public static void InFlight(Task request) { lock (inFlight) inFlight.Add(request); }
 		static readonly Queue<Action> touchSteps = new Queue<Action>(), keySteps = new Queue<Action>();
 		static bool clearTouchTarget;
 
@@ -71,6 +75,9 @@ namespace UnityEngine
 
 		public static void Frame()
 		{
+			Task[] waiting;
+			lock (inFlight) { waiting = inFlight.ToArray(); inFlight.Clear(); }
+			Task.WaitAll(waiting, TimeSpan.FromSeconds(30));
 			frameCount++;
 			time = frameCount * frameTime;
 			touches = new Touch[0];
@@ -297,7 +304,7 @@ namespace UnityEngine
 
 		static GameObject CopyTree(GameObject go, Transform parent, Dictionary<Object, Object> map)
 		{
-			GameObject copy = new GameObject(go.name) { layer = go.layer, tag = go.tag };
+			GameObject copy = new GameObject(go.name) { layer = go.layer, tag = go.tag, blankPrefab = go.blankPrefab };
 			map[go] = copy;
 			map[go.transform] = copy.transform;
 			copy.SetActive(go.activeSelf);

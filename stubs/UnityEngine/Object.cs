@@ -98,6 +98,9 @@ namespace UnityEngine
 			Attach(new Transform());
 		}
 		readonly bool isAsset;
+		// A blank prefab (no prefab file exists) and its copies: the component the code asks for
+		// is the one the prefab file would have held, so it is added when first asked for.
+		internal bool blankPrefab;
 
 		public Transform transform { get { return (Transform)components[0]; } }
 		public GameObject gameObject { get { return this; } }
@@ -135,13 +138,13 @@ namespace UnityEngine
 		public Component GetComponent(Type type)
 		{
 			foreach (Component c in components) if (type.IsInstanceOfType(c)) return c;
-			return null;
+			return blankPrefab && !isAsset && !type.IsAbstract && typeof(Component).IsAssignableFrom(type) ? AddComponent(type) : null;
 		}
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public T GetComponentInChildren<T>()
 		{
 			T[] all = GetComponentsInChildren<T>(false);
-			return all.Length > 0 ? all[0] : default(T);
+			return all.Length > 0 ? all[0] : GetComponent<T>();
 		}
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{

@@ -54,7 +54,7 @@ namespace HTTP
 			reported = false;
 			response = null;
 			exception = null;
-			Task.Run(Run);
+			EngineHost.InFlight(Task.Run(Run));
 		}
 
 		async Task Run()
