@@ -8,11 +8,11 @@ namespace Player
 {
 	public static class Levels
 	{
-		// The first level's name is not in the game's code; the start calls it "start".
+		// The first level's name is not in the game's code; the start calls it "start" and builds
+		// it itself (FirstLevel).
 		public const string First = "start";
 
 		static readonly string[,] Table = {
-			{ First, "StartScript" },
 			{ "userHome", "UserHomeScene" },
 			{ "tutorial", "StartTutorialScene" },
 			{ "tutorialGachaResult", "TutorialGachaResultScene" },

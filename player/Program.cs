@@ -34,9 +34,8 @@ namespace Player
 			GameObject camera = new GameObject("Main Camera");
 			camera.tag = "MainCamera";
 			camera.AddComponent<Camera>();
-			// Additive, so the camera made here stays, as in the first level's scene file.
-			Application.LoadLevelAdditiveAsync(Levels.First);
-			EngineHost.Frame();
+			FirstLevel.Build();
+			EngineHost.Report("level " + Levels.First);
 		}
 
 		// Runs one typed command; false on quit.

@@ -99,7 +99,8 @@ namespace UnityEngine
 		}
 		readonly bool isAsset;
 		// A blank prefab (no prefab file exists) and its copies: the component the code asks for
-		// is the one the prefab file would have held, so it is added when first asked for.
+		// is the one the prefab file would have held, so it is added when first asked for, on the
+		// object itself (GetComponent) or on a new child (GetComponentInChildren).
 		internal bool blankPrefab;
 
 		public Transform transform { get { return (Transform)components[0]; } }
@@ -138,13 +139,17 @@ namespace UnityEngine
 		public Component GetComponent(Type type)
 		{
 			foreach (Component c in components) if (type.IsInstanceOfType(c)) return c;
-			return blankPrefab && !isAsset && !type.IsAbstract && typeof(Component).IsAssignableFrom(type) ? AddComponent(type) : null;
+			return IsBlankPrefab(type) ? AddComponent(type) : null;
 		}
+		bool IsBlankPrefab(Type asked) { return blankPrefab && !isAsset && !asked.IsAbstract && typeof(Component).IsAssignableFrom(asked); }
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public T GetComponentInChildren<T>()
 		{
 			T[] all = GetComponentsInChildren<T>(false);
-			return all.Length > 0 ? all[0] : GetComponent<T>();
+			if (all.Length > 0 || !IsBlankPrefab(typeof(T))) return all.Length > 0 ? all[0] : default(T);
+			GameObject child = new GameObject(typeof(T).Name) { blankPrefab = true };
+			child.transform.parent = transform;
+			return (T)(object)child.AddComponent(typeof(T));
 		}
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{

@@ -28,6 +28,9 @@ namespace LWF
 			data = lwfData;
 			name = lwfData.name;
 			rendererFactory = factory;
+			// Blank data has no stage size of its own: the stage is the whole screen.
+			width = Screen.width;
+			height = Screen.height;
 			Init();
 		}
 

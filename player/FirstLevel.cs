@@ -1,0 +1,59 @@
+// The first level's scene file, which is not written: the object holding StartScript with the
+// title and its three popups (the PopupParts that StartScript shows by name), each with an LWF
+// part that takes touches.
+using UnityEngine;
+
+namespace Player
+{
+	public static class FirstLevel
+	{
+		public static void Build()
+		{
+			// The parts wake first, as the level's active objects do when it loads; StartScript's
+			// Awake then hides the popups.
+			LWFObjectEx title = Part(null, "title");
+			GameObject popupS = Popup("Popup.StartStartPopUp_S");
+			GameObject popupL = Popup("Popup.StartStartPopUp_L");
+			GameObject popupF = Popup("Popup.StartStartPopUp_First");
+			GameObject scroll = new GameObject("scrollGameObject");
+
+			GameObject root = new GameObject(Levels.First);
+			root.SetActive(false);
+			foreach (GameObject child in new[] { title.gameObject, popupS, popupL, popupF, scroll }) {
+				child.transform.parent = root.transform;
+			}
+			StartScript start = root.AddComponent<StartScript>();
+			start.title = title;
+			start.go_popup_s = popupS;
+			start.go_popup_l = popupL;
+			start.go_popup_f = popupF;
+			start.popup_s = popupS.GetComponentsInChildren<LWFObjectEx>(true)[0];
+			start.popup_l = popupL.GetComponentsInChildren<LWFObjectEx>(true)[0];
+			start.popup_f = popupF.GetComponentsInChildren<LWFObjectEx>(true)[0];
+			start.popupFirstLWF = start.popup_f.GetComponent<LWFParts>();
+			start.scrollGameObject = scroll;
+			root.SetActive(true);
+		}
+
+		static GameObject Popup(string name)
+		{
+			GameObject popup = new GameObject(name);
+			popup.SetActive(false);
+			Part(popup, name.Replace("Popup.StartStartPopUp", "popup"));
+			popup.AddComponent<PopupParts>();
+			popup.SetActive(true);
+			return popup;
+		}
+
+		static LWFObjectEx Part(GameObject parent, string name)
+		{
+			GameObject part = new GameObject(name);
+			if (parent != null) {
+				part.transform.parent = parent.transform;
+			}
+			LWFObjectEx lwf = part.AddComponent<LWFObjectEx>();
+			part.AddComponent<LWFParts>().lwfObject = lwf;
+			return lwf;
+		}
+	}
+}
