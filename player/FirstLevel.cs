@@ -1,6 +1,6 @@
-// The first level's scene file, which is not written: the object holding StartScript with the
-// title and its three popups (the PopupParts that StartScript shows by name), each with an LWF
-// part that takes touches.
+// The first level's scene file, which is not written: the shared DontDestroyObject with what the
+// scene sets on it, and the object holding StartScript with the title and its three popups (the
+// PopupParts that StartScript shows by name), each with an LWF part that takes touches.
 using UnityEngine;
 
 namespace Player
@@ -9,6 +9,14 @@ namespace Player
 	{
 		public static void Build()
 		{
+			// The billing listener waits disabled until the product query enables it; the global
+			// menu is a prefab the scene names (a blank prefab here).
+			GameObject keep = new GameObject(Singleton<SceneManager>.dontDestroyObjectName);
+			keep.SetActive(false);
+			keep.AddComponent<ShopGoogleIABEventListener>().enabled = false;
+			keep.AddComponent<SceneManager>().globalMenuPrefab = (GameObject)Resources.Load("Prefabs/GlobalMenu");
+			keep.SetActive(true);
+
 			// The parts wake first, as the level's active objects do when it loads; StartScript's
 			// Awake then hides the popups.
 			LWFObjectEx title = Part(null, "title");

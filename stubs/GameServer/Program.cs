@@ -16,8 +16,10 @@ namespace GameServer
 
 		// Paths whose data file leaves out the locale and version the client names.
 		static readonly (Regex Path, string File)[] Routes = {
-			(new Regex(@"^data/latest/[^/]+/([^/]+)$"), "data/latest/$1"),
-			(new Regex(@"^data/resource/(?:diff|latest)/[^/]+/([^/]+)(?:/.*)?$"), "data/resource/$1"),
+			// An empty locale (".") leaves the path without that segment.
+			(new Regex(@"^data/latest/(?:[^/]+/)?([^/]+)$"), "data/latest/$1"),
+			(new Regex(@"^data/resource/latest/(?:[^/]+/)?([^/]+)$"), "data/resource/$1"),
+			(new Regex(@"^data/resource/diff/(?:[^/]+/)?([^/]+)/[^/]+$"), "data/resource/$1"),
 		};
 
 		// The player's status travels with these paths' answers as the interrupt event the client
@@ -65,6 +67,11 @@ namespace GameServer
 				if (zips.TryGetValue(path, out byte[] zip)) {
 					context.Response.ContentType = "application/zip";
 					await context.Response.Body.WriteAsync(zip);
+					return;
+				}
+				// Art (images, sounds, models) does not exist: each file is a blank placeholder.
+				if (path.StartsWith("static/resource/")) {
+					context.Response.ContentType = "application/octet-stream";
 					return;
 				}
 				string text = await new StreamReader(context.Request.Body).ReadToEndAsync();

@@ -21,6 +21,9 @@ namespace UnityEngine
 		// Requests in flight: the next frame starts once they are answered, so every run repeats.
 		static readonly List<Task> inFlight = new List<Task>();
 		public static void InFlight(Task request) { lock (inFlight) inFlight.Add(request); }
+		// A native plug-in's answers reach the game in the next frame (as UnitySendMessage does).
+		static readonly List<Action> nextFrame = new List<Action>();
+		public static void NextFrame(Action answer) { nextFrame.Add(answer); }
 		static readonly Queue<Action> touchSteps = new Queue<Action>(), keySteps = new Queue<Action>();
 		static bool clearTouchTarget;
 
@@ -84,6 +87,9 @@ namespace UnityEngine
 			keyDown = keyUp = KeyCode.None;
 			if (touchSteps.Count > 0) touchSteps.Dequeue()();
 			if (keySteps.Count > 0) keySteps.Dequeue()();
+			Action[] answers = nextFrame.ToArray();
+			nextFrame.Clear();
+			foreach (Action answer in answers) answer();
 
 			foreach (MonoBehaviour b in Behaviours())
 				if (!b.started) { b.started = true; Call(b, "Start", null); }
@@ -120,7 +126,7 @@ namespace UnityEngine
 		{
 			foreach (GameObject go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
 			objects.Clear(); coroutines.Clear(); destroyQueue.Clear(); levels.Clear(); loads.Clear();
-			touchSteps.Clear(); keySteps.Clear();
+			touchSteps.Clear(); keySteps.Clear(); nextFrame.Clear();
 			touches = new Touch[0];
 			keyDown = keyUp = KeyCode.None;
 			keyboard = null;

@@ -2,13 +2,14 @@
 // No purchase succeeds and the inventory is empty.
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 public static class GoogleIAB
 {
 	public static void init(string publicKey) { }
 	public static void setAutoVerifySignatures(bool shouldVerify) { }
-	public static void queryInventory(string[] skus) { GoogleIABManager.Answer(null); }
-	public static void purchaseProduct(string sku) { GoogleIABManager.Answer(sku); }
+	public static void queryInventory(string[] skus) { EngineHost.NextFrame(() => GoogleIABManager.Answer(null)); }
+	public static void purchaseProduct(string sku) { EngineHost.NextFrame(() => GoogleIABManager.Answer(sku)); }
 	public static void consumeProduct(string sku) { }
 	public static void unbindService() { }
 }
@@ -29,7 +30,7 @@ public class GoogleSkuInfo
 	public long priceAmountMicros;
 }
 
-// The billing answers: an inventory query gets an empty inventory, a purchase fails.
+// The billing answers, in the next frame: an inventory query gets an empty inventory, a purchase fails.
 public static class GoogleIABManager
 {
 	public static event Action<List<GooglePurchase>, List<GoogleSkuInfo>> queryInventorySucceededEvent;
