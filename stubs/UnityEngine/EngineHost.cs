@@ -366,25 +366,31 @@ namespace UnityEngine
 				Console.Error.WriteLine("level " + name + " is not registered: loaded an empty level");
 				return;
 			}
-			GameObject root = new GameObject(name);
-			Component main = (Component)Activator.CreateInstance(type, true);
-			root.Attach(main);
-			// What the scene file would have set: a blank object carrying the field's component.
-			List<Component> blanks = new List<Component>();
-			for (Type t = type; t != typeof(MonoBehaviour); t = t.BaseType)
+			SceneFile(new GameObject(name), type, new List<Type>());
+		}
+
+		// What a scene file (or a prefab file) would have held: the component TYPE on GO, and for
+		// each of its fields of a GameObject or Component type that is null, a blank child object
+		// carrying that component, filled the same way (a type met again along the way is left
+		// out). Blanks wake before the component that holds them.
+		internal static Component SceneFile(GameObject go, Type type, List<Type> chain)
+		{
+			Component main = type == typeof(Transform) ? go.transform : (Component)Activator.CreateInstance(type, true);
+			if (main == go.transform) return main;
+			go.Attach(main);
+			chain.Add(type);
+			for (Type t = type; t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 					bool field = f.IsPublic || f.GetCustomAttribute<SerializeField>() != null;
-					bool typed = f.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract;
+					bool typed = f.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && !chain.Contains(f.FieldType);
 					if (!field || !typed || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || f.GetValue(main) != null) continue;
-					GameObject blank = new GameObject(f.Name);
-					blank.transform.parent = root.transform;
-					Component c = f.FieldType == typeof(GameObject) ? null
-						: f.FieldType == typeof(Transform) ? blank.transform : (Component)Activator.CreateInstance(f.FieldType, true);
-					if (c != null && c != blank.transform) { blank.Attach(c); blanks.Add(c); }
-					f.SetValue(main, c == null ? (object)blank : c);
+					GameObject blank = new GameObject(f.Name) { blankPrefab = go.blankPrefab };
+					blank.transform.parent = go.transform;
+					f.SetValue(main, f.FieldType == typeof(GameObject) ? (object)blank : SceneFile(blank, f.FieldType, chain));
 				}
-			foreach (Component c in blanks) Awaken(c);
+			chain.Remove(type);
 			Awaken(main);
+			return main;
 		}
 	}
 }

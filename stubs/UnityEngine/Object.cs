@@ -139,7 +139,7 @@ namespace UnityEngine
 		public Component GetComponent(Type type)
 		{
 			foreach (Component c in components) if (type.IsInstanceOfType(c)) return c;
-			return IsBlankPrefab(type) ? AddComponent(type) : null;
+			return IsBlankPrefab(type) ? EngineHost.SceneFile(this, type, new List<Type>()) : null;
 		}
 		bool IsBlankPrefab(Type asked) { return blankPrefab && !isAsset && !asked.IsAbstract && typeof(Component).IsAssignableFrom(asked); }
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
@@ -149,7 +149,7 @@ namespace UnityEngine
 			if (all.Length > 0 || !IsBlankPrefab(typeof(T))) return all.Length > 0 ? all[0] : default(T);
 			GameObject child = new GameObject(typeof(T).Name) { blankPrefab = true };
 			child.transform.parent = transform;
-			return (T)(object)child.AddComponent(typeof(T));
+			return (T)(object)EngineHost.SceneFile(child, typeof(T), new List<Type>());
 		}
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
