@@ -7,6 +7,22 @@ namespace Player
 {
 	public static class Dump
 	{
+		static readonly HashSet<PopupParts> open = new HashSet<PopupParts>();
+
+		// A line for each popup that opened since the last look.
+		public static void ReportPopups()
+		{
+			HashSet<PopupParts> now = new HashSet<PopupParts>();
+			foreach (PopupParts popup in UnityEngine.Object.FindObjectsOfType(typeof(PopupParts))) {
+				now.Add(popup);
+				if (!open.Contains(popup)) {
+					EngineHost.Report("popup " + popup.gameObject.name);
+				}
+			}
+			open.Clear();
+			open.UnionWith(now);
+		}
+
 		public static void Print()
 		{
 			Console.WriteLine("level " + (SceneManager.instance.getCurrentSceneName() ?? Levels.First));

@@ -38,8 +38,15 @@ namespace Player
 			EngineHost.Report("level " + Levels.First);
 		}
 
-		// Runs one typed command; false on quit.
+		// Runs one typed command and reports the popups it opened; false on quit.
 		public static bool Run(string line)
+		{
+			bool more = Step(line);
+			Dump.ReportPopups();
+			return more;
+		}
+
+		static bool Step(string line)
 		{
 			line = line.Trim();
 			int space = line.IndexOf(' ');
