@@ -6,7 +6,8 @@ using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using Xunit;
 
-// J0: the start as a player runs it, from the title, against the server stand-in on a free port.
+// J0 and the rules it rests on: the game as a player runs it, from the title, against the server
+// stand-in on a free port.
 [Collection("Engine")]
 public class StartTests : IDisposable
 {
@@ -60,5 +61,17 @@ public class StartTests : IDisposable
 			Player.Program.Run(step);
 		}
 		Assert.Contains("request POST /device/migrate 200", lines);
+	}
+
+	// The player's status reaches MUser only through the answer's interrupt events.
+	[Fact]
+	public void StatusRefreshFillsTheUserFromInterruptEvents()
+	{
+		MUserCore core = Singleton<MUserCore>.instance;
+		Player.Program.Run("wait 10");
+		Assert.Contains("request POST /api/bulk/ 200", lines);
+		Assert.Equal("Player", core.Data["nickname"].ToString());
+		Assert.Equal(20, core.Data["max_activity_point"].ToInt());
+		Assert.True(core.Data["wallet"].Contains("balance"));
 	}
 }
