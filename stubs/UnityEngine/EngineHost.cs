@@ -38,7 +38,13 @@ namespace UnityEngine
 		public static IEnumerable<GameObject> AllObjects { get { return objects.Where(o => !o.destroyed).ToArray(); } }
 		public static string TouchTarget { get; set; }
 
-		public static void RegisterLevel(string name, Type rootComponent) { levels[name] = rootComponent; }
+		// OTHERS: components the level holds that no field names, each on an object of its own.
+		public static void RegisterLevel(string name, Type rootComponent, params Type[] others) { levels[name] = rootComponent; levelOthers[name] = others; }
+		static readonly Dictionary<string, Type[]> levelOthers = new Dictionary<string, Type[]>();
+		// The start's answer for a scene-file field that a blank can't fill by its type alone (an
+		// abstract part type, or a list or array of parts): the component types the scene file
+		// holds there, in order; null or none leaves it as Unity would (null, or an empty list).
+		public static Func<FieldInfo, Type[]> SceneParts;
 
 		public static void Tap(string buttonName)
 		{
@@ -125,7 +131,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (GameObject go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
-			objects.Clear(); coroutines.Clear(); destroyQueue.Clear(); levels.Clear(); loads.Clear();
+			objects.Clear(); coroutines.Clear(); destroyQueue.Clear(); levels.Clear(); levelOthers.Clear(); loads.Clear();
 			touchSteps.Clear(); keySteps.Clear(); nextFrame.Clear();
 			touches = new Touch[0];
 			keyDown = keyUp = KeyCode.None;
@@ -179,11 +185,14 @@ namespace UnityEngine
 
 		static void LogException(Exception e) { Console.Error.WriteLine("[Exception] " + e); }
 
-		internal static void Awaken(Component c)
+		// HELD: a component the scene file held from the start on an object that has woken already
+		// (a blank asked for it later) wakes even while the object is inactive.
+		internal static void Awaken(Component c, bool held = false)
 		{
 			MonoBehaviour b = c as MonoBehaviour;
-			if (b == null || b.awoken || !c.gameObject.activeInHierarchy) return;
+			if (b == null || b.awoken || !held && !c.gameObject.activeInHierarchy) return;
 			b.awoken = true;
+			c.gameObject.woke = true;
 			Call(b, "Awake", null);
 			if (b.enabled && !b.destroyed && c.gameObject.activeInHierarchy) Call(b, "OnEnable", null);
 		}
@@ -366,13 +375,25 @@ namespace UnityEngine
 				Console.Error.WriteLine("level " + name + " is not registered: loaded an empty level");
 				return;
 			}
-			SceneFile(new GameObject(name), type, new List<Type>());
+			// The root names the level's main parts: a type it holds in exactly one field is one
+			// object in the level, which every field of that type refers to.
+			shared = new Dictionary<Type, Component>();
+			foreach (IGrouping<Type, FieldInfo> g in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(f => f.IsPublic || f.GetCustomAttribute<SerializeField>() != null).GroupBy(f => f.FieldType))
+				if (g.Count() == 1 && typeof(Component).IsAssignableFrom(g.Key)) shared[g.Key] = null;
+			GameObject root = new GameObject(name);
+			SceneFile(root, type, new List<Type>());
+			foreach (Type other in levelOthers[name]) Blank(root, other.Name, other, new List<Type>());
+			shared = null;
 		}
+		static Dictionary<Type, Component> shared;
 
 		// What a scene file (or a prefab file) would have held: the component TYPE on GO, and for
 		// each of its fields of a GameObject or Component type that is null, a blank child object
 		// carrying that component, filled the same way (a type met again along the way is left
-		// out). Blanks wake before the component that holds them.
+		// out); an abstract type, a list or an array holds the parts SceneParts names. As Unity's
+		// serializer does, a string is never null but empty, and a list or array never null.
+		// Blanks carry the components the code asks of them, as blank prefabs do. Blanks wake
+		// before the component that holds them.
 		internal static Component SceneFile(GameObject go, Type type, List<Type> chain)
 		{
 			Component main = type == typeof(Transform) ? go.transform : (Component)Activator.CreateInstance(type, true);
@@ -382,15 +403,44 @@ namespace UnityEngine
 			for (Type t = type; t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 					bool field = f.IsPublic || f.GetCustomAttribute<SerializeField>() != null;
-					bool typed = f.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && !chain.Contains(f.FieldType);
-					if (!field || !typed || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || f.GetValue(main) != null) continue;
-					GameObject blank = new GameObject(f.Name) { blankPrefab = go.blankPrefab };
-					blank.transform.parent = go.transform;
-					f.SetValue(main, f.FieldType == typeof(GameObject) ? (object)blank : SceneFile(blank, f.FieldType, chain));
+					if (!field || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || f.GetValue(main) != null) continue;
+					Type ft = f.FieldType;
+					Type item = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
+					if (ft == typeof(string)) { f.SetValue(main, ""); continue; }
+					if (item != null) {
+						if (!Serialized(item)) continue;
+						Type[] parts = typeof(Component).IsAssignableFrom(item) && SceneParts != null ? SceneParts(f) ?? new Type[0] : new Type[0];
+						IList list = ft.IsArray ? (IList)Array.CreateInstance(item, parts.Length) : (IList)Activator.CreateInstance(ft);
+						for (int i = 0; i < parts.Length; i++) {
+							object part = Blank(go, f.Name + i, parts[i], chain);
+							if (ft.IsArray) list[i] = part; else list.Add(part);
+						}
+						f.SetValue(main, list);
+						continue;
+					}
+					Type part1 = ft.IsAbstract && typeof(Component).IsAssignableFrom(ft) && SceneParts != null ? (SceneParts(f) ?? new Type[0]).FirstOrDefault() : ft;
+					bool typed = ft == typeof(GameObject) || part1 != null && typeof(Component).IsAssignableFrom(part1) && !part1.IsAbstract && !chain.Contains(part1);
+					Component one;
+					if (shared != null && part1 != null && shared.TryGetValue(part1, out one) && one != null) f.SetValue(main, one);
+					else if (typed) f.SetValue(main, Blank(go, f.Name, ft == typeof(GameObject) ? ft : part1, chain));
+					if (shared != null && part1 != null && shared.ContainsKey(part1)) shared[part1] = (Component)f.GetValue(main);
 				}
 			chain.Remove(type);
-			Awaken(main);
+			Awaken(main, go.woke);
 			return main;
+		}
+
+		static object Blank(GameObject parent, string name, Type type, List<Type> chain)
+		{
+			GameObject blank = new GameObject(name) { blankPrefab = true };
+			blank.transform.parent = parent.transform;
+			return type == typeof(GameObject) ? (object)blank : SceneFile(blank, type, chain);
+		}
+
+		// The element types Unity's serializer keeps in a list or array.
+		static bool Serialized(Type t)
+		{
+			return t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || !t.IsGenericType && t.IsDefined(typeof(SerializableAttribute), false);
 		}
 	}
 }

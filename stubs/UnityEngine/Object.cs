@@ -102,6 +102,8 @@ namespace UnityEngine
 		// is the one the prefab file would have held, so it is added when first asked for, on the
 		// object itself (GetComponent) or on a new child (GetComponentInChildren).
 		internal bool blankPrefab;
+		// Some component of it has run Awake.
+		internal bool woke;
 
 		public Transform transform { get { return (Transform)components[0]; } }
 		public GameObject gameObject { get { return this; } }
