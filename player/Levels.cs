@@ -76,6 +76,18 @@ namespace Player
 			{ "scenarioQuestEvent", "ScenarioQuestEventScene" },
 		};
 
+		// Components a level's scene file holds that no field names (they act on their own).
+		static readonly Dictionary<string, string[]> Held = new Dictionary<string, string[]> {
+			{ "userHome", new[] { "UserHomeStatusBar" } },
+		};
+
+		// The other components of level NAME.
+		public static Type[] Others(string name)
+		{
+			string[] names;
+			return Held.TryGetValue(name, out names) ? Array.ConvertAll(names, n => typeof(Singleton<>).Assembly.GetType(n)) : new Type[0];
+		}
+
 		// The levels whose class is in the game's assembly now.
 		public static IEnumerable<KeyValuePair<string, Type>> InBuild()
 		{

@@ -28,8 +28,9 @@ namespace Player
 		// Registers every level whose class is in the build and starts the first level.
 		public static void Boot()
 		{
+			EngineHost.SceneParts = SceneParts.For;
 			foreach (KeyValuePair<string, Type> level in Levels.InBuild()) {
-				EngineHost.RegisterLevel(level.Key, level.Value);
+				EngineHost.RegisterLevel(level.Key, level.Value, Levels.Others(level.Key));
 			}
 			GameObject camera = new GameObject("Main Camera");
 			camera.tag = "MainCamera";

@@ -1,0 +1,31 @@
+// What the unwritten scene and prefab files hold where a blank can't tell by the field's type
+// alone (the engine stand-in's EngineHost.SceneParts): the part in a UIParts field, and the parts
+// of a list of LWF parts.
+using System;
+using System.Linq;
+using System.Reflection;
+
+namespace Player
+{
+	public static class SceneParts
+	{
+		public static Type[] For(FieldInfo field)
+		{
+			Type type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.IsGenericType ? field.FieldType.GetGenericArguments()[0] : field.FieldType;
+			// A UIParts field holds an LWFParts, the game's plain UI part: the global menu reads its
+			// parts as LWFParts (GetComponent<LWFParts>()) and the others only through UIParts. The
+			// scroll lists' `selected` is the row touched at run time, not set in a scene file.
+			if (type == typeof(UIParts)) {
+				return field.Name == "selected" ? null : new[] { typeof(LWFParts) };
+			}
+			// A list of LWF parts holds one part for each button its owner handles (its e_...BT
+			// methods): entry i shows frame i of its movie (UserHomeMenuConnect.initPage).
+			if (type == typeof(LWFParts)) {
+				int buttons = field.DeclaringType.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+					.Count(m => m.Name.StartsWith("e_") && m.Name.EndsWith("BT"));
+				return Enumerable.Repeat(typeof(LWFParts), buttons).ToArray();
+			}
+			return null;
+		}
+	}
+}
