@@ -1,6 +1,6 @@
 // What the unwritten scene and prefab files hold where a blank can't tell by the field's type
-// alone (the engine stand-in's EngineHost.SceneParts): the part in a UIParts field, and the parts
-// of a list of LWF parts.
+// alone (the engine stand-in's EngineHost.SceneParts and PrefabParts): the part in a UIParts
+// field, the parts of a list of LWF parts, and the PopupParts at the root of a popup prefab.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -9,6 +9,19 @@ namespace Player
 {
 	public static class SceneParts
 	{
+		// The popup prefabs that PopupManager shows by its copy's name (show(obj.name)), so their
+		// root is the PopupParts it registers.
+		static readonly string[] Popups = {
+			"Prefabs/PopUp_notification", "Prefabs/PopUpTips", "Prefabs/PopupPlayerCard", "Prefabs/news",
+			"Prefabs/Popup.PopUpMaintenance", "Prefabs/PopupGetReward", "Prefabs/PopupHelp",
+			"Prefabs/Popup.helpDetail", "Prefabs/PopupFullCard", "Prefabs/PopUpGvgDeck",
+		};
+
+		public static Type[] Prefab(string path)
+		{
+			return Popups.Contains(path) ? new[] { typeof(PopupParts) } : null;
+		}
+
 		public static Type[] For(FieldInfo field)
 		{
 			Type type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.IsGenericType ? field.FieldType.GetGenericArguments()[0] : field.FieldType;

@@ -64,7 +64,7 @@ namespace UnityEngine
 			}
 			if (file != null) return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) };
 			string top = path.Split('/')[0];
-			Object blank = top == "Prefabs" ? new GameObject(Path.GetFileName(path), true) { blankPrefab = true }
+			Object blank = top == "Prefabs" ? Prefab(path)
 				: top == "Images" ? new Texture2D(1, 1)
 				: top == "Sound" ? new AudioClip()
 				: top == "Material" ? new Material((Shader)null)
@@ -72,6 +72,14 @@ namespace UnityEngine
 				: (Object)new Font();
 			blank.name = Path.GetFileName(path);
 			return blank;
+		}
+
+		static GameObject Prefab(string path)
+		{
+			GameObject prefab = new GameObject(Path.GetFileName(path), true) { blankPrefab = true };
+			foreach (Type part in EngineHost.PrefabParts?.Invoke(path) ?? new Type[0])
+				prefab.Attach((Component)Activator.CreateInstance(part, true));
+			return prefab;
 		}
 		public static void UnloadUnusedAssets() { }
 	}

@@ -45,6 +45,9 @@ namespace UnityEngine
 		// abstract part type, or a list or array of parts): the component types the scene file
 		// holds there, in order; null or none leaves it as Unity would (null, or an empty list).
 		public static Func<FieldInfo, Type[]> SceneParts;
+		// The start's answer for a blank prefab (Resources.Load("Prefabs/...")): the components its
+		// root holds that the code never asks it for by type.
+		public static Func<string, Type[]> PrefabParts;
 
 		public static void Tap(string buttonName)
 		{
@@ -131,6 +134,11 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (GameObject go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
+			// What OnDestroy handlers made meanwhile (a singleton's getter) goes too, without messages.
+			foreach (GameObject go in objects) {
+				go.destroyed = true;
+				foreach (Component c in go.components) c.destroyed = true;
+			}
 			objects.Clear(); coroutines.Clear(); destroyQueue.Clear(); levels.Clear(); levelOthers.Clear(); loads.Clear();
 			touchSteps.Clear(); keySteps.Clear(); nextFrame.Clear();
 			touches = new Touch[0];

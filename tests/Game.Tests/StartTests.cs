@@ -26,12 +26,6 @@ public class StartTests : IDisposable
 
 	public void Dispose()
 	{
-		// EngineHost.Reset alone leaves the singletons that OnDestroy handlers re-create on a new
-		// DontDestroyObject outside the engine; newest objects first, the shared one stays to the end.
-		foreach (GameObject go in EngineHost.AllObjects.Reverse().ToArray()) {
-			UnityEngine.Object.Destroy(go);
-		}
-		EngineHost.Frame();
 		EngineHost.Reset();
 		EngineHost.Output = Console.WriteLine;
 		server.DisposeAsync().AsTask().Wait();
