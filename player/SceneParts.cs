@@ -1,9 +1,11 @@
 // What the unwritten scene and prefab files hold where a blank can't tell by the field's type
 // alone (the engine stand-in's EngineHost.SceneParts): the part in a UIParts field, and the parts
-// of a list of LWF parts.
+// of a list of LWF parts; and the values they set (EngineHost.SceneValues).
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using UnityEngine;
 
 namespace Player
 {
@@ -18,12 +20,33 @@ namespace Player
 			if (type == typeof(UIParts)) {
 				return field.Name == "selected" ? null : new[] { typeof(LWFParts) };
 			}
+			// The tutorial's character list: the seven characters it sets up one by one
+			// (StartTutorialScene.startTo).
+			if (field.DeclaringType == typeof(StartTutorialScene) && field.Name == "CharactorPartsList") {
+				return Enumerable.Repeat(typeof(LWFParts), TutorialCharactors.Count).ToArray();
+			}
 			// A list of LWF parts holds one part for each button its owner handles (its e_...BT
 			// methods): entry i shows frame i of its movie (UserHomeMenuConnect.initPage).
 			if (type == typeof(LWFParts)) {
 				int buttons = field.DeclaringType.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
 					.Count(m => m.Name.StartsWith("e_") && m.Name.EndsWith("BT"));
 				return Enumerable.Repeat(typeof(LWFParts), buttons).ToArray();
+			}
+			return null;
+		}
+
+		// The characters of the tutorial's list, in the order of its seven parts.
+		static readonly List<int> TutorialCharactors = new List<int> { 1, 2, 3, 4, 5, 6, 7 };
+
+		// The values the scene files set on fields that hold no parts.
+		public static object Values(FieldInfo field)
+		{
+			if (field.DeclaringType == typeof(StartTutorialScene) && field.Name == "charactorIDList") {
+				return new List<int>(TutorialCharactors);
+			}
+			// A touch plane (a tap anywhere goes on, say) covers the screen, as a blank LWF's stage does.
+			if (field.DeclaringType == typeof(PlaneParts)) {
+				return field.Name == "width" ? (float)Screen.width : field.Name == "height" ? (object)(float)Screen.height : null;
 			}
 			return null;
 		}
