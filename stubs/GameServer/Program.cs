@@ -32,6 +32,10 @@ namespace GameServer
 		// The live host's paths: the client reads their file at the top level, without the envelope.
 		static readonly string[] LivePaths = { "accounts/", "push_notification/", "wallet/" };
 
+		// The variant that --variant NAME selects: its files under data/variants/NAME/ answer
+		// in place of the same paths' files under data/ (e.g. a new account's device verify).
+		static string variant;
+
 		public static void Main(string[] args)
 		{
 			Build(args).Run();
@@ -39,9 +43,9 @@ namespace GameServer
 
 		/// <summary>Starts the server in-process (tests): "http://127.0.0.1:0" takes a free port,
 		/// which the returned app's Urls then names.</summary>
-		public static WebApplication Start(string url)
+		public static WebApplication Start(string url, string variantName = null)
 		{
-			WebApplication app = Build(new[] { "--urls", url });
+			WebApplication app = Build(variantName == null ? new[] { "--urls", url } : new[] { "--urls", url, "--variant", variantName });
 			app.StartAsync().GetAwaiter().GetResult();
 			return app;
 		}
@@ -49,6 +53,7 @@ namespace GameServer
 		static WebApplication Build(string[] args)
 		{
 			WebApplicationBuilder builder = WebApplication.CreateBuilder(args);
+			variant = builder.Configuration["variant"];
 			builder.Logging.SetMinimumLevel(LogLevel.Warning);
 			WebApplication app = builder.Build();
 
@@ -137,7 +142,8 @@ namespace GameServer
 
 		static string FileOf(string name)
 		{
-			return Path.Combine(DataDir, name + ".json");
+			string file = Path.Combine(DataDir, "variants", variant ?? string.Empty, name + ".json");
+			return variant != null && File.Exists(file) ? file : Path.Combine(DataDir, name + ".json");
 		}
 
 		static JsonNode Read(string name)
