@@ -1,42 +1,10 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
-using Microsoft.AspNetCore.Builder;
-using UnityEngine;
 using Xunit;
 
 // J0 and the rules it rests on: the game as a player runs it, from the title, against the server
 // stand-in on a free port.
 [Collection("Engine")]
-public class StartTests : IDisposable
+public class StartTests : PlayerRun
 {
-	readonly WebApplication server = GameServer.Program.Start("http://127.0.0.1:0");
-	readonly List<string> lines = new List<string>();
-
-	public StartTests()
-	{
-		EngineHost.Reset();
-		Environment.SetEnvironmentVariable("GAME_SERVER", server.Urls.First());
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
-		EngineHost.Output = lines.Add;
-		Player.Program.Boot();
-		Player.Program.Run("wait 60");
-	}
-
-	public void Dispose()
-	{
-		// EngineHost.Reset alone leaves the singletons that OnDestroy handlers re-create on a new
-		// DontDestroyObject outside the engine; newest objects first, the shared one stays to the end.
-		foreach (GameObject go in EngineHost.AllObjects.Reverse().ToArray()) {
-			UnityEngine.Object.Destroy(go);
-		}
-		EngineHost.Frame();
-		EngineHost.Reset();
-		EngineHost.Output = Console.WriteLine;
-		server.DisposeAsync().AsTask().Wait();
-	}
-
 	[Fact]
 	public void TitleStartConsentAndDownloadsReachTheHomeScreen()
 	{
