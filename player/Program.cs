@@ -30,8 +30,10 @@ namespace Player
 		{
 			EngineHost.SceneParts = SceneParts.For;
 			EngineHost.PrefabParts = SceneParts.Prefab;
+			EngineHost.SceneValues = SceneParts.Values;
 			foreach (KeyValuePair<string, Type> level in Levels.InBuild()) {
 				EngineHost.RegisterLevel(level.Key, level.Value, Levels.Others(level.Key));
+				EngineHost.RegisterLevelObjects(level.Key, Levels.Objects(level.Key));
 			}
 			GameObject camera = new GameObject("Main Camera");
 			camera.tag = "MainCamera";
