@@ -1,42 +1,61 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Microsoft.AspNetCore.Builder;
-using UnityEngine;
 using Xunit;
 
-// The game as a player runs it, from the title, against the server stand-in on a free port (the
-// data VARIANT, if any, answering in place of the plain data).
+// The game as a player runs it: the start (player/) in a process of its own, fed its typed
+// commands, against the server stand-in on a free port (the data VARIANT, if any, answering in
+// place of the plain data). Its own process, so that no game state outlives a run.
 [Collection("Engine")]
 public abstract class PlayerRun : IDisposable
 {
 	readonly WebApplication server;
-	protected readonly List<string> lines = new List<string>();
+	readonly Process player;
+	readonly List<string> output = new List<string>();
 
 	protected PlayerRun(string variant = null)
 	{
 		server = GameServer.Program.Start("http://127.0.0.1:0", variant);
-		EngineHost.Reset();
-		Environment.SetEnvironmentVariable("GAME_SERVER", server.Urls.First());
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
-		EngineHost.Output = lines.Add;
-		Player.Program.Boot();
-		Player.Program.Run("wait 60");
+		ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Player.dll")) {
+			RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
+		};
+		start.Environment["GAME_SERVER"] = server.Urls.First();
+		start.Environment["GAME_DATA_DIR"] = Directory.CreateTempSubdirectory().FullName;
+		player = Process.Start(start);
+		player.OutputDataReceived += (sender, line) => { if (line.Data != null) lock (output) output.Add(line.Data); };
+		player.ErrorDataReceived += (sender, line) => { };
+		player.BeginOutputReadLine();
+		player.BeginErrorReadLine();
+		Play("wait 60");
 	}
 
 	public void Dispose()
 	{
-		EngineHost.Reset();
-		EngineHost.Output = Console.WriteLine;
+		if (!player.HasExited) {
+			player.Kill();
+		}
 		server.DisposeAsync().AsTask().Wait();
 	}
 
-	// Runs the player's steps, one command each.
+	// Types the player's steps, one command each.
 	protected void Play(params string[] steps)
 	{
 		foreach (string step in steps) {
-			Player.Program.Run(step);
+			player.StandardInput.WriteLine(step);
+		}
+	}
+
+	// What the player printed (levels, requests, popups, dumps) once it has run every step given.
+	protected List<string> lines {
+		get {
+			if (!player.HasExited) {
+				player.StandardInput.WriteLine("quit");
+				player.WaitForExit();
+			}
+			return output;
 		}
 	}
 }

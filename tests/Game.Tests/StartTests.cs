@@ -1,45 +1,29 @@
+using System.Linq;
 using Xunit;
 
-// J0 and the rules it rests on: the game as a player runs it, from the title, against the server
-// stand-in on a free port.
-[Collection("Engine")]
+// J0 and J1, and the rules they rest on: the game as a player runs it, from the title.
 public class StartTests : PlayerRun
 {
+	// Start, consent, the starter package and master data, then the home screen with the player's
+	// status, which reaches the game only through the answers' interrupt events.
 	[Fact]
 	public void TitleStartConsentAndDownloadsReachTheHomeScreen()
 	{
-		foreach (string step in new[] { "tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900" }) {
-			Player.Program.Run(step);
-		}
+		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900", "dump");
 		Assert.Contains("request GET /data/latest/shop.product 200", lines);
 		Assert.Contains("level userHome", lines);
-		Assert.Equal("userHome", SceneManager.instance.getCurrentSceneName());
+		Assert.Contains("text lwfObject text_level: 5", lines);
+		Assert.Contains("text lwfObject text_ap: 18/20", lines);
 	}
 
 	// A code shorter than six characters is refused by the game without a request; six are sent.
 	[Fact]
 	public void TransferCodeIsSentOnlyWithSixCharacters()
 	{
-		foreach (string step in new[] { "tap e_inheritingBT", "tap e_editBT", "type ABCDE", "tap e_registBT" }) {
-			Player.Program.Run(step);
-		}
-		Assert.True(PopupManager.instance.showedErrorPopup());
-		Assert.DoesNotContain(lines, line => line.Contains("/device/migrate"));
-		foreach (string step in new[] { "tap e_inheritingBT", "tap e_editBT", "type ABCDEF", "tap e_registBT" }) {
-			Player.Program.Run(step);
-		}
+		Play("tap e_inheritingBT", "tap e_editBT", "type ABCDE", "tap e_registBT", "dump",
+			"tap e_okBT", "tap e_inheritingBT", "tap e_editBT", "type ABCDEF", "tap e_registBT");
+		Assert.Contains("text lwfObject text_notify: The transfer code is too short.", lines);
+		Assert.Single(lines, line => line.Contains("/device/migrate"));
 		Assert.Contains("request POST /device/migrate 200", lines);
-	}
-
-	// The player's status reaches MUser only through the answer's interrupt events.
-	[Fact]
-	public void StatusRefreshFillsTheUserFromInterruptEvents()
-	{
-		MUserCore core = Singleton<MUserCore>.instance;
-		Player.Program.Run("wait 10");
-		Assert.Contains("request POST /api/bulk/ 200", lines);
-		Assert.Equal("Player", core.Data["nickname"].ToString());
-		Assert.Equal(20, core.Data["max_activity_point"].ToInt());
-		Assert.True(core.Data["wallet"].Contains("balance"));
 	}
 }
