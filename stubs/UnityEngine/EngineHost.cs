@@ -42,8 +42,9 @@ namespace UnityEngine
 		public static void RegisterLevel(string name, Type rootComponent, params Type[] others) { levels[name] = rootComponent; levelOthers[name] = others; }
 		static readonly Dictionary<string, Type[]> levelOthers = new Dictionary<string, Type[]>();
 		// The start's answer for a scene-file field that a blank can't fill by its type alone (an
-		// abstract part type, or a list or array of parts): the component types the scene file
-		// holds there, in order; null or none leaves it as Unity would (null, or an empty list).
+		// abstract part type, a list or array of parts, or a GameObject whose component the code
+		// casts to a subclass): the component types the scene file holds there, in order; null or
+		// none leaves it as Unity would (null, an empty list, or a blank object).
 		public static Func<FieldInfo, Type[]> SceneParts;
 
 		public static void Tap(string buttonName)
@@ -381,8 +382,9 @@ namespace UnityEngine
 			foreach (IGrouping<Type, FieldInfo> g in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(f => f.IsPublic || f.GetCustomAttribute<SerializeField>() != null).GroupBy(f => f.FieldType))
 				if (g.Count() == 1 && typeof(Component).IsAssignableFrom(g.Key)) shared[g.Key] = null;
 			GameObject root = new GameObject(name);
-			SceneFile(root, type, new List<Type>());
+			// Every object of a level is there before the root wakes (Init looks for them).
 			foreach (Type other in levelOthers[name]) Blank(root, other.Name, other, new List<Type>());
+			SceneFile(root, type, new List<Type>());
 			shared = null;
 		}
 		static Dictionary<Type, Component> shared;
@@ -390,8 +392,9 @@ namespace UnityEngine
 		// What a scene file (or a prefab file) would have held: the component TYPE on GO, and for
 		// each of its fields of a GameObject or Component type that is null, a blank child object
 		// carrying that component, filled the same way (a type met again along the way is left
-		// out); an abstract type, a list or an array holds the parts SceneParts names. As Unity's
-		// serializer does, a string is never null but empty, and a list or array never null.
+		// out); an abstract type, a list, an array or a GameObject SceneParts names holds the parts
+		// it names. As Unity's serializer does, a string is never null but empty, and a list or
+		// array never null.
 		// Blanks carry the components the code asks of them, as blank prefabs do. Blanks wake
 		// before the component that holds them.
 		internal static Component SceneFile(GameObject go, Type type, List<Type> chain)
@@ -422,6 +425,7 @@ namespace UnityEngine
 					bool typed = ft == typeof(GameObject) || part1 != null && typeof(Component).IsAssignableFrom(part1) && !part1.IsAbstract && !chain.Contains(part1);
 					Component one;
 					if (shared != null && part1 != null && shared.TryGetValue(part1, out one) && one != null) f.SetValue(main, one);
+					else if (ft == typeof(GameObject) && SceneParts != null && SceneParts(f) != null) f.SetValue(main, ((Component)Blank(go, f.Name, SceneParts(f)[0], chain)).gameObject);
 					else if (typed) f.SetValue(main, Blank(go, f.Name, ft == typeof(GameObject) ? ft : part1, chain));
 					if (shared != null && part1 != null && shared.ContainsKey(part1)) shared[part1] = (Component)f.GetValue(main);
 				}
