@@ -59,6 +59,7 @@ namespace Player
 			case "quit":
 				return false;
 			case "tap":
+				GestureObserver.instance.hitSelectListener = Touch.Hit;
 				EngineHost.Tap(arg.StartsWith("e_") ? arg.Substring(2) : arg);
 				EngineHost.Frames(StepFrames);
 				return true;

@@ -4,6 +4,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using UnityEngine;
 
 namespace Player
 {
@@ -20,6 +21,10 @@ namespace Player
 			}
 			// A list of LWF parts holds one part for each button its owner handles (its e_...BT
 			// methods): entry i shows frame i of its movie (UserHomeMenuConnect.initPage).
+			// A scroll list's object holds a vertical scroll part, and its rows are LWF parts.
+			if (type == typeof(GameObject)) {
+				return field.Name.EndsWith("ScrollObj") ? new[] { typeof(VScrollParts) } : field.DeclaringType == typeof(ScrollParts) && field.Name == "itemPrefab" ? new[] { typeof(LWFParts) } : null;
+			}
 			if (type == typeof(LWFParts)) {
 				int buttons = field.DeclaringType.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
 					.Count(m => m.Name.StartsWith("e_") && m.Name.EndsWith("BT"));
