@@ -45,6 +45,12 @@ namespace UnityEngine
 		// abstract part type, or a list or array of parts): the component types the scene file
 		// holds there, in order; null or none leaves it as Unity would (null, or an empty list).
 		public static Func<FieldInfo, Type[]> SceneParts;
+		// Component types the game only adds itself at run time (no scene or prefab file holds
+		// them): a blank never grows them when asked, so the game's presence checks hold.
+		public static Type[] RunTimeOnly = new Type[0];
+		// The start's values that a scene or prefab file sets on a component it fills (other
+		// than its parts), set before the component wakes.
+		public static Action<Component> SceneValues;
 
 		public static void Tap(string buttonName)
 		{
@@ -426,6 +432,7 @@ namespace UnityEngine
 					if (shared != null && part1 != null && shared.ContainsKey(part1)) shared[part1] = (Component)f.GetValue(main);
 				}
 			chain.Remove(type);
+			if (SceneValues != null) SceneValues(main);
 			Awaken(main, go.woke);
 			return main;
 		}
