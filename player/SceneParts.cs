@@ -4,11 +4,25 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using UnityEngine;
 
 namespace Player
 {
 	public static class SceneParts
 	{
+		// Components the game adds itself at run time and only checks for elsewhere: the tween
+		// wrappers' data (made by TweenAnimationDetector) and the running tweens (made by iTween).
+		public static readonly Type[] RunTimeOnly = { typeof(TweenObjcectData), typeof(iTween) };
+
+		// The values the prefab files set: the global menu listens for touches only while it is
+		// open (GlobalMenuParts.setIsMenuOpen), not from the moment it is enabled.
+		public static void Values(Component part)
+		{
+			if (part is GlobalMenuParts) {
+				((GlobalMenuParts)part).isNotAutoSetListener = true;
+			}
+		}
+
 		public static Type[] For(FieldInfo field)
 		{
 			Type type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.IsGenericType ? field.FieldType.GetGenericArguments()[0] : field.FieldType;
