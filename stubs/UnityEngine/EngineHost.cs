@@ -39,8 +39,11 @@ namespace UnityEngine
 		public static string TouchTarget { get; set; }
 
 		// OTHERS: components the level holds that no field names, each on an object of its own.
-		public static void RegisterLevel(string name, Type rootComponent, params Type[] others) { levels[name] = rootComponent; levelOthers[name] = others; }
+		public static void RegisterLevel(string name, Type rootComponent, params Type[] others) { RegisterLevel(name, rootComponent, Array.ConvertAll(others, t => t.Name), others); }
+		// NAMES: the objects that carry the OTHERS (code finds some by name).
+		public static void RegisterLevel(string name, Type rootComponent, string[] names, Type[] others) { levels[name] = rootComponent; levelOthers[name] = others; levelOtherNames[name] = names; }
 		static readonly Dictionary<string, Type[]> levelOthers = new Dictionary<string, Type[]>();
+		static readonly Dictionary<string, string[]> levelOtherNames = new Dictionary<string, string[]>();
 		// The start's answer for a scene-file field that a blank can't fill by its type alone (an
 		// abstract part type, or a list or array of parts): the component types the scene file
 		// holds there, in order; null or none leaves it as Unity would (null, or an empty list).
@@ -137,7 +140,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (GameObject go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
-			objects.Clear(); coroutines.Clear(); destroyQueue.Clear(); levels.Clear(); levelOthers.Clear(); loads.Clear();
+			objects.Clear(); coroutines.Clear(); destroyQueue.Clear(); levels.Clear(); levelOthers.Clear(); levelOtherNames.Clear(); loads.Clear();
 			touchSteps.Clear(); keySteps.Clear(); nextFrame.Clear();
 			touches = new Touch[0];
 			keyDown = keyUp = KeyCode.None;
@@ -388,7 +391,7 @@ namespace UnityEngine
 				if (g.Count() == 1 && typeof(Component).IsAssignableFrom(g.Key)) shared[g.Key] = null;
 			GameObject root = new GameObject(name);
 			SceneFile(root, type, new List<Type>());
-			foreach (Type other in levelOthers[name]) Blank(root, other.Name, other, new List<Type>());
+			for (int i = 0; i < levelOthers[name].Length; i++) Blank(root, levelOtherNames[name][i], levelOthers[name][i], new List<Type>());
 			shared = null;
 		}
 		static Dictionary<Type, Component> shared;
@@ -427,14 +430,28 @@ namespace UnityEngine
 					Type part1 = ft.IsAbstract && typeof(Component).IsAssignableFrom(ft) && SceneParts != null ? (SceneParts(f) ?? new Type[0]).FirstOrDefault() : ft;
 					bool typed = ft == typeof(GameObject) || part1 != null && typeof(Component).IsAssignableFrom(part1) && !part1.IsAbstract && !chain.Contains(part1);
 					Component one;
-					if (shared != null && part1 != null && shared.TryGetValue(part1, out one) && one != null) f.SetValue(main, one);
-					else if (typed) f.SetValue(main, Blank(go, f.Name, ft == typeof(GameObject) ? ft : part1, chain));
+					// A part the object itself carries is the one its field refers to.
+					Component own = typed && part1 != null && ft != typeof(GameObject) ? go.components.FirstOrDefault(c => c != main && part1.IsInstanceOfType(c)) : null;
+					if (own != null) f.SetValue(main, own);
+					else if (shared != null && part1 != null && shared.TryGetValue(part1, out one) && one != null) f.SetValue(main, one);
+					else if (typed) f.SetValue(main, (ft == typeof(GameObject) ? Prefab(f, chain) : null) ?? Blank(go, f.Name, ft == typeof(GameObject) ? ft : part1, chain));
 					if (shared != null && part1 != null && shared.ContainsKey(part1)) shared[part1] = (Component)f.GetValue(main);
 				}
 			chain.Remove(type);
 			if (SceneValues != null) SceneValues(main);
 			Awaken(main, go.woke);
 			return main;
+		}
+
+		// A GameObject field for which SceneParts names parts holds a prefab (an asset, never
+		// woken) carrying them; its copies are live.
+		static GameObject Prefab(FieldInfo f, List<Type> chain)
+		{
+			Type[] parts = SceneParts == null ? null : SceneParts(f);
+			if (parts == null || parts.Length == 0) return null;
+			GameObject prefab = new GameObject(f.Name, true) { blankPrefab = true };
+			foreach (Type part in parts) SceneFile(prefab, part, chain);
+			return prefab;
 		}
 
 		static object Blank(GameObject parent, string name, Type type, List<Type> chain)
