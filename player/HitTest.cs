@@ -16,7 +16,7 @@ namespace Player
 		{
 			string target = EngineHost.TouchTarget;
 			List<GestureObserver.IGestureListener> showing = string.IsNullOrEmpty(target) ? new List<GestureObserver.IGestureListener>()
-				: list.Where(l => l is UIParts && Handles((UIParts)l, "e_" + target)).ToList();
+				: list.Where(l => l is UIParts && l.getGameObject().activeInHierarchy && Handles((UIParts)l, "e_" + target)).ToList();
 			return UIParts.hitSelectUIParts(pos, showing.Count > 0 ? showing : list);
 		}
 

@@ -76,16 +76,25 @@ namespace Player
 			{ "scenarioQuestEvent", "ScenarioQuestEventScene" },
 		};
 
-		// Components a level's scene file holds that no field names (they act on their own).
+		// Components a level's scene file holds that no field names (they act on their own, or the
+		// code finds them: "object:Component" names the object that carries one).
 		static readonly Dictionary<string, string[]> Held = new Dictionary<string, string[]> {
 			{ "userHome", new[] { "UserHomeStatusBar" } },
+			{ "subject", new[] { "ScrollArea:VScrollParts", "Popup.PopUpTaskDetail:PopupParts" } },
 		};
 
 		// The other components of level NAME.
 		public static Type[] Others(string name)
 		{
 			string[] names;
-			return Held.TryGetValue(name, out names) ? Array.ConvertAll(names, n => typeof(Singleton<>).Assembly.GetType(n)) : new Type[0];
+			return Held.TryGetValue(name, out names) ? Array.ConvertAll(names, n => typeof(Singleton<>).Assembly.GetType(n.Substring(n.IndexOf(':') + 1))) : new Type[0];
+		}
+
+		// The objects that carry them.
+		public static string[] OtherNames(string name)
+		{
+			string[] names;
+			return Held.TryGetValue(name, out names) ? Array.ConvertAll(names, n => n.Split(':')[0]) : new string[0];
 		}
 
 		// The levels whose class is in the game's assembly now.

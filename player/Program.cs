@@ -32,7 +32,7 @@ namespace Player
 			EngineHost.RunTimeOnly = SceneParts.RunTimeOnly;
 			EngineHost.SceneValues = SceneParts.Values;
 			foreach (KeyValuePair<string, Type> level in Levels.InBuild()) {
-				EngineHost.RegisterLevel(level.Key, level.Value, Levels.Others(level.Key));
+				EngineHost.RegisterLevel(level.Key, level.Value, Levels.OtherNames(level.Key), Levels.Others(level.Key));
 			}
 			GameObject camera = new GameObject("Main Camera");
 			camera.tag = "MainCamera";

@@ -14,17 +14,32 @@ namespace Player
 		// wrappers' data (made by TweenAnimationDetector) and the running tweens (made by iTween).
 		public static readonly Type[] RunTimeOnly = { typeof(TweenObjcectData), typeof(iTween) };
 
-		// The values the prefab files set: the global menu listens for touches only while it is
-		// open (GlobalMenuParts.setIsMenuOpen), not from the moment it is enabled.
+		// The values the scene and prefab files set: the global menu listens for touches only
+		// while it is open (GlobalMenuParts.setIsMenuOpen), not from the moment it is enabled.
 		public static void Values(Component part)
 		{
 			if (part is GlobalMenuParts) {
 				((GlobalMenuParts)part).isNotAutoSetListener = true;
 			}
+			// A scene file keeps its popups inactive until they are shown (SceneBase registers them).
+			if (part is PopupParts) {
+				part.gameObject.SetActive(false);
+			}
+			// A scroll list's area is set in its file; here every list spans the screen, as the
+			// blank movies do.
+			if (part is ScrollParts) {
+				((ScrollParts)part).width = Seisyunhime.worldWidth;
+				((ScrollParts)part).height = Seisyunhime.worldHeight;
+			}
 		}
 
 		public static Type[] For(FieldInfo field)
 		{
+			// A scroll list's row prefab is an LWF part: the list reads each row as a UIParts
+			// (ScrollParts.setScroll), and a row's own component grows when asked.
+			if (field.Name == "itemPrefab" && typeof(ScrollParts).IsAssignableFrom(field.DeclaringType)) {
+				return new[] { typeof(LWFParts) };
+			}
 			Type type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.IsGenericType ? field.FieldType.GetGenericArguments()[0] : field.FieldType;
 			// A UIParts field holds an LWFParts, the game's plain UI part: the global menu reads its
 			// parts as LWFParts (GetComponent<LWFParts>()) and the others only through UIParts. The
