@@ -29,10 +29,13 @@ namespace Player
 		public static void Boot()
 		{
 			EngineHost.SceneParts = SceneParts.For;
-			EngineHost.RunTimeOnly = SceneParts.RunTimeOnly;
+			EngineHost.PrefabParts = SceneParts.Prefab;
 			EngineHost.SceneValues = SceneParts.Values;
+			EngineHost.RunTimeOnly = SceneParts.RunTimeOnly;
+			EngineHost.PartValues = SceneParts.PartValues;
 			foreach (KeyValuePair<string, Type> level in Levels.InBuild()) {
 				EngineHost.RegisterLevel(level.Key, level.Value, Levels.OtherNames(level.Key), Levels.Others(level.Key));
+				EngineHost.RegisterLevelObjects(level.Key, Levels.Objects(level.Key));
 			}
 			GameObject camera = new GameObject("Main Camera");
 			camera.tag = "MainCamera";
@@ -61,7 +64,7 @@ namespace Player
 			case "quit":
 				return false;
 			case "tap":
-				GestureObserver.instance.hitSelectListener = HitTest.Select;
+				GestureObserver.instance.hitSelectListener = Touch.Hit;
 				EngineHost.Tap(arg.StartsWith("e_") ? arg.Substring(2) : arg);
 				EngineHost.Frames(StepFrames);
 				return true;

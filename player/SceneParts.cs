@@ -1,7 +1,9 @@
 // What the unwritten scene and prefab files hold where a blank can't tell by the field's type
-// alone (the engine stand-in's EngineHost.SceneParts): the part in a UIParts field, and the parts
-// of a list of LWF parts.
+// alone (the engine stand-in's EngineHost.SceneParts, PrefabParts and SceneValues): the part in a
+// UIParts field, the parts of a list of LWF parts, the PopupParts at the root of a popup prefab,
+// and the values they set.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -10,28 +12,22 @@ namespace Player
 {
 	public static class SceneParts
 	{
+		// The popup prefabs that PopupManager shows by its copy's name (show(obj.name)), so their
+		// root is the PopupParts it registers.
+		static readonly string[] Popups = {
+			"Prefabs/PopUp_notification", "Prefabs/PopUpTips", "Prefabs/PopupPlayerCard", "Prefabs/news",
+			"Prefabs/Popup.PopUpMaintenance", "Prefabs/PopupGetReward", "Prefabs/PopupHelp",
+			"Prefabs/Popup.helpDetail", "Prefabs/PopupFullCard", "Prefabs/PopUpGvgDeck",
+		};
+
+		public static Type[] Prefab(string path)
+		{
+			return Popups.Contains(path) ? new[] { typeof(PopupParts) } : null;
+		}
+
 		// Components the game adds itself at run time and only checks for elsewhere: the tween
 		// wrappers' data (made by TweenAnimationDetector) and the running tweens (made by iTween).
 		public static readonly Type[] RunTimeOnly = { typeof(TweenObjcectData), typeof(iTween) };
-
-		// The values the scene and prefab files set: the global menu listens for touches only
-		// while it is open (GlobalMenuParts.setIsMenuOpen), not from the moment it is enabled.
-		public static void Values(Component part)
-		{
-			if (part is GlobalMenuParts) {
-				((GlobalMenuParts)part).isNotAutoSetListener = true;
-			}
-			// A scene file keeps its popups inactive until they are shown (SceneBase registers them).
-			if (part is PopupParts) {
-				part.gameObject.SetActive(false);
-			}
-			// A scroll list's area is set in its file; here every list spans the screen, as the
-			// blank movies do.
-			if (part is ScrollParts) {
-				((ScrollParts)part).width = Seisyunhime.worldWidth;
-				((ScrollParts)part).height = Seisyunhime.worldHeight;
-			}
-		}
 
 		public static Type[] For(FieldInfo field)
 		{
@@ -47,6 +43,11 @@ namespace Player
 			if (type == typeof(UIParts)) {
 				return field.Name == "selected" ? null : new[] { typeof(LWFParts) };
 			}
+			// The tutorial's character list: the seven characters it sets up one by one
+			// (StartTutorialScene.startTo).
+			if (field.DeclaringType == typeof(StartTutorialScene) && field.Name == "CharactorPartsList") {
+				return Enumerable.Repeat(typeof(LWFParts), TutorialCharactors.Count).ToArray();
+			}
 			// A list of LWF parts holds one part for each button its owner handles (its e_...BT
 			// methods): entry i shows frame i of its movie (UserHomeMenuConnect.initPage).
 			if (type == typeof(LWFParts)) {
@@ -55,6 +56,34 @@ namespace Player
 				return Enumerable.Repeat(typeof(LWFParts), buttons).ToArray();
 			}
 			return null;
+		}
+
+		// The characters of the tutorial's list, in the order of its seven parts.
+		static readonly List<int> TutorialCharactors = new List<int> { 1, 2, 3, 4, 5, 6, 7 };
+
+		// The values the scene files set on fields that hold no parts.
+		public static object Values(FieldInfo field)
+		{
+			if (field.DeclaringType == typeof(StartTutorialScene) && field.Name == "charactorIDList") {
+				return new List<int>(TutorialCharactors);
+			}
+			// A touch plane (a tap anywhere goes on, say) covers the screen, as a blank LWF's stage does.
+			if (field.DeclaringType == typeof(PlaneParts)) {
+				return field.Name == "width" ? (float)Screen.width : field.Name == "height" ? (object)(float)Screen.height : null;
+			}
+			// So does a scroll list's area.
+			if (field.DeclaringType == typeof(ScrollParts)) {
+				return field.Name == "width" ? Seisyunhime.worldWidth : field.Name == "height" ? (object)Seisyunhime.worldHeight : null;
+			}
+			return null;
+		}
+
+		// A scene file keeps its popups inactive until they are shown (SceneBase registers them).
+		public static void PartValues(Component part)
+		{
+			if (part is PopupParts) {
+				part.gameObject.SetActive(false);
+			}
 		}
 	}
 }
