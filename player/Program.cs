@@ -31,8 +31,10 @@ namespace Player
 			EngineHost.SceneParts = SceneParts.For;
 			EngineHost.PrefabParts = SceneParts.Prefab;
 			EngineHost.SceneValues = SceneParts.Values;
+			EngineHost.RunTimeOnly = SceneParts.RunTimeOnly;
+			EngineHost.PartValues = SceneParts.PartValues;
 			foreach (KeyValuePair<string, Type> level in Levels.InBuild()) {
-				EngineHost.RegisterLevel(level.Key, level.Value, Levels.Others(level.Key));
+				EngineHost.RegisterLevel(level.Key, level.Value, Levels.OtherNames(level.Key), Levels.Others(level.Key));
 				EngineHost.RegisterLevelObjects(level.Key, Levels.Objects(level.Key));
 			}
 			GameObject camera = new GameObject("Main Camera");

@@ -25,8 +25,17 @@ namespace Player
 			return Popups.Contains(path) ? new[] { typeof(PopupParts) } : null;
 		}
 
+		// Components the game adds itself at run time and only checks for elsewhere: the tween
+		// wrappers' data (made by TweenAnimationDetector) and the running tweens (made by iTween).
+		public static readonly Type[] RunTimeOnly = { typeof(TweenObjcectData), typeof(iTween) };
+
 		public static Type[] For(FieldInfo field)
 		{
+			// A scroll list's row prefab is an LWF part: the list reads each row as a UIParts
+			// (ScrollParts.setScroll), and a row's own component grows when asked.
+			if (field.Name == "itemPrefab" && typeof(ScrollParts).IsAssignableFrom(field.DeclaringType)) {
+				return new[] { typeof(LWFParts) };
+			}
 			Type type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.IsGenericType ? field.FieldType.GetGenericArguments()[0] : field.FieldType;
 			// A UIParts field holds an LWFParts, the game's plain UI part: the global menu reads its
 			// parts as LWFParts (GetComponent<LWFParts>()) and the others only through UIParts. The
@@ -39,12 +48,12 @@ namespace Player
 			if (field.DeclaringType == typeof(StartTutorialScene) && field.Name == "CharactorPartsList") {
 				return Enumerable.Repeat(typeof(LWFParts), TutorialCharactors.Count).ToArray();
 			}
+			// A scroll list's object holds a vertical scroll part.
+			if (type == typeof(GameObject)) {
+				return field.Name.EndsWith("ScrollObj") ? new[] { typeof(VScrollParts) } : null;
+			}
 			// A list of LWF parts holds one part for each button its owner handles (its e_...BT
 			// methods): entry i shows frame i of its movie (UserHomeMenuConnect.initPage).
-			// A scroll list's object holds a vertical scroll part, and its rows are LWF parts.
-			if (type == typeof(GameObject)) {
-				return field.Name.EndsWith("ScrollObj") ? new[] { typeof(VScrollParts) } : field.DeclaringType == typeof(ScrollParts) && field.Name == "itemPrefab" ? new[] { typeof(LWFParts) } : null;
-			}
 			if (type == typeof(LWFParts)) {
 				int buttons = field.DeclaringType.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
 					.Count(m => m.Name.StartsWith("e_") && m.Name.EndsWith("BT"));
@@ -66,7 +75,19 @@ namespace Player
 			if (field.DeclaringType == typeof(PlaneParts)) {
 				return field.Name == "width" ? (float)Screen.width : field.Name == "height" ? (object)(float)Screen.height : null;
 			}
+			// So does a scroll list's area.
+			if (field.DeclaringType == typeof(ScrollParts)) {
+				return field.Name == "width" ? Seisyunhime.worldWidth : field.Name == "height" ? (object)Seisyunhime.worldHeight : null;
+			}
 			return null;
+		}
+
+		// A scene file keeps its popups inactive until they are shown (SceneBase registers them).
+		public static void PartValues(Component part)
+		{
+			if (part is PopupParts) {
+				part.gameObject.SetActive(false);
+			}
 		}
 	}
 }

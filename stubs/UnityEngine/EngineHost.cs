@@ -39,8 +39,11 @@ namespace UnityEngine
 		public static string TouchTarget { get; set; }
 
 		// OTHERS: components the level holds that no field names, each on an object of its own.
-		public static void RegisterLevel(string name, Type rootComponent, params Type[] others) { levels[name] = rootComponent; levelOthers[name] = others; }
+		public static void RegisterLevel(string name, Type rootComponent, params Type[] others) { RegisterLevel(name, rootComponent, Array.ConvertAll(others, t => t.Name), others); }
+		// NAMES: the objects that carry the OTHERS (code finds some by name).
+		public static void RegisterLevel(string name, Type rootComponent, string[] names, Type[] others) { levels[name] = rootComponent; levelOthers[name] = others; levelOtherNames[name] = names; }
 		static readonly Dictionary<string, Type[]> levelOthers = new Dictionary<string, Type[]>();
+		static readonly Dictionary<string, string[]> levelOtherNames = new Dictionary<string, string[]>();
 		// Objects level NAME holds that the code finds by name (GameObject.Find): a blank under the
 		// level's root for each path ("a/b"; a leading "NAME/" is the root itself), made before the
 		// level wakes.
@@ -57,6 +60,12 @@ namespace UnityEngine
 		// The start's answer for a value a scene file sets on a field that is not a part (ids set
 		// in the inspector): the value, or null to leave it as Unity would.
 		public static Func<FieldInfo, object> SceneValues;
+		// Component types the game only adds itself at run time (no scene or prefab file holds
+		// them): a blank never grows them when asked, so the game's presence checks hold.
+		public static Type[] RunTimeOnly = new Type[0];
+		// The start's values that a scene or prefab file sets on a whole part it fills (its
+		// object's state, say), set before the part wakes.
+		public static Action<Component> PartValues;
 
 		public static void Tap(string buttonName)
 		{
@@ -148,7 +157,7 @@ namespace UnityEngine
 				go.destroyed = true;
 				foreach (Component c in go.components) c.destroyed = true;
 			}
-			objects.Clear(); coroutines.Clear(); destroyQueue.Clear(); levels.Clear(); levelOthers.Clear(); levelObjects.Clear(); loads.Clear();
+			objects.Clear(); coroutines.Clear(); destroyQueue.Clear(); levels.Clear(); levelOthers.Clear(); levelObjects.Clear(); levelOtherNames.Clear(); loads.Clear();
 			touchSteps.Clear(); keySteps.Clear(); nextFrame.Clear();
 			touches = new Touch[0];
 			keyDown = keyUp = KeyCode.None;
@@ -406,7 +415,7 @@ namespace UnityEngine
 						at = at.Cast<Transform>().FirstOrDefault(c => c.gameObject.name == part) ?? ((GameObject)Blank(at.gameObject, part, typeof(GameObject), null)).transform;
 				}
 			// Every object of a level is there before the root wakes (Init looks for them).
-			foreach (Type other in levelOthers[name]) Blank(root, other.Name, other, new List<Type>());
+			for (int i = 0; i < levelOthers[name].Length; i++) Blank(root, levelOtherNames[name][i], levelOthers[name][i], new List<Type>());
 			SceneFile(root, type, new List<Type>());
 			shared = null;
 		}
@@ -452,14 +461,31 @@ namespace UnityEngine
 					Type part1 = ft.IsAbstract && typeof(Component).IsAssignableFrom(ft) && SceneParts != null ? (SceneParts(f) ?? new Type[0]).FirstOrDefault() : ft;
 					bool typed = ft == typeof(GameObject) || part1 != null && typeof(Component).IsAssignableFrom(part1) && !part1.IsAbstract && !chain.Contains(part1);
 					Component one;
-					if (shared != null && part1 != null && shared.TryGetValue(part1, out one) && one != null) f.SetValue(main, one);
-					else if (ft == typeof(GameObject) && SceneParts != null && SceneParts(f) != null) f.SetValue(main, ((Component)Blank(go, f.Name, SceneParts(f)[0], chain)).gameObject);
+					// A part the object itself carries is the one its field refers to.
+					Component own = typed && part1 != null && ft != typeof(GameObject) ? go.components.FirstOrDefault(c => c != main && part1.IsInstanceOfType(c)) : null;
+					if (own != null) f.SetValue(main, own);
+					else if (shared != null && part1 != null && shared.TryGetValue(part1, out one) && one != null) f.SetValue(main, one);
+					// A GameObject field the start names parts for: a prefab (never woken) where the
+					// field is named one, else an object of the level carrying them.
+					else if (ft == typeof(GameObject) && SceneParts != null && SceneParts(f) != null) f.SetValue(main, f.Name.EndsWith("Prefab") ? Prefab(f, chain) : ((Component)Blank(go, f.Name, SceneParts(f)[0], chain)).gameObject);
 					else if (typed) f.SetValue(main, Blank(go, f.Name, ft == typeof(GameObject) ? ft : part1, chain));
 					if (shared != null && part1 != null && shared.ContainsKey(part1)) shared[part1] = (Component)f.GetValue(main);
 				}
 			chain.Remove(type);
+			if (PartValues != null) PartValues(main);
 			Awaken(main, go.woke);
 			return main;
+		}
+
+		// A GameObject field for which SceneParts names parts holds a prefab (an asset, never
+		// woken) carrying them; its copies are live.
+		static GameObject Prefab(FieldInfo f, List<Type> chain)
+		{
+			Type[] parts = SceneParts == null ? null : SceneParts(f);
+			if (parts == null || parts.Length == 0) return null;
+			GameObject prefab = new GameObject(f.Name, true) { blankPrefab = true };
+			foreach (Type part in parts) SceneFile(prefab, part, chain);
+			return prefab;
 		}
 
 		static object Blank(GameObject parent, string name, Type type, List<Type> chain)
