@@ -42,9 +42,17 @@ namespace UnityEngine
 		public static void RegisterLevel(string name, Type rootComponent, params Type[] others) { levels[name] = rootComponent; levelOthers[name] = others; }
 		static readonly Dictionary<string, Type[]> levelOthers = new Dictionary<string, Type[]>();
 		// The start's answer for a scene-file field that a blank can't fill by its type alone (an
-		// abstract part type, or a list or array of parts): the component types the scene file
-		// holds there, in order; null or none leaves it as Unity would (null, or an empty list).
+		// abstract part type, a list or array of parts, or a GameObject whose component the code
+		// casts to a subclass): the component types the scene file holds there, in order; null or
+		// none leaves it as Unity would (null, an empty list, or a blank object).
 		public static Func<FieldInfo, Type[]> SceneParts;
+		// A part level NAME holds on an object of its own called OBJECT (the code finds it by a name
+		// its scene file gives, e.g. an LWF part by its movie's name), made before the level wakes.
+		public static void RegisterLevelPart(string name, string obj, Type part) { if (!levelParts.ContainsKey(name)) levelParts[name] = new List<KeyValuePair<string, Type>>(); levelParts[name].Add(new KeyValuePair<string, Type>(obj, part)); }
+		static readonly Dictionary<string, List<KeyValuePair<string, Type>>> levelParts = new Dictionary<string, List<KeyValuePair<string, Type>>>();
+		// The start's answer for a scene file's text field on an object (null leaves it empty, as
+		// Unity's serializer does).
+		public static Func<FieldInfo, GameObject, string> SceneText;
 
 		public static void Tap(string buttonName)
 		{
@@ -131,7 +139,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (GameObject go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
-			objects.Clear(); coroutines.Clear(); destroyQueue.Clear(); levels.Clear(); levelOthers.Clear(); loads.Clear();
+			objects.Clear(); coroutines.Clear(); destroyQueue.Clear(); levels.Clear(); levelOthers.Clear(); levelParts.Clear(); loads.Clear();
 			touchSteps.Clear(); keySteps.Clear(); nextFrame.Clear();
 			touches = new Touch[0];
 			keyDown = keyUp = KeyCode.None;
@@ -381,8 +389,12 @@ namespace UnityEngine
 			foreach (IGrouping<Type, FieldInfo> g in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(f => f.IsPublic || f.GetCustomAttribute<SerializeField>() != null).GroupBy(f => f.FieldType))
 				if (g.Count() == 1 && typeof(Component).IsAssignableFrom(g.Key)) shared[g.Key] = null;
 			GameObject root = new GameObject(name);
-			SceneFile(root, type, new List<Type>());
+			// Every object of a level is there before the root wakes (Init looks for them).
 			foreach (Type other in levelOthers[name]) Blank(root, other.Name, other, new List<Type>());
+			List<KeyValuePair<string, Type>> parts;
+			if (levelParts.TryGetValue(name, out parts))
+				foreach (KeyValuePair<string, Type> part in parts) Blank(root, part.Key, part.Value, new List<Type>());
+			SceneFile(root, type, new List<Type>());
 			shared = null;
 		}
 		static Dictionary<Type, Component> shared;
@@ -390,8 +402,9 @@ namespace UnityEngine
 		// What a scene file (or a prefab file) would have held: the component TYPE on GO, and for
 		// each of its fields of a GameObject or Component type that is null, a blank child object
 		// carrying that component, filled the same way (a type met again along the way is left
-		// out); an abstract type, a list or an array holds the parts SceneParts names. As Unity's
-		// serializer does, a string is never null but empty, and a list or array never null.
+		// out); an abstract type, a list, an array or a GameObject SceneParts names holds the parts
+		// it names. As Unity's serializer does, a string is never null but empty, and a list or
+		// array never null.
 		// Blanks carry the components the code asks of them, as blank prefabs do. Blanks wake
 		// before the component that holds them.
 		internal static Component SceneFile(GameObject go, Type type, List<Type> chain)
@@ -406,7 +419,7 @@ namespace UnityEngine
 					if (!field || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || f.GetValue(main) != null) continue;
 					Type ft = f.FieldType;
 					Type item = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
-					if (ft == typeof(string)) { f.SetValue(main, ""); continue; }
+					if (ft == typeof(string)) { f.SetValue(main, (SceneText != null ? SceneText(f, go) : null) ?? ""); continue; }
 					if (item != null) {
 						if (!Serialized(item)) continue;
 						Type[] parts = typeof(Component).IsAssignableFrom(item) && SceneParts != null ? SceneParts(f) ?? new Type[0] : new Type[0];
@@ -422,6 +435,7 @@ namespace UnityEngine
 					bool typed = ft == typeof(GameObject) || part1 != null && typeof(Component).IsAssignableFrom(part1) && !part1.IsAbstract && !chain.Contains(part1);
 					Component one;
 					if (shared != null && part1 != null && shared.TryGetValue(part1, out one) && one != null) f.SetValue(main, one);
+					else if (ft == typeof(GameObject) && SceneParts != null && SceneParts(f) != null) f.SetValue(main, ((Component)Blank(go, f.Name, SceneParts(f)[0], chain)).gameObject);
 					else if (typed) f.SetValue(main, Blank(go, f.Name, ft == typeof(GameObject) ? ft : part1, chain));
 					if (shared != null && part1 != null && shared.ContainsKey(part1)) shared[part1] = (Component)f.GetValue(main);
 				}
