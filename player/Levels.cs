@@ -79,6 +79,13 @@ namespace Player
 		// Components a level's scene file holds that no field names (they act on their own).
 		static readonly Dictionary<string, string[]> Held = new Dictionary<string, string[]> {
 			{ "userHome", new[] { "UserHomeStatusBar" } },
+			{ "raidPrepare", new[] { "CharactorParts" } },
+		};
+
+		// LWF parts a level's scene file holds that the code finds by their movie's name
+		// (LWFManager.GetLWFParts): level, movie; each on an object named after its movie.
+		public static readonly string[,] Movies = {
+			{ "raidBattle", "raidBattle" },
 		};
 
 		// The other components of level NAME.

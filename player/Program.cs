@@ -32,6 +32,10 @@ namespace Player
 			foreach (KeyValuePair<string, Type> level in Levels.InBuild()) {
 				EngineHost.RegisterLevel(level.Key, level.Value, Levels.Others(level.Key));
 			}
+			EngineHost.SceneText = SceneParts.Text;
+			for (int i = 0; i < Levels.Movies.GetLength(0); i++) {
+				EngineHost.RegisterLevelPart(Levels.Movies[i, 0], Levels.Movies[i, 1], typeof(LWFParts));
+			}
 			GameObject camera = new GameObject("Main Camera");
 			camera.tag = "MainCamera";
 			camera.AddComponent<Camera>();

@@ -1,7 +1,8 @@
 // What the unwritten scene and prefab files hold where a blank can't tell by the field's type
-// alone (the engine stand-in's EngineHost.SceneParts): the part in a UIParts field, and the parts
-// of a list of LWF parts.
+// alone (the engine stand-in's EngineHost.SceneParts): the part in a UIParts field, the parts
+// of a list of LWF parts, and the part on a GameObject whose part the code casts to a subclass.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 
@@ -9,8 +10,17 @@ namespace Player
 {
 	public static class SceneParts
 	{
+		// Scroll areas (GameObject fields) whose ScrollParts the scene casts to its own kind.
+		static readonly Dictionary<string, Type> Objects = new Dictionary<string, Type> {
+			{ "RaidPrepareScene.deckScrollArea", typeof(RaidPrepareScrollParts) },
+		};
+
 		public static Type[] For(FieldInfo field)
 		{
+			if (field.FieldType == typeof(UnityEngine.GameObject)) {
+				Type part;
+				return Objects.TryGetValue(field.DeclaringType.Name + "." + field.Name, out part) ? new[] { part } : null;
+			}
 			Type type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.IsGenericType ? field.FieldType.GetGenericArguments()[0] : field.FieldType;
 			// A UIParts field holds an LWFParts, the game's plain UI part: the global menu reads its
 			// parts as LWFParts (GetComponent<LWFParts>()) and the others only through UIParts. The
@@ -24,6 +34,20 @@ namespace Player
 				int buttons = field.DeclaringType.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
 					.Count(m => m.Name.StartsWith("e_") && m.Name.EndsWith("BT"));
 				return Enumerable.Repeat(typeof(LWFParts), buttons).ToArray();
+			}
+			return null;
+		}
+
+		// An LWF part a level holds by its movie's name (Levels.Movies) loads that movie.
+		public static string Text(FieldInfo field, UnityEngine.GameObject go)
+		{
+			if (field.DeclaringType != typeof(LWFParts) || field.Name != "file" || go.transform.parent == null) {
+				return null;
+			}
+			for (int i = 0; i < Levels.Movies.GetLength(0); i++) {
+				if (Levels.Movies[i, 0] == go.transform.parent.name && Levels.Movies[i, 1] == go.name) {
+					return go.name;
+				}
 			}
 			return null;
 		}
