@@ -33,8 +33,8 @@ namespace Player
 				EngineHost.RegisterLevel(level.Key, level.Value, Levels.Others(level.Key));
 			}
 			EngineHost.SceneText = SceneParts.Text;
-			for (int i = 0; i < Levels.Movies.GetLength(0); i++) {
-				EngineHost.RegisterLevelPart(Levels.Movies[i, 0], Levels.Movies[i, 1], typeof(LWFParts));
+			for (int i = 0; i < Levels.Parts.GetLength(0); i++) {
+				EngineHost.RegisterLevelPart(Levels.Parts[i, 0], Levels.Parts[i, 1], typeof(LWFParts).Assembly.GetType(Levels.Parts[i, 2]));
 			}
 			GameObject camera = new GameObject("Main Camera");
 			camera.tag = "MainCamera";
@@ -63,6 +63,7 @@ namespace Player
 			case "quit":
 				return false;
 			case "tap":
+				GestureObserver.instance.hitSelectListener = Touch.Hit;
 				EngineHost.Tap(arg.StartsWith("e_") ? arg.Substring(2) : arg);
 				EngineHost.Frames(StepFrames);
 				return true;
