@@ -82,10 +82,18 @@ namespace Player
 			{ "raidPrepare", new[] { "CharactorParts" } },
 		};
 
-		// LWF parts a level's scene file holds that the code finds by their movie's name
-		// (LWFManager.GetLWFParts): level, movie; each on an object named after its movie.
-		public static readonly string[,] Movies = {
-			{ "raidBattle", "raidBattle" },
+		// Parts a level's scene file holds on objects the code finds by name (GameObject.Find, or
+		// LWFManager.GetLWFParts by its movie's name): level, object, part. An LWF part here loads
+		// the movie its object is named after.
+		public static readonly string[,] Parts = {
+			{ "raidBattle", "raidBattle", "LWFParts" },
+			{ "pvpTop", "pvpRivalScrollArea", "VScrollParts" },
+			{ "pvpTop", "PvpPtInfo", "LWFParts" },
+			{ "pvpTop", "PvpPtInfo_keepWinNum", "LWFParts" },
+			{ "pvpPrepare", "PvpMain", "LWFParts" },
+			{ "pvpPrepare", "emeny_favorite_center", "CharactorParts" },
+			{ "pvpPrepare", "emeny_favorite_left", "CharactorParts" },
+			{ "pvpPrepare", "emeny_favorite_right", "CharactorParts" },
 		};
 
 		// The other components of level NAME.

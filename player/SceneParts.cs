@@ -18,6 +18,11 @@ namespace Player
 		public static Type[] For(FieldInfo field)
 		{
 			if (field.FieldType == typeof(UnityEngine.GameObject)) {
+				// A scroll's row prefab holds an LWFParts (the game's plain UI part); rows with a
+				// part of their own grow it when the code asks for it.
+				if (field.DeclaringType == typeof(ScrollParts) && field.Name == "itemPrefab") {
+					return new[] { typeof(LWFParts) };
+				}
 				Type part;
 				return Objects.TryGetValue(field.DeclaringType.Name + "." + field.Name, out part) ? new[] { part } : null;
 			}
@@ -38,14 +43,14 @@ namespace Player
 			return null;
 		}
 
-		// An LWF part a level holds by its movie's name (Levels.Movies) loads that movie.
+		// An LWF part a level holds on a named object (Levels.Parts) loads the movie of that name.
 		public static string Text(FieldInfo field, UnityEngine.GameObject go)
 		{
 			if (field.DeclaringType != typeof(LWFParts) || field.Name != "file" || go.transform.parent == null) {
 				return null;
 			}
-			for (int i = 0; i < Levels.Movies.GetLength(0); i++) {
-				if (Levels.Movies[i, 0] == go.transform.parent.name && Levels.Movies[i, 1] == go.name) {
+			for (int i = 0; i < Levels.Parts.GetLength(0); i++) {
+				if (Levels.Parts[i, 0] == go.transform.parent.name && Levels.Parts[i, 1] == go.name) {
 					return go.name;
 				}
 			}

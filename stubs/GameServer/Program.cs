@@ -93,9 +93,14 @@ namespace GameServer
 		{
 			if (path == "api/bulk") {
 				var results = new JsonArray();
+				var named = new Dictionary<string, JsonNode>();
 				foreach (JsonNode request in body["requests"].AsArray()) {
 					string api = ((string)request["api"]).Split('?')[0];
-					results.Add(Answer(api.Substring(api.IndexOf(' ') + 1).Trim('/'), request["data"], userData, events).Item2);
+					JsonNode result = Answer(api.Substring(api.IndexOf(' ') + 1).Trim('/'), Resolve(request["data"], named), userData, events).Item2;
+					if (request["name"] != null) {
+						named[(string)request["name"]] = result;
+					}
+					results.Add(result);
 				}
 				return (200, new JsonObject { ["results"] = results });
 			}
@@ -133,6 +138,47 @@ namespace GameServer
 				events.Add(new JsonObject { ["event_name"] = eventName, ["data"] = data.DeepClone() });
 			}
 			return (200, data);
+		}
+
+		/// <summary>A bulk request's data value "$.NAME..." (JSONPath into the earlier result
+		/// named NAME: steps ".key", "..key", "..[a,b]", "[*]", ".*") becomes the list of the values
+		/// it selects.</summary>
+		static JsonNode Resolve(JsonNode data, Dictionary<string, JsonNode> named)
+		{
+			if (data is JsonObject values) {
+				foreach (KeyValuePair<string, JsonNode> kv in values.ToArray()) {
+					Match path = kv.Value is JsonValue ? Regex.Match(kv.Value.ToString(), @"^\$\.(\w+)(.*)$") : Match.Empty;
+					if (path.Success && named.TryGetValue(path.Groups[1].Value, out JsonNode result)) {
+						values[kv.Key] = new JsonArray(Select(result, path.Groups[2].Value).Select(n => n.DeepClone()).ToArray());
+					}
+				}
+			}
+			return data;
+		}
+
+		static IEnumerable<JsonNode> Select(JsonNode from, string steps)
+		{
+			IEnumerable<JsonNode> nodes = new[] { from };
+			foreach (Match step in Regex.Matches(steps, @"\[\*\]|(\.\.?)(?:\[([^\]]+)\]|(\*|\w+))")) {
+				if (step.Value == "[*]" || step.Groups[3].Value == "*") {
+					nodes = nodes.SelectMany(Children).ToArray();
+					continue;
+				}
+				string[] keys = (step.Groups[2].Success ? step.Groups[2].Value : step.Groups[3].Value).Split(',');
+				IEnumerable<JsonNode> at = step.Groups[1].Value == ".." ? nodes.SelectMany(Descendants) : nodes;
+				nodes = at.OfType<JsonObject>().SelectMany(o => keys.Select(k => o[k.Trim()])).Where(n => n != null).ToArray();
+			}
+			return nodes;
+		}
+
+		static IEnumerable<JsonNode> Children(JsonNode node)
+		{
+			return node is JsonObject o ? o.Select(kv => kv.Value) : node is JsonArray a ? a : Enumerable.Empty<JsonNode>();
+		}
+
+		static IEnumerable<JsonNode> Descendants(JsonNode node)
+		{
+			return new[] { node }.Concat(Children(node).Where(n => n != null).SelectMany(Descendants));
 		}
 
 		static string FileOf(string name)
