@@ -29,6 +29,7 @@ namespace Player
 		public static void Boot()
 		{
 			EngineHost.SceneParts = SceneParts.For;
+			EngineHost.PrefabParts = SceneParts.Prefab;
 			foreach (KeyValuePair<string, Type> level in Levels.InBuild()) {
 				EngineHost.RegisterLevel(level.Key, level.Value, Levels.Others(level.Key));
 			}

@@ -1,6 +1,7 @@
 // What the unwritten scene and prefab files hold where a blank can't tell by the field's type
-// alone (the engine stand-in's EngineHost.SceneParts): the part in a UIParts field, the parts
-// of a list of LWF parts, and the part on a GameObject whose part the code casts to a subclass.
+// alone (the engine stand-in's EngineHost.SceneParts and PrefabParts): the part in a UIParts
+// field, the parts of a list of LWF parts, the PopupParts at the root of a popup prefab, and
+// the part on a GameObject whose part the code casts to a subclass.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,6 +15,19 @@ namespace Player
 		static readonly Dictionary<string, Type> Objects = new Dictionary<string, Type> {
 			{ "RaidPrepareScene.deckScrollArea", typeof(RaidPrepareScrollParts) },
 		};
+
+		// The popup prefabs that PopupManager shows by its copy's name (show(obj.name)), so their
+		// root is the PopupParts it registers.
+		static readonly string[] Popups = {
+			"Prefabs/PopUp_notification", "Prefabs/PopUpTips", "Prefabs/PopupPlayerCard", "Prefabs/news",
+			"Prefabs/Popup.PopUpMaintenance", "Prefabs/PopupGetReward", "Prefabs/PopupHelp",
+			"Prefabs/Popup.helpDetail", "Prefabs/PopupFullCard", "Prefabs/PopUpGvgDeck",
+		};
+
+		public static Type[] Prefab(string path)
+		{
+			return Popups.Contains(path) ? new[] { typeof(PopupParts) } : null;
+		}
 
 		public static Type[] For(FieldInfo field)
 		{

@@ -53,6 +53,9 @@ namespace UnityEngine
 		// The start's answer for a scene file's text field on an object (null leaves it empty, as
 		// Unity's serializer does).
 		public static Func<FieldInfo, GameObject, string> SceneText;
+		// The start's answer for a blank prefab (Resources.Load("Prefabs/...")): the components its
+		// root holds that the code never asks it for by type.
+		public static Func<string, Type[]> PrefabParts;
 
 		public static void Tap(string buttonName)
 		{
@@ -139,6 +142,11 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (GameObject go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
+			// What OnDestroy handlers made meanwhile (a singleton's getter) goes too, without messages.
+			foreach (GameObject go in objects) {
+				go.destroyed = true;
+				foreach (Component c in go.components) c.destroyed = true;
+			}
 			objects.Clear(); coroutines.Clear(); destroyQueue.Clear(); levels.Clear(); levelOthers.Clear(); levelParts.Clear(); loads.Clear();
 			touchSteps.Clear(); keySteps.Clear(); nextFrame.Clear();
 			touches = new Touch[0];
