@@ -81,6 +81,10 @@ namespace Player
 		static readonly Dictionary<string, string[]> Held = new Dictionary<string, string[]> {
 			{ "userHome", new[] { "UserHomeStatusBar" } },
 			{ "subject", new[] { "ScrollArea:VScrollParts", "Popup.PopUpTaskDetail:PopupParts" } },
+			{ "raidPrepare", new[] { "CharactorParts" } },
+			{ "raidBattle", new[] { "raidBattle:LWFParts" } },
+			{ "pvpTop", new[] { "pvpRivalScrollArea:VScrollParts", "PvpPtInfo:LWFParts", "PvpPtInfo_keepWinNum:LWFParts" } },
+			{ "pvpPrepare", new[] { "PvpMain:LWFParts", "emeny_favorite_center:CharactorParts", "emeny_favorite_left:CharactorParts", "emeny_favorite_right:CharactorParts" } },
 		};
 
 		// Objects a level's scene file holds that the code finds by name (GameObject.Find).

@@ -31,6 +31,7 @@ namespace Player
 			EngineHost.SceneParts = SceneParts.For;
 			EngineHost.PrefabParts = SceneParts.Prefab;
 			EngineHost.SceneValues = SceneParts.Values;
+			EngineHost.SceneText = SceneParts.Text;
 			EngineHost.RunTimeOnly = SceneParts.RunTimeOnly;
 			EngineHost.PartValues = SceneParts.PartValues;
 			foreach (KeyValuePair<string, Type> level in Levels.InBuild()) {

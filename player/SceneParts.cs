@@ -1,7 +1,7 @@
 // What the unwritten scene and prefab files hold where a blank can't tell by the field's type
-// alone (the engine stand-in's EngineHost.SceneParts, PrefabParts and SceneValues): the part in a
-// UIParts field, the parts of a list of LWF parts, the PopupParts at the root of a popup prefab,
-// and the values they set.
+// alone (the engine stand-in's EngineHost.SceneParts, PrefabParts, SceneValues and SceneText): the
+// part in a UIParts field, the parts of a list of LWF parts, the PopupParts at the root of a popup
+// prefab, the part on a GameObject whose part the code casts to a subclass, and the values they set.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,6 +12,11 @@ namespace Player
 {
 	public static class SceneParts
 	{
+		// Scroll areas (GameObject fields) whose ScrollParts the scene casts to its own kind.
+		static readonly Dictionary<string, Type> Objects = new Dictionary<string, Type> {
+			{ "RaidPrepareScene.deckScrollArea", typeof(RaidPrepareScrollParts) },
+		};
+
 		// The popup prefabs that PopupManager shows by its copy's name (show(obj.name)), so their
 		// root is the PopupParts it registers.
 		static readonly string[] Popups = {
@@ -48,9 +53,10 @@ namespace Player
 			if (field.DeclaringType == typeof(StartTutorialScene) && field.Name == "CharactorPartsList") {
 				return Enumerable.Repeat(typeof(LWFParts), TutorialCharactors.Count).ToArray();
 			}
-			// A scroll list's object holds a vertical scroll part.
+			// A scroll list's object holds a vertical scroll part, or the kind the scene casts it to.
 			if (type == typeof(GameObject)) {
-				return field.Name.EndsWith("ScrollObj") ? new[] { typeof(VScrollParts) } : null;
+				Type part;
+				return field.Name.EndsWith("ScrollObj") ? new[] { typeof(VScrollParts) } : Objects.TryGetValue(field.DeclaringType.Name + "." + field.Name, out part) ? new[] { part } : null;
 			}
 			// A list of LWF parts holds one part for each button its owner handles (its e_...BT
 			// methods): entry i shows frame i of its movie (UserHomeMenuConnect.initPage).
@@ -88,6 +94,15 @@ namespace Player
 			if (part is PopupParts) {
 				part.gameObject.SetActive(false);
 			}
+		}
+
+		// An LWF part a level holds on a named object (Levels.Held) loads the movie of that name.
+		public static string Text(FieldInfo field, UnityEngine.GameObject go)
+		{
+			if (field.DeclaringType != typeof(LWFParts) || field.Name != "file" || go.transform.parent == null) {
+				return null;
+			}
+			return Levels.OtherNames(go.transform.parent.name).Contains(go.name) ? go.name : null;
 		}
 	}
 }
