@@ -45,7 +45,8 @@ namespace UnityEngine
 		static readonly Dictionary<string, Type[]> levelOthers = new Dictionary<string, Type[]>();
 		static readonly Dictionary<string, string[]> levelOtherNames = new Dictionary<string, string[]>();
 		// Objects level NAME holds that the code finds by name (GameObject.Find): a blank under the
-		// level's root for each path ("a/b"; a leading "NAME/" is the root itself), made before the
+		// level's root for each path ("a/b"; a leading "NAME/" is the root itself; "a/b:Type" carries
+		// that component of the level's assembly, "a/b:Type:inactive" is inactive), made before the
 		// level wakes.
 		public static void RegisterLevelObjects(string name, params string[] paths) { levelObjects[name] = paths; }
 		static readonly Dictionary<string, string[]> levelObjects = new Dictionary<string, string[]>();
@@ -415,8 +416,11 @@ namespace UnityEngine
 			if (levelObjects.TryGetValue(name, out paths))
 				foreach (string path in paths) {
 					Transform at = root.transform;
-					foreach (string part in (path.StartsWith(name + "/") ? path.Substring(name.Length + 1) : path).Split('/'))
+					string[] held = path.Split(':');
+					foreach (string part in (held[0].StartsWith(name + "/") ? held[0].Substring(name.Length + 1) : held[0]).Split('/'))
 						at = at.Cast<Transform>().FirstOrDefault(c => c.gameObject.name == part) ?? ((GameObject)Blank(at.gameObject, part, typeof(GameObject), null)).transform;
+					if (held.Length > 2) at.gameObject.SetActive(held[2] != "inactive");
+					if (held.Length > 1) SceneFile(at.gameObject, type.Assembly.GetType(held[1]), new List<Type>());
 				}
 			// Every object of a level is there before the root wakes (Init looks for them).
 			for (int i = 0; i < levelOthers[name].Length; i++) Blank(root, levelOtherNames[name][i], levelOthers[name][i], new List<Type>());
