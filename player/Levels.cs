@@ -85,11 +85,13 @@ namespace Player
 			{ "raidBattle", new[] { "raidBattle:LWFParts" } },
 			{ "pvpTop", new[] { "pvpRivalScrollArea:VScrollParts", "PvpPtInfo:LWFParts", "PvpPtInfo_keepWinNum:LWFParts" } },
 			{ "pvpPrepare", new[] { "PvpMain:LWFParts", "emeny_favorite_center:CharactorParts", "emeny_favorite_left:CharactorParts", "emeny_favorite_right:CharactorParts" } },
+			{ "freeGuild", new[] { "Popup.PopUpFreeSearchGuild:PopupParts", "Popup.PopUpFreeFoundation:PopupParts", "Popup.PopUpFreeFoundationConfirm:PopupParts" } },
 		};
 
 		// Objects a level's scene file holds that the code finds by name (GameObject.Find).
 		static readonly Dictionary<string, string[]> Named = new Dictionary<string, string[]> {
 			{ "storyPlayer", new[] { "ScrollArea" } },
+			{ "freeGuild", new[] { "free/LWFParts.guildFreeTop:LWFParts", "pending/pendingScroll:VScrollParts", "search/applyScroll:VScrollParts", "popup" } },
 		};
 
 		// The named objects of level NAME.
