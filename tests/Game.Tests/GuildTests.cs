@@ -1,0 +1,22 @@
+using Xunit;
+
+// J26, J27: the home screen's guild button; the guild check sends a player without a guild to the
+// free guild screen, whose search lists the server's guilds and sends a join request.
+public class GuildTests : PlayerRun
+{
+	public GuildTests()
+	{
+		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900");
+	}
+
+	[Fact]
+	public void GuildButtonWithoutAGuildSearchesAndAppliesToJoin()
+	{
+		Play("tap e_menuGuildBT", "wait 60", "tap e_freeSearchBT", "wait 30", "tap e_searchGuildBT", "wait 20", "tap e_okBT", "wait 30", "dump", "tap e_applyGuildBT", "wait 30", "dump");
+		Assert.Contains("level freeGuild", lines);
+		Assert.Contains("request POST /api/guild/other/search/ 200", lines);
+		Assert.Contains("text lwfObject text_guildName: Tea Club", lines);
+		Assert.Contains("request POST /api/guild/other/request/join/ 200", lines);
+		Assert.Contains("text lwfObject text_notify: Your join request was sent.", lines);
+	}
+}
