@@ -1,0 +1,22 @@
+using Xunit;
+
+// J27: a guild member's festival button opens the guild festival screen; its leader enters the
+// festival and looks at the guild's record.
+public class GvgTests : PlayerRun
+{
+	public GvgTests() : base("guild")
+	{
+		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900");
+	}
+
+	[Fact]
+	public void FestivalButtonShowsTheFestivalEntryAndRecord()
+	{
+		Play("tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 60", "dump", "tap e_entryBT", "wait 20", "tap e_setBT", "wait 30", "tap e_gvgRecordBT", "wait 30", "dump");
+		Assert.Contains("level gvgTop", lines);
+		Assert.Contains("text lwfObject text_gvgComment: Your guild has not entered the festival.", lines);
+		Assert.Contains("request POST /api/guildbattle/entry 200", lines);
+		Assert.Contains("popup popUpRecord", lines);
+		Assert.Contains("text lwfObject text_winNum: 4 wins", lines);
+	}
+}
