@@ -50,6 +50,9 @@ namespace UnityEngine
 		// abstract part type, or a list or array of parts): the component types the scene file
 		// holds there, in order; null or none leaves it as Unity would (null, or an empty list).
 		public static Func<FieldInfo, Type[]> SceneParts;
+		// Component types the game only adds itself at run time (no scene or prefab file holds
+		// them): a blank never grows them when asked, so the game's presence checks hold.
+		public static Type[] RunTimeOnly = new Type[0];
 		// The start's answer for a blank prefab (Resources.Load("Prefabs/...")): the components its
 		// root holds that the code never asks it for by type.
 		public static Func<string, Type[]> PrefabParts;

@@ -143,7 +143,7 @@ namespace UnityEngine
 			foreach (Component c in components) if (type.IsInstanceOfType(c)) return c;
 			return IsBlankPrefab(type) ? EngineHost.SceneFile(this, type, new List<Type>()) : null;
 		}
-		bool IsBlankPrefab(Type asked) { return blankPrefab && !isAsset && !asked.IsAbstract && typeof(Component).IsAssignableFrom(asked); }
+		bool IsBlankPrefab(Type asked) { return blankPrefab && !isAsset && !asked.IsAbstract && typeof(Component).IsAssignableFrom(asked) && Array.IndexOf(EngineHost.RunTimeOnly, asked) < 0; }
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public T GetComponentInChildren<T>()
 		{
