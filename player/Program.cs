@@ -29,6 +29,7 @@ namespace Player
 		public static void Boot()
 		{
 			EngineHost.SceneParts = SceneParts.For;
+			EngineHost.RunTimeOnly = SceneParts.RunTimeOnly;
 			EngineHost.PrefabParts = SceneParts.Prefab;
 			EngineHost.SceneValues = SceneParts.Values;
 			foreach (KeyValuePair<string, Type> level in Levels.InBuild()) {

@@ -12,6 +12,10 @@ namespace Player
 {
 	public static class SceneParts
 	{
+		// Components the game adds itself at run time and only checks for elsewhere: the tween
+		// wrappers' data (made by TweenAnimationDetector) and the running tweens (made by iTween).
+		public static readonly Type[] RunTimeOnly = { typeof(TweenObjcectData), typeof(iTween) };
+
 		// The popup prefabs that PopupManager shows by its copy's name (show(obj.name)), so their
 		// root is the PopupParts it registers.
 		static readonly string[] Popups = {
@@ -38,6 +42,10 @@ namespace Player
 			// (StartTutorialScene.startTo).
 			if (field.DeclaringType == typeof(StartTutorialScene) && field.Name == "CharactorPartsList") {
 				return Enumerable.Repeat(typeof(LWFParts), TutorialCharactors.Count).ToArray();
+			}
+			// A ScrollParts field holds a VScrollParts, the game's plain list (rows one under another).
+			if (type == typeof(ScrollParts)) {
+				return new[] { typeof(VScrollParts) };
 			}
 			// A list of LWF parts holds one part for each button its owner handles (its e_...BT
 			// methods): entry i shows frame i of its movie (UserHomeMenuConnect.initPage).
