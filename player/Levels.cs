@@ -79,6 +79,7 @@ namespace Player
 		// Components a level's scene file holds that no field names (they act on their own).
 		static readonly Dictionary<string, string[]> Held = new Dictionary<string, string[]> {
 			{ "userHome", new[] { "UserHomeStatusBar" } },
+			{ "playerStatus", new[] { "LWFParts" } },
 		};
 
 		// Objects a level's scene file holds that the code finds by name (GameObject.Find).

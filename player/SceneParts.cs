@@ -31,6 +31,11 @@ namespace Player
 
 		public static Type[] For(FieldInfo field)
 		{
+			// A scroll list's row prefab is an LWF part: the list reads each row as a UIParts
+			// (ScrollParts.setScroll), and a row's own component grows when asked.
+			if (field.Name == "itemPrefab" && typeof(ScrollParts).IsAssignableFrom(field.DeclaringType)) {
+				return new[] { typeof(LWFParts) };
+			}
 			Type type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.IsGenericType ? field.FieldType.GetGenericArguments()[0] : field.FieldType;
 			// A UIParts field holds an LWFParts, the game's plain UI part: the global menu reads its
 			// parts as LWFParts (GetComponent<LWFParts>()) and the others only through UIParts. The
