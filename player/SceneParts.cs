@@ -12,10 +12,6 @@ namespace Player
 {
 	public static class SceneParts
 	{
-		// Components the game adds itself at run time and only checks for elsewhere: the tween
-		// wrappers' data (made by TweenAnimationDetector) and the running tweens (made by iTween).
-		public static readonly Type[] RunTimeOnly = { typeof(TweenObjcectData), typeof(iTween) };
-
 		// The popup prefabs that PopupManager shows by its copy's name (show(obj.name)), so their
 		// root is the PopupParts it registers.
 		static readonly string[] Popups = {
@@ -28,6 +24,10 @@ namespace Player
 		{
 			return Popups.Contains(path) ? new[] { typeof(PopupParts) } : null;
 		}
+
+		// Components the game adds itself at run time and only checks for elsewhere: the tween
+		// wrappers' data (made by TweenAnimationDetector) and the running tweens (made by iTween).
+		public static readonly Type[] RunTimeOnly = { typeof(TweenObjcectData), typeof(iTween) };
 
 		public static Type[] For(FieldInfo field)
 		{
@@ -52,12 +52,12 @@ namespace Player
 			if (type == typeof(ScrollParts)) {
 				return new[] { typeof(VScrollParts) };
 			}
+			// A scroll list's object holds a vertical scroll part.
+			if (type == typeof(GameObject)) {
+				return field.Name.EndsWith("ScrollObj") ? new[] { typeof(VScrollParts) } : null;
+			}
 			// A list of LWF parts holds one part for each button its owner handles (its e_...BT
 			// methods): entry i shows frame i of its movie (UserHomeMenuConnect.initPage).
-			// A scroll list's object holds a vertical scroll part, and its rows are LWF parts.
-			if (type == typeof(GameObject)) {
-				return field.Name.EndsWith("ScrollObj") ? new[] { typeof(VScrollParts) } : field.DeclaringType == typeof(ScrollParts) && field.Name == "itemPrefab" ? new[] { typeof(LWFParts) } : null;
-			}
 			if (type == typeof(LWFParts)) {
 				int buttons = field.DeclaringType.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
 					.Count(m => m.Name.StartsWith("e_") && m.Name.EndsWith("BT"));
@@ -79,7 +79,19 @@ namespace Player
 			if (field.DeclaringType == typeof(PlaneParts)) {
 				return field.Name == "width" ? (float)Screen.width : field.Name == "height" ? (object)(float)Screen.height : null;
 			}
+			// So does a scroll list's area.
+			if (field.DeclaringType == typeof(ScrollParts)) {
+				return field.Name == "width" ? Seisyunhime.worldWidth : field.Name == "height" ? (object)Seisyunhime.worldHeight : null;
+			}
 			return null;
+		}
+
+		// A scene file keeps its popups inactive until they are shown (SceneBase registers them).
+		public static void PartValues(Component part)
+		{
+			if (part is PopupParts) {
+				part.gameObject.SetActive(false);
+			}
 		}
 	}
 }
