@@ -80,6 +80,7 @@ namespace Player
 		// code finds them: "object:Component" names the object that carries one).
 		static readonly Dictionary<string, string[]> Held = new Dictionary<string, string[]> {
 			{ "userHome", new[] { "UserHomeStatusBar" } },
+			{ "playerStatus", new[] { "LWFParts" } },
 			{ "subject", new[] { "ScrollArea:VScrollParts", "Popup.PopUpTaskDetail:PopupParts" } },
 			{ "raidPrepare", new[] { "CharactorParts" } },
 			{ "raidBattle", new[] { "raidBattle:LWFParts" } },
