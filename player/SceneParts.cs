@@ -53,6 +53,10 @@ namespace Player
 			if (field.DeclaringType == typeof(StartTutorialScene) && field.Name == "CharactorPartsList") {
 				return Enumerable.Repeat(typeof(LWFParts), TutorialCharactors.Count).ToArray();
 			}
+			// A ScrollParts field holds a VScrollParts, the game's plain list (rows one under another).
+			if (type == typeof(ScrollParts)) {
+				return new[] { typeof(VScrollParts) };
+			}
 			// A scroll list's object holds a vertical scroll part, or the kind the scene casts it to.
 			if (type == typeof(GameObject)) {
 				Type part;
