@@ -39,4 +39,15 @@ public abstract class PlayerRun : IDisposable
 			Player.Program.Run(step);
 		}
 	}
+
+	// The lines the player's dump prints.
+	protected static string Dumped()
+	{
+		TextWriter console = Console.Out;
+		var dump = new StringWriter();
+		Console.SetOut(dump);
+		Player.Program.Run("dump");
+		Console.SetOut(console);
+		return dump.ToString();
+	}
 }

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using Xunit;
 
 // J7, J16, J17, J18, J19: gacha, present box, login bonus calendar, shop and serial code, each
@@ -48,16 +46,5 @@ public class ShopAndRewardsTests : PlayerRun
 		Assert.Contains("request POST /api/serialcode/pick/1 200", lines);
 		Assert.Contains("popup PopupGetReward(Clone)", lines);
 		Assert.Contains("text lwfObject text_title: You got a reward!", Dumped());
-	}
-
-	// The lines the player's dump prints.
-	static string Dumped()
-	{
-		TextWriter console = Console.Out;
-		var dump = new StringWriter();
-		Console.SetOut(dump);
-		Player.Program.Run("dump");
-		Console.SetOut(console);
-		return dump.ToString();
 	}
 }

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using Xunit;
 
 // J29: a new account (the server's "newaccount" data: device verify answers start without
@@ -24,16 +22,5 @@ public class TutorialTests : PlayerRun
 		Play("tap e_okBT", "wait 30", "tap touchArea", "tap touchArea", "wait 200");
 		Assert.Contains("request POST /api/player/tutorial/ 200", lines);
 		Assert.Contains("text MovieInstance.1 _root.windowMC:text_result: Aoi [N] (Normal) joined your class!", Dumped());
-	}
-
-	// The lines the player's dump prints.
-	static string Dumped()
-	{
-		TextWriter console = Console.Out;
-		var dump = new StringWriter();
-		Console.SetOut(dump);
-		Player.Program.Run("dump");
-		Console.SetOut(console);
-		return dump.ToString();
 	}
 }
