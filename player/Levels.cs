@@ -80,7 +80,12 @@ namespace Player
 		// code finds them: "object:Component" names the object that carries one).
 		static readonly Dictionary<string, string[]> Held = new Dictionary<string, string[]> {
 			{ "userHome", new[] { "UserHomeStatusBar" } },
+			{ "playerStatus", new[] { "LWFParts" } },
 			{ "subject", new[] { "ScrollArea:VScrollParts", "Popup.PopUpTaskDetail:PopupParts" } },
+			{ "raidPrepare", new[] { "CharactorParts" } },
+			{ "raidBattle", new[] { "raidBattle:LWFParts" } },
+			{ "pvpTop", new[] { "pvpRivalScrollArea:VScrollParts", "PvpPtInfo:LWFParts", "PvpPtInfo_keepWinNum:LWFParts" } },
+			{ "pvpPrepare", new[] { "PvpMain:LWFParts", "emeny_favorite_center:CharactorParts", "emeny_favorite_left:CharactorParts", "emeny_favorite_right:CharactorParts" } },
 		};
 
 		// Objects a level's scene file holds that the code finds by name (GameObject.Find).

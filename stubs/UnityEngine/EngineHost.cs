@@ -54,6 +54,10 @@ namespace UnityEngine
 		// casts to a subclass): the component types the scene file holds there, in order; null or
 		// none leaves it as Unity would (null, an empty list, or a blank object).
 		public static Func<FieldInfo, Type[]> SceneParts;
+		// A part level NAME holds on an object of its own called OBJECT (the code finds it by a name
+		// The start's answer for a scene file's text field on an object (null leaves it empty, as
+		// Unity's serializer does).
+		public static Func<FieldInfo, GameObject, string> SceneText;
 		// The start's answer for a blank prefab (Resources.Load("Prefabs/...")): the components its
 		// root holds that the code never asks it for by type.
 		public static Func<string, Type[]> PrefabParts;
@@ -446,7 +450,7 @@ namespace UnityEngine
 					if (f.GetValue(main) != null) continue;
 					Type ft = f.FieldType;
 					Type item = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
-					if (ft == typeof(string)) { f.SetValue(main, ""); continue; }
+					if (ft == typeof(string)) { f.SetValue(main, (SceneText != null ? SceneText(f, go) : null) ?? ""); continue; }
 					if (item != null) {
 						if (!Serialized(item)) continue;
 						Type[] parts = typeof(Component).IsAssignableFrom(item) && SceneParts != null ? SceneParts(f) ?? new Type[0] : new Type[0];
