@@ -29,6 +29,8 @@ namespace Player
 		public static void Boot()
 		{
 			EngineHost.SceneParts = SceneParts.For;
+			EngineHost.BlankPart = SceneParts.Held;
+			EngineHost.SceneValue = SceneParts.Value;
 			foreach (KeyValuePair<string, Type> level in Levels.InBuild()) {
 				EngineHost.RegisterLevel(level.Key, level.Value, Levels.Others(level.Key));
 			}
@@ -59,6 +61,7 @@ namespace Player
 			case "quit":
 				return false;
 			case "tap":
+				GestureObserver.instance.hitSelectListener = Touch.Hit;
 				EngineHost.Tap(arg.StartsWith("e_") ? arg.Substring(2) : arg);
 				EngineHost.Frames(StepFrames);
 				return true;

@@ -1,0 +1,32 @@
+// Where a tap lands: a blank LWF has no shapes, so every part covers the screen; the part a tap on
+// a named button reaches is the first one under the finger whose receivers take that button's
+// message (e_NAME), as the part holding that button would be on a drawn screen.
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+namespace Player
+{
+	public static class Touch
+	{
+		const BindingFlags Methods = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+		public static GestureObserver.IGestureListener Hit(Vector2 pos, List<GestureObserver.IGestureListener> list)
+		{
+			string message = "e_" + EngineHost.TouchTarget;
+			foreach (GestureObserver.IGestureListener listener in list) {
+				UIParts parts = listener as UIParts;
+				if (parts != null && parts.contains(pos) && parts.parentEventRecivers().Any(receiver => Takes(receiver, message))) {
+					return listener;
+				}
+			}
+			return UIParts.hitSelectUIParts(pos, list);
+		}
+
+		static bool Takes(GameObject receiver, string message)
+		{
+			return receiver.GetComponentsInChildren<MonoBehaviour>(true).Any(c => c.gameObject == receiver && c.GetType().GetMethod(message, Methods) != null);
+		}
+	}
+}
