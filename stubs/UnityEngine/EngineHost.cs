@@ -45,6 +45,11 @@ namespace UnityEngine
 		// abstract part type, or a list or array of parts): the component types the scene file
 		// holds there, in order; null or none leaves it as Unity would (null, or an empty list).
 		public static Func<FieldInfo, Type[]> SceneParts;
+		// The start's answer for an abstract component type asked of a blank prefab: the type the
+		// prefab file holds there (null: none).
+		public static Func<Type, Type> BlankPart;
+		// The start's answer for a number a scene file sets in a field of a part (null: the default).
+		public static Func<Component, FieldInfo, object> SceneValue;
 
 		public static void Tap(string buttonName)
 		{
@@ -380,9 +385,10 @@ namespace UnityEngine
 			shared = new Dictionary<Type, Component>();
 			foreach (IGrouping<Type, FieldInfo> g in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(f => f.IsPublic || f.GetCustomAttribute<SerializeField>() != null).GroupBy(f => f.FieldType))
 				if (g.Count() == 1 && typeof(Component).IsAssignableFrom(g.Key)) shared[g.Key] = null;
+			// The level's objects are all there before its root wakes (its Awake may look for them).
 			GameObject root = new GameObject(name);
-			SceneFile(root, type, new List<Type>());
 			foreach (Type other in levelOthers[name]) Blank(root, other.Name, other, new List<Type>());
+			SceneFile(root, type, new List<Type>());
 			shared = null;
 		}
 		static Dictionary<Type, Component> shared;
@@ -403,6 +409,8 @@ namespace UnityEngine
 			for (Type t = type; t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 					bool field = f.IsPublic || f.GetCustomAttribute<SerializeField>() != null;
+					object value = field && f.FieldType.IsPrimitive && SceneValue != null ? SceneValue(main, f) : null;
+					if (value != null) { f.SetValue(main, value); continue; }
 					if (!field || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || f.GetValue(main) != null) continue;
 					Type ft = f.FieldType;
 					Type item = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
