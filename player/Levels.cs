@@ -79,6 +79,7 @@ namespace Player
 		// Components a level's scene file holds that no field names (they act on their own).
 		static readonly Dictionary<string, string[]> Held = new Dictionary<string, string[]> {
 			{ "userHome", new[] { "UserHomeStatusBar" } },
+			{ "cardList", new[] { "CardListBase" } },
 		};
 
 		// The other components of level NAME.

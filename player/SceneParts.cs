@@ -1,9 +1,10 @@
 // What the unwritten scene and prefab files hold where a blank can't tell by the field's type
-// alone (the engine stand-in's EngineHost.SceneParts): the part in a UIParts field, and the parts
-// of a list of LWF parts.
+// alone (the engine stand-in's EngineHost.SceneParts, BlankPart, SceneValue): the part in a UIParts
+// field, the parts of a list of LWF parts, and the sizes of scroll lists.
 using System;
 using System.Linq;
 using System.Reflection;
+using UnityEngine;
 
 namespace Player
 {
@@ -26,6 +27,23 @@ namespace Player
 				return Enumerable.Repeat(typeof(LWFParts), buttons).ToArray();
 			}
 			return null;
+		}
+
+		// A scroll list's pool of rows, which its scene file sizes: a card roll keeps nine cards in a
+		// row (four each side of the one shown), a grid five columns of five rows.
+		public static object Value(Component part, FieldInfo field)
+		{
+			if (field.DeclaringType != typeof(ScrollParts_light) || !field.Name.StartsWith("partsNum")) {
+				return null;
+			}
+			bool roll = part is DramRollScrollHorizontalParts_light;
+			return field.Name == "partsNumW" ? (roll ? 9 : 5) : (roll ? 1 : 5);
+		}
+
+		// A blank prefab asked for a UIParts holds an LWFParts (a scroll list's row, say).
+		public static Type Held(Type type)
+		{
+			return type == typeof(UIParts) ? typeof(LWFParts) : null;
 		}
 	}
 }
