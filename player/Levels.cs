@@ -82,6 +82,18 @@ namespace Player
 			{ "cardList", new[] { "CardListBase" } },
 		};
 
+		// Objects a level's scene file holds that the code finds by name (GameObject.Find).
+		static readonly Dictionary<string, string[]> Named = new Dictionary<string, string[]> {
+			{ "storyPlayer", new[] { "ScrollArea" } },
+		};
+
+		// The named objects of level NAME.
+		public static string[] Objects(string name)
+		{
+			string[] paths;
+			return Named.TryGetValue(name, out paths) ? paths : new string[0];
+		}
+
 		// The other components of level NAME.
 		public static Type[] Others(string name)
 		{

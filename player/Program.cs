@@ -29,10 +29,11 @@ namespace Player
 		public static void Boot()
 		{
 			EngineHost.SceneParts = SceneParts.For;
+			EngineHost.SceneValues = SceneParts.Values;
 			EngineHost.BlankPart = SceneParts.Held;
-			EngineHost.SceneValue = SceneParts.Value;
 			foreach (KeyValuePair<string, Type> level in Levels.InBuild()) {
 				EngineHost.RegisterLevel(level.Key, level.Value, Levels.Others(level.Key));
+				EngineHost.RegisterLevelObjects(level.Key, Levels.Objects(level.Key));
 			}
 			GameObject camera = new GameObject("Main Camera");
 			camera.tag = "MainCamera";

@@ -1,10 +1,9 @@
 // What the unwritten scene and prefab files hold where a blank can't tell by the field's type
-// alone (the engine stand-in's EngineHost.SceneParts, BlankPart, SceneValue): the part in a UIParts
+// alone (the engine stand-in's EngineHost.SceneParts, SceneValues, BlankPart): the part in a UIParts
 // field, the parts of a list of LWF parts, and the sizes of scroll lists.
 using System;
 using System.Linq;
 using System.Reflection;
-using UnityEngine;
 
 namespace Player
 {
@@ -29,15 +28,14 @@ namespace Player
 			return null;
 		}
 
-		// A scroll list's pool of rows, which its scene file sizes: a card roll keeps nine cards in a
-		// row (four each side of the one shown), a grid five columns of five rows.
-		public static object Value(Component part, FieldInfo field)
+		// The values the scene files set on fields that hold no parts: a scroll list's pool of rows
+		// (ScrollParts_light), nine parts in a line (a card roll keeps four each side of the one shown).
+		public static object Values(FieldInfo field)
 		{
-			if (field.DeclaringType != typeof(ScrollParts_light) || !field.Name.StartsWith("partsNum")) {
-				return null;
+			if (field.DeclaringType == typeof(ScrollParts_light) && field.Name.StartsWith("partsNum")) {
+				return field.Name == "partsNumW" ? 9 : 1;
 			}
-			bool roll = part is DramRollScrollHorizontalParts_light;
-			return field.Name == "partsNumW" ? (roll ? 9 : 5) : (roll ? 1 : 5);
+			return null;
 		}
 
 		// A blank prefab asked for a UIParts holds an LWFParts (a scroll list's row, say).

@@ -41,15 +41,21 @@ namespace UnityEngine
 		// OTHERS: components the level holds that no field names, each on an object of its own.
 		public static void RegisterLevel(string name, Type rootComponent, params Type[] others) { levels[name] = rootComponent; levelOthers[name] = others; }
 		static readonly Dictionary<string, Type[]> levelOthers = new Dictionary<string, Type[]>();
+		// Objects level NAME holds that the code finds by name (GameObject.Find): a blank under the
+		// level's root for each path ("a/b"; a leading "NAME/" is the root itself), made before the
+		// level wakes.
+		public static void RegisterLevelObjects(string name, params string[] paths) { levelObjects[name] = paths; }
+		static readonly Dictionary<string, string[]> levelObjects = new Dictionary<string, string[]>();
 		// The start's answer for a scene-file field that a blank can't fill by its type alone (an
 		// abstract part type, or a list or array of parts): the component types the scene file
 		// holds there, in order; null or none leaves it as Unity would (null, or an empty list).
 		public static Func<FieldInfo, Type[]> SceneParts;
+		// The start's answer for a value a scene file sets on a field that is not a part (ids set
+		// in the inspector): the value, or null to leave it as Unity would.
+		public static Func<FieldInfo, object> SceneValues;
 		// The start's answer for an abstract component type asked of a blank prefab: the type the
 		// prefab file holds there (null: none).
 		public static Func<Type, Type> BlankPart;
-		// The start's answer for a number a scene file sets in a field of a part (null: the default).
-		public static Func<Component, FieldInfo, object> SceneValue;
 
 		public static void Tap(string buttonName)
 		{
@@ -136,7 +142,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (GameObject go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
-			objects.Clear(); coroutines.Clear(); destroyQueue.Clear(); levels.Clear(); levelOthers.Clear(); loads.Clear();
+			objects.Clear(); coroutines.Clear(); destroyQueue.Clear(); levels.Clear(); levelOthers.Clear(); levelObjects.Clear(); loads.Clear();
 			touchSteps.Clear(); keySteps.Clear(); nextFrame.Clear();
 			touches = new Touch[0];
 			keyDown = keyUp = KeyCode.None;
@@ -385,8 +391,15 @@ namespace UnityEngine
 			shared = new Dictionary<Type, Component>();
 			foreach (IGrouping<Type, FieldInfo> g in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(f => f.IsPublic || f.GetCustomAttribute<SerializeField>() != null).GroupBy(f => f.FieldType))
 				if (g.Count() == 1 && typeof(Component).IsAssignableFrom(g.Key)) shared[g.Key] = null;
-			// The level's objects are all there before its root wakes (its Awake may look for them).
 			GameObject root = new GameObject(name);
+			string[] paths;
+			if (levelObjects.TryGetValue(name, out paths))
+				foreach (string path in paths) {
+					Transform at = root.transform;
+					foreach (string part in (path.StartsWith(name + "/") ? path.Substring(name.Length + 1) : path).Split('/'))
+						at = at.Cast<Transform>().FirstOrDefault(c => c.gameObject.name == part) ?? ((GameObject)Blank(at.gameObject, part, typeof(GameObject), null)).transform;
+				}
+			// The level's objects are all there before its root wakes (its Awake may look for them).
 			foreach (Type other in levelOthers[name]) Blank(root, other.Name, other, new List<Type>());
 			SceneFile(root, type, new List<Type>());
 			shared = null;
@@ -405,13 +418,16 @@ namespace UnityEngine
 			Component main = type == typeof(Transform) ? go.transform : (Component)Activator.CreateInstance(type, true);
 			if (main == go.transform) return main;
 			go.Attach(main);
+			// A renderer that a scene file holds has its material.
+			if (main is Renderer) ((Renderer)main).sharedMaterial = new Material((Shader)null);
 			chain.Add(type);
 			for (Type t = type; t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 					bool field = f.IsPublic || f.GetCustomAttribute<SerializeField>() != null;
-					object value = field && f.FieldType.IsPrimitive && SceneValue != null ? SceneValue(main, f) : null;
+					if (!field || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
+					object value = SceneValues == null ? null : SceneValues(f);
 					if (value != null) { f.SetValue(main, value); continue; }
-					if (!field || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || f.GetValue(main) != null) continue;
+					if (f.GetValue(main) != null) continue;
 					Type ft = f.FieldType;
 					Type item = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
 					if (ft == typeof(string)) { f.SetValue(main, ""); continue; }
