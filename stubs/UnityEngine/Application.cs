@@ -71,6 +71,8 @@ namespace UnityEngine
 				: path.EndsWith(".json") ? new TextAsset(new byte[0])
 				: (Object)new Font();
 			blank.name = Path.GetFileName(path);
+			if (blank is GameObject && EngineHost.PrefabParts != null)
+				foreach (Type part in EngineHost.PrefabParts(path) ?? new Type[0]) ((GameObject)blank).Attach((Component)Activator.CreateInstance(part, true));
 			return blank;
 		}
 		public static void UnloadUnusedAssets() { }

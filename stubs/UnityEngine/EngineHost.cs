@@ -42,8 +42,8 @@ namespace UnityEngine
 		public static void RegisterLevel(string name, Type rootComponent, params Type[] others) { levels[name] = rootComponent; levelOthers[name] = others; }
 		static readonly Dictionary<string, Type[]> levelOthers = new Dictionary<string, Type[]>();
 		// Objects level NAME holds that the code finds by name (GameObject.Find): a blank under the
-		// level's root for each path ("a/b"; a leading "NAME/" is the root itself), made before the
-		// level wakes.
+		// level's root for each path ("a/b"; a leading "NAME/" is the root itself; "a/b:Type" carries
+		// that component of the level's assembly), made before the level wakes.
 		public static void RegisterLevelObjects(string name, params string[] paths) { levelObjects[name] = paths; }
 		static readonly Dictionary<string, string[]> levelObjects = new Dictionary<string, string[]>();
 		// The start's answer for a scene-file field that a blank can't fill by its type alone (an
@@ -53,8 +53,11 @@ namespace UnityEngine
 		// The start's answer for a value a scene file sets on a field that is not a part (ids set
 		// in the inspector): the value, or null to leave it as Unity would.
 		public static Func<FieldInfo, object> SceneValues;
-		// The start's answer for an abstract component type asked of a blank prefab: the type the
-		// prefab file holds there (null: none).
+		// The start's answer for the components a blank prefab's root holds that the code never asks
+		// for by type (Resources.Load("Prefabs/...") path; null: none).
+		public static Func<string, Type[]> PrefabParts;
+		// The start's answer for a component type asked of a blank prefab: the type the prefab file
+		// holds for it (null: none).
 		public static Func<Type, Type> BlankPart;
 
 		public static void Tap(string buttonName)
@@ -396,8 +399,10 @@ namespace UnityEngine
 			if (levelObjects.TryGetValue(name, out paths))
 				foreach (string path in paths) {
 					Transform at = root.transform;
-					foreach (string part in (path.StartsWith(name + "/") ? path.Substring(name.Length + 1) : path).Split('/'))
+					string[] held = path.Split(':');
+					foreach (string part in (held[0].StartsWith(name + "/") ? held[0].Substring(name.Length + 1) : held[0]).Split('/'))
 						at = at.Cast<Transform>().FirstOrDefault(c => c.gameObject.name == part) ?? ((GameObject)Blank(at.gameObject, part, typeof(GameObject), null)).transform;
+					if (held.Length > 1) SceneFile(at.gameObject, type.Assembly.GetType(held[1]), new List<Type>());
 				}
 			// The level's objects are all there before its root wakes (its Awake may look for them).
 			foreach (Type other in levelOthers[name]) Blank(root, other.Name, other, new List<Type>());
@@ -445,7 +450,10 @@ namespace UnityEngine
 					Type part1 = ft.IsAbstract && typeof(Component).IsAssignableFrom(ft) && SceneParts != null ? (SceneParts(f) ?? new Type[0]).FirstOrDefault() : ft;
 					bool typed = ft == typeof(GameObject) || part1 != null && typeof(Component).IsAssignableFrom(part1) && !part1.IsAbstract && !chain.Contains(part1);
 					Component one;
-					if (shared != null && part1 != null && shared.TryGetValue(part1, out one) && one != null) f.SetValue(main, one);
+					// A field of a type the object itself carries refers to that component.
+					Component own = part1 != null && typeof(Component).IsAssignableFrom(part1) ? go.components.FirstOrDefault(c => c != main && part1.IsInstanceOfType(c)) : null;
+					if (own != null) f.SetValue(main, own);
+					else if (shared != null && part1 != null && shared.TryGetValue(part1, out one) && one != null) f.SetValue(main, one);
 					else if (typed) f.SetValue(main, Blank(go, f.Name, ft == typeof(GameObject) ? ft : part1, chain));
 					if (shared != null && part1 != null && shared.ContainsKey(part1)) shared[part1] = (Component)f.GetValue(main);
 				}

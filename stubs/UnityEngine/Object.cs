@@ -141,7 +141,7 @@ namespace UnityEngine
 		public Component GetComponent(Type type)
 		{
 			foreach (Component c in components) if (type.IsInstanceOfType(c)) return c;
-			Type held = type.IsAbstract && EngineHost.BlankPart != null ? EngineHost.BlankPart(type) : type;
+			Type held = EngineHost.BlankPart != null ? EngineHost.BlankPart(type) : type;
 			return held != null && IsBlankPrefab(held) ? EngineHost.SceneFile(this, held, new List<Type>()) : null;
 		}
 		bool IsBlankPrefab(Type asked) { return blankPrefab && !isAsset && !asked.IsAbstract && typeof(Component).IsAssignableFrom(asked); }
