@@ -85,6 +85,7 @@ namespace Player
 		// Objects a level's scene file holds that the code finds by name (GameObject.Find).
 		static readonly Dictionary<string, string[]> Named = new Dictionary<string, string[]> {
 			{ "storyPlayer", new[] { "ScrollArea" } },
+			{ "treasure", new[] { "detail:LWFParts", "ScrollArea", "LWFParts.treasuretournamentPt:LWFParts" } },
 		};
 
 		// The named objects of level NAME.

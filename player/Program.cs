@@ -31,6 +31,7 @@ namespace Player
 			EngineHost.SceneParts = SceneParts.For;
 			EngineHost.SceneValues = SceneParts.Values;
 			EngineHost.BlankPart = SceneParts.Held;
+			EngineHost.PrefabParts = SceneParts.Prefab;
 			foreach (KeyValuePair<string, Type> level in Levels.InBuild()) {
 				EngineHost.RegisterLevel(level.Key, level.Value, Levels.Others(level.Key));
 				EngineHost.RegisterLevelObjects(level.Key, Levels.Objects(level.Key));

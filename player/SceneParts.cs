@@ -29,19 +29,39 @@ namespace Player
 		}
 
 		// The values the scene files set on fields that hold no parts: a scroll list's pool of rows
-		// (ScrollParts_light), nine parts in a line (a card roll keeps four each side of the one shown).
+		// (ScrollParts_light), nine parts in a line (a card roll keeps four each side of the one
+		// shown), and a scroll list's size.
 		public static object Values(FieldInfo field)
 		{
 			if (field.DeclaringType == typeof(ScrollParts_light) && field.Name.StartsWith("partsNum")) {
 				return field.Name == "partsNumW" ? 9 : 1;
 			}
+			// A scroll list's area covers the screen, as a blank LWF's stage does.
+			if (field.DeclaringType == typeof(ScrollParts)) {
+				return field.Name == "width" ? (float)UnityEngine.Screen.width : field.Name == "height" ? (object)(float)UnityEngine.Screen.height : null;
+			}
 			return null;
 		}
 
-		// A blank prefab asked for a UIParts holds an LWFParts (a scroll list's row, say).
+		// What a prefab's root holds unasked: a popup's prefab (Prefabs/Popup..., PopUp...) is a
+		// popup (PopupParts), which registers itself with the popup manager under its name.
+		public static Type[] Prefab(string path)
+		{
+			return path.StartsWith("Prefabs/Popup", StringComparison.OrdinalIgnoreCase) ? new[] { typeof(PopupParts) } : null;
+		}
+
+		// What a blank prefab holds for the component type asked of it: the type itself; for a
+		// UIParts an LWFParts (a scroll list's row, say), for a ScrollParts the plain vertical list;
+		// never a tween's wrapper mark (TweenObjcectData), which only tweens add at run time.
 		public static Type Held(Type type)
 		{
-			return type == typeof(UIParts) ? typeof(LWFParts) : null;
+			if (type == typeof(UIParts)) {
+				return typeof(LWFParts);
+			}
+			if (type == typeof(ScrollParts)) {
+				return typeof(VScrollParts);
+			}
+			return type == typeof(TweenObjcectData) ? null : type;
 		}
 	}
 }
