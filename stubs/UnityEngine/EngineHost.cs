@@ -43,7 +43,8 @@ namespace UnityEngine
 		static readonly Dictionary<string, Type[]> levelOthers = new Dictionary<string, Type[]>();
 		// Objects level NAME holds that the code finds by name (GameObject.Find): a blank under the
 		// level's root for each path ("a/b"; a leading "NAME/" is the root itself; "a/b:Type" carries
-		// that component of the level's assembly), made before the level wakes.
+		// that component of the level's assembly, "a/b:Type:inactive" is inactive), made before the
+		// level wakes.
 		public static void RegisterLevelObjects(string name, params string[] paths) { levelObjects[name] = paths; }
 		static readonly Dictionary<string, string[]> levelObjects = new Dictionary<string, string[]>();
 		// The start's answer for a scene-file field that a blank can't fill by its type alone (an
@@ -402,6 +403,7 @@ namespace UnityEngine
 					string[] held = path.Split(':');
 					foreach (string part in (held[0].StartsWith(name + "/") ? held[0].Substring(name.Length + 1) : held[0]).Split('/'))
 						at = at.Cast<Transform>().FirstOrDefault(c => c.gameObject.name == part) ?? ((GameObject)Blank(at.gameObject, part, typeof(GameObject), null)).transform;
+					if (held.Length > 2) at.gameObject.SetActive(held[2] != "inactive");
 					if (held.Length > 1) SceneFile(at.gameObject, type.Assembly.GetType(held[1]), new List<Type>());
 				}
 			// The level's objects are all there before its root wakes (its Awake may look for them).
@@ -454,7 +456,12 @@ namespace UnityEngine
 					Component own = part1 != null && typeof(Component).IsAssignableFrom(part1) ? go.components.FirstOrDefault(c => c != main && part1.IsInstanceOfType(c)) : null;
 					if (own != null) f.SetValue(main, own);
 					else if (shared != null && part1 != null && shared.TryGetValue(part1, out one) && one != null) f.SetValue(main, one);
-					else if (typed) f.SetValue(main, Blank(go, f.Name, ft == typeof(GameObject) ? ft : part1, chain));
+					else if (typed) {
+						// An object field may hold a part the start names (a list of a kind of its own).
+						Type held = ft == typeof(GameObject) && SceneParts != null ? (SceneParts(f) ?? new Type[0]).FirstOrDefault() : null;
+						object blank = Blank(go, f.Name, held ?? (ft == typeof(GameObject) ? ft : part1), chain);
+						f.SetValue(main, held != null ? ((Component)blank).gameObject : blank);
+					}
 					if (shared != null && part1 != null && shared.ContainsKey(part1)) shared[part1] = (Component)f.GetValue(main);
 				}
 			chain.Remove(type);
