@@ -85,8 +85,12 @@ namespace Player
 		// Objects a level's scene file holds that the code finds by name (GameObject.Find).
 		static readonly Dictionary<string, string[]> Named = new Dictionary<string, string[]> {
 			{ "storyPlayer", new[] { "ScrollArea" } },
+			{ "combine", new[] { "tabCombineBtn:CombineTabCombine", "tabKakuseiBtn:CombineTabKakusei", "tabTeacherBtn:CombineTabTeacher", "tabSellBtn:CombineTabSell", "Popup.combinePopUpBaseAccept:PopupParts:inactive" } },
 			{ "treasure", new[] { "detail:LWFParts", "ScrollArea", "LWFParts.treasuretournamentPt:LWFParts" } },
 		};
+
+		// The combine screen's pages, one for each tab (CombineScene.pages), each with its tab's part.
+		public static readonly string[] CombinePages = { "tabCombineBtn", "tabKakuseiBtn", "tabTeacherBtn", "tabSellBtn" };
 
 		// The named objects of level NAME.
 		public static string[] Objects(string name)

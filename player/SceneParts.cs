@@ -11,6 +11,10 @@ namespace Player
 	{
 		public static Type[] For(FieldInfo field)
 		{
+			// The deck screen's deck and tactics rolls are lists of their own kind.
+			if (field.DeclaringType == typeof(DeckTabClass) && (field.Name == "_deckScrollArea" || field.Name == "_tacticsScrollArea")) {
+				return new[] { typeof(DeckSelectScrollParts) };
+			}
 			Type type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.IsGenericType ? field.FieldType.GetGenericArguments()[0] : field.FieldType;
 			// A UIParts field holds an LWFParts, the game's plain UI part: the global menu reads its
 			// parts as LWFParts (GetComponent<LWFParts>()) and the others only through UIParts. The
@@ -30,11 +34,14 @@ namespace Player
 
 		// The values the scene files set on fields that hold no parts: a scroll list's pool of rows
 		// (ScrollParts_light), nine parts in a line (a card roll keeps four each side of the one
-		// shown), and a scroll list's size.
+		// shown), a scroll list's size, and the combine screen's pages.
 		public static object Values(FieldInfo field)
 		{
 			if (field.DeclaringType == typeof(ScrollParts_light) && field.Name.StartsWith("partsNum")) {
 				return field.Name == "partsNumW" ? 9 : 1;
+			}
+			if (field.DeclaringType == typeof(CombineScene) && field.Name == "pages") {
+				return Levels.CombinePages.Select(UnityEngine.GameObject.Find).ToList();
 			}
 			// A scroll list's area covers the screen, as a blank LWF's stage does.
 			if (field.DeclaringType == typeof(ScrollParts)) {
@@ -51,7 +58,8 @@ namespace Player
 		}
 
 		// What a blank prefab holds for the component type asked of it: the type itself; for a
-		// UIParts an LWFParts (a scroll list's row, say), for a ScrollParts the plain vertical list;
+		// UIParts an LWFParts (a scroll list's row, say), for a ScrollParts the plain vertical list,
+		// for a light one the card grid;
 		// never a tween's wrapper mark (TweenObjcectData), which only tweens add at run time.
 		public static Type Held(Type type)
 		{
@@ -60,6 +68,9 @@ namespace Player
 			}
 			if (type == typeof(ScrollParts)) {
 				return typeof(VScrollParts);
+			}
+			if (type == typeof(ScrollParts_light)) {
+				return typeof(VArrangeScrollParts_light);
 			}
 			return type == typeof(TweenObjcectData) ? null : type;
 		}

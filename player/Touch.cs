@@ -1,7 +1,7 @@
 // Where a tap lands: a blank LWF has no shapes, so every part covers the screen; the part a tap on
-// a named button reaches is the first one under the finger whose receivers take that button's
+// a named button reaches is one under the finger whose receivers take that button's
 // message (e_NAME), as the part holding that button would be on a drawn screen; an open popup's
-// parts come first, then a list's rows.
+// parts come first, then the part whose receivers take the message fewest times, then a list's rows.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -16,14 +16,12 @@ namespace Player
 		public static GestureObserver.IGestureListener Hit(Vector2 pos, List<GestureObserver.IGestureListener> list)
 		{
 			string message = "e_" + EngineHost.TouchTarget;
-			// An open popup lies over the screen, and a list's rows over the screen's other parts.
-			foreach (GestureObserver.IGestureListener listener in list.OrderBy(l => InPopup(l) ? 0 : Rows(l) ? 1 : 2)) {
-				UIParts parts = listener as UIParts;
-				if (parts != null && parts.contains(pos) && parts.parentEventRecivers().Any(receiver => Takes(receiver, message))) {
-					return listener;
-				}
-			}
-			return UIParts.hitSelectUIParts(pos, list);
+			// An open popup lies over the screen; a button's message reaches its handler once, so the
+			// part whose receivers take it fewest times holds it; a list's rows lie over the screen's
+			// other parts.
+			GestureObserver.IGestureListener hit = list.Where(l => l is UIParts && ((UIParts)l).contains(pos) && Takers((UIParts)l, message) > 0)
+				.OrderBy(l => InPopup(l) ? 0 : 1).ThenBy(l => Takers((UIParts)l, message)).ThenBy(l => Rows(l) ? 0 : 1).FirstOrDefault();
+			return hit ?? UIParts.hitSelectUIParts(pos, list);
 		}
 
 		static bool InPopup(GestureObserver.IGestureListener listener)
@@ -41,6 +39,11 @@ namespace Player
 			ScrollParts list = listener as ScrollParts;
 			ScrollParts_light light = listener as ScrollParts_light;
 			return list != null && list.children.Count > 0 || light != null && light.children.Count > 0;
+		}
+
+		static int Takers(UIParts parts, string message)
+		{
+			return parts.parentEventRecivers().Count(receiver => Takes(receiver, message));
 		}
 
 		static bool Takes(GameObject receiver, string message)
