@@ -76,21 +76,25 @@ namespace Player
 			{ "scenarioQuestEvent", "ScenarioQuestEventScene" },
 		};
 
-		// Components a level's scene file holds that no field names (they act on their own).
+		// Components a level's scene file holds that no field names (they act on their own, or the
+		// code finds them: "object:Component" names the object that carries one).
 		static readonly Dictionary<string, string[]> Held = new Dictionary<string, string[]> {
 			{ "userHome", new[] { "UserHomeStatusBar" } },
+			{ "playerStatus", new[] { "LWFParts" } },
+			{ "subject", new[] { "ScrollArea:VScrollParts", "Popup.PopUpTaskDetail:PopupParts" } },
+			{ "raidPrepare", new[] { "CharactorParts" } },
+			{ "raidBattle", new[] { "raidBattle:LWFParts" } },
+			{ "pvpTop", new[] { "pvpRivalScrollArea:VScrollParts", "PvpPtInfo:LWFParts", "PvpPtInfo_keepWinNum:LWFParts" } },
+			{ "pvpPrepare", new[] { "PvpMain:LWFParts", "emeny_favorite_center:CharactorParts", "emeny_favorite_left:CharactorParts", "emeny_favorite_right:CharactorParts" } },
 			{ "cardList", new[] { "CardListBase" } },
+			{ "combine", new[] { "tabCombineBtn:CombineTabCombine", "tabKakuseiBtn:CombineTabKakusei", "tabTeacherBtn:CombineTabTeacher", "tabSellBtn:CombineTabSell", "Popup.combinePopUpBaseAccept:PopupParts" } },
+			{ "treasure", new[] { "detail:LWFParts", "ScrollArea:VScrollParts", "LWFParts.treasuretournamentPt:LWFParts" } },
 		};
 
 		// Objects a level's scene file holds that the code finds by name (GameObject.Find).
 		static readonly Dictionary<string, string[]> Named = new Dictionary<string, string[]> {
 			{ "storyPlayer", new[] { "ScrollArea" } },
-			{ "combine", new[] { "tabCombineBtn:CombineTabCombine", "tabKakuseiBtn:CombineTabKakusei", "tabTeacherBtn:CombineTabTeacher", "tabSellBtn:CombineTabSell", "Popup.combinePopUpBaseAccept:PopupParts:inactive" } },
-			{ "treasure", new[] { "detail:LWFParts", "ScrollArea", "LWFParts.treasuretournamentPt:LWFParts" } },
 		};
-
-		// The combine screen's pages, one for each tab (CombineScene.pages), each with its tab's part.
-		public static readonly string[] CombinePages = { "tabCombineBtn", "tabKakuseiBtn", "tabTeacherBtn", "tabSellBtn" };
 
 		// The named objects of level NAME.
 		public static string[] Objects(string name)
@@ -103,7 +107,14 @@ namespace Player
 		public static Type[] Others(string name)
 		{
 			string[] names;
-			return Held.TryGetValue(name, out names) ? Array.ConvertAll(names, n => typeof(Singleton<>).Assembly.GetType(n)) : new Type[0];
+			return Held.TryGetValue(name, out names) ? Array.ConvertAll(names, n => typeof(Singleton<>).Assembly.GetType(n.Substring(n.IndexOf(':') + 1))) : new Type[0];
+		}
+
+		// The objects that carry them.
+		public static string[] OtherNames(string name)
+		{
+			string[] names;
+			return Held.TryGetValue(name, out names) ? Array.ConvertAll(names, n => n.Split(':')[0]) : new string[0];
 		}
 
 		// The levels whose class is in the game's assembly now.

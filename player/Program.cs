@@ -29,11 +29,13 @@ namespace Player
 		public static void Boot()
 		{
 			EngineHost.SceneParts = SceneParts.For;
-			EngineHost.SceneValues = SceneParts.Values;
-			EngineHost.BlankPart = SceneParts.Held;
 			EngineHost.PrefabParts = SceneParts.Prefab;
+			EngineHost.SceneValues = SceneParts.Values;
+			EngineHost.SceneText = SceneParts.Text;
+			EngineHost.RunTimeOnly = SceneParts.RunTimeOnly;
+			EngineHost.PartValues = SceneParts.PartValues;
 			foreach (KeyValuePair<string, Type> level in Levels.InBuild()) {
-				EngineHost.RegisterLevel(level.Key, level.Value, Levels.Others(level.Key));
+				EngineHost.RegisterLevel(level.Key, level.Value, Levels.OtherNames(level.Key), Levels.Others(level.Key));
 				EngineHost.RegisterLevelObjects(level.Key, Levels.Objects(level.Key));
 			}
 			GameObject camera = new GameObject("Main Camera");

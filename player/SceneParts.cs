@@ -1,19 +1,48 @@
 // What the unwritten scene and prefab files hold where a blank can't tell by the field's type
-// alone (the engine stand-in's EngineHost.SceneParts, SceneValues, BlankPart): the part in a UIParts
-// field, the parts of a list of LWF parts, and the sizes of scroll lists.
+// alone (the engine stand-in's EngineHost.SceneParts, PrefabParts, SceneValues and SceneText): the
+// part in a UIParts field, the parts of a list of LWF parts, the PopupParts at the root of a popup
+// prefab, the part on a GameObject whose part the code casts to a subclass, and the values they set.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using UnityEngine;
 
 namespace Player
 {
 	public static class SceneParts
 	{
+		// Scroll areas (GameObject fields) whose ScrollParts the scene casts to its own kind.
+		static readonly Dictionary<string, Type> Objects = new Dictionary<string, Type> {
+			{ "RaidPrepareScene.deckScrollArea", typeof(RaidPrepareScrollParts) },
+			{ "CombineSelectCardNomal.selectCardNomalScrollArea", typeof(VArrangeScrollParts_light) },
+			{ "DeckTabClass._deckScrollArea", typeof(DeckSelectScrollParts) },
+			{ "DeckTabClass._tacticsScrollArea", typeof(DeckSelectScrollParts) },
+		};
+
+		// The popup prefabs that PopupManager shows by its copy's name (show(obj.name)), so their
+		// root is the PopupParts it registers.
+		static readonly string[] Popups = {
+			"Prefabs/PopUp_notification", "Prefabs/PopUpTips", "Prefabs/PopupPlayerCard", "Prefabs/news",
+			"Prefabs/Popup.PopUpMaintenance", "Prefabs/PopupGetReward", "Prefabs/PopupHelp",
+			"Prefabs/Popup.helpDetail", "Prefabs/PopupFullCard", "Prefabs/PopUpGvgDeck",
+		};
+
+		public static Type[] Prefab(string path)
+		{
+			return Popups.Contains(path) ? new[] { typeof(PopupParts) } : null;
+		}
+
+		// Components the game adds itself at run time and only checks for elsewhere: the tween
+		// wrappers' data (made by TweenAnimationDetector) and the running tweens (made by iTween).
+		public static readonly Type[] RunTimeOnly = { typeof(TweenObjcectData), typeof(iTween) };
+
 		public static Type[] For(FieldInfo field)
 		{
-			// The deck screen's deck and tactics rolls are lists of their own kind.
-			if (field.DeclaringType == typeof(DeckTabClass) && (field.Name == "_deckScrollArea" || field.Name == "_tacticsScrollArea")) {
-				return new[] { typeof(DeckSelectScrollParts) };
+			// A scroll list's row prefab is an LWF part: the list reads each row as a UIParts
+			// (ScrollParts.setScroll), and a row's own component grows when asked.
+			if (field.Name == "itemPrefab" && (typeof(ScrollParts).IsAssignableFrom(field.DeclaringType) || field.DeclaringType == typeof(ScrollParts_light))) {
+				return new[] { typeof(LWFParts) };
 			}
 			Type type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.IsGenericType ? field.FieldType.GetGenericArguments()[0] : field.FieldType;
 			// A UIParts field holds an LWFParts, the game's plain UI part: the global menu reads its
@@ -21,6 +50,20 @@ namespace Player
 			// scroll lists' `selected` is the row touched at run time, not set in a scene file.
 			if (type == typeof(UIParts)) {
 				return field.Name == "selected" ? null : new[] { typeof(LWFParts) };
+			}
+			// The tutorial's character list: the seven characters it sets up one by one
+			// (StartTutorialScene.startTo).
+			if (field.DeclaringType == typeof(StartTutorialScene) && field.Name == "CharactorPartsList") {
+				return Enumerable.Repeat(typeof(LWFParts), TutorialCharactors.Count).ToArray();
+			}
+			// A ScrollParts field holds a VScrollParts, the game's plain list (rows one under another).
+			if (type == typeof(ScrollParts)) {
+				return new[] { typeof(VScrollParts) };
+			}
+			// A scroll list's object holds a vertical scroll part, or the kind the scene casts it to.
+			if (type == typeof(GameObject)) {
+				Type part;
+				return field.Name.EndsWith("ScrollObj") ? new[] { typeof(VScrollParts) } : Objects.TryGetValue(field.DeclaringType.Name + "." + field.Name, out part) ? new[] { part } : null;
 			}
 			// A list of LWF parts holds one part for each button its owner handles (its e_...BT
 			// methods): entry i shows frame i of its movie (UserHomeMenuConnect.initPage).
@@ -32,47 +75,50 @@ namespace Player
 			return null;
 		}
 
-		// The values the scene files set on fields that hold no parts: a scroll list's pool of rows
-		// (ScrollParts_light), nine parts in a line (a card roll keeps four each side of the one
-		// shown), a scroll list's size, and the combine screen's pages.
+		// The characters of the tutorial's list, in the order of its seven parts.
+		static readonly List<int> TutorialCharactors = new List<int> { 1, 2, 3, 4, 5, 6, 7 };
+
+		// The values the scene files set on fields that hold no parts.
 		public static object Values(FieldInfo field)
 		{
+			if (field.DeclaringType == typeof(StartTutorialScene) && field.Name == "charactorIDList") {
+				return new List<int>(TutorialCharactors);
+			}
+			// A touch plane (a tap anywhere goes on, say) covers the screen, as a blank LWF's stage does.
+			if (field.DeclaringType == typeof(PlaneParts)) {
+				return field.Name == "width" ? (float)Screen.width : field.Name == "height" ? (object)(float)Screen.height : null;
+			}
+			// A light scroll list's pool of rows: nine parts in a line (a card roll keeps four each
+			// side of the one shown).
 			if (field.DeclaringType == typeof(ScrollParts_light) && field.Name.StartsWith("partsNum")) {
 				return field.Name == "partsNumW" ? 9 : 1;
 			}
+			// The combine screen's pages, one for each tab, each with its tab's part (Levels.Held).
 			if (field.DeclaringType == typeof(CombineScene) && field.Name == "pages") {
-				return Levels.CombinePages.Select(UnityEngine.GameObject.Find).ToList();
+				return new[] { "tabCombineBtn", "tabKakuseiBtn", "tabTeacherBtn", "tabSellBtn" }.Select(GameObject.Find).ToList();
 			}
-			// A scroll list's area covers the screen, as a blank LWF's stage does.
+			// So does a scroll list's area.
 			if (field.DeclaringType == typeof(ScrollParts)) {
-				return field.Name == "width" ? (float)UnityEngine.Screen.width : field.Name == "height" ? (object)(float)UnityEngine.Screen.height : null;
+				return field.Name == "width" ? Seisyunhime.worldWidth : field.Name == "height" ? (object)Seisyunhime.worldHeight : null;
 			}
 			return null;
 		}
 
-		// What a prefab's root holds unasked: a popup's prefab (Prefabs/Popup..., PopUp...) is a
-		// popup (PopupParts), which registers itself with the popup manager under its name.
-		public static Type[] Prefab(string path)
+		// A scene file keeps its popups inactive until they are shown (SceneBase registers them).
+		public static void PartValues(Component part)
 		{
-			return path.StartsWith("Prefabs/Popup", StringComparison.OrdinalIgnoreCase) ? new[] { typeof(PopupParts) } : null;
+			if (part is PopupParts) {
+				part.gameObject.SetActive(false);
+			}
 		}
 
-		// What a blank prefab holds for the component type asked of it: the type itself; for a
-		// UIParts an LWFParts (a scroll list's row, say), for a ScrollParts the plain vertical list,
-		// for a light one the card grid;
-		// never a tween's wrapper mark (TweenObjcectData), which only tweens add at run time.
-		public static Type Held(Type type)
+		// An LWF part a level holds on a named object (Levels.Held) loads the movie of that name.
+		public static string Text(FieldInfo field, UnityEngine.GameObject go)
 		{
-			if (type == typeof(UIParts)) {
-				return typeof(LWFParts);
+			if (field.DeclaringType != typeof(LWFParts) || field.Name != "file" || go.transform.parent == null) {
+				return null;
 			}
-			if (type == typeof(ScrollParts)) {
-				return typeof(VScrollParts);
-			}
-			if (type == typeof(ScrollParts_light)) {
-				return typeof(VArrangeScrollParts_light);
-			}
-			return type == typeof(TweenObjcectData) ? null : type;
+			return Levels.OtherNames(go.transform.parent.name).Contains(go.name) ? go.name : null;
 		}
 	}
 }

@@ -39,27 +39,37 @@ namespace UnityEngine
 		public static string TouchTarget { get; set; }
 
 		// OTHERS: components the level holds that no field names, each on an object of its own.
-		public static void RegisterLevel(string name, Type rootComponent, params Type[] others) { levels[name] = rootComponent; levelOthers[name] = others; }
+		public static void RegisterLevel(string name, Type rootComponent, params Type[] others) { RegisterLevel(name, rootComponent, Array.ConvertAll(others, t => t.Name), others); }
+		// NAMES: the objects that carry the OTHERS (code finds some by name).
+		public static void RegisterLevel(string name, Type rootComponent, string[] names, Type[] others) { levels[name] = rootComponent; levelOthers[name] = others; levelOtherNames[name] = names; }
 		static readonly Dictionary<string, Type[]> levelOthers = new Dictionary<string, Type[]>();
+		static readonly Dictionary<string, string[]> levelOtherNames = new Dictionary<string, string[]>();
 		// Objects level NAME holds that the code finds by name (GameObject.Find): a blank under the
-		// level's root for each path ("a/b"; a leading "NAME/" is the root itself; "a/b:Type" carries
-		// that component of the level's assembly, "a/b:Type:inactive" is inactive), made before the
+		// level's root for each path ("a/b"; a leading "NAME/" is the root itself), made before the
 		// level wakes.
 		public static void RegisterLevelObjects(string name, params string[] paths) { levelObjects[name] = paths; }
 		static readonly Dictionary<string, string[]> levelObjects = new Dictionary<string, string[]>();
 		// The start's answer for a scene-file field that a blank can't fill by its type alone (an
-		// abstract part type, or a list or array of parts): the component types the scene file
-		// holds there, in order; null or none leaves it as Unity would (null, or an empty list).
+		// abstract part type, a list or array of parts, or a GameObject whose component the code
+		// casts to a subclass): the component types the scene file holds there, in order; null or
+		// none leaves it as Unity would (null, an empty list, or a blank object).
 		public static Func<FieldInfo, Type[]> SceneParts;
+		// A part level NAME holds on an object of its own called OBJECT (the code finds it by a name
+		// The start's answer for a scene file's text field on an object (null leaves it empty, as
+		// Unity's serializer does).
+		public static Func<FieldInfo, GameObject, string> SceneText;
+		// The start's answer for a blank prefab (Resources.Load("Prefabs/...")): the components its
+		// root holds that the code never asks it for by type.
+		public static Func<string, Type[]> PrefabParts;
 		// The start's answer for a value a scene file sets on a field that is not a part (ids set
 		// in the inspector): the value, or null to leave it as Unity would.
 		public static Func<FieldInfo, object> SceneValues;
-		// The start's answer for the components a blank prefab's root holds that the code never asks
-		// for by type (Resources.Load("Prefabs/...") path; null: none).
-		public static Func<string, Type[]> PrefabParts;
-		// The start's answer for a component type asked of a blank prefab: the type the prefab file
-		// holds for it (null: none).
-		public static Func<Type, Type> BlankPart;
+		// Component types the game only adds itself at run time (no scene or prefab file holds
+		// them): a blank never grows them when asked, so the game's presence checks hold.
+		public static Type[] RunTimeOnly = new Type[0];
+		// The start's values that a scene or prefab file sets on a whole part it fills (its
+		// object's state, say), set before the part wakes.
+		public static Action<Component> PartValues;
 
 		public static void Tap(string buttonName)
 		{
@@ -146,7 +156,12 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (GameObject go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
-			objects.Clear(); coroutines.Clear(); destroyQueue.Clear(); levels.Clear(); levelOthers.Clear(); levelObjects.Clear(); loads.Clear();
+			// What OnDestroy handlers made meanwhile (a singleton's getter) goes too, without messages.
+			foreach (GameObject go in objects) {
+				go.destroyed = true;
+				foreach (Component c in go.components) c.destroyed = true;
+			}
+			objects.Clear(); coroutines.Clear(); destroyQueue.Clear(); levels.Clear(); levelOthers.Clear(); levelObjects.Clear(); levelOtherNames.Clear(); loads.Clear();
 			touchSteps.Clear(); keySteps.Clear(); nextFrame.Clear();
 			touches = new Touch[0];
 			keyDown = keyUp = KeyCode.None;
@@ -400,14 +415,11 @@ namespace UnityEngine
 			if (levelObjects.TryGetValue(name, out paths))
 				foreach (string path in paths) {
 					Transform at = root.transform;
-					string[] held = path.Split(':');
-					foreach (string part in (held[0].StartsWith(name + "/") ? held[0].Substring(name.Length + 1) : held[0]).Split('/'))
+					foreach (string part in (path.StartsWith(name + "/") ? path.Substring(name.Length + 1) : path).Split('/'))
 						at = at.Cast<Transform>().FirstOrDefault(c => c.gameObject.name == part) ?? ((GameObject)Blank(at.gameObject, part, typeof(GameObject), null)).transform;
-					if (held.Length > 2) at.gameObject.SetActive(held[2] != "inactive");
-					if (held.Length > 1) SceneFile(at.gameObject, type.Assembly.GetType(held[1]), new List<Type>());
 				}
-			// The level's objects are all there before its root wakes (its Awake may look for them).
-			foreach (Type other in levelOthers[name]) Blank(root, other.Name, other, new List<Type>());
+			// Every object of a level is there before the root wakes (Init looks for them).
+			for (int i = 0; i < levelOthers[name].Length; i++) Blank(root, levelOtherNames[name][i], levelOthers[name][i], new List<Type>());
 			SceneFile(root, type, new List<Type>());
 			shared = null;
 		}
@@ -416,8 +428,9 @@ namespace UnityEngine
 		// What a scene file (or a prefab file) would have held: the component TYPE on GO, and for
 		// each of its fields of a GameObject or Component type that is null, a blank child object
 		// carrying that component, filled the same way (a type met again along the way is left
-		// out); an abstract type, a list or an array holds the parts SceneParts names. As Unity's
-		// serializer does, a string is never null but empty, and a list or array never null.
+		// out); an abstract type, a list, an array or a GameObject SceneParts names holds the parts
+		// it names. As Unity's serializer does, a string is never null but empty, and a list or
+		// array never null.
 		// Blanks carry the components the code asks of them, as blank prefabs do. Blanks wake
 		// before the component that holds them.
 		internal static Component SceneFile(GameObject go, Type type, List<Type> chain)
@@ -437,7 +450,7 @@ namespace UnityEngine
 					if (f.GetValue(main) != null) continue;
 					Type ft = f.FieldType;
 					Type item = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
-					if (ft == typeof(string)) { f.SetValue(main, ""); continue; }
+					if (ft == typeof(string)) { f.SetValue(main, (SceneText != null ? SceneText(f, go) : null) ?? ""); continue; }
 					if (item != null) {
 						if (!Serialized(item)) continue;
 						Type[] parts = typeof(Component).IsAssignableFrom(item) && SceneParts != null ? SceneParts(f) ?? new Type[0] : new Type[0];
@@ -452,21 +465,31 @@ namespace UnityEngine
 					Type part1 = ft.IsAbstract && typeof(Component).IsAssignableFrom(ft) && SceneParts != null ? (SceneParts(f) ?? new Type[0]).FirstOrDefault() : ft;
 					bool typed = ft == typeof(GameObject) || part1 != null && typeof(Component).IsAssignableFrom(part1) && !part1.IsAbstract && !chain.Contains(part1);
 					Component one;
-					// A field of a type the object itself carries refers to that component.
-					Component own = part1 != null && typeof(Component).IsAssignableFrom(part1) ? go.components.FirstOrDefault(c => c != main && part1.IsInstanceOfType(c)) : null;
+					// A part the object itself carries is the one its field refers to.
+					Component own = typed && part1 != null && ft != typeof(GameObject) ? go.components.FirstOrDefault(c => c != main && part1.IsInstanceOfType(c)) : null;
 					if (own != null) f.SetValue(main, own);
 					else if (shared != null && part1 != null && shared.TryGetValue(part1, out one) && one != null) f.SetValue(main, one);
-					else if (typed) {
-						// An object field may hold a part the start names (a list of a kind of its own).
-						Type held = ft == typeof(GameObject) && SceneParts != null ? (SceneParts(f) ?? new Type[0]).FirstOrDefault() : null;
-						object blank = Blank(go, f.Name, held ?? (ft == typeof(GameObject) ? ft : part1), chain);
-						f.SetValue(main, held != null ? ((Component)blank).gameObject : blank);
-					}
+					// A GameObject field the start names parts for: a prefab (never woken) where the
+					// field is named one, else an object of the level carrying them.
+					else if (ft == typeof(GameObject) && SceneParts != null && SceneParts(f) != null) f.SetValue(main, f.Name.EndsWith("Prefab") ? Prefab(f, chain) : ((Component)Blank(go, f.Name, SceneParts(f)[0], chain)).gameObject);
+					else if (typed) f.SetValue(main, Blank(go, f.Name, ft == typeof(GameObject) ? ft : part1, chain));
 					if (shared != null && part1 != null && shared.ContainsKey(part1)) shared[part1] = (Component)f.GetValue(main);
 				}
 			chain.Remove(type);
+			if (PartValues != null) PartValues(main);
 			Awaken(main, go.woke);
 			return main;
+		}
+
+		// A GameObject field for which SceneParts names parts holds a prefab (an asset, never
+		// woken) carrying them; its copies are live.
+		static GameObject Prefab(FieldInfo f, List<Type> chain)
+		{
+			Type[] parts = SceneParts == null ? null : SceneParts(f);
+			if (parts == null || parts.Length == 0) return null;
+			GameObject prefab = new GameObject(f.Name, true) { blankPrefab = true };
+			foreach (Type part in parts) SceneFile(prefab, part, chain);
+			return prefab;
 		}
 
 		static object Blank(GameObject parent, string name, Type type, List<Type> chain)

@@ -141,10 +141,9 @@ namespace UnityEngine
 		public Component GetComponent(Type type)
 		{
 			foreach (Component c in components) if (type.IsInstanceOfType(c)) return c;
-			Type held = EngineHost.BlankPart != null ? EngineHost.BlankPart(type) : type;
-			return held != null && IsBlankPrefab(held) ? EngineHost.SceneFile(this, held, new List<Type>()) : null;
+			return IsBlankPrefab(type) ? EngineHost.SceneFile(this, type, new List<Type>()) : null;
 		}
-		bool IsBlankPrefab(Type asked) { return blankPrefab && !isAsset && !asked.IsAbstract && typeof(Component).IsAssignableFrom(asked); }
+		bool IsBlankPrefab(Type asked) { return blankPrefab && !isAsset && !asked.IsAbstract && typeof(Component).IsAssignableFrom(asked) && Array.IndexOf(EngineHost.RunTimeOnly, asked) < 0; }
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public T GetComponentInChildren<T>()
 		{

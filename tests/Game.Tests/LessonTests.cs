@@ -1,0 +1,19 @@
+using Xunit;
+
+// J15 (homework): from the home screen as a player goes, against the server stand-in.
+public class LessonTests : PlayerRun
+{
+	// The side menu's homework button lists the tasks, completed first; a completed task's reward
+	// is taken and its popup names it.
+	[Fact]
+	public void HomeworkListsTasksAndTakesACompletedOnesReward()
+	{
+		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900", "tap e_homeworkBT", "wait 60", "dump",
+			"tap e_item_BT", "dump");
+		Assert.Contains("level subject", lines);
+		Assert.Contains("text lwfObject text_questName: Open the first quest", lines);
+		Assert.Contains("request POST /api/subject/take 200", lines);
+		Assert.Contains("popup Popup.PopUpTaskDetail", lines);
+		Assert.Contains(lines, line => line.EndsWith("text_Comment2: You got Star Orb x10."));
+	}
+}
