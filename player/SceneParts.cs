@@ -96,13 +96,19 @@ namespace Player
 			}
 		}
 
-		// An LWF part a level holds on a named object (Levels.Held) loads the movie of that name.
+		// An LWF part a level holds on a named object (Levels.Held, by its path) loads the movie of
+		// that name.
 		public static string Text(FieldInfo field, UnityEngine.GameObject go)
 		{
 			if (field.DeclaringType != typeof(LWFParts) || field.Name != "file" || go.transform.parent == null) {
 				return null;
 			}
-			return Levels.OtherNames(go.transform.parent.name).Contains(go.name) ? go.name : null;
+			string path = go.name;
+			Transform level = go.transform.parent;
+			for (; level.parent != null; level = level.parent) {
+				path = level.name + "/" + path;
+			}
+			return Levels.OtherNames(level.name).Contains(path) ? go.name : null;
 		}
 	}
 }
