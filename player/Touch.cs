@@ -17,6 +17,10 @@ namespace Player
 			string message = "e_" + EngineHost.TouchTarget;
 			foreach (GestureObserver.IGestureListener listener in list) {
 				UIParts parts = listener as UIParts;
+				// An empty scroll list shows no button of its own (its rows do).
+				if (parts is ScrollParts && ((ScrollParts)parts).children.Count == 0) {
+					continue;
+				}
 				if (parts != null && parts.contains(pos) && parts.parentEventRecivers().Any(receiver => Takes(receiver, message))) {
 					return listener;
 				}
