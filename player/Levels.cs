@@ -82,6 +82,8 @@ namespace Player
 			{ "userHome", new[] { "UserHomeStatusBar" } },
 			{ "subject", new[] { "ScrollArea:VScrollParts", "Popup.PopUpTaskDetail:PopupParts" } },
 			{ "raidPrepare", new[] { "CharactorParts" } },
+			// The skill tree's lesson page list and its acquire and result popups.
+			{ "skillTree", new[] { "tabPlayerSkill/lessonScrollArea:VScrollParts", "popupGetSkill:LWFParts", "popupGetSkill:PopupParts", "popupGetSkillResult:LWFParts", "popupGetSkillResult:PopupParts" } },
 			// The lesson quest's header and title, and its side menu: the quest kind tabs and the
 			// raid quest button slide in with the quest list (QuestSideMenuController reads them by
 			// name).
@@ -94,7 +96,11 @@ namespace Player
 		// Objects a level's scene file holds that the code finds by name (GameObject.Find).
 		static readonly Dictionary<string, string[]> Named = new Dictionary<string, string[]> {
 			{ "storyPlayer", new[] { "ScrollArea" } },
+			{ "skillTree", new[] { "tabMissionSkill", "tabGvgSkill" } },
 		};
+
+		// The skill tree's pages, one for each tab (SkillTreeScene.pages and switchTab).
+		public static readonly string[] SkillTreePages = { "tabPlayerSkill", "tabMissionSkill", "tabGvgSkill" };
 
 		// The named objects of level NAME.
 		public static string[] Objects(string name)

@@ -77,6 +77,9 @@ namespace Player
 			if (field.DeclaringType == typeof(StartTutorialScene) && field.Name == "charactorIDList") {
 				return new List<int>(TutorialCharactors);
 			}
+			if (field.DeclaringType == typeof(SkillTreeScene) && field.Name == "pages") {
+				return Levels.SkillTreePages.Select(GameObject.Find).ToList();
+			}
 			// A touch plane (a tap anywhere goes on, say) covers the screen, as a blank LWF's stage does.
 			if (field.DeclaringType == typeof(PlaneParts)) {
 				return field.Name == "width" ? (float)Screen.width : field.Name == "height" ? (object)(float)Screen.height : null;
