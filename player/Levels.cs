@@ -83,6 +83,12 @@ namespace Player
 			{ "playerStatus", new[] { "LWFParts" } },
 			{ "subject", new[] { "ScrollArea:VScrollParts", "Popup.PopUpTaskDetail:PopupParts" } },
 			{ "raidPrepare", new[] { "CharactorParts" } },
+			// The skill tree's lesson page list and its acquire and result popups.
+			{ "skillTree", new[] { "tabPlayerSkill/lessonScrollArea:VScrollParts", "popupGetSkill:LWFParts", "popupGetSkill:PopupParts", "popupGetSkillResult:LWFParts", "popupGetSkillResult:PopupParts" } },
+			// The lesson quest's header and title, and its side menu: the quest kind tabs and the
+			// raid quest button slide in with the quest list (QuestSideMenuController reads them by
+			// name).
+			{ "questSelect", new[] { "header/Header:LWFParts", "QuestTitle:LWFParts", "sideMenuController/questMenu/SideMenuNormalQuest:LWFParts", "sideMenuController/questMenu/SideMenuSpecialQuest:LWFParts", "sideMenuController/questMenu/SideMenuTimeQuest:LWFParts" } },
 			{ "raidBattle", new[] { "raidBattle:LWFParts" } },
 			{ "pvpTop", new[] { "pvpRivalScrollArea:VScrollParts", "PvpPtInfo:LWFParts", "PvpPtInfo_keepWinNum:LWFParts" } },
 			{ "pvpPrepare", new[] { "PvpMain:LWFParts", "emeny_favorite_center:CharactorParts", "emeny_favorite_left:CharactorParts", "emeny_favorite_right:CharactorParts" } },
@@ -97,7 +103,11 @@ namespace Player
 		static readonly Dictionary<string, string[]> Named = new Dictionary<string, string[]> {
 			{ "storyPlayer", new[] { "ScrollArea" } },
 			{ "freeGuild", new[] { "free", "pending", "search", "popup" } },
+			{ "skillTree", new[] { "tabMissionSkill", "tabGvgSkill" } },
 		};
+
+		// The skill tree's pages, one for each tab (SkillTreeScene.pages and switchTab).
+		public static readonly string[] SkillTreePages = { "tabPlayerSkill", "tabMissionSkill", "tabGvgSkill" };
 
 		// The named objects of level NAME.
 		public static string[] Objects(string name)

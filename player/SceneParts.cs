@@ -84,6 +84,9 @@ namespace Player
 			if (field.DeclaringType == typeof(StartTutorialScene) && field.Name == "charactorIDList") {
 				return new List<int>(TutorialCharactors);
 			}
+			if (field.DeclaringType == typeof(SkillTreeScene) && field.Name == "pages") {
+				return Levels.SkillTreePages.Select(GameObject.Find).ToList();
+			}
 			// A touch plane (a tap anywhere goes on, say) covers the screen, as a blank LWF's stage does.
 			if (field.DeclaringType == typeof(PlaneParts)) {
 				return field.Name == "width" ? (float)Screen.width : field.Name == "height" ? (object)(float)Screen.height : null;
@@ -112,13 +115,19 @@ namespace Player
 			}
 		}
 
-		// An LWF part a level holds on a named object (Levels.Held) loads the movie of that name.
+		// An LWF part a level holds on a named object (Levels.Held, by its path) loads the movie of
+		// that name.
 		public static string Text(FieldInfo field, UnityEngine.GameObject go)
 		{
 			if (field.DeclaringType != typeof(LWFParts) || field.Name != "file" || go.transform.parent == null) {
 				return null;
 			}
-			return Levels.OtherNames(go.transform.parent.name).Contains(go.name) ? go.name : null;
+			string path = go.name;
+			Transform level = go.transform.parent;
+			for (; level.parent != null; level = level.parent) {
+				path = level.name + "/" + path;
+			}
+			return Levels.OtherNames(level.name).Contains(path) ? go.name : null;
 		}
 	}
 }
