@@ -19,4 +19,18 @@ public class RaidPvpRankingTests : PlayerRun
 		Assert.Contains("text lwfObject text_bossName: Aoi", lines);
 		Assert.Contains("text lwfObject text_bossHpDefault: 571/1000", lines);
 	}
+
+	// The home's PvP button lists the rivals; a rival's fight button opens the prepare screen with
+	// that rival, and its start sends the battle (the home-to-PvP change runs about 120 frames, so
+	// a tap before it ends is dropped by the game).
+	[Fact]
+	public void PvpRivalIsFought()
+	{
+		Play("tap e_menuPvpBT", "wait 200", "tap e_fightBT", "wait 200", "dump", "tap e_startBT", "wait 100");
+		Assert.Contains("request GET /api/battle/restbonustime/ 200", lines);
+		Assert.Contains("text lwfObject text_rivalName: Rival", lines);
+		Assert.Contains("text lwfObject text_rivalRecord: 3W 1L", lines);
+		Assert.Contains("request POST /api/battle/execute/ 200", lines);
+		Assert.Contains("level pvpBattle", lines);
+	}
 }
