@@ -71,9 +71,23 @@ namespace Player
 		// The characters of the tutorial's list, in the order of its seven parts.
 		static readonly List<int> TutorialCharactors = new List<int> { 1, 2, 3, 4, 5, 6, 7 };
 
+		// Fields that refer to objects of their level (Levels.Held): a list of them, or the part of
+		// the field's type on the one named.
+		static readonly Dictionary<string, string[]> LevelObjects = new Dictionary<string, string[]> {
+			{ "RankingScene.pages", new[] { "ranking/tabPlayerRanking", "ranking/tabGuildRanking", "ranking/tabStudentRanking" } },
+			{ "RankingScene.rewardPages", new[] { "ranking/tabPlayerReward", "ranking/tabGuildReward" } },
+			{ "RankingTabPlayer.scrollParts", new[] { "ranking/playerRankingScrollArea" } },
+			{ "RankingTabGuild.scrollParts", new[] { "ranking/guildRankingScrollArea" } },
+		};
+
 		// The values the scene files set on fields that hold no parts.
 		public static object Values(FieldInfo field)
 		{
+			string[] names;
+			if (LevelObjects.TryGetValue(field.DeclaringType.Name + "." + field.Name, out names)) {
+				List<GameObject> objects = names.Select(GameObject.Find).ToList();
+				return field.FieldType == typeof(List<GameObject>) ? objects : (object)objects[0].GetComponent(field.FieldType);
+			}
 			if (field.DeclaringType == typeof(StartTutorialScene) && field.Name == "charactorIDList") {
 				return new List<int>(TutorialCharactors);
 			}
