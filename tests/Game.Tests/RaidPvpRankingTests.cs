@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 // J5, J6, J25: from the home screen as a player goes, against the server stand-in.
@@ -32,5 +33,17 @@ public class RaidPvpRankingTests : PlayerRun
 		Assert.Contains("text lwfObject text_rivalRecord: 3W 1L", lines);
 		Assert.Contains("request POST /api/battle/execute/ 200", lines);
 		Assert.Contains("level pvpBattle", lines);
+	}
+
+	// The Connect menu's ranking opens the weekly ranking on its player tab, which sends its bulk
+	// request (the players' status by a reference into the ranking) and lists the ranked player.
+	[Fact]
+	public void WeeklyRankingListsTheRankedPlayers()
+	{
+		Play("tap e_connectRankingBT", "wait 200", "dump");
+		Assert.Contains("level ranking", lines);
+		Assert.Contains("request POST /api/bulk/ 200", lines.SkipWhile(line => line != "level ranking"));
+		Assert.Contains("text lwfObject text_playerRanking_name: Rival", lines);
+		Assert.Contains("text lwfObject text_playerRanking_pt: 900 pt", lines);
 	}
 }
