@@ -80,6 +80,7 @@ namespace Player
 		// code finds them: "object:Component" names the object that carries one).
 		static readonly Dictionary<string, string[]> Held = new Dictionary<string, string[]> {
 			{ "userHome", new[] { "UserHomeStatusBar" } },
+			{ "playerStatus", new[] { "LWFParts" } },
 			{ "subject", new[] { "ScrollArea:VScrollParts", "Popup.PopUpTaskDetail:PopupParts" } },
 			{ "raidPrepare", new[] { "CharactorParts" } },
 			{ "raidBattle", new[] { "raidBattle:LWFParts" } },
@@ -89,6 +90,9 @@ namespace Player
 				"guildRewardScrollArea:VScrollParts", "tabPlayerRanking:RankingTabPlayer", "tabGuildRanking:RankingTabGuild", "tabStudentRanking:RankingTabStudent",
 				"tabPlayerReward:RankingRewardTabPlayer", "tabGuildReward:RankingRewardTabGuild" } },
 			{ "pvpPrepare", new[] { "PvpMain:LWFParts", "emeny_favorite_center:CharactorParts", "emeny_favorite_left:CharactorParts", "emeny_favorite_right:CharactorParts" } },
+			{ "cardList", new[] { "CardListBase" } },
+			{ "combine", new[] { "tabCombineBtn:CombineTabCombine", "tabKakuseiBtn:CombineTabKakusei", "tabTeacherBtn:CombineTabTeacher", "tabSellBtn:CombineTabSell", "Popup.combinePopUpBaseAccept:PopupParts" } },
+			{ "treasure", new[] { "detail:LWFParts", "ScrollArea:VScrollParts", "LWFParts.treasuretournamentPt:LWFParts" } },
 		};
 
 		// Objects a level's scene file holds that the code finds by name (GameObject.Find).
