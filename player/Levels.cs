@@ -91,6 +91,10 @@ namespace Player
 			{ "questSelect", new[] { "header/Header:LWFParts", "QuestTitle:LWFParts", "sideMenuController/questMenu/SideMenuNormalQuest:LWFParts", "sideMenuController/questMenu/SideMenuSpecialQuest:LWFParts", "sideMenuController/questMenu/SideMenuTimeQuest:LWFParts" } },
 			{ "raidBattle", new[] { "raidBattle:LWFParts" } },
 			{ "pvpTop", new[] { "pvpRivalScrollArea:VScrollParts", "PvpPtInfo:LWFParts", "PvpPtInfo_keepWinNum:LWFParts" } },
+			// The weekly ranking's scroll areas (found by name) and its ranking and reward pages.
+			{ "ranking", new[] { "playerRankingScrollArea:VScrollParts", "guildRankingScrollArea:VScrollParts", "playerRewardScrollArea:VScrollParts",
+				"guildRewardScrollArea:VScrollParts", "tabPlayerRanking:RankingTabPlayer", "tabGuildRanking:RankingTabGuild", "tabStudentRanking:RankingTabStudent",
+				"tabPlayerReward:RankingRewardTabPlayer", "tabGuildReward:RankingRewardTabGuild" } },
 			{ "pvpPrepare", new[] { "PvpMain:LWFParts", "emeny_favorite_center:CharactorParts", "emeny_favorite_left:CharactorParts", "emeny_favorite_right:CharactorParts" } },
 			{ "cardList", new[] { "CardListBase" } },
 			{ "combine", new[] { "tabCombineBtn:CombineTabCombine", "tabKakuseiBtn:CombineTabKakusei", "tabTeacherBtn:CombineTabTeacher", "tabSellBtn:CombineTabSell", "Popup.combinePopUpBaseAccept:PopupParts" } },
