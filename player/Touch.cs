@@ -2,6 +2,8 @@
 // a named button reaches is one under the finger whose receivers take that button's
 // message (e_NAME), as the part holding that button would be on a drawn screen; an open popup's
 // parts come first, then the part whose receivers take the message fewest times, then a list's rows.
+// A button no receiver takes by name is a row's own: the row acts on it through its callback
+// (LWFParts.singleTapCallback), so the tap lands on a list whose rows have one.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -21,6 +23,7 @@ namespace Player
 			// take it fewest times holds it; a list's rows lie over the screen's other parts.
 			GestureObserver.IGestureListener hit = list.Where(l => l is UIParts && !(l is ScrollParts && ((ScrollParts)l).children.Count == 0) && ((UIParts)l).contains(pos) && Takers((UIParts)l, message) > 0)
 				.OrderBy(l => InPopup(l) ? 0 : 1).ThenBy(l => Takers((UIParts)l, message)).ThenBy(l => Rows(l) ? 0 : 1).FirstOrDefault();
+			hit = hit ?? list.FirstOrDefault(l => l is ScrollParts && ((UIParts)l).contains(pos) && ((ScrollParts)l).children.Any(Acts));
 			return hit ?? UIParts.hitSelectUIParts(pos, list);
 		}
 
@@ -39,6 +42,11 @@ namespace Player
 			ScrollParts list = listener as ScrollParts;
 			ScrollParts_light light = listener as ScrollParts_light;
 			return list != null && list.children.Count > 0 || light != null && light.children.Count > 0;
+		}
+
+		static bool Acts(GameObject row)
+		{
+			return row.GetComponentsInChildren<LWFParts>(true).Any(p => p.gameObject == row && p.singleTapCallback != null);
 		}
 
 		static int Takers(UIParts parts, string message)
