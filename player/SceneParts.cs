@@ -18,6 +18,9 @@ namespace Player
 			{ "CombineSelectCardNomal.selectCardNomalScrollArea", typeof(VArrangeScrollParts_light) },
 			{ "DeckTabClass._deckScrollArea", typeof(DeckSelectScrollParts) },
 			{ "DeckTabClass._tacticsScrollArea", typeof(DeckSelectScrollParts) },
+			// The lesson quest's lists: their row templates are LWF parts (ScrollParts.initRowGameObject).
+			{ "QuestScroll.normalQuestList", typeof(LWFParts) },
+			{ "QuestSubScroll.normalQuestList", typeof(LWFParts) },
 		};
 
 		// The popup prefabs that PopupManager shows by its copy's name (show(obj.name)), so their
