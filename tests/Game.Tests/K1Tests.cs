@@ -19,6 +19,15 @@ public class K1Tests : PlayerRun
 		Assert.Contains("text lwfObject text_name: Aoi", lines);
 	}
 
+	// A character's row (a button of the row's own) opens that character's lessons.
+	[Fact]
+	public void LessonQuestRowShowsTheCharactersLessons()
+	{
+		Play("tap e_u_questBT", "wait 200", "tap e_charactorBT", "wait 60", "dump");
+		Assert.Contains("text lwfObject text_charaName: Aoi", lines);
+		Assert.Contains("text lwfObject text_hour: 1/9", lines);
+	}
+
 	// A lesson skill's acquire popup spends a point; the server's answer shows the new level.
 	[Fact]
 	public void SkillTreeAcquiresALessonSkillLevel()
