@@ -21,6 +21,7 @@ namespace Player
 			// The lesson quest's lists: their row templates are LWF parts (ScrollParts.initRowGameObject).
 			{ "QuestScroll.normalQuestList", typeof(LWFParts) },
 			{ "QuestSubScroll.normalQuestList", typeof(LWFParts) },
+			{ "QuestSelectScene.levelScrollArea", typeof(VScrollParts) },
 		};
 
 		// The popup prefabs that PopupManager shows by its copy's name (show(obj.name)), so their
