@@ -22,6 +22,7 @@ namespace Player
 			{ "QuestScroll.normalQuestList", typeof(LWFParts) },
 			{ "QuestSubScroll.normalQuestList", typeof(LWFParts) },
 			{ "QuestSelectScene.levelScrollArea", typeof(VScrollParts) },
+			{ "QuestDeckSelect.deckScrollArea", typeof(QuestDeckScrollParts) },
 		};
 
 		// The popup prefabs that PopupManager shows by its copy's name (show(obj.name)), so their
