@@ -142,6 +142,10 @@ namespace GameServer
 			if (StatusEvents.TryGetValue(file, out string eventName)) {
 				events.Add(new JsonObject { ["event_name"] = eventName, ["data"] = data.DeepClone() });
 			}
+			// A request that spends points answers with the player's status after it (<path>.status).
+			if (File.Exists(FileOf(file + ".status"))) {
+				events.Add(new JsonObject { ["event_name"] = "update_muser", ["data"] = Read(file + ".status") });
+			}
 			return (200, data);
 		}
 
