@@ -93,6 +93,7 @@ namespace Player
 			// (QuestLesson and QuestRestTimeScene read them by name).
 			{ "questLesson", new[] { "TitleMC:LWFParts", "LessonBoard:LWFParts", "CutIn:LWFParts", "KizunaBoostBG:LWFParts", "KizunaBoostLine:LWFParts" } },
 			{ "questRestTime", new[] { "DropItem:LWFParts", "ApRecovery:LWFParts", "BpRecovery:LWFParts", "PopularUp:LWFParts", "LoveUp:LWFParts", "BadEffect:LWFParts", "ExcellentEffect:LWFParts", "PerfectEffect:LWFParts", "RestTitleMC:LWFParts", "ThemeChara:LWFParts" } },
+			{ "questResult", new[] { "LevelUp:LWFParts", "ResultThemeCharaBack:LWFParts", "ResultThemeCharaTxt:LWFParts", "Result_reward:LWFParts", "TotalResultBoard:LWFParts" } },
 			{ "raidBattle", new[] { "raidBattle:LWFParts" } },
 			{ "pvpTop", new[] { "pvpRivalScrollArea:VScrollParts", "PvpPtInfo:LWFParts", "PvpPtInfo_keepWinNum:LWFParts" } },
 			// The weekly ranking's scroll areas (found by name) and its ranking and reward pages.
