@@ -19,13 +19,19 @@ public class K1Tests : PlayerRun
 		Assert.Contains("text lwfObject text_name: Aoi", lines);
 	}
 
-	// A character's row (a button of the row's own) opens that character's lessons.
+	// A character's row (a button of the row's own) opens that character's lessons; a lesson's
+	// difficulty and the start button enter the quest, and its end signal shows the result.
 	[Fact]
-	public void LessonQuestRowShowsTheCharactersLessons()
+	public void LessonQuestPlaysALessonToItsResult()
 	{
-		Play("tap e_u_questBT", "wait 200", "tap e_charactorBT", "wait 60", "dump");
+		Play("tap e_u_questBT", "wait 200", "tap e_charactorBT", "wait 60", "dump", "tap e_lessonBT", "wait 60",
+			"tap e_QuestLevelListBT", "wait 60", "tap e_startBT", "wait 1500");
 		Assert.Contains("text lwfObject text_charaName: Aoi", lines);
 		Assert.Contains("text lwfObject text_hour: 1/9", lines);
+		Assert.Contains("request POST /api/quest/enter/ 200", lines);
+		Assert.Contains("level questLesson", lines);
+		Assert.Contains("request POST /api/quest/endsignal/ 200", lines);
+		Assert.Contains("level questResult", lines);
 	}
 
 	// A lesson skill's acquire popup spends a point; the server's answer shows the new level.
