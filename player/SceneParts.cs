@@ -83,6 +83,8 @@ namespace Player
 		static readonly Dictionary<string, string[]> LevelObjects = new Dictionary<string, string[]> {
 			{ "RankingScene.pages", new[] { "ranking/tabPlayerRanking", "ranking/tabGuildRanking", "ranking/tabStudentRanking" } },
 			{ "RankingScene.rewardPages", new[] { "ranking/tabPlayerReward", "ranking/tabGuildReward" } },
+			{ "GachaScene.pages", new[] { "gacha/tabEventGacha", "gacha/tabFilmGacha", "gacha/tabPointGachaBtn", "gacha/tabTicketGachaBtn" } },
+			{ "GachaScene.eventTab", new[] { "gacha/tabEventGacha" } },
 			{ "RankingTabPlayer.scrollParts", new[] { "ranking/playerRankingScrollArea" } },
 			{ "RankingTabGuild.scrollParts", new[] { "ranking/guildRankingScrollArea" } },
 		};
