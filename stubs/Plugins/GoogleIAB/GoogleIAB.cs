@@ -1,5 +1,5 @@
 // Stand-in for Prime31's Google In-App Billing plugin (GoogleIAB): answers unpaid.
-// No purchase succeeds and the inventory is empty.
+// No purchase succeeds and nothing is owned.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -8,7 +8,7 @@ public static class GoogleIAB
 {
 	public static void init(string publicKey) { }
 	public static void setAutoVerifySignatures(bool shouldVerify) { }
-	public static void queryInventory(string[] skus) { EngineHost.NextFrame(() => GoogleIABManager.Answer(null)); }
+	public static void queryInventory(string[] skus) { EngineHost.NextFrame(() => GoogleIABManager.Inventory(skus)); }
 	public static void purchaseProduct(string sku) { EngineHost.NextFrame(() => GoogleIABManager.Answer(sku)); }
 	public static void consumeProduct(string sku) { }
 	public static void unbindService() { }
@@ -30,7 +30,8 @@ public class GoogleSkuInfo
 	public long priceAmountMicros;
 }
 
-// The billing answers, in the next frame: an inventory query gets an empty inventory, a purchase fails.
+// The billing answers, in the next frame: an inventory query lists the products asked for (named by
+// their id, no price known) and nothing owned; a purchase fails.
 public static class GoogleIABManager
 {
 	public static event Action<List<GooglePurchase>, List<GoogleSkuInfo>> queryInventorySucceededEvent;
@@ -38,12 +39,19 @@ public static class GoogleIABManager
 	public static event Action<GooglePurchase> purchaseSucceededEvent;
 	public static event Action<string, int> purchaseFailedEvent;
 
+	internal static void Inventory(string[] skus)
+	{
+		List<GoogleSkuInfo> listed = new List<GoogleSkuInfo>();
+		foreach (string sku in skus) {
+			if (sku != null) {
+				listed.Add(new GoogleSkuInfo { productId = sku, title = sku, price = string.Empty });
+			}
+		}
+		queryInventorySucceededEvent?.Invoke(new List<GooglePurchase>(), listed);
+	}
+
 	internal static void Answer(string purchasedSku)
 	{
-		if (purchasedSku == null) {
-			queryInventorySucceededEvent?.Invoke(new List<GooglePurchase>(), new List<GoogleSkuInfo>());
-		} else {
-			purchaseFailedEvent?.Invoke("unpaid: " + purchasedSku, 1);
-		}
+		purchaseFailedEvent?.Invoke("unpaid: " + purchasedSku, 1);
 	}
 }
