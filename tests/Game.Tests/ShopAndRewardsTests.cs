@@ -6,14 +6,20 @@ public class ShopAndRewardsTests : PlayerRun
 {
 	public ShopAndRewardsTests()
 	{
-		// Home; the present box (a side-menu screen) shows the global menu, which home hides.
-		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900", "tap e_presentBT", "wait 60", "tap e_menuBT", "wait 30");
+		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900");
+	}
+
+	// The present box (a side-menu screen) shows the global menu, which home hides.
+	void OpenGlobalMenu()
+	{
+		Play("tap e_presentBT", "wait 60", "tap e_menuBT", "wait 30");
 	}
 
 	// J17: the calendar shows the month of the server's stamp answer.
 	[Fact]
 	public void LoginBonusCalendarShowsTheMonthStamped()
 	{
+		OpenGlobalMenu();
 		Play("tap e_u_loginBonusBT", "wait 60", "dump");
 		Assert.Contains("request POST /api/loginbonus/stamp/ 200", lines);
 		Assert.Contains("level loginBonusList", lines);
@@ -24,9 +30,42 @@ public class ShopAndRewardsTests : PlayerRun
 	[Fact]
 	public void SerialCodeScreenShowsTheListedCampaign()
 	{
+		OpenGlobalMenu();
 		Play("tap e_u_serialCodeBT", "wait 60", "dump");
 		Assert.Contains("request GET /api/serialcode/list 200", lines);
 		Assert.Contains("level serialCode", lines);
 		Assert.Contains("text lwfObject text_cautionTxt: Enter your serial code.", lines);
+	}
+
+	// J7: a coin draw is confirmed, sent, and its movie names the card drawn.
+	[Fact]
+	public void GachaDrawShowsTheCardDrawn()
+	{
+		Play("tap e_menuGachaBT", "wait 200", "tap e_filmGacha_largeBT", "wait 60", "dump", "tap e_okBT", "wait 100", "dump");
+		Assert.Contains("level gacha", lines);
+		Assert.Contains("text lwfObject tetext_comment1: Draw Coin Gacha for 0 coins?", lines);
+		Assert.Contains("request POST /api/gacha/draw_gacha 200", lines);
+		Assert.Contains("text MovieInstance.2 _root.windowMC:text_result: Aoi [N] (Normal) joined your class!", lines);
+	}
+
+	// J16: the listed gift is received and leaves the box.
+	[Fact]
+	public void PresentBoxReceivesTheListedGift()
+	{
+		Play("tap e_presentBT", "wait 200", "dump", "tap e_receiveBT", "wait 60", "dump");
+		Assert.Contains("text lwfObject text_cardName: Aoi [N] x1", lines);
+		Assert.Contains("request POST /api/gift/pick 200", lines);
+		Assert.Equal("text lwfObject text_presentNum:   0/500 gifts", lines.FindLast(l => l.StartsWith("text lwfObject text_presentNum:")));
+	}
+
+	// J18: the store's product is offered; buying it fails unpaid, no stones are topped up, and
+	// the player goes on from the shop to home.
+	[Fact]
+	public void ShopPurchaseFailsUnpaidAndTheShopGoesOn()
+	{
+		Play("tap e_goShopBT", "wait 200", "dump", "tap e_charge1BT", "wait 30", "tap e_returnBT", "wait 200");
+		Assert.Contains("text lwfObject _root.charge1MC:text_chargeNum: coin_100", lines);
+		Assert.DoesNotContain(lines, l => l.Contains("android_verify_receipt"));
+		Assert.True(lines.LastIndexOf("request POST /api/bulk/ 200") > lines.IndexOf("level shop"));
 	}
 }
