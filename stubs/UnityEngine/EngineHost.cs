@@ -411,19 +411,26 @@ namespace UnityEngine
 			foreach (IGrouping<Type, FieldInfo> g in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(f => f.IsPublic || f.GetCustomAttribute<SerializeField>() != null).GroupBy(f => f.FieldType))
 				if (g.Count() == 1 && typeof(Component).IsAssignableFrom(g.Key)) shared[g.Key] = null;
 			GameObject root = new GameObject(name);
+			named = new List<GameObject>();
 			string[] paths;
 			if (levelObjects.TryGetValue(name, out paths))
 				foreach (string path in paths) {
 					Transform at = root.transform;
-					foreach (string part in (path.StartsWith(name + "/") ? path.Substring(name.Length + 1) : path).Split('/'))
+					foreach (string part in (path.StartsWith(name + "/") ? path.Substring(name.Length + 1) : path).Split('/')) {
 						at = at.Cast<Transform>().FirstOrDefault(c => c.gameObject.name == part) ?? ((GameObject)Blank(at.gameObject, part, typeof(GameObject), null)).transform;
+						named.Add(at.gameObject);
+					}
 				}
 			// Every object of a level is there before the root wakes (Init looks for them).
 			for (int i = 0; i < levelOthers[name].Length; i++) Blank(root, levelOtherNames[name][i], levelOthers[name][i], new List<Type>());
 			SceneFile(root, type, new List<Type>());
 			shared = null;
+			named = null;
 		}
 		static Dictionary<Type, Component> shared;
+		// The objects the level names by path: a field named like one of them, on an object above
+		// it, refers to that object (a scene file nests the objects it holds).
+		static List<GameObject> named;
 
 		// What a scene file (or a prefab file) would have held: the component TYPE on GO, and for
 		// each of its fields of a GameObject or Component type that is null, a blank child object
@@ -494,9 +501,18 @@ namespace UnityEngine
 
 		static object Blank(GameObject parent, string name, Type type, List<Type> chain)
 		{
-			GameObject blank = new GameObject(name) { blankPrefab = true };
-			blank.transform.parent = parent.transform;
+			GameObject blank = named == null ? null : named.FirstOrDefault(o => o.name == name && Below(o.transform, parent.transform));
+			if (blank == null) {
+				blank = new GameObject(name) { blankPrefab = true };
+				blank.transform.parent = parent.transform;
+			}
 			return type == typeof(GameObject) ? (object)blank : SceneFile(blank, type, chain);
+		}
+
+		static bool Below(Transform t, Transform parent)
+		{
+			for (t = t.parent; t != null; t = t.parent) if (t == parent) return true;
+			return false;
 		}
 
 		// The element types Unity's serializer keeps in a list or array.
