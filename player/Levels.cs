@@ -90,6 +90,7 @@ namespace Player
 		// Objects a level's scene file holds that the code finds by name (GameObject.Find).
 		static readonly Dictionary<string, string[]> Named = new Dictionary<string, string[]> {
 			{ "storyPlayer", new[] { "ScrollArea" } },
+			{ "scenarioSelect", new[] { "episodeRoot/episodeScrollObj", "areaRoot/areaScrollObj" } },
 		};
 
 		// The named objects of level NAME.
