@@ -84,6 +84,10 @@ namespace Player
 			{ "raidPrepare", new[] { "CharactorParts" } },
 			{ "raidBattle", new[] { "raidBattle:LWFParts" } },
 			{ "scenarioQuest", new[] { "EncountRaidBoss:LWFParts", "EncountRareRaidBoss:LWFParts" } },
+			{ "blog", new[] { "ScrollArea:DramRollScrollParts", "LWFParts.blogStudentListBase:LWFParts", "LWFParts.blogStudentListProfile:LWFParts",
+				"LWFParts.blogStudentListAttribute:LWFParts", "LWFParts.blogStudentListNextMark:LWFParts",
+				"PopUpStudentStatusPopUpSubjectStatus:BlogPopupSubject", "charactor:CharactorParts", "BlogTab",
+				"TagList:VScrollParts", "ArchiveList:VScrollParts", "RelationList:VScrollParts", "VoiceList:VScrollParts" } },
 			{ "pvpTop", new[] { "pvpRivalScrollArea:VScrollParts", "PvpPtInfo:LWFParts", "PvpPtInfo_keepWinNum:LWFParts" } },
 			{ "pvpPrepare", new[] { "PvpMain:LWFParts", "emeny_favorite_center:CharactorParts", "emeny_favorite_left:CharactorParts", "emeny_favorite_right:CharactorParts" } },
 		};
@@ -93,6 +97,7 @@ namespace Player
 			{ "storyPlayer", new[] { "ScrollArea" } },
 			{ "scenarioSelect", new[] { "episodeRoot/episodeScrollObj", "areaRoot/areaScrollObj" } },
 			{ "scenarioQuest", new[] { "Live2DPlane" } },
+			{ "blog", new[] { "list/ScrollArea", "detail", "kizunaList", "SortDrop", "BlogTab/tabParts/profile", "BlogTab/tabParts/attribute", "BlogTab/tabParts/goal" } },
 		};
 
 		// The named objects of level NAME.

@@ -88,12 +88,23 @@ namespace Player
 			return null;
 		}
 
-		// A scene file keeps its popups inactive until they are shown (SceneBase registers them).
+		// A scene file keeps its popups inactive until they are shown (SceneBase registers them),
+		// and lists a tab set's pages: the objects the level names below it (Levels.Named).
 		public static void PartValues(Component part)
 		{
 			if (part is PopupParts) {
 				part.gameObject.SetActive(false);
 			}
+			if (part is TabParts) {
+				string[] named = Levels.Objects(part.transform.root.name);
+				((TabParts)part).pages.AddRange(part.transform.Cast<Transform>().Where(page => named.Contains(PathOf(page))).Select(page => page.gameObject));
+			}
+		}
+
+		// An object's path below its level's root.
+		static string PathOf(Transform t)
+		{
+			return t.parent.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 		}
 
 		// An LWF part a level holds on a named object (Levels.Held) loads the movie of that name.
