@@ -37,9 +37,10 @@ namespace Player
 		public static Type[] For(FieldInfo field)
 		{
 			// A scroll list's row prefab is an LWF part: the list reads each row as a UIParts
-			// (ScrollParts.setScroll), and a row's own component grows when asked.
+			// (ScrollParts.setScroll), and a row's own component grows when asked. Its LWF is on
+			// the same object (the blog's rows are read with GetComponent<LWFObjectEx>()).
 			if (field.Name == "itemPrefab" && typeof(ScrollParts).IsAssignableFrom(field.DeclaringType)) {
-				return new[] { typeof(LWFParts) };
+				return new[] { typeof(LWFObjectEx), typeof(LWFParts) };
 			}
 			Type type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.IsGenericType ? field.FieldType.GetGenericArguments()[0] : field.FieldType;
 			// A UIParts field holds an LWFParts, the game's plain UI part: the global menu reads its
