@@ -19,6 +19,22 @@ public class J2Tests : PlayerRun
 		Assert.Contains("text lwfObject text_exp: Next: 120 EXP", lines);
 	}
 
+	// An area row plays its unread start story, which leads to the quest; a tap on the character
+	// counts, and leaving sends it.
+	[Fact]
+	public void ScenarioAreaPlaysItsStoryThenTheQuestSendsItsTaps()
+	{
+		Play("tap e_menuQuestBT", "tap e_scenarioQuestBT", "wait 60", "tap e_episodeListBT", "wait 60", "tap e_areaListBT", "wait 200",
+			"tap e_nextBT", "wait 30", "tap e_nextBT", "wait 200", "tap live2DTouchArea", "wait 60", "dump", "tap e_side_returnBT", "wait 100", "dump");
+		Assert.Contains("request GET /api/story/text/8000001/1 200", lines);
+		Assert.Contains("request POST /api/scenarioquest/setread/ 200", lines);
+		Assert.Contains("level scenarioQuest", lines);
+		Assert.Contains("text lwfObject text_area: Classroom 1F", lines);
+		Assert.Contains("text lwfObject text_areaPer: 10%", lines);
+		Assert.Contains("request POST /api/scenarioquest/execute/ 200", lines);
+		Assert.Equal("level scenarioSelect", lines.Last(line => line.StartsWith("level ")));
+	}
+
 	[Fact]
 	public void MainStoryListsTheStoriesFromTheServer()
 	{
@@ -28,16 +44,28 @@ public class J2Tests : PlayerRun
 	}
 
 	[Fact]
-	public void StudentBlogSendsItsBulkRequest()
+	public void StoryRowPlaysItsStory()
 	{
-		Play("tap e_underMenuStudentBT", "tap e_studentBlogBT", "wait 60", "dump");
-		Assert.Contains("level blog", lines);
+		Play("tap e_storyBT", "tap e_mainStoryBT", "wait 60", "tap e_story1BT", "wait 200", "dump");
+		Assert.Contains("level storyPlayer", lines);
+		Assert.Contains("request GET /api/story/text/1/1 200", lines);
+		Assert.Contains("text lwfObject text_serif: The first day of school begins.", lines);
 	}
 
 	[Fact]
-	public void AlbumLoadsTheArchiveList()
+	public void StudentBlogListsTheStudents()
+	{
+		Play("tap e_underMenuStudentBT", "tap e_studentBlogBT", "wait 60", "dump");
+		Assert.Contains("level blog", lines);
+		Assert.Contains("text itemPrefab(Clone).0 text_charaListName: Aoi", lines);
+		Assert.Contains("text itemPrefab(Clone).0 text_charaListTitle: Class Rep", lines);
+	}
+
+	[Fact]
+	public void AlbumCountsTheArchivedStudents()
 	{
 		Play("tap e_underMenuStudentBT", "tap e_studentAlbumBT", "wait 60", "dump");
 		Assert.Contains("request GET /api/archive/list/ 200", lines);
+		Assert.Contains("text lwfObject text_studentNumber: 1/1 students", lines);
 	}
 }
