@@ -15,6 +15,9 @@ namespace Player
 		// Scroll areas (GameObject fields) whose ScrollParts the scene casts to its own kind.
 		static readonly Dictionary<string, Type> Objects = new Dictionary<string, Type> {
 			{ "RaidPrepareScene.deckScrollArea", typeof(RaidPrepareScrollParts) },
+			{ "CombineSelectCardNomal.selectCardNomalScrollArea", typeof(VArrangeScrollParts_light) },
+			{ "DeckTabClass._deckScrollArea", typeof(DeckSelectScrollParts) },
+			{ "DeckTabClass._tacticsScrollArea", typeof(DeckSelectScrollParts) },
 		};
 
 		// The popup prefabs that PopupManager shows by its copy's name (show(obj.name)), so their
@@ -39,7 +42,7 @@ namespace Player
 			// A scroll list's row prefab is an LWF part: the list reads each row as a UIParts
 			// (ScrollParts.setScroll), and a row's own component grows when asked. Its LWF is on
 			// the same object (the blog's rows are read with GetComponent<LWFObjectEx>()).
-			if (field.Name == "itemPrefab" && typeof(ScrollParts).IsAssignableFrom(field.DeclaringType)) {
+			if (field.Name == "itemPrefab" && (typeof(ScrollParts).IsAssignableFrom(field.DeclaringType) || field.DeclaringType == typeof(ScrollParts_light))) {
 				return new[] { typeof(LWFObjectEx), typeof(LWFParts) };
 			}
 			Type type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.IsGenericType ? field.FieldType.GetGenericArguments()[0] : field.FieldType;
@@ -53,6 +56,10 @@ namespace Player
 			// (StartTutorialScene.startTo).
 			if (field.DeclaringType == typeof(StartTutorialScene) && field.Name == "CharactorPartsList") {
 				return Enumerable.Repeat(typeof(LWFParts), TutorialCharactors.Count).ToArray();
+			}
+			// A ScrollParts field holds a VScrollParts, the game's plain list (rows one under another).
+			if (type == typeof(ScrollParts)) {
+				return new[] { typeof(VScrollParts) };
 			}
 			// A scroll list's object holds a vertical scroll part, or the kind the scene casts it to.
 			if (type == typeof(GameObject)) {
@@ -81,6 +88,15 @@ namespace Player
 			// A touch plane (a tap anywhere goes on, say) covers the screen, as a blank LWF's stage does.
 			if (field.DeclaringType == typeof(PlaneParts)) {
 				return field.Name == "width" ? (float)Screen.width : field.Name == "height" ? (object)(float)Screen.height : null;
+			}
+			// A light scroll list's pool of rows: nine parts in a line (a card roll keeps four each
+			// side of the one shown).
+			if (field.DeclaringType == typeof(ScrollParts_light) && field.Name.StartsWith("partsNum")) {
+				return field.Name == "partsNumW" ? 9 : 1;
+			}
+			// The combine screen's pages, one for each tab, each with its tab's part (Levels.Held).
+			if (field.DeclaringType == typeof(CombineScene) && field.Name == "pages") {
+				return new[] { "tabCombineBtn", "tabKakuseiBtn", "tabTeacherBtn", "tabSellBtn" }.Select(GameObject.Find).ToList();
 			}
 			// So does a scroll list's area.
 			if (field.DeclaringType == typeof(ScrollParts)) {

@@ -1,0 +1,50 @@
+using Xunit;
+
+// J8 deck, J9 combine, J10 card list, J14 treasure room: the player's taps from the home screen
+// reach each screen, which sends its request to the server stand-in and shows the answer.
+public class J5Tests : PlayerRun
+{
+	public J5Tests()
+	{
+		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900");
+	}
+
+	[Fact]
+	public void CardListShowsTheNewestCardWithItsProfile()
+	{
+		Play("tap e_underMenuStudentBT", "tap e_studentCardListBT", "wait 60", "dump");
+		Assert.Contains("request GET /api/card/list 200", lines);
+		Assert.Contains("text lwfObject text_name: Aoi [N]", lines);
+		Assert.Contains("text lwfObject text_level: 3", lines);
+		Assert.Contains("text lwfObject text_birthday: 4/1", lines);
+		Assert.Contains("text lwfObject text_cardNum: 1/100 students", lines);
+	}
+
+	[Fact]
+	public void CombineEntersWithTheCardsAndMaterials()
+	{
+		Play("tap e_underMenuStudentBT", "tap e_studentCombineBT", "wait 60", "dump");
+		Assert.Contains("level combine", lines);
+		Assert.Contains("text lwfObject text_card: 2/100 students", lines);
+	}
+
+	[Fact]
+	public void DeckTakesTheRecommendedDeckAndSavesIt()
+	{
+		Play("tap e_underMenuStudentBT", "tap e_studentDeckBT", "wait 60", "tap e_autoRecommendBT", "wait 30", "dump", "tap e_okBT", "wait 30");
+		Assert.Contains("request GET /api/carddeck/recommend/RECOMMEND_DECK/ 200", lines);
+		Assert.Contains("text lwfObject text_totalSports: 150", lines);
+		Assert.Single(lines, "request POST /api/carddeck/updateall/ 200");
+	}
+
+	[Fact]
+	public void TreasureSeriesIsCompletedForItsReward()
+	{
+		Play("tap e_menuBT", "wait 30", "tap e_u_treasureBT", "wait 60", "dump",
+			"tap e_itemBT", "wait 60", "tap e_completeBT", "wait 10", "dump", "tap e_okBT", "wait 30");
+		Assert.Contains("text lwfObject text_itemName: Lost Diary", lines);
+		Assert.Contains("text lwfObject text_notify: Complete this series?", lines);
+		Assert.Contains("request POST /api/treasure/complete/ 200", lines);
+		Assert.Contains("popup PopupGetReward(Clone)", lines);
+	}
+}
