@@ -83,6 +83,12 @@ namespace Player
 			{ "playerStatus", new[] { "LWFParts" } },
 			{ "subject", new[] { "ScrollArea:VScrollParts", "Popup.PopUpTaskDetail:PopupParts" } },
 			{ "raidPrepare", new[] { "CharactorParts" } },
+			// The skill tree's lesson page list and its acquire and result popups.
+			{ "skillTree", new[] { "tabPlayerSkill/lessonScrollArea:VScrollParts", "popupGetSkill:LWFParts", "popupGetSkill:PopupParts", "popupGetSkillResult:LWFParts", "popupGetSkillResult:PopupParts" } },
+			// The lesson quest's header and title, and its side menu: the quest kind tabs and the
+			// raid quest button slide in with the quest list (QuestSideMenuController reads them by
+			// name).
+			{ "questSelect", new[] { "header/Header:LWFParts", "QuestTitle:LWFParts", "sideMenuController/questMenu/SideMenuNormalQuest:LWFParts", "sideMenuController/questMenu/SideMenuSpecialQuest:LWFParts", "sideMenuController/questMenu/SideMenuTimeQuest:LWFParts" } },
 			{ "raidBattle", new[] { "raidBattle:LWFParts" } },
 			{ "scenarioQuest", new[] { "EncountRaidBoss:LWFParts", "EncountRareRaidBoss:LWFParts" } },
 			{ "album", new[] { "albumBase:LWFParts", "EmptyText:TextParts", "ScrollArea:AlbumScrollParts" } },
@@ -95,16 +101,23 @@ namespace Player
 			{ "cardList", new[] { "CardListBase" } },
 			{ "combine", new[] { "tabCombineBtn:CombineTabCombine", "tabKakuseiBtn:CombineTabKakusei", "tabTeacherBtn:CombineTabTeacher", "tabSellBtn:CombineTabSell", "Popup.combinePopUpBaseAccept:PopupParts" } },
 			{ "treasure", new[] { "detail:LWFParts", "ScrollArea:VScrollParts", "LWFParts.treasuretournamentPt:LWFParts" } },
+			{ "gvgTop", new[] { "popUpGvgEntry:PopupParts", "popUpRecord:PopupParts" } },
+			{ "freeGuild", new[] { "LWFParts.guildFreeTop:LWFParts", "pendingScroll:VScrollParts", "applyScroll:VScrollParts", "Popup.PopUpFreeSearchGuild:PopupParts", "Popup.PopUpFreeFoundation:PopupParts", "Popup.PopUpFreeFoundationConfirm:PopupParts" } },
 		};
 
 		// Objects a level's scene file holds that the code finds by name (GameObject.Find).
 		static readonly Dictionary<string, string[]> Named = new Dictionary<string, string[]> {
 			{ "storyPlayer", new[] { "ScrollArea" } },
+			{ "freeGuild", new[] { "free", "pending", "search", "popup" } },
+			{ "skillTree", new[] { "tabMissionSkill", "tabGvgSkill" } },
 			{ "scenarioSelect", new[] { "episodeRoot/episodeScrollObj", "areaRoot/areaScrollObj" } },
 			{ "scenarioQuest", new[] { "Live2DPlane" } },
 			{ "album", new[] { "GroupDrop", "RarityDrop", "ETCDrop", "RankDrop" } },
 			{ "blog", new[] { "list/ScrollArea", "detail", "kizunaList", "SortDrop", "BlogTab/tabParts/profile", "BlogTab/tabParts/attribute", "BlogTab/tabParts/goal" } },
 		};
+
+		// The skill tree's pages, one for each tab (SkillTreeScene.pages and switchTab).
+		public static readonly string[] SkillTreePages = { "tabPlayerSkill", "tabMissionSkill", "tabGvgSkill" };
 
 		// The named objects of level NAME.
 		public static string[] Objects(string name)

@@ -40,10 +40,9 @@ namespace Player
 		public static Type[] For(FieldInfo field)
 		{
 			// A scroll list's row prefab is an LWF part: the list reads each row as a UIParts
-			// (ScrollParts.setScroll), and a row's own component grows when asked. Its LWF is on
-			// the same object (the blog's rows are read with GetComponent<LWFObjectEx>()).
+			// (ScrollParts.setScroll), and a row's own component grows when asked.
 			if (field.Name == "itemPrefab" && (typeof(ScrollParts).IsAssignableFrom(field.DeclaringType) || field.DeclaringType == typeof(ScrollParts_light))) {
-				return new[] { typeof(LWFObjectEx), typeof(LWFParts) };
+				return new[] { typeof(LWFParts) };
 			}
 			Type type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.IsGenericType ? field.FieldType.GetGenericArguments()[0] : field.FieldType;
 			// A UIParts field holds an LWFParts, the game's plain UI part: the global menu reads its
@@ -85,6 +84,9 @@ namespace Player
 			if (field.DeclaringType == typeof(StartTutorialScene) && field.Name == "charactorIDList") {
 				return new List<int>(TutorialCharactors);
 			}
+			if (field.DeclaringType == typeof(SkillTreeScene) && field.Name == "pages") {
+				return Levels.SkillTreePages.Select(GameObject.Find).ToList();
+			}
 			// A touch plane (a tap anywhere goes on, say) covers the screen, as a blank LWF's stage does.
 			if (field.DeclaringType == typeof(PlaneParts)) {
 				return field.Name == "width" ? (float)Screen.width : field.Name == "height" ? (object)(float)Screen.height : null;
@@ -124,13 +126,19 @@ namespace Player
 			return t.parent.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 		}
 
-		// An LWF part a level holds on a named object (Levels.Held) loads the movie of that name.
+		// An LWF part a level holds on a named object (Levels.Held, by its path) loads the movie of
+		// that name.
 		public static string Text(FieldInfo field, UnityEngine.GameObject go)
 		{
 			if (field.DeclaringType != typeof(LWFParts) || field.Name != "file" || go.transform.parent == null) {
 				return null;
 			}
-			return Levels.OtherNames(go.transform.parent.name).Contains(go.name) ? go.name : null;
+			string path = go.name;
+			Transform level = go.transform.parent;
+			for (; level.parent != null; level = level.parent) {
+				path = level.name + "/" + path;
+			}
+			return Levels.OtherNames(level.name).Contains(path) ? go.name : null;
 		}
 	}
 }
