@@ -83,6 +83,8 @@ namespace Player
 			{ "playerStatus", new[] { "LWFParts" } },
 			{ "subject", new[] { "ScrollArea:VScrollParts", "Popup.PopUpTaskDetail:PopupParts" } },
 			{ "raidPrepare", new[] { "CharactorParts" } },
+			{ "friend", new[] { "himetomoScrollArea:VScrollParts" } },
+			{ "blessList", new[] { "ScrollArea:VScrollParts" } },
 			{ "raidBattle", new[] { "raidBattle:LWFParts" } },
 			{ "pvpTop", new[] { "pvpRivalScrollArea:VScrollParts", "PvpPtInfo:LWFParts", "PvpPtInfo_keepWinNum:LWFParts" } },
 			{ "pvpPrepare", new[] { "PvpMain:LWFParts", "emeny_favorite_center:CharactorParts", "emeny_favorite_left:CharactorParts", "emeny_favorite_right:CharactorParts" } },
