@@ -418,12 +418,25 @@ namespace UnityEngine
 					foreach (string part in (path.StartsWith(name + "/") ? path.Substring(name.Length + 1) : path).Split('/'))
 						at = at.Cast<Transform>().FirstOrDefault(c => c.gameObject.name == part) ?? ((GameObject)Blank(at.gameObject, part, typeof(GameObject), null)).transform;
 				}
-			// Every object of a level is there before the root wakes (Init looks for them).
-			for (int i = 0; i < levelOthers[name].Length; i++) Blank(root, levelOtherNames[name][i], levelOthers[name][i], new List<Type>());
+			// Every object of a level is there before the root wakes (Init looks for them). A held
+			// part's name may be a path ("a/b/c") through the objects that fields name (the field a
+			// of the root's part, then its part's field b): those fields hold these objects.
+			fieldObjects = new HashSet<GameObject>();
+			for (int i = 0; i < levelOthers[name].Length; i++) {
+				string[] held = levelOtherNames[name][i].Split('/');
+				GameObject at = root;
+				for (int j = 0; j < held.Length - 1; j++) {
+					at = at.transform.Cast<Transform>().Select(c => c.gameObject).FirstOrDefault(c => c.name == held[j]) ?? (GameObject)Blank(at, held[j], typeof(GameObject), null);
+					fieldObjects.Add(at);
+				}
+				Blank(at, held[held.Length - 1], levelOthers[name][i], new List<Type>());
+			}
 			SceneFile(root, type, new List<Type>());
 			shared = null;
+			fieldObjects = null;
 		}
 		static Dictionary<Type, Component> shared;
+		static HashSet<GameObject> fieldObjects;
 
 		// What a scene file (or a prefab file) would have held: the component TYPE on GO, and for
 		// each of its fields of a GameObject or Component type that is null, a blank child object
@@ -494,8 +507,11 @@ namespace UnityEngine
 
 		static object Blank(GameObject parent, string name, Type type, List<Type> chain)
 		{
-			GameObject blank = new GameObject(name) { blankPrefab = true };
-			blank.transform.parent = parent.transform;
+			GameObject blank = fieldObjects == null ? null : fieldObjects.FirstOrDefault(o => o.transform.parent == parent.transform && o.name == name);
+			if (blank == null) {
+				blank = new GameObject(name) { blankPrefab = true };
+				blank.transform.parent = parent.transform;
+			}
 			return type == typeof(GameObject) ? (object)blank : SceneFile(blank, type, chain);
 		}
 
