@@ -420,7 +420,8 @@ namespace UnityEngine
 				}
 			// Every object of a level is there before the root wakes (Init looks for them). A held
 			// part's name may be a path ("a/b/c") through the objects that fields name (the field a
-			// of the root's part, then its part's field b): those fields hold these objects.
+			// of the root's part, then its part's field b): a field named like one of these objects
+			// at its place holds that object (and its own part joins the ones it carries).
 			fieldObjects = new HashSet<GameObject>();
 			for (int i = 0; i < levelOthers[name].Length; i++) {
 				string[] held = levelOtherNames[name][i].Split('/');
@@ -429,7 +430,7 @@ namespace UnityEngine
 					at = at.transform.Cast<Transform>().Select(c => c.gameObject).FirstOrDefault(c => c.name == held[j]) ?? (GameObject)Blank(at, held[j], typeof(GameObject), null);
 					fieldObjects.Add(at);
 				}
-				Blank(at, held[held.Length - 1], levelOthers[name][i], new List<Type>());
+				fieldObjects.Add(((Component)Blank(at, held[held.Length - 1], levelOthers[name][i], new List<Type>())).gameObject);
 			}
 			SceneFile(root, type, new List<Type>());
 			shared = null;
