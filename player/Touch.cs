@@ -28,9 +28,12 @@ namespace Player
 			return UIParts.hitSelectUIParts(pos, list);
 		}
 
+		// A receiver takes a button's message by a method of that name, or, a popup, by the handler
+		// its owner set for that button (PopupParts.setHandler).
 		static bool Takes(GameObject receiver, string message)
 		{
-			return receiver.GetComponentsInChildren<MonoBehaviour>(true).Any(c => c.gameObject == receiver && c.GetType().GetMethod(message, Methods) != null);
+			return receiver.GetComponentsInChildren<MonoBehaviour>(true).Any(c => c.gameObject == receiver && (c.GetType().GetMethod(message, Methods) != null
+				|| c is PopupParts && ((IDictionary<string, PopupParts.PopupHandler>)typeof(PopupParts).GetField("handlerDict", Methods).GetValue(c)).ContainsKey(message.Substring(2))));
 		}
 	}
 }
