@@ -405,11 +405,6 @@ namespace UnityEngine
 				Console.Error.WriteLine("level " + name + " is not registered: loaded an empty level");
 				return;
 			}
-			// The root names the level's main parts: a type it holds in exactly one field is one
-			// object in the level, which every field of that type refers to.
-			shared = new Dictionary<Type, Component>();
-			foreach (IGrouping<Type, FieldInfo> g in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(f => f.IsPublic || f.GetCustomAttribute<SerializeField>() != null).GroupBy(f => f.FieldType))
-				if (g.Count() == 1 && typeof(Component).IsAssignableFrom(g.Key)) shared[g.Key] = null;
 			GameObject root = new GameObject(name);
 			string[] paths;
 			if (levelObjects.TryGetValue(name, out paths))
@@ -432,6 +427,12 @@ namespace UnityEngine
 				}
 				fieldObjects.Add(((Component)Blank(at, held[held.Length - 1], levelOthers[name][i], new List<Type>())).gameObject);
 			}
+			// The root names the level's main parts: a type it holds in exactly one field is one
+			// object in the level, which every field of that type refers to (the held parts' own
+			// fields are theirs).
+			shared = new Dictionary<Type, Component>();
+			foreach (IGrouping<Type, FieldInfo> g in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(f => f.IsPublic || f.GetCustomAttribute<SerializeField>() != null).GroupBy(f => f.FieldType))
+				if (g.Count() == 1 && typeof(Component).IsAssignableFrom(g.Key)) shared[g.Key] = null;
 			SceneFile(root, type, new List<Type>());
 			shared = null;
 			fieldObjects = null;
@@ -481,13 +482,19 @@ namespace UnityEngine
 					Component one;
 					// A part the object itself carries is the one its field refers to.
 					Component own = typed && part1 != null && ft != typeof(GameObject) ? go.components.FirstOrDefault(c => c != main && part1.IsInstanceOfType(c)) : null;
+					// A field named like a level's held object at its place holds that object (its part
+					// of the field's type, if it carries one), before the level's main part of that type.
+					GameObject held = typed && own == null && fieldObjects != null ? fieldObjects.FirstOrDefault(o => o.transform.parent == go.transform && o.name == f.Name) : null;
+					Component heldPart = held != null && ft != typeof(GameObject) ? held.components.FirstOrDefault(c => part1.IsInstanceOfType(c)) : null;
 					if (own != null) f.SetValue(main, own);
+					else if (heldPart != null) f.SetValue(main, heldPart);
+					else if (held != null) f.SetValue(main, Blank(go, f.Name, ft == typeof(GameObject) ? ft : part1, chain));
 					else if (shared != null && part1 != null && shared.TryGetValue(part1, out one) && one != null) f.SetValue(main, one);
 					// A GameObject field the start names parts for: a prefab (never woken) where the
 					// field is named one, else an object of the level carrying them.
 					else if (ft == typeof(GameObject) && SceneParts != null && SceneParts(f) != null) f.SetValue(main, f.Name.EndsWith("Prefab") ? Prefab(f, chain) : ((Component)Blank(go, f.Name, SceneParts(f)[0], chain)).gameObject);
 					else if (typed) f.SetValue(main, Blank(go, f.Name, ft == typeof(GameObject) ? ft : part1, chain));
-					if (shared != null && part1 != null && shared.ContainsKey(part1)) shared[part1] = (Component)f.GetValue(main);
+					if (shared != null && part1 != null && shared.ContainsKey(part1) && shared[part1] == null) shared[part1] = (Component)f.GetValue(main);
 				}
 			chain.Remove(type);
 			if (PartValues != null) PartValues(main);
