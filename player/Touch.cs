@@ -21,11 +21,18 @@ namespace Player
 				if (parts is ScrollParts && ((ScrollParts)parts).children.Count == 0) {
 					continue;
 				}
-				if (parts != null && parts.contains(pos) && parts.parentEventRecivers().Any(receiver => Takes(receiver, message))) {
+				if (parts != null && parts.contains(pos) && Receivers(parts).Any(receiver => Takes(receiver, message))) {
 					return listener;
 				}
 			}
 			return UIParts.hitSelectUIParts(pos, list);
+		}
+
+		// A list hands a touch to a row, so its rows' receivers take its touches too.
+		static IEnumerable<GameObject> Receivers(UIParts parts)
+		{
+			ScrollParts list = parts as ScrollParts;
+			return list == null ? parts.parentEventRecivers() : parts.parentEventRecivers().Concat(list.children.SelectMany(row => row.GetComponent<UIParts>().parentEventRecivers()));
 		}
 
 		// A receiver takes a button's message by a method of that name, or, a popup, by the handler
