@@ -79,7 +79,9 @@ namespace Player
 		// Components a level's scene file holds that no field names (they act on their own, or the
 		// code finds them: "object:Component" names the object that carries one).
 		static readonly Dictionary<string, string[]> Held = new Dictionary<string, string[]> {
-			{ "userHome", new[] { "UserHomeStatusBar" } },
+			// The home level's news popup (the side menu's news button shows it by name).
+			{ "userHome", new[] { "UserHomeStatusBar", "Popup.newsInfoNewInfoBase:LWFParts", "Popup.newsInfoNewInfoBase:PopupParts",
+				"Popup.newsInfoNewInfoBase:NewsInfoScript" } },
 			{ "playerStatus", new[] { "LWFParts" } },
 			{ "subject", new[] { "ScrollArea:VScrollParts", "Popup.PopUpTaskDetail:PopupParts" } },
 			{ "raidPrepare", new[] { "CharactorParts" } },
