@@ -12,9 +12,14 @@ namespace Player
 {
 	public static class SceneParts
 	{
-		// Scroll areas (GameObject fields) whose ScrollParts the scene casts to its own kind.
+		// Scroll areas (GameObject fields) whose ScrollParts the scene casts to its own kind, or that
+		// aren't named like one.
 		static readonly Dictionary<string, Type> Objects = new Dictionary<string, Type> {
 			{ "RaidPrepareScene.deckScrollArea", typeof(RaidPrepareScrollParts) },
+			{ "HelpMain.scrollHelp", typeof(VScrollParts) },
+			// The help list's topic rows (prefabs the list copies under a category): LWF parts.
+			{ "HelpMain.subRowPrefab", typeof(LWFParts) },
+			{ "HelpMain.subRowPrefab2", typeof(LWFParts) },
 		};
 
 		// The popup prefabs that PopupManager shows by its copy's name (show(obj.name)), so their
