@@ -1,9 +1,9 @@
 using System.Linq;
 using Xunit;
 
-// J20, J21, J22, J24, J30, J31, J32: the player's taps from the home screen (the connect menu or
-// the global menu) reach each screen, which sends its request to the server stand-in and shows
-// the answer.
+// J20, J21, J22, J23, J24, J28, J30, J31, J32: the player's taps from the home screen (the connect
+// menu, the side menu or the global menu) reach each screen, which sends its request to the server
+// stand-in and shows the answer.
 public class SocialTests : PlayerRun
 {
 	public SocialTests()
@@ -12,19 +12,51 @@ public class SocialTests : PlayerRun
 	}
 
 	[Fact]
-	public void FriendsScreenLoadsTheFriendList()
+	public void FriendsScreenListsFriendsAndGreetsAndComments()
 	{
-		Play("tap e_underMenuConnectBT", "tap e_connectFriendBT", "wait 60", "dump");
+		Play("tap e_underMenuConnectBT", "tap e_connectFriendBT", "wait 60",
+			"tap e_greetBT", "wait 30", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "dump");
 		Assert.Contains("request GET /api/friend/list/ 200", lines);
-		Assert.Contains("text lwfObject text_sort: Level: high first", lines);
+		Assert.Contains("text lwfObject text_username_himetomo: Ren", lines);
+		Assert.Contains("text lwfObject text_himetomoNum_himetomo: 8/20 students", lines);
+		Assert.Contains("request POST /api/greet/greet/1003 200", lines);
+		Assert.Contains("request POST /api/greet/comment/1003 200", lines);
+		Assert.Contains("text lwfObject text_comment_greeting3: Your comment was sent.", lines);
 	}
 
 	[Fact]
-	public void GreetingsScreenLoadsTheGreetingList()
+	public void GreetingsScreenListsGreetingsAndGreetsBack()
 	{
-		Play("tap e_underMenuConnectBT", "tap e_connectGreetingBT", "wait 60");
+		Play("tap e_underMenuConnectBT", "tap e_connectGreetingBT", "wait 60",
+			"tap e_greetBT", "wait 30", "tap e_okBT", "wait 30", "tap e_txtInputBT", "type Thanks!", "tap e_okBT", "wait 30", "dump");
 		Assert.Contains("request GET /api/greet/list/0/10/ 200", lines);
-		Assert.Contains("level blessList", lines);
+		Assert.Contains("text lwfObject text_comment_log: Good morning!", lines);
+		Assert.Contains("request POST /api/greet/greet/1002 200", lines);
+		Assert.Contains("text lwfObject text_getpoint_greeting: You got 10 friend points.", lines);
+		Assert.Contains("request POST /api/greet/comment/1002 200", lines);
+	}
+
+	[Fact]
+	public void OtherPlayersPageFromAFriendsProfileGreetsAndAppliesAsFriend()
+	{
+		Play("tap e_underMenuConnectBT", "tap e_connectFriendBT", "wait 60", "tap e_profileBT", "wait 60",
+			"tap e_greetBT", "wait 30", "tap e_applyFriendBT", "wait 30", "dump");
+		Assert.Contains("request GET /api/player/detail/1003 200", lines);
+		Assert.Contains("text lwfObject text_username_profile: Ren", lines);
+		Assert.Contains("text lwfObject text_win_pvp: 9 wins", lines);
+		Assert.Contains("request POST /api/greet/greet/1003 200", lines);
+		Assert.Contains("request POST /api/friend/request/1003 200", lines);
+		Assert.Contains("text lwfObject text_comment_applyFriend: Send a friend request to Ren?", lines);
+	}
+
+	[Fact]
+	public void NewsPopupListsNotificationsAndJumpsByType()
+	{
+		Play("tap e_newsBT", "wait 30", "dump", "tap e_detailBT", "wait 60");
+		Assert.Contains("request GET /api/notification/list 200", lines);
+		Assert.Contains("popup Popup.newsInfoNewInfoBase", lines);
+		Assert.Contains("text lwfObject text_infoName: You earned a new title.", lines);
+		Assert.Contains("level playerStatus", lines);
 	}
 
 	[Fact]
@@ -58,8 +90,11 @@ public class SocialTests : PlayerRun
 	[Fact]
 	public void HelpAndRecommendedAppsOpenWithoutARequest()
 	{
-		Play("tap e_menuBT", "tap e_u_helpBT", "wait 60", "tap e_menuBT", "tap e_u_recommendBT", "wait 60");
+		Play("tap e_menuBT", "tap e_u_helpBT", "wait 60", "tap e_upperLineBT", "wait 10", "dump",
+			"tap e_menuBT", "tap e_u_recommendBT", "wait 60");
 		Assert.Contains("level help", lines);
+		Assert.Contains("text lwfObject text_upper: Getting started", lines);
+		Assert.Contains("text lwfObject text_upper: How to play", lines);
 		Assert.Contains("level recommendApp", lines);
 	}
 }
