@@ -97,15 +97,35 @@ namespace Player
 			{ "othersPage", new[] { "popupPartsGreet1:LWFParts", "popupPartsGreet1:PopupParts", "popupPartsGreet2:LWFParts",
 				"popupPartsGreet2:PopupParts", "popupPartsGreet3:LWFParts", "popupPartsGreet3:PopupParts",
 				"popupApplyFriend:LWFParts", "popupApplyFriend:PopupParts" } },
+			// The skill tree's lesson page list and its acquire and result popups.
+			{ "skillTree", new[] { "tabPlayerSkill/lessonScrollArea:VScrollParts", "popupGetSkill:LWFParts", "popupGetSkill:PopupParts", "popupGetSkillResult:LWFParts", "popupGetSkillResult:PopupParts" } },
+			// The lesson quest's header and title, and its side menu: the quest kind tabs and the
+			// raid quest button slide in with the quest list (QuestSideMenuController reads them by
+			// name).
+			{ "questSelect", new[] { "header/Header:LWFParts", "QuestTitle:LWFParts", "sideMenuController/questMenu/SideMenuNormalQuest:LWFParts", "sideMenuController/questMenu/SideMenuSpecialQuest:LWFParts", "sideMenuController/questMenu/SideMenuTimeQuest:LWFParts" } },
 			{ "raidBattle", new[] { "raidBattle:LWFParts" } },
 			{ "pvpTop", new[] { "pvpRivalScrollArea:VScrollParts", "PvpPtInfo:LWFParts", "PvpPtInfo_keepWinNum:LWFParts" } },
+			// The weekly ranking's scroll areas (found by name) and its ranking and reward pages.
+			{ "ranking", new[] { "playerRankingScrollArea:VScrollParts", "guildRankingScrollArea:VScrollParts", "playerRewardScrollArea:VScrollParts",
+				"guildRewardScrollArea:VScrollParts", "tabPlayerRanking:RankingTabPlayer", "tabGuildRanking:RankingTabGuild", "tabStudentRanking:RankingTabStudent",
+				"tabPlayerReward:RankingRewardTabPlayer", "tabGuildReward:RankingRewardTabGuild" } },
 			{ "pvpPrepare", new[] { "PvpMain:LWFParts", "emeny_favorite_center:CharactorParts", "emeny_favorite_left:CharactorParts", "emeny_favorite_right:CharactorParts" } },
+			{ "cardList", new[] { "CardListBase" } },
+			{ "combine", new[] { "tabCombineBtn:CombineTabCombine", "tabKakuseiBtn:CombineTabKakusei", "tabTeacherBtn:CombineTabTeacher", "tabSellBtn:CombineTabSell", "Popup.combinePopUpBaseAccept:PopupParts" } },
+			{ "treasure", new[] { "detail:LWFParts", "ScrollArea:VScrollParts", "LWFParts.treasuretournamentPt:LWFParts" } },
+			{ "gvgTop", new[] { "popUpGvgEntry:PopupParts", "popUpRecord:PopupParts" } },
+			{ "freeGuild", new[] { "LWFParts.guildFreeTop:LWFParts", "pendingScroll:VScrollParts", "applyScroll:VScrollParts", "Popup.PopUpFreeSearchGuild:PopupParts", "Popup.PopUpFreeFoundation:PopupParts", "Popup.PopUpFreeFoundationConfirm:PopupParts" } },
 		};
 
 		// Objects a level's scene file holds that the code finds by name (GameObject.Find).
 		static readonly Dictionary<string, string[]> Named = new Dictionary<string, string[]> {
 			{ "storyPlayer", new[] { "ScrollArea" } },
+			{ "freeGuild", new[] { "free", "pending", "search", "popup" } },
+			{ "skillTree", new[] { "tabMissionSkill", "tabGvgSkill" } },
 		};
+
+		// The skill tree's pages, one for each tab (SkillTreeScene.pages and switchTab).
+		public static readonly string[] SkillTreePages = { "tabPlayerSkill", "tabMissionSkill", "tabGvgSkill" };
 
 		// The named objects of level NAME.
 		public static string[] Objects(string name)

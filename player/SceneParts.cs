@@ -20,6 +20,9 @@ namespace Player
 			// The help list's topic rows (prefabs the list copies under a category): LWF parts.
 			{ "HelpMain.subRowPrefab", typeof(LWFParts) },
 			{ "HelpMain.subRowPrefab2", typeof(LWFParts) },
+			{ "CombineSelectCardNomal.selectCardNomalScrollArea", typeof(VArrangeScrollParts_light) },
+			{ "DeckTabClass._deckScrollArea", typeof(DeckSelectScrollParts) },
+			{ "DeckTabClass._tacticsScrollArea", typeof(DeckSelectScrollParts) },
 		};
 
 		// The popup prefabs that PopupManager shows by its copy's name (show(obj.name)), so their
@@ -43,7 +46,7 @@ namespace Player
 		{
 			// A scroll list's row prefab is an LWF part: the list reads each row as a UIParts
 			// (ScrollParts.setScroll), and a row's own component grows when asked.
-			if (field.Name == "itemPrefab" && typeof(ScrollParts).IsAssignableFrom(field.DeclaringType)) {
+			if (field.Name == "itemPrefab" && (typeof(ScrollParts).IsAssignableFrom(field.DeclaringType) || field.DeclaringType == typeof(ScrollParts_light))) {
 				return new[] { typeof(LWFParts) };
 			}
 			Type type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.IsGenericType ? field.FieldType.GetGenericArguments()[0] : field.FieldType;
@@ -80,15 +83,41 @@ namespace Player
 		// The characters of the tutorial's list, in the order of its seven parts.
 		static readonly List<int> TutorialCharactors = new List<int> { 1, 2, 3, 4, 5, 6, 7 };
 
+		// Fields that refer to objects of their level (Levels.Held): a list of them, or the part of
+		// the field's type on the one named.
+		static readonly Dictionary<string, string[]> LevelObjects = new Dictionary<string, string[]> {
+			{ "RankingScene.pages", new[] { "ranking/tabPlayerRanking", "ranking/tabGuildRanking", "ranking/tabStudentRanking" } },
+			{ "RankingScene.rewardPages", new[] { "ranking/tabPlayerReward", "ranking/tabGuildReward" } },
+			{ "RankingTabPlayer.scrollParts", new[] { "ranking/playerRankingScrollArea" } },
+			{ "RankingTabGuild.scrollParts", new[] { "ranking/guildRankingScrollArea" } },
+		};
+
 		// The values the scene files set on fields that hold no parts.
 		public static object Values(FieldInfo field)
 		{
+			string[] names;
+			if (LevelObjects.TryGetValue(field.DeclaringType.Name + "." + field.Name, out names)) {
+				List<GameObject> objects = names.Select(GameObject.Find).ToList();
+				return field.FieldType == typeof(List<GameObject>) ? objects : (object)objects[0].GetComponent(field.FieldType);
+			}
 			if (field.DeclaringType == typeof(StartTutorialScene) && field.Name == "charactorIDList") {
 				return new List<int>(TutorialCharactors);
+			}
+			if (field.DeclaringType == typeof(SkillTreeScene) && field.Name == "pages") {
+				return Levels.SkillTreePages.Select(GameObject.Find).ToList();
 			}
 			// A touch plane (a tap anywhere goes on, say) covers the screen, as a blank LWF's stage does.
 			if (field.DeclaringType == typeof(PlaneParts)) {
 				return field.Name == "width" ? (float)Screen.width : field.Name == "height" ? (object)(float)Screen.height : null;
+			}
+			// A light scroll list's pool of rows: nine parts in a line (a card roll keeps four each
+			// side of the one shown).
+			if (field.DeclaringType == typeof(ScrollParts_light) && field.Name.StartsWith("partsNum")) {
+				return field.Name == "partsNumW" ? 9 : 1;
+			}
+			// The combine screen's pages, one for each tab, each with its tab's part (Levels.Held).
+			if (field.DeclaringType == typeof(CombineScene) && field.Name == "pages") {
+				return new[] { "tabCombineBtn", "tabKakuseiBtn", "tabTeacherBtn", "tabSellBtn" }.Select(GameObject.Find).ToList();
 			}
 			// So does a scroll list's area.
 			if (field.DeclaringType == typeof(ScrollParts)) {
@@ -105,13 +134,19 @@ namespace Player
 			}
 		}
 
-		// An LWF part a level holds on a named object (Levels.Held) loads the movie of that name.
+		// An LWF part a level holds on a named object (Levels.Held, by its path) loads the movie of
+		// that name.
 		public static string Text(FieldInfo field, UnityEngine.GameObject go)
 		{
 			if (field.DeclaringType != typeof(LWFParts) || field.Name != "file" || go.transform.parent == null) {
 				return null;
 			}
-			return Levels.OtherNames(go.transform.parent.name).Contains(go.name) ? go.name : null;
+			string path = go.name;
+			Transform level = go.transform.parent;
+			for (; level.parent != null; level = level.parent) {
+				path = level.name + "/" + path;
+			}
+			return Levels.OtherNames(level.name).Contains(path) ? go.name : null;
 		}
 	}
 }
