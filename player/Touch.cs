@@ -46,7 +46,14 @@ namespace Player
 
 		static int Takers(UIParts parts, string message)
 		{
-			return parts.parentEventRecivers().Count(receiver => Takes(receiver, message));
+			return Receivers(parts).Count(receiver => Takes(receiver, message));
+		}
+
+		// A list hands a touch to a row, so its rows' receivers take its touches too.
+		static IEnumerable<GameObject> Receivers(UIParts parts)
+		{
+			ScrollParts list = parts as ScrollParts;
+			return list == null ? parts.parentEventRecivers() : parts.parentEventRecivers().Concat(list.children.SelectMany(row => row.GetComponent<UIParts>().parentEventRecivers())).Distinct();
 		}
 
 		// A receiver takes a button's message by a method of that name, or, a popup, by the handler
