@@ -79,10 +79,24 @@ namespace Player
 		// Components a level's scene file holds that no field names (they act on their own, or the
 		// code finds them: "object:Component" names the object that carries one).
 		static readonly Dictionary<string, string[]> Held = new Dictionary<string, string[]> {
-			{ "userHome", new[] { "UserHomeStatusBar" } },
+			// The home level's news popup (the side menu's news button shows it by name).
+			{ "userHome", new[] { "UserHomeStatusBar", "Popup.newsInfoNewInfoBase:LWFParts", "Popup.newsInfoNewInfoBase:PopupParts",
+				"Popup.newsInfoNewInfoBase:NewsInfoScript" } },
 			{ "playerStatus", new[] { "LWFParts" } },
 			{ "subject", new[] { "ScrollArea:VScrollParts", "Popup.PopUpTaskDetail:PopupParts" } },
 			{ "raidPrepare", new[] { "CharactorParts" } },
+			// The friend and greeting levels' lists, and their greeting popups (each with its LWF).
+			{ "friend", new[] { "tabHimetomo/himetomoScrollArea:VScrollParts",
+				"tabHimetomo/popupPartsGreet1:LWFParts", "tabHimetomo/popupPartsGreet1:PopupParts",
+				"tabHimetomo/popupPartsGreet2:LWFParts", "tabHimetomo/popupPartsGreet2:PopupParts",
+				"tabHimetomo/popupPartsGreet3:LWFParts", "tabHimetomo/popupPartsGreet3:PopupParts" } },
+			{ "blessList", new[] { "ScrollArea:VScrollParts",
+				"popupPartsGreet1:LWFParts", "popupPartsGreet1:PopupParts", "popupPartsGreet2:LWFParts", "popupPartsGreet2:PopupParts",
+				"popupPartsGreet3:LWFParts", "popupPartsGreet3:PopupParts" } },
+			// The other player's page: its greeting popups and the friend request popup (shown by name).
+			{ "othersPage", new[] { "popupPartsGreet1:LWFParts", "popupPartsGreet1:PopupParts", "popupPartsGreet2:LWFParts",
+				"popupPartsGreet2:PopupParts", "popupPartsGreet3:LWFParts", "popupPartsGreet3:PopupParts",
+				"popupApplyFriend:LWFParts", "popupApplyFriend:PopupParts" } },
 			// The skill tree's lesson page list and its acquire and result popups.
 			{ "skillTree", new[] { "tabPlayerSkill/lessonScrollArea:VScrollParts", "popupGetSkill:LWFParts", "popupGetSkill:PopupParts", "popupGetSkillResult:LWFParts", "popupGetSkillResult:PopupParts" } },
 			// The lesson quest's header and title, and its side menu: the quest kind tabs and the
@@ -90,6 +104,12 @@ namespace Player
 			// name).
 			{ "questSelect", new[] { "header/Header:LWFParts", "QuestTitle:LWFParts", "sideMenuController/questMenu/SideMenuNormalQuest:LWFParts", "sideMenuController/questMenu/SideMenuSpecialQuest:LWFParts", "sideMenuController/questMenu/SideMenuTimeQuest:LWFParts" } },
 			{ "raidBattle", new[] { "raidBattle:LWFParts" } },
+			{ "scenarioQuest", new[] { "EncountRaidBoss:LWFParts", "EncountRareRaidBoss:LWFParts" } },
+			{ "album", new[] { "albumBase:LWFParts", "EmptyText:TextParts", "ScrollArea:AlbumScrollParts" } },
+			{ "blog", new[] { "ScrollArea:DramRollScrollParts", "LWFParts.blogStudentListBase:LWFParts", "LWFParts.blogStudentListProfile:LWFParts",
+				"LWFParts.blogStudentListAttribute:LWFParts", "LWFParts.blogStudentListNextMark:LWFParts",
+				"PopUpStudentStatusPopUpSubjectStatus:BlogPopupSubject", "charactor:CharactorParts", "BlogTab",
+				"TagList:VScrollParts", "ArchiveList:VScrollParts", "RelationList:VScrollParts", "VoiceList:VScrollParts" } },
 			{ "pvpTop", new[] { "pvpRivalScrollArea:VScrollParts", "PvpPtInfo:LWFParts", "PvpPtInfo_keepWinNum:LWFParts" } },
 			// The weekly ranking's scroll areas (found by name) and its ranking and reward pages.
 			{ "ranking", new[] { "playerRankingScrollArea:VScrollParts", "guildRankingScrollArea:VScrollParts", "playerRewardScrollArea:VScrollParts",
@@ -112,6 +132,10 @@ namespace Player
 			{ "storyPlayer", new[] { "ScrollArea" } },
 			{ "freeGuild", new[] { "free", "pending", "search", "popup" } },
 			{ "skillTree", new[] { "tabMissionSkill", "tabGvgSkill" } },
+			{ "scenarioSelect", new[] { "episodeRoot/episodeScrollObj", "areaRoot/areaScrollObj" } },
+			{ "scenarioQuest", new[] { "Live2DPlane" } },
+			{ "album", new[] { "GroupDrop", "RarityDrop", "ETCDrop", "RankDrop" } },
+			{ "blog", new[] { "list/ScrollArea", "detail", "kizunaList", "SortDrop", "BlogTab/tabParts/profile", "BlogTab/tabParts/attribute", "BlogTab/tabParts/goal" } },
 		};
 
 		// The skill tree's pages, one for each tab (SkillTreeScene.pages and switchTab).

@@ -1,7 +1,8 @@
 // Where a tap lands: a blank LWF has no shapes, so every part covers the screen; the part a tap on
 // a named button reaches is one under the finger whose receivers take that button's
 // message (e_NAME), as the part holding that button would be on a drawn screen; an open popup's
-// parts come first, then the part whose receivers take the message fewest times, then a list's rows.
+// parts come first, then the part whose receivers take the message fewest times, then a list's rows;
+// a tap on a NAME that no part's receivers take lands on the part of that name.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -21,7 +22,9 @@ namespace Player
 			// take it fewest times holds it; a list's rows lie over the screen's other parts.
 			GestureObserver.IGestureListener hit = list.Where(l => l is UIParts && !(l is ScrollParts && ((ScrollParts)l).children.Count == 0) && !(l is TextParts) && ((UIParts)l).contains(pos) && Takers((UIParts)l, message) > 0)
 				.OrderBy(l => InPopup(l) ? 0 : 1).ThenBy(l => Takers((UIParts)l, message)).ThenBy(l => Rows(l) ? 0 : 1).FirstOrDefault();
-			return hit ?? UIParts.hitSelectUIParts(pos, list);
+			// A tap that names no button names the part itself (a touch plane, say).
+			return hit ?? list.FirstOrDefault(l => l is UIParts && ((UIParts)l).contains(pos) && l.getGameObject().name == EngineHost.TouchTarget)
+				?? UIParts.hitSelectUIParts(pos, list);
 		}
 
 		static bool InPopup(GestureObserver.IGestureListener listener)
@@ -43,7 +46,14 @@ namespace Player
 
 		static int Takers(UIParts parts, string message)
 		{
-			return parts.parentEventRecivers().Count(receiver => Takes(receiver, message));
+			return Receivers(parts).Count(receiver => Takes(receiver, message));
+		}
+
+		// A list hands a touch to a row, so its rows' receivers take its touches too.
+		static IEnumerable<GameObject> Receivers(UIParts parts)
+		{
+			ScrollParts list = parts as ScrollParts;
+			return list == null ? parts.parentEventRecivers() : parts.parentEventRecivers().Concat(list.children.SelectMany(row => row.GetComponent<UIParts>().parentEventRecivers())).Distinct();
 		}
 
 		// A receiver takes a button's message by a method of that name, or, a popup, by the handler
