@@ -115,7 +115,7 @@ namespace Player
 				return new[] { "tabCombineBtn", "tabKakuseiBtn", "tabTeacherBtn", "tabSellBtn" }.Select(GameObject.Find).ToList();
 			}
 			// So does a scroll list's area.
-			if (field.DeclaringType == typeof(ScrollParts)) {
+			if (field.DeclaringType == typeof(ScrollParts) || field.DeclaringType == typeof(ScrollParts_light)) {
 				return field.Name == "width" ? Seisyunhime.worldWidth : field.Name == "height" ? (object)Seisyunhime.worldHeight : null;
 			}
 			return null;
@@ -126,6 +126,11 @@ namespace Player
 		{
 			if (part is PopupParts) {
 				part.gameObject.SetActive(false);
+			}
+			// A light list of rows one under another keeps its nine parts in a column.
+			if (part is VArrangeScrollParts_light) {
+				((ScrollParts_light)part).partsNumW = 1;
+				((ScrollParts_light)part).partsNumH = 9;
 			}
 		}
 
