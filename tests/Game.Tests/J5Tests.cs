@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 // J8 deck, J9 combine, J10 card list, J14 treasure room: the player's taps from the home screen
@@ -26,6 +27,17 @@ public class J5Tests : PlayerRun
 		Play("tap e_underMenuStudentBT", "tap e_studentCombineBT", "wait 60", "dump");
 		Assert.Contains("level combine", lines);
 		Assert.Contains("text lwfObject text_card: 2/100 students", lines);
+	}
+
+	[Fact]
+	public void CombineTrainsTheBaseCardWithAMaterial()
+	{
+		Play("tap e_underMenuStudentBT", "tap e_studentCombineBT", "wait 200", "tap e_baseCard_tokkunBT", "wait 60",
+			"tap e_selectCardBT", "wait 30", "tap e_okBT", "wait 60", "tap e_sozaiCard_tokkunBT", "wait 60",
+			"tap e_selectCardBT", "wait 30", "tap e_sideOkBT", "wait 60", "dump", "tap e_SideTokkunBT", "wait 200", "dump");
+		Assert.Equal(2, lines.Count(l => l == "request POST /api/card/limitbreak 200"));
+		Assert.Contains("text lwfObject text_useYen: -300", lines);
+		Assert.Contains(lines, l => l.EndsWith(" text_afterLv: <color=red>5</color>"));
 	}
 
 	[Fact]
