@@ -97,7 +97,7 @@ namespace Player
 				"tabPlayerReward:RankingRewardTabPlayer", "tabGuildReward:RankingRewardTabGuild" } },
 			{ "pvpPrepare", new[] { "PvpMain:LWFParts", "emeny_favorite_center:CharactorParts", "emeny_favorite_left:CharactorParts", "emeny_favorite_right:CharactorParts" } },
 			{ "cardList", new[] { "CardListBase" } },
-			{ "combine", new[] { "tabCombineBtn:CombineTabCombine", "tabKakuseiBtn:CombineTabKakusei", "tabTeacherBtn:CombineTabTeacher", "tabSellBtn:CombineTabSell", "Popup.combinePopUpBaseAccept:PopupParts" } },
+			{ "combine", new[] { "tabCombineBtn:CombineTabCombine", "tabKakuseiBtn:CombineTabKakusei", "tabTeacherBtn:CombineTabTeacher", "tabSellBtn:CombineTabSell", "Popup.combinePopUpBaseAccept:PopupParts", "Popup.combinePopUpTenkou:PopupParts" } },
 			{ "treasure", new[] { "detail:LWFParts", "ScrollArea:VScrollParts", "LWFParts.treasuretournamentPt:LWFParts" } },
 			{ "gvgTop", new[] { "popUpGvgEntry:PopupParts", "popUpRecord:PopupParts" } },
 			{ "freeGuild", new[] { "LWFParts.guildFreeTop:LWFParts", "pendingScroll:VScrollParts", "applyScroll:VScrollParts", "Popup.PopUpFreeSearchGuild:PopupParts", "Popup.PopUpFreeFoundation:PopupParts", "Popup.PopUpFreeFoundationConfirm:PopupParts" } },

@@ -60,6 +60,10 @@ namespace Player
 			if (type == typeof(ScrollParts)) {
 				return new[] { typeof(VScrollParts) };
 			}
+			// So does a light list's field, with the light kind (VArrangeScrollParts_light).
+			if (type == typeof(ScrollParts_light)) {
+				return new[] { typeof(VArrangeScrollParts_light) };
+			}
 			// A scroll list's object holds a vertical scroll part, or the kind the scene casts it to.
 			if (type == typeof(GameObject)) {
 				Type part;
