@@ -65,6 +65,10 @@ namespace Player
 			if (type == typeof(ScrollParts)) {
 				return new[] { typeof(VScrollParts) };
 			}
+			// So does a light list's field, with the light kind (VArrangeScrollParts_light).
+			if (type == typeof(ScrollParts_light)) {
+				return new[] { typeof(VArrangeScrollParts_light) };
+			}
 			// A scroll list's object holds a vertical scroll part, or the kind the scene casts it to.
 			if (type == typeof(GameObject)) {
 				Type part;
@@ -122,7 +126,7 @@ namespace Player
 				return new[] { "tabCombineBtn", "tabKakuseiBtn", "tabTeacherBtn", "tabSellBtn" }.Select(GameObject.Find).ToList();
 			}
 			// So does a scroll list's area.
-			if (field.DeclaringType == typeof(ScrollParts)) {
+			if (field.DeclaringType == typeof(ScrollParts) || field.DeclaringType == typeof(ScrollParts_light)) {
 				return field.Name == "width" ? Seisyunhime.worldWidth : field.Name == "height" ? (object)Seisyunhime.worldHeight : null;
 			}
 			return null;
@@ -134,6 +138,11 @@ namespace Player
 		{
 			if (part is PopupParts) {
 				part.gameObject.SetActive(false);
+			}
+			// A light list of rows one under another keeps its nine parts in a column.
+			if (part is VArrangeScrollParts_light) {
+				((ScrollParts_light)part).partsNumW = 1;
+				((ScrollParts_light)part).partsNumH = 9;
 			}
 			if (part is TabParts) {
 				string[] named = Levels.Objects(part.transform.root.name);
