@@ -12,9 +12,14 @@ namespace Player
 {
 	public static class SceneParts
 	{
-		// Scroll areas (GameObject fields) whose ScrollParts the scene casts to its own kind.
+		// Scroll areas (GameObject fields) whose ScrollParts the scene casts to its own kind, or that
+		// aren't named like one.
 		static readonly Dictionary<string, Type> Objects = new Dictionary<string, Type> {
 			{ "RaidPrepareScene.deckScrollArea", typeof(RaidPrepareScrollParts) },
+			{ "HelpMain.scrollHelp", typeof(VScrollParts) },
+			// The help list's topic rows (prefabs the list copies under a category): LWF parts.
+			{ "HelpMain.subRowPrefab", typeof(LWFParts) },
+			{ "HelpMain.subRowPrefab2", typeof(LWFParts) },
 			{ "CombineSelectCardNomal.selectCardNomalScrollArea", typeof(VArrangeScrollParts_light) },
 			{ "DeckTabClass._deckScrollArea", typeof(DeckSelectScrollParts) },
 			{ "DeckTabClass._tacticsScrollArea", typeof(DeckSelectScrollParts) },
@@ -65,6 +70,10 @@ namespace Player
 			if (type == typeof(ScrollParts)) {
 				return new[] { typeof(VScrollParts) };
 			}
+			// So does a light list's field, with the light kind (VArrangeScrollParts_light).
+			if (type == typeof(ScrollParts_light)) {
+				return new[] { typeof(VArrangeScrollParts_light) };
+			}
 			// A scroll list's object holds a vertical scroll part, or the kind the scene casts it to.
 			if (type == typeof(GameObject)) {
 				Type part;
@@ -88,6 +97,8 @@ namespace Player
 		static readonly Dictionary<string, string[]> LevelObjects = new Dictionary<string, string[]> {
 			{ "RankingScene.pages", new[] { "ranking/tabPlayerRanking", "ranking/tabGuildRanking", "ranking/tabStudentRanking" } },
 			{ "RankingScene.rewardPages", new[] { "ranking/tabPlayerReward", "ranking/tabGuildReward" } },
+			{ "GachaScene.pages", new[] { "gacha/tabEventGacha", "gacha/tabFilmGacha", "gacha/tabPointGachaBtn", "gacha/tabTicketGachaBtn" } },
+			{ "GachaScene.eventTab", new[] { "gacha/tabEventGacha" } },
 			{ "RankingTabPlayer.scrollParts", new[] { "ranking/playerRankingScrollArea" } },
 			{ "RankingTabGuild.scrollParts", new[] { "ranking/guildRankingScrollArea" } },
 		};
@@ -120,18 +131,34 @@ namespace Player
 				return new[] { "tabCombineBtn", "tabKakuseiBtn", "tabTeacherBtn", "tabSellBtn" }.Select(GameObject.Find).ToList();
 			}
 			// So does a scroll list's area.
-			if (field.DeclaringType == typeof(ScrollParts)) {
+			if (field.DeclaringType == typeof(ScrollParts) || field.DeclaringType == typeof(ScrollParts_light)) {
 				return field.Name == "width" ? Seisyunhime.worldWidth : field.Name == "height" ? (object)Seisyunhime.worldHeight : null;
 			}
 			return null;
 		}
 
-		// A scene file keeps its popups inactive until they are shown (SceneBase registers them).
+		// A scene file keeps its popups inactive until they are shown (SceneBase registers them),
+		// and lists a tab set's pages: the objects the level names below it (Levels.Named).
 		public static void PartValues(Component part)
 		{
 			if (part is PopupParts) {
 				part.gameObject.SetActive(false);
 			}
+			// A light list of rows one under another keeps its nine parts in a column.
+			if (part is VArrangeScrollParts_light) {
+				((ScrollParts_light)part).partsNumW = 1;
+				((ScrollParts_light)part).partsNumH = 9;
+			}
+			if (part is TabParts) {
+				string[] named = Levels.Objects(part.transform.root.name);
+				((TabParts)part).pages.AddRange(part.transform.Cast<Transform>().Where(page => named.Contains(PathOf(page))).Select(page => page.gameObject));
+			}
+		}
+
+		// An object's path below its level's root.
+		static string PathOf(Transform t)
+		{
+			return t.parent.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 		}
 
 		// An LWF part a level holds on a named object (Levels.Held, by its path) loads the movie of

@@ -1,8 +1,9 @@
 // Where a tap lands: a blank LWF has no shapes, so every part covers the screen; the part a tap on
 // a named button reaches is one under the finger whose receivers take that button's
 // message (e_NAME), as the part holding that button would be on a drawn screen; an open popup's
-// parts come first, then the part whose receivers take the message fewest times, then a list's rows.
-// A button no receiver takes by name is a row's own: the row acts on it through its callback
+// parts come first, then the part whose receivers take the message fewest times, then a list's rows;
+// a tap on a NAME that no part's receivers take lands on the part of that name; else a button no
+// receiver takes by name is a row's own: the row acts on it through its callback
 // (LWFParts.singleTapCallback), so the tap lands on a list whose rows have one.
 using System.Collections.Generic;
 using System.Linq;
@@ -18,11 +19,13 @@ namespace Player
 		public static GestureObserver.IGestureListener Hit(Vector2 pos, List<GestureObserver.IGestureListener> list)
 		{
 			string message = "e_" + EngineHost.TouchTarget;
-			// An empty scroll list shows no button of its own (its rows do). An open popup lies over
+			// An empty scroll list shows no button of its own (its rows do), nor does a text part. An open popup lies over
 			// the screen; a button's message reaches its handler once, so the part whose receivers
 			// take it fewest times holds it; a list's rows lie over the screen's other parts.
-			GestureObserver.IGestureListener hit = list.Where(l => l is UIParts && !(l is ScrollParts && ((ScrollParts)l).children.Count == 0) && ((UIParts)l).contains(pos) && Takers((UIParts)l, message) > 0)
+			GestureObserver.IGestureListener hit = list.Where(l => l is UIParts && !(l is ScrollParts && ((ScrollParts)l).children.Count == 0) && !(l is TextParts) && ((UIParts)l).contains(pos) && Takers((UIParts)l, message) > 0)
 				.OrderBy(l => InPopup(l) ? 0 : 1).ThenBy(l => Takers((UIParts)l, message)).ThenBy(l => Rows(l) ? 0 : 1).FirstOrDefault();
+			// A tap that names no button names the part itself (a touch plane, say).
+			hit = hit ?? list.FirstOrDefault(l => l is UIParts && ((UIParts)l).contains(pos) && l.getGameObject().name == EngineHost.TouchTarget);
 			hit = hit ?? list.FirstOrDefault(l => l is ScrollParts && ((UIParts)l).contains(pos) && ((ScrollParts)l).children.Any(Acts));
 			return hit ?? UIParts.hitSelectUIParts(pos, list);
 		}
@@ -51,7 +54,14 @@ namespace Player
 
 		static int Takers(UIParts parts, string message)
 		{
-			return parts.parentEventRecivers().Count(receiver => Takes(receiver, message));
+			return Receivers(parts).Count(receiver => Takes(receiver, message));
+		}
+
+		// A list hands a touch to a row, so its rows' receivers take its touches too.
+		static IEnumerable<GameObject> Receivers(UIParts parts)
+		{
+			ScrollParts list = parts as ScrollParts;
+			return list == null ? parts.parentEventRecivers() : parts.parentEventRecivers().Concat(list.children.SelectMany(row => row.GetComponent<UIParts>().parentEventRecivers())).Distinct();
 		}
 
 		// A receiver takes a button's message by a method of that name, or, a popup, by the handler
