@@ -25,13 +25,14 @@ public class K1Tests : PlayerRun
 	public void LessonQuestPlaysALessonToItsResult()
 	{
 		Play("tap e_u_questBT", "wait 200", "tap e_charactorBT", "wait 60", "dump", "tap e_lessonBT", "wait 60",
-			"tap e_QuestLevelListBT", "wait 60", "tap e_startBT", "wait 1500");
+			"tap e_QuestLevelListBT", "wait 60", "tap e_startBT", "wait 1500", "dump");
 		Assert.Contains("text lwfObject text_charaName: Aoi", lines);
 		Assert.Contains("text lwfObject text_hour: 1/9", lines);
 		Assert.Contains("request POST /api/quest/enter/ 200", lines);
 		Assert.Contains("level questLesson", lines);
 		Assert.Contains("request POST /api/quest/endsignal/ 200", lines);
 		Assert.Contains("level questResult", lines);
+		Assert.Contains("text lwfObject text_score: 800", lines);
 	}
 
 	// A lesson skill's acquire popup spends a point; the server's answer shows the new level.
