@@ -19,10 +19,10 @@ namespace Player
 		public static GestureObserver.IGestureListener Hit(Vector2 pos, List<GestureObserver.IGestureListener> list)
 		{
 			string message = "e_" + EngineHost.TouchTarget;
-			// An empty scroll list shows no button of its own (its rows do), nor does a text part. An open popup lies over
+			// An empty scroll list shows no button of its own (its rows do), nor does a text part or a touch plane. An open popup lies over
 			// the screen; a button's message reaches its handler once, so the part whose receivers
 			// take it fewest times holds it; a list's rows lie over the screen's other parts.
-			GestureObserver.IGestureListener hit = list.Where(l => l is UIParts && !(l is ScrollParts && ((ScrollParts)l).children.Count == 0) && !(l is TextParts) && ((UIParts)l).contains(pos) && Takers((UIParts)l, message) > 0)
+			GestureObserver.IGestureListener hit = list.Where(l => l is UIParts && !(l is ScrollParts && ((ScrollParts)l).children.Count == 0) && !(l is TextParts) && !(l is TouchArea) && ((UIParts)l).contains(pos) && Takers((UIParts)l, message) > 0)
 				.OrderBy(l => InPopup(l) ? 0 : 1).ThenBy(l => Takers((UIParts)l, message)).ThenBy(l => Rows(l) ? 0 : 1).FirstOrDefault();
 			// A tap that names no button names the part itself (a touch plane, say).
 			hit = hit ?? list.FirstOrDefault(l => l is UIParts && ((UIParts)l).contains(pos) && l.getGameObject().name == EngineHost.TouchTarget);
