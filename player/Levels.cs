@@ -106,7 +106,7 @@ namespace Player
 			// The lesson's title, board, cut-ins and friendship boost, and the rest time's effects
 			// (QuestLesson and QuestRestTimeScene read them by name).
 			{ "questLesson", new[] { "TitleMC:LWFParts", "LessonBoard:LWFParts", "CutIn:LWFParts", "KizunaBoostBG:LWFParts", "KizunaBoostLine:LWFParts" } },
-			{ "questRestTime", new[] { "DropItem:LWFParts", "ApRecovery:LWFParts", "BpRecovery:LWFParts", "PopularUp:LWFParts", "LoveUp:LWFParts", "BadEffect:LWFParts", "ExcellentEffect:LWFParts", "PerfectEffect:LWFParts", "RestTitleMC:LWFParts", "ThemeChara:LWFParts", "Fukidashi1:LWFParts", "Fukidashi2:LWFParts" } },
+			{ "questRestTime", new[] { "DropItem:LWFParts", "ApRecovery:LWFParts", "BpRecovery:LWFParts", "PopularUp:LWFParts", "LoveUp:LWFParts", "BadEffect:LWFParts", "ExcellentEffect:LWFParts", "PerfectEffect:LWFParts", "RestTitleMC:LWFParts", "ThemeChara:LWFParts", "Fukidashi1:LWFParts", "Fukidashi2:LWFParts", "Choice1:LWFParts", "Choice2:LWFParts", "Choice3:LWFParts", "Choice4:LWFParts" } },
 			{ "questResult", new[] { "LevelUp:LWFParts", "Result1Board:LWFParts", "ResultThemeCharaBack:LWFParts", "ResultThemeCharaTxt:LWFParts", "Result_reward:LWFParts", "TotalResultBoard:LWFParts" } },
 			{ "raidBattle", new[] { "raidBattle:LWFParts" } },
 			{ "scenarioQuest", new[] { "EncountRaidBoss:LWFParts", "EncountRareRaidBoss:LWFParts" } },
@@ -139,6 +139,7 @@ namespace Player
 			{ "skillTree", new[] { "tabMissionSkill", "tabGvgSkill" } },
 			{ "scenarioSelect", new[] { "episodeRoot/episodeScrollObj", "areaRoot/areaScrollObj" } },
 			{ "scenarioQuest", new[] { "Live2DPlane" } },
+			{ "questRestTime", new[] { "charactor", "choiceMenu", "footer", "effects", "MC" } },
 			{ "album", new[] { "GroupDrop", "RarityDrop", "ETCDrop", "RankDrop" } },
 			{ "blog", new[] { "list/ScrollArea", "detail", "kizunaList", "SortDrop", "BlogTab/tabParts/profile", "BlogTab/tabParts/attribute", "BlogTab/tabParts/goal" } },
 		};
