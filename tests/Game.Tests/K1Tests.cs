@@ -20,16 +20,19 @@ public class K1Tests : PlayerRun
 	}
 
 	// A character's row (a button of the row's own) opens that character's lessons; a lesson's
-	// difficulty and the start button enter the quest, and its end signal shows the result.
+	// difficulty and the start button enter the quest; after the rest time's question its end
+	// signal shows the result.
 	[Fact]
 	public void LessonQuestPlaysALessonToItsResult()
 	{
 		Play("tap e_u_questBT", "wait 200", "tap e_charactorBT", "wait 60", "dump", "tap e_lessonBT", "wait 60",
-			"tap e_QuestLevelListBT", "wait 60", "tap e_startBT", "wait 1500", "dump");
+			"tap e_QuestLevelListBT", "wait 60", "tap e_startBT", "wait 1500",
+			"tap e_choice1BT", "wait 200", "tap touchArea", "wait 200", "tap touchArea", "wait 1500", "dump");
 		Assert.Contains("text lwfObject text_charaName: Aoi", lines);
 		Assert.Contains("text lwfObject text_hour: 1/9", lines);
 		Assert.Contains("request POST /api/quest/enter/ 200", lines);
 		Assert.Contains("level questLesson", lines);
+		Assert.Contains("level questRestTime", lines);
 		Assert.Contains("request POST /api/quest/endsignal/ 200", lines);
 		Assert.Contains("level questResult", lines);
 		Assert.Contains("text lwfObject text_score: 800", lines);
