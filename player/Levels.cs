@@ -100,6 +100,11 @@ namespace Player
 			{ "combine", new[] { "tabCombineBtn:CombineTabCombine", "tabKakuseiBtn:CombineTabKakusei", "tabTeacherBtn:CombineTabTeacher", "tabSellBtn:CombineTabSell", "Popup.combinePopUpBaseAccept:PopupParts" } },
 			{ "treasure", new[] { "detail:LWFParts", "ScrollArea:VScrollParts", "LWFParts.treasuretournamentPt:LWFParts" } },
 			{ "gvgTop", new[] { "popUpGvgEntry:PopupParts", "popUpRecord:PopupParts" } },
+			// The guild top's tab, side menu, title and page movies, its board list and post popup, and
+			// its pages (GuildTopScene.pages), each with its tab's part.
+			{ "guildTop", new[] { "LWFParts.guildTopTab:LWFParts", "guildSideMenu:GuildSideMenu", "guildTitle:LWFParts", "guildTitle:GuildTitle", "tabTop/LWFParts.guildTopTop:LWFParts",
+				"tabInvite/LWFParts.guildTopInviteBase:LWFParts", "tabBoard/LWFParts.guildTopBoardBase:LWFParts", "boardScroll:VScrollParts", "Popup.PopUpGuildTopContribute:PopupParts",
+				"tabTop:GuildTopTabTop", "tabInvite:GuildTopTabInvite", "tabBoard:GuildTopTabBoard" } },
 			{ "freeGuild", new[] { "LWFParts.guildFreeTop:LWFParts", "pendingScroll:VScrollParts", "applyScroll:VScrollParts", "Popup.PopUpFreeSearchGuild:PopupParts", "Popup.PopUpFreeFoundation:PopupParts", "Popup.PopUpFreeFoundationConfirm:PopupParts" } },
 		};
 
