@@ -20,3 +20,24 @@ public class GuildTests : PlayerRun
 		Assert.Contains("text lwfObject text_notify: Your join request was sent.", lines);
 	}
 }
+
+// J26: a guild leader's guild button opens the guild top, whose board tab lists the posts and
+// posts a typed message.
+public class GuildMemberTests : PlayerRun
+{
+	public GuildMemberTests() : base("guild")
+	{
+		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900");
+	}
+
+	[Fact]
+	public void GuildButtonOpensTheGuildTopAndItsBoardTakesAPost()
+	{
+		Play("tap e_menuGuildBT", "wait 200", "dump", "tap e_tabBoardBT", "wait 30", "tap e_contributeBT", "wait 20", "tap e_inputContributeBT", "wait 5", "type See you there!", "wait 10", "dump", "tap e_okBT", "wait 30");
+		Assert.Contains("level guildTop", lines);
+		Assert.Contains("text lwfObject text_traditionComment: We meet after class.", lines);
+		Assert.Contains("text lwfObject text_boardComment: Practice is on Friday.", lines);
+		Assert.Contains("text lwfObject text_inputContribute: See you there!", lines);
+		Assert.Contains("request POST /api/guild/bbs/post/ 200", lines);
+	}
+}
