@@ -56,6 +56,10 @@ namespace Player
 			if (field.DeclaringType == typeof(StartTutorialScene) && field.Name == "CharactorPartsList") {
 				return Enumerable.Repeat(typeof(LWFParts), TutorialCharactors.Count).ToArray();
 			}
+			// The festival battle's stage: a chibi character for each of a side's five front places.
+			if (field.DeclaringType == typeof(GvgBattle) && field.Name.EndsWith("ChibiCharaList")) {
+				return Enumerable.Repeat(typeof(GvgChibiCharaController), 5).ToArray();
+			}
 			// A ScrollParts field holds a VScrollParts, the game's plain list (rows one under another).
 			if (type == typeof(ScrollParts)) {
 				return new[] { typeof(VScrollParts) };
