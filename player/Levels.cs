@@ -99,6 +99,8 @@ namespace Player
 			{ "cardList", new[] { "CardListBase" } },
 			{ "combine", new[] { "tabCombineBtn:CombineTabCombine", "tabKakuseiBtn:CombineTabKakusei", "tabTeacherBtn:CombineTabTeacher", "tabSellBtn:CombineTabSell", "Popup.combinePopUpBaseAccept:PopupParts" } },
 			{ "treasure", new[] { "detail:LWFParts", "ScrollArea:VScrollParts", "LWFParts.treasuretournamentPt:LWFParts" } },
+			// The festival battle's header and footer movies (GvgBattle's texts and marks name them).
+			{ "GvgBattle", new[] { "HeaderArea:LWFParts", "FooterArea:LWFParts" } },
 			{ "gvgTop", new[] { "popUpGvgEntry:PopupParts", "popUpRecord:PopupParts" } },
 			// The guild top's tab, side menu, title and page movies, its board list and post popup, and
 			// its pages (GuildTopScene.pages), each with its tab's part.
