@@ -20,3 +20,23 @@ public class GvgTests : PlayerRun
 		Assert.Contains("text lwfObject text_winNum: 4 wins", lines);
 	}
 }
+
+// J27: while the festival battle runs, the festival screen's battle button opens the battle, which
+// shows both guilds and polls for the battle's news.
+public class GvgBattleTests : PlayerRun
+{
+	public GvgBattleTests() : base("gvgbattle")
+	{
+		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900");
+	}
+
+	[Fact]
+	public void BattleButtonOpensTheRunningBattleAndPollsIt()
+	{
+		Play("tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 200", "tap e_goGvgBattleBT", "wait 450", "dump");
+		Assert.Contains("request GET /api/guildbattle/battle/index 200", lines);
+		Assert.Contains("level GvgBattle", lines);
+		Assert.Contains("text lwfObject text_enemyGuildName: Chess Club", lines);
+		Assert.Contains("request GET /api/guildbattle/battle/update/data/0/0 200", lines);
+	}
+}
