@@ -12,9 +12,14 @@ namespace Player
 {
 	public static class SceneParts
 	{
-		// Scroll areas (GameObject fields) whose ScrollParts the scene casts to its own kind.
+		// Scroll areas (GameObject fields) whose ScrollParts the scene casts to its own kind, or that
+		// aren't named like one.
 		static readonly Dictionary<string, Type> Objects = new Dictionary<string, Type> {
 			{ "RaidPrepareScene.deckScrollArea", typeof(RaidPrepareScrollParts) },
+			{ "HelpMain.scrollHelp", typeof(VScrollParts) },
+			// The help list's topic rows (prefabs the list copies under a category): LWF parts.
+			{ "HelpMain.subRowPrefab", typeof(LWFParts) },
+			{ "HelpMain.subRowPrefab2", typeof(LWFParts) },
 			{ "CombineSelectCardNomal.selectCardNomalScrollArea", typeof(VArrangeScrollParts_light) },
 			{ "DeckTabClass._deckScrollArea", typeof(DeckSelectScrollParts) },
 			{ "DeckTabClass._tacticsScrollArea", typeof(DeckSelectScrollParts) },
@@ -126,12 +131,23 @@ namespace Player
 			return null;
 		}
 
-		// A scene file keeps its popups inactive until they are shown (SceneBase registers them).
+		// A scene file keeps its popups inactive until they are shown (SceneBase registers them),
+		// and lists a tab set's pages: the objects the level names below it (Levels.Named).
 		public static void PartValues(Component part)
 		{
 			if (part is PopupParts) {
 				part.gameObject.SetActive(false);
 			}
+			if (part is TabParts) {
+				string[] named = Levels.Objects(part.transform.root.name);
+				((TabParts)part).pages.AddRange(part.transform.Cast<Transform>().Where(page => named.Contains(PathOf(page))).Select(page => page.gameObject));
+			}
+		}
+
+		// An object's path below its level's root.
+		static string PathOf(Transform t)
+		{
+			return t.parent.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 		}
 
 		// An LWF part a level holds on a named object (Levels.Held, by its path) loads the movie of
