@@ -22,7 +22,7 @@ public class GvgTests : PlayerRun
 }
 
 // J27: while the festival battle runs, the festival screen's battle button opens the battle, which
-// shows both guilds and polls for the battle's news.
+// shows both guilds and polls for the battle's news; a front heal chosen from its commands is sent.
 public class GvgBattleTests : PlayerRun
 {
 	public GvgBattleTests() : base("gvgbattle")
@@ -38,5 +38,12 @@ public class GvgBattleTests : PlayerRun
 		Assert.Contains("level GvgBattle", lines);
 		Assert.Contains("text lwfObject text_enemyGuildName: Chess Club", lines);
 		Assert.Contains("request GET /api/guildbattle/battle/update/data/0/0 200", lines);
+	}
+
+	[Fact]
+	public void HealCommandIsSent()
+	{
+		Play("tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 200", "tap e_goGvgBattleBT", "wait 100", "tap e_healBT", "wait 30", "tap e_commandBT", "wait 60");
+		Assert.Contains("request POST /api/guildbattle/battle/attack/execute/ 200", lines);
 	}
 }
