@@ -117,7 +117,7 @@ namespace Player
 				"tabPlayerReward:RankingRewardTabPlayer", "tabGuildReward:RankingRewardTabGuild" } },
 			{ "pvpPrepare", new[] { "PvpMain:LWFParts", "emeny_favorite_center:CharactorParts", "emeny_favorite_left:CharactorParts", "emeny_favorite_right:CharactorParts" } },
 			{ "cardList", new[] { "CardListBase" } },
-			{ "combine", new[] { "tabCombineBtn:CombineTabCombine", "tabKakuseiBtn:CombineTabKakusei", "tabTeacherBtn:CombineTabTeacher", "tabSellBtn:CombineTabSell", "Popup.combinePopUpBaseAccept:PopupParts" } },
+			{ "combine", new[] { "tabCombineBtn:CombineTabCombine", "tabKakuseiBtn:CombineTabKakusei", "tabTeacherBtn:CombineTabTeacher", "tabSellBtn:CombineTabSell", "Popup.combinePopUpBaseAccept:PopupParts", "Popup.combinePopUpTenkou:PopupParts" } },
 			{ "treasure", new[] { "detail:LWFParts", "ScrollArea:VScrollParts", "LWFParts.treasuretournamentPt:LWFParts" } },
 			// The festival battle's header and footer movies (GvgBattle's texts and marks name them).
 			{ "GvgBattle", new[] { "HeaderArea:LWFParts", "FooterArea:LWFParts" } },
@@ -127,6 +127,10 @@ namespace Player
 			{ "guildTop", new[] { "LWFParts.guildTopTab:LWFParts", "guildSideMenu:GuildSideMenu", "guildTitle:LWFParts", "guildTitle:GuildTitle", "tabTop/LWFParts.guildTopTop:LWFParts",
 				"tabInvite/LWFParts.guildTopInviteBase:LWFParts", "tabBoard/LWFParts.guildTopBoardBase:LWFParts", "boardScroll:VScrollParts", "Popup.PopUpGuildTopContribute:PopupParts",
 				"tabTop:GuildTopTabTop", "tabInvite:GuildTopTabInvite", "tabBoard:GuildTopTabBoard" } },
+			// The gacha's pages, one for each tab, named after the tab (GachaScene.pages).
+			{ "gacha", new[] { "tabEventGacha:GachaTabEvent", "tabFilmGacha:GachaTabFilm", "tabPointGachaBtn:GachaTabPoint", "tabTicketGachaBtn:GachaTabTicket", "gachaConfirmPopup:PopupParts" } },
+			{ "PresentBox", new[] { "ScrollArea:VScrollParts" } },
+			{ "shop", new[] { "exchangeScroll:VScrollParts", "historyScroll:VScrollParts", "LWFParts.shopShopMainBuy:LWFParts", "Popup.ShopPopUp_recoveryAP:PopupParts" } },
 			{ "freeGuild", new[] { "LWFParts.guildFreeTop:LWFParts", "pendingScroll:VScrollParts", "applyScroll:VScrollParts", "Popup.PopUpFreeSearchGuild:PopupParts", "Popup.PopUpFreeFoundation:PopupParts", "Popup.PopUpFreeFoundationConfirm:PopupParts" } },
 		};
 

@@ -69,6 +69,10 @@ namespace Player
 			if (type == typeof(ScrollParts)) {
 				return new[] { typeof(VScrollParts) };
 			}
+			// So does a light list's field, with the light kind (VArrangeScrollParts_light).
+			if (type == typeof(ScrollParts_light)) {
+				return new[] { typeof(VArrangeScrollParts_light) };
+			}
 			// A scroll list's object holds a vertical scroll part, or the kind the scene casts it to.
 			if (type == typeof(GameObject)) {
 				Type part;
@@ -92,6 +96,8 @@ namespace Player
 		static readonly Dictionary<string, string[]> LevelObjects = new Dictionary<string, string[]> {
 			{ "RankingScene.pages", new[] { "ranking/tabPlayerRanking", "ranking/tabGuildRanking", "ranking/tabStudentRanking" } },
 			{ "RankingScene.rewardPages", new[] { "ranking/tabPlayerReward", "ranking/tabGuildReward" } },
+			{ "GachaScene.pages", new[] { "gacha/tabEventGacha", "gacha/tabFilmGacha", "gacha/tabPointGachaBtn", "gacha/tabTicketGachaBtn" } },
+			{ "GachaScene.eventTab", new[] { "gacha/tabEventGacha" } },
 			{ "RankingTabPlayer.scrollParts", new[] { "ranking/playerRankingScrollArea" } },
 			{ "RankingTabGuild.scrollParts", new[] { "ranking/guildRankingScrollArea" } },
 			{ "GuildTopScene.pages", new[] { "guildTop/tabTop", "guildTop/tabInvite", "guildTop/tabBoard" } },
@@ -125,7 +131,7 @@ namespace Player
 				return new[] { "tabCombineBtn", "tabKakuseiBtn", "tabTeacherBtn", "tabSellBtn" }.Select(GameObject.Find).ToList();
 			}
 			// So does a scroll list's area.
-			if (field.DeclaringType == typeof(ScrollParts)) {
+			if (field.DeclaringType == typeof(ScrollParts) || field.DeclaringType == typeof(ScrollParts_light)) {
 				return field.Name == "width" ? Seisyunhime.worldWidth : field.Name == "height" ? (object)Seisyunhime.worldHeight : null;
 			}
 			return null;
@@ -137,6 +143,11 @@ namespace Player
 		{
 			if (part is PopupParts) {
 				part.gameObject.SetActive(false);
+			}
+			// A light list of rows one under another keeps its nine parts in a column.
+			if (part is VArrangeScrollParts_light) {
+				((ScrollParts_light)part).partsNumW = 1;
+				((ScrollParts_light)part).partsNumH = 9;
 			}
 			if (part is TabParts) {
 				string[] named = Levels.Objects(part.transform.root.name);
