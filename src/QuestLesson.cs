@@ -303,9 +303,16 @@ public class QuestLesson : SceneBase, UIReceiver
 		chain.m_StartCallbackArgs = new object[] { "end" };
 		chain.m_EndCallback = (LWF.Movie target, string playLabel, object[] args) => {
 			s_nextQuestIndex = quest_index;
-			StartLesson();
+			// 連鎖の終了コールバックの中では連鎖を組み直せないので、次のフレームで始める
+			StartCoroutine(StartLessonNextFrame());
 		};
 		title.AddChain(new ChainData[] { chain });
+	}
+
+	private IEnumerator StartLessonNextFrame()
+	{
+		yield return null;
+		StartLesson();
 	}
 	#endregion
 
