@@ -1,5 +1,6 @@
 // Stand-in for the LWF animation runtime: an LWF instance over blank data, its matrix and color types.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace LWF
@@ -20,8 +21,8 @@ namespace LWF
 		public Movie rootMovie;
 
 		internal int m_objectCount;
-		// The first movie that reached its end since LWFObject last looked.
-		internal Movie m_endedMovie;
+		// The movies that reached their end since LWFObject last looked, in order.
+		internal List<Movie> m_endedMovies = new List<Movie>();
 
 		public LWF(Data lwfData, UnityRenderer.Factory factory)
 		{
@@ -37,7 +38,7 @@ namespace LWF
 		public void Init()
 		{
 			m_objectCount = 0;
-			m_endedMovie = null;
+			m_endedMovies.Clear();
 			rootMovie = new Movie { lwf = this, name = "_root" };
 		}
 

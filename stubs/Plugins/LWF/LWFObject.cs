@@ -51,20 +51,68 @@ public class LWFObject : MonoBehaviour
 	}
 
 	/// <summary>
-	/// One exec of the LWF; when a played movie has reached its end since the last update, the
-	/// handlers set with SetEventHandler run, as the events of a finished animation would.
+	/// One exec of the LWF; each played movie that reached its end since the last update raises,
+	/// in order, the events its animation would end with: a movie played from label X raises the
+	/// one named for that end, e_XEnd or else e_finishX or e_finish(movie name without "MC")X,
+	/// if such a handler is set. Otherwise it raises the timeline events (the other handlers) whose
+	/// qualifier (the part after the last '_' of an "e_" name) is the last '_' part of X; the root
+	/// movie also raises the unqualified ones, in the order they were set.
 	/// </summary>
 	public virtual void Update()
 	{
 		if (lwf == null || !callUpdate || resumeCount <= 0)
 			return;
 		lwf.ForceExec();
-		LWF.Movie ended = lwf.m_endedMovie;
-		if (ended == null)
-			return;
-		lwf.m_endedMovie = null;
-		foreach (Action<LWF.Movie, LWF.Button> handler in new List<Action<LWF.Movie, LWF.Button>>(m_eventHandlers.Values))
-			handler(ended, null);
+		List<LWF.Movie> ended = new List<LWF.Movie>(lwf.m_endedMovies);
+		lwf.m_endedMovies.Clear();
+		foreach (LWF.Movie movie in ended)
+		{
+			foreach (string eventName in EndEvents(movie))
+			{
+				Action<LWF.Movie, LWF.Button> handler;
+				if (m_eventHandlers.TryGetValue(eventName, out handler))
+					handler(movie, null);
+			}
+		}
+	}
+
+	private List<string> EndEvents(LWF.Movie movie)
+	{
+		string label = movie.m_playLabel;
+		List<string> events = new List<string>();
+		if (label != null)
+		{
+			string movieName = movie.name.EndsWith("MC") ? movie.name.Substring(0, movie.name.Length - 2) : movie.name;
+			foreach (string named in new string[] { "e_" + label + "End", "e_finish" + Capital(label), "e_finish" + Capital(movieName) + Capital(label) })
+			{
+				if (m_eventHandlers.ContainsKey(named))
+				{
+					events.Add(named);
+					return events;
+				}
+			}
+		}
+		string qualifier = Qualifier(label);
+		foreach (string eventName in m_eventHandlers.Keys)
+		{
+			if (eventName.EndsWith("End") || eventName.StartsWith("e_finish"))
+				continue;
+			string eventQualifier = Qualifier(eventName.StartsWith("e_") ? eventName.Substring(2) : null);
+			if ((qualifier != null && eventQualifier == qualifier) || (eventQualifier == null && movie == lwf.rootMovie))
+				events.Add(eventName);
+		}
+		return events;
+	}
+
+	private static string Qualifier(string name)
+	{
+		int underscore = name == null ? -1 : name.LastIndexOf('_');
+		return underscore < 0 ? null : name.Substring(underscore + 1);
+	}
+
+	private static string Capital(string name)
+	{
+		return name.Length == 0 ? name : char.ToUpperInvariant(name[0]) + name.Substring(1);
 	}
 
 	public virtual void OnDestroy()

@@ -37,7 +37,7 @@ namespace LWF
 	/// <summary>
 	/// A blank movie clip: children are made on first lookup and kept; a frame or label asked for
 	/// exists (labels get the next frame number); a played movie steps to its last frame within
-	/// three execs, then stops and tells its LWF that it ended.
+	/// three execs, then stops and tells its LWF that it ended (with the label it was played from).
 	/// </summary>
 	public class Movie : IObject
 	{
@@ -51,6 +51,8 @@ namespace LWF
 		private int m_totalFrames = 1;
 		private int m_step;
 		private bool m_playing;
+		// The label of the last GotoAndPlay by label (null after a play by frame number).
+		internal string m_playLabel;
 		private Dictionary<string, int> m_labels = new Dictionary<string, int>();
 		// Children, linked through linkInstance, and attached movies by depth (Calc.Walk reads both).
 		private IObject m_instanceHead;
@@ -118,12 +120,15 @@ namespace LWF
 
 		public Movie GotoAndPlay(int frame)
 		{
+			m_playLabel = null;
 			return GotoFrame(frame).Play();
 		}
 
 		public Movie GotoAndPlay(string label)
 		{
-			return GotoAndPlay(SearchFrame(label));
+			GotoAndPlay(SearchFrame(label));
+			m_playLabel = label;
+			return this;
 		}
 
 		public Movie Play()
@@ -159,7 +164,7 @@ namespace LWF
 			return this;
 		}
 
-		// One exec: every playing movie in the tree steps on; the first to reach its end is noted.
+		// One exec: every playing movie in the tree steps on; those that reach their end are noted in order.
 		internal void Exec()
 		{
 			if (m_playing)
@@ -168,8 +173,7 @@ namespace LWF
 				if (m_currentFrame == m_totalFrames)
 				{
 					m_playing = false;
-					if (lwf.m_endedMovie == null)
-						lwf.m_endedMovie = this;
+					lwf.m_endedMovies.Add(this);
 				}
 			}
 			foreach (IObject child in Children())
