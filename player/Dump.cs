@@ -39,6 +39,12 @@ namespace Player
 					Console.WriteLine("text " + lwfObject.gameObject.name + " " + text.Key + ": " + text.Value.m_text);
 				}
 			}
+			// And the texts of text parts (rows of a text list, such as the home screen's feed).
+			foreach (TextParts part in UnityEngine.Object.FindObjectsOfType(typeof(TextParts))) {
+				if (part.m_textMesh != null && !string.IsNullOrEmpty(part.m_textMesh.text)) {
+					Console.WriteLine("text " + part.gameObject.name + " text: " + part.m_textMesh.text);
+				}
+			}
 		}
 	}
 }

@@ -28,6 +28,14 @@ namespace Player
 			{ "QuestSubScroll.normalQuestList", typeof(LWFParts) },
 			{ "QuestSelectScene.levelScrollArea", typeof(VScrollParts) },
 			{ "QuestDeckSelect.deckScrollArea", typeof(QuestDeckScrollParts) },
+			// The home screen's feed ticker.
+			{ "UserHomeFeed.feedScroll", typeof(UserHomeFeedScrollParts) },
+		};
+
+		// Scroll lists whose rows the game casts to a part of their own kind (UserHomeFeed.SetFeed):
+		// their row prefab carries that part.
+		static readonly Dictionary<Type, Type> Rows = new Dictionary<Type, Type> {
+			{ typeof(UserHomeFeedScrollParts), typeof(UserHomeFeedItemParts) },
 		};
 
 		// The popup prefabs that PopupManager shows by its copy's name (show(obj.name)), so their
@@ -40,7 +48,8 @@ namespace Player
 
 		public static Type[] Prefab(string path)
 		{
-			return Popups.Contains(path) ? new[] { typeof(PopupParts) } : null;
+			Type row = Rows.Values.FirstOrDefault(t => path == "Prefabs/" + t.Name);
+			return Popups.Contains(path) ? new[] { typeof(PopupParts) } : row != null ? new[] { row } : null;
 		}
 
 		// Components the game adds itself at run time and only checks for elsewhere: the tween
@@ -148,6 +157,10 @@ namespace Player
 		{
 			if (part is PopupParts) {
 				part.gameObject.SetActive(false);
+			}
+			Type row;
+			if (Rows.TryGetValue(part.GetType(), out row)) {
+				((ScrollParts)part).itemPrefab = (GameObject)Resources.Load("Prefabs/" + row.Name);
 			}
 			// A light list of rows one under another keeps its nine parts in a column.
 			if (part is VArrangeScrollParts_light) {

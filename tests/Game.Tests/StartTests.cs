@@ -14,6 +14,8 @@ public class StartTests : PlayerRun
 		Assert.Contains("level userHome", lines);
 		Assert.Contains("text lwfObject text_level: 5", lines);
 		Assert.Contains("text lwfObject text_ap: 18/20", lines);
+		Assert.Contains("text UserHomeFeedItemParts(Clone).0 text: Welcome to the stand-in server.", lines);
+		Assert.Contains("text UserHomeFeedItemParts(Clone).1 text: A classmate cleared a lesson.", lines);
 	}
 
 	// A code shorter than six characters is refused by the game without a request; six are sent.
