@@ -158,6 +158,12 @@ namespace Player
 			if (part is PopupParts) {
 				part.gameObject.SetActive(false);
 			}
+			// The blog's drum roll rows carry their movie themselves (BlogScene.setFocus reads a row's
+			// LWFObjectEx): the row part's field is left empty, so the part adds it on its own object
+			// (LWFParts.awakeInit).
+			if (part is DramRollScrollParts) {
+				((ScrollParts)part).itemPrefab.GetComponent<LWFParts>().lwfObject = null;
+			}
 			Type row;
 			if (Rows.TryGetValue(part.GetType(), out row)) {
 				((ScrollParts)part).itemPrefab = (GameObject)Resources.Load("Prefabs/" + row.Name);

@@ -57,8 +57,8 @@ public class J2Tests : PlayerRun
 	{
 		Play("tap e_underMenuStudentBT", "tap e_studentBlogBT", "wait 60", "dump");
 		Assert.Contains("level blog", lines);
-		Assert.Contains("text lwfObject text_charaListName: Aoi", lines);
-		Assert.Contains("text lwfObject text_charaListTitle: Class Rep", lines);
+		Assert.Contains("text itemPrefab(Clone).2 text_charaListName: Aoi", lines);
+		Assert.Contains("text itemPrefab(Clone).2 text_charaListTitle: Class Rep", lines);
 	}
 
 	[Fact]
