@@ -4,7 +4,9 @@
 // parts come first, then the part whose receivers take the message fewest times, then a list's rows;
 // a tap on a NAME that no part's receivers take lands on the part of that name; else a button no
 // receiver takes by name is a row's own: the row acts on it through its callback
-// (LWFParts.singleTapCallback), so the tap lands on a list whose rows have one.
+// (LWFParts.singleTapCallback), so the tap lands on a list whose rows have one. A list whose rows
+// differ in kind hands a button to the first row of the kind that holds it: the row whose data its
+// handler reads is set (RowData).
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -15,6 +17,14 @@ namespace Player
 	public static class Touch
 	{
 		const BindingFlags Methods = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+		// A row button → the row's field that its handler reads (a category row and a topic row of
+		// the help list share one list; HelpMain.e_upperLineBT, e_lowerLineBT).
+		static readonly Dictionary<string, string> RowData = new Dictionary<string, string> {
+			{ "upperLineBT", "HelpRow.targetCategoryKey" },
+			{ "lowerLineBT", "HelpRow.targetKey" },
+			{ "lowerLine2BT", "HelpRow.targetKey" },
+		};
 
 		public static GestureObserver.IGestureListener Hit(Vector2 pos, List<GestureObserver.IGestureListener> list)
 		{
@@ -27,6 +37,8 @@ namespace Player
 			// A tap that names no button names the part itself (a touch plane, say).
 			hit = hit ?? list.FirstOrDefault(l => l is UIParts && ((UIParts)l).contains(pos) && l.getGameObject().name == EngineHost.TouchTarget);
 			hit = hit ?? list.FirstOrDefault(l => l is ScrollParts && ((UIParts)l).contains(pos) && ((ScrollParts)l).children.Any(Acts));
+			GameObject row = hit is ScrollParts && RowData.ContainsKey(EngineHost.TouchTarget) ? ((ScrollParts)hit).children.FirstOrDefault(r => Holds(r, RowData[EngineHost.TouchTarget])) : null;
+			hit = row != null ? row.GetComponent<UIParts>() : hit;
 			return hit ?? UIParts.hitSelectUIParts(pos, list);
 		}
 
@@ -45,6 +57,13 @@ namespace Player
 			ScrollParts list = listener as ScrollParts;
 			ScrollParts_light light = listener as ScrollParts_light;
 			return list != null && list.children.Count > 0 || light != null && light.children.Count > 0;
+		}
+
+		static bool Holds(GameObject row, string field)
+		{
+			string[] name = field.Split('.');
+			Component data = row.GetComponentsInChildren<MonoBehaviour>(true).FirstOrDefault(c => c.gameObject == row && c.GetType().Name == name[0]);
+			return data != null && !string.IsNullOrEmpty(data.GetType().GetField(name[1], Methods).GetValue(data) as string);
 		}
 
 		static bool Acts(GameObject row)

@@ -90,11 +90,12 @@ public class SocialTests : PlayerRun
 	[Fact]
 	public void HelpAndRecommendedAppsOpenWithoutARequest()
 	{
-		Play("tap e_menuBT", "tap e_u_helpBT", "wait 60", "tap e_upperLineBT", "wait 10", "dump",
+		Play("tap e_menuBT", "tap e_u_helpBT", "wait 60", "tap e_upperLineBT", "wait 10", "tap e_lowerLineBT", "wait 20", "dump",
 			"tap e_menuBT", "tap e_u_recommendBT", "wait 60");
 		Assert.Contains("level help", lines);
 		Assert.Contains("text lwfObject text_upper: Getting started", lines);
 		Assert.Contains("text lwfObject text_upper: How to play", lines);
+		Assert.Contains("text lwfObject text_title: How to play", lines);
 		Assert.Contains("level recommendApp", lines);
 	}
 }
