@@ -123,7 +123,7 @@ namespace Player
 			{ "pvpPrepare", new[] { "PvpMain:LWFParts", "emeny_favorite_center:CharactorParts", "emeny_favorite_left:CharactorParts", "emeny_favorite_right:CharactorParts" } },
 			{ "cardList", new[] { "CardListBase" } },
 			{ "combine", new[] { "tabCombineBtn:CombineTabCombine", "tabKakuseiBtn:CombineTabKakusei", "tabTeacherBtn:CombineTabTeacher", "tabSellBtn:CombineTabSell", "Popup.combinePopUpBaseAccept:PopupParts", "Popup.combinePopUpTenkou:PopupParts" } },
-			{ "treasure", new[] { "detail:LWFParts", "ScrollArea:VScrollParts", "LWFParts.treasuretournamentPt:LWFParts" } },
+			{ "treasure", new[] { "detail:LWFParts", "ScrollArea:VScrollParts", "LWFParts.treasuretournamentPt:LWFParts", "Popup.exchangePopup1:PopupParts", "Popup.exchangePopup2:PopupParts", "Popup.exchangePopup3:PopupParts" } },
 			// The festival battle's header and footer movies (GvgBattle's texts and marks name them).
 			{ "GvgBattle", new[] { "HeaderArea:LWFParts", "FooterArea:LWFParts" } },
 			{ "gvgTop", new[] { "popUpGvgEntry:PopupParts", "popUpRecord:PopupParts" } },
