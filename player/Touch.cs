@@ -73,7 +73,7 @@ namespace Player
 
 		static int Takers(UIParts parts, string message)
 		{
-			return Receivers(parts).Count(receiver => Takes(receiver, message));
+			return Receivers(parts).Count(receiver => Takes(parts, receiver, message));
 		}
 
 		// A list hands a touch to a row, so its rows' receivers take its touches too.
@@ -84,11 +84,12 @@ namespace Player
 		}
 
 		// A receiver takes a button's message by a method of that name, or, a popup, by the handler
-		// its owner set for that button (PopupParts.setHandler).
-		static bool Takes(GameObject receiver, string message)
+		// its owner set for that button (PopupParts.setHandler), which only the popup's own movie
+		// (PopupParts.lwfParts) calls.
+		static bool Takes(UIParts parts, GameObject receiver, string message)
 		{
 			return receiver.GetComponentsInChildren<MonoBehaviour>(true).Any(c => c.gameObject == receiver && (c.GetType().GetMethod(message, Methods) != null
-				|| c is PopupParts && ((IDictionary<string, PopupParts.PopupHandler>)typeof(PopupParts).GetField("handlerDict", Methods).GetValue(c)).ContainsKey(message.Substring(2))));
+				|| c is PopupParts && ((PopupParts)c).lwfParts == parts && ((IDictionary<string, PopupParts.PopupHandler>)typeof(PopupParts).GetField("handlerDict", Methods).GetValue(c)).ContainsKey(message.Substring(2))));
 		}
 	}
 }
