@@ -6,7 +6,7 @@ public class GuildTests : PlayerRun
 {
 	public GuildTests()
 	{
-		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900");
+		Play(ToHome);
 	}
 
 	[Fact]
@@ -27,7 +27,7 @@ public class GuildMemberTests : PlayerRun
 {
 	public GuildMemberTests() : base("guild")
 	{
-		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900");
+		Play(ToHome);
 	}
 
 	[Fact]

@@ -6,7 +6,7 @@ public class GvgTests : PlayerRun
 {
 	public GvgTests() : base("guild")
 	{
-		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900");
+		Play(ToHome);
 	}
 
 	[Fact]
@@ -27,7 +27,7 @@ public class GvgBattleTests : PlayerRun
 {
 	public GvgBattleTests() : base("gvgbattle")
 	{
-		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900");
+		Play(ToHome);
 	}
 
 	[Fact]

@@ -7,7 +7,7 @@ public class J2Tests : PlayerRun
 {
 	public J2Tests()
 	{
-		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900");
+		Play(ToHome);
 	}
 
 	[Fact]

@@ -7,7 +7,7 @@ public class J5Tests : PlayerRun
 {
 	public J5Tests()
 	{
-		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900");
+		Play(ToHome);
 	}
 
 	[Fact]

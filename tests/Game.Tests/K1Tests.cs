@@ -6,7 +6,8 @@ public class K1Tests : PlayerRun
 {
 	public K1Tests()
 	{
-		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900", "tap e_menuBT");
+		Play(ToHome);
+		Play("tap e_menuBT");
 	}
 
 	// The quest button opens the lesson quest list: the day's school and its characters.

@@ -8,7 +8,8 @@ public class LessonTests : PlayerRun
 	[Fact]
 	public void HomeworkListsTasksAndTakesACompletedOnesReward()
 	{
-		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900", "tap e_homeworkBT", "wait 60", "dump",
+		Play(ToHome);
+		Play("tap e_homeworkBT", "wait 60", "dump",
 			"tap e_item_BT", "dump");
 		Assert.Contains("level subject", lines);
 		Assert.Contains("text lwfObject text_questName: Open the first quest", lines);

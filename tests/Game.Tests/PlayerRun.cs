@@ -40,6 +40,9 @@ public abstract class PlayerRun : IDisposable
 		server.DisposeAsync().AsTask().Wait();
 	}
 
+	// The steps from the title to the home screen: start, consent, the downloads.
+	protected static readonly string[] ToHome = { "tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900" };
+
 	// Types the player's steps, one command each.
 	protected void Play(params string[] steps)
 	{

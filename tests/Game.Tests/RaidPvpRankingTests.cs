@@ -6,7 +6,7 @@ public class RaidPvpRankingTests : PlayerRun
 {
 	public RaidPvpRankingTests()
 	{
-		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900");
+		Play(ToHome);
 	}
 
 	// The home's mission opens the raid's prepare screen; the free start attacks the boss and the

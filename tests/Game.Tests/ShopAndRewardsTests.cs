@@ -6,7 +6,7 @@ public class ShopAndRewardsTests : PlayerRun
 {
 	public ShopAndRewardsTests()
 	{
-		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900");
+		Play(ToHome);
 	}
 
 	// The present box (a side-menu screen) shows the global menu, which home hides.

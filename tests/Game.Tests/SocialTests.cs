@@ -8,7 +8,7 @@ public class SocialTests : PlayerRun
 {
 	public SocialTests()
 	{
-		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900");
+		Play(ToHome);
 	}
 
 	[Fact]

@@ -9,7 +9,8 @@ public class StartTests : PlayerRun
 	[Fact]
 	public void TitleStartConsentAndDownloadsReachTheHomeScreen()
 	{
-		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900", "dump");
+		Play(ToHome);
+		Play("dump");
 		Assert.Contains("request GET /data/latest/shop.product 200", lines);
 		Assert.Contains("level userHome", lines);
 		Assert.Contains("text lwfObject text_level: 5", lines);

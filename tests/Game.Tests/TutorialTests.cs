@@ -12,7 +12,8 @@ public class TutorialTests : PlayerRun
 	[Fact]
 	public void NewAccountChoosesItsFirstCharacter()
 	{
-		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900", "tap e_nextBT", "tap e_nextBT", "wait 150",
+		Play(ToHome);
+		Play("tap e_nextBT", "tap e_nextBT", "wait 150",
 			"tap touchArea", "wait 120", "tap touchArea", "wait 30", "tap e_choice1BT", "wait 30", "dump",
 			"tap e_okBT", "wait 30", "tap touchArea", "tap touchArea", "wait 200", "dump");
 		Assert.Contains("request GET /data/resource/latest/story_9999999_01 200", lines);
