@@ -25,18 +25,6 @@ public class DeckSceneParam
 	/// </summary>
 	public static DeckSceneParam Clone(DeckSceneParam param)
 	{
-		DeckSceneParam ret = new DeckSceneParam();
-		if (param == null) {
-			return ret;
-		}
-		ret.CurrentCost = param.CurrentCost;
-		ret.TotalCost = param.TotalCost;
-		ret.SelectCardCount = param.SelectCardCount;
-		ret.MaxCardCount = param.MaxCardCount;
-		ret.MaxTacticsCount = param.MaxTacticsCount;
-		ret.TotalSports = param.TotalSports;
-		ret.TotalKnowledge = param.TotalKnowledge;
-		ret.TotalSense = param.TotalSense;
-		return ret;
+		return param == null ? new DeckSceneParam() : (DeckSceneParam)param.MemberwiseClone();
 	}
 }
