@@ -15,6 +15,7 @@ public abstract class PlayerRun : IDisposable
 	readonly WebApplication server;
 	readonly Process player;
 	readonly List<string> output = new List<string>();
+	readonly List<string> exceptions = new List<string>();
 
 	protected PlayerRun(string variant = null)
 	{
@@ -26,7 +27,7 @@ public abstract class PlayerRun : IDisposable
 		start.Environment["GAME_DATA_DIR"] = Directory.CreateTempSubdirectory().FullName;
 		player = Process.Start(start);
 		player.OutputDataReceived += (sender, line) => { if (line.Data != null) lock (output) output.Add(line.Data); };
-		player.ErrorDataReceived += (sender, line) => { };
+		player.ErrorDataReceived += (sender, line) => { if (line.Data != null && line.Data.StartsWith("[Exception]")) lock (exceptions) exceptions.Add(line.Data); };
 		player.BeginOutputReadLine();
 		player.BeginErrorReadLine();
 		Play("wait 60");
@@ -40,8 +41,9 @@ public abstract class PlayerRun : IDisposable
 		server.DisposeAsync().AsTask().Wait();
 	}
 
-	// The steps from the title to the home screen: start, consent, the downloads.
-	protected static readonly string[] ToHome = { "tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900" };
+	// The steps from the title to the home screen: start, consent, the downloads, and the news
+	// popup that the home screen opens, closed as a player does first.
+	protected static readonly string[] ToHome = { "tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900", "tap e_closeBT", "wait 30" };
 
 	// Types the player's steps, one command each.
 	protected void Play(params string[] steps)
@@ -51,13 +53,15 @@ public abstract class PlayerRun : IDisposable
 		}
 	}
 
-	// What the player printed (levels, requests, popups, dumps) once it has run every step given.
+	// What the player printed (levels, requests, popups, dumps) once it has run every step given;
+	// a run in which the game threw fails.
 	protected List<string> lines {
 		get {
 			if (!player.HasExited) {
 				player.StandardInput.WriteLine("quit");
 				player.WaitForExit();
 			}
+			Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
 			return output;
 		}
 	}
