@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: the Java bridge of Android. No Java runs here: calls do nothing and
-// answer a blank Java object, an empty string or zero.
+// answer a blank Java object, an empty string or zero; a runnable handed to a call (runOnUiThread) runs.
 using System;
 
 namespace UnityEngine
@@ -9,7 +9,10 @@ namespace UnityEngine
 	public class AndroidJavaObject : IDisposable
 	{
 		public AndroidJavaObject(string className, params object[] args) { }
-		public void Call(string methodName, params object[] args) { }
+		public void Call(string methodName, params object[] args)
+		{
+			foreach (object arg in args) (arg as AndroidJavaRunnable)?.Invoke();
+		}
 		public T Call<T>(string methodName, params object[] args) { return Answer<T>(); }
 		public T Get<T>(string fieldName) { return Answer<T>(); }
 		internal static T Answer<T>()

@@ -79,10 +79,11 @@ public class SocialTests : PlayerRun
 	}
 
 	[Fact]
-	public void OptionsShowTheTransferCodeAndPushSettings()
+	public void OptionsShowAndCopyTheTransferCodeAndPushSettings()
 	{
-		Play("tap e_menuBT", "tap e_u_settingBT", "wait 60", "dump");
+		Play("tap e_menuBT", "tap e_u_settingBT", "wait 60", "dump", "tap e_mailMeBT", "wait 10", "dump");
 		Assert.Contains("request GET /api/device/setting/index/ 200", lines);
+		Assert.Contains("text lwfObject text_notify: Transfer code copied.", lines);
 		Assert.Contains("text lwfObject text_shift: A1B2-C3D4-E5F6", lines);
 		Assert.Contains("text lwfObject text_notice: AP recovered", lines);
 	}
