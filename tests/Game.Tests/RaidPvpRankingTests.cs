@@ -22,17 +22,19 @@ public class RaidPvpRankingTests : PlayerRun
 	}
 
 	// The home's PvP button lists the rivals; a rival's fight button opens the prepare screen with
-	// that rival, and its start sends the battle (the home-to-PvP change runs about 120 frames, so
-	// a tap before it ends is dropped by the game).
+	// that rival, and its start sends the battle, which goes on to the result (the home-to-PvP
+	// change runs about 120 frames, so a tap before it ends is dropped by the game).
 	[Fact]
 	public void PvpRivalIsFought()
 	{
-		Play("tap e_menuPvpBT", "wait 200", "tap e_fightBT", "wait 200", "dump", "tap e_startBT", "wait 100");
+		Play("tap e_menuPvpBT", "wait 200", "tap e_fightBT", "wait 200", "dump", "tap e_startBT", "wait 100", "dump");
 		Assert.Contains("request GET /api/battle/restbonustime/ 200", lines);
 		Assert.Contains("text lwfObject text_rivalName: Rival", lines);
 		Assert.Contains("text lwfObject text_rivalRecord: 3W 1L", lines);
 		Assert.Contains("request POST /api/battle/execute/ 200", lines);
 		Assert.Contains("level pvpBattle", lines);
+		Assert.Contains("level pvpResult", lines);
+		Assert.Contains("text lwfObject text_pt: 15 pt", lines);
 	}
 
 	// The Connect menu's ranking opens the weekly ranking on its player tab, which sends its bulk
