@@ -82,7 +82,9 @@ namespace Player
 			// The home level's news popup (the side menu's news button shows it by name).
 			{ "userHome", new[] { "UserHomeStatusBar", "Popup.newsInfoNewInfoBase:LWFParts", "Popup.newsInfoNewInfoBase:PopupParts",
 				"Popup.newsInfoNewInfoBase:NewsInfoScript" } },
-			{ "playerStatus", new[] { "LWFParts" } },
+			// My status and its popups (shown by name): the next goal, the comment and its confirm.
+			{ "playerStatus", new[] { "LWFParts", "Popup.popupNextGoal:LWFParts", "Popup.popupNextGoal:PopupParts", "Popup.popupEditComment:LWFParts",
+				"Popup.popupEditComment:PopupParts", "Popup.popupCommentConfirm:LWFParts", "Popup.popupCommentConfirm:PopupParts" } },
 			{ "subject", new[] { "ScrollArea:VScrollParts", "Popup.PopUpTaskDetail:PopupParts" } },
 			{ "raidPrepare", new[] { "CharactorParts" } },
 			// The friend and greeting levels' lists, and their greeting popups (each with its LWF).

@@ -30,6 +30,13 @@ namespace Player
 			{ "QuestDeckSelect.deckScrollArea", typeof(QuestDeckScrollParts) },
 			// The home screen's feed ticker.
 			{ "UserHomeFeed.feedScroll", typeof(UserHomeFeedScrollParts) },
+			// The recovery popup's panels, which it shows by their names (PopupRecovery.ShowRecoveryAp).
+			{ "PopupRecovery.apObject", typeof(PopupParts) },
+			{ "PopupRecovery.bpObject", typeof(PopupParts) },
+			{ "PopupRecovery.bothObject", typeof(PopupParts) },
+			{ "PopupRecovery.resultObject", typeof(PopupParts) },
+			{ "PopupRecovery.upcapacityObject", typeof(PopupParts) },
+			{ "PopupRecovery.upcapacityResultObject", typeof(PopupParts) },
 		};
 
 		// Scroll lists whose rows the game casts to a part of their own kind (UserHomeFeed.SetFeed):
@@ -39,7 +46,7 @@ namespace Player
 		};
 
 		// The popup prefabs that PopupManager shows by its copy's name (show(obj.name)), so their
-		// root is the PopupParts it registers.
+		// root is the PopupParts it registers, with the popup's movie (PopupParts.lwfParts).
 		static readonly string[] Popups = {
 			"Prefabs/PopUp_notification", "Prefabs/PopUpTips", "Prefabs/PopupPlayerCard", "Prefabs/news",
 			"Prefabs/Popup.PopUpMaintenance", "Prefabs/PopupGetReward", "Prefabs/PopupHelp",
@@ -49,7 +56,7 @@ namespace Player
 		public static Type[] Prefab(string path)
 		{
 			Type row = Rows.Values.FirstOrDefault(t => path == "Prefabs/" + t.Name);
-			return Popups.Contains(path) ? new[] { typeof(PopupParts) } : row != null ? new[] { row } : null;
+			return Popups.Contains(path) ? new[] { typeof(LWFParts), typeof(PopupParts) } : row != null ? new[] { row } : null;
 		}
 
 		// Components the game adds itself at run time and only checks for elsewhere: the tween
@@ -62,6 +69,11 @@ namespace Player
 			// (ScrollParts.setScroll), and a row's own component grows when asked.
 			if (field.Name == "itemPrefab" && (typeof(ScrollParts).IsAssignableFrom(field.DeclaringType) || field.DeclaringType == typeof(ScrollParts_light))) {
 				return new[] { typeof(LWFParts) };
+			}
+			// A text part makes its text mesh and renderer itself when it wakes (createTextMesh): the
+			// scene file leaves them empty.
+			if (field.DeclaringType == typeof(TextParts)) {
+				return new Type[0];
 			}
 			Type type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.IsGenericType ? field.FieldType.GetGenericArguments()[0] : field.FieldType;
 			// A UIParts field holds an LWFParts, the game's plain UI part: the global menu reads its
@@ -94,7 +106,7 @@ namespace Player
 			}
 			// A list of LWF parts holds one part for each button its owner handles (its e_...BT
 			// methods): entry i shows frame i of its movie (UserHomeMenuConnect.initPage).
-			if (type == typeof(LWFParts)) {
+			if (type == typeof(LWFParts) && type != field.FieldType) {
 				int buttons = field.DeclaringType.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
 					.Count(m => m.Name.StartsWith("e_") && m.Name.EndsWith("BT"));
 				return Enumerable.Repeat(typeof(LWFParts), buttons).ToArray();
@@ -151,11 +163,12 @@ namespace Player
 			return null;
 		}
 
-		// A scene file keeps its popups inactive until they are shown (SceneBase registers them),
-		// and lists a tab set's pages: the objects the level names below it (Levels.Named).
+		// A scene file keeps its popups inactive until they are shown (SceneBase registers them; a
+		// prefab's popups wake and register themselves), and lists a tab set's pages: the objects
+		// the level names below it (Levels.Named).
 		public static void PartValues(Component part)
 		{
-			if (part is PopupParts) {
+			if (part is PopupParts && Levels.InBuild().Any(level => level.Key == part.transform.root.name)) {
 				part.gameObject.SetActive(false);
 			}
 			// The blog's drum roll rows carry their movie themselves (BlogScene.setFocus reads a row's

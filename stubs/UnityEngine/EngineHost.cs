@@ -51,8 +51,8 @@ namespace UnityEngine
 		static readonly Dictionary<string, string[]> levelObjects = new Dictionary<string, string[]>();
 		// The start's answer for a scene-file field that a blank can't fill by its type alone (an
 		// abstract part type, a list or array of parts, or a GameObject whose component the code
-		// casts to a subclass): the component types the scene file holds there, in order; null or
-		// none leaves it as Unity would (null, an empty list, or a blank object).
+		// casts to a subclass): the component types the scene file holds there, in order; null
+		// leaves it as Unity would (null, an empty list, or a blank object), none leaves it empty.
 		public static Func<FieldInfo, Type[]> SceneParts;
 		// A part level NAME holds on an object of its own called OBJECT (the code finds it by a name
 		// The start's answer for a scene file's text field on an object (null leaves it empty, as
@@ -481,7 +481,9 @@ namespace UnityEngine
 						f.SetValue(main, list);
 						continue;
 					}
-					Type part1 = ft.IsAbstract && typeof(Component).IsAssignableFrom(ft) && SceneParts != null ? (SceneParts(f) ?? new Type[0]).FirstOrDefault() : ft;
+					// A part the start names none for is left empty (the component makes its own).
+					Type[] named = typeof(Component).IsAssignableFrom(ft) && SceneParts != null ? SceneParts(f) : null;
+					Type part1 = ft.IsAbstract || named != null && named.Length == 0 ? named?.FirstOrDefault() : ft;
 					bool typed = ft == typeof(GameObject) || part1 != null && typeof(Component).IsAssignableFrom(part1) && !part1.IsAbstract && !chain.Contains(part1);
 					Component one;
 					// A part the object itself carries is the one its field refers to.

@@ -141,8 +141,20 @@ namespace UnityEngine
 		public Component GetComponent(Type type)
 		{
 			foreach (Component c in components) if (type.IsInstanceOfType(c)) return c;
-			return IsBlankPrefab(type) ? EngineHost.SceneFile(this, type, new List<Type>()) : null;
+			if (!IsBlankPrefab(type) || Holds(Kind(type))) return null;
+			grewBehaviour |= Kind(type) == typeof(MonoBehaviour);
+			return EngineHost.SceneFile(this, type, new List<Type>());
 		}
+		// A blank holds one part of a kind: one UI part (the game's parts share a base), and one
+		// plain behaviour grown on asking; the code's question for another of a kind it holds (a
+		// popup among a part's parents, a row's part of another list) is a check, so none grows.
+		bool grewBehaviour;
+		static Type Kind(Type t)
+		{
+			for (t = typeof(MonoBehaviour).IsAssignableFrom(t) ? t.BaseType : null; t != null && t != typeof(MonoBehaviour) && t.BaseType != typeof(MonoBehaviour); t = t.BaseType) { }
+			return t;
+		}
+		bool Holds(Type kind) { return kind == typeof(MonoBehaviour) ? grewBehaviour : kind != null && components.Exists(c => Kind(c.GetType()) == kind); }
 		bool IsBlankPrefab(Type asked) { return blankPrefab && !isAsset && !asked.IsAbstract && typeof(Component).IsAssignableFrom(asked) && Array.IndexOf(EngineHost.RunTimeOnly, asked) < 0; }
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public T GetComponentInChildren<T>()
