@@ -68,4 +68,14 @@ public class ShopAndRewardsTests : PlayerRun
 		Assert.DoesNotContain(lines, l => l.Contains("android_verify_receipt"));
 		Assert.True(lines.LastIndexOf("request POST /api/bulk/ 200") > lines.IndexOf("level shop"));
 	}
+
+	// J18: the shop's AP recovery opens the recovery popup's AP panel (shown by its name) with the
+	// time left.
+	[Fact]
+	public void ShopOpensTheApRecoveryPopup()
+	{
+		Play("tap e_goShopBT", "wait 200", "tap e_recoveryTairyokuBT", "wait 30", "dump");
+		Assert.Contains("popup apObject", lines);
+		Assert.Contains("text lwfObject text_timeAp: Full in 5m 59s", lines);
+	}
 }

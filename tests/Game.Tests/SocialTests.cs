@@ -72,10 +72,12 @@ public class SocialTests : PlayerRun
 	[Fact]
 	public void MyStatusShowsThePlayersDetails()
 	{
-		Play("tap e_menuBT", "tap e_u_playerStatusBT", "wait 60", "dump");
+		Play("tap e_menuBT", "tap e_u_playerStatusBT", "wait 60", "dump", "tap e_editCommentBT", "wait 30", "tap e_okBT", "wait 30", "dump");
 		Assert.Contains("request GET /api/player/detail/ 200", lines);
 		Assert.Contains("text lwfObject text_title: New student", lines);
 		Assert.Contains("text lwfObject text_pvpTotalScore: 5 wins", lines);
+		// The comment's OK closes its popup (the one that holds the button) for the confirm.
+		Assert.Equal(new[] { "popup Popup.popupCommentConfirm" }, lines.Skip(lines.LastIndexOf("level playerStatus")).Where(line => line.StartsWith("popup ")));
 	}
 
 	[Fact]
