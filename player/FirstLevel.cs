@@ -1,6 +1,7 @@
 // The first level's scene file, which is not written: the shared DontDestroyObject with what the
 // scene sets on it, and the object holding StartScript with the title and its three popups (the
-// PopupParts that StartScript shows by name), each with an LWF part that takes touches.
+// PopupParts that StartScript shows by name), each with an LWF part that takes touches, and the
+// long popup's text list.
 using UnityEngine;
 
 namespace Player
@@ -23,7 +24,10 @@ namespace Player
 			GameObject popupS = Popup("Popup.StartStartPopUp_S");
 			GameObject popupL = Popup("Popup.StartStartPopUp_L");
 			GameObject popupF = Popup("Popup.StartStartPopUp_First");
-			GameObject scroll = new GameObject("scrollGameObject");
+			// The long popup's text list: a scroll list whose rows are text parts (StartScript.setText_PopupL).
+			GameObject scroll = (GameObject)Object.Instantiate(Resources.Load("Prefabs/scrollGameObject"));
+			scroll.name = "scrollGameObject";
+			scroll.GetComponent<VScrollParts>().itemPrefab = (GameObject)Resources.Load("Prefabs/TextParts");
 
 			GameObject root = new GameObject(Levels.First);
 			root.SetActive(false);

@@ -53,9 +53,10 @@ namespace Player
 			"Prefabs/Popup.helpDetail", "Prefabs/PopupFullCard", "Prefabs/PopUpGvgDeck",
 		};
 
+		// A row prefab (of those lists, or the title's text list, FirstLevel) carries its row's part.
 		public static Type[] Prefab(string path)
 		{
-			Type row = Rows.Values.FirstOrDefault(t => path == "Prefabs/" + t.Name);
+			Type row = Rows.Values.Append(typeof(TextParts)).FirstOrDefault(t => path == "Prefabs/" + t.Name);
 			return Popups.Contains(path) ? new[] { typeof(LWFParts), typeof(PopupParts) } : row != null ? new[] { row } : null;
 		}
 

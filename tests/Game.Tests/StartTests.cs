@@ -19,6 +19,16 @@ public class StartTests : PlayerRun
 		Assert.Contains("text UserHomeFeedItemParts(Clone).1 text: A classmate cleared a lesson.", lines);
 	}
 
+	// The consent popup's texts come from the server once; a second read is the game's own copy.
+	[Fact]
+	public void ConsentTextsAreFetchedOnceAndShown()
+	{
+		Play("tap e_startBT", "wait 100", "tap e_readBT", "wait 30", "tap e_privacyPolicyBT", "wait 30", "dump", "tap e_readBT", "wait 30", "dump");
+		Assert.Single(lines, line => line == "request GET /data/usage_agreement 200");
+		Assert.Contains("text TextParts(Clone).0 text: Privacy policy of the stand-in server: nothing is kept but what the game saves.", lines);
+		Assert.Equal("text TextParts(Clone).0 text: Terms of use of the stand-in server: a plain text for the consent popup.", lines.Last(line => line.StartsWith("text TextParts")));
+	}
+
 	// A code shorter than six characters is refused by the game without a request; six are sent.
 	[Fact]
 	public void TransferCodeIsSentOnlyWithSixCharacters()
