@@ -1,6 +1,6 @@
 // The start: does the Unity player's part for the game. It registers the levels, makes the main
 // camera and the first level's object (StartScript), runs frames and reads typed commands from
-// standard input, one a line: tap NAME, type TEXT, key NAME, wait N, dump, quit.
+// standard input, one a line: tap NAME [N], type TEXT, key NAME, wait N, dump, quit.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -65,8 +65,10 @@ namespace Player
 			case "quit":
 				return false;
 			case "tap":
+				string[] words = arg.Split(' ');
+				Touch.Row = words.Length > 1 ? int.Parse(words[1]) : 0;
 				GestureObserver.instance.hitSelectListener = Touch.Hit;
-				EngineHost.Tap(arg.StartsWith("e_") ? arg.Substring(2) : arg);
+				EngineHost.Tap(words[0].StartsWith("e_") ? words[0].Substring(2) : words[0]);
 				EngineHost.Frames(StepFrames);
 				return true;
 			case "type":

@@ -1,11 +1,15 @@
 // Where a tap lands: a blank LWF has no shapes, so every part covers the screen; the part a tap on
 // a named button reaches is one under the finger whose receivers take that button's
 // message (e_NAME), as the part holding that button would be on a drawn screen; an open popup's
-// parts come first, then the part whose receivers take the message fewest times, then a list's rows;
-// a tap on a NAME that no part's receivers take lands on the part of that name; else a button no
-// receiver takes by name is a row's own: the row acts on it through its callback
-// (LWFParts.singleTapCallback), so the tap lands on a list whose rows have one. A list whose rows
-// differ in kind hands a button to the first row of the kind that holds it: the row whose data its
+// parts come first, the newest popup's before older ones, then the part whose receivers take the
+// message fewest times, then a list whose rows hold the button, then the screen's other parts,
+// then a list whose rows don't; a tap on a NAME that no part's receivers take lands on the part
+// of that name; else a button no receiver takes by name is a part's own: it acts on it through its
+// callback (LWFParts.singleTapCallback), so the tap lands on a part that has one, or on a list
+// whose rows do. A tap that lands on a list goes to its row N (`tap NAME N`, 0 the first): that
+// row's part takes the touch as the list would hand it over (ScrollParts.onDown picks the row
+// under the finger; blank rows cover the screen or, in a drum list, lie off it). A list whose rows
+// differ in kind counts the rows of the kind that holds the button: the row whose data its
 // handler reads is set (RowData).
 using System.Collections.Generic;
 using System.Linq;
@@ -26,37 +30,74 @@ namespace Player
 			{ "lowerLine2BT", "HelpRow.targetKey" },
 		};
 
+		// The row a tap on a list goes to (`tap NAME N`).
+		public static int Row;
+
+		// The open popups, oldest first, as the taps found them: PopupManager keeps its popups by
+		// name (popupDict, in the order they were made) and shows one by activating it, so the order
+		// in which they came up is seen here.
+		static readonly List<PopupParts> shown = new List<PopupParts>();
+
 		public static GestureObserver.IGestureListener Hit(Vector2 pos, List<GestureObserver.IGestureListener> list)
 		{
 			string message = "e_" + EngineHost.TouchTarget;
+			PopupParts[] open = UnityEngine.Object.FindObjectsOfType(typeof(PopupParts)).Cast<PopupParts>().ToArray();
+			shown.RemoveAll(p => !open.Contains(p));
+			shown.AddRange(open.Except(shown));
 			// An empty scroll list shows no button of its own (its rows do), nor does a text part or a touch plane. An open popup lies over
-			// the screen; a button's message reaches its handler once, so the part whose receivers
-			// take it fewest times holds it; a list's rows lie over the screen's other parts.
+			// the screen and the newest over the others; a button's message reaches its handler once,
+			// so the part whose receivers take it fewest times holds it; a list's rows lie over the
+			// screen's other parts, but a list takes from its rows' receivers every button they take,
+			// so it holds a button only where its rows do.
 			GestureObserver.IGestureListener hit = list.Where(l => l is UIParts && !(l is ScrollParts && ((ScrollParts)l).children.Count == 0) && !(l is TextParts) && !(l is TouchArea) && ((UIParts)l).contains(pos) && Takers((UIParts)l, message) > 0)
-				.OrderBy(l => InPopup(l) ? 0 : 1).ThenBy(l => Takers((UIParts)l, message)).ThenBy(l => Rows(l) ? 0 : 1).FirstOrDefault();
+				.OrderByDescending(l => shown.IndexOf(Popup(l))).ThenBy(l => Takers((UIParts)l, message)).ThenBy(l => !Rows(l) ? 1 : RowsHold((UIParts)l, message) ? 0 : 2).FirstOrDefault();
 			// A tap that names no button names the part itself (a touch plane, say).
 			hit = hit ?? list.FirstOrDefault(l => l is UIParts && ((UIParts)l).contains(pos) && l.getGameObject().name == EngineHost.TouchTarget);
-			hit = hit ?? list.FirstOrDefault(l => l is ScrollParts && ((UIParts)l).contains(pos) && ((ScrollParts)l).children.Any(Acts));
-			GameObject row = hit is ScrollParts && RowData.ContainsKey(EngineHost.TouchTarget) ? ((ScrollParts)hit).children.FirstOrDefault(r => Holds(r, RowData[EngineHost.TouchTarget])) : null;
-			hit = row != null ? row.GetComponent<UIParts>() : hit;
-			return hit ?? UIParts.hitSelectUIParts(pos, list);
+			hit = hit ?? list.FirstOrDefault(l => l is UIParts && ((UIParts)l).contains(pos) && (Acts(l.getGameObject()) || Rows(l) && RowsOf(l).Any(Acts)));
+			return hit == null ? UIParts.hitSelectUIParts(pos, list) : Rows(hit) ? RowPart(hit, message.Substring(2)) : hit;
 		}
 
-		static bool InPopup(GestureObserver.IGestureListener listener)
+		// Row N's part, of the rows of the kind that holds the button; none if the list has no row N.
+		static UIParts RowPart(GestureObserver.IGestureListener list, string button)
 		{
-			for (Transform t = listener.getGameObject().transform; t != null; t = t.parent) {
-				if (t.gameObject.GetComponentsInChildren<PopupParts>(true).Any(p => p.gameObject == t.gameObject)) {
-					return true;
-				}
-			}
-			return false;
+			GameObject row = RowsOf(list).Where(r => !RowData.ContainsKey(button) || Holds(r, RowData[button])).ElementAtOrDefault(Row);
+			return row == null ? null : row.GetComponent<UIParts>();
+		}
+
+		// A light list hands a touch only to the rows it shows (ScrollParts_light.onDown).
+		static IEnumerable<GameObject> RowsOf(GestureObserver.IGestureListener listener)
+		{
+			ScrollParts list = listener as ScrollParts;
+			ScrollParts_light light = listener as ScrollParts_light;
+			return list != null ? list.children : light != null ? light.children.Where(r => r.activeInHierarchy) : Enumerable.Empty<GameObject>();
 		}
 
 		static bool Rows(GestureObserver.IGestureListener listener)
 		{
-			ScrollParts list = listener as ScrollParts;
-			ScrollParts_light light = listener as ScrollParts_light;
-			return list != null && list.children.Count > 0 || light != null && light.children.Count > 0;
+			return RowsOf(listener).Any();
+		}
+
+		// The popup a part lies in (the nearest), or null.
+		static PopupParts Popup(GestureObserver.IGestureListener listener)
+		{
+			for (Transform t = listener.getGameObject().transform; t != null; t = t.parent) {
+				PopupParts popup = t.gameObject.GetComponentsInChildren<PopupParts>(true).FirstOrDefault(p => p.gameObject == t.gameObject);
+				if (popup != null) {
+					return popup;
+				}
+			}
+			return null;
+		}
+
+		// A row's button: one handler serves every row, so it reads the row that sent it
+		// (UIEvent.parts: an ldfld, 0x7B, of that field's token in the handler's code); a screen's
+		// button needs no part. Or the button is a kind of row's (RowData).
+		static bool RowsHold(UIParts list, string message)
+		{
+			int part = typeof(UIEvent).GetField("parts").MetadataToken;
+			return RowData.ContainsKey(message.Substring(2)) || Receivers(list).SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>(true).Where(c => c.gameObject == r))
+				.Select(c => c.GetType().GetMethod(message, Methods)).Where(m => m != null).Select(m => m.GetMethodBody().GetILAsByteArray())
+				.Any(il => Enumerable.Range(0, System.Math.Max(0, il.Length - 4)).Any(i => il[i] == 0x7B && System.BitConverter.ToInt32(il, i + 1) == part));
 		}
 
 		static bool Holds(GameObject row, string field)
