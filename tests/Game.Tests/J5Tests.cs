@@ -10,15 +10,17 @@ public class J5Tests : PlayerRun
 		Play(ToHome);
 	}
 
+	// The screen's right arrow (not a button of the card list's rows) shows the next card.
 	[Fact]
 	public void CardListShowsTheNewestCardWithItsProfile()
 	{
-		Play("tap e_underMenuStudentBT", "tap e_studentCardListBT", "wait 60", "dump");
+		Play("tap e_underMenuStudentBT", "tap e_studentCardListBT", "wait 60", "dump", "tap e_arrowRBT", "wait 60", "dump");
 		Assert.Contains("request GET /api/card/list 200", lines);
 		Assert.Contains("text lwfObject text_name: Aoi [N]", lines);
 		Assert.Contains("text lwfObject text_level: 3", lines);
 		Assert.Contains("text lwfObject text_birthday: 4/1", lines);
 		Assert.Contains("text lwfObject text_cardNum: 1/100 students", lines);
+		Assert.Contains("text lwfObject text_level: 10", lines);
 	}
 
 	[Fact]
