@@ -381,13 +381,21 @@ namespace UnityEngine
 			for (Type t = from.GetType(); t != typeof(MonoBehaviour) && t != typeof(Component) && t != typeof(Object); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 					bool engine = t.Assembly == typeof(Object).Assembly;
-					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !engine && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
+					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !engine && (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null || !Kept(f.FieldType))) continue;
 					object v = f.GetValue(from);
 					Object o = v as Object, mapped;
 					if (o != null && map.TryGetValue(o, out mapped)) v = mapped;
 					f.SetValue(to, v);
 				}
 			if (from is MonoBehaviour) ((MonoBehaviour)to).enabled = ((MonoBehaviour)from).enabled;
+		}
+
+		// A field type Unity's serializer keeps, alone or in an array or List; a copy makes the rest
+		// (an LWF runtime instance, delegates, dictionaries) anew, as its constructor leaves them.
+		static bool Kept(Type t)
+		{
+			Type element = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : t;
+			return Serialized(element) && !typeof(Delegate).IsAssignableFrom(element);
 		}
 
 		// ---- levels ----

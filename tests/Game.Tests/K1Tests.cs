@@ -10,7 +10,8 @@ public class K1Tests : PlayerRun
 		Play("tap e_menuBT");
 	}
 
-	// The quest button opens the lesson quest list: the day's school and its characters.
+	// The quest button opens the lesson quest list: the day's school and its characters, each row
+	// (a copy of one template) with its own name.
 	[Fact]
 	public void LessonQuestListsTheDaysCharacters()
 	{
@@ -18,6 +19,7 @@ public class K1Tests : PlayerRun
 		Assert.Contains("level questSelect", lines);
 		Assert.Contains("text lwfObject _root.questTitleMC:text_missionTitle: North Academy", lines);
 		Assert.Contains("text lwfObject text_name: Aoi", lines);
+		Assert.Contains("text lwfObject text_name: Hana", lines);
 	}
 
 	// A character's row (a button of the row's own) opens that character's lessons; a lesson's
