@@ -28,7 +28,7 @@ namespace Player
 
 		public static GestureObserver.IGestureListener Hit(Vector2 pos, List<GestureObserver.IGestureListener> list)
 		{
-			string message = "e_" + EngineHost.TouchTarget;
+			string message = "e_" + EngineHost.TouchTarget.Substring(EngineHost.TouchTarget.LastIndexOf('/') + 1);
 			// An empty scroll list shows no button of its own (its rows do), nor does a text part or a touch plane. An open popup lies over
 			// the screen; a button's message reaches its handler once, so the part whose receivers
 			// take it fewest times holds it; a list's rows lie over the screen's other parts.

@@ -29,10 +29,11 @@ public class J5Tests : PlayerRun
 		Assert.Contains("text lwfObject text_card: 2/100 students", lines);
 	}
 
+	// The execute button is disabled until a base card and a material are chosen.
 	[Fact]
 	public void CombineTrainsTheBaseCardWithAMaterial()
 	{
-		Play("tap e_underMenuStudentBT", "tap e_studentCombineBT", "wait 200", "tap e_baseCard_tokkunBT", "wait 60",
+		Play("tap e_underMenuStudentBT", "tap e_studentCombineBT", "wait 200", "tap e_SideTokkunBT", "wait 30", "tap e_baseCard_tokkunBT", "wait 60",
 			"tap e_selectCardBT", "wait 30", "tap e_okBT", "wait 60", "tap e_sozaiCard_tokkunBT", "wait 60",
 			"tap e_selectCardBT", "wait 30", "tap e_sideOkBT", "wait 60", "dump", "tap e_SideTokkunBT", "wait 200", "dump");
 		Assert.Equal(2, lines.Count(l => l == "request POST /api/card/limitbreak 200"));
@@ -40,13 +41,16 @@ public class J5Tests : PlayerRun
 		Assert.Contains(lines, l => l.EndsWith(" text_afterLv: <color=red>5</color>"));
 	}
 
+	// A deck's card slot (a button under the slot's movies) opens the card choice.
 	[Fact]
 	public void DeckTakesTheRecommendedDeckAndSavesIt()
 	{
-		Play("tap e_underMenuStudentBT", "tap e_studentDeckBT", "wait 60", "tap e_autoRecommendBT", "wait 30", "dump", "tap e_okBT", "wait 30");
+		Play("tap e_underMenuStudentBT", "tap e_studentDeckBT", "wait 60", "tap e_autoRecommendBT", "wait 30", "dump", "tap e_okBT", "wait 30",
+			"tap e_deckChangeRBT", "wait 30", "tap small_cardSetMC2/cardMC/small_cardSetBT", "wait 30", "dump");
 		Assert.Contains("request GET /api/carddeck/recommend/RECOMMEND_DECK/ 200", lines);
 		Assert.Contains("text lwfObject text_totalSports: 150", lines);
 		Assert.Single(lines, "request POST /api/carddeck/updateall/ 200");
+		Assert.Contains("text lwfObject text_sortElement1: Newest", lines);
 	}
 
 	[Fact]

@@ -36,13 +36,14 @@ public class RaidPvpRankingTests : PlayerRun
 	}
 
 	// The Connect menu's ranking opens the weekly ranking on its player tab, which sends its bulk
-	// request (the players' status by a reference into the ranking) and lists the ranked player.
+	// request (the players' status by a reference into the ranking) and lists the ranked player;
+	// the last page has no next-20 button.
 	[Fact]
 	public void WeeklyRankingListsTheRankedPlayers()
 	{
-		Play("tap e_connectRankingBT", "wait 200", "dump");
+		Play("tap e_connectRankingBT", "wait 200", "dump", "tap e_next20BT", "wait 60");
 		Assert.Contains("level ranking", lines);
-		Assert.Contains("request POST /api/bulk/ 200", lines.SkipWhile(line => line != "level ranking"));
+		Assert.Single(lines.SkipWhile(line => line != "level ranking"), "request POST /api/bulk/ 200");
 		Assert.Contains("text lwfObject text_playerRanking_name: Rival", lines);
 		Assert.Contains("text lwfObject text_playerRanking_pt: 900 pt", lines);
 	}

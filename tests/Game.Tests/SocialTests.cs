@@ -40,12 +40,12 @@ public class SocialTests : PlayerRun
 	public void OtherPlayersPageFromAFriendsProfileGreetsAndAppliesAsFriend()
 	{
 		Play("tap e_underMenuConnectBT", "tap e_connectFriendBT", "wait 60", "tap e_profileBT", "wait 60",
-			"tap e_greetBT", "wait 30", "tap e_applyFriendBT", "wait 30", "dump");
+			"tap e_greetBT", "wait 30", "tap e_applyFriendBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_applyFriendBT", "wait 30");
 		Assert.Contains("request GET /api/player/detail/1003 200", lines);
 		Assert.Contains("text lwfObject text_username_profile: Ren", lines);
 		Assert.Contains("text lwfObject text_win_pvp: 9 wins", lines);
 		Assert.Contains("request POST /api/greet/greet/1003 200", lines);
-		Assert.Contains("request POST /api/friend/request/1003 200", lines);
+		Assert.Single(lines, "request POST /api/friend/request/1003 200");
 		Assert.Contains("text lwfObject text_comment_applyFriend: Send a friend request to Ren?", lines);
 	}
 

@@ -1,6 +1,7 @@
 // Stand-in for the LWF animation runtime: an LWF instance over blank data, its matrix and color types.
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 namespace LWF
@@ -64,14 +65,61 @@ namespace LWF
 
 		/// <summary>
 		/// A blank movie has no shapes to hit, so the button under the touch is the one the start
-		/// named for it (EngineHost.TouchTarget, without the game's "e_" prefix).
+		/// named for it (EngineHost.TouchTarget, without the game's "e_" prefix), under the movies
+		/// its path names ("a/b/nameBT"), else the screen's one: in the movie named like it, in the
+		/// LWF where the code made that movie. It is not there while a movie holding it is hidden
+		/// or stopped at its "deactivate" frame, nor while its own object is off (Off).
 		/// </summary>
 		public Button InputPoint(int x, int y)
 		{
 			string target = EngineHost.TouchTarget;
 			if (!interactive || string.IsNullOrEmpty(target))
 				return null;
-			return SearchButtonInstance(target);
+			string[] path = target.Split('/');
+			Movie movie = rootMovie;
+			for (int i = 0; i < path.Length - 1; i++)
+				movie = movie.SearchMovieInstance(path[i], true);
+			if (path.Length == 1 && Off(target))
+				return null;
+			if (path.Length == 1 && movie.Holder(target) == null)
+			{
+				foreach (LWFObject other in UnityEngine.Object.FindObjectsOfType(typeof(LWFObject)))
+				{
+					if (other.lwf != null && other.lwf.rootMovie.Holder(target) != null)
+					{
+						movie = other.lwf.rootMovie;
+						break;
+					}
+				}
+			}
+			Button button = movie.SearchButtonInstance(path[path.Length - 1]);
+			for (Movie holder = button.parent; holder != null; holder = holder.parent)
+			{
+				if (!holder.visible || holder.AtLabel("deactivate"))
+					return null;
+			}
+			return button;
+		}
+
+		// A button that a blank object of the level (the scene file's own object of that button:
+		// next20 or sideNext20 for next20BT) is named for is that object's; it is not there while
+		// every such object is off.
+		private bool Off(string buttonName)
+		{
+			if (buttonName.Length < 3 || !buttonName.EndsWith("BT"))
+				return false;
+			string stem = buttonName.Substring(0, buttonName.Length - 2);
+			bool off = false;
+			foreach (Transform t in rendererFactory.gameObject.transform.root.GetComponentsInChildren<Transform>(true))
+			{
+				if (!Regex.IsMatch(t.gameObject.name, "^([a-z]+" + char.ToUpperInvariant(stem[0]) + "|" + stem[0] + ")" + Regex.Escape(stem.Substring(1)) + "$")
+					|| Array.Exists(t.GetComponentsInChildren<MonoBehaviour>(true), c => c.gameObject == t.gameObject))
+					continue;
+				if (t.gameObject.activeInHierarchy)
+					return false;
+				off = true;
+			}
+			return off;
 		}
 	}
 

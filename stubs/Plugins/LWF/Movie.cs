@@ -1,6 +1,7 @@
 // Stand-in for the LWF animation runtime: the object tree (movies, buttons), kept as the code builds it on demand.
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 
 namespace LWF
 {
@@ -69,12 +70,33 @@ namespace LWF
 
 		public Movie SearchMovieInstance(string instanceName, bool recursive = false)
 		{
-			return Find<Movie>(instanceName, recursive) ?? Link(Adopt(new Movie(), instanceName));
+			return Find<Movie>(o => o.name == instanceName, recursive) ?? Link(Adopt(new Movie(), instanceName));
 		}
 
+		// A button is in the movie named like it (okBT in okMC or okBtnMc), if the code made one, as
+		// the button movies of the game's art hold their buttons.
 		internal Button SearchButtonInstance(string instanceName)
 		{
-			return Find<Button>(instanceName, true) ?? Link(Adopt(new Button(), instanceName));
+			Movie holder = Holder(instanceName) ?? this;
+			return holder.Find<Button>(o => o.name == instanceName, true) ?? holder.Link(holder.Adopt(new Button(), instanceName));
+		}
+
+		internal Movie Holder(string buttonName)
+		{
+			string stem = Stem(buttonName, "BT");
+			return stem == null ? null : Find<Movie>(o => Stem(o.name, "(Btn|Bt)?M[Cc]") == stem, true);
+		}
+
+		private static string Stem(string name, string suffix)
+		{
+			Match match = Regex.Match(name, "^(.+?)" + suffix + @"(\d*)$");
+			return match.Success ? match.Groups[1].Value + "#" + match.Groups[match.Groups.Count - 1].Value : null;
+		}
+
+		internal bool AtLabel(string label)
+		{
+			int frame;
+			return m_labels.TryGetValue(label, out frame) && frame == m_currentFrame;
 		}
 
 		public Movie AttachMovie(string linkageName, string attachName)
@@ -192,11 +214,11 @@ namespace LWF
 				yield return attached;
 		}
 
-		private T Find<T>(string instanceName, bool recursive) where T : IObject
+		private T Find<T>(Func<IObject, bool> match, bool recursive) where T : IObject
 		{
 			foreach (IObject child in Children())
 			{
-				if (child is T && child.name == instanceName)
+				if (child is T && match(child))
 					return (T)child;
 			}
 			if (recursive)
@@ -204,7 +226,7 @@ namespace LWF
 				foreach (IObject child in Children())
 				{
 					Movie movie = child as Movie;
-					T found = movie == null ? null : movie.Find<T>(instanceName, true);
+					T found = movie == null ? null : movie.Find<T>(match, true);
 					if (found != null)
 						return found;
 				}
