@@ -364,7 +364,7 @@ public class LWFParts : UIParts
     /// </summary>
     /// <param name="button"></param>
     /// <returns></returns>
-    protected bool isButtonEnable(LWF.Button button)
+    public bool isButtonEnable(LWF.Button button)
     {
         // No enable table, or no button, means enabled. Buttons count as enabled until
         // SetEnableButtonMC has been called at least once.

@@ -93,14 +93,27 @@ public class PopupParts : UIParts, UIReceiver
 		this.handlerDict.Clear();
 	}
 
+	/// <summary>
+	/// 無効なボタンは押せない（LWFPartsと同じ判定）
+	/// </summary>
 	private void onButton(Vector2 pos, LWF.Button button)
 	{
-		if (button == null) {
+		if (button == null || !this.lwfParts.isButtonEnable(button)) {
 			return;
 		}
 		PopupHandler handler;
 		if (this.handlerDict.TryGetValue(button.name, out handler) && handler != null) {
 			handler(button.name, this);
+		}
+	}
+
+	/// <summary>
+	/// 閉じるボタン：ハンドラが無ければ閉じる（あれば閉じるのはハンドラの仕事）
+	/// </summary>
+	private void e_closeBT(UIEvent ev)
+	{
+		if (!this.handlerDict.ContainsKey("closeBT")) {
+			hide();
 		}
 	}
 	#endregion

@@ -41,13 +41,14 @@ public class K1Tests : PlayerRun
 		Assert.Contains("text lwfObject text_score: 800", lines);
 	}
 
-	// A lesson skill's acquire popup spends a point; the server's answer shows the new level.
+	// A lesson skill's acquire popup spends a point; its OK is disabled at zero points; the
+	// server's answer shows the new level.
 	[Fact]
 	public void SkillTreeAcquiresALessonSkillLevel()
 	{
 		Play("tap e_u_playerSkillBT", "wait 60", "tap e_playerSkillBT", "wait 30", "tap e_skillListBT", "wait 10",
-			"tap e_okBT", "wait 30", "dump");
-		Assert.Contains("request POST /api/player/skill/acquire/level 200", lines);
+			"tap e_minusBT", "wait 10", "tap e_okBT", "wait 30", "tap e_plusBT", "wait 10", "tap e_okBT", "wait 30", "dump");
+		Assert.Single(lines, "request POST /api/player/skill/acquire/level 200");
 		Assert.Contains("popup popupGetSkillResult", lines);
 		Assert.Contains("text lwfObject text_lessonSkillPt: 2 pt", lines);
 	}

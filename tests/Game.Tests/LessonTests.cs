@@ -4,17 +4,18 @@ using Xunit;
 public class LessonTests : PlayerRun
 {
 	// The side menu's homework button lists the tasks, completed first; a completed task's reward
-	// is taken and its popup names it.
+	// is taken and its popup names it; its close button closes it, so the task is tapped again.
 	[Fact]
 	public void HomeworkListsTasksAndTakesACompletedOnesReward()
 	{
 		Play(ToHome);
 		Play("tap e_homeworkBT", "wait 60", "dump",
-			"tap e_item_BT", "dump");
+			"tap e_item_BT", "dump", "tap e_closeBT", "wait 30", "tap e_item_BT", "wait 30");
 		Assert.Contains("level subject", lines);
 		Assert.Contains("text lwfObject text_questName: Open the first quest", lines);
 		Assert.Contains("request POST /api/subject/take 200", lines);
 		Assert.Contains("popup Popup.PopUpTaskDetail", lines);
 		Assert.Contains(lines, line => line.EndsWith("text_Comment2: You got Star Orb x10."));
+		Assert.Contains("level questSelect", lines);
 	}
 }
