@@ -40,7 +40,7 @@ namespace Player
 
 		public static GestureObserver.IGestureListener Hit(Vector2 pos, List<GestureObserver.IGestureListener> list)
 		{
-			string message = "e_" + EngineHost.TouchTarget;
+			string message = "e_" + EngineHost.TouchTarget.Substring(EngineHost.TouchTarget.LastIndexOf('/') + 1);
 			PopupParts[] open = UnityEngine.Object.FindObjectsOfType(typeof(PopupParts)).Cast<PopupParts>().ToArray();
 			shown.RemoveAll(p => !open.Contains(p));
 			shown.AddRange(open.Except(shown));

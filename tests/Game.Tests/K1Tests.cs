@@ -10,7 +10,8 @@ public class K1Tests : PlayerRun
 		Play("tap e_menuBT");
 	}
 
-	// The quest button opens the lesson quest list: the day's school and its characters.
+	// The quest button opens the lesson quest list: the day's school and its characters, each row
+	// (a copy of one template) with its own name.
 	[Fact]
 	public void LessonQuestListsTheDaysCharacters()
 	{
@@ -18,6 +19,7 @@ public class K1Tests : PlayerRun
 		Assert.Contains("level questSelect", lines);
 		Assert.Contains("text lwfObject _root.questTitleMC:text_missionTitle: North Academy", lines);
 		Assert.Contains("text lwfObject text_name: Aoi", lines);
+		Assert.Contains("text lwfObject text_name: Hana", lines);
 	}
 
 	// A character's row (a button of the row's own) opens that character's lessons; a lesson's
@@ -39,13 +41,14 @@ public class K1Tests : PlayerRun
 		Assert.Contains("text lwfObject text_score: 800", lines);
 	}
 
-	// A lesson skill's acquire popup spends a point; the server's answer shows the new level.
+	// A lesson skill's acquire popup spends a point; its OK is disabled at zero points; the
+	// server's answer shows the new level.
 	[Fact]
 	public void SkillTreeAcquiresALessonSkillLevel()
 	{
 		Play("tap e_u_playerSkillBT", "wait 60", "tap e_playerSkillBT", "wait 30", "tap e_skillListBT", "wait 10",
-			"tap e_okBT", "wait 30", "dump");
-		Assert.Contains("request POST /api/player/skill/acquire/level 200", lines);
+			"tap e_minusBT", "wait 10", "tap e_okBT", "wait 30", "tap e_plusBT", "wait 10", "tap e_okBT", "wait 30", "dump");
+		Assert.Single(lines, "request POST /api/player/skill/acquire/level 200");
 		Assert.Contains("popup popupGetSkillResult", lines);
 		Assert.Contains("text lwfObject text_lessonSkillPt: 2 pt", lines);
 	}
