@@ -29,6 +29,11 @@ public class GetText
 		{
 			return value.Trans(args);
 		}
+
+		public override string ToString()
+		{
+			return value.Trans();
+		}
 	}
 
 	private JsonParse data;

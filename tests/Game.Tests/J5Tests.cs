@@ -24,9 +24,10 @@ public class J5Tests : PlayerRun
 	[Fact]
 	public void CombineEntersWithTheCardsAndMaterials()
 	{
-		Play("tap e_underMenuStudentBT", "tap e_studentCombineBT", "wait 60", "dump");
+		Play("tap e_underMenuStudentBT", "tap e_studentCombineBT", "wait 60", "dump", "tap e_tabKakuseiBT", "wait 30", "dump");
 		Assert.Contains("level combine", lines);
 		Assert.Contains("text lwfObject text_card: 2/100 students", lines);
+		Assert.Equal("text lwfObject text_choosing: 0/10 students", lines.Last(l => l.Contains(" text_choosing: ")));
 	}
 
 	[Fact]
