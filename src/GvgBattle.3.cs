@@ -451,7 +451,7 @@ public partial class GvgBattle : SceneBase ,UIReceiver
 			return;
 		}
 
-		this._wipeState = wipe ? WIPE_STATE.APPEAR_WAIT : WIPE_STATE.RESULT;
+		this._wipeState = wipe ? WIPE_STATE.APPEAR_WAIT : WIPE_STATE.CONNECT_ONLY_WAIT;
 		// Clears data of any earlier wipe so a stale response cannot be applied; SetWipeData must
 		// be called after StartWipe.
 		this._wipeResponse = null;
