@@ -51,11 +51,11 @@ public class StoryScene : SceneBase, UIReceiver
 
 		LoadStoryList();
 
-		int mode = (args != null && args.Length > 0) ? (int)args[0] : (int)STORY_CATEGORY.CATEGORY_MAIN;
+		int mode = (args != null && args.Length > 0) ? int.Parse(args[0].ToString()) : (int)STORY_CATEGORY.CATEGORY_MAIN;
 		StoryData playTarget = null;
 		if (mode == 0 && args.Length > 1) {
 			// カードを指定されたとき：そのカードのストーリーの種類を表示して、未読を再生する
-			int card_id = (int)args[1];
+			int card_id = int.Parse(args[1].ToString());
 			playTarget = m_storyList.Find(d => d.Card.pk == card_id);
 			mode = (playTarget != null) ? (int)playTarget.category : (int)STORY_CATEGORY.CATEGORY_MAIN;
 		}
