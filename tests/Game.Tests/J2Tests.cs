@@ -20,17 +20,21 @@ public class J2Tests : PlayerRun
 	}
 
 	// An area row plays its unread start story, which leads to the quest; a tap on the character
-	// counts, and leaving sends it.
+	// counts and she speaks (after her motion starts), a tap on her line brings the next tap, and
+	// leaving sends them.
 	[Fact]
 	public void ScenarioAreaPlaysItsStoryThenTheQuestSendsItsTaps()
 	{
 		Play("tap e_menuQuestBT", "tap e_scenarioQuestBT", "wait 60", "tap e_episodeListBT", "wait 60", "tap e_areaListBT", "wait 200",
-			"tap e_nextBT", "wait 30", "tap e_nextBT", "wait 200", "tap live2DTouchArea", "wait 60", "dump", "tap e_side_returnBT", "wait 100", "dump");
+			"tap e_nextBT", "wait 30", "tap e_nextBT", "wait 200", "tap live2DTouchArea", "wait 60", "dump",
+			"tap SerifTouchArea", "wait 60", "tap live2DTouchArea", "wait 60", "dump", "tap e_side_returnBT", "wait 100", "dump");
 		Assert.Contains("request GET /api/story/text/8000001/1 200", lines);
 		Assert.Contains("request POST /api/scenarioquest/setread/ 200", lines);
 		Assert.Contains("level scenarioQuest", lines);
 		Assert.Contains("text lwfObject text_area: Classroom 1F", lines);
 		Assert.Contains("text lwfObject text_areaPer: 10%", lines);
+		Assert.Contains("text lwfObject text_tutorial: Let us study hard today.", lines);
+		Assert.Contains("text lwfObject text_areaPer: 20%", lines);
 		Assert.Contains("request POST /api/scenarioquest/execute/ 200", lines);
 		Assert.Equal("level scenarioSelect", lines.Last(line => line.StartsWith("level ")));
 	}
