@@ -57,6 +57,10 @@ namespace Player
 		public static Type[] Prefab(string path)
 		{
 			Type row = Rows.Values.Append(typeof(TextParts)).FirstOrDefault(t => path == "Prefabs/" + t.Name);
+			// The news popup's movie is its script's, on a child (NewsScript hides its parent by name).
+			if (path == "Prefabs/news") {
+				return new[] { typeof(PopupParts) };
+			}
 			return Popups.Contains(path) ? new[] { typeof(LWFParts), typeof(PopupParts) } : row != null ? new[] { row } : null;
 		}
 
@@ -171,6 +175,14 @@ namespace Player
 		{
 			if (part is PopupParts && Levels.InBuild().Any(level => level.Key == part.transform.root.name)) {
 				part.gameObject.SetActive(false);
+			}
+			// A Live2D model tells its level's scene of the motions it plays (UserHomeScene.live2DMotionCallback).
+			if (part is Live2DModel) {
+				((Live2DModel)part).callbackObject = part.transform.root.gameObject;
+			}
+			// The home's random motion lies on its model and plays it (Live2DRandomMotion.Awake).
+			if (part is UserHomeScene) {
+				((UserHomeScene)part).randomMotion.l2dModel = ((UserHomeScene)part).model;
 			}
 			// The blog's drum roll rows carry their movie themselves (BlogScene.setFocus reads a row's
 			// LWFObjectEx): the row part's field is left empty, so the part adds it on its own object

@@ -125,12 +125,12 @@ namespace Player
 		}
 
 		// A receiver takes a button's message by a method of that name, or, a popup, by the handler
-		// its owner set for that button (PopupParts.setHandler), which only the popup's own movie
-		// (PopupParts.lwfParts) calls.
+		// its owner set for that button (PopupParts.setHandler) or its close button (which closes it
+		// without one), which only the popup's own movie (PopupParts.lwfParts) calls.
 		static bool Takes(UIParts parts, GameObject receiver, string message)
 		{
 			return receiver.GetComponentsInChildren<MonoBehaviour>(true).Any(c => c.gameObject == receiver && (c.GetType().GetMethod(message, Methods) != null
-				|| c is PopupParts && ((PopupParts)c).lwfParts == parts && ((IDictionary<string, PopupParts.PopupHandler>)typeof(PopupParts).GetField("handlerDict", Methods).GetValue(c)).ContainsKey(message.Substring(2))));
+				|| c is PopupParts && ((PopupParts)c).lwfParts == parts && (message == "e_closeBT" || ((IDictionary<string, PopupParts.PopupHandler>)typeof(PopupParts).GetField("handlerDict", Methods).GetValue(c)).ContainsKey(message.Substring(2)))));
 		}
 	}
 }

@@ -104,15 +104,8 @@ public class PopupParts : UIParts, UIReceiver
 		PopupHandler handler;
 		if (this.handlerDict.TryGetValue(button.name, out handler) && handler != null) {
 			handler(button.name, this);
-		}
-	}
-
-	/// <summary>
-	/// 閉じるボタン：ハンドラが無ければ閉じる（あれば閉じるのはハンドラの仕事）
-	/// </summary>
-	private void e_closeBT(UIEvent ev)
-	{
-		if (!this.handlerDict.ContainsKey("closeBT")) {
+		} else if (button.name == "closeBT") {
+			// 閉じるボタンはハンドラが無ければ閉じる
 			hide();
 		}
 	}

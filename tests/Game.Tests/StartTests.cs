@@ -11,12 +11,14 @@ public class StartTests : PlayerRun
 	public void TitleStartConsentAndDownloadsReachTheHomeScreen()
 	{
 		Play(ToHome);
-		Play("dump", "tap e_missionHelpBT", "wait 30");
+		Play("wait 60", "dump", "tap e_missionHelpBT", "wait 30");
 		Assert.DoesNotContain("level raidGoHelp", lines);
 		Assert.Contains("request GET /data/latest/shop.product 200", lines);
 		Assert.Contains("level userHome", lines);
 		Assert.Contains("text lwfObject text_level: 5", lines);
 		Assert.Contains("text lwfObject text_ap: 18/20", lines);
+		// With the news popup closed, the character's first motion says its line.
+		Assert.Contains("text lwfObject text_balloonSerif: Shall we study together?", lines);
 		Assert.Contains("text UserHomeFeedItemParts(Clone).0 text: Welcome to the stand-in server.", lines);
 		Assert.Contains("text UserHomeFeedItemParts(Clone).1 text: A classmate cleared a lesson.", lines);
 	}
