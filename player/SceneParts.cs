@@ -173,6 +173,10 @@ namespace Player
 				((ScrollParts_light)part).partsNumW = 1;
 				((ScrollParts_light)part).partsNumH = 9;
 			}
+			// The gacha result levels' card detail shows a drawn card (GachaResultDetailTab).
+			if (part is CardDetail && part.transform.root.name.EndsWith("achaResult")) {
+				((CardDetail)part).panelType = CardDetail.PANEL_TYPE.TYPE_GACHA_RESULT;
+			}
 			if (part is TabParts) {
 				string[] named = Levels.Objects(part.transform.root.name);
 				((TabParts)part).pages.AddRange(part.transform.Cast<Transform>().Where(page => named.Contains(PathOf(page))).Select(page => page.gameObject));
