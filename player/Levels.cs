@@ -108,6 +108,10 @@ namespace Player
 			// (QuestLesson and QuestRestTimeScene read them by name).
 			{ "questLesson", new[] { "TitleMC:LWFParts", "LessonBoard:LWFParts", "CutIn:LWFParts", "KizunaBoostBG:LWFParts", "KizunaBoostLine:LWFParts" } },
 			{ "questRestTime", new[] { "DropItem:LWFParts", "ApRecovery:LWFParts", "BpRecovery:LWFParts", "PopularUp:LWFParts", "LoveUp:LWFParts", "BadEffect:LWFParts", "ExcellentEffect:LWFParts", "PerfectEffect:LWFParts", "RestTitleMC:LWFParts", "ThemeChara:LWFParts", "Fukidashi1:LWFParts", "Fukidashi2:LWFParts", "Choice1:LWFParts", "Choice2:LWFParts", "Choice3:LWFParts", "Choice4:LWFParts" } },
+			// The tutorial's lesson holds the lesson's movies with its map title and area boss; its rest
+			// time those of the rest time.
+			{ "tutorialQuestLesson", new[] { "TitleMC:LWFParts", "LessonBoard:LWFParts", "CutIn:LWFParts", "KizunaBoostBG:LWFParts", "KizunaBoostLine:LWFParts", "LessonMapTitle:LWFParts", "EncountAreaBoss:LWFParts" } },
+			{ "tutorialQuestRestTime", new[] { "DropItem:LWFParts", "ApRecovery:LWFParts", "BpRecovery:LWFParts", "PopularUp:LWFParts", "LoveUp:LWFParts", "BadEffect:LWFParts", "ExcellentEffect:LWFParts", "PerfectEffect:LWFParts", "RestTitleMC:LWFParts", "ThemeChara:LWFParts", "Fukidashi1:LWFParts", "Fukidashi2:LWFParts", "Choice1:LWFParts", "Choice2:LWFParts", "Choice3:LWFParts", "Choice4:LWFParts" } },
 			{ "questResult", new[] { "LevelUp:LWFParts", "Result1Board:LWFParts", "ResultThemeCharaBack:LWFParts", "ResultThemeCharaTxt:LWFParts", "Result_reward:LWFParts", "TotalResultBoard:LWFParts" } },
 			{ "raidBattle", new[] { "raidBattle:LWFParts" } },
 			{ "scenarioQuest", new[] { "EncountRaidBoss:LWFParts", "EncountRareRaidBoss:LWFParts" } },

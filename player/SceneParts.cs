@@ -79,6 +79,14 @@ namespace Player
 			if (field.DeclaringType == typeof(GvgBattle) && field.Name.EndsWith("ChibiCharaList")) {
 				return Enumerable.Repeat(typeof(GvgChibiCharaController), 5).ToArray();
 			}
+			// The lesson's stage: a chibi character for each of the deck's nine places, and the fifteen
+			// places they walk to (QuestLesson; TutorialQuestLesson.PlayQuest_Tutorial).
+			if (field.DeclaringType == typeof(QuestLesson) && field.Name == "myClass_chibicharaController") {
+				return Enumerable.Repeat(typeof(QuestChibiCharaController), 9).ToArray();
+			}
+			if (field.DeclaringType == typeof(QuestLesson) && field.Name == "targetPositionLWFPars") {
+				return Enumerable.Repeat(typeof(LWFParts), 15).ToArray();
+			}
 			// A ScrollParts field holds a VScrollParts, the game's plain list (rows one under another).
 			if (type == typeof(ScrollParts)) {
 				return new[] { typeof(VScrollParts) };
@@ -127,6 +135,11 @@ namespace Player
 			}
 			if (field.DeclaringType == typeof(StartTutorialScene) && field.Name == "charactorIDList") {
 				return new List<int>(TutorialCharactors);
+			}
+			// The tutorial lesson's quest data and boss battle: the text assets its scene file holds
+			// (src/Resources, named after the field).
+			if (field.DeclaringType == typeof(TutorialQuestLesson) && field.FieldType == typeof(TextAsset[])) {
+				return new[] { (TextAsset)Resources.Load(field.Name) };
 			}
 			if (field.DeclaringType == typeof(SkillTreeScene) && field.Name == "pages") {
 				return Levels.SkillTreePages.Select(GameObject.Find).ToList();
