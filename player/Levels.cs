@@ -3,6 +3,7 @@
 // written: loading a level makes its root object with this component (see the engine stand-in).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Player
 {
@@ -109,8 +110,9 @@ namespace Player
 			{ "questLesson", new[] { "TitleMC:LWFParts", "LessonBoard:LWFParts", "CutIn:LWFParts", "KizunaBoostBG:LWFParts", "KizunaBoostLine:LWFParts" } },
 			{ "questRestTime", new[] { "DropItem:LWFParts", "ApRecovery:LWFParts", "BpRecovery:LWFParts", "PopularUp:LWFParts", "LoveUp:LWFParts", "BadEffect:LWFParts", "ExcellentEffect:LWFParts", "PerfectEffect:LWFParts", "RestTitleMC:LWFParts", "ThemeChara:LWFParts", "Fukidashi1:LWFParts", "Fukidashi2:LWFParts", "Choice1:LWFParts", "Choice2:LWFParts", "Choice3:LWFParts", "Choice4:LWFParts" } },
 			// The tutorial's lesson holds the lesson's movies with its map title and area boss; its rest
-			// time those of the rest time.
-			{ "tutorialQuestLesson", new[] { "TitleMC:LWFParts", "LessonBoard:LWFParts", "CutIn:LWFParts", "KizunaBoostBG:LWFParts", "KizunaBoostLine:LWFParts", "LessonMapTitle:LWFParts", "EncountAreaBoss:LWFParts" } },
+			// time those of the rest time. Each chibi character has its own touch plane.
+			{ "tutorialQuestLesson", new[] { "TitleMC:LWFParts", "LessonBoard:LWFParts", "CutIn:LWFParts", "KizunaBoostBG:LWFParts", "KizunaBoostLine:LWFParts", "LessonMapTitle:LWFParts", "EncountAreaBoss:LWFParts" }
+				.Concat(Enumerable.Range(0, 9).Select(i => "myClass_chibicharaController" + i + "/touch:TouchArea")).ToArray() },
 			{ "tutorialQuestRestTime", new[] { "DropItem:LWFParts", "ApRecovery:LWFParts", "BpRecovery:LWFParts", "PopularUp:LWFParts", "LoveUp:LWFParts", "BadEffect:LWFParts", "ExcellentEffect:LWFParts", "PerfectEffect:LWFParts", "RestTitleMC:LWFParts", "ThemeChara:LWFParts", "Fukidashi1:LWFParts", "Fukidashi2:LWFParts", "Choice1:LWFParts", "Choice2:LWFParts", "Choice3:LWFParts", "Choice4:LWFParts" } },
 			{ "questResult", new[] { "LevelUp:LWFParts", "Result1Board:LWFParts", "ResultThemeCharaBack:LWFParts", "ResultThemeCharaTxt:LWFParts", "Result_reward:LWFParts", "TotalResultBoard:LWFParts" } },
 			{ "raidBattle", new[] { "raidBattle:LWFParts" } },

@@ -190,6 +190,13 @@ namespace Player
 			if (part is CardDetail && part.transform.root.name.EndsWith("achaResult")) {
 				((CardDetail)part).panelType = CardDetail.PANEL_TYPE.TYPE_GACHA_RESULT;
 			}
+			// The lesson's places: a place's circle movie runs 18 frames, to the frame the tutorial's
+			// first cheer waits for (TutorialQuestLesson.waitAndPuase).
+			if (part is QuestLesson) {
+				foreach (LWFParts place in ((QuestLesson)part).targetPositionLWFPars) {
+					place.lwfSearchMovieInstance("circleMC").GotoAndStop(18);
+				}
+			}
 			if (part is TabParts) {
 				string[] named = Levels.Objects(part.transform.root.name);
 				((TabParts)part).pages.AddRange(part.transform.Cast<Transform>().Where(page => named.Contains(PathOf(page))).Select(page => page.gameObject));
