@@ -159,6 +159,7 @@ namespace Player
 			{ "scenarioSelect", new[] { "episodeRoot/episodeScrollObj", "areaRoot/areaScrollObj" } },
 			{ "scenarioQuest", new[] { "Live2DPlane" } },
 			{ "questRestTime", new[] { "charactor", "choiceMenu", "footer", "effects", "MC" } },
+			{ "tutorialQuestRestTime", new[] { "charactor", "choiceMenu", "footer", "effects", "MC" } },
 			{ "album", new[] { "GroupDrop", "RarityDrop", "ETCDrop", "RankDrop" } },
 			{ "blog", new[] { "list/ScrollArea", "detail", "kizunaList", "SortDrop", "BlogTab/tabParts/profile", "BlogTab/tabParts/attribute", "BlogTab/tabParts/goal" } },
 		};
