@@ -79,14 +79,6 @@ namespace Player
 			if (field.DeclaringType == typeof(GvgBattle) && field.Name.EndsWith("ChibiCharaList")) {
 				return Enumerable.Repeat(typeof(GvgChibiCharaController), 5).ToArray();
 			}
-			// The lesson's stage: a chibi character for each of the deck's nine places, and the fifteen
-			// places they walk to (QuestLesson; TutorialQuestLesson.PlayQuest_Tutorial).
-			if (field.DeclaringType == typeof(QuestLesson) && field.Name == "myClass_chibicharaController") {
-				return Enumerable.Repeat(typeof(QuestChibiCharaController), 9).ToArray();
-			}
-			if (field.DeclaringType == typeof(QuestLesson) && field.Name == "targetPositionLWFPars") {
-				return Enumerable.Repeat(typeof(LWFParts), 15).ToArray();
-			}
 			// A ScrollParts field holds a VScrollParts, the game's plain list (rows one under another).
 			if (type == typeof(ScrollParts)) {
 				return new[] { typeof(VScrollParts) };
@@ -140,6 +132,14 @@ namespace Player
 			// (src/Resources, named after the field).
 			if (field.DeclaringType == typeof(TutorialQuestLesson) && field.FieldType == typeof(TextAsset[])) {
 				return new[] { (TextAsset)Resources.Load(field.Name) };
+			}
+			// The tutorial lesson's chibi characters and places: those its level holds (Levels.Held).
+			if (field.DeclaringType == typeof(QuestLesson) && (field.Name == "myClass_chibicharaController" || field.Name == "targetPositionLWFPars")) {
+				Type part = field.FieldType.GetElementType();
+				Component[] held = Enumerable.Range(0, 15).Select(i => GameObject.Find(field.Name + i)).TakeWhile(o => o != null).Select(o => o.GetComponent(part)).ToArray();
+				Array parts = Array.CreateInstance(part, held.Length);
+				Array.Copy(held, parts, held.Length);
+				return held.Length > 0 ? parts : null;
 			}
 			if (field.DeclaringType == typeof(SkillTreeScene) && field.Name == "pages") {
 				return Levels.SkillTreePages.Select(GameObject.Find).ToList();
