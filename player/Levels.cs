@@ -111,7 +111,8 @@ namespace Player
 			{ "questRestTime", new[] { "DropItem:LWFParts", "ApRecovery:LWFParts", "BpRecovery:LWFParts", "PopularUp:LWFParts", "LoveUp:LWFParts", "BadEffect:LWFParts", "ExcellentEffect:LWFParts", "PerfectEffect:LWFParts", "RestTitleMC:LWFParts", "ThemeChara:LWFParts", "Fukidashi1:LWFParts", "Fukidashi2:LWFParts", "Choice1:LWFParts", "Choice2:LWFParts", "Choice3:LWFParts", "Choice4:LWFParts" } },
 			// The tutorial's lesson holds the lesson's movies with its map title and area boss; its rest
 			// time those of the rest time. The lesson's stage: a chibi character for each of the deck's
-			// nine places and the fifteen places they walk to (TutorialQuestLesson.PlayQuest_Tutorial).
+			// nine places (each with its own touch plane) and the fifteen places they walk to
+			// (TutorialQuestLesson.PlayQuest_Tutorial).
 			{ "tutorialQuestLesson", new[] { "TitleMC:LWFParts", "LessonBoard:LWFParts", "CutIn:LWFParts", "KizunaBoostBG:LWFParts", "KizunaBoostLine:LWFParts", "LessonMapTitle:LWFParts", "EncountAreaBoss:LWFParts" }
 				.Concat(Enumerable.Range(0, 9).Select(i => "myClass_chibicharaController" + i + ":QuestChibiCharaController"))
 				.Concat(Enumerable.Range(0, 15).Select(i => "targetPositionLWFPars" + i + ":LWFParts")).ToArray() },

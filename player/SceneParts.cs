@@ -187,7 +187,7 @@ namespace Player
 				((ScrollParts_light)part).partsNumH = 9;
 			}
 			// The gacha result levels' card detail shows a drawn card (GachaResultDetailTab).
-			if (part is CardDetail && part.transform.root.name.EndsWith("achaResult")) {
+			if (part is CardDetail && (part.transform.root.name == "gachaResult" || part.transform.root.name == "tutorialGachaResult")) {
 				((CardDetail)part).panelType = CardDetail.PANEL_TYPE.TYPE_GACHA_RESULT;
 			}
 			// The lesson's places: a place's circle movie runs 18 frames, to the frame the tutorial's
