@@ -41,6 +41,16 @@ public class SceneBase : MonoBehaviour
 	}
 
 	/// <summary>
+	/// 破棄されたシーンをSceneManagerのキャッシュから外す（次に来た時に読み込み直す）
+	/// </summary>
+	private void OnDestroy()
+	{
+		if (!Singleton<SceneManager>.isApplicationQuit) {
+			Singleton<SceneManager>.instance.removeScene(gameObject);
+		}
+	}
+
+	/// <summary>
 	/// シーン内のLWFPartsとポップアップを各マネージャに登録する
 	/// </summary>
 	private void attachScene()
