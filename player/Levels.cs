@@ -3,6 +3,7 @@
 // written: loading a level makes its root object with this component (see the engine stand-in).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Player
 {
@@ -110,6 +111,14 @@ namespace Player
 			// (QuestLesson and QuestRestTimeScene read them by name).
 			{ "questLesson", new[] { "TitleMC:LWFParts", "LessonBoard:LWFParts", "CutIn:LWFParts", "KizunaBoostBG:LWFParts", "KizunaBoostLine:LWFParts" } },
 			{ "questRestTime", new[] { "DropItem:LWFParts", "ApRecovery:LWFParts", "BpRecovery:LWFParts", "PopularUp:LWFParts", "LoveUp:LWFParts", "BadEffect:LWFParts", "ExcellentEffect:LWFParts", "PerfectEffect:LWFParts", "RestTitleMC:LWFParts", "ThemeChara:LWFParts", "Fukidashi1:LWFParts", "Fukidashi2:LWFParts", "Choice1:LWFParts", "Choice2:LWFParts", "Choice3:LWFParts", "Choice4:LWFParts" } },
+			// The tutorial's lesson holds the lesson's movies with its map title and area boss; its rest
+			// time those of the rest time. The lesson's stage: a chibi character for each of the deck's
+			// nine places (each with its own touch plane) and the fifteen places they walk to
+			// (TutorialQuestLesson.PlayQuest_Tutorial).
+			{ "tutorialQuestLesson", new[] { "TitleMC:LWFParts", "LessonBoard:LWFParts", "CutIn:LWFParts", "KizunaBoostBG:LWFParts", "KizunaBoostLine:LWFParts", "LessonMapTitle:LWFParts", "EncountAreaBoss:LWFParts" }
+				.Concat(Enumerable.Range(0, 9).Select(i => "myClass_chibicharaController" + i + ":QuestChibiCharaController"))
+				.Concat(Enumerable.Range(0, 15).Select(i => "targetPositionLWFPars" + i + ":LWFParts")).ToArray() },
+			{ "tutorialQuestRestTime", new[] { "DropItem:LWFParts", "ApRecovery:LWFParts", "BpRecovery:LWFParts", "PopularUp:LWFParts", "LoveUp:LWFParts", "BadEffect:LWFParts", "ExcellentEffect:LWFParts", "PerfectEffect:LWFParts", "RestTitleMC:LWFParts", "ThemeChara:LWFParts", "Fukidashi1:LWFParts", "Fukidashi2:LWFParts", "Choice1:LWFParts", "Choice2:LWFParts", "Choice3:LWFParts", "Choice4:LWFParts" } },
 			{ "questResult", new[] { "LevelUp:LWFParts", "Result1Board:LWFParts", "ResultThemeCharaBack:LWFParts", "ResultThemeCharaTxt:LWFParts", "Result_reward:LWFParts", "TotalResultBoard:LWFParts" } },
 			{ "raidBattle", new[] { "raidBattle:LWFParts" } },
 			{ "scenarioQuest", new[] { "EncountRaidBoss:LWFParts", "EncountRareRaidBoss:LWFParts" } },
@@ -139,6 +148,10 @@ namespace Player
 			// The gacha's pages, one for each tab, named after the tab (GachaScene.pages).
 			{ "gacha", new[] { "tabEventGacha:GachaTabEvent", "tabFilmGacha:GachaTabFilm", "tabPointGachaBtn:GachaTabPoint", "tabTicketGachaBtn:GachaTabTicket", "gachaConfirmPopup:PopupParts" } },
 			{ "PresentBox", new[] { "ScrollArea:VScrollParts" } },
+			// The gacha result's list (its rows in resultScroll), its detail page and the retry popup
+			// (GachaResultScene.Init finds the parts below it; GachaManager shows the popup by name).
+			{ "gachaResult", new[] { "resultList:GachaResultScroll", "resultList/resultScroll:VScrollParts", "resultDetail:GachaResultDetailTab", "gachaRetryPopup:PopupParts" } },
+			{ "tutorialGachaResult", new[] { "resultList:GachaResultScroll", "resultList/resultScroll:VScrollParts", "resultDetail:GachaResultDetailTab", "gachaRetryPopup:PopupParts" } },
 			{ "shop", new[] { "exchangeScroll:VScrollParts", "historyScroll:VScrollParts", "LWFParts.shopShopMainBuy:LWFParts", "Popup.ShopPopUp_recoveryAP:PopupParts" } },
 			{ "freeGuild", new[] { "LWFParts.guildFreeTop:LWFParts", "pendingScroll:VScrollParts", "applyScroll:VScrollParts", "Popup.PopUpFreeSearchGuild:PopupParts", "Popup.PopUpFreeFoundation:PopupParts", "Popup.PopUpFreeFoundationConfirm:PopupParts" } },
 		};
@@ -151,6 +164,7 @@ namespace Player
 			{ "scenarioSelect", new[] { "episodeRoot/episodeScrollObj", "areaRoot/areaScrollObj" } },
 			{ "scenarioQuest", new[] { "Live2DPlane" } },
 			{ "questRestTime", new[] { "charactor", "choiceMenu", "footer", "effects", "MC" } },
+			{ "tutorialQuestRestTime", new[] { "charactor", "choiceMenu", "footer", "effects", "MC" } },
 			{ "album", new[] { "GroupDrop", "RarityDrop", "ETCDrop", "RankDrop" } },
 			{ "blog", new[] { "list/ScrollArea", "detail", "kizunaList", "SortDrop", "BlogTab/tabParts/profile", "BlogTab/tabParts/attribute", "BlogTab/tabParts/goal" } },
 		};

@@ -145,6 +145,19 @@ namespace Player
 			if (field.DeclaringType == typeof(StartTutorialScene) && field.Name == "charactorIDList") {
 				return new List<int>(TutorialCharactors);
 			}
+			// The tutorial lesson's quest data and boss battle: the text assets its scene file holds
+			// (src/Resources, named after the field).
+			if (field.DeclaringType == typeof(TutorialQuestLesson) && field.FieldType == typeof(TextAsset[])) {
+				return new[] { (TextAsset)Resources.Load(field.Name) };
+			}
+			// The tutorial lesson's chibi characters and places: those its level holds (Levels.Held).
+			if (field.DeclaringType == typeof(QuestLesson) && (field.Name == "myClass_chibicharaController" || field.Name == "targetPositionLWFPars")) {
+				Type part = field.FieldType.GetElementType();
+				Component[] held = Enumerable.Range(0, 15).Select(i => GameObject.Find(field.Name + i)).TakeWhile(o => o != null).Select(o => o.GetComponent(part)).ToArray();
+				Array parts = Array.CreateInstance(part, held.Length);
+				Array.Copy(held, parts, held.Length);
+				return held.Length > 0 ? parts : null;
+			}
 			if (field.DeclaringType == typeof(SkillTreeScene) && field.Name == "pages") {
 				return Levels.SkillTreePages.Select(GameObject.Find).ToList();
 			}
@@ -198,6 +211,17 @@ namespace Player
 			if (part is VArrangeScrollParts_light) {
 				((ScrollParts_light)part).partsNumW = 1;
 				((ScrollParts_light)part).partsNumH = 9;
+			}
+			// The gacha result levels' card detail shows a drawn card (GachaResultDetailTab).
+			if (part is CardDetail && (part.transform.root.name == "gachaResult" || part.transform.root.name == "tutorialGachaResult")) {
+				((CardDetail)part).panelType = CardDetail.PANEL_TYPE.TYPE_GACHA_RESULT;
+			}
+			// The lesson's places: a place's circle movie runs 18 frames, to the frame the tutorial's
+			// first cheer waits for (TutorialQuestLesson.waitAndPuase).
+			if (part is QuestLesson) {
+				foreach (LWFParts place in ((QuestLesson)part).targetPositionLWFPars) {
+					place.lwfSearchMovieInstance("circleMC").GotoAndStop(18);
+				}
 			}
 			if (part is TabParts) {
 				string[] named = Levels.Objects(part.transform.root.name);
