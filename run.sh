@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Starts the game server stand-in and the player together: the player reads its typed commands
-# from standard input (see README). GAME_DATA_DIR is a fresh folder unless it is set.
+# from standard input (see README), and its arguments (a level to open in place of the title).
+# GAME_DATA_DIR is a fresh folder unless it is set.
 set -euo pipefail
 cd "$(dirname "$0")"
 port=${PORT:-5080}
@@ -14,4 +15,4 @@ for i in $(seq 100); do
 	(exec 3<>"/dev/tcp/127.0.0.1/$port") 2>/dev/null && break
 	sleep 0.2
 done
-dotnet run --no-build --project player
+dotnet run --no-build --project player -- "$@"

@@ -1,6 +1,7 @@
 // The start's `dump`: the current level, the open popups and the texts the game set on screen.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Player
@@ -25,7 +26,7 @@ namespace Player
 
 		public static void Print()
 		{
-			Console.WriteLine("level " + (SceneManager.instance.getCurrentSceneName() ?? Levels.First));
+			Console.WriteLine("level " + (SceneManager.instance.getCurrentSceneName() ?? Application.loadedLevelName ?? Levels.First));
 			// Over active objects only, and without asking a blank prefab for a component it lacks.
 			foreach (PopupParts popup in UnityEngine.Object.FindObjectsOfType(typeof(PopupParts))) {
 				Console.WriteLine("popup " + popup.gameObject.name);
@@ -38,6 +39,10 @@ namespace Player
 				foreach (KeyValuePair<string, LWF.TextData> text in factory.GetTextMap()) {
 					Console.WriteLine("text " + lwfObject.gameObject.name + " " + text.Key + ": " + text.Value.m_text);
 				}
+			}
+			// The tweens running (an object moved, scaled or turned by iTween) and what they carry.
+			foreach (iTween tween in UnityEngine.Object.FindObjectsOfType(typeof(iTween))) {
+				Console.WriteLine("tween " + tween.gameObject.name + " " + string.Join(",", tween.transform.Cast<Transform>().Select(t => t.name)));
 			}
 			// And the texts of text parts (rows of a text list, such as the home screen's feed).
 			foreach (TextParts part in UnityEngine.Object.FindObjectsOfType(typeof(TextParts))) {

@@ -75,6 +75,16 @@ namespace Player
 			{ "scenarioSelect", "ScenarioSelectScene" },
 			{ "scenarioQuest", "ScenarioQuestScene" },
 			{ "scenarioQuestEvent", "ScenarioQuestEventScene" },
+			// The levels no code changes scene to (the start opens one by name).
+			{ "PopupTest", "PopupTest" },
+			{ "ScrollTest", "ScrollTest" },
+			{ "ScrollTestWithTexture", "ScrollTestWithTexture" },
+			{ "Live2DTest", "Live2DTest" },
+			{ "RaderChartTest", "RaderChartTest" },
+			{ "ShopTest", "ShopTest" },
+			{ "PresentBoxTest", "PresentBoxTest" },
+			{ "TestParts", "TestParts" },
+			{ "BossBattle", "BossBattleScene" },
 		};
 
 		// Components a level's scene file holds that no field names (they act on their own, or the
@@ -138,6 +148,8 @@ namespace Player
 			{ "gacha", new[] { "tabEventGacha:GachaTabEvent", "tabFilmGacha:GachaTabFilm", "tabPointGachaBtn:GachaTabPoint", "tabTicketGachaBtn:GachaTabTicket", "gachaConfirmPopup:PopupParts" } },
 			{ "PresentBox", new[] { "ScrollArea:VScrollParts" } },
 			{ "shop", new[] { "exchangeScroll:VScrollParts", "historyScroll:VScrollParts", "LWFParts.shopShopMainBuy:LWFParts", "Popup.ShopPopUp_recoveryAP:PopupParts" } },
+			// The popup test's popup, shown (SceneParts.PartValues).
+			{ "PopupTest", new[] { "Popup:PopupParts" } },
 			{ "freeGuild", new[] { "LWFParts.guildFreeTop:LWFParts", "pendingScroll:VScrollParts", "applyScroll:VScrollParts", "Popup.PopUpFreeSearchGuild:PopupParts", "Popup.PopUpFreeFoundation:PopupParts", "Popup.PopUpFreeFoundationConfirm:PopupParts" } },
 		};
 

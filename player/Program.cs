@@ -1,6 +1,7 @@
 // The start: does the Unity player's part for the game. It registers the levels, makes the main
-// camera and the first level's object (StartScript), runs frames and reads typed commands from
-// standard input, one a line: tap NAME, type TEXT, key NAME, wait N, dump, quit.
+// camera and the first level's object (StartScript), or opens the level named on its command line
+// in place of the title, runs frames and reads typed commands from standard input, one a line:
+// tap NAME, type TEXT, key NAME, wait N, dump, quit.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,7 +16,7 @@ namespace Player
 
 		public static int Main(string[] args)
 		{
-			Boot();
+			Boot(args.Length > 0 ? args[0] : null);
 			string line;
 			while ((line = Console.ReadLine()) != null) {
 				if (!Run(line)) {
@@ -25,8 +26,8 @@ namespace Player
 			return 0;
 		}
 
-		// Registers every level whose class is in the build and starts the first level.
-		public static void Boot()
+		// Registers every level whose class is in the build and starts the first level, or level NAME.
+		public static void Boot(string name = null)
 		{
 			EngineHost.SceneParts = SceneParts.For;
 			EngineHost.PrefabParts = SceneParts.Prefab;
@@ -41,8 +42,27 @@ namespace Player
 			GameObject camera = new GameObject("Main Camera");
 			camera.tag = "MainCamera";
 			camera.AddComponent<Camera>();
+			if (name != null) {
+				// The camera stands for the one the level holds, so it stays through the load.
+				UnityEngine.Object.DontDestroyOnLoad(camera);
+				Open(name);
+				return;
+			}
 			FirstLevel.Build();
 			EngineHost.Report("level " + Levels.First);
+		}
+
+		// A level no code changes scene to, opened by hand as its makers did: it loads, and a
+		// scene class starts as the first level loaded does (SceneManager.setCurrentScene).
+		static void Open(string level)
+		{
+			Application.LoadLevel(level);
+			EngineHost.Frame();
+			SceneBase scene = UnityEngine.Object.FindObjectOfType(typeof(SceneBase)) as SceneBase;
+			if (scene != null) {
+				SceneManager.instance.setCurrentScene(scene);
+				scene.startTo(new object[0]);
+			}
 		}
 
 		// Runs one typed command and reports the popups it opened; false on quit.
@@ -74,7 +94,8 @@ namespace Player
 				EngineHost.Frames(StepFrames);
 				return true;
 			case "key":
-				EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+				// Held down through the step's frames, up in its last.
+				EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true), StepFrames - 1);
 				EngineHost.Frames(StepFrames);
 				return true;
 			case "wait":

@@ -152,10 +152,11 @@ namespace Player
 		}
 
 		// A scene file keeps its popups inactive until they are shown (SceneBase registers them),
-		// and lists a tab set's pages: the objects the level names below it (Levels.Named).
+		// but the popup test's (PopupTest finds the active one), and lists a tab set's pages: the
+		// objects the level names below it (Levels.Named).
 		public static void PartValues(Component part)
 		{
-			if (part is PopupParts) {
+			if (part is PopupParts && part.transform.root.name != "PopupTest") {
 				part.gameObject.SetActive(false);
 			}
 			// The blog's drum roll rows carry their movie themselves (BlogScene.setFocus reads a row's

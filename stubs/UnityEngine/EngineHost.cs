@@ -81,9 +81,10 @@ namespace UnityEngine
 		{
 			touches = new[] { new Touch { fingerId = 0, phase = phase, position = new Vector2(Screen.width / 2f, Screen.height / 2f) } };
 		}
-		public static void PressKey(KeyCode key)
+		// A key pressed stays down for FRAMES frames, then comes up.
+		public static void PressKey(KeyCode key, int frames = 1)
 		{
-			keySteps.Enqueue(() => keyDown = key);
+			for (int i = 0; i < frames; i++) keySteps.Enqueue(() => keyDown = key);
 			keySteps.Enqueue(() => keyUp = key);
 		}
 		public static void SetKeyboardText(string text)
