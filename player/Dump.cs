@@ -40,6 +40,10 @@ namespace Player
 					Console.WriteLine("text " + lwfObject.gameObject.name + " " + text.Key + ": " + text.Value.m_text);
 				}
 			}
+			// The scroll lists and their rows.
+			foreach (ScrollParts list in UnityEngine.Object.FindObjectsOfType(typeof(ScrollParts))) {
+				Console.WriteLine("list " + list.gameObject.name + ": " + list.children.Count + " rows" + string.Concat(list.children.Take(1).Select(row => " of " + row.GetComponent<UIParts>().GetType().Name)));
+			}
 			// The tweens running (an object moved, scaled or turned by iTween) and what they carry.
 			foreach (iTween tween in UnityEngine.Object.FindObjectsOfType(typeof(iTween))) {
 				Console.WriteLine("tween " + tween.gameObject.name + " " + string.Join(",", tween.transform.Cast<Transform>().Select(t => t.name)));

@@ -150,6 +150,11 @@ namespace Player
 			{ "shop", new[] { "exchangeScroll:VScrollParts", "historyScroll:VScrollParts", "LWFParts.shopShopMainBuy:LWFParts", "Popup.ShopPopUp_recoveryAP:PopupParts" } },
 			// The popup test's popup, shown (SceneParts.PartValues).
 			{ "PopupTest", new[] { "Popup:PopupParts" } },
+			// The scroll tests' lists, one under another and one across (ScrollTestWithTexture moves a
+			// card dropped on the other), and the sort button beside the first (ButtonReceiver sorts
+			// its list's cards).
+			{ "ScrollTest", new[] { "VScrollArea:VScrollParts", "HScrollArea:HScrollParts", "VScrollArea/sortButton:LWFParts", "VScrollArea/sortButton:ButtonReceiver" } },
+			{ "ScrollTestWithTexture", new[] { "VScrollArea:VScrollParts", "HScrollArea:HScrollParts" } },
 			{ "freeGuild", new[] { "LWFParts.guildFreeTop:LWFParts", "pendingScroll:VScrollParts", "applyScroll:VScrollParts", "Popup.PopUpFreeSearchGuild:PopupParts", "Popup.PopUpFreeFoundation:PopupParts", "Popup.PopUpFreeFoundationConfirm:PopupParts" } },
 		};
 

@@ -61,7 +61,7 @@ namespace Player
 			// A scroll list's row prefab is an LWF part: the list reads each row as a UIParts
 			// (ScrollParts.setScroll), and a row's own component grows when asked.
 			if (field.Name == "itemPrefab" && (typeof(ScrollParts).IsAssignableFrom(field.DeclaringType) || field.DeclaringType == typeof(ScrollParts_light))) {
-				return new[] { typeof(LWFParts) };
+				return new[] { CardRowLevels.Contains(Application.loadedLevelName) ? typeof(CardParts) : typeof(LWFParts) };
 			}
 			Type type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.IsGenericType ? field.FieldType.GetGenericArguments()[0] : field.FieldType;
 			// A UIParts field holds an LWFParts, the game's plain UI part: the global menu reads its
@@ -101,6 +101,10 @@ namespace Player
 			}
 			return null;
 		}
+
+		// The scroll tests' lists show cards: their rows are card parts (the sort button and a card
+		// dropped on the other list read each row's CardParts).
+		static readonly string[] CardRowLevels = { "ScrollTest", "ScrollTestWithTexture" };
 
 		// The characters of the tutorial's list, in the order of its seven parts.
 		static readonly List<int> TutorialCharactors = new List<int> { 1, 2, 3, 4, 5, 6, 7 };
