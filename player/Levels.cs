@@ -155,6 +155,8 @@ namespace Player
 			// its list's cards).
 			{ "ScrollTest", new[] { "VScrollArea:VScrollParts", "HScrollArea:HScrollParts", "VScrollArea/sortButton:LWFParts", "VScrollArea/sortButton:ButtonReceiver" } },
 			{ "ScrollTestWithTexture", new[] { "VScrollArea:VScrollParts", "HScrollArea:HScrollParts" } },
+			// The Live2D test's buttons (model, expression and tension motion).
+			{ "Live2DTest", new[] { "menu:LWFParts" } },
 			{ "freeGuild", new[] { "LWFParts.guildFreeTop:LWFParts", "pendingScroll:VScrollParts", "applyScroll:VScrollParts", "Popup.PopUpFreeSearchGuild:PopupParts", "Popup.PopUpFreeFoundation:PopupParts", "Popup.PopUpFreeFoundationConfirm:PopupParts" } },
 		};
 

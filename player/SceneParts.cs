@@ -135,6 +135,10 @@ namespace Player
 			if (field.DeclaringType == typeof(SkillTreeScene) && field.Name == "pages") {
 				return Levels.SkillTreePages.Select(GameObject.Find).ToList();
 			}
+			// The Live2D test is on, with its model's settings.
+			if (field.DeclaringType == typeof(Live2DTest) && (field.Name == "isActive" || field.Name == "modelJsons")) {
+				return field.Name == "isActive" ? true : (object)new[] { (TextAsset)Resources.Load("live2d/test.model.json") };
+			}
 			// A touch plane (a tap anywhere goes on, say) covers the screen, as a blank LWF's stage does.
 			if (field.DeclaringType == typeof(PlaneParts)) {
 				return field.Name == "width" ? (float)Screen.width : field.Name == "height" ? (object)(float)Screen.height : null;
