@@ -9,13 +9,7 @@ namespace Player
 	{
 		public static void Build()
 		{
-			// The billing listener waits disabled until the product query enables it; the global
-			// menu is a prefab the scene names (a blank prefab here).
-			GameObject keep = new GameObject(Singleton<SceneManager>.dontDestroyObjectName);
-			keep.SetActive(false);
-			keep.AddComponent<ShopGoogleIABEventListener>().enabled = false;
-			keep.AddComponent<SceneManager>().globalMenuPrefab = (GameObject)Resources.Load("Prefabs/GlobalMenu");
-			keep.SetActive(true);
+			Keep();
 
 			// The parts wake first, as the level's active objects do when it loads; StartScript's
 			// Awake then hides the popups.
@@ -41,6 +35,18 @@ namespace Player
 			start.popupFirstLWF = start.popup_f.GetComponent<LWFParts>();
 			start.scrollGameObject = scroll;
 			root.SetActive(true);
+		}
+
+		// The shared DontDestroyObject, which the game's scenes find from then on (a level opened
+		// by name has it too). The billing listener waits disabled until the product query
+		// enables it; the global menu is a prefab the scene names (a blank prefab here).
+		public static void Keep()
+		{
+			GameObject keep = new GameObject(Singleton<SceneManager>.dontDestroyObjectName);
+			keep.SetActive(false);
+			keep.AddComponent<ShopGoogleIABEventListener>().enabled = false;
+			keep.AddComponent<SceneManager>().globalMenuPrefab = (GameObject)Resources.Load("Prefabs/GlobalMenu");
+			keep.SetActive(true);
 		}
 
 		static GameObject Popup(string name)

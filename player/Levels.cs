@@ -157,6 +157,10 @@ namespace Player
 			{ "ScrollTestWithTexture", new[] { "VScrollArea:VScrollParts", "HScrollArea:HScrollParts" } },
 			// The Live2D test's buttons (model, expression and tension motion).
 			{ "Live2DTest", new[] { "menu:LWFParts" } },
+			// The shop test's purchase movie and exchange confirm popup, and the present box test's
+			// check boxes (PresentBoxTest reads the number that ends the pressed one's name).
+			{ "ShopTest", new[] { "LWFParts.shopShopMainBuy:LWFParts", "Popup.ShopPopUp_exchangeConfirm:LWFParts", "Popup.ShopPopUp_exchangeConfirm:PopupParts" } },
+			{ "PresentBoxTest", new[] { "check1:LWFParts", "check2:LWFParts", "check3:LWFParts" } },
 			{ "freeGuild", new[] { "LWFParts.guildFreeTop:LWFParts", "pendingScroll:VScrollParts", "applyScroll:VScrollParts", "Popup.PopUpFreeSearchGuild:PopupParts", "Popup.PopUpFreeFoundation:PopupParts", "Popup.PopUpFreeFoundationConfirm:PopupParts" } },
 		};
 

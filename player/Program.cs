@@ -52,10 +52,15 @@ namespace Player
 			EngineHost.Report("level " + Levels.First);
 		}
 
-		// A level no code changes scene to, opened by hand as its makers did: it loads, and a
-		// scene class starts as the first level loaded does (SceneManager.setCurrentScene).
+		// A level no code changes scene to, opened by hand as its makers did: the first level's
+		// shared object and the game's setup that the title runs first (GlobalObject.Init, an
+		// internal class: the saved settings, the scene lists a scene change reads), then the level
+		// loads, and a scene class starts as the first level loaded does
+		// (SceneManager.setCurrentScene).
 		static void Open(string level)
 		{
+			FirstLevel.Keep();
+			typeof(Singleton<>).Assembly.GetType("GlobalObject").GetMethod("Init").Invoke(null, null);
 			Application.LoadLevel(level);
 			EngineHost.Frame();
 			SceneBase scene = UnityEngine.Object.FindObjectOfType(typeof(SceneBase)) as SceneBase;

@@ -102,6 +102,8 @@ namespace Player
 			return null;
 		}
 
+		static readonly string[] ShownPopups = { "PopupTest", "ShopTest" };
+
 		// The scroll tests' lists show cards: their rows are card parts (the sort button and a card
 		// dropped on the other list read each row's CardParts).
 		static readonly string[] CardRowLevels = { "ScrollTest", "ScrollTestWithTexture" };
@@ -160,11 +162,12 @@ namespace Player
 		}
 
 		// A scene file keeps its popups inactive until they are shown (SceneBase registers them),
-		// but the popup test's (PopupTest finds the active one), and lists a tab set's pages: the
-		// objects the level names below it (Levels.Named).
+		// but the test levels' (PopupTest finds the active one; ShopTest acts on a tap in its
+		// confirm popup), and lists a tab set's pages: the objects the level names below it
+		// (Levels.Named).
 		public static void PartValues(Component part)
 		{
-			if (part is PopupParts && part.transform.root.name != "PopupTest") {
+			if (part is PopupParts && !ShownPopups.Contains(part.transform.root.name)) {
 				part.gameObject.SetActive(false);
 			}
 			// The blog's drum roll rows carry their movie themselves (BlogScene.setFocus reads a row's
