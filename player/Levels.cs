@@ -161,6 +161,9 @@ namespace Player
 			// check boxes (PresentBoxTest reads the number that ends the pressed one's name).
 			{ "ShopTest", new[] { "LWFParts.shopShopMainBuy:LWFParts", "Popup.ShopPopUp_exchangeConfirm:LWFParts", "Popup.ShopPopUp_exchangeConfirm:PopupParts" } },
 			{ "PresentBoxTest", new[] { "check1:LWFParts", "check2:LWFParts", "check3:LWFParts" } },
+			// The boss battle prototype's start and end movies and its game (BossBattleScene finds
+			// BossBattle/Start, End and Game), each with its movie.
+			{ "BossBattle", new[] { "Start/BossBattleStart:LWFParts", "End/BossBattleEnd:LWFParts", "Game/BossBattleBoss:LWFParts" } },
 			{ "freeGuild", new[] { "LWFParts.guildFreeTop:LWFParts", "pendingScroll:VScrollParts", "applyScroll:VScrollParts", "Popup.PopUpFreeSearchGuild:PopupParts", "Popup.PopUpFreeFoundation:PopupParts", "Popup.PopUpFreeFoundationConfirm:PopupParts" } },
 		};
 

@@ -28,6 +28,9 @@ namespace Player
 			{ "QuestSubScroll.normalQuestList", typeof(LWFParts) },
 			{ "QuestSelectScene.levelScrollArea", typeof(VScrollParts) },
 			{ "QuestDeckSelect.deckScrollArea", typeof(QuestDeckScrollParts) },
+			// The boss battle prototype's deck member and chibi character prefabs.
+			{ "BossBattleScene.deckPrefab", typeof(BossBattleDeck) },
+			{ "BossBattleScene.chibiCharaPrefab", typeof(ChibiCharaController) },
 			// The home screen's feed ticker.
 			{ "UserHomeFeed.feedScroll", typeof(UserHomeFeedScrollParts) },
 		};
