@@ -83,7 +83,8 @@ namespace Player
 			{ "RaderChartTest", "RaderChartTest" },
 			{ "ShopTest", "ShopTest" },
 			{ "PresentBoxTest", "PresentBoxTest" },
-			{ "TestParts", "TestParts" },
+			// The draggable part's level: a plain scene root holding it (Held).
+			{ "TestParts", "SceneBase" },
 			{ "BossBattle", "BossBattleScene" },
 		};
 
@@ -164,6 +165,7 @@ namespace Player
 			// The boss battle prototype's start and end movies and its game (BossBattleScene finds
 			// BossBattle/Start, End and Game), each with its movie.
 			{ "BossBattle", new[] { "Start/BossBattleStart:LWFParts", "End/BossBattleEnd:LWFParts", "Game/BossBattleBoss:LWFParts" } },
+			{ "TestParts", new[] { "part:TestParts" } },
 			{ "freeGuild", new[] { "LWFParts.guildFreeTop:LWFParts", "pendingScroll:VScrollParts", "applyScroll:VScrollParts", "Popup.PopUpFreeSearchGuild:PopupParts", "Popup.PopUpFreeFoundation:PopupParts", "Popup.PopUpFreeFoundationConfirm:PopupParts" } },
 		};
 

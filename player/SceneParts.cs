@@ -144,8 +144,9 @@ namespace Player
 			if (field.DeclaringType == typeof(Live2DTest) && (field.Name == "isActive" || field.Name == "modelJsons")) {
 				return field.Name == "isActive" ? true : (object)new[] { (TextAsset)Resources.Load("live2d/test.model.json") };
 			}
-			// A touch plane (a tap anywhere goes on, say) covers the screen, as a blank LWF's stage does.
-			if (field.DeclaringType == typeof(PlaneParts)) {
+			// A touch plane (a tap anywhere goes on, say) covers the screen, as a blank LWF's stage does;
+			// so does the draggable test part.
+			if (field.DeclaringType == typeof(PlaneParts) || field.DeclaringType == typeof(TestParts)) {
 				return field.Name == "width" ? (float)Screen.width : field.Name == "height" ? (object)(float)Screen.height : null;
 			}
 			// A light scroll list's pool of rows: nine parts in a line (a card roll keeps four each
