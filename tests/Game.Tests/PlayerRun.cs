@@ -8,23 +8,39 @@ using Xunit;
 
 // The game as a player runs it: the start (player/) in a process of its own, fed its typed
 // commands, against the server stand-in on a free port (the data VARIANT, if any, answering in
-// place of the plain data). Its own process, so that no game state outlives a run.
+// place of the plain data). Its own process, so that no game state outlives a run; a run may go on
+// in a new process on the same data folder (Reopen).
 [Collection("Engine")]
 public abstract class PlayerRun : IDisposable
 {
 	readonly WebApplication server;
-	readonly Process player;
+	readonly string dataDir = Directory.CreateTempSubdirectory().FullName;
+	Process player;
 	readonly List<string> output = new List<string>();
 	readonly List<string> exceptions = new List<string>();
 
 	protected PlayerRun(string variant = null)
 	{
 		server = GameServer.Program.Start("http://127.0.0.1:0", variant);
-		ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Player.dll")) {
+		Open(null);
+	}
+
+	// Ends the player once it has run every step given, and starts it again on the same data
+	// folder with LEVEL opened by name in place of the title.
+	protected void Reopen(string level)
+	{
+		player.StandardInput.WriteLine("quit");
+		player.WaitForExit();
+		Open(level);
+	}
+
+	void Open(string level)
+	{
+		ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Player.dll") + (level == null ? "" : " " + level)) {
 			RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
 		};
 		start.Environment["GAME_SERVER"] = server.Urls.First();
-		start.Environment["GAME_DATA_DIR"] = Directory.CreateTempSubdirectory().FullName;
+		start.Environment["GAME_DATA_DIR"] = dataDir;
 		player = Process.Start(start);
 		player.OutputDataReceived += (sender, line) => { if (line.Data != null) lock (output) output.Add(line.Data); };
 		player.ErrorDataReceived += (sender, line) => { if (line.Data != null && line.Data.StartsWith("[Exception]")) lock (exceptions) exceptions.Add(line.Data); };
