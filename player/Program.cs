@@ -66,7 +66,11 @@ namespace Player
 			SceneBase scene = UnityEngine.Object.FindObjectOfType(typeof(SceneBase)) as SceneBase;
 			if (scene != null) {
 				SceneManager.instance.setCurrentScene(scene);
-				scene.startTo(new object[0]);
+				try {
+					scene.startTo(new object[0]);
+				} catch (Exception e) {
+					Console.Error.WriteLine("[Exception] " + e);
+				}
 			}
 		}
 

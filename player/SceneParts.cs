@@ -174,6 +174,10 @@ namespace Player
 			if (part is PopupParts && !ShownPopups.Contains(part.transform.root.name)) {
 				part.gameObject.SetActive(false);
 			}
+			// The boss battle prototype's start, end and boss movies take no touches: its decks do.
+			if (part is LWFParts && part.transform.root.name == "BossBattle") {
+				((UIParts)part).isNotAutoSetListener = true;
+			}
 			// The blog's drum roll rows carry their movie themselves (BlogScene.setFocus reads a row's
 			// LWFObjectEx): the row part's field is left empty, so the part adds it on its own object
 			// (LWFParts.awakeInit).
