@@ -1,4 +1,5 @@
-// The start's `dump`: the current level, the open popups and the texts the game set on screen.
+// The start's `dump`: the current level, the open popups, the texts the game set on screen, the
+// scroll lists with their rows and the running tweens.
 using System;
 using System.Collections.Generic;
 using System.Linq;

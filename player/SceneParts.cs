@@ -105,6 +105,7 @@ namespace Player
 			return null;
 		}
 
+		// The test levels whose popups are shown from the start (PartValues).
 		static readonly string[] ShownPopups = { "PopupTest", "ShopTest" };
 
 		// The scroll tests' lists show cards: their rows are card parts (the sort button and a card

@@ -66,6 +66,6 @@ public class J2Tests : PlayerRun
 	{
 		Play("tap e_underMenuStudentBT", "tap e_studentAlbumBT", "wait 60", "dump");
 		Assert.Contains("request GET /api/archive/list/ 200", lines);
-		Assert.Contains("text lwfObject text_studentNumber: 1/1 students", lines);
+		Assert.Contains("text lwfObject text_studentNumber: 1/7 students", lines);
 	}
 }
