@@ -76,6 +76,17 @@ namespace Player
 			{ "scenarioSelect", "ScenarioSelectScene" },
 			{ "scenarioQuest", "ScenarioQuestScene" },
 			{ "scenarioQuestEvent", "ScenarioQuestEventScene" },
+			// The levels no code changes scene to (the start opens one by name).
+			{ "PopupTest", "PopupTest" },
+			{ "ScrollTest", "ScrollTest" },
+			{ "ScrollTestWithTexture", "ScrollTestWithTexture" },
+			{ "Live2DTest", "Live2DTest" },
+			{ "RaderChartTest", "RaderChartTest" },
+			{ "ShopTest", "ShopTest" },
+			{ "PresentBoxTest", "PresentBoxTest" },
+			// The draggable part's level: a plain scene root holding it (Held).
+			{ "TestParts", "SceneBase" },
+			{ "BossBattle", "BossBattleScene" },
 		};
 
 		// Components a level's scene file holds that no field names (they act on their own, or the
@@ -153,6 +164,23 @@ namespace Player
 			{ "gachaResult", new[] { "resultList:GachaResultScroll", "resultList/resultScroll:VScrollParts", "resultDetail:GachaResultDetailTab", "gachaRetryPopup:PopupParts" } },
 			{ "tutorialGachaResult", new[] { "resultList:GachaResultScroll", "resultList/resultScroll:VScrollParts", "resultDetail:GachaResultDetailTab", "gachaRetryPopup:PopupParts" } },
 			{ "shop", new[] { "exchangeScroll:VScrollParts", "historyScroll:VScrollParts", "LWFParts.shopShopMainBuy:LWFParts", "Popup.ShopPopUp_recoveryAP:PopupParts" } },
+			// The popup test's popup, shown (SceneParts.PartValues).
+			{ "PopupTest", new[] { "Popup:PopupParts" } },
+			// The scroll tests' lists, one under another and one across (ScrollTestWithTexture moves a
+			// card dropped on the other), and the sort button beside the first (ButtonReceiver sorts
+			// its list's cards).
+			{ "ScrollTest", new[] { "VScrollArea:VScrollParts", "HScrollArea:HScrollParts", "VScrollArea/sortButton:LWFParts", "VScrollArea/sortButton:ButtonReceiver" } },
+			{ "ScrollTestWithTexture", new[] { "VScrollArea:VScrollParts", "HScrollArea:HScrollParts" } },
+			// The Live2D test's buttons (model, expression and tension motion).
+			{ "Live2DTest", new[] { "menu:LWFParts" } },
+			// The shop test's purchase movie and exchange confirm popup, and the present box test's
+			// check boxes (PresentBoxTest reads the number that ends the pressed one's name).
+			{ "ShopTest", new[] { "LWFParts.shopShopMainBuy:LWFParts", "Popup.ShopPopUp_exchangeConfirm:LWFParts", "Popup.ShopPopUp_exchangeConfirm:PopupParts" } },
+			{ "PresentBoxTest", new[] { "check1:LWFParts", "check2:LWFParts", "check3:LWFParts" } },
+			// The boss battle prototype's start and end movies and its game (BossBattleScene finds
+			// BossBattle/Start, End and Game), each with its movie.
+			{ "BossBattle", new[] { "Start/BossBattleStart:LWFParts", "End/BossBattleEnd:LWFParts", "Game/BossBattleBoss:LWFParts" } },
+			{ "TestParts", new[] { "part:TestParts" } },
 			{ "freeGuild", new[] { "LWFParts.guildFreeTop:LWFParts", "pendingScroll:VScrollParts", "applyScroll:VScrollParts", "Popup.PopUpFreeSearchGuild:PopupParts", "Popup.PopUpFreeFoundation:PopupParts", "Popup.PopUpFreeFoundationConfirm:PopupParts" } },
 		};
 

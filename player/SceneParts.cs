@@ -28,6 +28,9 @@ namespace Player
 			{ "QuestSubScroll.normalQuestList", typeof(LWFParts) },
 			{ "QuestSelectScene.levelScrollArea", typeof(VScrollParts) },
 			{ "QuestDeckSelect.deckScrollArea", typeof(QuestDeckScrollParts) },
+			// The boss battle prototype's deck member and chibi character prefabs.
+			{ "BossBattleScene.deckPrefab", typeof(BossBattleDeck) },
+			{ "BossBattleScene.chibiCharaPrefab", typeof(ChibiCharaController) },
 			// The home screen's feed ticker.
 			{ "UserHomeFeed.feedScroll", typeof(UserHomeFeedScrollParts) },
 			// The recovery popup's panels, which it shows by their names (PopupRecovery.ShowRecoveryAp).
@@ -73,7 +76,7 @@ namespace Player
 			// A scroll list's row prefab is an LWF part: the list reads each row as a UIParts
 			// (ScrollParts.setScroll), and a row's own component grows when asked.
 			if (field.Name == "itemPrefab" && (typeof(ScrollParts).IsAssignableFrom(field.DeclaringType) || field.DeclaringType == typeof(ScrollParts_light))) {
-				return new[] { typeof(LWFParts) };
+				return new[] { CardRowLevels.Contains(Application.loadedLevelName) ? typeof(CardParts) : typeof(LWFParts) };
 			}
 			// A text part makes its text mesh and renderer itself when it wakes (createTextMesh): the
 			// scene file leaves them empty.
@@ -119,6 +122,13 @@ namespace Player
 			return null;
 		}
 
+		// The test levels whose popups are shown from the start (PartValues).
+		static readonly string[] ShownPopups = { "PopupTest", "ShopTest" };
+
+		// The scroll tests' lists show cards: their rows are card parts (the sort button and a card
+		// dropped on the other list read each row's CardParts).
+		static readonly string[] CardRowLevels = { "ScrollTest", "ScrollTestWithTexture" };
+
 		// The characters of the tutorial's list, in the order of its seven parts.
 		static readonly List<int> TutorialCharactors = new List<int> { 1, 2, 3, 4, 5, 6, 7 };
 
@@ -161,8 +171,13 @@ namespace Player
 			if (field.DeclaringType == typeof(SkillTreeScene) && field.Name == "pages") {
 				return Levels.SkillTreePages.Select(GameObject.Find).ToList();
 			}
-			// A touch plane (a tap anywhere goes on, say) covers the screen, as a blank LWF's stage does.
-			if (field.DeclaringType == typeof(PlaneParts)) {
+			// The Live2D test is on, with its model's settings.
+			if (field.DeclaringType == typeof(Live2DTest) && (field.Name == "isActive" || field.Name == "modelJsons")) {
+				return field.Name == "isActive" ? true : (object)new[] { (TextAsset)Resources.Load("live2d/test.model.json") };
+			}
+			// A touch plane (a tap anywhere goes on, say) covers the screen, as a blank LWF's stage does;
+			// so does the draggable test part.
+			if (field.DeclaringType == typeof(PlaneParts) || field.DeclaringType == typeof(TestParts)) {
 				return field.Name == "width" ? (float)Screen.width : field.Name == "height" ? (object)(float)Screen.height : null;
 			}
 			// A light scroll list's pool of rows: nine parts in a line (a card roll keeps four each
@@ -182,12 +197,17 @@ namespace Player
 		}
 
 		// A scene file keeps its popups inactive until they are shown (SceneBase registers them; a
-		// prefab's popups wake and register themselves), and lists a tab set's pages: the objects
-		// the level names below it (Levels.Named).
+		// prefab's popups wake and register themselves), but the test levels' (PopupTest finds the
+		// active one; ShopTest acts on a tap in its confirm popup), and lists a tab set's pages: the
+		// objects the level names below it (Levels.Named).
 		public static void PartValues(Component part)
 		{
-			if (part is PopupParts && Levels.InBuild().Any(level => level.Key == part.transform.root.name)) {
+			if (part is PopupParts && Levels.InBuild().Any(level => level.Key == part.transform.root.name) && !ShownPopups.Contains(part.transform.root.name)) {
 				part.gameObject.SetActive(false);
+			}
+			// The boss battle prototype's start, end and boss movies take no touches: its decks do.
+			if (part is LWFParts && part.transform.root.name == "BossBattle") {
+				((UIParts)part).isNotAutoSetListener = true;
 			}
 			// A Live2D model tells its level's scene of the motions it plays (UserHomeScene.live2DMotionCallback).
 			if (part is Live2DModel) {
