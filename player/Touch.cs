@@ -10,7 +10,9 @@
 // row's part takes the touch as the list would hand it over (ScrollParts.onDown picks the row
 // under the finger; blank rows cover the screen or, in a drum list, lie off it). A list whose rows
 // differ in kind counts the rows of the kind that holds the button: the row whose data its
-// handler reads is set (RowData).
+// handler reads is set (RowData). Separate parts that hold the button alike (not lists: the same
+// popup, as many takers; the boss battle's decks, the present box test's check boxes) lie in the
+// level's order, and `tap NAME N` goes to the N-th of them.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -49,8 +51,13 @@ namespace Player
 			// so the part whose receivers take it fewest times holds it; a list's rows lie over the
 			// screen's other parts, but a list takes from its rows' receivers every button they take,
 			// so it holds a button only where its rows do.
-			GestureObserver.IGestureListener hit = list.Where(l => l is UIParts && !(l is ScrollParts && ((ScrollParts)l).children.Count == 0) && !(l is TextParts) && !(l is TouchArea) && ((UIParts)l).contains(pos) && Takers((UIParts)l, message) > 0)
-				.OrderByDescending(l => shown.IndexOf(Popup(l))).ThenBy(l => Takers((UIParts)l, message)).ThenBy(l => !Rows(l) ? 1 : RowsHold((UIParts)l, message) ? 0 : 2).FirstOrDefault();
+			List<GestureObserver.IGestureListener> hits = list.Where(l => l is UIParts && !(l is ScrollParts && ((ScrollParts)l).children.Count == 0) && !(l is TextParts) && !(l is TouchArea) && ((UIParts)l).contains(pos) && Takers((UIParts)l, message) > 0)
+				.OrderByDescending(l => shown.IndexOf(Popup(l))).ThenBy(l => Takers((UIParts)l, message)).ThenBy(l => !Rows(l) ? 1 : RowsHold((UIParts)l, message) ? 0 : 2).ToList();
+			GestureObserver.IGestureListener hit = hits.FirstOrDefault();
+			// Separate parts that hold the button alike: the N-th of them.
+			if (hit != null && !Rows(hit) && Row > 0) {
+				return hits.Where(l => !Rows(l) && Popup(l) == Popup(hit) && Takers((UIParts)l, message) == Takers((UIParts)hit, message)).ElementAtOrDefault(Row);
+			}
 			// A tap that names no button names the part itself (a touch plane, say).
 			hit = hit ?? list.FirstOrDefault(l => l is UIParts && ((UIParts)l).contains(pos) && l.getGameObject().name == EngineHost.TouchTarget);
 			hit = hit ?? list.FirstOrDefault(l => l is UIParts && ((UIParts)l).contains(pos) && (Acts(l.getGameObject()) || Rows(l) && RowsOf(l).Any(Acts)));

@@ -67,7 +67,8 @@ namespace LWF
 		/// A blank movie has no shapes to hit, so the button under the touch is the one the start
 		/// named for it (EngineHost.TouchTarget, without the game's "e_" prefix), under the movies
 		/// its path names ("a/b/nameBT"), else the screen's one: in the movie named like it, in the
-		/// LWF where the code made that movie. It is not there while a movie holding it is hidden
+		/// LWF where the code made that movie, but not in another copy of this part (each copy
+		/// holds its own, made or not yet). It is not there while a movie holding it is hidden
 		/// or stopped at its "deactivate" frame, nor while its own object is off (Off).
 		/// </summary>
 		public Button InputPoint(int x, int y)
@@ -85,7 +86,7 @@ namespace LWF
 			{
 				foreach (LWFObject other in UnityEngine.Object.FindObjectsOfType(typeof(LWFObject)))
 				{
-					if (other.lwf != null && other.lwf.rootMovie.Holder(target) != null)
+					if (other.lwf != null && Place(other.transform) != Place(rendererFactory.gameObject.transform) && other.lwf.rootMovie.Holder(target) != null)
 					{
 						movie = other.lwf.rootMovie;
 						break;
@@ -99,6 +100,13 @@ namespace LWF
 					return null;
 			}
 			return button;
+		}
+
+		// An object's place in the tree, by the names along its path: copies of one part (the rows
+		// of a list, the decks of a battle) share it, and each holds its own movies.
+		private static string Place(Transform t)
+		{
+			return t == null ? "" : Place(t.parent) + "/" + t.gameObject.name;
 		}
 
 		// A button that a blank object of the level (the scene file's own object of that button:
