@@ -94,7 +94,12 @@ namespace Player
 		static readonly Dictionary<string, string[]> Held = new Dictionary<string, string[]> {
 			// The home level's news popup (the side menu's news button shows it by name).
 			{ "userHome", new[] { "UserHomeStatusBar", "Popup.newsInfoNewInfoBase:LWFParts", "Popup.newsInfoNewInfoBase:PopupParts",
-				"Popup.newsInfoNewInfoBase:NewsInfoScript" } },
+				"Popup.newsInfoNewInfoBase:NewsInfoScript",
+				// The feed popup (the feed's button shows it by name) with its three lists, under the feed
+				// that takes their rows' buttons.
+				"feed/Popup.LWFParts.userHomeFeedPopUp:LWFParts", "feed/Popup.LWFParts.userHomeFeedPopUp:PopupParts",
+				"feed/Popup.LWFParts.userHomeFeedPopUp/feedCommunityScroll:VScrollParts", "feed/Popup.LWFParts.userHomeFeedPopUp/feedEveryoneActionScroll:VScrollParts",
+				"feed/Popup.LWFParts.userHomeFeedPopUp/feedInfoScroll:VScrollParts" } },
 			// My status and its popups (shown by name): the next goal, the comment and its confirm.
 			{ "playerStatus", new[] { "LWFParts", "Popup.popupNextGoal:LWFParts", "Popup.popupNextGoal:PopupParts", "Popup.popupEditComment:LWFParts",
 				"Popup.popupEditComment:PopupParts", "Popup.popupCommentConfirm:LWFParts", "Popup.popupCommentConfirm:PopupParts" } },
