@@ -11,7 +11,7 @@ public class StartTests : PlayerRun
 	public void TitleStartConsentAndDownloadsReachTheHomeScreen()
 	{
 		Play(ToHome);
-		Play("wait 60", "dump", "tap e_missionHelpBT", "wait 30");
+		Play("wait 60", "dump", "tap e_missionHelpBT", "wait 30", "tap e_feedBT", "wait 30", "dump", "tap e_everyoneActionBT 1", "wait 60");
 		Assert.DoesNotContain("level raidGoHelp", lines);
 		Assert.Contains("request GET /data/latest/shop.product 200", lines);
 		Assert.Contains("level userHome", lines);
@@ -20,7 +20,21 @@ public class StartTests : PlayerRun
 		// With the news popup closed, the character's first motion says its line.
 		Assert.Contains("text lwfObject text_balloonSerif: Shall we study together?", lines);
 		Assert.Contains("text UserHomeFeedItemParts(Clone).0 text: Welcome to the stand-in server.", lines);
-		Assert.Contains("text UserHomeFeedItemParts(Clone).1 text: A classmate cleared a lesson.", lines);
+		Assert.Contains("text UserHomeFeedItemParts(Clone).2 text: A classmate cleared a lesson.", lines);
+		// The feed popup lists the classmates' actions; the second jumps to its scene.
+		Assert.Contains("popup Popup.LWFParts.userHomeFeedPopUp", lines);
+		Assert.Contains("text lwfObject text_detail: A classmate got a new card.", lines);
+		Assert.Contains("level cardList", lines);
+	}
+
+	// A banner hands its parameter to its scene: the story list's main stories.
+	[Fact]
+	public void HomeBannerOpensTheStoryListWithItsParameter()
+	{
+		Play(ToHome);
+		Play("tap e_subBannerBT", "wait 60", "dump");
+		Assert.Contains("level story", lines);
+		Assert.Contains("text lwfObject text_title: First Day", lines);
 	}
 
 	// The consent popup's texts come from the server once; a second read is the game's own copy.
@@ -42,5 +56,24 @@ public class StartTests : PlayerRun
 		Assert.Contains("text lwfObject text_notify: The transfer code is too short.", lines);
 		Assert.Single(lines, line => line.Contains("/device/migrate"));
 		Assert.Contains("request POST /device/migrate 200", lines);
+	}
+}
+
+// J1 at the start of a week (the newweek data): the login bonus movie, its next-day preview and
+// the last week's ranking movie, which goes on to the ranking announcement.
+public class NewWeekTests : PlayerRun
+{
+	public NewWeekTests() : base("newweek")
+	{
+	}
+
+	[Fact]
+	public void LoginBonusAndWeeklyRankingMoviesPlayToTheAnnouncement()
+	{
+		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900", "dump", "tap e_loginEndBT", "wait 10", "dump", "tap e_loginEndBT", "wait 60", "tap e_next_urlBT", "wait 60", "dump");
+		Assert.Contains("text MovieInstance.1 text_comment: Day 3 of your visits: Aoi [N] x1 for you!", lines);
+		Assert.Contains("text MovieInstance.1 text_comment: Tomorrow: Diary page 2 x2.", lines);
+		Assert.Contains("level rankingAnnounce", lines);
+		Assert.Contains("text lwfObject text_playerRanking: No. 12", lines);
 	}
 }
