@@ -99,7 +99,9 @@ namespace Player
 				// that takes their rows' buttons.
 				"feed/Popup.LWFParts.userHomeFeedPopUp:LWFParts", "feed/Popup.LWFParts.userHomeFeedPopUp:PopupParts",
 				"feed/Popup.LWFParts.userHomeFeedPopUp/feedCommunityScroll:VScrollParts", "feed/Popup.LWFParts.userHomeFeedPopUp/feedEveryoneActionScroll:VScrollParts",
-				"feed/Popup.LWFParts.userHomeFeedPopUp/feedInfoScroll:VScrollParts" } },
+				"feed/Popup.LWFParts.userHomeFeedPopUp/feedInfoScroll:VScrollParts",
+				// The news popup's guild invitations (a news row shows them by name, its list found by name).
+				"Popup.popupNewsInfoBase_Home:LWFParts", "Popup.popupNewsInfoBase_Home:PopupParts", "Popup.popupNewsInfoBase_Home/guildInviteScroll:VScrollParts" } },
 			// My status and its popups (shown by name): the next goal, the comment and its confirm.
 			{ "playerStatus", new[] { "LWFParts", "Popup.popupNextGoal:LWFParts", "Popup.popupNextGoal:PopupParts", "Popup.popupEditComment:LWFParts",
 				"Popup.popupEditComment:PopupParts", "Popup.popupCommentConfirm:LWFParts", "Popup.popupCommentConfirm:PopupParts" } },

@@ -72,12 +72,19 @@ public class SocialTests : PlayerRun
 	[Fact]
 	public void MyStatusShowsThePlayersDetails()
 	{
-		Play("tap e_menuBT", "tap e_u_playerStatusBT", "wait 60", "dump", "tap e_editCommentBT", "wait 30", "tap e_okBT", "wait 30", "dump");
+		Play("tap e_menuBT", "tap e_u_playerStatusBT", "wait 60", "dump", "tap e_editCommentBT", "wait 30", "tap e_commentInputBT", "type Hello there", "tap e_okBT", "wait 30", "dump",
+			"tap e_commentOkBT", "wait 30", "tap e_nextBT", "wait 30", "dump", "tap e_rewardGetBT", "wait 30");
 		Assert.Contains("request GET /api/player/detail/ 200", lines);
 		Assert.Contains("text lwfObject text_title: New student", lines);
 		Assert.Contains("text lwfObject text_pvpTotalScore: 5 wins", lines);
 		// The comment's OK closes its popup (the one that holds the button) for the confirm.
-		Assert.Equal(new[] { "popup Popup.popupCommentConfirm" }, lines.Skip(lines.LastIndexOf("level playerStatus")).Where(line => line.StartsWith("popup ")));
+		int confirm = lines.IndexOf("text lwfObject text_commentConfirm: Hello there");
+		Assert.Equal(new[] { "popup Popup.popupCommentConfirm" }, lines.Take(confirm).Skip(lines.LastIndexOf("level playerStatus", confirm)).Where(line => line.StartsWith("popup ")));
+		// The typed comment is sent and shown; the next goal's rank reward is picked.
+		Assert.Contains("request POST /api/user/update 200", lines);
+		Assert.Equal("text lwfObject text_comment: Hello there", lines.Last(line => line.StartsWith("text lwfObject text_comment:")));
+		Assert.Contains("text lwfObject text_nextReward: Star Orb x3", lines);
+		Assert.Contains("request POST /api/rank/pick/ 200", lines);
 	}
 
 	[Fact]
