@@ -223,6 +223,12 @@ namespace Player
 			if (part is DramRollScrollParts) {
 				((ScrollParts)part).itemPrefab.GetComponent<LWFParts>().lwfObject = null;
 			}
+			// The help detail popup's text list, which it finds by name (HelpPopup.setItem): one text row.
+			if (part is HelpPopup) {
+				ScrollParts detail = part.GetComponentInChildren<VScrollParts>();
+				detail.gameObject.name = "ScrollAreaDetail";
+				detail.itemPrefab = (GameObject)Resources.Load("Prefabs/TextParts");
+			}
 			Type row;
 			if (Rows.TryGetValue(part.GetType(), out row)) {
 				((ScrollParts)part).itemPrefab = (GameObject)Resources.Load("Prefabs/" + row.Name);

@@ -52,10 +52,16 @@ public class SocialTests : PlayerRun
 	[Fact]
 	public void NewsPopupListsNotificationsAndJumpsByType()
 	{
-		Play("tap e_newsBT", "wait 30", "dump", "tap e_detailBT", "wait 60");
+		Play("tap e_newsBT", "wait 30", "tap e_detailBT 2", "wait 60", "dump", "tap e_rejectionBT 1", "wait 30", "tap e_closeBT", "wait 30", "tap e_detailBT", "wait 60");
 		Assert.Contains("request GET /api/notification/list 200", lines);
 		Assert.Contains("popup Popup.newsInfoNewInfoBase", lines);
 		Assert.Contains("text lwfObject text_infoName: You earned a new title.", lines);
+		// A guild invitation lists the inviting guilds; the second is rejected and the list read again.
+		Assert.Contains("popup Popup.popupNewsInfoBase_Home", lines);
+		Assert.Contains("text lwfObject text_guildName: Study Circle", lines);
+		Assert.Contains("text lwfObject text_guildMember: 20/30 students", lines);
+		Assert.Contains("request POST /api/guild/other/invite/reject/ 200", lines);
+		Assert.Equal(2, lines.Count(line => line == "request GET /api/guild/other/invite/list/ 200"));
 		Assert.Contains("level playerStatus", lines);
 	}
 
@@ -90,11 +96,16 @@ public class SocialTests : PlayerRun
 	[Fact]
 	public void OptionsShowAndCopyTheTransferCodeAndPushSettings()
 	{
-		Play("tap e_menuBT", "tap e_u_settingBT", "wait 60", "dump", "tap e_mailMeBT", "wait 10", "dump");
+		Play("tap e_menuBT", "tap e_u_settingBT", "wait 60", "dump", "tap e_mailMeBT", "wait 10", "dump", "tap e_okBT", "wait 30",
+			"tap e_checkBoxBT 1", "tap e_pushSettingOkBT", "wait 30", "tap e_renameAreaBT", "type ", "tap e_okBT", "wait 30", "tap e_renameAreaBT", "type Mika", "tap e_okBT", "wait 30", "dump");
 		Assert.Contains("request GET /api/device/setting/index/ 200", lines);
 		Assert.Contains("text lwfObject text_notify: Transfer code copied.", lines);
 		Assert.Contains("text lwfObject text_shift: A1B2-C3D4-E5F6", lines);
 		Assert.Contains("text lwfObject text_notice: AP recovered", lines);
+		// The push settings are saved; an empty name keeps the old one unsent, a new one is sent.
+		Assert.Contains("request POST /api/device/setting/set/push_notification/ 200", lines);
+		Assert.Single(lines, "request POST /api/user/update 200");
+		Assert.Contains("text lwfObject text_notify: Your name was changed.", lines);
 	}
 
 	[Fact]
@@ -106,6 +117,7 @@ public class SocialTests : PlayerRun
 		Assert.Contains("text lwfObject text_upper: Getting started", lines);
 		Assert.Contains("text lwfObject text_upper: How to play", lines);
 		Assert.Contains("text lwfObject text_title: How to play", lines);
+		Assert.Contains("text TextParts(Clone).0 text: Take lessons to raise your students.", lines);
 		Assert.Contains("level recommendApp", lines);
 	}
 }
