@@ -16,6 +16,8 @@ namespace Player
 		// aren't named like one.
 		static readonly Dictionary<string, Type> Objects = new Dictionary<string, Type> {
 			{ "RaidPrepareScene.deckScrollArea", typeof(RaidPrepareScrollParts) },
+			{ "RaidGoHelpScene.scrollArea", typeof(VScrollParts) },
+			{ "RaidCallHelpScene.scrollArea", typeof(VScrollParts) },
 			{ "HelpMain.scrollHelp", typeof(VScrollParts) },
 			// The help list's topic rows (prefabs the list copies under a category): LWF parts.
 			{ "HelpMain.subRowPrefab", typeof(LWFParts) },
