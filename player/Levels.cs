@@ -99,7 +99,8 @@ namespace Player
 			{ "playerStatus", new[] { "LWFParts", "Popup.popupNextGoal:LWFParts", "Popup.popupNextGoal:PopupParts", "Popup.popupEditComment:LWFParts",
 				"Popup.popupEditComment:PopupParts", "Popup.popupCommentConfirm:LWFParts", "Popup.popupCommentConfirm:PopupParts" } },
 			{ "subject", new[] { "ScrollArea:VScrollParts", "Popup.PopUpTaskDetail:PopupParts" } },
-			{ "raidPrepare", new[] { "CharactorParts" } },
+			// The raid's prepare screen and its deck choice popup (shown by name).
+			{ "raidPrepare", new[] { "CharactorParts", "Popup.deckSelect:LWFParts", "Popup.deckSelect:PopupParts" } },
 			// The friend and greeting levels' lists, and their greeting popups (each with its LWF).
 			{ "friend", new[] { "tabHimetomo/himetomoScrollArea:VScrollParts",
 				"tabHimetomo/popupPartsGreet1:LWFParts", "tabHimetomo/popupPartsGreet1:PopupParts",
@@ -132,6 +133,9 @@ namespace Player
 			{ "tutorialQuestRestTime", new[] { "DropItem:LWFParts", "ApRecovery:LWFParts", "BpRecovery:LWFParts", "PopularUp:LWFParts", "LoveUp:LWFParts", "BadEffect:LWFParts", "ExcellentEffect:LWFParts", "PerfectEffect:LWFParts", "RestTitleMC:LWFParts", "ThemeChara:LWFParts", "Fukidashi1:LWFParts", "Fukidashi2:LWFParts", "Choice1:LWFParts", "Choice2:LWFParts", "Choice3:LWFParts", "Choice4:LWFParts" } },
 			{ "questResult", new[] { "LevelUp:LWFParts", "Result1Board:LWFParts", "ResultThemeCharaBack:LWFParts", "ResultThemeCharaTxt:LWFParts", "Result_reward:LWFParts", "TotalResultBoard:LWFParts" } },
 			{ "raidBattle", new[] { "raidBattle:LWFParts" } },
+			// The raid records' lists (found by name) and their header movies.
+			{ "raidRecordList", new[] { "LWFParts", "raidRecordListScrollArea:VScrollParts" } },
+			{ "raidRecordDetail", new[] { "LWFParts", "raidRecordDetailScrollArea:VScrollParts" } },
 			{ "scenarioQuest", new[] { "EncountRaidBoss:LWFParts", "EncountRareRaidBoss:LWFParts" } },
 			{ "album", new[] { "albumBase:LWFParts", "EmptyText:TextParts", "ScrollArea:AlbumScrollParts" } },
 			{ "blog", new[] { "ScrollArea:DramRollScrollParts", "LWFParts.blogStudentListBase:LWFParts", "LWFParts.blogStudentListProfile:LWFParts",
