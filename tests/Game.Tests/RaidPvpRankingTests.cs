@@ -9,16 +9,35 @@ public class RaidPvpRankingTests : PlayerRun
 		Play(ToHome);
 	}
 
-	// The home's mission opens the raid's prepare screen; the free start attacks the boss and the
-	// battle shows it.
+	// The home's mission opens the raid's prepare screen, where the deck choice takes the second
+	// deck; the free start attacks the boss and loses: the result's pages (a tap each) lead back to
+	// the prepare screen, whose call for help lists the rescuers. The help list's second boss is won:
+	// the result's pages and the subdue reward popup lead back to the help list; the scenario
+	// select's records list the past raids and a row's detail its members.
 	[Fact]
 	public void RaidMissionAttacksTheBoss()
 	{
-		Play("tap e_missionOccurringBT", "wait 60", "tap e_okBT", "tap e_startFreePtBT", "wait 200", "dump");
+		Play("tap e_missionOccurringBT", "wait 60", "tap e_okBT", "wait 30", "tap e_changeDeckBT", "wait 30", "tap e_deckChangeRBT", "wait 30", "tap e_okBT", "wait 30",
+			"tap e_startFreePtBT", "wait 600", "dump", "tap e_loseBT", "wait 100", "dump", "tap m_touchArea", "wait 100", "tap m_touchArea", "wait 100",
+			"tap e_callHelpBT", "wait 100", "dump", "tap e_scenarioQuestBT", "wait 200", "tap e_goHelpBT", "wait 100", "tap e_goHelpBT 1", "wait 100",
+			"tap e_startFreePtBT", "wait 600", "tap e_winBT", "wait 300", "tap m_touchArea", "wait 300", "tap m_touchArea", "wait 300", "tap m_touchArea", "wait 300", "dump",
+			"tap e_okBT", "wait 200", "tap e_scenarioQuestBT", "wait 200", "tap e_solveRecordBT", "wait 100", "dump", "tap e_memberDetailBT 1", "wait 100", "dump");
+		Assert.Contains("popup Popup.deckSelect", lines);
+		Assert.Contains("text lwfObject text_deck: Deck 2", lines);
 		Assert.Contains("request POST /api/raid/attack/3/7/ 200", lines);
-		Assert.Contains("level raidBattle", lines);
-		Assert.Contains("text lwfObject text_bossName: Aoi", lines);
 		Assert.Contains("text lwfObject text_bossHpDefault: 571/1000", lines);
+		Assert.Contains("text lwfObject text_exp: +10", lines);
+		Assert.Contains("level raidCallHelp", lines);
+		Assert.Contains("text lwfObject text_memberName: Rival", lines);
+		Assert.Contains("request POST /api/raid/attack/2/9/ 200", lines);
+		Assert.Contains("text lwfObject text_lv: Lv.6", lines);
+		Assert.Contains("text lwfObject text_name: Star Orb x500", lines);
+		// The subdue reward popup's OK goes on to the help list.
+		Assert.Contains("text lwfObject text_title: Defeat rewards", lines);
+		Assert.Equal(3, lines.SkipWhile(line => line != "text lwfObject text_title: Defeat rewards").TakeWhile(line => line != "level raidRecordList").Count(line => line == "request POST /api/bulk/ 200"));
+		Assert.Contains("list raidRecordListScrollArea: 2 rows of LWFParts", lines);
+		Assert.Contains("text lwfObject text_battleName: Exam Ghost (rare)", lines);
+		Assert.Contains("text lwfObject text_damage: 450", lines);
 	}
 
 	// The home's PvP button lists the rivals; a rival's fight button opens the prepare screen with
@@ -48,5 +67,24 @@ public class RaidPvpRankingTests : PlayerRun
 		Assert.Single(lines.SkipWhile(line => line != "level ranking"), "request POST /api/bulk/ 200");
 		Assert.Contains("text lwfObject text_playerRanking_name: Rival", lines);
 		Assert.Contains("text lwfObject text_playerRanking_pt: 900 pt", lines);
+	}
+}
+
+// J5's empty BP: the help list's first boss, already attacked, answers that the player has no BP
+// left (the emptybp variant), and the recovery popup opens.
+public class RaidEmptyBpTests : PlayerRun
+{
+	public RaidEmptyBpTests() : base("emptybp")
+	{
+		Play(ToHome);
+	}
+
+	[Fact]
+	public void RaidWithoutBpOpensTheRecoveryPopup()
+	{
+		Play("tap e_missionOccurringBT", "wait 60", "tap e_okBT", "wait 30", "tap e_goHelpBT", "wait 100", "tap e_goHelpBT", "wait 100", "tap e_start20PtBT", "wait 100", "dump");
+		Assert.Contains("request POST /api/raid/attack/2/8/ 200", lines);
+		Assert.Contains("popup bpObject", lines);
+		Assert.Contains("text lwfObject text_comment: Use a stone to recover your BP.", lines);
 	}
 }
