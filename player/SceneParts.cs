@@ -18,6 +18,7 @@ namespace Player
 			{ "RaidPrepareScene.deckScrollArea", typeof(RaidPrepareScrollParts) },
 			{ "RaidGoHelpScene.scrollArea", typeof(VScrollParts) },
 			{ "RaidCallHelpScene.scrollArea", typeof(VScrollParts) },
+			{ "PvpPopupGrowUp.scrollArea", typeof(VScrollParts) },
 			{ "HelpMain.scrollHelp", typeof(VScrollParts) },
 			// The help list's topic rows (prefabs the list copies under a category): LWF parts.
 			{ "HelpMain.subRowPrefab", typeof(LWFParts) },

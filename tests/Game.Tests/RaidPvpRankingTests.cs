@@ -17,7 +17,7 @@ public class RaidPvpRankingTests : PlayerRun
 	[Fact]
 	public void RaidMissionAttacksTheBoss()
 	{
-		Play("tap e_missionOccurringBT", "wait 60", "tap e_okBT", "wait 30", "tap e_changeDeckBT", "wait 30", "tap e_deckChangeRBT", "wait 30", "tap e_okBT", "wait 30",
+		Play("tap e_missionOccurringBT", "wait 60", "tap e_okBT", "wait 30", "tap e_changeDeckBT", "wait 30", "tap e_deckChangeRBT", "wait 30", "tap e_okBT", "wait 30", "dump",
 			"tap e_startFreePtBT", "wait 600", "dump", "tap e_loseBT", "wait 100", "dump", "tap m_touchArea", "wait 100", "tap m_touchArea", "wait 100",
 			"tap e_callHelpBT", "wait 100", "dump", "tap e_scenarioQuestBT", "wait 200", "tap e_goHelpBT", "wait 100", "tap e_goHelpBT 1", "wait 100",
 			"tap e_startFreePtBT", "wait 600", "tap e_winBT", "wait 300", "tap m_touchArea", "wait 300", "tap m_touchArea", "wait 300", "tap m_touchArea", "wait 300", "dump",
@@ -40,20 +40,32 @@ public class RaidPvpRankingTests : PlayerRun
 		Assert.Contains("text lwfObject text_damage: 450", lines);
 	}
 
-	// The home's PvP button lists the rivals; a rival's fight button opens the prepare screen with
-	// that rival, and its start sends the battle, which goes on to the result (the home-to-PvP
-	// change runs about 120 frames, so a tap before it ends is dropped by the game).
+	// The home's PvP button lists the rivals, and its fight record the past battles; the second
+	// rival's fight button opens the prepare screen with that rival, where the change of class takes
+	// the second deck, and its start sends the battle, which goes on to the result with its growth
+	// popup; the result's search goes back to the top (the home-to-PvP change runs about 120
+	// frames, so a tap before it ends is dropped by the game).
 	[Fact]
 	public void PvpRivalIsFought()
 	{
-		Play("tap e_menuPvpBT", "wait 200", "tap e_fightBT", "wait 200", "dump", "tap e_startBT", "wait 100", "dump");
+		Play("tap e_menuPvpBT", "wait 200", "tap e_fightRecordBT", "wait 60", "dump", "tap e_closeBT", "wait 30", "tap e_fightBT 1", "wait 200",
+			"tap e_changeClassBT", "wait 30", "tap e_deckChangeRBT", "wait 30", "tap e_okBT", "wait 30", "dump", "tap e_startBT", "wait 200", "dump",
+			"tap e_closeBT", "wait 30", "tap e_searchRivalBT", "wait 200");
+		Assert.Contains("request GET /api/battle/history/ 200", lines);
+		Assert.Contains("list fightRecordScrollArea: 2 rows of LWFParts", lines);
+		Assert.Contains("text lwfObject text_date: 12/12 18:30", lines);
 		Assert.Contains("request GET /api/battle/restbonustime/ 200", lines);
-		Assert.Contains("text lwfObject text_rivalName: Rival", lines);
-		Assert.Contains("text lwfObject text_rivalRecord: 3W 1L", lines);
+		Assert.Contains("text lwfObject text_rivalName: Second Rival", lines);
+		Assert.Contains("text lwfObject text_rivalRecord: 0W 2L", lines);
+		Assert.Contains("popup Popup.pvpPopUpChangeClass", lines);
+		Assert.Contains("text lwfObject text_playerClassName: Deck 2", lines);
 		Assert.Contains("request POST /api/battle/execute/ 200", lines);
 		Assert.Contains("level pvpBattle", lines);
 		Assert.Contains("level pvpResult", lines);
 		Assert.Contains("text lwfObject text_pt: 15 pt", lines);
+		Assert.Contains("popup Popup.pvpPopUpBase_GrowUp", lines);
+		Assert.Contains("text lwfObject _root.expGaugeMC:text_lv: 11", lines);
+		Assert.Equal("level pvpTop", lines.Last(line => line.StartsWith("level ")));
 	}
 
 	// The Connect menu's ranking opens the weekly ranking on its player tab, which sends its bulk
