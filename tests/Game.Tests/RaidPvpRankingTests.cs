@@ -70,15 +70,32 @@ public class RaidPvpRankingTests : PlayerRun
 
 	// The Connect menu's ranking opens the weekly ranking on its player tab, which sends its bulk
 	// request (the players' status by a reference into the ranking) and lists the ranked player;
-	// the last page has no next-20 button.
+	// the last page has no next-20 button. The guild tab lists the guilds (theirs by a reference
+	// too), the student tab its top three and the rest, the reward tab the player's rewards; last
+	// week's result shows the player's and the guild's places, whose rewards are picked, and its
+	// top players.
 	[Fact]
 	public void WeeklyRankingListsTheRankedPlayers()
 	{
-		Play("tap e_connectRankingBT", "wait 200", "dump", "tap e_next20BT", "wait 60");
+		Play("tap e_connectRankingBT", "wait 200", "dump", "tap e_next20BT", "wait 60", "tap e_tabGuildRankingBT", "wait 60", "tap e_tabStudentRankingBT", "wait 60", "dump",
+			"tap e_rewardBT", "wait 60", "tap e_tabPlayerRewardBT", "wait 60", "dump", "tap e_returnRankingBT", "wait 60", "tap e_tabPlayerRankingBT", "wait 60",
+			"tap e_side_goLastWeekBT", "wait 200", "dump", "tap e_getRewardPlayerBT", "wait 60", "tap e_okBT", "wait 30", "tap e_getRewardGuildBT", "wait 60",
+			"tap e_okBT", "wait 30", "tap e_goLastWeekRankerBT", "wait 30", "dump");
 		Assert.Contains("level ranking", lines);
-		Assert.Single(lines.SkipWhile(line => line != "level ranking"), "request POST /api/bulk/ 200");
+		Assert.Equal(2, lines.SkipWhile(line => line != "level ranking").TakeWhile(line => line != "request GET /api/ranking/weekly/charactor 200").Count(line => line == "request POST /api/bulk/ 200"));
 		Assert.Contains("text lwfObject text_playerRanking_name: Rival", lines);
 		Assert.Contains("text lwfObject text_playerRanking_pt: 900 pt", lines);
+		Assert.Contains("list guildRankingScrollArea: 2 rows of LWFParts", lines);
+		Assert.Contains("text lwfObject text_guildRanking_name: Tea Club", lines);
+		Assert.Contains("text lwfObject text_studentRanking_name3: Mei", lines);
+		Assert.Contains("text lwfObject text_studentRanking_name: Rin", lines);
+		Assert.Contains("text lwfObject text_playerReward_rank: No. 2〜10", lines);
+		Assert.Contains("level rankingAnnounce", lines);
+		Assert.Contains("text lwfObject text_playerRanking: No. 8", lines);
+		Assert.Contains("text lwfObject text_guildName: Tea Club", lines);
+		Assert.Equal(2, lines.Count(line => line == "request POST /api/ranking/weekly/pick 200"));
+		Assert.Contains("popup PopupGetReward(Clone)", lines);
+		Assert.Contains("text lwfObject text_playerName: Rival", lines);
 	}
 }
 
