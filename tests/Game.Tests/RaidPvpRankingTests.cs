@@ -50,7 +50,7 @@ public class RaidPvpRankingTests : PlayerRun
 	{
 		Play("tap e_menuPvpBT", "wait 200", "tap e_fightRecordBT", "wait 60", "dump", "tap e_closeBT", "wait 30", "tap e_fightBT 1", "wait 200",
 			"tap e_changeClassBT", "wait 30", "tap e_deckChangeRBT", "wait 30", "tap e_okBT", "wait 30", "dump", "tap e_startBT", "wait 200", "dump",
-			"tap e_closeBT", "wait 30", "tap e_searchRivalBT", "wait 200");
+			"tap e_closeBT", "wait 30", "tap e_searchRivalBT", "wait 200", "dump");
 		Assert.Contains("request GET /api/battle/history/ 200", lines);
 		Assert.Contains("list fightRecordScrollArea: 2 rows of LWFParts", lines);
 		Assert.Contains("text lwfObject text_date: 12/12 18:30", lines);
