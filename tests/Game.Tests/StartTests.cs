@@ -5,14 +5,14 @@ using Xunit;
 public class StartTests : PlayerRun
 {
 	// Start, consent, the starter package and master data, then the home screen with the player's
-	// status, which reaches the game only through the answers' interrupt events; with no raid to
-	// help in, the raid help button is hidden.
+	// status, which reaches the game only through the answers' interrupt events; with raids to
+	// help in, the raid help button shows and opens their list.
 	[Fact]
 	public void TitleStartConsentAndDownloadsReachTheHomeScreen()
 	{
 		Play(ToHome);
 		Play("wait 60", "dump", "tap e_missionHelpBT", "wait 30");
-		Assert.DoesNotContain("level raidGoHelp", lines);
+		Assert.Contains("level raidGoHelp", lines);
 		Assert.Contains("request GET /data/latest/shop.product 200", lines);
 		Assert.Contains("level userHome", lines);
 		Assert.Contains("text lwfObject text_level: 5", lines);
