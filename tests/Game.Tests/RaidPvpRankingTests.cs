@@ -9,44 +9,111 @@ public class RaidPvpRankingTests : PlayerRun
 		Play(ToHome);
 	}
 
-	// The home's mission opens the raid's prepare screen; the free start attacks the boss and the
-	// battle shows it.
+	// The home's mission opens the raid's prepare screen, where the deck choice takes the second
+	// deck; the free start attacks the boss and loses: the result's pages (a tap each) lead back to
+	// the prepare screen, whose call for help lists the rescuers. The help list's second boss is won:
+	// the result's pages and the subdue reward popup lead back to the help list; the scenario
+	// select's records list the past raids and a row's detail its members.
 	[Fact]
 	public void RaidMissionAttacksTheBoss()
 	{
-		Play("tap e_missionOccurringBT", "wait 60", "tap e_okBT", "tap e_startFreePtBT", "wait 200", "dump");
+		Play("tap e_missionOccurringBT", "wait 60", "tap e_okBT", "wait 30", "tap e_changeDeckBT", "wait 30", "tap e_deckChangeRBT", "wait 30", "tap e_okBT", "wait 30", "dump",
+			"tap e_startFreePtBT", "wait 600", "dump", "tap e_loseBT", "wait 100", "dump", "tap m_touchArea", "wait 100", "tap m_touchArea", "wait 100",
+			"tap e_callHelpBT", "wait 100", "dump", "tap e_scenarioQuestBT", "wait 200", "tap e_goHelpBT", "wait 100", "tap e_goHelpBT 1", "wait 100",
+			"tap e_startFreePtBT", "wait 600", "tap e_winBT", "wait 300", "tap m_touchArea", "wait 300", "tap m_touchArea", "wait 300", "tap m_touchArea", "wait 300", "dump",
+			"tap e_okBT", "wait 200", "tap e_scenarioQuestBT", "wait 200", "tap e_solveRecordBT", "wait 100", "dump", "tap e_memberDetailBT 1", "wait 100", "dump");
+		Assert.Contains("popup Popup.deckSelect", lines);
+		Assert.Contains("text lwfObject text_deck: Deck 2", lines);
 		Assert.Contains("request POST /api/raid/attack/3/7/ 200", lines);
-		Assert.Contains("level raidBattle", lines);
-		Assert.Contains("text lwfObject text_bossName: Aoi", lines);
 		Assert.Contains("text lwfObject text_bossHpDefault: 571/1000", lines);
+		Assert.Contains("text lwfObject text_exp: +10", lines);
+		Assert.Contains("level raidCallHelp", lines);
+		Assert.Contains("text lwfObject text_memberName: Rival", lines);
+		Assert.Contains("request POST /api/raid/attack/2/9/ 200", lines);
+		Assert.Contains("text lwfObject text_lv: Lv.6", lines);
+		Assert.Contains("text lwfObject text_name: Star Orb x500", lines);
+		// The subdue reward popup's OK goes on to the help list.
+		Assert.Contains("text lwfObject text_title: Defeat rewards", lines);
+		Assert.Equal(3, lines.SkipWhile(line => line != "text lwfObject text_title: Defeat rewards").TakeWhile(line => line != "level raidRecordList").Count(line => line == "request POST /api/bulk/ 200"));
+		Assert.Contains("list raidRecordListScrollArea: 2 rows of LWFParts", lines);
+		Assert.Contains("text lwfObject text_battleName: Exam Ghost (rare)", lines);
+		Assert.Contains("text lwfObject text_damage: 450", lines);
 	}
 
-	// The home's PvP button lists the rivals; a rival's fight button opens the prepare screen with
-	// that rival, and its start sends the battle, which goes on to the result (the home-to-PvP
-	// change runs about 120 frames, so a tap before it ends is dropped by the game).
+	// The home's PvP button lists the rivals, and its fight record the past battles; the second
+	// rival's fight button opens the prepare screen with that rival, where the change of class takes
+	// the second deck, and its start sends the battle, which goes on to the result with its growth
+	// popup; the result's search goes back to the top (the home-to-PvP change runs about 120
+	// frames, so a tap before it ends is dropped by the game).
 	[Fact]
 	public void PvpRivalIsFought()
 	{
-		Play("tap e_menuPvpBT", "wait 200", "tap e_fightBT", "wait 200", "dump", "tap e_startBT", "wait 100", "dump");
+		Play("tap e_menuPvpBT", "wait 200", "tap e_fightRecordBT", "wait 60", "dump", "tap e_closeBT", "wait 30", "tap e_fightBT 1", "wait 200",
+			"tap e_changeClassBT", "wait 30", "tap e_deckChangeRBT", "wait 30", "tap e_okBT", "wait 30", "dump", "tap e_startBT", "wait 200", "dump",
+			"tap e_closeBT", "wait 30", "tap e_searchRivalBT", "wait 200", "dump");
+		Assert.Contains("request GET /api/battle/history/ 200", lines);
+		Assert.Contains("list fightRecordScrollArea: 2 rows of LWFParts", lines);
+		Assert.Contains("text lwfObject text_date: 12/12 18:30", lines);
 		Assert.Contains("request GET /api/battle/restbonustime/ 200", lines);
-		Assert.Contains("text lwfObject text_rivalName: Rival", lines);
-		Assert.Contains("text lwfObject text_rivalRecord: 3W 1L", lines);
+		Assert.Contains("text lwfObject text_rivalName: Second Rival", lines);
+		Assert.Contains("text lwfObject text_rivalRecord: 0W 2L", lines);
+		Assert.Contains("popup Popup.pvpPopUpChangeClass", lines);
+		Assert.Contains("text lwfObject text_playerClassName: Deck 2", lines);
 		Assert.Contains("request POST /api/battle/execute/ 200", lines);
 		Assert.Contains("level pvpBattle", lines);
 		Assert.Contains("level pvpResult", lines);
 		Assert.Contains("text lwfObject text_pt: 15 pt", lines);
+		Assert.Contains("popup Popup.pvpPopUpBase_GrowUp", lines);
+		Assert.Contains("text lwfObject _root.expGaugeMC:text_lv: 11", lines);
+		Assert.Equal("level pvpTop", lines.Last(line => line.StartsWith("level ")));
 	}
 
 	// The Connect menu's ranking opens the weekly ranking on its player tab, which sends its bulk
 	// request (the players' status by a reference into the ranking) and lists the ranked player;
-	// the last page has no next-20 button.
+	// the last page has no next-20 button. The guild tab lists the guilds (theirs by a reference
+	// too), the student tab its top three and the rest, the reward tab the player's rewards; last
+	// week's result shows the player's and the guild's places, whose rewards are picked, and its
+	// top players.
 	[Fact]
 	public void WeeklyRankingListsTheRankedPlayers()
 	{
-		Play("tap e_connectRankingBT", "wait 200", "dump", "tap e_next20BT", "wait 60");
+		Play("tap e_connectRankingBT", "wait 200", "dump", "tap e_next20BT", "wait 60", "tap e_tabGuildRankingBT", "wait 60", "tap e_tabStudentRankingBT", "wait 60", "dump",
+			"tap e_rewardBT", "wait 60", "tap e_tabPlayerRewardBT", "wait 60", "dump", "tap e_returnRankingBT", "wait 60", "tap e_tabPlayerRankingBT", "wait 60",
+			"tap e_side_goLastWeekBT", "wait 200", "dump", "tap e_getRewardPlayerBT", "wait 60", "tap e_okBT", "wait 30", "tap e_getRewardGuildBT", "wait 60",
+			"tap e_okBT", "wait 30", "tap e_goLastWeekRankerBT", "wait 30", "dump");
 		Assert.Contains("level ranking", lines);
-		Assert.Single(lines.SkipWhile(line => line != "level ranking"), "request POST /api/bulk/ 200");
+		Assert.Equal(2, lines.SkipWhile(line => line != "level ranking").TakeWhile(line => line != "request GET /api/ranking/weekly/charactor 200").Count(line => line == "request POST /api/bulk/ 200"));
 		Assert.Contains("text lwfObject text_playerRanking_name: Rival", lines);
 		Assert.Contains("text lwfObject text_playerRanking_pt: 900 pt", lines);
+		Assert.Contains("list guildRankingScrollArea: 2 rows of LWFParts", lines);
+		Assert.Contains("text lwfObject text_guildRanking_name: Tea Club", lines);
+		Assert.Contains("text lwfObject text_studentRanking_name3: Mei", lines);
+		Assert.Contains("text lwfObject text_studentRanking_name: Rin", lines);
+		Assert.Contains("text lwfObject text_playerReward_rank: No. 2〜10", lines);
+		Assert.Contains("level rankingAnnounce", lines);
+		Assert.Contains("text lwfObject text_playerRanking: No. 8", lines);
+		Assert.Contains("text lwfObject text_guildName: Tea Club", lines);
+		Assert.Equal(2, lines.Count(line => line == "request POST /api/ranking/weekly/pick 200"));
+		Assert.Contains("popup PopupGetReward(Clone)", lines);
+		Assert.Contains("text lwfObject text_playerName: Rival", lines);
+	}
+}
+
+// J5's empty BP: the help list's first boss, already attacked, answers that the player has no BP
+// left (the emptybp variant), and the recovery popup opens.
+public class RaidEmptyBpTests : PlayerRun
+{
+	public RaidEmptyBpTests() : base("emptybp")
+	{
+		Play(ToHome);
+	}
+
+	[Fact]
+	public void RaidWithoutBpOpensTheRecoveryPopup()
+	{
+		Play("tap e_missionOccurringBT", "wait 60", "tap e_okBT", "wait 30", "tap e_goHelpBT", "wait 100", "tap e_goHelpBT", "wait 100", "tap e_start20PtBT", "wait 100", "dump");
+		Assert.Contains("request POST /api/raid/attack/2/8/ 200", lines);
+		Assert.Contains("popup bpObject", lines);
+		Assert.Contains("text lwfObject text_comment: Use a stone to recover your BP.", lines);
 	}
 }

@@ -5,14 +5,12 @@ using Xunit;
 public class StartTests : PlayerRun
 {
 	// Start, consent, the starter package and master data, then the home screen with the player's
-	// status, which reaches the game only through the answers' interrupt events; with no raid to
-	// help in, the raid help button is hidden.
+	// status, which reaches the game only through the answers' interrupt events.
 	[Fact]
 	public void TitleStartConsentAndDownloadsReachTheHomeScreen()
 	{
 		Play(ToHome);
-		Play("wait 60", "dump", "tap e_missionHelpBT", "wait 30", "tap e_feedBT", "wait 30", "dump", "tap e_everyoneActionBT 1", "wait 60");
-		Assert.DoesNotContain("level raidGoHelp", lines);
+		Play("wait 60", "dump", "tap e_feedBT", "wait 30", "dump", "tap e_everyoneActionBT 1", "wait 60");
 		Assert.Contains("request GET /data/latest/shop.product 200", lines);
 		Assert.Contains("level userHome", lines);
 		Assert.Contains("text lwfObject text_level: 5", lines);
