@@ -37,7 +37,7 @@ public class ShopAndRewardsTests : PlayerRun
 		Assert.Contains("text lwfObject text_cautionTxt: Enter your serial code.", lines);
 	}
 
-	// J7: a point draw, then a coin draw of two cards: its movie, the result list, a card's
+	// J7: a point draw, its retry refused with the points left short, then a coin draw of two cards: its movie, the result list, a card's
 	// detail, back to the list, and the retry popup's draw.
 	[Fact]
 	public void GachaDrawShowsTheCardDrawn()
@@ -45,12 +45,14 @@ public class ShopAndRewardsTests : PlayerRun
 		string[] next = { "tap nextBT", "wait 60" };
 		Play("tap e_menuGachaBT", "wait 200", "tap e_tabPointGachaBT", "wait 60", "tap e_pointGacha_largeBT", "wait 60", "dump", "tap e_okBT", "wait 200");
 		Play(next); Play(next); Play(next);
-		Play("wait 60", "dump", "tap e_side_returnBT", "wait 100", "tap e_tabFilmGachaBT", "wait 60", "tap e_filmGacha_largeBT", "wait 60", "dump", "tap e_okBT", "wait 200");
+		// The points left (20) are short of a second draw: retry is refused.
+		Play("wait 60", "tap e_retryBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_side_returnBT", "wait 100", "tap e_tabFilmGachaBT", "wait 60", "tap e_filmGacha_largeBT", "wait 60", "dump", "tap e_okBT", "wait 200");
 		for (int i = 0; i < 6; i++) Play(next);
 		Play("wait 60", "dump", "tap e_detailBT 1", "wait 30", "dump", "tap e_side_returnBT", "wait 30", "dump", "tap e_retryBT", "wait 30", "tap e_okBT", "wait 60");
 		Assert.Contains("text lwfObject text_comment2: Points: 120 -> 20", lines);
 		Assert.Contains("request POST /api/gacha/draw_pointgacha 200", lines);
 		Assert.Contains("text lwfObject text_name: Aoi [Calm] [N]", lines);
+		Assert.Contains("text lwfObject text_notify: You do not have enough points.", lines);
 		Assert.Contains("text lwfObject tetext_comment1: Draw Coin Gacha for 0 coins?", lines);
 		int list = lines.IndexOf("list resultScroll: 2 rows of LWFParts");
 		int detail = lines.IndexOf("text lwfObject text_name: Aoi [Brave] [N]", list);
