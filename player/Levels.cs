@@ -100,6 +100,8 @@ namespace Player
 				"Popup.popupEditComment:PopupParts", "Popup.popupCommentConfirm:LWFParts", "Popup.popupCommentConfirm:PopupParts" } },
 			{ "subject", new[] { "ScrollArea:VScrollParts", "Popup.PopUpTaskDetail:PopupParts" } },
 			{ "raidPrepare", new[] { "CharactorParts" } },
+			// The deck's rename popup (shown by name; its movie is DeckTabClass._renamePopupParts).
+			{ "deck", new[] { "Popup.DeckPopUpRenameClass:LWFParts", "Popup.DeckPopUpRenameClass:PopupParts" } },
 			// The friend and greeting levels' lists, and their greeting popups (each with its LWF).
 			{ "friend", new[] { "tabHimetomo/himetomoScrollArea:VScrollParts",
 				"tabHimetomo/popupPartsGreet1:LWFParts", "tabHimetomo/popupPartsGreet1:PopupParts",

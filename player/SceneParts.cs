@@ -23,6 +23,8 @@ namespace Player
 			{ "CombineSelectCardNomal.selectCardNomalScrollArea", typeof(VArrangeScrollParts_light) },
 			{ "DeckTabClass._deckScrollArea", typeof(DeckSelectScrollParts) },
 			{ "DeckTabClass._tacticsScrollArea", typeof(DeckSelectScrollParts) },
+			// The deck's card choice list (DeckCardBase.SetScrollItem).
+			{ "DeckCardBase._scrollObject", typeof(VArrangeScrollParts_light) },
 			// The lesson quest's lists: their row templates are LWF parts (ScrollParts.initRowGameObject).
 			{ "QuestScroll.normalQuestList", typeof(LWFParts) },
 			{ "QuestSubScroll.normalQuestList", typeof(LWFParts) },
@@ -139,17 +141,25 @@ namespace Player
 			{ "RankingScene.rewardPages", new[] { "ranking/tabPlayerReward", "ranking/tabGuildReward" } },
 			{ "GachaScene.pages", new[] { "gacha/tabEventGacha", "gacha/tabFilmGacha", "gacha/tabPointGachaBtn", "gacha/tabTicketGachaBtn" } },
 			{ "GachaScene.eventTab", new[] { "gacha/tabEventGacha" } },
+			{ "DeckTabClass._renamePopupParts", new[] { "deck/Popup.DeckPopUpRenameClass" } },
 			{ "RankingTabPlayer.scrollParts", new[] { "ranking/playerRankingScrollArea" } },
 			{ "RankingTabGuild.scrollParts", new[] { "ranking/guildRankingScrollArea" } },
 			{ "GuildTopScene.pages", new[] { "guildTop/tabTop", "guildTop/tabInvite", "guildTop/tabBoard" } },
 		};
+
+		// An object of a level by its path, an inactive one (a popup not shown) too.
+		static GameObject Find(string path)
+		{
+			string[] names = path.Split('/');
+			return GameObject.Find(path) ?? names.Skip(1).Aggregate(GameObject.Find(names[0]), (at, name) => at == null ? null : at.transform.Cast<Transform>().Select(c => c.gameObject).FirstOrDefault(c => c.name == name));
+		}
 
 		// The values the scene files set on fields that hold no parts.
 		public static object Values(FieldInfo field)
 		{
 			string[] names;
 			if (LevelObjects.TryGetValue(field.DeclaringType.Name + "." + field.Name, out names)) {
-				List<GameObject> objects = names.Select(GameObject.Find).ToList();
+				List<GameObject> objects = names.Select(Find).ToList();
 				return field.FieldType == typeof(List<GameObject>) ? objects : (object)objects[0].GetComponent(field.FieldType);
 			}
 			if (field.DeclaringType == typeof(StartTutorialScene) && field.Name == "charactorIDList") {

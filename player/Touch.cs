@@ -94,10 +94,31 @@ namespace Player
 		// button needs no part. Or the button is a kind of row's (RowData).
 		static bool RowsHold(UIParts list, string message)
 		{
-			int part = typeof(UIEvent).GetField("parts").MetadataToken;
 			return RowData.ContainsKey(message.Substring(2)) || Receivers(list).SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>(true).Where(c => c.gameObject == r))
-				.Select(c => c.GetType().GetMethod(message, Methods)).Where(m => m != null).Select(m => m.GetMethodBody().GetILAsByteArray())
-				.Any(il => Enumerable.Range(0, System.Math.Max(0, il.Length - 4)).Any(i => il[i] == 0x7B && System.BitConverter.ToInt32(il, i + 1) == part));
+				.Select(c => c.GetType().GetMethod(message, Methods)).Where(m => m != null).Any(ReadsRow);
+		}
+
+		// A handler reads the row, or hands its event to a handler of its name (a scene's to its
+		// tab's, a call or callvirt: 0x28, 0x6F; an interface's, its classes') that does.
+		static bool ReadsRow(MethodBase handler)
+		{
+			int part = typeof(UIEvent).GetField("parts").MetadataToken;
+			byte[] il = handler.GetMethodBody().GetILAsByteArray();
+			return Enumerable.Range(0, System.Math.Max(0, il.Length - 4)).Any(i => il[i] == 0x7B && System.BitConverter.ToInt32(il, i + 1) == part
+				|| (il[i] == 0x28 || il[i] == 0x6F) && Handlers(handler, System.BitConverter.ToInt32(il, i + 1)).Any(ReadsRow));
+		}
+
+		static IEnumerable<MethodBase> Handlers(MethodBase handler, int token)
+		{
+			MethodBase method;
+			try {
+				method = handler.Module.ResolveMethod(token);
+			} catch (System.ArgumentException) {
+				return Enumerable.Empty<MethodBase>();
+			}
+			return method.Name != handler.Name || method == handler ? Enumerable.Empty<MethodBase>() : method.GetMethodBody() != null ? new[] { method }
+				: method.DeclaringType.Assembly.GetTypes().Where(t => !t.IsAbstract && method.DeclaringType.IsAssignableFrom(t))
+					.Select(t => t.GetMethod(method.Name, Methods)).Where(m => m != null && m.GetMethodBody() != null);
 		}
 
 		static bool Holds(GameObject row, string field)

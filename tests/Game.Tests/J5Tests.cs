@@ -44,16 +44,25 @@ public class J5Tests : PlayerRun
 		Assert.Contains(lines, l => l.EndsWith(" text_afterLv: <color=red>5</color>"));
 	}
 
-	// A deck's card slot (a button under the slot's movies) opens the card choice.
+	// A deck's card slot (a button under the slot's movies) opens the card choice: its card taken
+	// out (the totals down), put back, taken out again; the deck renamed and saved.
 	[Fact]
 	public void DeckTakesTheRecommendedDeckAndSavesIt()
 	{
 		Play("tap e_underMenuStudentBT", "tap e_studentDeckBT", "wait 60", "tap e_autoRecommendBT", "wait 30", "dump", "tap e_okBT", "wait 30",
-			"tap e_deckChangeRBT", "wait 30", "tap small_cardSetMC2/cardMC/small_cardSetBT", "wait 30", "dump");
+			"tap e_deckChangeRBT", "wait 30", "tap small_cardSetMC2/cardMC/small_cardSetBT", "wait 30", "dump",
+			"tap e_SelectCardBT", "wait 30", "dump", "tap e_SelectCardBT", "wait 30", "dump", "tap e_SelectCardBT", "wait 30", "tap e_sideOkBT", "wait 30",
+			"tap e_renameClassBT", "wait 30", "tap e_inputClassNameBT", "wait 10", "type Team A", "wait 10", "tap e_okBT", "wait 60", "dump");
 		Assert.Contains("request GET /api/carddeck/recommend/RECOMMEND_DECK/ 200", lines);
 		Assert.Contains("text lwfObject text_totalSports: 150", lines);
-		Assert.Single(lines, "request POST /api/carddeck/updateall/ 200");
 		Assert.Contains("text lwfObject text_sortElement1: Newest", lines);
+		int choice = lines.IndexOf("text lwfObject text_cardNum: 2/9 students");
+		int outOf = lines.IndexOf("text lwfObject text_cardNum: 1/9 students", choice);
+		Assert.True(choice > 0 && outOf > choice && lines[outOf + 1] == "text lwfObject text_tacticsCost: 5/40");
+		Assert.True(lines.IndexOf("text lwfObject text_tacticsCost: 10/40", outOf) > outOf);
+		int saved = lines.IndexOf("request POST /api/user/data/set/DECKNAMES 200");
+		Assert.Equal(2, lines.Count(l => l == "request POST /api/carddeck/updateall/ 200"));
+		Assert.True(saved > outOf && lines.IndexOf("text lwfObject text_totalCost: 5/40", saved) > saved && lines.IndexOf("text lwfObject text_deck: Team A", saved) > saved);
 	}
 
 	[Fact]
