@@ -690,9 +690,10 @@ public class TreasureScene : SceneBase,UIReceiver
 		PopupParts popup = Singleton<PopupManager>.instance.show("Popup.exchangePopup3",gameObject);
 		string message = textDict["MESSAGE_EXCHANGE"].Trans(new System.Collections.Hashtable(){{"point",exchangeCount * series[selectedSeriesPosition].pt},{"value",series[selectedSeriesPosition].items[selectedTreasurePosition].name + " × " + exchangeCount}});
 		SetText("text_exchangeMessage",message);
-		// The result popup's OK button runs this, through e_okBT. It stores the reward count and
-		// then reloads the list and detail.
+		// The result popup's OK button runs this, through e_okBT. It closes the popup, stores the
+		// reward count and then reloads the list and detail.
 		okCallback = () => {
+			Singleton<PopupManager>.instance.hide(popup);
 			rewardCount = treasureExchange["reward_count"].ToInt();
 			LoadTreasureList();
 		};

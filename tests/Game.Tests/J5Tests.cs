@@ -70,13 +70,15 @@ public class J5Tests : PlayerRun
 	{
 		Play("tap e_menuBT", "wait 30", "tap e_u_treasureBT", "wait 60", "dump",
 			"tap e_itemBT", "wait 60", "tap e_completeBT", "wait 10", "dump", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30",
-			"tap e_otoshimono1BT", "wait 20", "tap e_exchangeBT", "wait 20", "tap e_okBT", "wait 30");
+			"tap e_otoshimono1BT", "wait 20", "tap e_exchangeBT", "wait 20", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30",
+			"tap e_otoshimono1BT", "wait 20", "tap e_exchangeBT", "wait 20", "tap e_okBT", "wait 30", "dump");
 		Assert.Contains("text lwfObject text_itemName: Lost Diary", lines);
 		Assert.Contains("text lwfObject text_notify: Complete this series?", lines);
 		Assert.Contains("request POST /api/treasure/complete/ 200", lines);
 		Assert.Contains("popup PopupGetReward(Clone)", lines);
 		// The reward popup's OK closes it and reloads the list (its handler).
 		Assert.Contains("request GET /api/treasure/list/ 200", lines.SkipWhile(line => line != "popup PopupGetReward(Clone)"));
-		Assert.Contains("request POST /api/treasure/exchange/ 200", lines);
+		// The result popup's OK closes it: a second exchange in the same visit is sent.
+		Assert.Equal(2, lines.Count(l => l == "request POST /api/treasure/exchange/ 200"));
 	}
 }
