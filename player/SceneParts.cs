@@ -114,6 +114,10 @@ namespace Player
 				Type part;
 				return field.Name.EndsWith("ScrollObj") ? new[] { typeof(VScrollParts) } : Objects.TryGetValue(field.DeclaringType.Name + "." + field.Name, out part) ? new[] { part } : null;
 			}
+			// The sort popup's buttons: one a column of its sort table (SortFilterPopup.ResetButtonSort).
+			if (field.DeclaringType == typeof(SortFilterPopup) && field.Name == "m_SortParts") {
+				return Enumerable.Repeat(typeof(LWFParts), 16).ToArray();
+			}
 			// A list of LWF parts holds one part for each button its owner handles (its e_...BT
 			// methods): entry i shows frame i of its movie (UserHomeMenuConnect.initPage).
 			if (type == typeof(LWFParts) && type != field.FieldType) {

@@ -10,11 +10,12 @@ public class J5Tests : PlayerRun
 		Play(ToHome);
 	}
 
-	// The screen's right arrow (not a button of the card list's rows) shows the next card.
+	// The screen's right arrow (not a button of the card list's rows) shows the next card; the sort
+	// popup opens with a button for each column of its table.
 	[Fact]
 	public void CardListShowsTheNewestCardWithItsProfile()
 	{
-		Play("tap e_underMenuStudentBT", "tap e_studentCardListBT", "wait 60", "dump", "tap e_arrowRBT", "wait 60", "dump");
+		Play("tap e_underMenuStudentBT", "tap e_studentCardListBT", "wait 60", "dump", "tap e_arrowRBT", "wait 60", "dump", "tap e_sortBT", "wait 30");
 		Assert.Contains("request GET /api/card/list 200", lines);
 		Assert.Contains("text lwfObject text_name: Aoi [N]", lines);
 		Assert.Contains("text lwfObject text_level: 3", lines);
