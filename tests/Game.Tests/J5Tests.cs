@@ -10,11 +10,12 @@ public class J5Tests : PlayerRun
 		Play(ToHome);
 	}
 
-	// The screen's right arrow (not a button of the card list's rows) shows the next card.
+	// The screen's right arrow (not a button of the card list's rows) shows the next card; the sort
+	// popup opens with a button for each column of its table.
 	[Fact]
 	public void CardListShowsTheNewestCardWithItsProfile()
 	{
-		Play("tap e_underMenuStudentBT", "tap e_studentCardListBT", "wait 60", "dump", "tap e_arrowRBT", "wait 60", "dump");
+		Play("tap e_underMenuStudentBT", "tap e_studentCardListBT", "wait 60", "dump", "tap e_arrowRBT", "wait 60", "dump", "tap e_sortBT", "wait 30");
 		Assert.Contains("request GET /api/card/list 200", lines);
 		Assert.Contains("text lwfObject text_name: Aoi [N]", lines);
 		Assert.Contains("text lwfObject text_level: 3", lines);
@@ -44,16 +45,25 @@ public class J5Tests : PlayerRun
 		Assert.Contains(lines, l => l.EndsWith(" text_afterLv: <color=red>5</color>"));
 	}
 
-	// A deck's card slot (a button under the slot's movies) opens the card choice.
+	// A deck's card slot (a button under the slot's movies) opens the card choice: its card taken
+	// out (the totals down), put back, taken out again; the deck renamed and saved.
 	[Fact]
 	public void DeckTakesTheRecommendedDeckAndSavesIt()
 	{
 		Play("tap e_underMenuStudentBT", "tap e_studentDeckBT", "wait 60", "tap e_autoRecommendBT", "wait 30", "dump", "tap e_okBT", "wait 30",
-			"tap e_deckChangeRBT", "wait 30", "tap small_cardSetMC2/cardMC/small_cardSetBT", "wait 30", "dump");
+			"tap e_deckChangeRBT", "wait 30", "tap small_cardSetMC2/cardMC/small_cardSetBT", "wait 30", "dump",
+			"tap e_SelectCardBT", "wait 30", "dump", "tap e_SelectCardBT", "wait 30", "dump", "tap e_SelectCardBT", "wait 30", "tap e_sideOkBT", "wait 30",
+			"tap e_renameClassBT", "wait 30", "tap e_inputClassNameBT", "wait 10", "type Team A", "wait 10", "tap e_okBT", "wait 60", "dump");
 		Assert.Contains("request GET /api/carddeck/recommend/RECOMMEND_DECK/ 200", lines);
 		Assert.Contains("text lwfObject text_totalSports: 150", lines);
-		Assert.Single(lines, "request POST /api/carddeck/updateall/ 200");
 		Assert.Contains("text lwfObject text_sortElement1: Newest", lines);
+		int choice = lines.IndexOf("text lwfObject text_cardNum: 2/9 students");
+		int outOf = lines.IndexOf("text lwfObject text_cardNum: 1/9 students", choice);
+		Assert.True(choice > 0 && outOf > choice && lines[outOf + 1] == "text lwfObject text_tacticsCost: 5/40");
+		Assert.True(lines.IndexOf("text lwfObject text_tacticsCost: 10/40", outOf) > outOf);
+		int saved = lines.IndexOf("request POST /api/user/data/set/DECKNAMES 200");
+		Assert.Equal(2, lines.Count(l => l == "request POST /api/carddeck/updateall/ 200"));
+		Assert.True(saved > outOf && lines.IndexOf("text lwfObject text_totalCost: 5/40", saved) > saved && lines.IndexOf("text lwfObject text_deck: Team A", saved) > saved);
 	}
 
 	[Fact]
@@ -61,13 +71,15 @@ public class J5Tests : PlayerRun
 	{
 		Play("tap e_menuBT", "wait 30", "tap e_u_treasureBT", "wait 60", "dump",
 			"tap e_itemBT", "wait 60", "tap e_completeBT", "wait 10", "dump", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30",
-			"tap e_otoshimono1BT", "wait 20", "tap e_exchangeBT", "wait 20", "tap e_okBT", "wait 30");
+			"tap e_otoshimono1BT", "wait 20", "tap e_exchangeBT", "wait 20", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30",
+			"tap e_otoshimono1BT", "wait 20", "tap e_exchangeBT", "wait 20", "tap e_okBT", "wait 30", "dump");
 		Assert.Contains("text lwfObject text_itemName: Lost Diary", lines);
 		Assert.Contains("text lwfObject text_notify: Complete this series?", lines);
 		Assert.Contains("request POST /api/treasure/complete/ 200", lines);
 		Assert.Contains("popup PopupGetReward(Clone)", lines);
 		// The reward popup's OK closes it and reloads the list (its handler).
 		Assert.Contains("request GET /api/treasure/list/ 200", lines.SkipWhile(line => line != "popup PopupGetReward(Clone)"));
-		Assert.Contains("request POST /api/treasure/exchange/ 200", lines);
+		// The result popup's OK closes it: a second exchange in the same visit is sent.
+		Assert.Equal(2, lines.Count(l => l == "request POST /api/treasure/exchange/ 200"));
 	}
 }
