@@ -181,7 +181,10 @@ namespace Player
 			// BossBattle/Start, End and Game), each with its movie.
 			{ "BossBattle", new[] { "Start/BossBattleStart:LWFParts", "End/BossBattleEnd:LWFParts", "Game/BossBattleBoss:LWFParts" } },
 			{ "TestParts", new[] { "part:TestParts" } },
-			{ "freeGuild", new[] { "LWFParts.guildFreeTop:LWFParts", "pendingScroll:VScrollParts", "applyScroll:VScrollParts", "Popup.PopUpFreeSearchGuild:PopupParts", "Popup.PopUpFreeFoundation:PopupParts", "Popup.PopUpFreeFoundationConfirm:PopupParts" } },
+			{ "freeGuild", new[] { "LWFParts.guildFreeTop:LWFParts", "pendingScroll:VScrollParts", "applyScroll:VScrollParts", "Popup.PopUpFreeSearchGuild:PopupParts", "Popup.PopUpFreeFoundation:PopupParts", "Popup.PopUpFreeFoundationConfirm:PopupParts",
+				"Popup.popupNewsInfoBase:LWFParts", "Popup.popupNewsInfoBase:PopupParts", "Popup.popupNewsInfoBase/guildInviteScroll:VScrollParts", "search/LWFParts.guildFreeSearch:LWFParts" } },
+			// Another guild's page (OtherGuildScene sets its texts and marks on the level's movie).
+			{ "otherGuild", new[] { "LWFParts.guildOtherTop:LWFParts" } },
 		};
 
 		// Objects a level's scene file holds that the code finds by name (GameObject.Find).
