@@ -154,7 +154,8 @@ namespace Player
 			// The guild top's tab, side menu, title and page movies, its board list and post popup, and
 			// its pages (GuildTopScene.pages), each with its tab's part.
 			{ "guildTop", new[] { "LWFParts.guildTopTab:LWFParts", "guildSideMenu:GuildSideMenu", "guildTitle:LWFParts", "guildTitle:GuildTitle", "tabTop/LWFParts.guildTopTop:LWFParts",
-				"tabInvite/LWFParts.guildTopInviteBase:LWFParts", "tabBoard/LWFParts.guildTopBoardBase:LWFParts", "boardScroll:VScrollParts", "Popup.PopUpGuildTopContribute:PopupParts",
+				"tabInvite/LWFParts.guildTopInviteBase:LWFParts", "tabBoard/LWFParts.guildTopBoardBase:LWFParts", "tabBoard/LWFParts.guildTopBoardBase/boardScroll:VScrollParts", "Popup.PopUpGuildTopContribute:PopupParts",
+				"Popup.PopUpGuildTopInvite:LWFParts", "Popup.PopUpGuildTopInvite:PopupParts", "Popup.PopUpGuildTopInvite/ScrollArea:VScrollParts", "Popup.PopUpGuildTopDelete:LWFParts", "Popup.PopUpGuildTopDelete:PopupParts",
 				"tabTop:GuildTopTabTop", "tabInvite:GuildTopTabInvite", "tabBoard:GuildTopTabBoard" } },
 			// The gacha's pages, one for each tab, named after the tab (GachaScene.pages).
 			{ "gacha", new[] { "tabEventGacha:GachaTabEvent", "tabFilmGacha:GachaTabFilm", "tabPointGachaBtn:GachaTabPoint", "tabTicketGachaBtn:GachaTabTicket", "gachaConfirmPopup:PopupParts" } },

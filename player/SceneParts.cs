@@ -40,6 +40,8 @@ namespace Player
 			{ "PopupRecovery.resultObject", typeof(PopupParts) },
 			{ "PopupRecovery.upcapacityObject", typeof(PopupParts) },
 			{ "PopupRecovery.upcapacityResultObject", typeof(PopupParts) },
+			// The guild top's invite list (so spelled).
+			{ "GuildTopTabInvite.inviteSrollObject", typeof(VScrollParts) },
 		};
 
 		// Scroll lists whose rows the game casts to a part of their own kind (UserHomeFeed.SetFeed):
@@ -222,6 +224,10 @@ namespace Player
 			// (LWFParts.awakeInit).
 			if (part is DramRollScrollParts) {
 				((ScrollParts)part).itemPrefab.GetComponent<LWFParts>().lwfObject = null;
+			}
+			// The guild invite result popup lists the invited players' names in one text row.
+			if (part is VScrollParts && part.transform.parent != null && part.transform.parent.name == "Popup.PopUpGuildTopInvite") {
+				((ScrollParts)part).itemPrefab = (GameObject)Resources.Load("Prefabs/TextParts");
 			}
 			Type row;
 			if (Rows.TryGetValue(part.GetType(), out row)) {

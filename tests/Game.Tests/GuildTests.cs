@@ -50,10 +50,15 @@ public class GuildMemberTests : PlayerRun
 	public void GuildButtonOpensTheGuildTopAndItsBoardTakesAPost()
 	{
 		Play("tap e_menuGuildBT", "wait 200", "dump", "tap e_tabBoardBT", "wait 30", "tap e_contributeBT", "wait 20", "tap e_inputContributeBT", "wait 5", "type See you there!", "wait 10", "dump", "tap e_okBT", "wait 30");
+		Play("tap e_dustBoxBT", "wait 20", "dump", "tap e_deleteBT", "wait 30", "tap e_tabInviteBT", "wait 30", "tap e_allApplyBT", "wait 30", "dump");
 		Assert.Contains("level guildTop", lines);
 		Assert.Contains("text lwfObject text_traditionComment: We meet after class.", lines);
 		Assert.Contains("text lwfObject text_boardComment: Practice is on Friday.", lines);
 		Assert.Contains("text lwfObject text_inputContribute: See you there!", lines);
 		Assert.Contains("request POST /api/guild/bbs/post/ 200", lines);
+		Assert.Contains("list inviteSrollObject: 2 rows of LWFParts", lines);
+		Assert.Contains("text TextParts(Clone).0 text: Invited by Kaede", lines);
+		Assert.Contains("text lwfObject text_contributeUser: Hana", lines);
+		Assert.Contains("request POST /api/guild/bbs/delete/ 200", lines);
 	}
 }
