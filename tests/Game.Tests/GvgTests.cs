@@ -34,11 +34,16 @@ public class GvgBattleTests : PlayerRun
 	[Fact]
 	public void BattleButtonOpensTheRunningBattleAndPollsIt()
 	{
-		Play("tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 200", "tap e_goGvgBattleBT", "wait 450", "dump");
+		Play("tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 200", "tap e_goGvgBattleBT", "wait 450", "dump",
+			"tap e_commentBT", "wait 30", "dump", "tap e_writeBT", "wait 20", "tap e_inputBT", "wait 5", "type Heal is ready", "wait 10", "tap e_writeBT", "wait 30", "dump");
 		Assert.Contains("request GET /api/guildbattle/battle/index 200", lines);
 		Assert.Contains("level GvgBattle", lines);
 		Assert.Contains("text lwfObject text_enemyGuildName: Chess Club", lines);
 		Assert.Contains("request GET /api/guildbattle/battle/update/data/0/0 200", lines);
+		// The comments: the list, an empty one refused, a typed one written.
+		Assert.Contains("text lwfObject text_comment: Good luck!", lines);
+		Assert.Single(lines.Where(l => l == "request POST /api/guildbattle/battle/comment/write/ 200"));
+		Assert.Contains("text lwfObject text_comment: Heal is ready", lines);
 	}
 
 	[Fact]
