@@ -42,6 +42,8 @@ namespace Player
 			{ "PopupRecovery.upcapacityResultObject", typeof(PopupParts) },
 			// The guild top's invite list (so spelled).
 			{ "GuildTopTabInvite.inviteSrollObject", typeof(VScrollParts) },
+			// The festival entry's time list.
+			{ "GvgEntry._entryTimeScroll", typeof(VScrollParts) },
 		};
 
 		// Scroll lists whose rows the game casts to a part of their own kind (UserHomeFeed.SetFeed):
@@ -228,6 +230,10 @@ namespace Player
 			// The guild invite result popup lists the invited players' names in one text row.
 			if (part is VScrollParts && part.transform.parent != null && part.transform.parent.name == "Popup.PopUpGuildTopInvite") {
 				((ScrollParts)part).itemPrefab = (GameObject)Resources.Load("Prefabs/TextParts");
+			}
+			// The festival entry's time rows are named after their prefab (GvgEntry.e_entryTimeBT reads a row's index from its name).
+			if (part is VScrollParts && part.name == "_entryTimeScroll") {
+				((ScrollParts)part).itemPrefab.name = "PopUpGvgEntryTimeList";
 			}
 			Type row;
 			if (Rows.TryGetValue(part.GetType(), out row)) {

@@ -13,9 +13,12 @@ public class GvgTests : PlayerRun
 	[Fact]
 	public void FestivalButtonShowsTheFestivalEntryAndRecord()
 	{
-		Play("tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 60", "dump", "tap e_entryBT", "wait 20", "tap e_setBT", "wait 30", "tap e_gvgRecordBT", "wait 30", "dump");
+		Play("tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 60", "dump", "tap e_entryBT", "wait 20", "tap e_timeSet_1stBT", "wait 20", "tap e_entryTimeBT 1", "wait 20",
+			"tap e_timeSet_2ndBT", "wait 20", "tap e_entryTimeBT 2", "wait 20", "dump", "tap e_setBT", "wait 30", "tap e_gvgRecordBT", "wait 30", "dump");
 		Assert.Contains("level gvgTop", lines);
 		Assert.Contains("text lwfObject text_gvgComment: Your guild has not entered the festival.", lines);
+		Assert.Contains("text lwfObject text_1ndBattleTimeList: 12:00 - 13:00", lines);
+		Assert.Contains("text lwfObject text_2ndBattleTimeList: 19:00 - 20:00", lines);
 		Assert.Contains("request POST /api/guildbattle/entry 200", lines);
 		Assert.Contains("popup popUpRecord", lines);
 		Assert.Contains("text lwfObject text_winNum: 4 wins", lines);
