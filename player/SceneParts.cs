@@ -44,6 +44,8 @@ namespace Player
 			{ "GuildTopTabInvite.inviteSrollObject", typeof(VScrollParts) },
 			// The festival entry's time list.
 			{ "GvgEntry._entryTimeScroll", typeof(VScrollParts) },
+			// The festival record's list.
+			{ "GvgRecord.scrollArea", typeof(VScrollParts) },
 		};
 
 		// Scroll lists whose rows the game casts to a part of their own kind (UserHomeFeed.SetFeed):

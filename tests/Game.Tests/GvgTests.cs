@@ -22,6 +22,7 @@ public class GvgTests : PlayerRun
 		Assert.Contains("request POST /api/guildbattle/entry 200", lines);
 		Assert.Contains("popup popUpRecord", lines);
 		Assert.Contains("text lwfObject text_winNum: 4 wins", lines);
+		Assert.Contains("text lwfObject text_enemyGuildName_list: Chess Club", lines);
 	}
 }
 
