@@ -158,6 +158,11 @@ namespace Player
 				"tabInvite/LWFParts.guildTopInviteBase:LWFParts", "tabBoard/LWFParts.guildTopBoardBase:LWFParts", "tabBoard/LWFParts.guildTopBoardBase/boardScroll:VScrollParts", "Popup.PopUpGuildTopContribute:PopupParts",
 				"Popup.PopUpGuildTopInvite:LWFParts", "Popup.PopUpGuildTopInvite:PopupParts", "Popup.PopUpGuildTopInvite/ScrollArea:VScrollParts", "Popup.PopUpGuildTopDelete:LWFParts", "Popup.PopUpGuildTopDelete:PopupParts",
 				"tabTop:GuildTopTabTop", "tabInvite:GuildTopTabInvite", "tabBoard:GuildTopTabBoard" } },
+			// The guild info's tab, side menu, title and page movies, its member list, and its pages
+			// (GuildInfoScene.pages), each with its tab's part.
+			{ "guildInfo", new[] { "LWFParts.guildInfoTab:LWFParts", "guildSideMenu:GuildSideMenu", "guildTitle:LWFParts", "guildTitle:GuildTitle", "tabInfo/LWFParts.guildInfoTop:LWFParts",
+				"tabSituation/LWFParts.guildInfoSituationBase:LWFParts", "tabMember/LWFParts.guildInfoMemberBase:LWFParts", "tabMember/LWFParts.guildInfoMemberBase/memberScroll:VScrollParts",
+				"tabInfo:GuildInfoTabTop", "tabSituation:GuildInfoTabSituation", "tabMember:GuildInfoTabMember" } },
 			// The gacha's pages, one for each tab, named after the tab (GachaScene.pages).
 			{ "gacha", new[] { "tabEventGacha:GachaTabEvent", "tabFilmGacha:GachaTabFilm", "tabPointGachaBtn:GachaTabPoint", "tabTicketGachaBtn:GachaTabTicket", "gachaConfirmPopup:PopupParts" } },
 			{ "PresentBox", new[] { "ScrollArea:VScrollParts" } },

@@ -105,6 +105,11 @@ namespace Player
 			if (field.DeclaringType == typeof(GvgBattle) && field.Name.EndsWith("ChibiCharaList")) {
 				return Enumerable.Repeat(typeof(GvgChibiCharaController), 5).ToArray();
 			}
+			// The guild info's top page finds its movie and the guild's title itself when its field is
+			// empty (GuildInfoTabTop.Awake).
+			if (field.DeclaringType == typeof(GuildInfoTabTop) && field.Name == "lwfParts") {
+				return new Type[0];
+			}
 			// A ScrollParts field holds a VScrollParts, the game's plain list (rows one under another).
 			if (type == typeof(ScrollParts)) {
 				return new[] { typeof(VScrollParts) };
@@ -148,6 +153,7 @@ namespace Player
 			{ "RankingTabPlayer.scrollParts", new[] { "ranking/playerRankingScrollArea" } },
 			{ "RankingTabGuild.scrollParts", new[] { "ranking/guildRankingScrollArea" } },
 			{ "GuildTopScene.pages", new[] { "guildTop/tabTop", "guildTop/tabInvite", "guildTop/tabBoard" } },
+			{ "GuildInfoScene.pages", new[] { "guildInfo/tabInfo", "guildInfo/tabSituation", "guildInfo/tabMember" } },
 		};
 
 		// The values the scene files set on fields that hold no parts.

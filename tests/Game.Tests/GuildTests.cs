@@ -50,7 +50,7 @@ public class GuildMemberTests : PlayerRun
 	public void GuildButtonOpensTheGuildTopAndItsBoardTakesAPost()
 	{
 		Play("tap e_menuGuildBT", "wait 200", "dump", "tap e_tabBoardBT", "wait 30", "tap e_contributeBT", "wait 20", "tap e_inputContributeBT", "wait 5", "type See you there!", "wait 10", "dump", "tap e_okBT", "wait 30");
-		Play("tap e_dustBoxBT", "wait 20", "dump", "tap e_deleteBT", "wait 30", "tap e_tabInviteBT", "wait 30", "tap e_allApplyBT", "wait 30", "dump");
+		Play("tap e_dustBoxBT", "wait 20", "dump", "tap e_deleteBT", "wait 30", "tap e_tabInviteBT", "wait 30", "tap e_allApplyBT", "wait 30", "dump", "tap e_sideInfoBT", "wait 100", "dump");
 		Assert.Contains("level guildTop", lines);
 		Assert.Contains("text lwfObject text_traditionComment: We meet after class.", lines);
 		Assert.Contains("text lwfObject text_boardComment: Practice is on Friday.", lines);
@@ -60,5 +60,9 @@ public class GuildMemberTests : PlayerRun
 		Assert.Contains("text TextParts(Clone).0 text: Invited by Kaede", lines);
 		Assert.Contains("text lwfObject text_contributeUser: Hana", lines);
 		Assert.Contains("request POST /api/guild/bbs/delete/ 200", lines);
+		// The guild's info page: its data and its leader.
+		Assert.Contains("level guildInfo", lines);
+		Assert.Contains("text lwfObject text_guildDate: 2015/04/01", lines);
+		Assert.Contains("text lwfObject text_masterName: Player", lines);
 	}
 }
