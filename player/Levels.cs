@@ -168,12 +168,19 @@ namespace Player
 			{ "treasure", new[] { "detail:LWFParts", "ScrollArea:VScrollParts", "LWFParts.treasuretournamentPt:LWFParts", "Popup.exchangePopup1:PopupParts", "Popup.exchangePopup2:PopupParts", "Popup.exchangePopup3:PopupParts" } },
 			// The festival battle's header and footer movies (GvgBattle's texts and marks name them).
 			{ "GvgBattle", new[] { "HeaderArea:LWFParts", "FooterArea:LWFParts" } },
-			{ "gvgTop", new[] { "popUpGvgEntry:PopupParts", "popUpRecord:PopupParts" } },
+			{ "gvgTop", new[] { "popUpGvgEntry:PopupParts", "popUpRecord:PopupParts",
+				"popUpGvgEntryTime:PopupParts" } },
 			// The guild top's tab, side menu, title and page movies, its board list and post popup, and
 			// its pages (GuildTopScene.pages), each with its tab's part.
 			{ "guildTop", new[] { "LWFParts.guildTopTab:LWFParts", "guildSideMenu:GuildSideMenu", "guildTitle:LWFParts", "guildTitle:GuildTitle", "tabTop/LWFParts.guildTopTop:LWFParts",
-				"tabInvite/LWFParts.guildTopInviteBase:LWFParts", "tabBoard/LWFParts.guildTopBoardBase:LWFParts", "boardScroll:VScrollParts", "Popup.PopUpGuildTopContribute:PopupParts",
+				"tabInvite/LWFParts.guildTopInviteBase:LWFParts", "tabBoard/LWFParts.guildTopBoardBase:LWFParts", "tabBoard/LWFParts.guildTopBoardBase/boardScroll:VScrollParts", "Popup.PopUpGuildTopContribute:PopupParts",
+				"Popup.PopUpGuildTopInvite:LWFParts", "Popup.PopUpGuildTopInvite:PopupParts", "Popup.PopUpGuildTopInvite/ScrollArea:VScrollParts", "Popup.PopUpGuildTopDelete:LWFParts", "Popup.PopUpGuildTopDelete:PopupParts",
 				"tabTop:GuildTopTabTop", "tabInvite:GuildTopTabInvite", "tabBoard:GuildTopTabBoard" } },
+			// The guild info's tab, side menu, title and page movies, its member list, and its pages
+			// (GuildInfoScene.pages), each with its tab's part.
+			{ "guildInfo", new[] { "LWFParts.guildInfoTab:LWFParts", "guildSideMenu:GuildSideMenu", "guildTitle:LWFParts", "guildTitle:GuildTitle", "tabInfo/LWFParts.guildInfoTop:LWFParts",
+				"tabSituation/LWFParts.guildInfoSituationBase:LWFParts", "tabMember/LWFParts.guildInfoMemberBase:LWFParts", "tabMember/LWFParts.guildInfoMemberBase/memberScroll:VScrollParts",
+				"tabInfo:GuildInfoTabTop", "tabSituation:GuildInfoTabSituation", "tabMember:GuildInfoTabMember" } },
 			// The gacha's pages, one for each tab, named after the tab (GachaScene.pages).
 			{ "gacha", new[] { "tabEventGacha:GachaTabEvent", "tabFilmGacha:GachaTabFilm", "tabPointGachaBtn:GachaTabPoint", "tabTicketGachaBtn:GachaTabTicket", "gachaConfirmPopup:PopupParts" } },
 			{ "PresentBox", new[] { "ScrollArea:VScrollParts" } },
@@ -199,7 +206,10 @@ namespace Player
 			// BossBattle/Start, End and Game), each with its movie.
 			{ "BossBattle", new[] { "Start/BossBattleStart:LWFParts", "End/BossBattleEnd:LWFParts", "Game/BossBattleBoss:LWFParts" } },
 			{ "TestParts", new[] { "part:TestParts" } },
-			{ "freeGuild", new[] { "LWFParts.guildFreeTop:LWFParts", "pendingScroll:VScrollParts", "applyScroll:VScrollParts", "Popup.PopUpFreeSearchGuild:PopupParts", "Popup.PopUpFreeFoundation:PopupParts", "Popup.PopUpFreeFoundationConfirm:PopupParts" } },
+			{ "freeGuild", new[] { "LWFParts.guildFreeTop:LWFParts", "pendingScroll:VScrollParts", "applyScroll:VScrollParts", "Popup.PopUpFreeSearchGuild:PopupParts", "Popup.PopUpFreeFoundation:PopupParts", "Popup.PopUpFreeFoundationConfirm:PopupParts",
+				"Popup.popupNewsInfoBase:LWFParts", "Popup.popupNewsInfoBase:PopupParts", "Popup.popupNewsInfoBase/guildInviteScroll:VScrollParts", "search/LWFParts.guildFreeSearch:LWFParts" } },
+			// Another guild's page (OtherGuildScene sets its texts and marks on the level's movie).
+			{ "otherGuild", new[] { "LWFParts.guildOtherTop:LWFParts" } },
 		};
 
 		// Objects a level's scene file holds that the code finds by name (GameObject.Find).

@@ -45,6 +45,12 @@ namespace Player
 			{ "PopupRecovery.resultObject", typeof(PopupParts) },
 			{ "PopupRecovery.upcapacityObject", typeof(PopupParts) },
 			{ "PopupRecovery.upcapacityResultObject", typeof(PopupParts) },
+			// The guild top's invite list (so spelled).
+			{ "GuildTopTabInvite.inviteSrollObject", typeof(VScrollParts) },
+			// The festival entry's time list.
+			{ "GvgEntry._entryTimeScroll", typeof(VScrollParts) },
+			// The festival record's list.
+			{ "GvgRecord.scrollArea", typeof(VScrollParts) },
 		};
 
 		// Scroll lists whose rows the game casts to a part of their own kind (UserHomeFeed.SetFeed):
@@ -104,6 +110,11 @@ namespace Player
 			if (field.DeclaringType == typeof(GvgBattle) && field.Name.EndsWith("ChibiCharaList")) {
 				return Enumerable.Repeat(typeof(GvgChibiCharaController), 5).ToArray();
 			}
+			// The guild info's top page finds its movie and the guild's title itself when its field is
+			// empty (GuildInfoTabTop.Awake).
+			if (field.DeclaringType == typeof(GuildInfoTabTop) && field.Name == "lwfParts") {
+				return new Type[0];
+			}
 			// A ScrollParts field holds a VScrollParts, the game's plain list (rows one under another).
 			if (type == typeof(ScrollParts)) {
 				return new[] { typeof(VScrollParts) };
@@ -152,6 +163,7 @@ namespace Player
 			{ "RankingTabPlayer.scrollParts", new[] { "ranking/playerRankingScrollArea" } },
 			{ "RankingTabGuild.scrollParts", new[] { "ranking/guildRankingScrollArea" } },
 			{ "GuildTopScene.pages", new[] { "guildTop/tabTop", "guildTop/tabInvite", "guildTop/tabBoard" } },
+			{ "GuildInfoScene.pages", new[] { "guildInfo/tabInfo", "guildInfo/tabSituation", "guildInfo/tabMember" } },
 		};
 
 		// An object of a level by its path, an inactive one (a popup not shown) too.
@@ -245,6 +257,14 @@ namespace Player
 				ScrollParts detail = part.GetComponentInChildren<VScrollParts>();
 				detail.gameObject.name = "ScrollAreaDetail";
 				detail.itemPrefab = (GameObject)Resources.Load("Prefabs/TextParts");
+			}
+			// The guild invite result popup lists the invited players' names in one text row.
+			if (part is VScrollParts && part.transform.parent != null && part.transform.parent.name == "Popup.PopUpGuildTopInvite") {
+				((ScrollParts)part).itemPrefab = (GameObject)Resources.Load("Prefabs/TextParts");
+			}
+			// The festival entry's time rows are named after their prefab (GvgEntry.e_entryTimeBT reads a row's index from its name).
+			if (part is VScrollParts && part.name == "_entryTimeScroll") {
+				((ScrollParts)part).itemPrefab.name = "PopUpGvgEntryTimeList";
 			}
 			Type row;
 			if (Rows.TryGetValue(part.GetType(), out row)) {

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 // J27: a guild member's festival button opens the guild festival screen; its leader enters the
@@ -12,12 +13,16 @@ public class GvgTests : PlayerRun
 	[Fact]
 	public void FestivalButtonShowsTheFestivalEntryAndRecord()
 	{
-		Play("tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 60", "dump", "tap e_entryBT", "wait 20", "tap e_setBT", "wait 30", "tap e_gvgRecordBT", "wait 30", "dump");
+		Play("tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 60", "dump", "tap e_entryBT", "wait 20", "tap e_timeSet_1stBT", "wait 20", "tap e_entryTimeBT 1", "wait 20",
+			"tap e_timeSet_2ndBT", "wait 20", "tap e_entryTimeBT 2", "wait 20", "dump", "tap e_setBT", "wait 30", "tap e_gvgRecordBT", "wait 30", "dump");
 		Assert.Contains("level gvgTop", lines);
 		Assert.Contains("text lwfObject text_gvgComment: Your guild has not entered the festival.", lines);
+		Assert.Contains("text lwfObject text_1ndBattleTimeList: 12:00 - 13:00", lines);
+		Assert.Contains("text lwfObject text_2ndBattleTimeList: 19:00 - 20:00", lines);
 		Assert.Contains("request POST /api/guildbattle/entry 200", lines);
 		Assert.Contains("popup popUpRecord", lines);
 		Assert.Contains("text lwfObject text_winNum: 4 wins", lines);
+		Assert.Contains("text lwfObject text_enemyGuildName_list: Chess Club", lines);
 	}
 }
 
@@ -33,17 +38,26 @@ public class GvgBattleTests : PlayerRun
 	[Fact]
 	public void BattleButtonOpensTheRunningBattleAndPollsIt()
 	{
-		Play("tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 200", "tap e_goGvgBattleBT", "wait 450", "dump");
+		Play("tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 200", "tap e_goGvgBattleBT", "wait 450", "dump",
+			"tap e_commentBT", "wait 30", "dump", "tap e_writeBT", "wait 20", "tap e_inputBT", "wait 5", "type Heal is ready", "wait 10", "tap e_writeBT", "wait 30", "dump");
 		Assert.Contains("request GET /api/guildbattle/battle/index 200", lines);
 		Assert.Contains("level GvgBattle", lines);
 		Assert.Contains("text lwfObject text_enemyGuildName: Chess Club", lines);
 		Assert.Contains("request GET /api/guildbattle/battle/update/data/0/0 200", lines);
+		// The comments: the list, an empty one refused, a typed one written.
+		Assert.Contains("text lwfObject text_comment: Good luck!", lines);
+		Assert.Single(lines.Where(l => l == "request POST /api/guildbattle/battle/comment/write/ 200"));
+		Assert.Contains("text lwfObject text_comment: Heal is ready", lines);
 	}
 
 	[Fact]
 	public void HealCommandIsSent()
 	{
-		Play("tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 200", "tap e_goGvgBattleBT", "wait 100", "tap e_healBT", "wait 30", "tap e_commandBT", "wait 60");
+		Play("tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 200", "tap e_goGvgBattleBT", "wait 100", "tap e_healBT", "wait 30", "tap e_commandBT", "wait 60", "wait 1800", "dump");
 		Assert.Contains("request POST /api/guildbattle/battle/attack/execute/ 200", lines);
+		// The heal's answer is applied on screen, and the battle goes on polling for a minute.
+		Assert.Contains("text lwfObject text_life: 100/100", lines);
+		Assert.True(lines.Count(l => l.StartsWith("request GET /api/guildbattle/battle/update/data/")) >= 5);
+		Assert.Equal("level GvgBattle", lines.Last(l => l.StartsWith("level ")));
 	}
 }
