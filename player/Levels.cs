@@ -120,7 +120,9 @@ namespace Player
 			{ "questSelect", new[] { "header/Header:LWFParts", "QuestTitle:LWFParts", "sideMenuController/questMenu/SideMenuNormalQuest:LWFParts", "sideMenuController/questMenu/SideMenuSpecialQuest:LWFParts", "sideMenuController/questMenu/SideMenuTimeQuest:LWFParts" } },
 			// The lesson's title, board, cut-ins and friendship boost, and the rest time's effects
 			// (QuestLesson and QuestRestTimeScene read them by name).
-			{ "questLesson", new[] { "TitleMC:LWFParts", "LessonBoard:LWFParts", "CutIn:LWFParts", "KizunaBoostBG:LWFParts", "KizunaBoostLine:LWFParts" } },
+			{ "questLesson", new[] { "TitleMC:LWFParts", "LessonBoard:LWFParts", "CutIn:LWFParts", "KizunaBoostBG:LWFParts", "KizunaBoostLine:LWFParts" }
+				.Concat(Enumerable.Range(0, 9).Select(i => "myClass_chibicharaController" + i + ":QuestChibiCharaController"))
+				.Concat(Enumerable.Range(0, 15).Select(i => "targetPositionLWFPars" + i + ":LWFParts")).ToArray() },
 			{ "questRestTime", new[] { "DropItem:LWFParts", "ApRecovery:LWFParts", "BpRecovery:LWFParts", "PopularUp:LWFParts", "LoveUp:LWFParts", "BadEffect:LWFParts", "ExcellentEffect:LWFParts", "PerfectEffect:LWFParts", "RestTitleMC:LWFParts", "ThemeChara:LWFParts", "Fukidashi1:LWFParts", "Fukidashi2:LWFParts", "Choice1:LWFParts", "Choice2:LWFParts", "Choice3:LWFParts", "Choice4:LWFParts" } },
 			// The tutorial's lesson holds the lesson's movies with its map title and area boss; its rest
 			// time those of the rest time. The lesson's stage: a chibi character for each of the deck's
@@ -193,6 +195,7 @@ namespace Player
 			{ "scenarioQuest", new[] { "Live2DPlane" } },
 			{ "questRestTime", new[] { "charactor", "choiceMenu", "footer", "effects", "MC" } },
 			{ "tutorialQuestRestTime", new[] { "charactor", "choiceMenu", "footer", "effects", "MC" } },
+			{ "questResult", new[] { "ResultSpecialReward" } },
 			{ "album", new[] { "GroupDrop", "RarityDrop", "ETCDrop", "RankDrop" } },
 			{ "blog", new[] { "list/ScrollArea", "detail", "kizunaList", "SortDrop", "BlogTab/tabParts/profile", "BlogTab/tabParts/attribute", "BlogTab/tabParts/goal" } },
 		};

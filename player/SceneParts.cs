@@ -142,6 +142,8 @@ namespace Player
 			{ "RankingTabPlayer.scrollParts", new[] { "ranking/playerRankingScrollArea" } },
 			{ "RankingTabGuild.scrollParts", new[] { "ranking/guildRankingScrollArea" } },
 			{ "GuildTopScene.pages", new[] { "guildTop/tabTop", "guildTop/tabInvite", "guildTop/tabBoard" } },
+			// The result's panels that slide in after the theme character's: the level gauge's board, the special reward and the reward.
+			{ "QuestResult.etc_objs", new[] { "questResult/Result1Board", "questResult/ResultSpecialReward", "questResult/Result_reward" } },
 		};
 
 		// The values the scene files set on fields that hold no parts.
@@ -160,7 +162,7 @@ namespace Player
 			if (field.DeclaringType == typeof(TutorialQuestLesson) && field.FieldType == typeof(TextAsset[])) {
 				return new[] { (TextAsset)Resources.Load(field.Name) };
 			}
-			// The tutorial lesson's chibi characters and places: those its level holds (Levels.Held).
+			// The lesson's chibi characters and places: those its level holds (Levels.Held).
 			if (field.DeclaringType == typeof(QuestLesson) && (field.Name == "myClass_chibicharaController" || field.Name == "targetPositionLWFPars")) {
 				Type part = field.FieldType.GetElementType();
 				Component[] held = Enumerable.Range(0, 15).Select(i => GameObject.Find(field.Name + i)).TakeWhile(o => o != null).Select(o => o.GetComponent(part)).ToArray();

@@ -139,6 +139,19 @@ namespace GameServer
 				return (404, null);
 			}
 			JsonNode data = Read(file);
+			// A lesson quest's answers tell of the quest entered (its type, id and difficulty) and the
+			// end signal's of the score the lesson sent.
+			if (path == "api/quest/enter") {
+				userData["quest_status"] = new JsonObject { ["quest_type"] = body["quest_type"].DeepClone(), ["quest_id"] = body["quest_id"].DeepClone(), ["difficulty"] = body["difficulty"].DeepClone() };
+			}
+			if (path.StartsWith("api/quest/") && data["quest_status"] is JsonObject quest && userData.TryGetValue("quest_status", out JsonNode entered)) {
+				foreach (KeyValuePair<string, JsonNode> kv in entered.AsObject()) {
+					quest[kv.Key] = kv.Value.DeepClone();
+				}
+				if (body?["total_score"] != null) {
+					quest["score"] = body["total_score"].DeepClone();
+				}
+			}
 			if (StatusEvents.TryGetValue(file, out string eventName)) {
 				events.Add(new JsonObject { ["event_name"] = eventName, ["data"] = data.DeepClone() });
 			}

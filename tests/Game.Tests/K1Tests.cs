@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 // J2 (lesson quest) and J11 (skill tree): reached from the home screen's global menu, against the
@@ -23,22 +24,28 @@ public class K1Tests : PlayerRun
 	}
 
 	// A character's row (a button of the row's own) opens that character's lessons; a lesson's
-	// difficulty and the start button enter the quest; after the rest time's question its end
-	// signal shows the result.
+	// difficulty and the start button enter the quest; the player's taps on the running chibi
+	// characters score; after the rest time's question its end signal shows the result with the
+	// lesson's score, and the result's pages lead back to the list.
 	[Fact]
 	public void LessonQuestPlaysALessonToItsResult()
 	{
-		Play("tap e_u_questBT", "wait 200", "tap e_charactorBT", "wait 60", "dump", "tap e_lessonBT", "wait 60",
-			"tap e_QuestLevelListBT", "wait 60", "tap e_startBT", "wait 1500",
-			"tap e_choice1BT", "wait 200", "tap touchArea", "wait 200", "tap touchArea", "wait 1500", "dump");
-		Assert.Contains("text lwfObject text_charaName: Aoi", lines);
+		string[] cheers = Enumerable.Range(0, 30).SelectMany(i => new[] { "tap touch", "wait 10" }).ToArray();
+		Play("tap e_u_questBT", "wait 200", "tap e_charactorBT 1", "wait 60", "dump", "tap e_lessonBT", "wait 60",
+			"tap e_QuestLevelListBT 1", "wait 60", "tap e_startBT", "wait 100");
+		Play(cheers);
+		Play("wait 300", "tap e_choice1BT", "wait 200", "tap touchArea", "wait 200", "tap touchArea", "wait 200");
+		Play(cheers);
+		Play("wait 600", "dump", "tap e_nextBT", "wait 60", "tap e_nextBT", "wait 60", "tap e_nextBT", "wait 60", "tap e_nextBT", "wait 200", "dump");
+		Assert.Contains("text lwfObject text_charaName: Hana", lines);
 		Assert.Contains("text lwfObject text_hour: 1/9", lines);
 		Assert.Contains("request POST /api/quest/enter/ 200", lines);
 		Assert.Contains("level questLesson", lines);
 		Assert.Contains("level questRestTime", lines);
 		Assert.Contains("request POST /api/quest/endsignal/ 200", lines);
 		Assert.Contains("level questResult", lines);
-		Assert.Contains("text lwfObject text_score: 800", lines);
+		Assert.Contains("text lwfObject text_score: 500", lines);
+		Assert.Equal("level questSelect", lines.Last(line => line.StartsWith("level ")));
 	}
 
 	// A lesson skill's acquire popup spends a point; its OK is disabled at zero points; the
