@@ -1,7 +1,7 @@
 // The start: does the Unity player's part for the game. It registers the levels, makes the main
 // camera and the first level's object (StartScript), or opens the level named on its command line
 // in place of the title, runs frames and reads typed commands from standard input, one a line:
-// tap NAME [N], type TEXT, key NAME, wait N, dump, quit.
+// tap NAME [N], press NAME [N], type TEXT, key NAME, wait N, dump, quit.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,6 +13,8 @@ namespace Player
 	{
 		// Frames run after a tap, a key or a typed text, so the game takes it in.
 		const int StepFrames = 10;
+		// The frames a press is held still: 0.4 s.
+		const int PressFrames = 12;
 
 		public static int Main(string[] args)
 		{
@@ -94,11 +96,14 @@ namespace Player
 			case "quit":
 				return false;
 			case "tap":
+			case "press":
 				string[] words = arg.Split(' ');
 				Touch.Row = words.Length > 1 ? int.Parse(words[1]) : 0;
 				GestureObserver.instance.hitSelectListener = Touch.Hit;
-				EngineHost.Tap(words[0].StartsWith("e_") ? words[0].Substring(2) : words[0]);
-				EngineHost.Frames(StepFrames);
+				// A press is held past the game's long-press time (GestureObserver.longPressTime).
+				int held = verb == "press" ? PressFrames : 0;
+				EngineHost.Tap(words[0].StartsWith("e_") ? words[0].Substring(2) : words[0], held);
+				EngineHost.Frames(StepFrames + held);
 				return true;
 			case "type":
 				EngineHost.SetKeyboardText(arg);

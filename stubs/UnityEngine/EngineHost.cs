@@ -71,10 +71,12 @@ namespace UnityEngine
 		// object's state, say), set before the part wakes.
 		public static Action<Component> PartValues;
 
-		public static void Tap(string buttonName)
+		// A touch on the button; held still HELD frames before it comes up (a long press).
+		public static void Tap(string buttonName, int held = 0)
 		{
 			TouchTarget = buttonName;
 			touchSteps.Enqueue(() => { TouchTarget = buttonName; SetTouch(TouchPhase.Began); });
+			for (int i = 0; i < held; i++) touchSteps.Enqueue(() => SetTouch(TouchPhase.Stationary));
 			touchSteps.Enqueue(() => { SetTouch(TouchPhase.Ended); clearTouchTarget = true; });
 		}
 		static void SetTouch(TouchPhase phase)

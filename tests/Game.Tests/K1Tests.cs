@@ -23,6 +23,16 @@ public class K1Tests : PlayerRun
 		Assert.Contains("text lwfObject text_name: Hana", lines);
 	}
 
+	// A long press on a lesson's difficulty shows that difficulty's rewards.
+	[Fact]
+	public void LessonQuestLongPressShowsTheRewards()
+	{
+		Play("tap e_u_questBT", "wait 200", "tap e_charactorBT 1", "wait 60", "tap e_lessonBT", "wait 60", "press e_QuestLevelListBT 1", "wait 60", "dump");
+		Assert.Contains("request GET /api/quest/info/reward/1/2/2 200", lines);
+		Assert.Contains("popup questRewardQuestReward", lines);
+		Assert.Contains("text lwfObject text_bestScore: 500", lines);
+	}
+
 	// A character's row (a button of the row's own) opens that character's lessons; a lesson's
 	// difficulty and the start button enter the quest; the player's taps on the running chibi
 	// characters score; after the rest time's question its end signal shows the result with the
@@ -58,5 +68,25 @@ public class K1Tests : PlayerRun
 		Assert.Single(lines, "request POST /api/player/skill/acquire/level 200");
 		Assert.Contains("popup popupGetSkillResult", lines);
 		Assert.Contains("text lwfObject text_lessonSkillPt: 2 pt", lines);
+	}
+}
+
+// J2 with the player's activity points short (the server stand-in's apshort data): the quest's
+// enter answers that they are empty, and the recovery popup opens.
+public class K1ApShortTests : PlayerRun
+{
+	public K1ApShortTests() : base("apshort")
+	{
+		Play(ToHome);
+	}
+
+	[Fact]
+	public void LessonQuestWithAPShortOpensTheRecoveryPopup()
+	{
+		Play("tap e_menuBT", "tap e_u_questBT", "wait 200", "tap e_charactorBT", "wait 60", "tap e_lessonBT", "wait 60",
+			"tap e_QuestLevelListBT", "wait 60", "tap e_startBT", "wait 100");
+		Assert.Contains("request POST /api/quest/enter/ 200", lines);
+		Assert.Contains("popup apObject", lines);
+		Assert.DoesNotContain("level questLesson", lines);
 	}
 }
