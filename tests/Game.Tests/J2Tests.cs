@@ -47,13 +47,28 @@ public class J2Tests : PlayerRun
 		Assert.Contains(lines, line => line.EndsWith(" text_title: First Day"));
 	}
 
+	// A main story row plays its unread story to its end: the read is sent, its reward popup's OK
+	// goes back to the list; the second row's story has its own text. The special and
+	// introduction kinds list their own stories.
 	[Fact]
 	public void StoryRowPlaysItsStory()
 	{
+		string[] toEnd = { "tap e_nextBT", "wait 60", "tap e_nextBT", "wait 100", "tap e_okBT", "wait 200" };
 		Play("tap e_storyBT", "tap e_mainStoryBT", "wait 60", "tap e_story1BT", "wait 200", "dump");
+		Play(toEnd);
+		Play("tap e_story1BT 1", "wait 200", "dump");
+		Play(toEnd);
+		Play("tap e_menuBT", "tap e_u_userHomeBT", "wait 160", "tap e_storyBT", "wait 30", "tap e_specialStoryBT", "wait 60", "dump",
+			"tap e_menuBT", "tap e_u_userHomeBT", "wait 160", "tap e_storyBT", "wait 30", "tap e_introStoryBT", "wait 60", "dump");
 		Assert.Contains("level storyPlayer", lines);
 		Assert.Contains("request GET /api/story/text/1/1 200", lines);
 		Assert.Contains("text lwfObject text_serif: The first day of school begins.", lines);
+		Assert.Contains("request GET /api/story/text/1060001/1 200", lines);
+		Assert.Contains("text lwfObject text_serif: A second day, and a new friend.", lines);
+		Assert.Equal(2, lines.Count(line => line == "request POST /api/story/read/ 200"));
+		Assert.Equal(2, lines.Count(line => line == "popup PopupGetReward(Clone)"));
+		Assert.Contains(lines, line => line.EndsWith(" text_title: Summer Festival"));
+		Assert.Contains(lines, line => line.EndsWith(" text_title: Meet Aoi"));
 	}
 
 	// The drum list is in name order, Mei third; the sort drop-down (its own tap callback) orders it
