@@ -4,13 +4,14 @@ using Xunit;
 public class LessonTests : PlayerRun
 {
 	// The side menu's homework button lists the tasks, completed first; a completed task's reward
-	// is taken and its popup names it; its close button closes it, so the task is tapped again.
+	// is taken and its popup names it; its close button closes it, and the second row's task, not
+	// yet completed, jumps to its scene (the lesson quest).
 	[Fact]
 	public void HomeworkListsTasksAndTakesACompletedOnesReward()
 	{
 		Play(ToHome);
 		Play("tap e_homeworkBT", "wait 60", "dump",
-			"tap e_item_BT", "dump", "tap e_closeBT", "wait 30", "tap e_item_BT", "wait 30");
+			"tap e_item_BT", "dump", "tap e_closeBT", "wait 30", "tap e_item_BT 1", "wait 30");
 		Assert.Contains("level subject", lines);
 		Assert.Contains("text lwfObject text_questName: Open the first quest", lines);
 		Assert.Contains("request POST /api/subject/take 200", lines);
