@@ -164,6 +164,8 @@ namespace Player
 			{ "RankingTabGuild.scrollParts", new[] { "ranking/guildRankingScrollArea" } },
 			{ "GuildTopScene.pages", new[] { "guildTop/tabTop", "guildTop/tabInvite", "guildTop/tabBoard" } },
 			{ "GuildInfoScene.pages", new[] { "guildInfo/tabInfo", "guildInfo/tabSituation", "guildInfo/tabMember" } },
+			// The result's panels that slide in after the theme character's: the level gauge's board, the special reward and the reward.
+			{ "QuestResult.etc_objs", new[] { "questResult/Result1Board", "questResult/ResultSpecialReward", "questResult/Result_reward" } },
 		};
 
 		// An object of a level by its path, an inactive one (a popup not shown) too.
@@ -189,7 +191,7 @@ namespace Player
 			if (field.DeclaringType == typeof(TutorialQuestLesson) && field.FieldType == typeof(TextAsset[])) {
 				return new[] { (TextAsset)Resources.Load(field.Name) };
 			}
-			// The tutorial lesson's chibi characters and places: those its level holds (Levels.Held).
+			// The lesson's chibi characters and places: those its level holds (Levels.Held).
 			if (field.DeclaringType == typeof(QuestLesson) && (field.Name == "myClass_chibicharaController" || field.Name == "targetPositionLWFPars")) {
 				Type part = field.FieldType.GetElementType();
 				Component[] held = Enumerable.Range(0, 15).Select(i => GameObject.Find(field.Name + i)).TakeWhile(o => o != null).Select(o => o.GetComponent(part)).ToArray();
