@@ -142,6 +142,10 @@ namespace Player
 			{ "RankingTabPlayer.scrollParts", new[] { "ranking/playerRankingScrollArea" } },
 			{ "RankingTabGuild.scrollParts", new[] { "ranking/guildRankingScrollArea" } },
 			{ "GuildTopScene.pages", new[] { "guildTop/tabTop", "guildTop/tabInvite", "guildTop/tabBoard" } },
+			// The present box's lists, which it fills by their names (PresentBoxScene.renderCurrentPage).
+			{ "PresentBoxScene.presentScroll", new[] { "PresentBox/ScrollArea" } },
+			{ "PresentBoxScene.presentScrollSort", new[] { "PresentBox/ScrollAreaCard" } },
+			{ "PresentBoxScene.historyScroll", new[] { "PresentBox/ScrollAreaHistory" } },
 		};
 
 		// The values the scene files set on fields that hold no parts.

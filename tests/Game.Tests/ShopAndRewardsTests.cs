@@ -48,14 +48,19 @@ public class ShopAndRewardsTests : PlayerRun
 		Assert.Contains("text MovieInstance.2 _root.windowMC:text_result: Aoi [N] (Normal) joined your class!", lines);
 	}
 
-	// J16: the listed gift is received and leaves the box.
+	// J16: three gifts of different kinds are listed; the second is received, then all the rest,
+	// and the empty box says so.
 	[Fact]
 	public void PresentBoxReceivesTheListedGift()
 	{
-		Play("tap e_presentBT", "wait 200", "dump", "tap e_receiveBT", "wait 60", "dump");
+		Play("tap e_presentBT", "wait 200", "dump", "tap e_receiveBT 1", "wait 60", "dump", "tap e_side_allReceiveBT", "wait 60", "dump");
 		Assert.Contains("text lwfObject text_cardName: Aoi [N] x1", lines);
-		Assert.Contains("request POST /api/gift/pick 200", lines);
+		Assert.Contains("text lwfObject text_itemName: Gold x500", lines);
+		Assert.Contains("text lwfObject text_itemName: Star Orb x5", lines);
+		Assert.Equal(2, lines.FindAll(l => l == "request POST /api/gift/pick 200").Count);
+		Assert.Contains("text lwfObject text_presentNum:   2/500 gifts", lines);
 		Assert.Equal("text lwfObject text_presentNum:   0/500 gifts", lines.FindLast(l => l.StartsWith("text lwfObject text_presentNum:")));
+		Assert.Contains("text noneDataTextArea text: There are no gifts.", lines);
 	}
 
 	// J18: the store's product is offered; buying it fails unpaid, no stones are topped up, and
