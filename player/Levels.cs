@@ -158,7 +158,9 @@ namespace Player
 				"tabTop:GuildTopTabTop", "tabInvite:GuildTopTabInvite", "tabBoard:GuildTopTabBoard" } },
 			// The gacha's pages, one for each tab, named after the tab (GachaScene.pages).
 			{ "gacha", new[] { "tabEventGacha:GachaTabEvent", "tabFilmGacha:GachaTabFilm", "tabPointGachaBtn:GachaTabPoint", "tabTicketGachaBtn:GachaTabTicket", "gachaConfirmPopup:PopupParts" } },
-			{ "PresentBox", new[] { "ScrollArea:VScrollParts", "ScrollAreaCard:VScrollParts", "ScrollAreaHistory:VScrollParts" } },
+			// The present box's lists, and its history page's movie (the page is not the blank object of
+			// the history tab's button).
+			{ "PresentBox", new[] { "ScrollArea:VScrollParts", "ScrollAreaCard:VScrollParts", "ScrollAreaHistory:VScrollParts", "tabHistory:LWFParts" } },
 			// The gacha result's list (its rows in resultScroll), its detail page and the retry popup
 			// (GachaResultScene.Init finds the parts below it; GachaManager shows the popup by name).
 			{ "gachaResult", new[] { "resultList:GachaResultScroll", "resultList/resultScroll:VScrollParts", "resultDetail:GachaResultDetailTab", "gachaRetryPopup:PopupParts" } },

@@ -49,18 +49,21 @@ public class ShopAndRewardsTests : PlayerRun
 	}
 
 	// J16: three gifts of different kinds are listed; the second is received, then all the rest,
-	// and the empty box says so.
+	// and the empty box says so; the history lists the three with the one received before.
 	[Fact]
 	public void PresentBoxReceivesTheListedGift()
 	{
-		Play("tap e_presentBT", "wait 200", "dump", "tap e_receiveBT 1", "wait 60", "dump", "tap e_side_allReceiveBT", "wait 60", "dump");
+		Play("tap e_presentBT", "wait 200", "dump", "tap e_receiveBT 1", "wait 60", "dump", "tap e_side_allReceiveBT", "wait 60", "dump",
+			"tap e_tabHistoryBT", "wait 60", "dump");
 		Assert.Contains("text lwfObject text_cardName: Aoi [N] x1", lines);
 		Assert.Contains("text lwfObject text_itemName: Gold x500", lines);
 		Assert.Contains("text lwfObject text_itemName: Star Orb x5", lines);
 		Assert.Equal(2, lines.FindAll(l => l == "request POST /api/gift/pick 200").Count);
 		Assert.Contains("text lwfObject text_presentNum:   2/500 gifts", lines);
-		Assert.Equal("text lwfObject text_presentNum:   0/500 gifts", lines.FindLast(l => l.StartsWith("text lwfObject text_presentNum:")));
+		Assert.Contains("text lwfObject text_presentNum:   0/500 gifts", lines);
 		Assert.Contains("text noneDataTextArea text: There are no gifts.", lines);
+		Assert.Contains("list ScrollAreaHistory: 4 rows of LWFParts", lines);
+		Assert.Contains("text lwfObject text_itemName: Gold x100", lines);
 	}
 
 	// J18: the store's product is offered; buying it fails unpaid, no stones are topped up, and
