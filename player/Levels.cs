@@ -111,7 +111,9 @@ namespace Player
 			// The other player's page: its greeting popups and the friend request popup (shown by name).
 			{ "othersPage", new[] { "popupPartsGreet1:LWFParts", "popupPartsGreet1:PopupParts", "popupPartsGreet2:LWFParts",
 				"popupPartsGreet2:PopupParts", "popupPartsGreet3:LWFParts", "popupPartsGreet3:PopupParts",
-				"popupApplyFriend:LWFParts", "popupApplyFriend:PopupParts" } },
+				"popupApplyFriend:LWFParts", "popupApplyFriend:PopupParts",
+				// Its greeting log and the guild invite popup (shown by name).
+				"otherListScroll:VScrollParts", "popupInviteGuild:LWFParts", "popupInviteGuild:PopupParts" } },
 			// The skill tree's lesson page list and its acquire and result popups.
 			{ "skillTree", new[] { "tabPlayerSkill/lessonScrollArea:VScrollParts", "popupGetSkill:LWFParts", "popupGetSkill:PopupParts", "popupGetSkillResult:LWFParts", "popupGetSkillResult:PopupParts" } },
 			// The lesson quest's header and title, and its side menu: the quest kind tabs and the

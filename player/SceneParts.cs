@@ -146,6 +146,7 @@ namespace Player
 			{ "PresentBoxScene.presentScroll", new[] { "PresentBox/ScrollArea" } },
 			{ "PresentBoxScene.presentScrollSort", new[] { "PresentBox/ScrollAreaCard" } },
 			{ "PresentBoxScene.historyScroll", new[] { "PresentBox/ScrollAreaHistory" } },
+			{ "OthersPageScene.scrollParts", new[] { "othersPage/otherListScroll" } },
 		};
 
 		// The values the scene files set on fields that hold no parts.

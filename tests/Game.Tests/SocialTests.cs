@@ -28,25 +28,35 @@ public class SocialTests : PlayerRun
 	public void GreetingsScreenListsGreetingsAndGreetsBack()
 	{
 		Play("tap e_underMenuConnectBT", "tap e_connectGreetingBT", "wait 60",
-			"tap e_greetBT", "wait 30", "tap e_okBT", "wait 30", "tap e_txtInputBT", "type Thanks!", "tap e_okBT", "wait 30", "dump");
+			"tap e_greetBT", "wait 30", "tap e_okBT", "wait 30", "tap e_txtInputBT", "type Thanks!", "tap e_okBT", "wait 30", "dump",
+			"tap e_closeBT", "wait 30", "tap e_profileBT", "wait 60", "dump");
 		Assert.Contains("request GET /api/greet/list/0/10/ 200", lines);
 		Assert.Contains("text lwfObject text_comment_log: Good morning!", lines);
 		Assert.Contains("request POST /api/greet/greet/1002 200", lines);
 		Assert.Contains("text lwfObject text_getpoint_greeting: You got 10 friend points.", lines);
 		Assert.Contains("request POST /api/greet/comment/1002 200", lines);
+		// J21: the greeting row's profile opens the sender's page.
+		Assert.Contains("request GET /api/player/detail/1002 200", lines);
+		Assert.Contains("text lwfObject text_username_profile: Hana", lines);
 	}
 
 	[Fact]
 	public void OtherPlayersPageFromAFriendsProfileGreetsAndAppliesAsFriend()
 	{
 		Play("tap e_underMenuConnectBT", "tap e_connectFriendBT", "wait 60", "tap e_profileBT", "wait 60",
-			"tap e_greetBT", "wait 30", "tap e_applyFriendBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_applyFriendBT", "wait 30");
+			"tap e_greetBT", "wait 30", "tap e_applyFriendBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_applyFriendBT", "wait 30",
+			"tap e_applyGuildBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_logBT", "wait 60", "dump");
 		Assert.Contains("request GET /api/player/detail/1003 200", lines);
 		Assert.Contains("text lwfObject text_username_profile: Ren", lines);
 		Assert.Contains("text lwfObject text_win_pvp: 9 wins", lines);
 		Assert.Contains("request POST /api/greet/greet/1003 200", lines);
 		Assert.Single(lines, "request POST /api/friend/request/1003 200");
 		Assert.Contains("text lwfObject text_comment_applyFriend: Send a friend request to Ren?", lines);
+		// The guild invite is sent and confirmed; the greeting log lists the player's greetings.
+		Assert.Contains("request POST /api/guild/index/invite/send 200", lines);
+		Assert.Contains("text lwfObject text_comment_invite: Invite Ren to your guild?", lines);
+		Assert.Contains("list otherListScroll: 1 rows of LWFParts", lines);
+		Assert.Contains("text lwfObject text_comment_log: Good morning!", lines);
 	}
 
 	[Fact]
