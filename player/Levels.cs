@@ -104,7 +104,11 @@ namespace Player
 			{ "friend", new[] { "tabHimetomo/himetomoScrollArea:VScrollParts",
 				"tabHimetomo/popupPartsGreet1:LWFParts", "tabHimetomo/popupPartsGreet1:PopupParts",
 				"tabHimetomo/popupPartsGreet2:LWFParts", "tabHimetomo/popupPartsGreet2:PopupParts",
-				"tabHimetomo/popupPartsGreet3:LWFParts", "tabHimetomo/popupPartsGreet3:PopupParts" } },
+				"tabHimetomo/popupPartsGreet3:LWFParts", "tabHimetomo/popupPartsGreet3:PopupParts",
+				// The requests' and the search's lists, their accept (shown by name), refuse and request popups.
+				"tabNoAccept/noAcceptScrollArea:VScrollParts", "tabNoAccept/popupAccept:LWFParts", "tabNoAccept/popupAccept:PopupParts",
+				"refusePopupParts:LWFParts", "refusePopupParts:PopupParts",
+				"tabSearch/searchScrollArea:VScrollParts", "tabSearch/applyPopupParts:LWFParts", "tabSearch/applyPopupParts:PopupParts" } },
 			{ "blessList", new[] { "ScrollArea:VScrollParts",
 				"popupPartsGreet1:LWFParts", "popupPartsGreet1:PopupParts", "popupPartsGreet2:LWFParts", "popupPartsGreet2:PopupParts",
 				"popupPartsGreet3:LWFParts", "popupPartsGreet3:PopupParts" } },
