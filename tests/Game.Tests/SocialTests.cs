@@ -88,9 +88,14 @@ public class SocialTests : PlayerRun
 	[Fact]
 	public void ReferralShowsTheCodeAndAcceptsAFriendsCode()
 	{
-		Play("tap e_underMenuConnectBT", "tap e_connectInvitationBT", "wait 60",
-			"tap e_inputTxtBT", "type CD34", "tap e_inputOkBT", "wait 30", "dump");
+		Play("tap e_underMenuConnectBT", "tap e_connectInvitationBT", "wait 60", "tap e_successNumBT", "wait 30", "dump",
+			"tap e_closeBT", "wait 30", "tap e_reviewBT", "wait 30", "tap e_inputTxtBT", "type CD34", "tap e_inputOkBT", "wait 30", "dump");
 		Assert.Contains("text lwfObject text_myCode: AB12", lines);
+		// The success list's popup lists the invited player; the review's reward is asked for.
+		Assert.Contains("popup Popup.successListPopup", lines);
+		Assert.Contains("list ScrollArea: 1 rows of LWFParts", lines);
+		Assert.Contains("text lwfObject text_name: Ren", lines);
+		Assert.Contains("request POST /api/referral/acquire/review_reward 200", lines);
 		Assert.Contains("request POST /api/referral/accept 200", lines);
 		Assert.Contains("text lwfObject text_title: Invitation accepted", lines);
 	}
