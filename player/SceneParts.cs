@@ -214,6 +214,10 @@ namespace Player
 			if (part is LWFParts && part.transform.root.name == "BossBattle") {
 				((UIParts)part).isNotAutoSetListener = true;
 			}
+			// The shop's purchase agreement list shows text: its rows are text parts (ShopScene.exexutePayment).
+			if (part is VScrollParts && part.gameObject.name == "ScrollAreaFirst_shop") {
+				((VScrollParts)part).itemPrefab = (GameObject)Resources.Load("Prefabs/TextParts");
+			}
 			// A Live2D model tells its level's scene of the motions it plays (UserHomeScene.live2DMotionCallback).
 			if (part is Live2DModel) {
 				((Live2DModel)part).callbackObject = part.transform.root.gameObject;

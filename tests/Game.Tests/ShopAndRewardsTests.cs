@@ -66,13 +66,18 @@ public class ShopAndRewardsTests : PlayerRun
 		Assert.Contains("text lwfObject text_itemName: Gold x100", lines);
 	}
 
-	// J18: the store's product is offered; buying it fails unpaid, no stones are topped up, and
-	// the player goes on from the shop to home.
+	// J18: the store's six products are offered; buying one fails unpaid, as does one after the
+	// agreement popup; no stones are topped up, and the player goes on from the shop to home.
 	[Fact]
 	public void ShopPurchaseFailsUnpaidAndTheShopGoesOn()
 	{
-		Play("tap e_goShopBT", "wait 200", "dump", "tap e_charge1BT", "wait 30", "tap e_returnBT", "wait 200");
+		Play("tap e_goShopBT", "wait 200", "dump", "tap e_charge1BT", "wait 30", "tap e_charge2BT", "wait 30", "tap e_charge6BT", "wait 30", "dump",
+			"tap e_agreementBT", "wait 30", "tap e_returnBT", "wait 200");
 		Assert.Contains("text lwfObject _root.charge1MC:text_chargeNum: coin_100", lines);
+		// The store's prices; a price of 3000 or more asks the purchase agreement first.
+		Assert.Contains("text lwfObject _root.charge6MC:text_price: \u00a56000", lines);
+		Assert.Contains("popup Popup.StartStartPopUp_LFirst_shop", lines);
+		Assert.Contains(lines, l => l.StartsWith("text TextParts(Clone).0 text: Purchases of 3000 yen or more"));
 		Assert.DoesNotContain(lines, l => l.Contains("android_verify_receipt"));
 		Assert.True(lines.LastIndexOf("request POST /api/bulk/ 200") > lines.IndexOf("level shop"));
 	}

@@ -31,9 +31,15 @@ public class GoogleSkuInfo
 }
 
 // The billing answers, in the next frame: an inventory query lists the products asked for (named by
-// their id, no price known) and nothing owned; a purchase fails.
+// their id, at the store catalog's price in yen, none for a product the catalog lacks) and nothing
+// owned; a purchase fails.
 public static class GoogleIABManager
 {
+	// The store's catalog: the price of each coin pack.
+	static readonly Dictionary<string, int> Catalog = new Dictionary<string, int> {
+		{ "coin_100", 120 }, { "coin_300", 360 }, { "coin_500", 600 }, { "coin_1000", 1200 }, { "coin_3000", 3600 }, { "coin_5000", 6000 },
+	};
+
 	public static event Action<List<GooglePurchase>, List<GoogleSkuInfo>> queryInventorySucceededEvent;
 	public static event Action<string> queryInventoryFailedEvent;
 	public static event Action<GooglePurchase> purchaseSucceededEvent;
@@ -44,7 +50,9 @@ public static class GoogleIABManager
 		List<GoogleSkuInfo> listed = new List<GoogleSkuInfo>();
 		foreach (string sku in skus) {
 			if (sku != null) {
-				listed.Add(new GoogleSkuInfo { productId = sku, title = sku, price = string.Empty });
+				int yen;
+				bool priced = Catalog.TryGetValue(sku, out yen);
+				listed.Add(new GoogleSkuInfo { productId = sku, title = sku, price = priced ? "\u00a5" + yen : string.Empty, priceAmountMicros = yen * 1000000L });
 			}
 		}
 		queryInventorySucceededEvent?.Invoke(new List<GooglePurchase>(), listed);
