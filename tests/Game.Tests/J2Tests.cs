@@ -56,20 +56,22 @@ public class J2Tests : PlayerRun
 		Assert.Contains("text lwfObject text_serif: The first day of school begins.", lines);
 	}
 
-	// The drum list is in name order, Mei third; Hana's row opens her page (her comments); back at
-	// the list, the sort drop-down (its own tap callback) orders it
-	// by popularity, least first, Aoi third: a tap on her row turns the drum to it, the next opens
-	// her page.
+	// The drum list is in name order, Mei third; Hana's row opens her page (her comments, her rank)
+	// and her rank-up reward is picked; back at the list, the sort drop-down (its own tap callback)
+	// orders it by popularity, least first, Aoi third: a tap on her row turns the drum to it, the
+	// next opens her page.
 	[Fact]
 	public void StudentBlogListsTheStudents()
 	{
 		Play("tap e_underMenuStudentBT", "tap e_studentBlogBT", "wait 60", "dump",
-			"tap e_charaListBT 1", "wait 30", "tap e_charaListBT 1", "wait 60", "dump", "tap e_side_returnBT", "wait 30",
+			"tap e_charaListBT 1", "wait 30", "tap e_charaListBT 1", "wait 60", "tap e_getRewardBT", "wait 30", "dump", "tap e_side_returnBT", "wait 30",
 			"tap e_sortBT", "wait 10", "tap e_list4BT", "wait 30", "tap e_charaListBT 2", "wait 30", "tap e_charaListBT 2", "wait 60", "dump");
 		Assert.Contains("level blog", lines);
 		Assert.Contains("text itemPrefab(Clone).2 text_charaListName: Mei", lines);
 		Assert.Contains("text itemPrefab(Clone).2 text_charaListTitle: Class Rep", lines);
 		Assert.Contains("text lwfObject text_name: Hana", lines);
+		Assert.Contains("text lwfObject text_rank: 1", lines);
+		Assert.Contains("request POST /api/charactor/pick/rankupreward 200", lines);
 		Assert.Contains("text lwfObject text_sort: Least popular", lines);
 		Assert.Contains("text lwfObject text_name: Aoi", lines);
 	}
