@@ -114,14 +114,20 @@ namespace Player
 			{ "friend", new[] { "tabHimetomo/himetomoScrollArea:VScrollParts",
 				"tabHimetomo/popupPartsGreet1:LWFParts", "tabHimetomo/popupPartsGreet1:PopupParts",
 				"tabHimetomo/popupPartsGreet2:LWFParts", "tabHimetomo/popupPartsGreet2:PopupParts",
-				"tabHimetomo/popupPartsGreet3:LWFParts", "tabHimetomo/popupPartsGreet3:PopupParts" } },
+				"tabHimetomo/popupPartsGreet3:LWFParts", "tabHimetomo/popupPartsGreet3:PopupParts",
+				// The requests' and the search's lists, their accept (shown by name), refuse and request popups.
+				"tabNoAccept/noAcceptScrollArea:VScrollParts", "tabNoAccept/popupAccept:LWFParts", "tabNoAccept/popupAccept:PopupParts",
+				"refusePopupParts:LWFParts", "refusePopupParts:PopupParts",
+				"tabSearch/searchScrollArea:VScrollParts", "tabSearch/applyPopupParts:LWFParts", "tabSearch/applyPopupParts:PopupParts" } },
 			{ "blessList", new[] { "ScrollArea:VScrollParts",
 				"popupPartsGreet1:LWFParts", "popupPartsGreet1:PopupParts", "popupPartsGreet2:LWFParts", "popupPartsGreet2:PopupParts",
 				"popupPartsGreet3:LWFParts", "popupPartsGreet3:PopupParts" } },
 			// The other player's page: its greeting popups and the friend request popup (shown by name).
 			{ "othersPage", new[] { "popupPartsGreet1:LWFParts", "popupPartsGreet1:PopupParts", "popupPartsGreet2:LWFParts",
 				"popupPartsGreet2:PopupParts", "popupPartsGreet3:LWFParts", "popupPartsGreet3:PopupParts",
-				"popupApplyFriend:LWFParts", "popupApplyFriend:PopupParts" } },
+				"popupApplyFriend:LWFParts", "popupApplyFriend:PopupParts",
+				// Its greeting log and the guild invite popup (shown by name).
+				"otherListScroll:VScrollParts", "popupInviteGuild:LWFParts", "popupInviteGuild:PopupParts" } },
 			// The skill tree's lesson page list and its acquire and result popups.
 			{ "skillTree", new[] { "tabPlayerSkill/lessonScrollArea:VScrollParts", "popupGetSkill:LWFParts", "popupGetSkill:PopupParts", "popupGetSkillResult:LWFParts", "popupGetSkillResult:PopupParts" } },
 			// The lesson quest's header and title, and its side menu: the quest kind tabs and the
@@ -185,12 +191,18 @@ namespace Player
 				"tabInfo:GuildInfoTabTop", "tabSituation:GuildInfoTabSituation", "tabMember:GuildInfoTabMember" } },
 			// The gacha's pages, one for each tab, named after the tab (GachaScene.pages).
 			{ "gacha", new[] { "tabEventGacha:GachaTabEvent", "tabFilmGacha:GachaTabFilm", "tabPointGachaBtn:GachaTabPoint", "tabTicketGachaBtn:GachaTabTicket", "gachaConfirmPopup:PopupParts" } },
-			{ "PresentBox", new[] { "ScrollArea:VScrollParts" } },
+			// The present box's lists, and its history page's movie (the page is not the blank object of
+			// the history tab's button).
+			// The referral's success list popup (shown by name) and its list.
+			{ "referral", new[] { "Popup.successListPopup:LWFParts", "Popup.successListPopup:PopupParts", "Popup.successListPopup/ScrollArea:VScrollParts" } },
+			{ "PresentBox", new[] { "ScrollArea:VScrollParts", "ScrollAreaCard:VScrollParts", "ScrollAreaHistory:VScrollParts", "tabHistory:LWFParts" } },
 			// The gacha result's list (its rows in resultScroll), its detail page and the retry popup
 			// (GachaResultScene.Init finds the parts below it; GachaManager shows the popup by name).
 			{ "gachaResult", new[] { "resultList:GachaResultScroll", "resultList/resultScroll:VScrollParts", "resultDetail:GachaResultDetailTab", "gachaRetryPopup:PopupParts" } },
 			{ "tutorialGachaResult", new[] { "resultList:GachaResultScroll", "resultList/resultScroll:VScrollParts", "resultDetail:GachaResultDetailTab", "gachaRetryPopup:PopupParts" } },
-			{ "shop", new[] { "exchangeScroll:VScrollParts", "historyScroll:VScrollParts", "LWFParts.shopShopMainBuy:LWFParts", "Popup.ShopPopUp_recoveryAP:PopupParts" } },
+			{ "shop", new[] { "exchangeScroll:VScrollParts", "historyScroll:VScrollParts", "LWFParts.shopShopMainBuy:LWFParts", "Popup.ShopPopUp_recoveryAP:PopupParts",
+				// The purchase agreement popup (shown by name) and its text list.
+				"Popup.StartStartPopUp_LFirst_shop:LWFParts", "Popup.StartStartPopUp_LFirst_shop:PopupParts", "Popup.StartStartPopUp_LFirst_shop/ScrollAreaFirst_shop:VScrollParts" } },
 			// The popup test's popup, shown (SceneParts.PartValues).
 			{ "PopupTest", new[] { "Popup:PopupParts" } },
 			// The scroll tests' lists, one under another and one across (ScrollTestWithTexture moves a

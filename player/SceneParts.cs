@@ -166,6 +166,11 @@ namespace Player
 			{ "GuildInfoScene.pages", new[] { "guildInfo/tabInfo", "guildInfo/tabSituation", "guildInfo/tabMember" } },
 			// The result's panels that slide in after the theme character's: the level gauge's board, the special reward and the reward.
 			{ "QuestResult.etc_objs", new[] { "questResult/Result1Board", "questResult/ResultSpecialReward", "questResult/Result_reward" } },
+			// The present box's lists, which it fills by their names (PresentBoxScene.renderCurrentPage).
+			{ "PresentBoxScene.presentScroll", new[] { "PresentBox/ScrollArea" } },
+			{ "PresentBoxScene.presentScrollSort", new[] { "PresentBox/ScrollAreaCard" } },
+			{ "PresentBoxScene.historyScroll", new[] { "PresentBox/ScrollAreaHistory" } },
+			{ "OthersPageScene.scrollParts", new[] { "othersPage/otherListScroll" } },
 		};
 
 		// An object of a level by its path, an inactive one (a popup not shown) too.
@@ -239,6 +244,10 @@ namespace Player
 			// The boss battle prototype's start, end and boss movies take no touches: its decks do.
 			if (part is LWFParts && part.transform.root.name == "BossBattle") {
 				((UIParts)part).isNotAutoSetListener = true;
+			}
+			// The shop's purchase agreement list shows text: its rows are text parts (ShopScene.exexutePayment).
+			if (part is VScrollParts && part.gameObject.name == "ScrollAreaFirst_shop") {
+				((VScrollParts)part).itemPrefab = (GameObject)Resources.Load("Prefabs/TextParts");
 			}
 			// A Live2D model tells its level's scene of the motions it plays (UserHomeScene.live2DMotionCallback).
 			if (part is Live2DModel) {

@@ -61,23 +61,36 @@ public class ShopAndRewardsTests : PlayerRun
 		Assert.True(retry > detail && lines.IndexOf("request POST /api/gacha/draw_gacha 200", retry) > retry);
 	}
 
-	// J16: the listed gift is received and leaves the box.
+	// J16: three gifts of different kinds are listed; the second is received, then all the rest,
+	// and the empty box says so; the history lists the three with the one received before.
 	[Fact]
 	public void PresentBoxReceivesTheListedGift()
 	{
-		Play("tap e_presentBT", "wait 200", "dump", "tap e_receiveBT", "wait 60", "dump");
+		Play("tap e_presentBT", "wait 200", "dump", "tap e_receiveBT 1", "wait 60", "dump", "tap e_side_allReceiveBT", "wait 60", "dump",
+			"tap e_tabHistoryBT", "wait 60", "dump");
 		Assert.Contains("text lwfObject text_cardName: Aoi [N] x1", lines);
-		Assert.Contains("request POST /api/gift/pick 200", lines);
-		Assert.Equal("text lwfObject text_presentNum:   0/500 gifts", lines.FindLast(l => l.StartsWith("text lwfObject text_presentNum:")));
+		Assert.Contains("text lwfObject text_itemName: Gold x500", lines);
+		Assert.Contains("text lwfObject text_itemName: Star Orb x5", lines);
+		Assert.Equal(2, lines.FindAll(l => l == "request POST /api/gift/pick 200").Count);
+		Assert.Contains("text lwfObject text_presentNum:   2/500 gifts", lines);
+		Assert.Contains("text lwfObject text_presentNum:   0/500 gifts", lines);
+		Assert.Contains("text noneDataTextArea text: There are no gifts.", lines);
+		Assert.Contains("list ScrollAreaHistory: 4 rows of LWFParts", lines);
+		Assert.Contains("text lwfObject text_itemName: Gold x100", lines);
 	}
 
-	// J18: the store's product is offered; buying it fails unpaid, no stones are topped up, and
-	// the player goes on from the shop to home.
+	// J18: the store's six products are offered; buying one fails unpaid, as does one after the
+	// agreement popup; no stones are topped up, and the player goes on from the shop to home.
 	[Fact]
 	public void ShopPurchaseFailsUnpaidAndTheShopGoesOn()
 	{
-		Play("tap e_goShopBT", "wait 200", "dump", "tap e_charge1BT", "wait 30", "tap e_returnBT", "wait 200");
+		Play("tap e_goShopBT", "wait 200", "dump", "tap e_charge1BT", "wait 30", "tap e_charge2BT", "wait 30", "tap e_charge6BT", "wait 30", "dump",
+			"tap e_agreementBT", "wait 30", "tap e_returnBT", "wait 200");
 		Assert.Contains("text lwfObject _root.charge1MC:text_chargeNum: coin_100", lines);
+		// The store's prices; a price of 3000 or more asks the purchase agreement first.
+		Assert.Contains("text lwfObject _root.charge6MC:text_price: \u00a56000", lines);
+		Assert.Contains("popup Popup.StartStartPopUp_LFirst_shop", lines);
+		Assert.Contains(lines, l => l.StartsWith("text TextParts(Clone).0 text: Purchases of 3000 yen or more"));
 		Assert.DoesNotContain(lines, l => l.Contains("android_verify_receipt"));
 		Assert.True(lines.LastIndexOf("request POST /api/bulk/ 200") > lines.IndexOf("level shop"));
 	}

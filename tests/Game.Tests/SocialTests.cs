@@ -15,38 +15,64 @@ public class SocialTests : PlayerRun
 	public void FriendsScreenListsFriendsAndGreetsAndComments()
 	{
 		Play("tap e_underMenuConnectBT", "tap e_connectFriendBT", "wait 60",
-			"tap e_greetBT", "wait 30", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "dump");
+			"tap e_greetBT", "wait 30", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "dump",
+			"tap e_closeBT", "wait 30", "tap e_greetBT 1", "wait 30", "tap e_closeBT", "wait 30", "tap e_bulkGreetBT", "wait 30", "dump", "tap e_closeBT", "wait 30",
+			"tap e_tabNoAcceptBT", "wait 60", "tap e_acceptBT 1", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_refuseBT", "wait 30", "tap e_okBT", "wait 30", "dump",
+			"tap e_okBT", "wait 30", "tap e_tabSearchBT", "wait 60", "tap e_searchBT", "wait 30", "dump", "tap e_okBT", "wait 30",
+			"tap e_inputReferralBT", "type MIO1", "tap e_searchBT", "wait 30", "dump", "tap e_recommendBT", "wait 30", "tap e_applyBT 1", "wait 30", "dump");
 		Assert.Contains("request GET /api/friend/list/ 200", lines);
 		Assert.Contains("text lwfObject text_username_himetomo: Ren", lines);
 		Assert.Contains("text lwfObject text_himetomoNum_himetomo: 8/20 students", lines);
 		Assert.Contains("request POST /api/greet/greet/1003 200", lines);
 		Assert.Contains("request POST /api/greet/comment/1003 200", lines);
 		Assert.Contains("text lwfObject text_comment_greeting3: Your comment was sent.", lines);
+		// The second friend greeted, then all; of the requests, Sora's approved and Kai's refused.
+		Assert.Contains("request POST /api/greet/greet/1002 200", lines);
+		Assert.Contains("text lwfObject text_username_greeting: You greeted 2 friends.", lines);
+		Assert.Contains("text lwfObject text_comment_accept: You are now friends with Sora.", lines);
+		Assert.Contains("request POST /api/friend/cancel/1005 200", lines);
+		Assert.Contains("text lwfObject text_notify: You declined Kai's request.", lines);
+		// The search: an empty code is refused, a code finds its player, the recommended list's
+		// second is sent a request.
+		Assert.Contains("text lwfObject text_notify: Enter a friend's code.", lines);
+		Assert.Contains("text lwfObject text_username_search: Mio", lines);
+		Assert.Contains("text lwfObject text_username_search: Taro", lines);
+		Assert.Contains("request POST /api/friend/request/1008 200", lines);
 	}
 
 	[Fact]
 	public void GreetingsScreenListsGreetingsAndGreetsBack()
 	{
 		Play("tap e_underMenuConnectBT", "tap e_connectGreetingBT", "wait 60",
-			"tap e_greetBT", "wait 30", "tap e_okBT", "wait 30", "tap e_txtInputBT", "type Thanks!", "tap e_okBT", "wait 30", "dump");
+			"tap e_greetBT", "wait 30", "tap e_okBT", "wait 30", "tap e_txtInputBT", "type Thanks!", "tap e_okBT", "wait 30", "dump",
+			"tap e_closeBT", "wait 30", "tap e_profileBT", "wait 60", "dump");
 		Assert.Contains("request GET /api/greet/list/0/10/ 200", lines);
 		Assert.Contains("text lwfObject text_comment_log: Good morning!", lines);
 		Assert.Contains("request POST /api/greet/greet/1002 200", lines);
 		Assert.Contains("text lwfObject text_getpoint_greeting: You got 10 friend points.", lines);
 		Assert.Contains("request POST /api/greet/comment/1002 200", lines);
+		// J21: the greeting row's profile opens the sender's page.
+		Assert.Contains("request GET /api/player/detail/1002 200", lines);
+		Assert.Contains("text lwfObject text_username_profile: Hana", lines);
 	}
 
 	[Fact]
 	public void OtherPlayersPageFromAFriendsProfileGreetsAndAppliesAsFriend()
 	{
 		Play("tap e_underMenuConnectBT", "tap e_connectFriendBT", "wait 60", "tap e_profileBT", "wait 60",
-			"tap e_greetBT", "wait 30", "tap e_applyFriendBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_applyFriendBT", "wait 30");
+			"tap e_greetBT", "wait 30", "tap e_applyFriendBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_applyFriendBT", "wait 30",
+			"tap e_applyGuildBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_logBT", "wait 60", "dump");
 		Assert.Contains("request GET /api/player/detail/1003 200", lines);
 		Assert.Contains("text lwfObject text_username_profile: Ren", lines);
 		Assert.Contains("text lwfObject text_win_pvp: 9 wins", lines);
 		Assert.Contains("request POST /api/greet/greet/1003 200", lines);
 		Assert.Single(lines, "request POST /api/friend/request/1003 200");
 		Assert.Contains("text lwfObject text_comment_applyFriend: Send a friend request to Ren?", lines);
+		// The guild invite is sent and confirmed; the greeting log lists the player's greetings.
+		Assert.Contains("request POST /api/guild/index/invite/send 200", lines);
+		Assert.Contains("text lwfObject text_comment_invite: Invite Ren to your guild?", lines);
+		Assert.Contains("list otherListScroll: 1 rows of LWFParts", lines);
+		Assert.Contains("text lwfObject text_comment_log: Good morning!", lines);
 	}
 
 	[Fact]
@@ -68,9 +94,14 @@ public class SocialTests : PlayerRun
 	[Fact]
 	public void ReferralShowsTheCodeAndAcceptsAFriendsCode()
 	{
-		Play("tap e_underMenuConnectBT", "tap e_connectInvitationBT", "wait 60",
-			"tap e_inputTxtBT", "type CD34", "tap e_inputOkBT", "wait 30", "dump");
+		Play("tap e_underMenuConnectBT", "tap e_connectInvitationBT", "wait 60", "tap e_successNumBT", "wait 30", "dump",
+			"tap e_closeBT", "wait 30", "tap e_reviewBT", "wait 30", "tap e_inputTxtBT", "type CD34", "tap e_inputOkBT", "wait 30", "dump");
 		Assert.Contains("text lwfObject text_myCode: AB12", lines);
+		// The success list's popup lists the invited player; the review's reward is asked for.
+		Assert.Contains("popup Popup.successListPopup", lines);
+		Assert.Contains("list ScrollArea: 1 rows of LWFParts", lines);
+		Assert.Contains("text lwfObject text_name: Ren", lines);
+		Assert.Contains("request POST /api/referral/acquire/review_reward 200", lines);
 		Assert.Contains("request POST /api/referral/accept 200", lines);
 		Assert.Contains("text lwfObject text_title: Invitation accepted", lines);
 	}
