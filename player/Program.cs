@@ -1,7 +1,7 @@
 // The start: does the Unity player's part for the game. It registers the levels, makes the main
 // camera and the first level's object (StartScript), or opens the level named on its command line
 // in place of the title, runs frames and reads typed commands from standard input, one a line:
-// tap NAME [N], press NAME [N], type TEXT, key NAME, wait N, dump, quit.
+// tap NAME [N], press NAME [N], drag NAME DX DY, type TEXT, key NAME, wait N, dump, quit.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -104,6 +104,13 @@ namespace Player
 				int held = verb == "press" ? PressFrames : 0;
 				EngineHost.Tap(words[0].StartsWith("e_") ? words[0].Substring(2) : words[0], held);
 				EngineHost.Frames(StepFrames + held);
+				return true;
+			case "drag":
+				// A touch on the part NAME moved DX, DY pixels over a press's frames (TestParts.onDrag).
+				string[] drag = arg.Split(' ');
+				GestureObserver.instance.hitSelectListener = Touch.Hit;
+				EngineHost.Tap(drag[0], PressFrames, new Vector2(float.Parse(drag[1]), float.Parse(drag[2])));
+				EngineHost.Frames(StepFrames + PressFrames);
 				return true;
 			case "type":
 				EngineHost.SetKeyboardText(arg);

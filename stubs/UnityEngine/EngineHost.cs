@@ -71,17 +71,21 @@ namespace UnityEngine
 		// object's state, say), set before the part wakes.
 		public static Action<Component> PartValues;
 
-		// A touch on the button; held still HELD frames before it comes up (a long press).
-		public static void Tap(string buttonName, int held = 0)
+		// A touch on the button; held HELD frames before it comes up (a long press), moving BY
+		// pixels on the way, evenly a frame (a drag).
+		public static void Tap(string buttonName, int held = 0, Vector2 by = default(Vector2))
 		{
 			TouchTarget = buttonName;
-			touchSteps.Enqueue(() => { TouchTarget = buttonName; SetTouch(TouchPhase.Began); });
-			for (int i = 0; i < held; i++) touchSteps.Enqueue(() => SetTouch(TouchPhase.Stationary));
-			touchSteps.Enqueue(() => { SetTouch(TouchPhase.Ended); clearTouchTarget = true; });
+			touchSteps.Enqueue(() => { TouchTarget = buttonName; SetTouch(TouchPhase.Began, Vector2.zero); });
+			for (int i = 1; i <= held; i++) {
+				Vector2 at = new Vector2(by.x * i / held, by.y * i / held);
+				touchSteps.Enqueue(() => SetTouch(by.Equals(Vector2.zero) ? TouchPhase.Stationary : TouchPhase.Moved, at));
+			}
+			touchSteps.Enqueue(() => { SetTouch(TouchPhase.Ended, by); clearTouchTarget = true; });
 		}
-		static void SetTouch(TouchPhase phase)
+		static void SetTouch(TouchPhase phase, Vector2 moved)
 		{
-			touches = new[] { new Touch { fingerId = 0, phase = phase, position = new Vector2(Screen.width / 2f, Screen.height / 2f) } };
+			touches = new[] { new Touch { fingerId = 0, phase = phase, position = new Vector2(Screen.width / 2f + moved.x, Screen.height / 2f + moved.y) } };
 		}
 		// A key pressed stays down for FRAMES frames, then comes up.
 		public static void PressKey(KeyCode key, int frames = 1)
