@@ -193,6 +193,8 @@ namespace Player
 			{ "gacha", new[] { "tabEventGacha:GachaTabEvent", "tabFilmGacha:GachaTabFilm", "tabPointGachaBtn:GachaTabPoint", "tabTicketGachaBtn:GachaTabTicket", "gachaConfirmPopup:PopupParts" } },
 			// The present box's lists, and its history page's movie (the page is not the blank object of
 			// the history tab's button).
+			// The serial code's campaign detail popup (shown by name) with its movie and its list.
+			{ "serialCode", new[] { "popupDetail:LWFParts", "popupDetail:PopupParts", "popupDetail/detailScroll:SerialCodePopupScrollParts" } },
 			// The referral's success list popup (shown by name) and its list.
 			{ "referral", new[] { "Popup.successListPopup:LWFParts", "Popup.successListPopup:PopupParts", "Popup.successListPopup/ScrollArea:VScrollParts" } },
 			{ "PresentBox", new[] { "ScrollArea:VScrollParts", "ScrollAreaCard:VScrollParts", "ScrollAreaHistory:VScrollParts", "tabHistory:LWFParts" } },

@@ -49,6 +49,9 @@ namespace Player
 			{ "GuildTopTabInvite.inviteSrollObject", typeof(VScrollParts) },
 			// The festival entry's time list.
 			{ "GvgEntry._entryTimeScroll", typeof(VScrollParts) },
+			// The serial code's detail rows: the campaign's image and its text.
+			{ "SerialCodePopupScrollParts.imagePrefab", typeof(LWFParts) },
+			{ "SerialCodePopupScrollParts.textPrefab", typeof(TextParts) },
 			// The festival record's list.
 			{ "GvgRecord.scrollArea", typeof(VScrollParts) },
 		};
@@ -171,6 +174,9 @@ namespace Player
 			{ "PresentBoxScene.presentScrollSort", new[] { "PresentBox/ScrollAreaCard" } },
 			{ "PresentBoxScene.historyScroll", new[] { "PresentBox/ScrollAreaHistory" } },
 			{ "OthersPageScene.scrollParts", new[] { "othersPage/otherListScroll" } },
+			// The serial code's detail popup: its movie and its list.
+			{ "SerialCodeScene.lwfPopupBase", new[] { "serialCode/popupDetail" } },
+			{ "SerialCodeScene.detailScroll", new[] { "serialCode/popupDetail/detailScroll" } },
 		};
 
 		// An object of a level by its path, an inactive one (a popup not shown) too.
