@@ -52,6 +52,9 @@ namespace Player
 			// The serial code's detail rows: the campaign's image and its text.
 			{ "SerialCodePopupScrollParts.imagePrefab", typeof(LWFParts) },
 			{ "SerialCodePopupScrollParts.textPrefab", typeof(TextParts) },
+			// The recommended apps' and the community's lists.
+			{ "RecommendAppScene._scrollObject", typeof(VScrollParts) },
+			{ "RecommendAppScene._scrollObjectCommunity", typeof(VScrollParts) },
 			// The festival record's list.
 			{ "GvgRecord.scrollArea", typeof(VScrollParts) },
 		};
