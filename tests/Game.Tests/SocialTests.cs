@@ -143,12 +143,17 @@ public class SocialTests : PlayerRun
 	public void HelpAndRecommendedAppsOpenWithoutARequest()
 	{
 		Play("tap e_menuBT", "tap e_u_helpBT", "wait 60", "tap e_upperLineBT", "wait 10", "tap e_lowerLineBT", "wait 20", "dump",
-			"tap e_menuBT", "tap e_u_recommendBT", "wait 60");
+			"tap e_menuBT", "tap e_u_recommendBT", "wait 60", "dump", "tap e_communityBT 1", "wait 10", "tap e_recommendTabBT", "wait 10", "tap e_appBT 1", "wait 10", "dump");
 		Assert.Contains("level help", lines);
 		Assert.Contains("text lwfObject text_upper: Getting started", lines);
 		Assert.Contains("text lwfObject text_upper: How to play", lines);
 		Assert.Contains("text lwfObject text_title: How to play", lines);
 		Assert.Contains("text TextParts(Clone).0 text: Take lessons to raise your students.", lines);
 		Assert.Contains("level recommendApp", lines);
+		// The community list opens first; a second row of each list opens its address.
+		Assert.Contains("list _scrollObjectCommunity: 4 rows of LWFParts", lines);
+		Assert.Contains("open http://gamegift.jp/web/share/0000", lines);
+		Assert.Contains("list _scrollObject: 2 rows of LWFParts", lines);
+		Assert.Contains("open market://details?id=com.example.recommendapp2", lines);
 	}
 }
