@@ -51,6 +51,11 @@ namespace Player
 			{ "GvgEntry._entryTimeScroll", typeof(VScrollParts) },
 			// The festival record's list.
 			{ "GvgRecord.scrollArea", typeof(VScrollParts) },
+			// The scenario quest event's ranking and reward tabs (cast to its tab kind) and their lists.
+			{ "ScenarioQuestEventScene.rankingObj", typeof(ScenarioQuestEventTabRanking) },
+			{ "ScenarioQuestEventScene.rewardObj", typeof(ScenarioQuestEventTabReward) },
+			{ "ScenarioQuestEventTabRanking.scrollArea", typeof(VScrollParts) },
+			{ "ScenarioQuestEventTabReward.scrollArea", typeof(VScrollParts) },
 		};
 
 		// Scroll lists whose rows the game casts to a part of their own kind (UserHomeFeed.SetFeed):
