@@ -152,6 +152,17 @@ namespace GameServer
 					quest["score"] = body["total_score"].DeepClone();
 				}
 			}
+			// The scenario quest's taps sent (execute_count) add up for their area, whose records in
+			// the answers (player_area) carry the sum.
+			if (path == "api/scenarioquest/execute") {
+				string key = "scenarioquest_area_" + body["area_id"];
+				userData[key] = (userData.TryGetValue(key, out JsonNode sent) ? (int)sent : 0) + (int)body["execute_count"];
+			}
+			foreach (JsonObject area in Descendants(data).OfType<JsonObject>().Where(o => path.StartsWith("api/scenarioquest/") && o["area_id"] != null).ToList()) {
+				if (userData.TryGetValue("scenarioquest_area_" + area["area_id"], out JsonNode count)) {
+					area["current_execute_count"] = count.DeepClone();
+				}
+			}
 			if (StatusEvents.TryGetValue(file, out string eventName)) {
 				events.Add(new JsonObject { ["event_name"] = eventName, ["data"] = data.DeepClone() });
 			}
