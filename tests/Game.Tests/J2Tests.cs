@@ -21,22 +21,35 @@ public class J2Tests : PlayerRun
 
 	// An area row plays its unread start story, which leads to the quest; a tap on the character
 	// counts and she speaks (after her motion starts), a tap on her line brings the next tap, and
-	// leaving sends them.
+	// leaving sends the three: the area's next visit starts from them. The event detail opens the
+	// event's ranking, and its reward tab.
 	[Fact]
 	public void ScenarioAreaPlaysItsStoryThenTheQuestSendsItsTaps()
 	{
-		Play("tap e_menuQuestBT", "tap e_scenarioQuestBT", "wait 60", "tap e_episodeListBT", "wait 60", "tap e_areaListBT", "wait 200",
-			"tap e_nextBT", "wait 30", "tap e_nextBT", "wait 200", "tap live2DTouchArea", "wait 60", "dump",
+		string[] toQuest = { "tap e_episodeListBT", "wait 60", "tap e_areaListBT", "wait 200", "tap e_nextBT", "wait 30", "tap e_nextBT", "wait 200" };
+		Play("tap e_menuQuestBT", "tap e_scenarioQuestBT", "wait 60");
+		Play(toQuest);
+		Play("tap live2DTouchArea", "wait 60", "dump", "tap SerifTouchArea", "wait 60", "tap live2DTouchArea", "wait 60",
 			"tap SerifTouchArea", "wait 60", "tap live2DTouchArea", "wait 60", "dump", "tap e_side_returnBT", "wait 100", "dump");
+		Play(toQuest);
+		Play("dump", "tap e_side_returnBT", "wait 200", "tap e_eventDetailBT", "wait 100", "dump", "tap e_rewardBT", "wait 60", "dump");
 		Assert.Contains("request GET /api/story/text/8000001/1 200", lines);
 		Assert.Contains("request POST /api/scenarioquest/setread/ 200", lines);
 		Assert.Contains("level scenarioQuest", lines);
 		Assert.Contains("text lwfObject text_area: Classroom 1F", lines);
 		Assert.Contains("text lwfObject text_areaPer: 10%", lines);
 		Assert.Contains("text lwfObject text_tutorial: Let us study hard today.", lines);
-		Assert.Contains("text lwfObject text_areaPer: 20%", lines);
-		Assert.Contains("request POST /api/scenarioquest/execute/ 200", lines);
-		Assert.Equal("level scenarioSelect", lines.Last(line => line.StartsWith("level ")));
+		int third = lines.IndexOf("text lwfObject text_areaPer: 30%");
+		Assert.True(third > 0 && lines[third + 2] == "text lwfObject text_ap: 15/20" && lines[third + 4] == "text lwfObject text_exp: Next: 111 EXP");
+		Assert.Equal(1, lines.Count(line => line == "request POST /api/scenarioquest/execute/ 200"));
+		Assert.Equal("level scenarioSelect", lines.SkipWhile(line => line != "request POST /api/scenarioquest/execute/ 200").First(line => line.StartsWith("level ")));
+		int next = lines.FindLastIndex(line => line.StartsWith("text lwfObject text_areaPer: "));
+		Assert.True(next > lines.IndexOf("request POST /api/scenarioquest/execute/ 200") && lines[next] == "text lwfObject text_areaPer: 30%");
+		Assert.Contains("text lwfObject text_kaiketsuPt: 300pt", lines);
+		Assert.Contains("text lwfObject text_playerRanking_name: Rival", lines);
+		var rewardTab = lines.Skip(lines.LastIndexOf("level scenarioQuestEvent")).ToList();
+		Assert.Contains("text lwfObject text_playerReward_rank: No. 4〜10", rewardTab);
+		Assert.DoesNotContain("text lwfObject text_playerRanking_name: Rival", rewardTab);
 	}
 
 	[Fact]
@@ -92,5 +105,30 @@ public class J2Tests : PlayerRun
 		Play("tap e_underMenuStudentBT", "tap e_studentAlbumBT", "wait 60", "dump");
 		Assert.Contains("request GET /api/archive/list/ 200", lines);
 		Assert.Contains("text lwfObject text_studentNumber: 1/7 students", lines);
+	}
+}
+
+// J3's raid encounter: the area's first tap meets a raid boss (the raidencount variant), which is
+// attacked and won; the battle goes back to the quest with reset_data, where the taps go on.
+public class ScenarioRaidTests : PlayerRun
+{
+	public ScenarioRaidTests() : base("raidencount")
+	{
+		Play(ToHome);
+	}
+
+	[Fact]
+	public void ScenarioRaidBossWonGoesBackToTheQuest()
+	{
+		Play("tap e_menuQuestBT", "tap e_scenarioQuestBT", "wait 60", "tap e_episodeListBT", "wait 60", "tap e_areaListBT", "wait 200",
+			"tap e_nextBT", "wait 30", "tap e_nextBT", "wait 200", "tap live2DTouchArea", "wait 60", "tap SerifTouchArea", "wait 200", "dump",
+			"tap e_raidBossNextBT", "wait 200", "tap e_okBT", "wait 30", "tap e_startFreePtBT", "wait 600", "tap e_winBT", "wait 300",
+			"tap m_touchArea", "wait 300", "tap m_touchArea", "wait 300", "tap m_touchArea", "wait 300", "tap e_okBT", "wait 300", "tap live2DTouchArea", "wait 60", "dump");
+		Assert.Contains("text lwfObject text_serif: A pop quiz, right now!", lines);
+		Assert.Contains("request POST /api/raid/attack/2/9/ 200", lines);
+		Assert.Contains("popup PopupGetReward(Clone)", lines);
+		Assert.Contains("request POST /api/scenarioquest/reset_data/ 200", lines);
+		Assert.Equal("level scenarioQuest", lines.Last(line => line.StartsWith("level ")));
+		Assert.Equal("text lwfObject text_areaPer: 20%", lines.Last(line => line.StartsWith("text lwfObject text_areaPer: ")));
 	}
 }
