@@ -115,6 +115,11 @@ namespace Player
 			if (field.DeclaringType == typeof(GvgBattle) && field.Name.EndsWith("ChibiCharaList")) {
 				return Enumerable.Repeat(typeof(GvgChibiCharaController), 5).ToArray();
 			}
+			// The scenario quest's chibi characters: the episode's own and one for each of the deck's
+			// three favourite places (ScenarioQuestScene.ScenarioQuestSceneInit).
+			if (field.DeclaringType == typeof(ScenarioQuestScene) && field.Name == "chibiCharaList") {
+				return Enumerable.Repeat(typeof(ScenarioQuestChibiCharaController), 4).ToArray();
+			}
 			// The guild info's top page finds its movie and the guild's title itself when its field is
 			// empty (GuildInfoTabTop.Awake).
 			if (field.DeclaringType == typeof(GuildInfoTabTop) && field.Name == "lwfParts") {

@@ -20,8 +20,9 @@ public class J2Tests : PlayerRun
 	}
 
 	// An area row plays its unread start story, which leads to the quest; a tap on the character
-	// counts and she speaks (after her motion starts), a tap on her line brings the next tap, and
-	// leaving sends the three: the area's next visit starts from them. The event detail opens the
+	// counts and she speaks (after her motion starts), a tap on her line brings the next tap: a
+	// chibi character's takes her place and speaks; leaving sends the three taps: the area's next
+	// visit starts from them. The event detail opens the
 	// event's ranking, and its reward tab.
 	[Fact]
 	public void ScenarioAreaPlaysItsStoryThenTheQuestSendsItsTaps()
@@ -29,7 +30,7 @@ public class J2Tests : PlayerRun
 		string[] toQuest = { "tap e_episodeListBT", "wait 60", "tap e_areaListBT", "wait 200", "tap e_nextBT", "wait 30", "tap e_nextBT", "wait 200" };
 		Play("tap e_menuQuestBT", "tap e_scenarioQuestBT", "wait 60");
 		Play(toQuest);
-		Play("tap live2DTouchArea", "wait 60", "dump", "tap SerifTouchArea", "wait 60", "tap live2DTouchArea", "wait 60",
+		Play("tap live2DTouchArea", "wait 60", "dump", "tap SerifTouchArea", "wait 60", "tap touch", "wait 100",
 			"tap SerifTouchArea", "wait 60", "tap live2DTouchArea", "wait 60", "dump", "tap e_side_returnBT", "wait 100", "dump");
 		Play(toQuest);
 		Play("dump", "tap e_side_returnBT", "wait 200", "tap e_eventDetailBT", "wait 100", "dump", "tap e_rewardBT", "wait 60", "dump");
@@ -39,6 +40,7 @@ public class J2Tests : PlayerRun
 		Assert.Contains("text lwfObject text_area: Classroom 1F", lines);
 		Assert.Contains("text lwfObject text_areaPer: 10%", lines);
 		Assert.Contains("text lwfObject text_tutorial: Let us study hard today.", lines);
+		Assert.Contains("text lwfObject text_tutorial: Oh, teacher! Watch this!", lines);
 		int third = lines.IndexOf("text lwfObject text_areaPer: 30%");
 		Assert.True(third > 0 && lines[third + 2] == "text lwfObject text_ap: 15/20" && lines[third + 4] == "text lwfObject text_exp: Next: 111 EXP");
 		Assert.Equal(1, lines.Count(line => line == "request POST /api/scenarioquest/execute/ 200"));
