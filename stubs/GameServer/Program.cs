@@ -158,9 +158,11 @@ namespace GameServer
 				string key = "scenarioquest_area_" + body["area_id"];
 				userData[key] = (userData.TryGetValue(key, out JsonNode sent) ? (int)sent : 0) + (int)body["execute_count"];
 			}
-			foreach (JsonObject area in Descendants(data).OfType<JsonObject>().Where(o => path.StartsWith("api/scenarioquest/") && o["area_id"] != null).ToList()) {
-				if (userData.TryGetValue("scenarioquest_area_" + area["area_id"], out JsonNode count)) {
-					area["current_execute_count"] = count.DeepClone();
+			if (path.StartsWith("api/scenarioquest/")) {
+				foreach (JsonObject area in Descendants(data).OfType<JsonObject>().Where(o => o["area_id"] != null).ToList()) {
+					if (userData.TryGetValue("scenarioquest_area_" + area["area_id"], out JsonNode count)) {
+						area["current_execute_count"] = count.DeepClone();
+					}
 				}
 			}
 			if (StatusEvents.TryGetValue(file, out string eventName)) {
