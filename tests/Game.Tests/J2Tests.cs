@@ -22,8 +22,7 @@ public class J2Tests : PlayerRun
 	// An area row plays its unread start story, which leads to the quest; a tap on the character
 	// counts and she speaks (after her motion starts), a tap on her line brings the next tap: a
 	// chibi character's takes her place and speaks; leaving sends the three taps: the area's next
-	// visit starts from them. The event detail opens the
-	// event's ranking, and its reward tab.
+	// visit starts from them. The event detail opens the event's ranking, and its reward tab.
 	[Fact]
 	public void ScenarioAreaPlaysItsStoryThenTheQuestSendsItsTaps()
 	{
