@@ -57,6 +57,11 @@ namespace Player
 			{ "RecommendAppScene._scrollObjectCommunity", typeof(VScrollParts) },
 			// The festival record's list.
 			{ "GvgRecord.scrollArea", typeof(VScrollParts) },
+			// The scenario quest event's ranking and reward tabs (cast to its tab kind) and their lists.
+			{ "ScenarioQuestEventScene.rankingObj", typeof(ScenarioQuestEventTabRanking) },
+			{ "ScenarioQuestEventScene.rewardObj", typeof(ScenarioQuestEventTabReward) },
+			{ "ScenarioQuestEventTabRanking.scrollArea", typeof(VScrollParts) },
+			{ "ScenarioQuestEventTabReward.scrollArea", typeof(VScrollParts) },
 		};
 
 		// Scroll lists whose rows the game casts to a part of their own kind (UserHomeFeed.SetFeed):
@@ -115,6 +120,11 @@ namespace Player
 			// The festival battle's stage: a chibi character for each of a side's five front places.
 			if (field.DeclaringType == typeof(GvgBattle) && field.Name.EndsWith("ChibiCharaList")) {
 				return Enumerable.Repeat(typeof(GvgChibiCharaController), 5).ToArray();
+			}
+			// The scenario quest's chibi characters: the episode's own and one for each of the deck's
+			// three favourite places (ScenarioQuestScene.ScenarioQuestSceneInit).
+			if (field.DeclaringType == typeof(ScenarioQuestScene) && field.Name == "chibiCharaList") {
+				return Enumerable.Repeat(typeof(ScenarioQuestChibiCharaController), 4).ToArray();
 			}
 			// The guild info's top page finds its movie and the guild's title itself when its field is
 			// empty (GuildInfoTabTop.Awake).
