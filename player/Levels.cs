@@ -183,6 +183,13 @@ namespace Player
 			{ "guildInfo", new[] { "LWFParts.guildInfoTab:LWFParts", "guildSideMenu:GuildSideMenu", "guildTitle:LWFParts", "guildTitle:GuildTitle", "tabInfo/LWFParts.guildInfoTop:LWFParts",
 				"tabSituation/LWFParts.guildInfoSituationBase:LWFParts", "tabMember/LWFParts.guildInfoMemberBase:LWFParts", "tabMember/LWFParts.guildInfoMemberBase/memberScroll:VScrollParts",
 				"tabInfo:GuildInfoTabTop", "tabSituation:GuildInfoTabSituation", "tabMember:GuildInfoTabMember" } },
+			// The guild management's side menu, title and role movies, and its popups (a member list's
+			// popup carries its list part, PopupGuildManageBase, and the list).
+			{ "guildManage", new[] { "LWFParts.guildManageMaster:LWFParts", "LWFParts.guildManageViceMaster:LWFParts", "LWFParts.guildManageMember:LWFParts", "LWFParts.guildManageFavoriteSet:LWFParts",
+				"guildSideMenu:GuildSideMenu", "guildTitle:LWFParts", "guildTitle:GuildTitle", "Popup.PopUpGuildManageGuildName:LWFParts", "Popup.PopUpGuildManageGuildName:PopupParts",
+				"Popup.PopUpGuildTradition:LWFParts", "Popup.PopUpGuildTradition:PopupParts", "Popup.PopUpGuildManageViceAppoint:LWFParts", "Popup.PopUpGuildManageViceAppoint:PopupParts",
+				"Popup.PopUpGuildManageViceAppoint:PopupGuildManageBase", "Popup.PopUpGuildManageViceAppoint/viceAppointScroll:VScrollParts", "Popup.PopUpGuildManageViceAppointConfirm:LWFParts",
+				"Popup.PopUpGuildManageViceAppointConfirm:PopupParts", "Popup.PopUpGuildManageWithdrawalConfirm:LWFParts", "Popup.PopUpGuildManageWithdrawalConfirm:PopupParts" } },
 			// The gacha's pages, one for each tab, named after the tab (GachaScene.pages).
 			{ "gacha", new[] { "tabEventGacha:GachaTabEvent", "tabFilmGacha:GachaTabFilm", "tabPointGachaBtn:GachaTabPoint", "tabTicketGachaBtn:GachaTabTicket", "gachaConfirmPopup:PopupParts" } },
 			{ "PresentBox", new[] { "ScrollArea:VScrollParts" } },
