@@ -190,6 +190,11 @@ namespace Player
 				"Popup.PopUpGuildTradition:LWFParts", "Popup.PopUpGuildTradition:PopupParts", "Popup.PopUpGuildManageViceAppoint:LWFParts", "Popup.PopUpGuildManageViceAppoint:PopupParts",
 				"Popup.PopUpGuildManageViceAppoint:PopupGuildManageBase", "Popup.PopUpGuildManageViceAppoint/viceAppointScroll:VScrollParts", "Popup.PopUpGuildManageViceAppointConfirm:LWFParts",
 				"Popup.PopUpGuildManageViceAppointConfirm:PopupParts", "Popup.PopUpGuildManageWithdrawalConfirm:LWFParts", "Popup.PopUpGuildManageWithdrawalConfirm:PopupParts" } },
+			// The guild structures' top movie, side menu, detail (GuildStructureInfo, its movies and the
+			// treasure list) and the delivery popups.
+			{ "guildStructure", new[] { "LWFParts.guildStructureTop:LWFParts", "guildSideMenu:GuildSideMenu", "guildTitle:LWFParts", "guildTitle:GuildTitle",
+				"structure/LWFParts.guildStructureInfo:LWFParts", "structure/LWFParts.guildStructureNothing:LWFParts", "structure/structurePossesList/structurePossesScroll:VScrollParts", "structure:GuildStructureInfo",
+				"Popup.PopUpGuildStructureSend:LWFParts", "Popup.PopUpGuildStructureSend:PopupParts", "Popup.PopUpGuildStructureSendConfirm:LWFParts", "Popup.PopUpGuildStructureSendConfirm:PopupParts" } },
 			// The gacha's pages, one for each tab, named after the tab (GachaScene.pages).
 			{ "gacha", new[] { "tabEventGacha:GachaTabEvent", "tabFilmGacha:GachaTabFilm", "tabPointGachaBtn:GachaTabPoint", "tabTicketGachaBtn:GachaTabTicket", "gachaConfirmPopup:PopupParts" } },
 			{ "PresentBox", new[] { "ScrollArea:VScrollParts" } },
