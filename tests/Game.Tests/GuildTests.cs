@@ -51,6 +51,11 @@ public class GuildMemberTests : PlayerRun
 	{
 		Play("tap e_menuGuildBT", "wait 200", "dump", "tap e_tabBoardBT", "wait 30", "tap e_contributeBT", "wait 20", "tap e_inputContributeBT", "wait 5", "type See you there!", "wait 10", "dump", "tap e_okBT", "wait 30");
 		Play("tap e_dustBoxBT", "wait 20", "dump", "tap e_deleteBT", "wait 30", "tap e_tabInviteBT", "wait 30", "tap e_allApplyBT", "wait 30", "dump", "tap e_sideInfoBT", "wait 100", "dump");
+		// The guild's management: renamed, its tradition set, a vice leader named; its structures: a treasure delivered.
+		Play("tap e_sideManageBT", "wait 100", "tap e_gmChangeNameBT", "wait 20", "tap e_inputGuildNameBT", "wait 5", "type Tea Society", "wait 10", "tap e_okBT", "wait 30",
+			"tap e_gmTraditionSettingBT", "wait 20", "tap e_iconTraditionChangeBT", "wait 5", "tap e_inputCommentBT", "wait 5", "type New members welcome.", "wait 10", "dump", "tap e_okBT", "wait 30",
+			"tap e_gmSubMasterBT", "wait 20", "dump", "tap e_appointBT 0", "wait 20", "dump", "tap e_okBT", "wait 30", "dump", "tap e_closeBT", "wait 10");
+		Play("tap e_sideStructureBT", "wait 100", "tap e_structureSchoolRoom1BT", "wait 30", "dump", "tap e_sendBT 0", "wait 20", "tap e_plusBT", "wait 5", "dump", "tap e_okBT", "wait 20", "dump", "tap e_okBT", "wait 30");
 		Assert.Contains("level guildTop", lines);
 		Assert.Contains("text lwfObject text_traditionComment: We meet after class.", lines);
 		Assert.Contains("text lwfObject text_boardComment: Practice is on Friday.", lines);
@@ -64,5 +69,19 @@ public class GuildMemberTests : PlayerRun
 		Assert.Contains("level guildInfo", lines);
 		Assert.Contains("text lwfObject text_guildDate: 2015/04/01", lines);
 		Assert.Contains("text lwfObject text_masterName: Player", lines);
+		Assert.Contains("request POST /api/guild/organizer/name/modify/ 200", lines);
+		Assert.Contains("text lwfObject text_guildName: Tea Society", lines);
+		Assert.Contains("text lwfObject text_traditionComment: New members welcome.", lines);
+		Assert.Contains("request POST /api/guild/organizer/tradition/ 200", lines);
+		Assert.Contains("list viceAppointScroll: 1 rows of LWFParts", lines);
+		Assert.Contains("text lwfObject text_viceAppoint: Make Hana vice leader?", lines);
+		Assert.Contains("request POST /api/guild/organizer/assignment/submaster/ 200", lines);
+		Assert.Contains("list viceAppointScroll: 0 rows", lines);
+		Assert.Contains("level guildStructure", lines);
+		Assert.Contains("text lwfObject text_structureName: Blue classroom", lines);
+		Assert.Contains("list structurePossesScroll: 1 rows of LWFParts", lines);
+		Assert.Contains("text lwfObject text_point: 2", lines);
+		Assert.Contains("text lwfObject text_nowBtNum: Send Diary page 1?", lines);
+		Assert.Contains("request POST /api/guild/artifact/deliver/ 200", lines);
 	}
 }
