@@ -182,6 +182,7 @@ namespace Player
 			// (GuildInfoScene.pages), each with its tab's part.
 			{ "guildInfo", new[] { "LWFParts.guildInfoTab:LWFParts", "guildSideMenu:GuildSideMenu", "guildTitle:LWFParts", "guildTitle:GuildTitle", "tabInfo/LWFParts.guildInfoTop:LWFParts",
 				"tabSituation/LWFParts.guildInfoSituationBase:LWFParts", "tabMember/LWFParts.guildInfoMemberBase:LWFParts", "tabMember/LWFParts.guildInfoMemberBase/memberScroll:VScrollParts",
+				"tabSituation/LWFParts.guildInfoSituationBase/situationScroll:VScrollParts",
 				"tabInfo:GuildInfoTabTop", "tabSituation:GuildInfoTabSituation", "tabMember:GuildInfoTabMember" } },
 			// The guild management's side menu, title and role movies, and its popups (a member list's
 			// popup carries its list part, PopupGuildManageBase, and the list).

@@ -115,6 +115,10 @@ namespace Player
 			if (field.DeclaringType == typeof(GuildInfoTabTop) && field.Name == "lwfParts") {
 				return new Type[0];
 			}
+			// So does the guild info's member row (GuildInfoMemberList.Awake, which then reads its texts).
+			if (field.DeclaringType == typeof(GuildInfoMemberList) && field.Name == "lwfParts") {
+				return new Type[0];
+			}
 			// A ScrollParts field holds a VScrollParts, the game's plain list (rows one under another).
 			if (type == typeof(ScrollParts)) {
 				return new[] { typeof(VScrollParts) };

@@ -50,7 +50,8 @@ public class GuildMemberTests : PlayerRun
 	public void GuildButtonOpensTheGuildTopAndItsBoardTakesAPost()
 	{
 		Play("tap e_menuGuildBT", "wait 200", "dump", "tap e_tabBoardBT", "wait 30", "tap e_contributeBT", "wait 20", "tap e_inputContributeBT", "wait 5", "type See you there!", "wait 10", "dump", "tap e_okBT", "wait 30");
-		Play("tap e_dustBoxBT", "wait 20", "dump", "tap e_deleteBT", "wait 30", "tap e_tabInviteBT", "wait 30", "tap e_allApplyBT", "wait 30", "dump", "tap e_sideInfoBT", "wait 100", "dump");
+		Play("tap e_dustBoxBT", "wait 20", "dump", "tap e_deleteBT", "wait 30", "tap e_tabInviteBT", "wait 30", "tap e_allApplyBT", "wait 30", "dump", "tap e_sideInfoBT", "wait 100", "dump",
+			"tap e_tabSituationBT", "wait 30", "dump", "tap e_tabMemberBT", "wait 30", "dump");
 		// The guild's management: renamed, its tradition set, a vice leader named; its structures: a treasure delivered.
 		Play("tap e_sideManageBT", "wait 100", "tap e_gmChangeNameBT", "wait 20", "tap e_inputGuildNameBT", "wait 5", "type Tea Society", "wait 10", "tap e_okBT", "wait 30",
 			"tap e_gmTraditionSettingBT", "wait 20", "tap e_iconTraditionChangeBT", "wait 5", "tap e_inputCommentBT", "wait 5", "type New members welcome.", "wait 10", "dump", "tap e_okBT", "wait 30",
@@ -69,6 +70,10 @@ public class GuildMemberTests : PlayerRun
 		Assert.Contains("level guildInfo", lines);
 		Assert.Contains("text lwfObject text_guildDate: 2015/04/01", lines);
 		Assert.Contains("text lwfObject text_masterName: Player", lines);
+		// Its news and members pages.
+		Assert.Contains("text lwfObject text_info: Hana joined the guild.", lines);
+		Assert.Contains("list memberScroll: 2 rows of LWFParts", lines);
+		Assert.Contains("text lwfObject text_post: Leader", lines);
 		Assert.Contains("request POST /api/guild/organizer/name/modify/ 200", lines);
 		Assert.Contains("text lwfObject text_guildName: Tea Society", lines);
 		Assert.Contains("text lwfObject text_traditionComment: New members welcome.", lines);
