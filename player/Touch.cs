@@ -46,12 +46,12 @@ namespace Player
 			PopupParts[] open = UnityEngine.Object.FindObjectsOfType(typeof(PopupParts)).Cast<PopupParts>().ToArray();
 			shown.RemoveAll(p => !open.Contains(p));
 			shown.AddRange(open.Except(shown));
-			// An empty scroll list shows no button of its own (its rows do), nor does a text part or a touch plane. An open popup lies over
+			// An empty scroll list shows no button of its own (its rows do), nor does a list of text rows, a text part or a touch plane. An open popup lies over
 			// the screen and the newest over the others; a button's message reaches its handler once,
 			// so the part whose receivers take it fewest times holds it; a list's rows lie over the
 			// screen's other parts, but a list takes from its rows' receivers every button they take,
 			// so it holds a button only where its rows do.
-			List<GestureObserver.IGestureListener> hits = list.Where(l => l is UIParts && !(l is ScrollParts && ((ScrollParts)l).children.Count == 0) && !(l is TextParts) && !(l is TouchArea) && ((UIParts)l).contains(pos) && Takers((UIParts)l, message) > 0)
+			List<GestureObserver.IGestureListener> hits = list.Where(l => l is UIParts && !(l is ScrollParts && ((ScrollParts)l).children.All(r => r.GetComponent<TextParts>() != null)) && !(l is TextParts) && !(l is TouchArea) && ((UIParts)l).contains(pos) && Takers((UIParts)l, message) > 0)
 				.OrderByDescending(l => shown.IndexOf(Popup(l))).ThenBy(l => Takers((UIParts)l, message)).ThenBy(l => !Rows(l) ? 1 : RowsHold((UIParts)l, message) ? 0 : 2).ToList();
 			GestureObserver.IGestureListener hit = hits.FirstOrDefault();
 			// Separate parts that hold the button alike: the N-th of them.

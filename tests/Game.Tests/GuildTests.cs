@@ -50,7 +50,7 @@ public class GuildMemberTests : PlayerRun
 	public void GuildButtonOpensTheGuildTopAndItsBoardTakesAPost()
 	{
 		Play("tap e_menuGuildBT", "wait 200", "dump", "tap e_tabBoardBT", "wait 30", "tap e_contributeBT", "wait 20", "tap e_inputContributeBT", "wait 5", "type See you there!", "wait 10", "dump", "tap e_okBT", "wait 30");
-		Play("tap e_dustBoxBT", "wait 20", "dump", "tap e_deleteBT", "wait 30", "tap e_tabInviteBT", "wait 30", "tap e_allApplyBT", "wait 30", "dump", "tap e_sideInfoBT", "wait 100", "dump",
+		Play("tap e_dustBoxBT", "wait 20", "dump", "tap e_deleteBT", "wait 30", "tap e_tabInviteBT", "wait 30", "tap e_allApplyBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_sideInfoBT", "wait 100", "dump",
 			"tap e_tabSituationBT", "wait 30", "dump", "tap e_tabMemberBT", "wait 30", "dump");
 		// The guild's management: renamed, its tradition set, a vice leader named; its structures: a treasure delivered.
 		Play("tap e_sideManageBT", "wait 100", "tap e_gmChangeNameBT", "wait 20", "tap e_inputGuildNameBT", "wait 5", "type Tea Society", "wait 10", "tap e_okBT", "wait 30",
@@ -64,6 +64,8 @@ public class GuildMemberTests : PlayerRun
 		Assert.Contains("request POST /api/guild/bbs/post/ 200", lines);
 		Assert.Contains("list inviteSrollObject: 2 rows of LWFParts", lines);
 		Assert.Contains("text TextParts(Clone).0 text: Invited by Kaede", lines);
+		// The invite result's OK closes it and searches again.
+		Assert.Equal(2, lines.Count(l => l == "request POST /api/guild/index/invite/search/ 200"));
 		Assert.Contains("text lwfObject text_contributeUser: Hana", lines);
 		Assert.Contains("request POST /api/guild/bbs/delete/ 200", lines);
 		// The guild's info page: its data and its leader.
