@@ -75,6 +75,10 @@ namespace Player
 			if (path == "Prefabs/news") {
 				return new[] { typeof(PopupParts) };
 			}
+			// The festival deck popup's script lies on its root with the movie (PopupManager.showGvgDeckPopup).
+			if (path == "Prefabs/PopUpGvgDeck") {
+				return new[] { typeof(LWFParts), typeof(PopupParts), typeof(PopupGvgDeck) };
+			}
 			return Popups.Contains(path) ? new[] { typeof(LWFParts), typeof(PopupParts) } : row != null ? new[] { row } : null;
 		}
 

@@ -78,7 +78,7 @@ namespace UnityEngine
 		{
 			GameObject prefab = new GameObject(Path.GetFileName(path), true) { blankPrefab = true };
 			foreach (Type part in EngineHost.PrefabParts?.Invoke(path) ?? new Type[0])
-				prefab.Attach((Component)Activator.CreateInstance(part, true));
+				EngineHost.SceneFile(prefab, part, new System.Collections.Generic.List<Type>());
 			return prefab;
 		}
 		public static void UnloadUnusedAssets() { }
