@@ -169,7 +169,10 @@ namespace Player
 			{ "combine", new[] { "tabCombineBtn:CombineTabCombine", "tabKakuseiBtn:CombineTabKakusei", "tabTeacherBtn:CombineTabTeacher", "tabSellBtn:CombineTabSell", "Popup.combinePopUpBaseAccept:PopupParts", "Popup.combinePopUpTenkou:PopupParts" } },
 			{ "treasure", new[] { "detail:LWFParts", "ScrollArea:VScrollParts", "LWFParts.treasuretournamentPt:LWFParts", "Popup.exchangePopup1:PopupParts", "Popup.exchangePopup2:PopupParts", "Popup.exchangePopup3:PopupParts" } },
 			// The festival battle's header and footer movies (GvgBattle's texts and marks name them).
-			{ "GvgBattle", new[] { "HeaderArea:LWFParts", "FooterArea:LWFParts" } },
+			// The battle's recovery roulette, with its frame, disk, character and cancel movies.
+			{ "GvgBattle", new[] { "HeaderArea:LWFParts", "FooterArea:LWFParts",
+				"_rouletteRootObject/_rouletteFrameLwf:LWFParts", "_rouletteRootObject/_rouletteDiskLwf:LWFParts", "_rouletteRootObject/_rouletteChibiCharaLwf:LWFParts",
+				"_rouletteRootObject/_rouletteCancelLwf:LWFParts", "_rouletteRootObject:GvgBattleRecoveryRoulette" } },
 			{ "gvgTop", new[] { "popUpGvgEntry:PopupParts", "popUpRecord:PopupParts",
 				"popUpGvgEntryTime:PopupParts" } },
 			// The guild top's tab, side menu, title and page movies, its board list and post popup, and

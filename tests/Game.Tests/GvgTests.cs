@@ -59,11 +59,13 @@ public class GvgBattleTests : PlayerRun
 	[Fact]
 	public void HealCommandIsSent()
 	{
-		Play("tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 200", "tap e_goGvgBattleBT", "wait 100", "tap e_healBT", "wait 30", "tap e_commandBT", "wait 60", "wait 1800", "dump");
+		Play("tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 200", "tap e_goGvgBattleBT", "wait 100", "tap e_healBT", "wait 30", "tap e_commandBT", "wait 60", "wait 1800", "dump", "tap e_recoveryMiniGameBT", "wait 10", "dump");
 		Assert.Contains("request POST /api/guildbattle/battle/attack/execute/ 200", lines);
 		// The heal's answer is applied on screen, and the battle goes on polling for a minute.
 		Assert.Contains("text lwfObject text_life: 100/100", lines);
 		Assert.True(lines.Count(l => l.StartsWith("request GET /api/guildbattle/battle/update/data/")) >= 5);
 		Assert.Equal("level GvgBattle", lines.Last(l => l.StartsWith("level ")));
+		// The recovery roulette comes in (its frame slides to the middle).
+		Assert.Contains("tween _rouletteFrameLwf lwfObject", lines);
 	}
 }
