@@ -175,7 +175,10 @@ namespace Player
 			{ "combine", new[] { "tabCombineBtn:CombineTabCombine", "tabKakuseiBtn:CombineTabKakusei", "tabTeacherBtn:CombineTabTeacher", "tabSellBtn:CombineTabSell", "Popup.combinePopUpBaseAccept:PopupParts", "Popup.combinePopUpTenkou:PopupParts" } },
 			{ "treasure", new[] { "detail:LWFParts", "ScrollArea:VScrollParts", "LWFParts.treasuretournamentPt:LWFParts", "Popup.exchangePopup1:PopupParts", "Popup.exchangePopup2:PopupParts", "Popup.exchangePopup3:PopupParts" } },
 			// The festival battle's header and footer movies (GvgBattle's texts and marks name them).
-			{ "GvgBattle", new[] { "HeaderArea:LWFParts", "FooterArea:LWFParts" } },
+			// The battle's recovery roulette, with its frame, disk, character and cancel movies.
+			{ "GvgBattle", new[] { "HeaderArea:LWFParts", "FooterArea:LWFParts",
+				"_rouletteRootObject/_rouletteFrameLwf:LWFParts", "_rouletteRootObject/_rouletteDiskLwf:LWFParts", "_rouletteRootObject/_rouletteChibiCharaLwf:LWFParts",
+				"_rouletteRootObject/_rouletteCancelLwf:LWFParts", "_rouletteRootObject:GvgBattleRecoveryRoulette" } },
 			{ "gvgTop", new[] { "popUpGvgEntry:PopupParts", "popUpRecord:PopupParts",
 				"popUpGvgEntryTime:PopupParts" } },
 			// The guild top's tab, side menu, title and page movies, its board list and post popup, and
@@ -188,7 +191,20 @@ namespace Player
 			// (GuildInfoScene.pages), each with its tab's part.
 			{ "guildInfo", new[] { "LWFParts.guildInfoTab:LWFParts", "guildSideMenu:GuildSideMenu", "guildTitle:LWFParts", "guildTitle:GuildTitle", "tabInfo/LWFParts.guildInfoTop:LWFParts",
 				"tabSituation/LWFParts.guildInfoSituationBase:LWFParts", "tabMember/LWFParts.guildInfoMemberBase:LWFParts", "tabMember/LWFParts.guildInfoMemberBase/memberScroll:VScrollParts",
+				"tabSituation/LWFParts.guildInfoSituationBase/situationScroll:VScrollParts",
 				"tabInfo:GuildInfoTabTop", "tabSituation:GuildInfoTabSituation", "tabMember:GuildInfoTabMember" } },
+			// The guild management's side menu, title and role movies, and its popups (a member list's
+			// popup carries its list part, PopupGuildManageBase, and the list).
+			{ "guildManage", new[] { "LWFParts.guildManageMaster:LWFParts", "LWFParts.guildManageViceMaster:LWFParts", "LWFParts.guildManageMember:LWFParts", "LWFParts.guildManageFavoriteSet:LWFParts",
+				"guildSideMenu:GuildSideMenu", "guildTitle:LWFParts", "guildTitle:GuildTitle", "Popup.PopUpGuildManageGuildName:LWFParts", "Popup.PopUpGuildManageGuildName:PopupParts",
+				"Popup.PopUpGuildTradition:LWFParts", "Popup.PopUpGuildTradition:PopupParts", "Popup.PopUpGuildManageViceAppoint:LWFParts", "Popup.PopUpGuildManageViceAppoint:PopupParts",
+				"Popup.PopUpGuildManageViceAppoint:PopupGuildManageBase", "Popup.PopUpGuildManageViceAppoint/viceAppointScroll:VScrollParts", "Popup.PopUpGuildManageViceAppointConfirm:LWFParts",
+				"Popup.PopUpGuildManageViceAppointConfirm:PopupParts", "Popup.PopUpGuildManageWithdrawalConfirm:LWFParts", "Popup.PopUpGuildManageWithdrawalConfirm:PopupParts" } },
+			// The guild structures' top movie, side menu, detail (GuildStructureInfo, its movies and the
+			// treasure list) and the delivery popups.
+			{ "guildStructure", new[] { "LWFParts.guildStructureTop:LWFParts", "guildSideMenu:GuildSideMenu", "guildTitle:LWFParts", "guildTitle:GuildTitle",
+				"structure/LWFParts.guildStructureInfo:LWFParts", "structure/LWFParts.guildStructureNothing:LWFParts", "structure/structurePossesList/structurePossesScroll:VScrollParts", "structure:GuildStructureInfo",
+				"Popup.PopUpGuildStructureSend:LWFParts", "Popup.PopUpGuildStructureSend:PopupParts", "Popup.PopUpGuildStructureSendConfirm:LWFParts", "Popup.PopUpGuildStructureSendConfirm:PopupParts" } },
 			// The gacha's pages, one for each tab, named after the tab (GachaScene.pages).
 			{ "gacha", new[] { "tabEventGacha:GachaTabEvent", "tabFilmGacha:GachaTabFilm", "tabPointGachaBtn:GachaTabPoint", "tabTicketGachaBtn:GachaTabTicket", "gachaConfirmPopup:PopupParts" } },
 			// The present box's lists, and its history page's movie (the page is not the blank object of

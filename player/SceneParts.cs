@@ -86,6 +86,10 @@ namespace Player
 			if (path == "Prefabs/news") {
 				return new[] { typeof(PopupParts) };
 			}
+			// The festival deck popup's script lies on its root with the movie (PopupManager.showGvgDeckPopup).
+			if (path == "Prefabs/PopUpGvgDeck") {
+				return new[] { typeof(LWFParts), typeof(PopupParts), typeof(PopupGvgDeck) };
+			}
 			return Popups.Contains(path) ? new[] { typeof(LWFParts), typeof(PopupParts) } : row != null ? new[] { row } : null;
 		}
 
@@ -129,6 +133,10 @@ namespace Player
 			// The guild info's top page finds its movie and the guild's title itself when its field is
 			// empty (GuildInfoTabTop.Awake).
 			if (field.DeclaringType == typeof(GuildInfoTabTop) && field.Name == "lwfParts") {
+				return new Type[0];
+			}
+			// So does the guild info's member row (GuildInfoMemberList.Awake, which then reads its texts).
+			if (field.DeclaringType == typeof(GuildInfoMemberList) && field.Name == "lwfParts") {
 				return new Type[0];
 			}
 			// A ScrollParts field holds a VScrollParts, the game's plain list (rows one under another).
