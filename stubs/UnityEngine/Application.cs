@@ -77,12 +77,11 @@ namespace UnityEngine
 		static GameObject Prefab(string path)
 		{
 			GameObject prefab = new GameObject(Path.GetFileName(path), true) { blankPrefab = true };
-			// A popup's movie and PopupParts fill themselves; a script beside them (the third part on) is
-			// filled as a scene file fills it, its parts the root's own.
-			Type[] parts = EngineHost.PrefabParts?.Invoke(path) ?? new Type[0];
-			for (int i = 0; i < parts.Length; i++)
-				if (i < 2) prefab.Attach((Component)Activator.CreateInstance(parts[i], true));
-				else EngineHost.SceneFile(prefab, parts[i], new System.Collections.Generic.List<Type>());
+			// A UI part finds its own movie or mesh when it wakes; a script beside it is filled as a
+			// scene file fills it, its parts the root's own.
+			foreach (Type part in EngineHost.PrefabParts?.Invoke(path) ?? new Type[0])
+				if (part.Name.EndsWith("Parts")) prefab.Attach((Component)Activator.CreateInstance(part, true));
+				else EngineHost.SceneFile(prefab, part, new System.Collections.Generic.List<Type>());
 			return prefab;
 		}
 		public static void UnloadUnusedAssets() { }
