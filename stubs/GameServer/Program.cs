@@ -138,6 +138,10 @@ namespace GameServer
 				Console.Error.WriteLine("GameServer: no data for /" + path);
 				return (404, null);
 			}
+			// A file <file>.<field>-<value> beside the answer answers a request whose body's field has
+			// that value (the card a combine is done on).
+			string chosen = body is JsonObject fields ? fields.Select(kv => file + "." + kv.Key + "-" + kv.Value).FirstOrDefault(f => File.Exists(FileOf(f))) : null;
+			file = chosen ?? file;
 			JsonNode data = Read(file);
 			// A lesson quest's answers tell of the quest entered (its type, id and difficulty) and the
 			// end signal's of the score the lesson sent.
