@@ -160,6 +160,9 @@ namespace Player
 			{ "GachaScene.pages", new[] { "gacha/tabEventGacha", "gacha/tabFilmGacha", "gacha/tabPointGachaBtn", "gacha/tabTicketGachaBtn" } },
 			{ "GachaScene.eventTab", new[] { "gacha/tabEventGacha" } },
 			{ "DeckTabClass._renamePopupParts", new[] { "deck/Popup.DeckPopUpRenameClass" } },
+			// The teacher tab's material list (found by name too) and its number popup.
+			{ "CombineSelectTeacher.scrollParts", new[] { "combine/selectTeacherScrollArea" } },
+			{ "CombineScene.popupSelectTeacher", new[] { "combine/Popup.combinePopUpSelectTeacherNum" } },
 			{ "RankingTabPlayer.scrollParts", new[] { "ranking/playerRankingScrollArea" } },
 			{ "RankingTabGuild.scrollParts", new[] { "ranking/guildRankingScrollArea" } },
 			{ "GuildTopScene.pages", new[] { "guildTop/tabTop", "guildTop/tabInvite", "guildTop/tabBoard" } },
