@@ -24,13 +24,39 @@ public class J5Tests : PlayerRun
 		Assert.Contains("text lwfObject text_level: 10", lines);
 	}
 
+	// Awakening: card 101 with the other as material, its own answer (the rank up), the material
+	// gone; a tap ends the result movie; the sale of the card left: the popup's totals, no card.
 	[Fact]
 	public void CombineEntersWithTheCardsAndMaterials()
 	{
-		Play("tap e_underMenuStudentBT", "tap e_studentCombineBT", "wait 60", "dump", "tap e_tabKakuseiBT", "wait 30", "dump");
+		Play("tap e_underMenuStudentBT", "tap e_studentCombineBT", "wait 60", "dump", "tap e_tabKakuseiBT", "wait 30", "dump",
+			"tap e_baseCard_tokkunBT", "wait 60", "tap e_selectCardBT 1", "wait 30", "tap e_okBT", "wait 60", "tap e_sozaiCard_tokkunBT", "wait 60",
+			"tap e_selectCardBT", "wait 30", "tap e_sideOkBT", "wait 60", "dump", "tap e_SideKakuseiBT", "wait 200", "dump",
+			"tap e_tabSellBT", "wait 30", "tap e_tabSellBT", "wait 30", "tap e_selectCardBT", "wait 30", "tap e_SideSellBT", "wait 30", "dump", "tap e_okBT", "wait 100", "dump");
 		Assert.Contains("level combine", lines);
 		Assert.Contains("text lwfObject text_card: 2/100 students", lines);
-		Assert.Equal("text lwfObject text_choosing: 0/10 students", lines.Last(l => l.Contains(" text_choosing: ")));
+		Assert.Equal("text lwfObject text_choosing: 0/10 students", lines.First(l => l.Contains(" text_choosing: ")));
+		Assert.Contains("text lwfObject text_afterRank_tokkun: <color=red>2</color>", lines);
+		Assert.Contains("text lwfObject text_loveUpNum: +100.0%", lines);
+		Assert.Contains("text MovieInstance.2 text_afterSports: <color=red>120</color>", lines);
+		int sale = lines.IndexOf("request POST /api/card/sale 200");
+		Assert.True(sale > lines.IndexOf("text lwfObject text_card: 1/100 students"));
+		Assert.Contains("text lwfObject text_afterYen_agree_tenkou: 1600 yen", lines);
+		Assert.Equal("text lwfObject text_card: 0/100 students", lines.Last(l => l.Contains(" text_card: ")));
+	}
+
+	// Teacher training: a material of the list, its number, the preview and the result.
+	[Fact]
+	public void CombineTrainsWithATeacherMaterial()
+	{
+		Play("tap e_underMenuStudentBT", "tap e_studentCombineBT", "wait 200", "tap e_tabTeacherBT", "wait 30", "tap e_baseCard_tokkunBT", "wait 60",
+			"tap e_selectCardBT", "wait 30", "tap e_okBT", "wait 60", "tap e_sozaiCard_tokkunBT", "wait 60", "tap e_selectNumBT", "wait 30",
+			"tap e_plusBT", "wait 10", "tap e_okBT", "wait 60", "dump", "tap e_SideTokkunBT", "wait 200", "dump");
+		Assert.Contains("text lwfObject text_teacherName: Study Notes", lines);
+		Assert.Contains("text lwfObject text_choosing: 2/10 students", lines);
+		Assert.Contains("text lwfObject text_expUpNum: +220%", lines);
+		Assert.Equal(2, lines.Count(l => l == "request POST /api/card/limitbreak 200"));
+		Assert.Contains("text MovieInstance.2 text_afterLv: <color=red>5</color>", lines);
 	}
 
 	// The execute button is disabled until a base card and a material are chosen.
