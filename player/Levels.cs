@@ -149,6 +149,8 @@ namespace Player
 			{ "raidRecordDetail", new[] { "LWFParts", "raidRecordDetailScrollArea:VScrollParts" } },
 			{ "scenarioQuest", new[] { "EncountRaidBoss:LWFParts", "EncountRareRaidBoss:LWFParts" } },
 			{ "album", new[] { "albumBase:LWFParts", "EmptyText:TextParts", "ScrollArea:AlbumScrollParts" } },
+			// The album detail's movie (its marks, texts and rank buttons) and the panels it finds by path.
+			{ "album_detail", new[] { "albumDetail:LWFParts", "Normal/Status:LWFParts", "Normal/Serif:LWFParts", "Normal/Profile:LWFParts", "LargeCard:CardParts" } },
 			{ "blog", new[] { "ScrollArea:DramRollScrollParts", "LWFParts.blogStudentListBase:LWFParts", "LWFParts.blogStudentListProfile:LWFParts",
 				"LWFParts.blogStudentListAttribute:LWFParts", "LWFParts.blogStudentListNextMark:LWFParts",
 				"PopUpStudentStatusPopUpSubjectStatus:BlogPopupSubject", "charactor:CharactorParts", "BlogTab",
