@@ -151,6 +151,8 @@ namespace Player
 			{ "album", new[] { "albumBase:LWFParts", "EmptyText:TextParts", "ScrollArea:AlbumScrollParts" } },
 			// The album detail's movie (its marks, texts and rank buttons) and the panels it finds by path.
 			{ "album_detail", new[] { "albumDetail:LWFParts", "Normal/Status:LWFParts", "Normal/Serif:LWFParts", "Normal/Profile:LWFParts", "LargeCard:CardParts" } },
+			// The album bonus's movie (its tabs) and its two lists, found by name.
+			{ "album_bonus", new[] { "albumBonus:LWFParts", "AcquisitionBonus:VScrollParts", "GrowthBonus:VScrollParts" } },
 			{ "blog", new[] { "ScrollArea:DramRollScrollParts", "LWFParts.blogStudentListBase:LWFParts", "LWFParts.blogStudentListProfile:LWFParts",
 				"LWFParts.blogStudentListAttribute:LWFParts", "LWFParts.blogStudentListNextMark:LWFParts",
 				"PopUpStudentStatusPopUpSubjectStatus:BlogPopupSubject", "charactor:CharactorParts", "BlogTab",

@@ -86,11 +86,20 @@ public class J2Tests : PlayerRun
 		Assert.Contains("text lwfObject text_name: Aoi", lines);
 	}
 
+	// A card's detail; its bonus list: a bonus levelled up (the popup tells of the new effect), one
+	// with no level available sends nothing; the other tab's list.
 	[Fact]
 	public void AlbumCountsTheArchivedStudents()
 	{
-		Play("tap e_underMenuStudentBT", "tap e_studentAlbumBT", "wait 60", "dump");
+		Play("tap e_underMenuStudentBT", "tap e_studentAlbumBT", "wait 60", "dump", "tap e_albumListBT", "wait 60", "dump", "tap e_albumBounusBT", "wait 60",
+			"tap e_lvUpBT 1", "wait 30", "tap e_lvUpBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_getBounusBT", "wait 30", "dump");
 		Assert.Contains("request GET /api/archive/list/ 200", lines);
 		Assert.Contains("text lwfObject text_studentNumber: 1/7 students", lines);
+		Assert.Contains("level album_detail", lines);
+		Assert.Contains("text lwfObject text_BWH: B/80 W/58 H/82", lines);
+		Assert.Single(lines, "request POST /api/archive/bonus/activate/ 200");
+		Assert.Contains("text lwfObject text_notify: Year 1 bonus Lv.1 -> Lv.2", lines);
+		Assert.Contains("text lwfObject text_nextEffect: Lesson score +3%", lines);
+		Assert.Contains("text lwfObject text_bonusName: School 1 bonus", lines);
 	}
 }
