@@ -11,17 +11,22 @@ public class J5Tests : PlayerRun
 	}
 
 	// The screen's right arrow (not a button of the card list's rows) shows the next card; the sort
-	// popup opens with a button for each column of its table.
+	// popup sorts by a stat (the strongest first), the order button turns it round.
 	[Fact]
 	public void CardListShowsTheNewestCardWithItsProfile()
 	{
-		Play("tap e_underMenuStudentBT", "tap e_studentCardListBT", "wait 60", "dump", "tap e_arrowRBT", "wait 60", "dump", "tap e_sortBT", "wait 30");
+		Play("tap e_underMenuStudentBT", "tap e_studentCardListBT", "wait 60", "dump", "tap e_arrowRBT", "wait 60", "dump", "tap e_sortBT", "wait 30",
+			"tap e_sportsBT", "wait 30", "dump", "tap e_order_downBT", "wait 30", "dump");
 		Assert.Contains("request GET /api/card/list 200", lines);
 		Assert.Contains("text lwfObject text_name: Aoi [N]", lines);
 		Assert.Contains("text lwfObject text_level: 3", lines);
 		Assert.Contains("text lwfObject text_birthday: 4/1", lines);
-		Assert.Contains("text lwfObject text_cardNum: 1/100 students", lines);
+		Assert.Contains("text lwfObject text_cardNum: 2/100 students", lines);
 		Assert.Contains("text lwfObject text_level: 10", lines);
+		int sorted = lines.IndexOf("text lwfObject text_sortElement1: Exercise");
+		int turned = lines.IndexOf("text lwfObject text_sortElement1: Exercise", sorted + 1);
+		Assert.Equal("text lwfObject text_level: 10", lines[lines.FindLastIndex(sorted, l => l.Contains(" text_level: "))]);
+		Assert.Equal("text lwfObject text_level: 3", lines[lines.FindLastIndex(turned, l => l.Contains(" text_level: "))]);
 	}
 
 	// Awakening: card 101 with the other as material, its own answer (the rank up), the material
