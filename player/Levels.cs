@@ -123,7 +123,8 @@ namespace Player
 				"popupPartsGreet2:PopupParts", "popupPartsGreet3:LWFParts", "popupPartsGreet3:PopupParts",
 				"popupApplyFriend:LWFParts", "popupApplyFriend:PopupParts" } },
 			// The skill tree's lesson page list and its acquire and result popups.
-			{ "skillTree", new[] { "tabPlayerSkill/lessonScrollArea:VScrollParts", "popupGetSkill:LWFParts", "popupGetSkill:PopupParts", "popupGetSkillResult:LWFParts", "popupGetSkillResult:PopupParts" } },
+			{ "skillTree", new[] { "tabPlayerSkill/lessonScrollArea:VScrollParts", "popupGetSkill:LWFParts", "popupGetSkill:PopupParts", "popupGetSkillResult:LWFParts", "popupGetSkillResult:PopupParts",
+				"tabMissionSkill/missionScrollArea:VScrollParts", "tabGvgSkill/gvgScrollArea:VScrollParts" } },
 			// The lesson quest's header and title, and its side menu: the quest kind tabs and the
 			// raid quest button slide in with the quest list (QuestSideMenuController reads them by
 			// name).

@@ -59,15 +59,22 @@ public class K1Tests : PlayerRun
 	}
 
 	// A lesson skill's acquire popup spends a point; its OK is disabled at zero points; the
-	// server's answer shows the new level.
+	// server's answer shows the new level. The mission tab's skill at zero points sends nothing;
+	// the festival tab lists its skill.
 	[Fact]
 	public void SkillTreeAcquiresALessonSkillLevel()
 	{
 		Play("tap e_u_playerSkillBT", "wait 60", "tap e_playerSkillBT", "wait 30", "tap e_skillListBT", "wait 10",
-			"tap e_minusBT", "wait 10", "tap e_okBT", "wait 30", "tap e_plusBT", "wait 10", "tap e_okBT", "wait 30", "dump");
+			"tap e_minusBT", "wait 10", "tap e_okBT", "wait 30", "tap e_plusBT", "wait 10", "tap e_okBT", "wait 30", "dump",
+			"tap e_closeBT", "wait 30", "tap e_tabMissionSkillBT", "wait 30", "tap e_skillListBT", "wait 10", "tap e_okBT", "wait 30", "dump",
+			"tap e_closeBT", "wait 30", "tap e_tabGvgSkillBT", "wait 30", "dump");
 		Assert.Single(lines, "request POST /api/player/skill/acquire/level 200");
 		Assert.Contains("popup popupGetSkillResult", lines);
 		Assert.Contains("text lwfObject text_lessonSkillPt: 2 pt", lines);
+		Assert.Contains("text lwfObject text_missionSkillPt: 0 pt", lines);
+		Assert.Contains("list missionScrollArea: 1 rows of LWFParts", lines);
+		Assert.Contains("text lwfObject text_skillName: Festival Spirit", lines);
+		Assert.Contains("list gvgScrollArea: 1 rows of LWFParts", lines);
 	}
 }
 
