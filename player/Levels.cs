@@ -129,7 +129,8 @@ namespace Player
 				// Its greeting log and the guild invite popup (shown by name).
 				"otherListScroll:VScrollParts", "popupInviteGuild:LWFParts", "popupInviteGuild:PopupParts" } },
 			// The skill tree's lesson page list and its acquire and result popups.
-			{ "skillTree", new[] { "tabPlayerSkill/lessonScrollArea:VScrollParts", "popupGetSkill:LWFParts", "popupGetSkill:PopupParts", "popupGetSkillResult:LWFParts", "popupGetSkillResult:PopupParts" } },
+			{ "skillTree", new[] { "tabPlayerSkill/lessonScrollArea:VScrollParts", "popupGetSkill:LWFParts", "popupGetSkill:PopupParts", "popupGetSkillResult:LWFParts", "popupGetSkillResult:PopupParts",
+				"tabMissionSkill/missionScrollArea:VScrollParts", "tabGvgSkill/gvgScrollArea:VScrollParts" } },
 			// The lesson quest's header and title, and its side menu: the quest kind tabs and the
 			// raid quest button slide in with the quest list (QuestSideMenuController reads them by
 			// name).
@@ -155,6 +156,10 @@ namespace Player
 			{ "raidRecordDetail", new[] { "LWFParts", "raidRecordDetailScrollArea:VScrollParts" } },
 			{ "scenarioQuest", new[] { "EncountRaidBoss:LWFParts", "EncountRareRaidBoss:LWFParts" } },
 			{ "album", new[] { "albumBase:LWFParts", "EmptyText:TextParts", "ScrollArea:AlbumScrollParts" } },
+			// The album detail's movie (its marks, texts and rank buttons) and the panels it finds by path.
+			{ "album_detail", new[] { "albumDetail:LWFParts", "Normal/Status:LWFParts", "Normal/Serif:LWFParts", "Normal/Profile:LWFParts", "LargeCard:CardParts" } },
+			// The album bonus's movie (its tabs) and its two lists, found by name.
+			{ "album_bonus", new[] { "albumBonus:LWFParts", "AcquisitionBonus:VScrollParts", "GrowthBonus:VScrollParts" } },
 			{ "blog", new[] { "ScrollArea:DramRollScrollParts", "LWFParts.blogStudentListBase:LWFParts", "LWFParts.blogStudentListProfile:LWFParts",
 				"LWFParts.blogStudentListAttribute:LWFParts", "LWFParts.blogStudentListNextMark:LWFParts",
 				"PopUpStudentStatusPopUpSubjectStatus:BlogPopupSubject", "charactor:CharactorParts", "BlogTab",
@@ -172,7 +177,8 @@ namespace Player
 			{ "pvpPrepare", new[] { "PvpMain:LWFParts", "emeny_favorite_center:CharactorParts", "emeny_favorite_left:CharactorParts", "emeny_favorite_right:CharactorParts",
 				"Popup.pvpPopUpChangeClass:LWFParts", "Popup.pvpPopUpChangeClass:PopupParts", "Popup.pvpPopUpChangeClass:PvpPopupChangeClass" } },
 			{ "cardList", new[] { "CardListBase" } },
-			{ "combine", new[] { "tabCombineBtn:CombineTabCombine", "tabKakuseiBtn:CombineTabKakusei", "tabTeacherBtn:CombineTabTeacher", "tabSellBtn:CombineTabSell", "Popup.combinePopUpBaseAccept:PopupParts", "Popup.combinePopUpTenkou:PopupParts" } },
+			{ "combine", new[] { "tabCombineBtn:CombineTabCombine", "tabKakuseiBtn:CombineTabKakusei", "tabTeacherBtn:CombineTabTeacher", "tabSellBtn:CombineTabSell", "Popup.combinePopUpBaseAccept:PopupParts", "Popup.combinePopUpTenkou:PopupParts",
+				"selectCard:CombineSelectCardNomal", "selectTeacherScrollArea:VScrollParts", "Popup.combinePopUpSelectTeacherNum:LWFParts", "Popup.combinePopUpSelectTeacherNum:PopupParts", "Popup.combinePopUpSelectTeacherNum:CombinePopupSelectTeacher" } },
 			{ "treasure", new[] { "detail:LWFParts", "ScrollArea:VScrollParts", "LWFParts.treasuretournamentPt:LWFParts", "Popup.exchangePopup1:PopupParts", "Popup.exchangePopup2:PopupParts", "Popup.exchangePopup3:PopupParts" } },
 			// The festival battle's header and footer movies (GvgBattle's texts and marks name them).
 			// The battle's recovery roulette, with its frame, disk, character and cancel movies.
