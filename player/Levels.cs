@@ -226,7 +226,9 @@ namespace Player
 			{ "tutorialGachaResult", new[] { "resultList:GachaResultScroll", "resultList/resultScroll:VScrollParts", "resultDetail:GachaResultDetailTab", "gachaRetryPopup:PopupParts" } },
 			{ "shop", new[] { "exchangeScroll:VScrollParts", "historyScroll:VScrollParts", "LWFParts.shopShopMainBuy:LWFParts", "Popup.ShopPopUp_recoveryAP:PopupParts",
 				// The purchase agreement popup (shown by name) and its text list.
-				"Popup.StartStartPopUp_LFirst_shop:LWFParts", "Popup.StartStartPopUp_LFirst_shop:PopupParts", "Popup.StartStartPopUp_LFirst_shop/ScrollAreaFirst_shop:VScrollParts" } },
+				"Popup.StartStartPopUp_LFirst_shop:LWFParts", "Popup.StartStartPopUp_LFirst_shop:PopupParts", "Popup.StartStartPopUp_LFirst_shop/ScrollAreaFirst_shop:VScrollParts",
+				// The rare medal exchange's popup and its confirm (shown by name, ShopScene.ShowExchangePopup).
+				"Popup.ShopPopUp_exchange:LWFParts", "Popup.ShopPopUp_exchange:PopupParts", "Popup.ShopPopUp_exchangeConfirm:LWFParts", "Popup.ShopPopUp_exchangeConfirm:PopupParts" } },
 			// The popup test's popup, shown (SceneParts.PartValues).
 			{ "PopupTest", new[] { "Popup:PopupParts" } },
 			// The scroll tests' lists, one under another and one across (ScrollTestWithTexture moves a

@@ -102,14 +102,44 @@ public class ShopAndRewardsTests : PlayerRun
 		Assert.DoesNotContain(lines, l => l.Contains("android_verify_receipt"));
 		Assert.True(lines.LastIndexOf("request POST /api/bulk/ 200") > lines.IndexOf("level shop"));
 	}
+}
+
+// J18 for a player with stones and rare seals whose BP is spent (the server stand-in's stones data).
+public class ShopStonesTests : PlayerRun
+{
+	public ShopStonesTests() : base("stones")
+	{
+		Play(ToHome);
+	}
 
 	// J18: the shop's AP recovery opens the recovery popup's AP panel (shown by its name) with the
-	// time left.
+	// time left; a stone recovers AP, then BP after the popup opens again, each as the server's status
+	// says, and BP full is refused unsent. Two seal items are exchanged, the first at the most the
+	// seals cover (a third is refused), the list and seals renewed.
 	[Fact]
-	public void ShopOpensTheApRecoveryPopup()
+	public void ShopRecoversWithStonesAndExchangesSeals()
 	{
-		Play("tap e_goShopBT", "wait 200", "tap e_recoveryTairyokuBT", "wait 30", "dump");
+		Play("tap e_presentBT", "wait 60", "tap e_menuBT", "wait 30", "tap e_u_shopBT", "wait 200", "tap e_recoveryTairyokuBT", "wait 30", "dump",
+			"tap e_apRecoveryBT", "wait 30", "tap e_okBT", "wait 60", "dump", "tap e_closeBT", "wait 30",
+			"tap e_recoveryNekketsuryokuBT", "wait 30", "tap e_bpRecoveryBT", "wait 30", "tap e_okBT", "wait 60", "dump", "tap e_closeBT", "wait 30",
+			"tap e_recoveryNekketsuryokuBT", "wait 30", "tap e_bpRecoveryBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_closeBT", "wait 30",
+			"tap e_exchangeListBT 0", "wait 30", "tap e_plusBT", "wait 10", "tap e_plusBT", "wait 10", "tap e_plusBT", "wait 10", "dump",
+			"tap e_okBT", "wait 30", "dump", "tap e_exchangeBT", "wait 60", "dump",
+			"tap e_exchangeListBT 1", "wait 30", "tap e_plusBT", "wait 10", "tap e_okBT", "wait 30", "tap e_exchangeBT", "wait 60", "dump");
 		Assert.Contains("popup apObject", lines);
 		Assert.Contains("text lwfObject text_timeAp: Full in 5m 59s", lines);
+		int ap = lines.IndexOf("text lwfObject text_comment: Your AP was recovered.");
+		int bp = lines.IndexOf("text lwfObject text_comment: Your BP was recovered.");
+		Assert.True(ap > 0 && bp > ap && lines.IndexOf("text lwfObject text_notify: Your BP is already full.") > bp);
+		Assert.True(lines.IndexOf("text lwfObject text_tairyoku: 20/20") > lines.IndexOf("text lwfObject text_tairyoku: 18/20"));
+		Assert.True(lines.IndexOf("text lwfObject text_nekketsuryoku: 3/3", ap) > lines.IndexOf("text lwfObject text_nekketsuryoku: 1/3", ap));
+		Assert.Contains("text lwfObject text_currencyNum: 3 stones", lines);
+		Assert.Equal(2, lines.FindAll(l => l == "request POST /api/shop/use/ 200").Count);
+		Assert.Contains("list exchangeScroll: 2 rows of LWFParts", lines);
+		Assert.Contains("text lwfObject text_exchangeNum: 2", lines);
+		Assert.DoesNotContain("text lwfObject text_exchangeNum: 3", lines);
+		Assert.Contains("text lwfObject text_rareSealResultNum: 5", lines);
+		Assert.Equal(2, lines.FindAll(l => l == "request POST /api/shop/use_raremedal/ 200").Count);
+		Assert.True(lines.IndexOf("text lwfObject text_rareSealNum: 0 seals") > lines.IndexOf("text lwfObject text_rareSealNum: 5 seals"));
 	}
 }
