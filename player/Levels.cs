@@ -163,7 +163,14 @@ namespace Player
 			{ "blog", new[] { "ScrollArea:DramRollScrollParts", "LWFParts.blogStudentListBase:LWFParts", "LWFParts.blogStudentListProfile:LWFParts",
 				"LWFParts.blogStudentListAttribute:LWFParts", "LWFParts.blogStudentListNextMark:LWFParts",
 				"PopUpStudentStatusPopUpSubjectStatus:BlogPopupSubject", "charactor:CharactorParts", "BlogTab",
-				"TagList:VScrollParts", "ArchiveList:VScrollParts", "RelationList:VScrollParts", "VoiceList:VScrollParts" } },
+				"TagList:VScrollParts",
+				// The story, voice, archive and relation popups (shown by name): each its title's movie and its list.
+				"Popup.BlogStoryScrollParts/LWFParts.blogPopUpBase_large:LWFParts", "Popup.BlogStoryScrollParts:PopupParts", "Popup.BlogStoryScrollParts/storyScroll:BlogStoryScrollParts",
+				"Popup.LWFParts.blogPopUpVoiceList/LWFParts.blogPopUpBase_large:LWFParts", "Popup.LWFParts.blogPopUpVoiceList:PopupParts", "Popup.LWFParts.blogPopUpVoiceList/VoiceList:VScrollParts",
+				"Popup.LWFParts.blogPopUpAlbumList/LWFParts.blogPopUpBase_large:LWFParts", "Popup.LWFParts.blogPopUpAlbumList:PopupParts", "Popup.LWFParts.blogPopUpAlbumList/ArchiveList:VScrollParts",
+				"Popup.LWFParts.blogPopUpRelationList/LWFParts.blogPopUpBase_large:LWFParts", "Popup.LWFParts.blogPopUpRelationList:PopupParts", "Popup.LWFParts.blogPopUpRelationList/RelationList:VScrollParts",
+				// The bond list (BlogScene.setKizunaList finds it by name).
+				"kizunaList/kizunaScrollArea:VScrollParts" } },
 			{ "pvpTop", new[] { "pvpRivalScrollArea:VScrollParts", "PvpPtInfo:LWFParts", "PvpPtInfo_keepWinNum:LWFParts",
 				// The fight record popup and its list (PvpPopupFightRecord finds the list below it when it wakes).
 				"Popup.pvpPopUpFightRecord/fightRecordScrollArea:VScrollParts", "Popup.pvpPopUpFightRecord:LWFParts", "Popup.pvpPopUpFightRecord:PvpPopupFightRecord",

@@ -62,6 +62,10 @@ namespace Player
 			{ "ScenarioQuestEventScene.rewardObj", typeof(ScenarioQuestEventTabReward) },
 			{ "ScenarioQuestEventTabRanking.scrollArea", typeof(VScrollParts) },
 			{ "ScenarioQuestEventTabReward.scrollArea", typeof(VScrollParts) },
+			// The blog's story list's rows: the introduction, main and special stories' (BlogStoryScrollParts.setStoryItems).
+			{ "BlogStoryScrollParts.introPrefab", typeof(LWFParts) },
+			{ "BlogStoryScrollParts.mainPrefab", typeof(LWFParts) },
+			{ "BlogStoryScrollParts.specialPrefab", typeof(LWFParts) },
 		};
 
 		// Scroll lists whose rows the game casts to a part of their own kind (UserHomeFeed.SetFeed):
@@ -201,6 +205,8 @@ namespace Player
 			// The serial code's detail popup: its movie and its list.
 			{ "SerialCodeScene.lwfPopupBase", new[] { "serialCode/popupDetail" } },
 			{ "SerialCodeScene.detailScroll", new[] { "serialCode/popupDetail/detailScroll" } },
+			// The blog's story list, in its popup.
+			{ "BlogScene.storyScroll", new[] { "blog/Popup.BlogStoryScrollParts/storyScroll" } },
 		};
 
 		// An object of a level by its path, an inactive one (a popup not shown) too.
@@ -293,6 +299,15 @@ namespace Player
 			if (part is DramRollScrollParts) {
 				((ScrollParts)part).itemPrefab.GetComponent<LWFParts>().lwfObject = null;
 			}
+			// The blog's popups hold the lists that BlogScene.Init finds by name (GameObject.Find, active
+			// objects only): they are open while the level wakes, and hidden on its first frame.
+			if (part is BlogScene) {
+				GameObject[] popups = part.GetComponentsInChildren<PopupParts>(true).Select(p => p.gameObject).ToArray();
+				foreach (GameObject popup in popups) {
+					popup.SetActive(true);
+				}
+				((MonoBehaviour)part).StartCoroutine(Hide(popups));
+			}
 			// The help detail popup's text list, which it finds by name (HelpPopup.setItem): one text row.
 			if (part is HelpPopup) {
 				ScrollParts detail = part.GetComponentInChildren<VScrollParts>();
@@ -330,6 +345,14 @@ namespace Player
 			if (part is TabParts) {
 				string[] named = Levels.Objects(part.transform.root.name);
 				((TabParts)part).pages.AddRange(part.transform.Cast<Transform>().Where(page => named.Contains(PathOf(page))).Select(page => page.gameObject));
+			}
+		}
+
+		static System.Collections.IEnumerator Hide(GameObject[] popups)
+		{
+			yield return null;
+			foreach (GameObject popup in popups) {
+				popup.SetActive(false);
 			}
 		}
 
