@@ -88,13 +88,19 @@ public class J2Tests : PlayerRun
 	// The drum list is in name order, Mei third; Hana's row opens her page (her comments, her rank)
 	// and her rank-up reward is picked; back at the list, the sort drop-down (its own tap callback)
 	// orders it by popularity, least first, Aoi third: a tap on her row turns the drum to it, the
-	// next opens her page.
+	// next opens her page (her specialty). From it: a voice played from her voices, her bonds, a
+	// main story played from her stories back to her page, her friends (a row opens Hana's page),
+	// and an archive card from the album popup opens the card's detail.
 	[Fact]
 	public void StudentBlogListsTheStudents()
 	{
 		Play("tap e_underMenuStudentBT", "tap e_studentBlogBT", "wait 60", "dump",
 			"tap e_charaListBT 1", "wait 30", "tap e_charaListBT 1", "wait 60", "tap e_getRewardBT", "wait 30", "dump", "tap e_side_returnBT", "wait 30",
 			"tap e_sortBT", "wait 10", "tap e_list4BT", "wait 30", "tap e_charaListBT 2", "wait 30", "tap e_charaListBT 2", "wait 60", "dump");
+		Play("tap e_voiceBT", "wait 30", "tap e_playVoiceBT", "wait 30", "tap e_closeBT", "wait 30", "tap e_kizunaMemoryBT", "wait 30", "dump",
+			"tap e_side_returnBT", "wait 30", "tap e_storyBT", "wait 30", "tap e_story1BT 1", "wait 200",
+			"tap e_nextBT", "wait 60", "tap e_nextBT", "wait 100", "tap e_okBT", "wait 200", "tap e_relationBT", "wait 30", "dump",
+			"tap e_goBlogBT", "wait 60", "dump", "tap e_albumBT", "wait 30", "tap e_cardBT", "wait 60", "dump");
 		Assert.Contains("level blog", lines);
 		Assert.Contains("text itemPrefab(Clone).2 text_charaListName: Mei", lines);
 		Assert.Contains("text itemPrefab(Clone).2 text_charaListTitle: Class Rep", lines);
@@ -103,6 +109,16 @@ public class J2Tests : PlayerRun
 		Assert.Contains("request POST /api/charactor/pick/rankupreward 200", lines);
 		Assert.Contains("text lwfObject text_sort: Least popular", lines);
 		Assert.Contains("text lwfObject text_name: Aoi", lines);
+		Assert.Contains("text lwfObject text_specialSkillName: Study Buddy Lv.2", lines);
+		Assert.Contains("request POST /api/user/data/set/VOICE_LISTEND_FLAG 200", lines);
+		Assert.Contains("text lwfObject text_name1: <color=#666666>Bond with Mei</color>", lines);
+		var story = lines.Skip(lines.IndexOf("popup Popup.BlogStoryScrollParts")).ToList();
+		Assert.Equal(new[] { "request GET /api/story/text/1/1 200", "request POST /api/story/read/ 200" }, story.Where(line => line.Contains("/api/story/")));
+		var friends = story.Skip(story.IndexOf("text lwfObject text_popUpTitle: Aoi's friends")).ToList();
+		Assert.Contains("text lwfObject text_serif: Mei beats me at every test.", friends);
+		Assert.Contains("text lwfObject text_name: Hana", friends);
+		Assert.Contains("popup Popup.LWFParts.blogPopUpAlbumList", friends);
+		Assert.Equal("level album_detail", lines.Last(line => line.StartsWith("level ")));
 	}
 
 	// A card's detail; its bonus list: a bonus levelled up (the popup tells of the new effect), one
