@@ -257,6 +257,7 @@ namespace Player
 			{ "skillTree", new[] { "tabMissionSkill", "tabGvgSkill" } },
 			{ "scenarioSelect", new[] { "episodeRoot/episodeScrollObj", "areaRoot/areaScrollObj" } },
 			{ "scenarioQuest", new[] { "Live2DPlane" } },
+			{ "gvgQuest", new[] { "Live2DPlane" } },
 			{ "questRestTime", new[] { "charactor", "choiceMenu", "footer", "effects", "MC" } },
 			{ "tutorialQuestRestTime", new[] { "charactor", "choiceMenu", "footer", "effects", "MC" } },
 			{ "questResult", new[] { "ResultSpecialReward" } },

@@ -130,6 +130,10 @@ namespace Player
 			if (field.DeclaringType == typeof(ScenarioQuestScene) && field.Name == "chibiCharaList") {
 				return Enumerable.Repeat(typeof(ScenarioQuestChibiCharaController), 4).ToArray();
 			}
+			// The festival quest's: one for each of the deck's favourite places after the first (GvgQuestScene.GvgQuestSceneInitBase).
+			if (field.DeclaringType == typeof(GvgQuestScene) && field.Name == "chibiCharaList") {
+				return Enumerable.Repeat(typeof(ScenarioQuestChibiCharaController), 3).ToArray();
+			}
 			// The guild info's top page finds its movie and the guild's title itself when its field is
 			// empty (GuildInfoTabTop.Awake).
 			if (field.DeclaringType == typeof(GuildInfoTabTop) && field.Name == "lwfParts") {

@@ -169,6 +169,13 @@ namespace GameServer
 					}
 				}
 			}
+			// So do the festival quest's, in its records (player_gvgquest).
+			if (path == "api/gvgquest/execute") {
+				userData["gvgquest"] = (userData.TryGetValue("gvgquest", out JsonNode done) ? (int)done : 0) + (int)body["execute_count"];
+			}
+			if (path.StartsWith("api/gvgquest/") && data["player_gvgquest"] is JsonObject gvgQuest && userData.TryGetValue("gvgquest", out JsonNode executed)) {
+				gvgQuest["current_execute_count"] = executed.DeepClone();
+			}
 			if (StatusEvents.TryGetValue(file, out string eventName)) {
 				events.Add(new JsonObject { ["event_name"] = eventName, ["data"] = data.DeepClone() });
 			}

@@ -46,6 +46,9 @@ public class GvgBattleTests : PlayerRun
 	{
 		Play("tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 200", "tap e_goGvgBattleBT", "wait 450", "dump",
 			"tap e_commentBT", "wait 30", "dump", "tap e_writeBT", "wait 20", "tap e_inputBT", "wait 5", "type Heal is ready", "wait 10", "tap e_writeBT", "wait 30", "dump");
+		// The festival quest: two taps counted, sent on leaving, and counted in its next entry.
+		Play("tap e_recoveryQuestBT", "wait 100", "tap live2DTouchArea", "wait 60", "tap SerifTouchArea", "wait 60", "tap live2DTouchArea", "wait 60", "tap SerifTouchArea", "wait 60", "dump",
+			"tap e_side_returnBT", "wait 200", "tap e_recoveryQuestBT", "wait 100", "dump", "tap e_side_returnBT", "wait 200");
 		Assert.Contains("request GET /api/guildbattle/battle/index 200", lines);
 		Assert.Contains("level GvgBattle", lines);
 		Assert.Contains("text lwfObject text_enemyGuildName: Chess Club", lines);
@@ -54,6 +57,9 @@ public class GvgBattleTests : PlayerRun
 		Assert.Contains("text lwfObject text_comment: Good luck!", lines);
 		Assert.Single(lines.Where(l => l == "request POST /api/guildbattle/battle/comment/write/ 200"));
 		Assert.Contains("text lwfObject text_comment: Heal is ready", lines);
+		Assert.Contains("text lwfObject text_area: Festival practice", lines);
+		Assert.Equal("request POST /api/gvgquest/execute/ 200", lines.Single(l => l.StartsWith("request POST /api/gvgquest/")));
+		Assert.Equal("text lwfObject text_areaPer: 20%", lines.Skip(lines.LastIndexOf("level gvgQuest")).First(l => l.StartsWith("text lwfObject text_areaPer: ")));
 	}
 
 	[Fact]
