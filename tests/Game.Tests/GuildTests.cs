@@ -92,3 +92,23 @@ public class GuildMemberTests : PlayerRun
 		Assert.Contains("request POST /api/guild/artifact/deliver/ 200", lines);
 	}
 }
+
+// J26: a guild member (not its leader) leaves the guild from the management screen; the leave's
+// success sends the player to the free guild screen, whose check finds the stand-in's guild again.
+public class GuildLeaveTests : PlayerRun
+{
+	public GuildLeaveTests() : base("guildmember")
+	{
+		Play(ToHome);
+	}
+
+	[Fact]
+	public void MemberLeavesTheGuild()
+	{
+		Play("tap e_menuGuildBT", "wait 200", "tap e_sideManageBT", "wait 100", "tap e_mWithdrawalBT", "wait 30", "dump", "tap e_okBT", "wait 150", "dump");
+		Assert.Contains("text lwfObject text_traditionComment: Leave Tea Club?", lines);
+		var left = lines.Skip(lines.IndexOf("request POST /api/guild/organizer/leave/voluntary/ 200")).ToList();
+		Assert.Contains("request GET /api/guild/index/ 200", left);
+		Assert.Equal("level guildTop", lines.Last(l => l.StartsWith("level ")));
+	}
+}
