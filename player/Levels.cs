@@ -108,8 +108,8 @@ namespace Player
 			{ "subject", new[] { "ScrollArea:VScrollParts", "Popup.PopUpTaskDetail:PopupParts" } },
 			// The raid's prepare screen and its deck choice popup (shown by name).
 			{ "raidPrepare", new[] { "CharactorParts", "Popup.deckSelect:LWFParts", "Popup.deckSelect:PopupParts" } },
-			// The deck's rename popup (shown by name; its movie is DeckTabClass._renamePopupParts).
-			{ "deck", new[] { "Popup.DeckPopUpRenameClass:LWFParts", "Popup.DeckPopUpRenameClass:PopupParts" } },
+			// The deck's rename popup (shown by name; its movie, below it, is DeckTabClass._renamePopupParts).
+			{ "deck", new[] { "Popup.DeckPopUpRenameClass:PopupParts" } },
 			// The friend and greeting levels' lists, and their greeting popups (each with its LWF).
 			{ "friend", new[] { "tabHimetomo/himetomoScrollArea:VScrollParts",
 				"tabHimetomo/popupPartsGreet1:LWFParts", "tabHimetomo/popupPartsGreet1:PopupParts",

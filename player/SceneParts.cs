@@ -183,7 +183,7 @@ namespace Player
 			{ "RankingScene.rewardPages", new[] { "ranking/tabPlayerReward", "ranking/tabGuildReward" } },
 			{ "GachaScene.pages", new[] { "gacha/tabEventGacha", "gacha/tabFilmGacha", "gacha/tabPointGachaBtn", "gacha/tabTicketGachaBtn" } },
 			{ "GachaScene.eventTab", new[] { "gacha/tabEventGacha" } },
-			{ "DeckTabClass._renamePopupParts", new[] { "deck/Popup.DeckPopUpRenameClass" } },
+			{ "DeckTabClass._renamePopupParts", new[] { "deck/Popup.DeckPopUpRenameClass/deckPopUpRenameClass" } },
 			// The teacher tab's material list (found by name too) and its number popup.
 			{ "CombineSelectTeacher.scrollParts", new[] { "combine/selectTeacherScrollArea" } },
 			{ "CombineScene.popupSelectTeacher", new[] { "combine/Popup.combinePopUpSelectTeacherNum" } },
@@ -315,6 +315,10 @@ namespace Player
 			if (part is VArrangeScrollParts_light) {
 				((ScrollParts_light)part).partsNumW = 1;
 				((ScrollParts_light)part).partsNumH = 9;
+			}
+			// The deck's rename popup's movie is named for its LWF: the deck's OK handlers tell its taps by that name (DeckTabClass.e_okBT).
+			if (part is LWFParts && part.name == "lwfParts" && part.transform.parent.name == "Popup.DeckPopUpRenameClass") {
+				part.gameObject.name = "deckPopUpRenameClass";
 			}
 			// The gacha result levels' card detail shows a drawn card (GachaResultDetailTab).
 			if (part is CardDetail && (part.transform.root.name == "gachaResult" || part.transform.root.name == "tutorialGachaResult")) {

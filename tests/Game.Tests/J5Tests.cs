@@ -84,7 +84,7 @@ public class J5Tests : PlayerRun
 		Play("tap e_underMenuStudentBT", "tap e_studentDeckBT", "wait 60", "tap e_autoRecommendBT", "wait 30", "dump", "tap e_okBT", "wait 30",
 			"tap e_deckChangeRBT", "wait 30", "tap small_cardSetMC2/cardMC/small_cardSetBT", "wait 30", "dump",
 			"tap e_SelectCardBT", "wait 30", "dump", "tap e_SelectCardBT", "wait 30", "dump", "tap e_SelectCardBT", "wait 30", "tap e_sideOkBT", "wait 30",
-			"tap e_renameClassBT", "wait 30", "tap e_inputClassNameBT", "wait 10", "type Team A", "wait 10", "tap e_okBT", "wait 60", "dump");
+			"tap e_renameClassBT", "wait 30", "tap e_inputClassNameBT", "wait 10", "type Team A", "wait 10", "tap e_okBT", "wait 60", "dump", "tap e_okBT", "wait 60", "dump");
 		Assert.Contains("request GET /api/carddeck/recommend/RECOMMEND_DECK/ 200", lines);
 		Assert.Contains("text lwfObject text_totalSports: 150", lines);
 		Assert.Contains("text lwfObject text_sortElement1: Newest", lines);
@@ -92,9 +92,12 @@ public class J5Tests : PlayerRun
 		int outOf = lines.IndexOf("text lwfObject text_cardNum: 1/9 students", choice);
 		Assert.True(choice > 0 && outOf > choice && lines[outOf + 1] == "text lwfObject text_tacticsCost: 5/40");
 		Assert.True(lines.IndexOf("text lwfObject text_tacticsCost: 10/40", outOf) > outOf);
+		// The rename popup's OK renames; the deck's OK saves.
+		int renamed = lines.IndexOf("text lwfObject text_deck: Team A");
 		int saved = lines.IndexOf("request POST /api/user/data/set/DECKNAMES 200");
+		Assert.True(renamed > outOf && saved > renamed && lines.IndexOf("request POST /api/carddeck/updateall/ 200", renamed) > renamed);
 		Assert.Equal(2, lines.Count(l => l == "request POST /api/carddeck/updateall/ 200"));
-		Assert.True(saved > outOf && lines.IndexOf("text lwfObject text_totalCost: 5/40", saved) > saved && lines.IndexOf("text lwfObject text_deck: Team A", saved) > saved);
+		Assert.True(saved > outOf && lines.IndexOf("text lwfObject text_totalCost: 5/40", saved) > saved && lines[saved - 1] == "request POST /api/carddeck/updateall/ 200");
 	}
 
 	[Fact]
