@@ -212,7 +212,10 @@ namespace Player
 				"structure/LWFParts.guildStructureInfo:LWFParts", "structure/LWFParts.guildStructureNothing:LWFParts", "structure/structurePossesList/structurePossesScroll:VScrollParts", "structure:GuildStructureInfo",
 				"Popup.PopUpGuildStructureSend:LWFParts", "Popup.PopUpGuildStructureSend:PopupParts", "Popup.PopUpGuildStructureSendConfirm:LWFParts", "Popup.PopUpGuildStructureSendConfirm:PopupParts" } },
 			// The gacha's pages, one for each tab, named after the tab (GachaScene.pages).
-			{ "gacha", new[] { "tabEventGacha:GachaTabEvent", "tabFilmGacha:GachaTabFilm", "tabPointGachaBtn:GachaTabPoint", "tabTicketGachaBtn:GachaTabTicket", "gachaConfirmPopup:PopupParts" } },
+			{ "gacha", new[] { "tabEventGacha:GachaTabEvent", "tabFilmGacha:GachaTabFilm", "tabPointGachaBtn:GachaTabPoint",
+				// The ticket tab's list (its scroll, found by name too: GachaTabTicket.showInitialScreen), there before the tab.
+				"tabTicketGachaBtn/TicketGachaScrollArea:VScrollParts",
+				"tabTicketGachaBtn:GachaTabTicket", "gachaConfirmPopup:PopupParts" } },
 			// The present box's lists, and its history page's movie (the page is not the blank object of
 			// the history tab's button).
 			// The serial code's campaign detail popup (shown by name) with its movie and its list.

@@ -183,6 +183,7 @@ namespace Player
 			{ "RankingScene.rewardPages", new[] { "ranking/tabPlayerReward", "ranking/tabGuildReward" } },
 			{ "GachaScene.pages", new[] { "gacha/tabEventGacha", "gacha/tabFilmGacha", "gacha/tabPointGachaBtn", "gacha/tabTicketGachaBtn" } },
 			{ "GachaScene.eventTab", new[] { "gacha/tabEventGacha" } },
+			{ "GachaTabTicket.scroll", new[] { "gacha/tabTicketGachaBtn/TicketGachaScrollArea" } },
 			{ "DeckTabClass._renamePopupParts", new[] { "deck/Popup.DeckPopUpRenameClass/deckPopUpRenameClass" } },
 			// The teacher tab's material list (found by name too) and its number popup.
 			{ "CombineSelectTeacher.scrollParts", new[] { "combine/selectTeacherScrollArea" } },
