@@ -317,7 +317,8 @@ namespace Player
 				((ScrollParts_light)part).partsNumW = 1;
 				((ScrollParts_light)part).partsNumH = 9;
 			}
-			// The deck's rename popup's movie is named for its LWF: the deck's OK handlers tell its taps by that name (DeckTabClass.e_okBT).
+			// The deck's rename popup's movie (its PopupParts.lwfParts, a blank named for that field) is named for its LWF:
+			// the deck's OK handlers tell its taps by that name (DeckTabClass.e_okBT).
 			if (part is LWFParts && part.name == "lwfParts" && part.transform.parent.name == "Popup.DeckPopUpRenameClass") {
 				part.gameObject.name = "deckPopUpRenameClass";
 			}
