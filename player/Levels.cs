@@ -108,8 +108,8 @@ namespace Player
 			{ "subject", new[] { "ScrollArea:VScrollParts", "Popup.PopUpTaskDetail:PopupParts" } },
 			// The raid's prepare screen and its deck choice popup (shown by name).
 			{ "raidPrepare", new[] { "CharactorParts", "Popup.deckSelect:LWFParts", "Popup.deckSelect:PopupParts" } },
-			// The deck's rename popup (shown by name; its movie is DeckTabClass._renamePopupParts).
-			{ "deck", new[] { "Popup.DeckPopUpRenameClass:LWFParts", "Popup.DeckPopUpRenameClass:PopupParts" } },
+			// The deck's rename popup (shown by name; its movie, below it, is DeckTabClass._renamePopupParts).
+			{ "deck", new[] { "Popup.DeckPopUpRenameClass:PopupParts" } },
 			// The friend and greeting levels' lists, and their greeting popups (each with its LWF).
 			{ "friend", new[] { "tabHimetomo/himetomoScrollArea:VScrollParts",
 				"tabHimetomo/popupPartsGreet1:LWFParts", "tabHimetomo/popupPartsGreet1:PopupParts",
@@ -219,7 +219,10 @@ namespace Player
 				"structure/LWFParts.guildStructureInfo:LWFParts", "structure/LWFParts.guildStructureNothing:LWFParts", "structure/structurePossesList/structurePossesScroll:VScrollParts", "structure:GuildStructureInfo",
 				"Popup.PopUpGuildStructureSend:LWFParts", "Popup.PopUpGuildStructureSend:PopupParts", "Popup.PopUpGuildStructureSendConfirm:LWFParts", "Popup.PopUpGuildStructureSendConfirm:PopupParts" } },
 			// The gacha's pages, one for each tab, named after the tab (GachaScene.pages).
-			{ "gacha", new[] { "tabEventGacha:GachaTabEvent", "tabFilmGacha:GachaTabFilm", "tabPointGachaBtn:GachaTabPoint", "tabTicketGachaBtn:GachaTabTicket", "gachaConfirmPopup:PopupParts" } },
+			{ "gacha", new[] { "tabEventGacha:GachaTabEvent", "tabFilmGacha:GachaTabFilm", "tabPointGachaBtn:GachaTabPoint",
+				// The ticket tab's list (its scroll, found by name too: GachaTabTicket.showInitialScreen), there before the tab.
+				"tabTicketGachaBtn/TicketGachaScrollArea:VScrollParts",
+				"tabTicketGachaBtn:GachaTabTicket", "gachaConfirmPopup:PopupParts" } },
 			// The present box's lists, and its history page's movie (the page is not the blank object of
 			// the history tab's button).
 			// The serial code's campaign detail popup (shown by name) with its movie and its list.
