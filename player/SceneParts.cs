@@ -19,6 +19,7 @@ namespace Player
 			{ "RaidGoHelpScene.scrollArea", typeof(VScrollParts) },
 			{ "RaidCallHelpScene.scrollArea", typeof(VScrollParts) },
 			{ "PvpPopupGrowUp.scrollArea", typeof(VScrollParts) },
+			{ "PopupGetReward.scrollArea", typeof(VScrollParts) },
 			{ "HelpMain.scrollHelp", typeof(VScrollParts) },
 			// The help list's topic rows (prefabs the list copies under a category): LWF parts.
 			{ "HelpMain.subRowPrefab", typeof(LWFParts) },
@@ -298,6 +299,10 @@ namespace Player
 				ScrollParts detail = part.GetComponentInChildren<VScrollParts>();
 				detail.gameObject.name = "ScrollAreaDetail";
 				detail.itemPrefab = (GameObject)Resources.Load("Prefabs/TextParts");
+			}
+			// The reward popup's lines are one text row (PopupGetReward.setItem).
+			if (part is PopupGetReward) {
+				((PopupGetReward)part).scrollArea.GetComponent<ScrollParts>().itemPrefab = (GameObject)Resources.Load("Prefabs/TextParts");
 			}
 			// The guild invite result popup lists the invited players' names in one text row.
 			if (part is VScrollParts && part.transform.parent != null && part.transform.parent.name == "Popup.PopUpGuildTopInvite") {

@@ -104,6 +104,8 @@ public class SocialTests : PlayerRun
 		Assert.Contains("request POST /api/referral/acquire/review_reward 200", lines);
 		Assert.Contains("request POST /api/referral/accept 200", lines);
 		Assert.Contains("text lwfObject text_title: Invitation accepted", lines);
+		// Its reward lines come in on its movie's timeline event (e_showTxt).
+		Assert.Contains("text TextParts(Clone).0 text: Star Orb x5", lines);
 	}
 
 	[Fact]

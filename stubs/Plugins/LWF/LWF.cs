@@ -40,7 +40,9 @@ namespace LWF
 		{
 			m_objectCount = 0;
 			m_endedMovies.Clear();
+			// The root movie's timeline runs from its start (the game stops it where it must wait).
 			rootMovie = new Movie { lwf = this, name = "_root" };
+			rootMovie.Play();
 		}
 
 		public void ForceExec(Matrix matrix = null, ColorTransform colorTransform = null)

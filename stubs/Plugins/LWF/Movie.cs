@@ -192,10 +192,12 @@ namespace LWF
 			if (m_playing)
 			{
 				m_currentFrame = Math.Min(m_totalFrames, m_currentFrame + m_step);
+				// A movie's end raises its events once, however often it ended before its LWF looked.
 				if (m_currentFrame == m_totalFrames)
 				{
 					m_playing = false;
-					lwf.m_endedMovies.Add(this);
+					if (!lwf.m_endedMovies.Contains(this))
+						lwf.m_endedMovies.Add(this);
 				}
 			}
 			foreach (IObject child in Children())
