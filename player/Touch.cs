@@ -152,12 +152,14 @@ namespace Player
 			return list == null ? parts.parentEventRecivers() : parts.parentEventRecivers().Concat(list.children.SelectMany(row => row.GetComponent<UIParts>().parentEventRecivers())).Distinct();
 		}
 
-		// A receiver takes a button's message by a method of that name, or, a popup, by the handler
-		// its owner set for that button (PopupParts.setHandler) or its close button (which closes it
-		// without one), which only the popup's own movie (PopupParts.lwfParts) calls.
+		// A receiver takes a button's message by a method of that name (or of its down, e_down_NAME,
+		// which the touch sends first: LWFParts.onDown), or, a popup, by the handler its owner set
+		// for that button (PopupParts.setHandler) or its close button (which closes it without one),
+		// which only the popup's own movie (PopupParts.lwfParts) calls.
 		static bool Takes(UIParts parts, GameObject receiver, string message)
 		{
 			return receiver.GetComponentsInChildren<MonoBehaviour>(true).Any(c => c.gameObject == receiver && (c.GetType().GetMethod(message, Methods) != null
+				|| c.GetType().GetMethod("e_down_" + message.Substring(2), Methods) != null
 				|| c is PopupParts && ((PopupParts)c).lwfParts == parts && (message == "e_closeBT" || ((IDictionary<string, PopupParts.PopupHandler>)typeof(PopupParts).GetField("handlerDict", Methods).GetValue(c)).ContainsKey(message.Substring(2)))));
 		}
 	}

@@ -59,7 +59,8 @@ public class GvgBattleTests : PlayerRun
 	[Fact]
 	public void HealCommandIsSent()
 	{
-		Play("tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 200", "tap e_goGvgBattleBT", "wait 100", "tap e_healBT", "wait 30", "tap e_commandBT", "wait 60", "wait 1800", "dump", "tap e_recoveryMiniGameBT", "wait 10", "dump");
+		Play("tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 200", "tap e_goGvgBattleBT", "wait 100", "tap e_healBT", "wait 30", "tap e_commandBT", "wait 60", "wait 1800", "dump", "tap e_recoveryMiniGameBT", "wait 10", "dump",
+			"wait 50", "tap touchBT", "wait 150", "dump", "tap e_recoveryApBT", "wait 30", "tap e_recoveryMiniGameBT", "wait 10", "dump", "wait 300");
 		Assert.Contains("request POST /api/guildbattle/battle/attack/execute/ 200", lines);
 		// The heal's answer is applied on screen, and the battle goes on polling for a minute.
 		Assert.Contains("text lwfObject text_life: 100/100", lines);
@@ -67,5 +68,11 @@ public class GvgBattleTests : PlayerRun
 		Assert.Equal("level GvgBattle", lines.Last(l => l.StartsWith("level ")));
 		// The recovery roulette comes in (its frame slides to the middle).
 		Assert.Contains("tween _rouletteFrameLwf lwfObject", lines);
+		// Its stop, tapped, sends the result; the answer's status shows the AP recovered, the battle
+		// polls on, and the roulette, once used, does not come in again.
+		int roulette = lines.IndexOf("request POST /api/guildbattle/battle/recovery/roulette/ 200");
+		Assert.True(roulette > 0 && lines.IndexOf("text lwfObject text_ap:   3/  3", roulette) > roulette);
+		Assert.Contains(lines.Skip(roulette), l => l.StartsWith("request GET /api/guildbattle/battle/update/data/"));
+		Assert.DoesNotContain("tween _rouletteFrameLwf lwfObject", lines.Skip(lines.LastIndexOf("level GvgBattle")));
 	}
 }
