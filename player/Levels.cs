@@ -162,8 +162,10 @@ namespace Player
 			{ "album_bonus", new[] { "albumBonus:LWFParts", "AcquisitionBonus:VScrollParts", "GrowthBonus:VScrollParts" } },
 			{ "blog", new[] { "ScrollArea:DramRollScrollParts", "LWFParts.blogStudentListBase:LWFParts", "LWFParts.blogStudentListProfile:LWFParts",
 				"LWFParts.blogStudentListAttribute:LWFParts", "LWFParts.blogStudentListNextMark:LWFParts",
-				"PopUpStudentStatusPopUpSubjectStatus:BlogPopupSubject", "charactor:CharactorParts", "BlogTab",
-				"TagList:VScrollParts",
+				"charactor:CharactorParts", "BlogTab",
+				// The subject popup (its scores' part found by name) and the tag popup with its list.
+				"Popup.blogPopUpSubjectStatus:PopupParts", "Popup.blogPopUpSubjectStatus/PopUpStudentStatusPopUpSubjectStatus:LWFParts", "Popup.blogPopUpSubjectStatus/PopUpStudentStatusPopUpSubjectStatus:BlogPopupSubject",
+				"Popup.LWFParts.blogPopUpTagList/LWFParts.blogPopUpBase_large:LWFParts", "Popup.LWFParts.blogPopUpTagList:PopupParts", "Popup.LWFParts.blogPopUpTagList/TagList:VScrollParts",
 				// The story, voice, archive and relation popups (shown by name): each its title's movie and its list.
 				"Popup.BlogStoryScrollParts/LWFParts.blogPopUpBase_large:LWFParts", "Popup.BlogStoryScrollParts:PopupParts", "Popup.BlogStoryScrollParts/storyScroll:BlogStoryScrollParts",
 				"Popup.LWFParts.blogPopUpVoiceList/LWFParts.blogPopUpBase_large:LWFParts", "Popup.LWFParts.blogPopUpVoiceList:PopupParts", "Popup.LWFParts.blogPopUpVoiceList/VoiceList:VScrollParts",

@@ -86,17 +86,20 @@ public class J2Tests : PlayerRun
 	}
 
 	// The drum list is in name order, Mei third; Hana's row opens her page (her comments, her rank)
-	// and her rank-up reward is picked; back at the list, the sort drop-down (its own tap callback)
-	// orders it by popularity, least first, Aoi third: a tap on her row turns the drum to it, the
-	// next opens her page (her specialty). From it: a voice played from her voices, her bonds, a
-	// main story played from her stories back to her page, her friends (a row opens Hana's page),
-	// and an archive card from the album popup opens the card's detail.
+	// and her rank-up reward is picked; her club's tag lists the club's students, Mei's row opens
+	// Mei's page; back at the list, the sort drop-down (its own tap callback) orders it by
+	// popularity, least first, Aoi third: a tap on her row turns the drum to it, the next opens her
+	// page (her specialty), her scores (switched twice: the numbers). From it: a voice played from
+	// her voices, her bonds, a main story played from her stories back to her page, her friends (a
+	// row opens Hana's page), and an archive card from the album popup opens the card's detail.
 	[Fact]
 	public void StudentBlogListsTheStudents()
 	{
 		Play("tap e_underMenuStudentBT", "tap e_studentBlogBT", "wait 60", "dump",
-			"tap e_charaListBT 1", "wait 30", "tap e_charaListBT 1", "wait 60", "tap e_getRewardBT", "wait 30", "dump", "tap e_side_returnBT", "wait 30",
-			"tap e_sortBT", "wait 10", "tap e_list4BT", "wait 30", "tap e_charaListBT 2", "wait 30", "tap e_charaListBT 2", "wait 60", "dump");
+			"tap e_charaListBT 1", "wait 30", "tap e_charaListBT 1", "wait 60", "tap e_getRewardBT", "wait 30", "dump",
+			"tap e_tag_belong1BT", "wait 30", "dump", "tap e_studentBT 2", "wait 60", "dump", "tap e_side_returnBT", "wait 30",
+			"tap e_sortBT", "wait 10", "tap e_list4BT", "wait 30", "tap e_charaListBT 2", "wait 30", "tap e_charaListBT 2", "wait 60", "dump",
+			"tap e_performanceBT", "wait 30", "tap e_switchBT", "wait 30", "tap e_switchBT", "wait 30", "dump", "tap e_closeBT", "wait 30");
 		Play("tap e_voiceBT", "wait 30", "tap e_playVoiceBT", "wait 30", "tap e_closeBT", "wait 30", "tap e_kizunaMemoryBT", "wait 30", "dump",
 			"tap e_side_returnBT", "wait 30", "tap e_storyBT", "wait 30", "tap e_story1BT 1", "wait 200",
 			"tap e_nextBT", "wait 60", "tap e_nextBT", "wait 100", "tap e_okBT", "wait 200", "tap e_relationBT", "wait 30", "dump",
@@ -107,7 +110,15 @@ public class J2Tests : PlayerRun
 		Assert.Contains("text lwfObject text_name: Hana", lines);
 		Assert.Contains("text lwfObject text_rank: 1", lines);
 		Assert.Contains("request POST /api/charactor/pick/rankupreward 200", lines);
+		var tag = lines.Skip(lines.IndexOf("text lwfObject text_popUpTitle: Library Club")).ToList();
+		Assert.Equal(new[] { "text lwfObject text_studentName: Aoi", "text lwfObject text_studentName: Hana", "text lwfObject text_studentName: Mei", "list TagList: 3 rows of LWFParts" }, tag.Skip(2).Take(4));
+		Assert.Equal("text lwfObject text_name: Mei", tag.First(line => line.StartsWith("text lwfObject text_name: ")));
 		Assert.Contains("text lwfObject text_sort: Least popular", lines);
+		var scores = lines.Skip(lines.IndexOf("popup Popup.blogPopUpSubjectStatus")).ToList();
+		Assert.Contains("text lwfObject text_popUpTitle: Aoi's scores", scores);
+		Assert.Contains("text lwfObject text_knowledgeNum: 3.00%", scores);
+		Assert.Contains("text lwfObject text_JapaneseNum: 87.5/100", scores);
+		Assert.Contains("text lwfObject text_MusicNum: 100/100", scores);
 		Assert.Contains("text lwfObject text_name: Aoi", lines);
 		Assert.Contains("text lwfObject text_specialSkillName: Study Buddy Lv.2", lines);
 		Assert.Contains("request POST /api/user/data/set/VOICE_LISTEND_FLAG 200", lines);
