@@ -185,8 +185,11 @@ namespace Player
 			{ "GvgBattle", new[] { "HeaderArea:LWFParts", "FooterArea:LWFParts",
 				"_rouletteRootObject/_rouletteFrameLwf:LWFParts", "_rouletteRootObject/_rouletteDiskLwf:LWFParts", "_rouletteRootObject/_rouletteChibiCharaLwf:LWFParts",
 				"_rouletteRootObject/_rouletteCancelLwf:LWFParts", "_rouletteRootObject:GvgBattleRecoveryRoulette" } },
-			{ "gvgTop", new[] { "popUpGvgEntry:PopupParts", "popUpRecord:PopupParts",
-				"popUpGvgEntryTime:PopupParts" } },
+			{ "gvgTop", new[] { "popUpGvgEntry:PopupParts",
+				"popUpGvgEntryTime:PopupParts",
+				// The record's detail popup with its movie and script, and the record's popup with its script
+				// (its rows' button reaches the script there); a script wakes before its popup hides.
+				"popUpResultDetail:LWFParts", "popUpResultDetail:GvgResultDetail", "popUpResultDetail:PopupParts", "popUpRecord:GvgRecord", "popUpRecord:PopupParts" } },
 			// The guild top's tab, side menu, title and page movies, its board list and post popup, and
 			// its pages (GuildTopScene.pages), each with its tab's part.
 			{ "guildTop", new[] { "LWFParts.guildTopTab:LWFParts", "guildSideMenu:GuildSideMenu", "guildTitle:LWFParts", "guildTitle:GuildTitle", "tabTop/LWFParts.guildTopTop:LWFParts",

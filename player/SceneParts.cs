@@ -57,6 +57,9 @@ namespace Player
 			{ "RecommendAppScene._scrollObjectCommunity", typeof(VScrollParts) },
 			// The festival record's list.
 			{ "GvgRecord.scrollArea", typeof(VScrollParts) },
+			// The festival record detail's reward and member lists.
+			{ "GvgResultDetail.rewardScrollArea", typeof(VScrollParts) },
+			{ "GvgResultDetail.memberScrollArea", typeof(VScrollParts) },
 			// The scenario quest event's ranking and reward tabs (cast to its tab kind) and their lists.
 			{ "ScenarioQuestEventScene.rankingObj", typeof(ScenarioQuestEventTabRanking) },
 			{ "ScenarioQuestEventScene.rewardObj", typeof(ScenarioQuestEventTabReward) },
@@ -201,6 +204,10 @@ namespace Player
 			// The serial code's detail popup: its movie and its list.
 			{ "SerialCodeScene.lwfPopupBase", new[] { "serialCode/popupDetail" } },
 			{ "SerialCodeScene.detailScroll", new[] { "serialCode/popupDetail/detailScroll" } },
+			// The festival record and its detail: the scripts on their popups.
+			{ "GvgTopScene.record", new[] { "gvgTop/popUpRecord" } },
+			{ "GvgTopScene.resultDetail", new[] { "gvgTop/popUpResultDetail" } },
+			{ "GvgRecord.resultDetail", new[] { "gvgTop/popUpResultDetail" } },
 		};
 
 		// An object of a level by its path, an inactive one (a popup not shown) too.
