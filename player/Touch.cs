@@ -60,7 +60,10 @@ namespace Player
 			}
 			// A tap that names no button names the part itself (a touch plane, say).
 			hit = hit ?? list.FirstOrDefault(l => l is UIParts && ((UIParts)l).contains(pos) && l.getGameObject().name == EngineHost.TouchTarget);
-			hit = hit ?? list.FirstOrDefault(l => l is UIParts && ((UIParts)l).contains(pos) && (Acts(l.getGameObject()) || Rows(l) && RowsOf(l).Any(Acts)));
+			// Of the parts that act on it, the newest popup's first, then one lying inside another (a
+			// drop-down list over its popup's movie).
+			hit = hit ?? list.Where(l => l is UIParts && ((UIParts)l).contains(pos) && (Acts(l.getGameObject()) || Rows(l) && RowsOf(l).Any(Acts)))
+				.OrderByDescending(l => shown.IndexOf(Popup(l))).ThenByDescending(l => Depth(l.getGameObject().transform)).FirstOrDefault();
 			return hit == null ? UIParts.hitSelectUIParts(pos, list) : Rows(hit) ? RowPart(hit, message.Substring(2)) : hit;
 		}
 
@@ -133,6 +136,11 @@ namespace Player
 			string[] name = field.Split('.');
 			Component data = row.GetComponentsInChildren<MonoBehaviour>(true).FirstOrDefault(c => c.gameObject == row && c.GetType().Name == name[0]);
 			return data != null && !string.IsNullOrEmpty(data.GetType().GetField(name[1], Methods).GetValue(data) as string);
+		}
+
+		static int Depth(Transform t)
+		{
+			return t == null ? 0 : 1 + Depth(t.parent);
 		}
 
 		static bool Acts(GameObject row)

@@ -16,8 +16,8 @@ public class GvgTests : PlayerRun
 		Play("tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 60", "dump", "tap e_entryBT", "wait 20", "tap e_timeSet_1stBT", "wait 20", "tap e_entryTimeBT 1", "wait 20",
 			"tap e_timeSet_2ndBT", "wait 20", "tap e_entryTimeBT 2", "wait 20", "dump", "tap e_setBT", "wait 30", "tap e_gvgRecordBT", "wait 30", "dump",
 			"tap e_entryMenberBT 0", "wait 30", "dump", "tap e_closeBT", "wait 10");
-		// The deck setup: the festival's decks listed, the back row chosen and set.
-		Play("tap e_closeBT", "wait 10", "tap e_setDeckBT", "wait 20", "tap e_deckSetBT", "wait 10", "tap e_backBT", "wait 10", "dump", "tap e_set_deckBT", "wait 30", "dump");
+		// The deck setup: the festival's decks listed, the second chosen in the drop-down, the back row chosen and set.
+		Play("tap e_closeBT", "wait 10", "tap e_setDeckBT", "wait 20", "tap e_deckSetBT", "wait 10", "dump", "tap list2BT", "wait 10", "tap e_backBT", "wait 10", "dump", "tap e_set_deckBT", "wait 30", "dump");
 		Assert.Contains("level gvgTop", lines);
 		Assert.Contains("text lwfObject text_gvgComment: Your guild has not entered the festival.", lines);
 		Assert.Contains("text lwfObject text_1ndBattleTimeList: 12:00 - 13:00", lines);
@@ -35,6 +35,8 @@ public class GvgTests : PlayerRun
 		Assert.Contains("popup PopUpGvgDeck(Clone)", lines);
 		Assert.Contains("text lwfObject text_list2: Festival deck 1", lines);
 		Assert.Contains("request POST /api/carddeck/guildbattle/setup/ 200", lines);
+		Assert.Contains("text PopUpGvgDeck(Clone) text_deck: Festival deck 1", lines);
+		Assert.Contains("text lwfObject text_selectedClass: Festival deck 1", lines);
 		Assert.Contains("text lwfObject text_position: Back", lines);
 	}
 }
