@@ -183,6 +183,8 @@ namespace Player
 			// The festival battle's header and footer movies (GvgBattle's texts and marks name them).
 			// The battle's recovery roulette, with its frame, disk, character and cancel movies.
 			{ "GvgBattle", new[] { "HeaderArea:LWFParts", "FooterArea:LWFParts",
+				// The member change popup with its movie and script (its rows' button reaches the battle).
+				"Popup.GuildChangeMember:LWFParts", "Popup.GuildChangeMember:GvgMember", "Popup.GuildChangeMember:PopupParts",
 				"_rouletteRootObject/_rouletteFrameLwf:LWFParts", "_rouletteRootObject/_rouletteDiskLwf:LWFParts", "_rouletteRootObject/_rouletteChibiCharaLwf:LWFParts",
 				"_rouletteRootObject/_rouletteCancelLwf:LWFParts", "_rouletteRootObject:GvgBattleRecoveryRoulette" } },
 			{ "gvgTop", new[] { "popUpGvgEntry:PopupParts",

@@ -60,6 +60,8 @@ namespace Player
 			// The festival record detail's reward and member lists.
 			{ "GvgResultDetail.rewardScrollArea", typeof(VScrollParts) },
 			{ "GvgResultDetail.memberScrollArea", typeof(VScrollParts) },
+			// The festival battle's member lists.
+			{ "GvgMember.scrollArea", typeof(VScrollParts) },
 			// The scenario quest event's ranking and reward tabs (cast to its tab kind) and their lists.
 			{ "ScenarioQuestEventScene.rankingObj", typeof(ScenarioQuestEventTabRanking) },
 			{ "ScenarioQuestEventScene.rewardObj", typeof(ScenarioQuestEventTabReward) },
@@ -208,6 +210,8 @@ namespace Player
 			{ "GvgTopScene.record", new[] { "gvgTop/popUpRecord" } },
 			{ "GvgTopScene.resultDetail", new[] { "gvgTop/popUpResultDetail" } },
 			{ "GvgRecord.resultDetail", new[] { "gvgTop/popUpResultDetail" } },
+			// The festival battle's member change: the script on its popup.
+			{ "GvgBattle.changeMember", new[] { "GvgBattle/Popup.GuildChangeMember" } },
 		};
 
 		// An object of a level by its path, an inactive one (a popup not shown) too.

@@ -42,7 +42,8 @@ public class GvgTests : PlayerRun
 }
 
 // J27: while the festival battle runs, the festival screen's battle button opens the battle, which
-// shows both guilds and polls for the battle's news; a front heal chosen from its commands is sent.
+// shows both guilds and polls for the battle's news; a front heal chosen from its commands is sent, a
+// performance run and a member shifted.
 public class GvgBattleTests : PlayerRun
 {
 	public GvgBattleTests() : base("gvgbattle")
@@ -55,6 +56,8 @@ public class GvgBattleTests : PlayerRun
 	{
 		Play("tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 200", "tap e_goGvgBattleBT", "wait 450", "dump",
 			"tap e_commentBT", "wait 30", "dump", "tap e_writeBT", "wait 20", "tap e_inputBT", "wait 5", "type Heal is ready", "wait 10", "tap e_writeBT", "wait 30", "dump");
+		Play("tap e_specialSkillBT", "wait 30", "dump", "tap e_commandBT 0", "wait 120", "dump",
+			"tap e_changeBT", "wait 30", "tap e_memverListlBT 0", "wait 20", "dump", "tap e_okBT", "wait 200");
 		Assert.Contains("request GET /api/guildbattle/battle/index 200", lines);
 		Assert.Contains("level GvgBattle", lines);
 		Assert.Contains("text lwfObject text_enemyGuildName: Chess Club", lines);
@@ -63,6 +66,16 @@ public class GvgBattleTests : PlayerRun
 		Assert.Contains("text lwfObject text_comment: Good luck!", lines);
 		Assert.Single(lines.Where(l => l == "request POST /api/guildbattle/battle/comment/write/ 200"));
 		Assert.Contains("text lwfObject text_comment: Heal is ready", lines);
+		// A performance: the guild's skill listed, run and shown counting down to its start.
+		Assert.Contains("text lwfObject text_title: Festival Spirit", lines);
+		Assert.Contains("request POST /api/guildbattle/battle/performance/execute/ 200", lines);
+		Assert.Contains("text lwfObject text_playerSkillName: Festival Spirit", lines);
+		Assert.Contains(lines, l => l.StartsWith("text lwfObject text_playerSkillTime: 0:5"));
+		// A shift: the back row's member listed, the swap and its cost confirmed, and sent.
+		Assert.Contains("request GET /api/guildbattle/player/list/1/ 200", lines);
+		Assert.Contains("popup Popup.GuildChangeMember", lines);
+		Assert.Contains("text lwfObject text_notify: Swap in Mio for 10 AP? AP: 30 -> 20", lines);
+		Assert.Contains("request POST /api/guildbattle/battle/shift/ 200", lines);
 	}
 
 	[Fact]
