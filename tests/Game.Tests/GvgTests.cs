@@ -15,7 +15,7 @@ public class GvgTests : PlayerRun
 	{
 		Play("tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 60", "dump", "tap e_entryBT", "wait 20", "tap e_timeSet_1stBT", "wait 20", "tap e_entryTimeBT 1", "wait 20",
 			"tap e_timeSet_2ndBT", "wait 20", "tap e_entryTimeBT 2", "wait 20", "dump", "tap e_setBT", "wait 30", "tap e_gvgRecordBT", "wait 30", "dump",
-			"tap e_entryMenberBT 0", "wait 30", "dump", "tap e_closeBT", "wait 10");
+			"tap e_entryMenberBT 0", "wait 30", "dump", "tap e_closeBT", "wait 10", "tap e_entryMenberBT 1", "wait 30", "dump", "tap e_closeBT", "wait 10");
 		// The deck setup: the festival's decks listed, the second chosen in the drop-down, the back row chosen and set.
 		Play("tap e_closeBT", "wait 10", "tap e_setDeckBT", "wait 20", "tap e_deckSetBT", "wait 10", "dump", "tap list2BT", "wait 10", "tap e_backBT", "wait 10", "dump", "tap e_set_deckBT", "wait 30", "dump");
 		Assert.Contains("level gvgTop", lines);
@@ -26,12 +26,14 @@ public class GvgTests : PlayerRun
 		Assert.Contains("popup popUpRecord", lines);
 		Assert.Contains("text lwfObject text_winNum: 4 wins", lines);
 		Assert.Contains("text lwfObject text_enemyGuildName_list: Chess Club", lines);
-		// The record's row opens its detail: the match, its rewards and its players.
+		// Each of the record's rows opens its match's detail: the match, its rewards and its players.
 		Assert.Contains("request GET /api/guildbattle/result/detail/3_9/ 200", lines);
 		Assert.Contains("popup popUpResultDetail", lines);
 		Assert.Contains("text lwfObject text_popUpTitle: 2015/4/2 19:00 Chess Club", lines);
 		Assert.Contains("text lwfObject text_rewardName: Star Orb x300", lines);
 		Assert.Contains("text lwfObject text_name_list: Ren", lines);
+		Assert.Contains("text lwfObject text_popUpTitle: 2015/3/26 12:00 Go Club", lines);
+		Assert.Contains("text lwfObject text_name_list: Kai", lines);
 		Assert.Contains("popup PopUpGvgDeck(Clone)", lines);
 		Assert.Contains("text lwfObject text_list2: Festival deck 1", lines);
 		Assert.Contains("request POST /api/carddeck/guildbattle/setup/ 200", lines);
