@@ -58,6 +58,11 @@ namespace Player
 			{ "RecommendAppScene._scrollObjectCommunity", typeof(VScrollParts) },
 			// The festival record's list.
 			{ "GvgRecord.scrollArea", typeof(VScrollParts) },
+			// The festival record detail's reward and member lists.
+			{ "GvgResultDetail.rewardScrollArea", typeof(VScrollParts) },
+			{ "GvgResultDetail.memberScrollArea", typeof(VScrollParts) },
+			// The festival battle's member lists.
+			{ "GvgMember.scrollArea", typeof(VScrollParts) },
 			// The scenario quest event's ranking and reward tabs (cast to its tab kind) and their lists.
 			{ "ScenarioQuestEventScene.rankingObj", typeof(ScenarioQuestEventTabRanking) },
 			{ "ScenarioQuestEventScene.rewardObj", typeof(ScenarioQuestEventTabReward) },
@@ -213,6 +218,12 @@ namespace Player
 			{ "SerialCodeScene.detailScroll", new[] { "serialCode/popupDetail/detailScroll" } },
 			// The blog's story list, in its popup.
 			{ "BlogScene.storyScroll", new[] { "blog/Popup.BlogStoryScrollParts/storyScroll" } },
+			// The festival record and its detail: the scripts on their popups.
+			{ "GvgTopScene.record", new[] { "gvgTop/popUpRecord" } },
+			{ "GvgTopScene.resultDetail", new[] { "gvgTop/popUpResultDetail" } },
+			{ "GvgRecord.resultDetail", new[] { "gvgTop/popUpResultDetail" } },
+			// The festival battle's member change: the script on its popup.
+			{ "GvgBattle.changeMember", new[] { "GvgBattle/Popup.GuildChangeMember" } },
 		};
 
 		// An object of a level by its path, an inactive one (a popup not shown) too.

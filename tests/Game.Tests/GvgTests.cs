@@ -14,9 +14,10 @@ public class GvgTests : PlayerRun
 	public void FestivalButtonShowsTheFestivalEntryAndRecord()
 	{
 		Play("tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 60", "dump", "tap e_entryBT", "wait 20", "tap e_timeSet_1stBT", "wait 20", "tap e_entryTimeBT 1", "wait 20",
-			"tap e_timeSet_2ndBT", "wait 20", "tap e_entryTimeBT 2", "wait 20", "dump", "tap e_setBT", "wait 30", "tap e_gvgRecordBT", "wait 30", "dump");
-		// The deck setup: the festival's decks listed, the back row chosen and set.
-		Play("tap e_closeBT", "wait 10", "tap e_setDeckBT", "wait 20", "tap e_deckSetBT", "wait 10", "tap e_backBT", "wait 10", "dump", "tap e_set_deckBT", "wait 30", "dump");
+			"tap e_timeSet_2ndBT", "wait 20", "tap e_entryTimeBT 2", "wait 20", "dump", "tap e_setBT", "wait 30", "tap e_gvgRecordBT", "wait 30", "dump",
+			"tap e_entryMenberBT 0", "wait 30", "dump", "tap e_closeBT", "wait 10", "tap e_entryMenberBT 1", "wait 30", "dump", "tap e_closeBT", "wait 10");
+		// The deck setup: the festival's decks listed, the second chosen in the drop-down, the back row chosen and set.
+		Play("tap e_closeBT", "wait 10", "tap e_setDeckBT", "wait 20", "tap e_deckSetBT", "wait 10", "dump", "tap list2BT", "wait 10", "tap e_backBT", "wait 10", "dump", "tap e_set_deckBT", "wait 30", "dump");
 		Assert.Contains("level gvgTop", lines);
 		Assert.Contains("text lwfObject text_gvgComment: Your guild has not entered the festival.", lines);
 		Assert.Contains("text lwfObject text_1ndBattleTimeList: 12:00 - 13:00", lines);
@@ -25,15 +26,26 @@ public class GvgTests : PlayerRun
 		Assert.Contains("popup popUpRecord", lines);
 		Assert.Contains("text lwfObject text_winNum: 4 wins", lines);
 		Assert.Contains("text lwfObject text_enemyGuildName_list: Chess Club", lines);
+		// Each of the record's rows opens its match's detail: the match, its rewards and its players.
+		Assert.Contains("request GET /api/guildbattle/result/detail/3_9/ 200", lines);
+		Assert.Contains("popup popUpResultDetail", lines);
+		Assert.Contains("text lwfObject text_popUpTitle: 2015/4/2 19:00 Chess Club", lines);
+		Assert.Contains("text lwfObject text_rewardName: Star Orb x300", lines);
+		Assert.Contains("text lwfObject text_name_list: Ren", lines);
+		Assert.Contains("text lwfObject text_popUpTitle: 2015/3/26 12:00 Go Club", lines);
+		Assert.Contains("text lwfObject text_name_list: Kai", lines);
 		Assert.Contains("popup PopUpGvgDeck(Clone)", lines);
 		Assert.Contains("text lwfObject text_list2: Festival deck 1", lines);
 		Assert.Contains("request POST /api/carddeck/guildbattle/setup/ 200", lines);
+		Assert.Contains("text PopUpGvgDeck(Clone) text_deck: Festival deck 1", lines);
+		Assert.Contains("text lwfObject text_selectedClass: Festival deck 1", lines);
 		Assert.Contains("text lwfObject text_position: Back", lines);
 	}
 }
 
 // J27: while the festival battle runs, the festival screen's battle button opens the battle, which
-// shows both guilds and polls for the battle's news; a front heal chosen from its commands is sent.
+// shows both guilds and polls for the battle's news; a front heal chosen from its commands is sent, a
+// performance run and a member shifted.
 public class GvgBattleTests : PlayerRun
 {
 	public GvgBattleTests() : base("gvgbattle")
@@ -49,6 +61,8 @@ public class GvgBattleTests : PlayerRun
 		// The festival quest: two taps counted, sent on leaving, and counted in its next entry.
 		Play("tap e_recoveryQuestBT", "wait 100", "tap live2DTouchArea", "wait 60", "tap SerifTouchArea", "wait 60", "tap live2DTouchArea", "wait 60", "tap SerifTouchArea", "wait 60", "dump",
 			"tap e_side_returnBT", "wait 200", "tap e_recoveryQuestBT", "wait 100", "dump", "tap e_side_returnBT", "wait 200");
+		Play("tap e_specialSkillBT", "wait 30", "dump", "tap e_commandBT 0", "wait 120", "dump",
+			"tap e_changeBT", "wait 30", "tap e_memverListlBT 0", "wait 20", "dump", "tap e_okBT", "wait 200");
 		Assert.Contains("request GET /api/guildbattle/battle/index 200", lines);
 		Assert.Contains("level GvgBattle", lines);
 		Assert.Contains("text lwfObject text_enemyGuildName: Chess Club", lines);
@@ -60,6 +74,16 @@ public class GvgBattleTests : PlayerRun
 		Assert.Contains("text lwfObject text_area: Festival practice", lines);
 		Assert.Equal("request POST /api/gvgquest/execute/ 200", lines.Single(l => l.StartsWith("request POST /api/gvgquest/")));
 		Assert.Equal("text lwfObject text_areaPer: 20%", lines.Skip(lines.LastIndexOf("level gvgQuest")).First(l => l.StartsWith("text lwfObject text_areaPer: ")));
+		// A performance: the guild's skill listed, run and shown counting down to its start.
+		Assert.Contains("text lwfObject text_title: Festival Spirit", lines);
+		Assert.Contains("request POST /api/guildbattle/battle/performance/execute/ 200", lines);
+		Assert.Contains("text lwfObject text_playerSkillName: Festival Spirit", lines);
+		Assert.Contains(lines, l => l.StartsWith("text lwfObject text_playerSkillTime: 0:5"));
+		// A shift: the back row's member listed, the swap and its cost confirmed, and sent.
+		Assert.Contains("request GET /api/guildbattle/player/list/1/ 200", lines);
+		Assert.Contains("popup Popup.GuildChangeMember", lines);
+		Assert.Contains("text lwfObject text_notify: Swap in Mio for 10 AP? AP: 20 -> 10", lines);
+		Assert.Contains("request POST /api/guildbattle/battle/shift/ 200", lines);
 	}
 
 	[Fact]
@@ -77,7 +101,7 @@ public class GvgBattleTests : PlayerRun
 		// Its stop, tapped, sends the result; the answer's status shows the AP recovered, the battle
 		// polls on, and the roulette, once used, does not come in again.
 		int roulette = lines.IndexOf("request POST /api/guildbattle/battle/recovery/roulette/ 200");
-		Assert.True(roulette > 0 && lines.IndexOf("text lwfObject text_ap:   3/  3", roulette) > roulette);
+		Assert.True(roulette > 0 && lines.IndexOf("text lwfObject text_ap:  30/ 30", roulette) > roulette);
 		Assert.Contains(lines.Skip(roulette), l => l.StartsWith("request GET /api/guildbattle/battle/update/data/"));
 		Assert.DoesNotContain("tween _rouletteFrameLwf lwfObject", lines.Skip(lines.LastIndexOf("level GvgBattle")));
 	}
