@@ -279,6 +279,10 @@ namespace Player
 			if (part is VScrollParts && part.gameObject.name == "ScrollAreaFirst_shop") {
 				((VScrollParts)part).itemPrefab = (GameObject)Resources.Load("Prefabs/TextParts");
 			}
+			// The sort popup (a prefab without PopupParts) lies in front of the global menu, at the popups' depth.
+			if (part is SortFilterPopup) {
+				part.transform.position = new Vector3(0f, 0f, Seisyunhime.popupDefaultZ);
+			}
 			// A Live2D model tells its level's scene of the motions it plays (UserHomeScene.live2DMotionCallback).
 			if (part is Live2DModel) {
 				((Live2DModel)part).callbackObject = part.transform.root.gameObject;

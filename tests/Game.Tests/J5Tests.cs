@@ -11,22 +11,23 @@ public class J5Tests : PlayerRun
 	}
 
 	// The screen's right arrow (not a button of the card list's rows) shows the next card; the sort
-	// popup sorts by a stat (the strongest first), the order button turns it round.
+	// popup sorts by a stat (the strongest first), the order button turns it round; its filter tab
+	// (its close button, not the global menu's, applies it) keeps the N card alone (the arrow finds
+	// no other), and cleared shows both again.
 	[Fact]
 	public void CardListShowsTheNewestCardWithItsProfile()
 	{
+		string[] filter = { "tap e_sortBT", "wait 30", "tap e_filterTabBT", "wait 30", "tap e_normalFilterBT", "wait 30", "tap e_closeBT", "wait 30", "dump", "tap e_arrowRBT", "wait 60", "dump" };
 		Play("tap e_underMenuStudentBT", "tap e_studentCardListBT", "wait 60", "dump", "tap e_arrowRBT", "wait 60", "dump", "tap e_sortBT", "wait 30",
 			"tap e_sportsBT", "wait 30", "dump", "tap e_order_downBT", "wait 30", "dump");
+		Play(filter);
+		Play(filter);
 		Assert.Contains("request GET /api/card/list 200", lines);
-		Assert.Contains("text lwfObject text_name: Aoi [N]", lines);
-		Assert.Contains("text lwfObject text_level: 3", lines);
 		Assert.Contains("text lwfObject text_birthday: 4/1", lines);
 		Assert.Contains("text lwfObject text_cardNum: 2/100 students", lines);
-		Assert.Contains("text lwfObject text_level: 10", lines);
-		int sorted = lines.IndexOf("text lwfObject text_sortElement1: Exercise");
-		int turned = lines.IndexOf("text lwfObject text_sortElement1: Exercise", sorted + 1);
-		Assert.Equal("text lwfObject text_level: 10", lines[lines.FindLastIndex(sorted, l => l.Contains(" text_level: "))]);
-		Assert.Equal("text lwfObject text_level: 3", lines[lines.FindLastIndex(turned, l => l.Contains(" text_level: "))]);
+		Assert.Equal(new[] { "HN", "N", "N", "HN", "N", "N", "HN", "N" }, lines.Where(l => l.StartsWith("text lwfObject text_name: Aoi [")).Select(l => l.Split('[')[1].TrimEnd(']')));
+		Assert.Equal(new[] { "3", "10", "10", "3", "10", "10", "3", "10" }, lines.Where(l => l.StartsWith("text lwfObject text_level: ")).Select(l => l.Split(' ').Last()));
+		Assert.Contains("text lwfObject text_sortElement1: Exercise", lines);
 	}
 
 	// Awakening: card 101 with the other as material, its own answer (the rank up), the material
