@@ -24,6 +24,8 @@ namespace Player
 			{ "HelpMain.subRowPrefab", typeof(LWFParts) },
 			{ "HelpMain.subRowPrefab2", typeof(LWFParts) },
 			{ "CombineSelectCardNomal.selectCardNomalScrollArea", typeof(VArrangeScrollParts_light) },
+			// The sale tab's teacher list (CombineTabSell.setTeacherList).
+			{ "CombineTabSell.sellTeacherScrollArea", typeof(VScrollParts) },
 			{ "DeckTabClass._deckScrollArea", typeof(DeckSelectScrollParts) },
 			{ "DeckTabClass._tacticsScrollArea", typeof(DeckSelectScrollParts) },
 			// The deck's card choice list (DeckCardBase.SetScrollItem).

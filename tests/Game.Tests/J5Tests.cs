@@ -31,7 +31,8 @@ public class J5Tests : PlayerRun
 	}
 
 	// Awakening: card 101 with the other as material, its own answer (the rank up), the material
-	// gone; a tap ends the result movie; the sale of the card left: the popup's totals, no card.
+	// gone, the money spent; a tap ends the result movie; the sale of the card left: the popup's
+	// totals, no card, the money gained.
 	[Fact]
 	public void CombineEntersWithTheCardsAndMaterials()
 	{
@@ -47,22 +48,32 @@ public class J5Tests : PlayerRun
 		Assert.Contains("text MovieInstance.2 text_afterSports: <color=red>120</color>", lines);
 		int sale = lines.IndexOf("request POST /api/card/sale 200");
 		Assert.True(sale > lines.IndexOf("text lwfObject text_card: 1/100 students"));
-		Assert.Contains("text lwfObject text_afterYen_agree_tenkou: 1600 yen", lines);
+		Assert.True(lines.IndexOf("text lwfObject text_beforeYen: 1200 yen") > lines.LastIndexOf("request POST /api/card/limitbreak 200"));
+		Assert.Contains("text lwfObject text_afterYen_agree_tenkou: 1300 yen", lines);
 		Assert.Equal("text lwfObject text_card: 0/100 students", lines.Last(l => l.Contains(" text_card: ")));
+		Assert.Equal("text lwfObject text_beforeYen: 1300 yen", lines.Last(l => l.Contains(" text_beforeYen: ")));
 	}
 
-	// Teacher training: a material of the list, its number, the preview and the result.
+	// Teacher training: a material of the list, its number, the preview and the result (the money
+	// spent, two teachers used); the sale of two of the teachers left: their number, the popup's
+	// totals, the money gained, one teacher left.
 	[Fact]
 	public void CombineTrainsWithATeacherMaterial()
 	{
 		Play("tap e_underMenuStudentBT", "tap e_studentCombineBT", "wait 200", "tap e_tabTeacherBT", "wait 30", "tap e_baseCard_tokkunBT", "wait 60",
 			"tap e_selectCardBT", "wait 30", "tap e_okBT", "wait 60", "tap e_sozaiCard_tokkunBT", "wait 60", "tap e_selectNumBT", "wait 30",
-			"tap e_plusBT", "wait 10", "tap e_okBT", "wait 60", "dump", "tap e_SideTokkunBT", "wait 200", "dump");
+			"tap e_plusBT", "wait 10", "tap e_okBT", "wait 60", "dump", "tap e_SideTokkunBT", "wait 200", "dump",
+			"tap e_tabSellBT", "wait 30", "tap e_tabSellBT", "wait 30", "tap e_SideTeacherBT", "wait 30", "tap e_selectNumBT", "wait 30",
+			"tap e_plusBT", "wait 10", "tap e_okBT", "wait 60", "tap e_SideSellBT", "wait 30", "dump", "tap e_okBT", "wait 100", "dump");
 		Assert.Contains("text lwfObject text_teacherName: Study Notes", lines);
 		Assert.Contains("text lwfObject text_choosing: 2/10 students", lines);
 		Assert.Contains("text lwfObject text_expUpNum: +220%", lines);
 		Assert.Equal(2, lines.Count(l => l == "request POST /api/card/limitbreak 200"));
 		Assert.Contains("text MovieInstance.2 text_afterLv: <color=red>5</color>", lines);
+		int sale = lines.IndexOf("request POST /api/card/sale_buildupmaterial/ 200");
+		Assert.True(sale > lines.IndexOf("text lwfObject text_teacherNum: 3 students") && lines.IndexOf("text lwfObject text_afterYen_agree_tenkou: 1400 yen") < sale);
+		Assert.True(lines.IndexOf("text lwfObject text_beforeYen: 1200 yen") < sale && lines.IndexOf("text lwfObject text_beforeYen: 1400 yen", sale) > sale);
+		Assert.Equal("text lwfObject text_teacherNum: 1 students", lines.Last(l => l.Contains(" text_teacherNum: ")));
 	}
 
 	// The execute button is disabled until a base card and a material are chosen.
