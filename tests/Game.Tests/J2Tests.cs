@@ -113,7 +113,7 @@ public class J2Tests : PlayerRun
 		Play("tap e_underMenuStudentBT", "tap e_studentAlbumBT", "wait 60", "dump", "tap e_albumListBT", "wait 60", "dump", "tap e_albumBounusBT", "wait 60",
 			"tap e_lvUpBT 1", "wait 30", "tap e_lvUpBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_getBounusBT", "wait 30", "dump");
 		Assert.Contains("request GET /api/archive/list/ 200", lines);
-		Assert.Contains("text lwfObject text_studentNumber: 1/7 students", lines);
+		Assert.Contains("text lwfObject text_studentNumber: 1/8 students", lines);
 		Assert.Contains("level album_detail", lines);
 		Assert.Contains("text lwfObject text_BWH: B/80 W/58 H/82", lines);
 		Assert.Single(lines, "request POST /api/archive/bonus/activate/ 200");
