@@ -25,6 +25,8 @@ namespace Player
 			{ "HelpMain.subRowPrefab", typeof(LWFParts) },
 			{ "HelpMain.subRowPrefab2", typeof(LWFParts) },
 			{ "CombineSelectCardNomal.selectCardNomalScrollArea", typeof(VArrangeScrollParts_light) },
+			// The sale tab's teacher list (CombineTabSell.setTeacherList).
+			{ "CombineTabSell.sellTeacherScrollArea", typeof(VScrollParts) },
 			{ "DeckTabClass._deckScrollArea", typeof(DeckSelectScrollParts) },
 			{ "DeckTabClass._tacticsScrollArea", typeof(DeckSelectScrollParts) },
 			// The deck's card choice list (DeckCardBase.SetScrollItem).
@@ -301,6 +303,10 @@ namespace Player
 			// The shop's purchase agreement list shows text: its rows are text parts (ShopScene.exexutePayment).
 			if (part is VScrollParts && part.gameObject.name == "ScrollAreaFirst_shop") {
 				((VScrollParts)part).itemPrefab = (GameObject)Resources.Load("Prefabs/TextParts");
+			}
+			// The sort popup (a prefab without PopupParts) lies in front of the global menu, at the popups' depth.
+			if (part is SortFilterPopup) {
+				part.transform.position = new Vector3(0f, 0f, Seisyunhime.popupDefaultZ);
 			}
 			// A Live2D model tells its level's scene of the motions it plays (UserHomeScene.live2DMotionCallback).
 			if (part is Live2DModel) {

@@ -11,26 +11,28 @@ public class J5Tests : PlayerRun
 	}
 
 	// The screen's right arrow (not a button of the card list's rows) shows the next card; the sort
-	// popup sorts by a stat (the strongest first), the order button turns it round.
+	// popup sorts by a stat (the strongest first), the order button turns it round; its filter tab
+	// (its close button, not the global menu's, applies it) keeps the N card alone (the arrow finds
+	// no other), and cleared shows both again.
 	[Fact]
 	public void CardListShowsTheNewestCardWithItsProfile()
 	{
+		string[] filter = { "tap e_sortBT", "wait 30", "tap e_filterTabBT", "wait 30", "tap e_normalFilterBT", "wait 30", "tap e_closeBT", "wait 30", "dump", "tap e_arrowRBT", "wait 60", "dump" };
 		Play("tap e_underMenuStudentBT", "tap e_studentCardListBT", "wait 60", "dump", "tap e_arrowRBT", "wait 60", "dump", "tap e_sortBT", "wait 30",
 			"tap e_sportsBT", "wait 30", "dump", "tap e_order_downBT", "wait 30", "dump");
+		Play(filter);
+		Play(filter);
 		Assert.Contains("request GET /api/card/list 200", lines);
-		Assert.Contains("text lwfObject text_name: Aoi [N]", lines);
-		Assert.Contains("text lwfObject text_level: 3", lines);
 		Assert.Contains("text lwfObject text_birthday: 4/1", lines);
 		Assert.Contains("text lwfObject text_cardNum: 2/100 students", lines);
-		Assert.Contains("text lwfObject text_level: 10", lines);
-		int sorted = lines.IndexOf("text lwfObject text_sortElement1: Exercise");
-		int turned = lines.IndexOf("text lwfObject text_sortElement1: Exercise", sorted + 1);
-		Assert.Equal("text lwfObject text_level: 10", lines[lines.FindLastIndex(sorted, l => l.Contains(" text_level: "))]);
-		Assert.Equal("text lwfObject text_level: 3", lines[lines.FindLastIndex(turned, l => l.Contains(" text_level: "))]);
+		Assert.Equal(new[] { "HN", "N", "N", "HN", "N", "N", "HN", "N" }, lines.Where(l => l.StartsWith("text lwfObject text_name: Aoi [")).Select(l => l.Split('[')[1].TrimEnd(']')));
+		Assert.Equal(new[] { "3", "10", "10", "3", "10", "10", "3", "10" }, lines.Where(l => l.StartsWith("text lwfObject text_level: ")).Select(l => l.Split(' ').Last()));
+		Assert.Contains("text lwfObject text_sortElement1: Exercise", lines);
 	}
 
 	// Awakening: card 101 with the other as material, its own answer (the rank up), the material
-	// gone; a tap ends the result movie; the sale of the card left: the popup's totals, no card.
+	// gone, the money spent; a tap ends the result movie; the sale of the card left: the popup's
+	// totals, no card, the money gained.
 	[Fact]
 	public void CombineEntersWithTheCardsAndMaterials()
 	{
@@ -46,22 +48,32 @@ public class J5Tests : PlayerRun
 		Assert.Contains("text MovieInstance.2 text_afterSports: <color=red>120</color>", lines);
 		int sale = lines.IndexOf("request POST /api/card/sale 200");
 		Assert.True(sale > lines.IndexOf("text lwfObject text_card: 1/100 students"));
-		Assert.Contains("text lwfObject text_afterYen_agree_tenkou: 1600 yen", lines);
+		Assert.True(lines.IndexOf("text lwfObject text_beforeYen: 1200 yen") > lines.LastIndexOf("request POST /api/card/limitbreak 200"));
+		Assert.Contains("text lwfObject text_afterYen_agree_tenkou: 1300 yen", lines);
 		Assert.Equal("text lwfObject text_card: 0/100 students", lines.Last(l => l.Contains(" text_card: ")));
+		Assert.Equal("text lwfObject text_beforeYen: 1300 yen", lines.Last(l => l.Contains(" text_beforeYen: ")));
 	}
 
-	// Teacher training: a material of the list, its number, the preview and the result.
+	// Teacher training: a material of the list, its number, the preview and the result (the money
+	// spent, two teachers used); the sale of two of the teachers left: their number, the popup's
+	// totals, the money gained, one teacher left.
 	[Fact]
 	public void CombineTrainsWithATeacherMaterial()
 	{
 		Play("tap e_underMenuStudentBT", "tap e_studentCombineBT", "wait 200", "tap e_tabTeacherBT", "wait 30", "tap e_baseCard_tokkunBT", "wait 60",
 			"tap e_selectCardBT", "wait 30", "tap e_okBT", "wait 60", "tap e_sozaiCard_tokkunBT", "wait 60", "tap e_selectNumBT", "wait 30",
-			"tap e_plusBT", "wait 10", "tap e_okBT", "wait 60", "dump", "tap e_SideTokkunBT", "wait 200", "dump");
+			"tap e_plusBT", "wait 10", "tap e_okBT", "wait 60", "dump", "tap e_SideTokkunBT", "wait 200", "dump",
+			"tap e_tabSellBT", "wait 30", "tap e_tabSellBT", "wait 30", "tap e_SideTeacherBT", "wait 30", "tap e_selectNumBT", "wait 30",
+			"tap e_plusBT", "wait 10", "tap e_okBT", "wait 60", "tap e_SideSellBT", "wait 30", "dump", "tap e_okBT", "wait 100", "dump");
 		Assert.Contains("text lwfObject text_teacherName: Study Notes", lines);
 		Assert.Contains("text lwfObject text_choosing: 2/10 students", lines);
 		Assert.Contains("text lwfObject text_expUpNum: +220%", lines);
 		Assert.Equal(2, lines.Count(l => l == "request POST /api/card/limitbreak 200"));
 		Assert.Contains("text MovieInstance.2 text_afterLv: <color=red>5</color>", lines);
+		int sale = lines.IndexOf("request POST /api/card/sale_buildupmaterial/ 200");
+		Assert.True(sale > lines.IndexOf("text lwfObject text_teacherNum: 3 students") && lines.IndexOf("text lwfObject text_afterYen_agree_tenkou: 1400 yen") < sale);
+		Assert.True(lines.IndexOf("text lwfObject text_beforeYen: 1200 yen") < sale && lines.IndexOf("text lwfObject text_beforeYen: 1400 yen", sale) > sale);
+		Assert.Equal("text lwfObject text_teacherNum: 1 students", lines.Last(l => l.Contains(" text_teacherNum: ")));
 	}
 
 	// The execute button is disabled until a base card and a material are chosen.
