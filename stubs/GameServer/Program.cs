@@ -180,9 +180,14 @@ namespace GameServer
 			// sale gains its cards' and teachers' sale prices (master data); the answer and the status carry it.
 			if (path.StartsWith("api/card/") && body?["execute"] is JsonValue execute && (bool)execute) {
 				JsonNode cards = Read("data/latest/card.card")["data"], teachers = Read("data/latest/card.buildupmaterial")["data"];
-				int money = (userData.TryGetValue("money", out JsonNode kept) ? (int)kept : (int)Read("api/user/status")["money"]) - ((int?)data["consume_money"] ?? 0)
-					+ (body["playercard_list"]?.AsArray() ?? new JsonArray()).Sum(id => (int)cards[Read("api/card/list")["card_list"].AsArray().First(c => c["id"].ToString() == id.ToString())["card_id"].ToString()]["sale_price"])
-					+ (body["buildupmaterial_dict"]?.AsObject() ?? new JsonObject()).Sum(kv => (int)teachers[kv.Key]["sale_price"] * (int)kv.Value);
+				JsonArray owned = Read("api/card/list")["card_list"].AsArray();
+				int money = (userData.TryGetValue("money", out JsonNode kept) ? (int)kept : (int)Read("api/user/status")["money"]) - ((int?)data["consume_money"] ?? 0);
+				foreach (JsonNode id in body["playercard_list"]?.AsArray() ?? new JsonArray()) {
+					money += (int)cards[owned.First(c => c["id"].ToString() == id.ToString())["card_id"].ToString()]["sale_price"];
+				}
+				foreach (KeyValuePair<string, JsonNode> kv in body["buildupmaterial_dict"]?.AsObject() ?? new JsonObject()) {
+					money += (int)teachers[kv.Key]["sale_price"] * (int)kv.Value;
+				}
 				userData["money"] = money;
 				data["money"] = money;
 				events.Add(new JsonObject { ["event_name"] = "update_muser", ["data"] = new JsonObject { ["money"] = money } });

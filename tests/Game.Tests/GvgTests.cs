@@ -69,7 +69,7 @@ public class GvgBattleTests : PlayerRun
 		Assert.Contains("request GET /api/guildbattle/battle/update/data/0/0 200", lines);
 		// The comments: the list, an empty one refused, a typed one written.
 		Assert.Contains("text lwfObject text_comment: Good luck!", lines);
-		Assert.Single(lines.Where(l => l == "request POST /api/guildbattle/battle/comment/write/ 200"));
+		Assert.Single(lines, "request POST /api/guildbattle/battle/comment/write/ 200");
 		Assert.Contains("text lwfObject text_comment: Heal is ready", lines);
 		Assert.Contains("text lwfObject text_area: Festival practice", lines);
 		Assert.Equal("request POST /api/gvgquest/execute/ 200", lines.Single(l => l.StartsWith("request POST /api/gvgquest/")));
