@@ -128,9 +128,11 @@ namespace Player
 				"popupApplyFriend:LWFParts", "popupApplyFriend:PopupParts",
 				// Its greeting log and the guild invite popup (shown by name).
 				"otherListScroll:VScrollParts", "popupInviteGuild:LWFParts", "popupInviteGuild:PopupParts" } },
-			// The skill tree's lesson page list and its acquire and result popups.
+			// The skill tree's lesson page list and its acquire and result popups, and its lock, available
+			// and condition popups (all shown by name, SkillTreeScene.bootPopup).
 			{ "skillTree", new[] { "tabPlayerSkill/lessonScrollArea:VScrollParts", "popupGetSkill:LWFParts", "popupGetSkill:PopupParts", "popupGetSkillResult:LWFParts", "popupGetSkillResult:PopupParts",
-				"tabMissionSkill/missionScrollArea:VScrollParts", "tabGvgSkill/gvgScrollArea:VScrollParts" } },
+				"tabMissionSkill/missionScrollArea:VScrollParts", "tabGvgSkill/gvgScrollArea:VScrollParts", "popupLock:LWFParts", "popupLock:PopupParts",
+				"popupAvailable:LWFParts", "popupAvailable:PopupParts", "popupCondition:LWFParts", "popupCondition:PopupParts" } },
 			// The lesson quest's header and title, and its side menu: the quest kind tabs and the
 			// raid quest button slide in with the quest list (QuestSideMenuController reads them by
 			// name).
@@ -182,13 +184,19 @@ namespace Player
 				"guildRewardScrollArea:VScrollParts", "tabPlayerRanking:RankingTabPlayer", "tabGuildRanking:RankingTabGuild", "tabStudentRanking:RankingTabStudent",
 				"tabPlayerReward:RankingRewardTabPlayer", "tabGuildReward:RankingRewardTabGuild" } },
 			{ "pvpResult", new[] { "PvpResult:LWFParts", "favorite_center:CharactorParts", "favorite_left:CharactorParts", "favorite_right:CharactorParts",
-				"Popup.pvpPopUpBase_GrowUp:LWFParts", "Popup.pvpPopUpBase_GrowUp:PopupParts", "Popup.pvpPopUpBase_GrowUp:PvpPopupGrowUp" } },
+				"Popup.pvpPopUpBase_GrowUp:LWFParts", "Popup.pvpPopUpBase_GrowUp:PopupParts", "Popup.pvpPopUpBase_GrowUp:PvpPopupGrowUp",
+				// The two sides' skill popup and the fight record popup with its list (shown by name; PvpPopupFightRecord finds the list below it when it wakes).
+				"Popup.pvpPopUpPvpSkill:LWFParts", "Popup.pvpPopUpPvpSkill:PopupParts", "Popup.pvpPopUpPvpSkill:PvpPopupSkill",
+				"Popup.pvpResultPopUpFightRecord/fightRecordScrollArea:VScrollParts", "Popup.pvpResultPopUpFightRecord:LWFParts", "Popup.pvpResultPopUpFightRecord:PvpPopupFightRecord",
+				"Popup.pvpResultPopUpFightRecord:PopupParts" } },
 			{ "pvpPrepare", new[] { "PvpMain:LWFParts", "emeny_favorite_center:CharactorParts", "emeny_favorite_left:CharactorParts", "emeny_favorite_right:CharactorParts",
 				"Popup.pvpPopUpChangeClass:LWFParts", "Popup.pvpPopUpChangeClass:PopupParts", "Popup.pvpPopUpChangeClass:PvpPopupChangeClass" } },
 			{ "cardList", new[] { "CardListBase" } },
 			{ "combine", new[] { "tabCombineBtn:CombineTabCombine", "tabKakuseiBtn:CombineTabKakusei", "tabTeacherBtn:CombineTabTeacher", "tabSellBtn:CombineTabSell", "Popup.combinePopUpBaseAccept:PopupParts", "Popup.combinePopUpTenkou:PopupParts",
 				"selectCard:CombineSelectCardNomal", "selectTeacherScrollArea:VScrollParts", "Popup.combinePopUpSelectTeacherNum:LWFParts", "Popup.combinePopUpSelectTeacherNum:PopupParts", "Popup.combinePopUpSelectTeacherNum:CombinePopupSelectTeacher" } },
-			{ "treasure", new[] { "detail:LWFParts", "ScrollArea:VScrollParts", "LWFParts.treasuretournamentPt:LWFParts", "Popup.exchangePopup1:PopupParts", "Popup.exchangePopup2:PopupParts", "Popup.exchangePopup3:PopupParts" } },
+			// The treasure room's detail, list and header, its exchange popups and the completion reward popup with its list (shown by name).
+			{ "treasure", new[] { "detail:LWFParts", "ScrollArea:VScrollParts", "LWFParts.treasuretournamentPt:LWFParts", "Popup.exchangePopup1:PopupParts", "Popup.exchangePopup2:PopupParts", "Popup.exchangePopup3:PopupParts",
+				"Popup.rewardListPopup:LWFParts", "Popup.rewardListPopup:PopupParts", "Popup.rewardListPopup/PopupScrollArea:VScrollParts" } },
 			// The festival battle's header and footer movies (GvgBattle's texts and marks name them).
 			// The battle's recovery roulette, with its frame, disk, character and cancel movies.
 			{ "GvgBattle", new[] { "HeaderArea:LWFParts", "FooterArea:LWFParts",
@@ -234,8 +242,9 @@ namespace Player
 			// the history tab's button).
 			// The serial code's campaign detail popup (shown by name) with its movie and its list.
 			{ "serialCode", new[] { "popupDetail:LWFParts", "popupDetail:PopupParts", "popupDetail/detailScroll:SerialCodePopupScrollParts" } },
-			// The referral's success list popup (shown by name) and its list.
-			{ "referral", new[] { "Popup.successListPopup:LWFParts", "Popup.successListPopup:PopupParts", "Popup.successListPopup/ScrollArea:VScrollParts" } },
+			// The referral's success list popup (shown by name) and its list, and the banner's detail popup with its list.
+			{ "referral", new[] { "Popup.successListPopup:LWFParts", "Popup.successListPopup:PopupParts", "Popup.successListPopup/ScrollArea:VScrollParts",
+				"Popup.detailPopup:LWFParts", "Popup.detailPopup:PopupParts", "Popup.detailPopup/detailScroll:ReferralPopupScrollParts" } },
 			{ "PresentBox", new[] { "ScrollArea:VScrollParts", "ScrollAreaCard:VScrollParts", "ScrollAreaHistory:VScrollParts", "tabHistory:LWFParts" } },
 			// The gacha result's list (its rows in resultScroll), its detail page and the retry popup
 			// (GachaResultScene.Init finds the parts below it; GachaManager shows the popup by name).
@@ -245,7 +254,9 @@ namespace Player
 				// The purchase agreement popup (shown by name) and its text list.
 				"Popup.StartStartPopUp_LFirst_shop:LWFParts", "Popup.StartStartPopUp_LFirst_shop:PopupParts", "Popup.StartStartPopUp_LFirst_shop/ScrollAreaFirst_shop:VScrollParts",
 				// The rare medal exchange's popup and its confirm (shown by name, ShopScene.ShowExchangePopup).
-				"Popup.ShopPopUp_exchange:LWFParts", "Popup.ShopPopUp_exchange:PopupParts", "Popup.ShopPopUp_exchangeConfirm:LWFParts", "Popup.ShopPopUp_exchangeConfirm:PopupParts" } },
+				"Popup.ShopPopUp_exchange:LWFParts", "Popup.ShopPopUp_exchange:PopupParts", "Popup.ShopPopUp_exchangeConfirm:LWFParts", "Popup.ShopPopUp_exchangeConfirm:PopupParts",
+				// The stones' breakdown popup (shown by name, ShopScene.e_aboutStoneBT).
+				"Popup.ShopPopUp_aboutStone:LWFParts", "Popup.ShopPopUp_aboutStone:PopupParts" } },
 			// The popup test's popup, shown (SceneParts.PartValues).
 			{ "PopupTest", new[] { "Popup:PopupParts" } },
 			// The scroll tests' lists, one under another and one across (ScrollTestWithTexture moves a

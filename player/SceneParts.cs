@@ -19,6 +19,7 @@ namespace Player
 			{ "RaidGoHelpScene.scrollArea", typeof(VScrollParts) },
 			{ "RaidCallHelpScene.scrollArea", typeof(VScrollParts) },
 			{ "PvpPopupGrowUp.scrollArea", typeof(VScrollParts) },
+			{ "PvpPopupSkill.scrollArea", typeof(VScrollParts) },
 			{ "PopupGetReward.scrollArea", typeof(VScrollParts) },
 			{ "HelpMain.scrollHelp", typeof(VScrollParts) },
 			// The help list's topic rows (prefabs the list copies under a category): LWF parts.
@@ -48,6 +49,8 @@ namespace Player
 			{ "PopupRecovery.resultObject", typeof(PopupParts) },
 			{ "PopupRecovery.upcapacityObject", typeof(PopupParts) },
 			{ "PopupRecovery.upcapacityResultObject", typeof(PopupParts) },
+			// Its purchase agreement's text list.
+			{ "PopupRecovery.agreementScroll", typeof(VScrollParts) },
 			// The guild top's invite list (so spelled).
 			{ "GuildTopTabInvite.inviteSrollObject", typeof(VScrollParts) },
 			// The festival entry's time list.
@@ -55,6 +58,9 @@ namespace Player
 			// The serial code's detail rows: the campaign's image and its text.
 			{ "SerialCodePopupScrollParts.imagePrefab", typeof(LWFParts) },
 			{ "SerialCodePopupScrollParts.textPrefab", typeof(TextParts) },
+			// The referral's detail rows likewise.
+			{ "ReferralPopupScrollParts.imagePrefab", typeof(LWFParts) },
+			{ "ReferralPopupScrollParts.textPrefab", typeof(TextParts) },
 			// The recommended apps' and the community's lists.
 			{ "RecommendAppScene._scrollObject", typeof(VScrollParts) },
 			{ "RecommendAppScene._scrollObjectCommunity", typeof(VScrollParts) },
@@ -218,6 +224,9 @@ namespace Player
 			// The serial code's detail popup: its movie and its list.
 			{ "SerialCodeScene.lwfPopupBase", new[] { "serialCode/popupDetail" } },
 			{ "SerialCodeScene.detailScroll", new[] { "serialCode/popupDetail/detailScroll" } },
+			// The referral's detail popup: its movie and its list.
+			{ "ReferralScene.lwfPopupBase", new[] { "referral/Popup.detailPopup" } },
+			{ "ReferralScene.detailScroll", new[] { "referral/Popup.detailPopup/detailScroll" } },
 			// The blog's story list, in its popup.
 			{ "BlogScene.storyScroll", new[] { "blog/Popup.BlogStoryScrollParts/storyScroll" } },
 			// The festival record and its detail: the scripts on their popups.
@@ -300,9 +309,14 @@ namespace Player
 			if (part is LWFParts && part.transform.root.name == "BossBattle") {
 				((UIParts)part).isNotAutoSetListener = true;
 			}
-			// The shop's purchase agreement list shows text: its rows are text parts (ShopScene.exexutePayment).
-			if (part is VScrollParts && part.gameObject.name == "ScrollAreaFirst_shop") {
+			// The shop's and the recovery popup's purchase agreement lists show text: their rows are text parts
+			// (ShopScene.exexutePayment, PopupRecovery.executePayment).
+			if (part is VScrollParts && (part.gameObject.name == "ScrollAreaFirst_shop" || part.gameObject.name == "agreementScroll")) {
 				((VScrollParts)part).itemPrefab = (GameObject)Resources.Load("Prefabs/TextParts");
+			}
+			// The recovery popup's agreement list lies in its agreement popup (shown and hidden with it).
+			if (part is PopupRecovery) {
+				((PopupRecovery)part).agreementScroll.transform.parent = ((PopupRecovery)part).agreementPopup.transform;
 			}
 			// The sort popup (a prefab without PopupParts) lies in front of the global menu, at the popups' depth.
 			if (part is SortFilterPopup) {

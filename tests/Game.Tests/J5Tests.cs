@@ -116,10 +116,15 @@ public class J5Tests : PlayerRun
 	public void TreasureSeriesIsCompletedForItsReward()
 	{
 		Play("tap e_menuBT", "wait 30", "tap e_u_treasureBT", "wait 60", "dump",
-			"tap e_itemBT", "wait 60", "tap e_completeBT", "wait 10", "dump", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30",
+			"tap e_itemBT", "wait 60", "tap e_rewardListBT", "wait 20", "dump", "tap e_closeBT", "wait 30", "tap e_completeBT", "wait 10", "dump", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30",
 			"tap e_otoshimono1BT", "wait 20", "tap e_exchangeBT", "wait 20", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30",
 			"tap e_otoshimono1BT", "wait 20", "tap e_exchangeBT", "wait 20", "tap e_okBT", "wait 30", "dump");
 		Assert.Contains("text lwfObject text_itemName: Lost Diary", lines);
+		// The series' completion rewards (master treasure.completereward), in their popup that the close button closes (once listed in a dump).
+		Assert.Contains("text lwfObject text_comment: Reward for completing 1 times", lines);
+		Assert.Contains("text lwfObject text_rewardName: Gold x1000", lines);
+		Assert.Contains("list PopupScrollArea: 2 rows of LWFParts", lines);
+		Assert.Equal(2, lines.Count(l => l == "popup Popup.rewardListPopup"));
 		Assert.Contains("text lwfObject text_notify: Complete this series?", lines);
 		Assert.Contains("request POST /api/treasure/complete/ 200", lines);
 		Assert.Contains("popup PopupGetReward(Clone)", lines);

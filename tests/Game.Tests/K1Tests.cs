@@ -59,7 +59,8 @@ public class K1Tests : PlayerRun
 	}
 
 	// A lesson skill's acquire popup spends a point; its OK is disabled at zero points; the
-	// server's answer shows the new level; all the points left are spent for the levels previewed. The mission tab's skill at zero points sends nothing;
+	// server's answer shows the new level; all the points left are spent for the levels previewed. The mission tab's skill, not
+	// learned, shows the lock popup (it sends nothing) and, over it, the levels available, each closed in turn;
 	// the festival tab lists its skill.
 	[Fact]
 	public void SkillTreeAcquiresALessonSkillLevel()
@@ -67,8 +68,9 @@ public class K1Tests : PlayerRun
 		Play("tap e_u_playerSkillBT", "wait 60", "tap e_playerSkillBT", "wait 30", "tap e_skillListBT", "wait 10",
 			"tap e_minusBT", "wait 10", "tap e_okBT", "wait 30", "tap e_plusBT", "wait 10", "tap e_okBT", "wait 30", "dump",
 			"tap e_closeBT", "wait 30", "tap e_skillListBT", "wait 10", "tap e_allBT", "wait 10", "dump", "tap e_okBT", "wait 30", "dump",
-			"tap e_closeBT", "wait 30", "tap e_tabMissionSkillBT", "wait 30", "tap e_skillListBT", "wait 10", "tap e_okBT", "wait 30", "dump",
-			"tap e_closeBT", "wait 30", "tap e_tabGvgSkillBT", "wait 30", "dump");
+			"tap e_closeBT", "wait 30", "tap e_tabMissionSkillBT", "wait 30", "tap e_skillListBT", "wait 10", "dump",
+			"tap e_confirmAvailableBT", "wait 10", "dump", "tap e_closeBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "dump",
+			"tap e_tabGvgSkillBT", "wait 30", "dump");
 		Assert.Equal(2, lines.Count(l => l == "request POST /api/player/skill/acquire/level 200"));
 		Assert.Contains("popup popupGetSkillResult", lines);
 		Assert.Contains("text lwfObject text_lessonSkillPt: 2 pt", lines);
@@ -78,6 +80,12 @@ public class K1Tests : PlayerRun
 		Assert.Contains("text lwfObject text_lessonSkillPt: 0 pt", lines);
 		Assert.Contains("text lwfObject text_missionSkillPt: 0 pt", lines);
 		Assert.Contains("list missionScrollArea: 1 rows of LWFParts", lines);
+		Assert.Contains("text lwfObject text_skillEffect: Effect: Raid attack up 2% a level", lines);
+		Assert.Contains("text lwfObject text_lineEffect2: Raid attack up 4%", lines);
+		// Open after the taps: the lock popup, then it with the available popup over it, then it alone, then none.
+		string[] open = lines.Where(l => l.StartsWith("level ") || l.StartsWith("popup ")).SkipWhile(l => l != "popup popupLock").Skip(1).ToArray();
+		Assert.Equal(new[] { "level skillTree", "popup popupLock", "popup popupAvailable", "level skillTree", "popup popupLock", "popup popupAvailable",
+			"level skillTree", "popup popupLock", "level skillTree", "level skillTree" }, open);
 		Assert.Contains("text lwfObject text_skillName: Festival Spirit", lines);
 		Assert.Contains("list gvgScrollArea: 1 rows of LWFParts", lines);
 	}

@@ -50,7 +50,8 @@ public class RaidPvpRankingTests : PlayerRun
 	{
 		Play("tap e_menuPvpBT", "wait 200", "tap e_fightRecordBT", "wait 60", "dump", "tap e_closeBT", "wait 30", "tap e_fightBT 1", "wait 200",
 			"tap e_changeClassBT", "wait 30", "tap e_deckChangeRBT", "wait 30", "tap e_okBT", "wait 30", "dump", "tap e_startBT", "wait 200", "dump",
-			"tap e_closeBT", "wait 30", "tap e_searchRivalBT", "wait 200", "dump");
+			"tap e_closeBT", "wait 30", "tap e_playerCheckSkillBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_rivalCheckSkillBT", "wait 30", "dump", "tap e_closeBT", "wait 30",
+			"tap e_fightRecordBT", "wait 60", "dump", "tap e_closeBT", "wait 30", "tap e_searchRivalBT", "wait 200", "dump");
 		Assert.Contains("request GET /api/battle/history/ 200", lines);
 		Assert.Contains("list fightRecordScrollArea: 2 rows of LWFParts", lines);
 		Assert.Contains("text lwfObject text_date: 12/12 18:30", lines);
@@ -65,6 +66,11 @@ public class RaidPvpRankingTests : PlayerRun
 		Assert.Contains("text lwfObject text_pt: 15 pt", lines);
 		Assert.Contains("popup Popup.pvpPopUpBase_GrowUp", lines);
 		Assert.Contains("text lwfObject _root.expGaugeMC:text_lv: 11", lines);
+		// The two sides' chain skills (the answer's chain_bonus, by their targets' side) and the fight record, each in its popup.
+		Assert.Contains("text lwfObject text_skillName: Study Group", lines);
+		Assert.Contains("text lwfObject text_skillName: Rival Pride", lines);
+		Assert.DoesNotContain("popup Popup.pvpPopUpPvpSkill", lines.SkipWhile(l => l != "text lwfObject text_skillName: Rival Pride").SkipWhile(l => l != "popup Popup.pvpResultPopUpFightRecord"));
+		Assert.Equal(2, lines.Count(l => l == "list fightRecordScrollArea: 2 rows of LWFParts"));
 		Assert.Equal("level pvpTop", lines.Last(line => line.StartsWith("level ")));
 	}
 

@@ -94,9 +94,13 @@ public class SocialTests : PlayerRun
 	[Fact]
 	public void ReferralShowsTheCodeAndAcceptsAFriendsCode()
 	{
-		Play("tap e_underMenuConnectBT", "tap e_connectInvitationBT", "wait 60", "tap e_successNumBT", "wait 30", "dump",
+		Play("tap e_underMenuConnectBT", "tap e_connectInvitationBT", "wait 60", "tap e_bannerBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_successNumBT", "wait 30", "dump",
 			"tap e_closeBT", "wait 30", "tap e_reviewBT", "wait 30", "tap e_inputTxtBT", "type CD34", "tap e_inputOkBT", "wait 30", "dump");
 		Assert.Contains("text lwfObject text_myCode: AB12", lines);
+		// The banner's detail popup: its image row and the answer's detail text; its close button closes it.
+		Assert.Contains("list detailScroll: 2 rows of LWFParts", lines);
+		Assert.Contains("text textPrefab(Clone) text: Invite a friend with your code and both of you get a reward.", lines);
+		Assert.Equal(2, lines.Count(line => line == "popup Popup.detailPopup"));
 		// The success list's popup lists the invited player; the review's reward is asked for.
 		Assert.Contains("popup Popup.successListPopup", lines);
 		Assert.Contains("list ScrollArea: 1 rows of LWFParts", lines);
