@@ -224,7 +224,10 @@ namespace Player
 			// The serial code's detail popup: its movie and its list.
 			{ "SerialCodeScene.lwfPopupBase", new[] { "serialCode/popupDetail" } },
 			{ "SerialCodeScene.detailScroll", new[] { "serialCode/popupDetail/detailScroll" } },
-			// The referral's detail popup: its movie and its list.
+			// The shop's purchase agreement popup's movie (its title cleared, ShopScene.exexutePayment).
+			{ "ShopScene.popupAgreeLwf", new[] { "shop/Popup.StartStartPopUp_LFirst_shop" } },
+			// The referral's success list (its empty text set on Init), and its detail popup: its movie and its list.
+			{ "ReferralScene.m_scrollArea", new[] { "referral/Popup.successListPopup/ScrollArea" } },
 			{ "ReferralScene.lwfPopupBase", new[] { "referral/Popup.detailPopup" } },
 			{ "ReferralScene.detailScroll", new[] { "referral/Popup.detailPopup/detailScroll" } },
 			// The blog's story list, in its popup.
