@@ -10,8 +10,8 @@ namespace MiniJSON
 {
 	public static class Json
 	{
-		// Objects become Dictionary<string,object>, arrays List<object>, whole numbers long, other
-		// numbers double; text that is not JSON gives null.
+		// Objects become Dictionary<string,object>, arrays List<object>, whole numbers int (long past
+		// its range), other numbers float, the types JSON.JsonParse reads; text that is not JSON gives null.
 		public static object Deserialize(string json)
 		{
 			if (json == null) return null;
@@ -35,9 +35,11 @@ namespace MiniJSON
 				return list;
 			case JsonValueKind.String: return e.GetString();
 			case JsonValueKind.Number:
+				int i;
+				if (e.TryGetInt32(out i)) return i;
 				long l;
 				if (e.TryGetInt64(out l)) return l;
-				return e.GetDouble();
+				return e.GetSingle();
 			case JsonValueKind.True: return true;
 			case JsonValueKind.False: return false;
 			default: return null;
