@@ -510,10 +510,9 @@ public class QuestSelectScene : SceneBase, UIReceiver
 		int new_ap = User.Data["activity_point"].ToInt();
 		LWFParts parts = GetLWFParts("Header");
 		
-		// One second is spread over the drop, e.g. 30 to 20 points waits 0.1 seconds per step. If
-		// the points did not drop, old_ap - new_ap is zero and float division gives infinity, so
-		// the first step waits without end and the scene never changes.
-		float wait_time = (float)1 / (old_ap - new_ap);
+		// One second is spread over the drop, e.g. 30 to 20 points waits 0.1 seconds per step; if
+		// the points did not drop, the one step shown waits the whole second.
+		float wait_time = (float)1 / Mathf.Max(old_ap - new_ap, 1);
 		if( parts != null )
 		{
 			// Counts down inclusive of new_ap, so the bar ends showing the new value before the

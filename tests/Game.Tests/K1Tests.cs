@@ -35,31 +35,36 @@ public class K1Tests : PlayerRun
 
 	// A character's row (a button of the row's own) opens that character's lessons; a lesson's
 	// difficulty and the start button enter the quest; the player's taps on the running chibi
-	// characters score; after the rest time's question its end signal shows the result with the
-	// lesson's score, and the result's pages lead back to the list.
+	// characters score, the subject's number moving by the master's fractions; after the rest
+	// time's question its end signal shows the result with the lesson's score, and the result's
+	// pages lead back to the list. A second lesson (its AP not dropped) plays likewise.
 	[Fact]
 	public void LessonQuestPlaysALessonToItsResult()
 	{
-		string[] cheers = Enumerable.Range(0, 30).SelectMany(i => new[] { "tap touch", "wait 10" }).ToArray();
-		Play("tap e_u_questBT", "wait 200", "tap e_charactorBT 1", "wait 60", "dump", "tap e_lessonBT", "wait 60",
-			"tap e_QuestLevelListBT 1", "wait 60", "tap e_startBT", "wait 100");
-		Play(cheers);
-		Play("wait 300", "tap e_choice1BT", "wait 200", "tap touchArea", "wait 200", "tap touchArea", "wait 200");
-		Play(cheers);
-		Play("wait 600", "dump", "tap e_nextBT", "wait 60", "tap e_nextBT", "wait 60", "tap e_nextBT", "wait 60", "tap e_nextBT", "wait 200", "dump");
+		string[] cheers = Enumerable.Range(0, 30).SelectMany(i => i == 5 ? new[] { "dump", "tap touch", "wait 10" } : new[] { "tap touch", "wait 10" }).ToArray();
+		for (int lesson = 0; lesson < 2; lesson++) {
+			Play("tap e_u_questBT", "wait 200", "tap e_charactorBT 1", "wait 60", "dump", "tap e_lessonBT", "wait 60",
+				"tap e_QuestLevelListBT 1", "wait 60", "tap e_startBT", "wait 100");
+			Play(cheers);
+			Play("wait 300", "tap e_choice1BT", "wait 200", "tap touchArea", "wait 200", "tap touchArea", "wait 200");
+			Play(cheers);
+			Play("wait 600", "dump", "tap e_nextBT", "wait 60", "tap e_nextBT", "wait 60", "tap e_nextBT", "wait 60", "tap e_nextBT", "wait 200", "dump");
+		}
 		Assert.Contains("text lwfObject text_charaName: Hana", lines);
 		Assert.Contains("text lwfObject text_hour: 1/9", lines);
-		Assert.Contains("request POST /api/quest/enter/ 200", lines);
+		Assert.Equal(2, lines.Count(l => l == "request POST /api/quest/endsignal/ 200"));
+		// The master's subject_1 of 0.5 (a fraction) in each lesson.
+		int second = lines.LastIndexOf("request POST /api/quest/enter/ 200");
+		Assert.True(lines.IndexOf("text lwfObject text_subjectNum1: 0.5") > 0 && lines.IndexOf("text lwfObject text_subjectNum1: 0.5", second) > second);
 		Assert.Contains("level questLesson", lines);
 		Assert.Contains("level questRestTime", lines);
-		Assert.Contains("request POST /api/quest/endsignal/ 200", lines);
 		Assert.Contains("level questResult", lines);
 		Assert.Contains("text lwfObject text_score: 500", lines);
 		Assert.Equal("level questSelect", lines.Last(line => line.StartsWith("level ")));
 	}
 
 	// A lesson skill's acquire popup spends a point; its OK is disabled at zero points; the
-	// server's answer shows the new level; all the points left are spent for the levels previewed. The mission tab's skill at zero points sends nothing;
+	// server's answer shows the new level; all the points left are spent for the levels previewed. The mission tab's skill, locked, sends nothing;
 	// the festival tab lists its skill.
 	[Fact]
 	public void SkillTreeAcquiresALessonSkillLevel()
