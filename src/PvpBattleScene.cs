@@ -29,6 +29,6 @@ public class PvpBattleScene : SceneBase
 
 	private void toResult(object[] args)
 	{
-		Singleton<SceneManager>.instance.changeScene("pvpResult", new object[] { args[0], args[1] });
+		Singleton<SceneManager>.instance.changeScene("pvpResult", new object[] { args[0], args[1] }, true);
 	}
 }

@@ -260,7 +260,7 @@ public class PvpPrepareScene : SceneBase, UIReceiver {
 
 			// シーン遷移
 			SceneManager.instance.changeScene("pvpBattle",
-				new object[] {response.data, decks[currentDeck].Name, string.Empty, (mm.MovieListCount > 0 ? mm : null)});
+				new object[] {response.data, decks[currentDeck].Name, string.Empty, (mm.MovieListCount > 0 ? mm : null)}, true);
 
 			// ムービーが見つからなかった場合
 			if (mm.MovieListCount == 0) {

@@ -43,14 +43,14 @@ public class RaidPvpRankingTests : PlayerRun
 	// The home's PvP button lists the rivals, and its fight record the past battles; the second
 	// rival's fight button opens the prepare screen with that rival, where the change of class takes
 	// the second deck, and its start sends the battle, which goes on to the result with its growth
-	// popup; the result's search goes back to the top (the home-to-PvP change runs about 120
+	// popup; the result's return goes back to the top (the home-to-PvP change runs about 120
 	// frames, so a tap before it ends is dropped by the game).
 	[Fact]
 	public void PvpRivalIsFought()
 	{
 		Play("tap e_menuPvpBT", "wait 200", "tap e_fightRecordBT", "wait 60", "dump", "tap e_closeBT", "wait 30", "tap e_fightBT 1", "wait 200",
 			"tap e_changeClassBT", "wait 30", "tap e_deckChangeRBT", "wait 30", "tap e_okBT", "wait 30", "dump", "tap e_startBT", "wait 200", "dump",
-			"tap e_closeBT", "wait 30", "tap e_searchRivalBT", "wait 200", "dump");
+			"tap e_closeBT", "wait 30", "tap e_side_returnBT", "wait 200", "dump");
 		Assert.Contains("request GET /api/battle/history/ 200", lines);
 		Assert.Contains("list fightRecordScrollArea: 2 rows of LWFParts", lines);
 		Assert.Contains("text lwfObject text_date: 12/12 18:30", lines);
