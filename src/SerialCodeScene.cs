@@ -328,15 +328,9 @@ public class SerialCodeScene : SceneBase, UIReceiver
                         setValue = param.Value.ToString();
                         break;
 
-                    // reward_list is rebuilt as a single object, reading entity_id, entity_type
-                    // and quantity straight off the list value rather than off each element.
+                    // reward_list keeps the campaign's list as it is, for the detail popup.
                     case "reward_list":
-                        Dictionary<string, object> tmpReward = new Dictionary<string, object>();
-                        tmpReward.Add("entity_id", param.Value["entity_id"].ToString());
-                        tmpReward.Add("entity_type", param.Value["entity_type"].ToLong());
-                        tmpReward.Add("quantity", param.Value["quantity"].ToLong());
-
-                        setValue = new JsonParse(tmpReward);
+                        setValue = param.Value.value;
                         break;
                     case "is_duplicate":
                         setValue = param.Value.ToBoolean();
