@@ -63,7 +63,7 @@ public class GuildMemberTests : PlayerRun
 		Assert.Contains("text lwfObject text_inputContribute: See you there!", lines);
 		Assert.Contains("request POST /api/guild/bbs/post/ 200", lines);
 		Assert.Contains("list inviteSrollObject: 2 rows of LWFParts", lines);
-		Assert.Contains("text TextParts(Clone).0 text: Invited by Kaede", lines);
+		Assert.Contains("text TextParts(Clone).0 text: Invited Kaede", lines);
 		// The invite result's OK closes it and searches again.
 		Assert.Equal(2, lines.Count(l => l == "request POST /api/guild/index/invite/search/ 200"));
 		Assert.Contains("text lwfObject text_contributeUser: Hana", lines);

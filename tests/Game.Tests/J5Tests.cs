@@ -89,7 +89,9 @@ public class J5Tests : PlayerRun
 	}
 
 	// A deck's card slot (a button under the slot's movies) opens the card choice: its card taken
-	// out (the totals down), put back, taken out again; the deck renamed and saved.
+	// out (the totals down), put back, taken out again; the deck renamed and saved. A new
+	// recommendation of the first deck left unsaved: the return asks, its cancel stays, its OK
+	// leaves unsaved.
 	[Fact]
 	public void DeckTakesTheRecommendedDeckAndSavesIt()
 	{
@@ -97,6 +99,7 @@ public class J5Tests : PlayerRun
 			"tap e_deckChangeRBT", "wait 30", "tap small_cardSetMC2/cardMC/small_cardSetBT", "wait 30", "dump",
 			"tap e_SelectCardBT", "wait 30", "dump", "tap e_SelectCardBT", "wait 30", "dump", "tap e_SelectCardBT", "wait 30", "tap e_sideOkBT", "wait 30",
 			"tap e_renameClassBT", "wait 30", "tap e_inputClassNameBT", "wait 10", "type Team A", "wait 10", "tap e_okBT", "wait 60", "dump", "tap e_okBT", "wait 60", "dump");
+		Play("tap e_deckChangeLBT", "wait 30", "tap e_autoRecommendBT", "wait 30", "tap e_side_returnBT", "wait 30", "dump", "tap e_cancelBT", "wait 30", "tap e_side_returnBT", "wait 30", "tap e_okBT", "wait 100", "dump");
 		Assert.Contains("request GET /api/carddeck/recommend/RECOMMEND_DECK/ 200", lines);
 		Assert.Contains("text lwfObject text_totalSports: 150", lines);
 		Assert.Contains("text lwfObject text_sortElement1: Newest", lines);
@@ -110,6 +113,8 @@ public class J5Tests : PlayerRun
 		Assert.True(renamed > outOf && saved > renamed && lines.IndexOf("request POST /api/carddeck/updateall/ 200", renamed) > renamed);
 		Assert.Equal(2, lines.Count(l => l == "request POST /api/carddeck/updateall/ 200"));
 		Assert.True(saved > outOf && lines.IndexOf("text lwfObject text_totalCost: 5/40", saved) > saved && lines[saved - 1] == "request POST /api/carddeck/updateall/ 200");
+		var leave = lines.Skip(lines.IndexOf("text lwfObject text_notify: Your deck is not saved. Discard the changes?")).ToList();
+		Assert.Equal(new[] { "popup PopUp_notification(Clone)", "level userHome" }, leave.Where(l => l.StartsWith("popup PopUp_n") || l.StartsWith("level ")).Distinct());
 	}
 
 	[Fact]

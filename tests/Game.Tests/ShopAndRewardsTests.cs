@@ -27,13 +27,15 @@ public class ShopAndRewardsTests : PlayerRun
 	}
 
 	// J19: the screen shows the campaign the server lists, ready for a code; its detail popup; an
-	// empty code refused unsent; a typed code sent and its reward shown.
+	// empty code refused unsent; a typed code sent and its reward shown, the detail popup's rewards
+	// still listed.
 	[Fact]
 	public void SerialCodeScreenShowsTheListedCampaign()
 	{
 		OpenGlobalMenu();
 		Play("tap e_u_serialCodeBT", "wait 60", "dump", "tap e_bannerBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_inputOkBT", "wait 30", "dump",
-			"tap e_okBT", "wait 30", "tap e_inputTxtBT", "wait 5", "type SPRING-2026", "wait 10", "tap e_inputOkBT", "wait 60", "dump");
+			"tap e_okBT", "wait 30", "tap e_inputTxtBT", "wait 5", "type SPRING-2026", "wait 10", "tap e_inputOkBT", "wait 60", "dump",
+			"tap e_closeBT", "wait 30", "tap e_bannerBT", "wait 30", "dump");
 		Assert.Contains("request GET /api/serialcode/list 200", lines);
 		Assert.Contains("level serialCode", lines);
 		Assert.Contains("text lwfObject text_cautionTxt: Enter your serial code.", lines);
@@ -43,6 +45,7 @@ public class ShopAndRewardsTests : PlayerRun
 		Assert.True(refused > 0 && lines.IndexOf("request POST /api/serialcode/pick/1 200") > refused);
 		Assert.Single(lines, "request POST /api/serialcode/pick/1 200");
 		Assert.Contains("text lwfObject text_friendCode_gray: Already entered", lines);
+		Assert.True(lines.IndexOf("Aoi [N] x 1", lines.IndexOf("request POST /api/serialcode/pick/1 200")) > 0);
 	}
 
 	// J7: a point draw, its retry refused with the points left short, then a coin draw of two cards: its movie, the result list, a card's
@@ -142,7 +145,7 @@ public class ShopStonesTests : PlayerRun
 		Assert.True(ap > 0 && bp > ap && lines.IndexOf("text lwfObject text_notify: Your BP is already full.") > bp);
 		Assert.True(lines.IndexOf("text lwfObject text_tairyoku: 20/20") > lines.IndexOf("text lwfObject text_tairyoku: 18/20"));
 		Assert.True(lines.IndexOf("text lwfObject text_nekketsuryoku: 3/3", ap) > lines.IndexOf("text lwfObject text_nekketsuryoku: 1/3", ap));
-		Assert.Contains("text lwfObject text_currencyNum: 3 stones", lines);
+		Assert.Contains("text lwfObject text_currencyNum: 3 pcs", lines);
 		Assert.Equal(2, lines.FindAll(l => l == "request POST /api/shop/use/ 200").Count);
 		Assert.Contains("list exchangeScroll: 2 rows of LWFParts", lines);
 		Assert.Contains("text lwfObject text_exchangeNum: 2", lines);

@@ -132,7 +132,7 @@ public class SocialTests : PlayerRun
 		Play("tap e_menuBT", "tap e_u_settingBT", "wait 60", "dump", "tap e_mailMeBT", "wait 10", "dump", "tap e_okBT", "wait 30",
 			"tap e_checkBoxBT 1", "tap e_pushSettingOkBT", "wait 30", "tap e_renameAreaBT", "type ", "tap e_okBT", "wait 30", "tap e_renameAreaBT", "type Mika", "tap e_okBT", "wait 30", "dump");
 		Assert.Contains("request GET /api/device/setting/index/ 200", lines);
-		Assert.Contains("text lwfObject text_notify: Transfer code copied.", lines);
+		Assert.Contains("text lwfObject text_notify: Code copied.", lines);
 		Assert.Contains("text lwfObject text_shift: A1B2-C3D4-E5F6", lines);
 		Assert.Contains("text lwfObject text_notice: AP recovered", lines);
 		// The push settings are saved; an empty name keeps the old one unsent, a new one is sent.
