@@ -63,17 +63,20 @@ public class J2Tests : PlayerRun
 
 	// A main story row plays its unread story to its end: the read is sent, its reward popup's OK
 	// goes back to the list; the second row's story has its own text. The special and
-	// introduction kinds list their own stories.
+	// introduction kinds list their own stories, each read (its package, its text) to its end.
 	[Fact]
 	public void StoryRowPlaysItsStory()
 	{
 		string[] toEnd = { "tap e_nextBT", "wait 60", "tap e_nextBT", "wait 100", "tap e_okBT", "wait 200" };
+		string[] read = { "tap e_story1BT", "wait 200", "dump", "tap e_nextBT", "wait 60", "tap e_nextBT", "wait 200" };
 		Play("tap e_storyBT", "tap e_mainStoryBT", "wait 60", "tap e_story1BT", "wait 200", "dump");
 		Play(toEnd);
 		Play("tap e_story1BT 1", "wait 200", "dump");
 		Play(toEnd);
-		Play("tap e_menuBT", "tap e_u_userHomeBT", "wait 160", "tap e_storyBT", "wait 30", "tap e_specialStoryBT", "wait 60", "dump",
-			"tap e_menuBT", "tap e_u_userHomeBT", "wait 160", "tap e_storyBT", "wait 30", "tap e_introStoryBT", "wait 60", "dump");
+		Play("tap e_menuBT", "tap e_u_userHomeBT", "wait 160", "tap e_storyBT", "wait 30", "tap e_specialStoryBT", "wait 60", "dump");
+		Play(read);
+		Play("tap e_menuBT", "tap e_u_userHomeBT", "wait 160", "tap e_storyBT", "wait 30", "tap e_introStoryBT", "wait 60", "dump");
+		Play(read);
 		Assert.Contains("level storyPlayer", lines);
 		Assert.Contains("request GET /api/story/text/1/1 200", lines);
 		Assert.Contains("text lwfObject text_serif: The first day of school begins.", lines);
@@ -83,6 +86,10 @@ public class J2Tests : PlayerRun
 		Assert.Equal(2, lines.Count(line => line == "popup PopupGetReward(Clone)"));
 		Assert.Contains(lines, line => line.EndsWith(" text_title: Summer Festival"));
 		Assert.Contains(lines, line => line.EndsWith(" text_title: Meet Aoi"));
+		int special = lines.IndexOf("text lwfObject text_serif: The summer festival lights up the night.");
+		int intro = lines.IndexOf("text lwfObject text_serif: Hello, I am Aoi of the first year.");
+		Assert.True(special > lines.IndexOf("request GET /data/resource/latest/story_1150001_01 200") && lines.IndexOf("request GET /api/story/list 200", special) > special);
+		Assert.True(intro > lines.IndexOf("request GET /data/resource/latest/story_1410001_01 200") && lines.IndexOf("request GET /api/story/list 200", intro) > intro);
 	}
 
 	// The drum list is in name order, Mei third; Hana's row opens her page (her comments, her rank)
