@@ -89,14 +89,16 @@ public class J5Tests : PlayerRun
 	}
 
 	// A deck's card slot (a button under the slot's movies) opens the card choice: its card taken
-	// out (the totals down), put back, taken out again; the deck renamed and saved.
+	// out (the totals down), put back, taken out again; the deck renamed and saved, and refilled by
+	// its own recommend.
 	[Fact]
 	public void DeckTakesTheRecommendedDeckAndSavesIt()
 	{
 		Play("tap e_underMenuStudentBT", "tap e_studentDeckBT", "wait 60", "tap e_autoRecommendBT", "wait 30", "dump", "tap e_okBT", "wait 30",
 			"tap e_deckChangeRBT", "wait 30", "tap small_cardSetMC2/cardMC/small_cardSetBT", "wait 30", "dump",
 			"tap e_SelectCardBT", "wait 30", "dump", "tap e_SelectCardBT", "wait 30", "dump", "tap e_SelectCardBT", "wait 30", "tap e_sideOkBT", "wait 30",
-			"tap e_renameClassBT", "wait 30", "tap e_inputClassNameBT", "wait 10", "type Team A", "wait 10", "tap e_okBT", "wait 60", "dump", "tap e_okBT", "wait 60", "dump");
+			"tap e_renameClassBT", "wait 30", "tap e_inputClassNameBT", "wait 10", "type Team A", "wait 10", "tap e_okBT", "wait 60", "dump", "tap e_okBT", "wait 60", "dump",
+			"tap e_autoRecommendBT", "wait 30", "dump");
 		Assert.Contains("request GET /api/carddeck/recommend/RECOMMEND_DECK/ 200", lines);
 		Assert.Contains("text lwfObject text_totalSports: 150", lines);
 		Assert.Contains("text lwfObject text_sortElement1: Newest", lines);
@@ -110,6 +112,9 @@ public class J5Tests : PlayerRun
 		Assert.True(renamed > outOf && saved > renamed && lines.IndexOf("request POST /api/carddeck/updateall/ 200", renamed) > renamed);
 		Assert.Equal(2, lines.Count(l => l == "request POST /api/carddeck/updateall/ 200"));
 		Assert.True(saved > outOf && lines.IndexOf("text lwfObject text_totalCost: 5/40", saved) > saved && lines[saved - 1] == "request POST /api/carddeck/updateall/ 200");
+		// The recommend from the saved deck fills it again.
+		int recommend = lines.IndexOf("request GET /api/carddeck/recommend/DECK_01/ 200");
+		Assert.True(recommend > saved && lines.IndexOf("text lwfObject text_totalCost: 10/40", recommend) > recommend);
 	}
 
 	[Fact]

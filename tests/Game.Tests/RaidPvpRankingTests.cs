@@ -44,13 +44,14 @@ public class RaidPvpRankingTests : PlayerRun
 	// rival's fight button opens the prepare screen with that rival, where the change of class takes
 	// the second deck, and its start sends the battle, which goes on to the result with its growth
 	// popup; the result's search goes back to the top (the home-to-PvP change runs about 120
-	// frames, so a tap before it ends is dropped by the game).
+	// frames, so a tap before it ends is dropped by the game), whose ranking button opens the
+	// ranking around the player.
 	[Fact]
 	public void PvpRivalIsFought()
 	{
 		Play("tap e_menuPvpBT", "wait 200", "tap e_fightRecordBT", "wait 60", "dump", "tap e_closeBT", "wait 30", "tap e_fightBT 1", "wait 200",
 			"tap e_changeClassBT", "wait 30", "tap e_deckChangeRBT", "wait 30", "tap e_okBT", "wait 30", "dump", "tap e_startBT", "wait 200", "dump",
-			"tap e_closeBT", "wait 30", "tap e_searchRivalBT", "wait 200", "dump");
+			"tap e_closeBT", "wait 30", "tap e_searchRivalBT", "wait 200", "dump", "tap e_toRankingBT", "wait 200", "dump");
 		Assert.Contains("request GET /api/battle/history/ 200", lines);
 		Assert.Contains("list fightRecordScrollArea: 2 rows of LWFParts", lines);
 		Assert.Contains("text lwfObject text_date: 12/12 18:30", lines);
@@ -65,7 +66,10 @@ public class RaidPvpRankingTests : PlayerRun
 		Assert.Contains("text lwfObject text_pt: 15 pt", lines);
 		Assert.Contains("popup Popup.pvpPopUpBase_GrowUp", lines);
 		Assert.Contains("text lwfObject _root.expGaugeMC:text_lv: 11", lines);
-		Assert.Equal("level pvpTop", lines.Last(line => line.StartsWith("level ")));
+		Assert.Equal("level pvpTop", lines.Last(line => line.StartsWith("level ") && line != "level ranking"));
+		// The top's ranking button: the weekly ranking around the player, ranked in.
+		int around = lines.IndexOf("text lwfObject text_sort: Around me");
+		Assert.True(around > lines.LastIndexOf("level pvpTop") && lines.IndexOf("text lwfObject text_playerRanking_rank: No. 12", around) > around);
 	}
 
 	// The Connect menu's ranking opens the weekly ranking on its player tab, which sends its bulk

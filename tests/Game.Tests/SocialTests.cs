@@ -16,7 +16,8 @@ public class SocialTests : PlayerRun
 	{
 		Play("tap e_underMenuConnectBT", "tap e_connectFriendBT", "wait 60",
 			"tap e_greetBT", "wait 30", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "dump",
-			"tap e_closeBT", "wait 30", "tap e_greetBT 1", "wait 30", "tap e_closeBT", "wait 30", "tap e_bulkGreetBT", "wait 30", "dump", "tap e_closeBT", "wait 30",
+			"tap e_closeBT", "wait 30", "tap e_greetBT 1", "wait 30", "tap e_closeBT", "wait 30", "tap e_bulkGreetBT", "wait 30", "dump",
+			"tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "dump", "tap e_closeBT", "wait 30",
 			"tap e_tabNoAcceptBT", "wait 60", "tap e_acceptBT 1", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_refuseBT", "wait 30", "tap e_okBT", "wait 30", "dump",
 			"tap e_okBT", "wait 30", "tap e_tabSearchBT", "wait 60", "tap e_searchBT", "wait 30", "dump", "tap e_okBT", "wait 30",
 			"tap e_inputReferralBT", "type MIO1", "tap e_searchBT", "wait 30", "dump", "tap e_recommendBT", "wait 30", "tap e_applyBT 1", "wait 30", "dump");
@@ -26,9 +27,11 @@ public class SocialTests : PlayerRun
 		Assert.Contains("request POST /api/greet/greet/1003 200", lines);
 		Assert.Contains("request POST /api/greet/comment/1003 200", lines);
 		Assert.Contains("text lwfObject text_comment_greeting3: Your comment was sent.", lines);
-		// The second friend greeted, then all; of the requests, Sora's approved and Kai's refused.
+		// The second friend greeted, then all with a comment; of the requests, Sora's approved and Kai's refused.
 		Assert.Contains("request POST /api/greet/greet/1002 200", lines);
 		Assert.Contains("text lwfObject text_username_greeting: You greeted 2 friends.", lines);
+		Assert.Contains("request POST /api/greet/bulkcomment/ 200", lines);
+		Assert.Contains("text lwfObject text_comment_greeting3: Your comment was sent to 2 friends.", lines);
 		Assert.Contains("text lwfObject text_comment_accept: You are now friends with Sora.", lines);
 		Assert.Contains("request POST /api/friend/cancel/1005 200", lines);
 		Assert.Contains("text lwfObject text_notify: You declined Kai's request.", lines);
