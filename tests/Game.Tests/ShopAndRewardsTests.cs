@@ -45,7 +45,7 @@ public class ShopAndRewardsTests : PlayerRun
 		Assert.Contains("text lwfObject text_friendCode_gray: Already entered", lines);
 	}
 
-	// J7: a point draw, its retry refused with the points left short, then a coin draw of two cards: its movie, the result list, a card's
+	// J7: a point draw, its retry refused with the points left short, then a coin draw (its rarities' counts shown) of two cards: its movie, the result list, a card's
 	// detail, back to the list, and the retry popup's draw; then a draw of two tickets to its result list.
 	[Fact]
 	public void GachaDrawShowsTheCardDrawn()
@@ -67,6 +67,8 @@ public class ShopAndRewardsTests : PlayerRun
 		Assert.Contains("text lwfObject text_name: Aoi [Calm] [N]", lines);
 		Assert.Contains("text lwfObject text_notify: You do not have enough points.", lines);
 		Assert.Contains("text lwfObject tetext_comment1: Draw Coin Gacha for 0 coins?", lines);
+		Assert.Contains("text lwfObject text_info_rank_R: 3 cards", lines);
+		Assert.Contains("text lwfObject text_info_rank_SR: 2 cards", lines);
 		int list = lines.IndexOf("list resultScroll: 2 rows of LWFParts");
 		int detail = lines.IndexOf("text lwfObject text_name: Aoi [Brave] [N]", list);
 		Assert.True(list > 0 && detail > list && lines.IndexOf("list resultScroll: 2 rows of LWFParts", detail) > detail);
@@ -113,7 +115,7 @@ public class ShopAndRewardsTests : PlayerRun
 	}
 }
 
-// J18 for a player with stones and rare seals whose BP is spent (the server stand-in's stones data).
+// J7 and J18 for a player with stones and rare seals whose BP is spent (the server stand-in's stones data).
 public class ShopStonesTests : PlayerRun
 {
 	public ShopStonesTests() : base("stones")
@@ -124,7 +126,7 @@ public class ShopStonesTests : PlayerRun
 	// J18: the shop's AP recovery opens the recovery popup's AP panel (shown by its name) with the
 	// time left; a stone recovers AP, then BP after the popup opens again, each as the server's status
 	// says, and BP full is refused unsent. Two seal items are exchanged, the first at the most the
-	// seals cover (a third is refused), the list and seals renewed.
+	// seals cover (a third is refused), the list and seals renewed; the student capacity raised.
 	[Fact]
 	public void ShopRecoversWithStonesAndExchangesSeals()
 	{
@@ -134,7 +136,8 @@ public class ShopStonesTests : PlayerRun
 			"tap e_recoveryNekketsuryokuBT", "wait 30", "tap e_bpRecoveryBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_closeBT", "wait 30",
 			"tap e_exchangeListBT 0", "wait 30", "tap e_plusBT", "wait 10", "tap e_plusBT", "wait 10", "tap e_plusBT", "wait 10", "dump",
 			"tap e_okBT", "wait 30", "dump", "tap e_exchangeBT", "wait 60", "dump",
-			"tap e_exchangeListBT 1", "wait 30", "tap e_plusBT", "wait 10", "tap e_okBT", "wait 30", "tap e_exchangeBT", "wait 60", "dump");
+			"tap e_exchangeListBT 1", "wait 30", "tap e_plusBT", "wait 10", "tap e_okBT", "wait 30", "tap e_exchangeBT", "wait 60", "dump",
+			"tap e_upCapacityBT", "wait 30", "tap e_upCapacityBT", "wait 30", "tap e_okBT", "wait 60", "dump");
 		Assert.Contains("popup apObject", lines);
 		Assert.Contains("text lwfObject text_timeAp: Full in 5m 59s", lines);
 		int ap = lines.IndexOf("text lwfObject text_comment: Your AP was recovered.");
@@ -143,12 +146,31 @@ public class ShopStonesTests : PlayerRun
 		Assert.True(lines.IndexOf("text lwfObject text_tairyoku: 20/20") > lines.IndexOf("text lwfObject text_tairyoku: 18/20"));
 		Assert.True(lines.IndexOf("text lwfObject text_nekketsuryoku: 3/3", ap) > lines.IndexOf("text lwfObject text_nekketsuryoku: 1/3", ap));
 		Assert.Contains("text lwfObject text_currencyNum: 3 stones", lines);
-		Assert.Equal(2, lines.FindAll(l => l == "request POST /api/shop/use/ 200").Count);
+		Assert.Equal(3, lines.FindAll(l => l == "request POST /api/shop/use/ 200").Count);
 		Assert.Contains("list exchangeScroll: 2 rows of LWFParts", lines);
 		Assert.Contains("text lwfObject text_exchangeNum: 2", lines);
 		Assert.DoesNotContain("text lwfObject text_exchangeNum: 3", lines);
 		Assert.Contains("text lwfObject text_rareSealResultNum: 5", lines);
 		Assert.Equal(2, lines.FindAll(l => l == "request POST /api/shop/use_raremedal/ 200").Count);
 		Assert.True(lines.IndexOf("text lwfObject text_rareSealNum: 0 seals") > lines.IndexOf("text lwfObject text_rareSealNum: 5 seals"));
+		// The student capacity raised with a stone: the result shows the new capacity.
+		int capacity = lines.IndexOf("text lwfObject text_comment: Your student capacity was raised.");
+		Assert.True(capacity > 0 && lines.IndexOf("text lwfObject text_capacityNum: 110 students", capacity) > capacity);
+	}
+
+	// J7: the gacha opens on the event tab (the data lists an event gacha), whose gacha is drawn for
+	// its coins to the result list; the coin gacha costs more coins than the player has: refused.
+	[Fact]
+	public void GachaEventTabDrawsAndCoinShortageIsRefused()
+	{
+		Play("tap e_menuGachaBT", "wait 200", "tap e_filmGacha_largeBT", "wait 60", "dump", "tap e_okBT", "wait 200");
+		for (int i = 0; i < 6; i++) Play("tap nextBT", "wait 60");
+		Play("wait 60", "dump", "tap e_side_returnBT", "wait 100", "tap e_tabFilmGachaBT", "wait 60", "tap e_filmGacha_largeBT", "wait 60", "dump");
+		int eventDraw = lines.IndexOf("text lwfObject tetext_comment1: Draw Summer Gacha for 3 coins?");
+		Assert.True(eventDraw > 0 && lines[eventDraw + 1] == "text lwfObject text_comment2: Coins: 5 -> 2");
+		Assert.Contains("text lwfObject text_info_rank_UR: 2 cards", lines);
+		Assert.Single(lines, "request POST /api/gacha/draw_gacha 200");
+		Assert.True(lines.IndexOf("list resultScroll: 2 rows of LWFParts") > eventDraw);
+		Assert.Contains("text lwfObject text_notify: You do not have enough coins.", lines);
 	}
 }
