@@ -89,12 +89,16 @@ public class GvgBattleTests : PlayerRun
 	[Fact]
 	public void HealCommandIsSent()
 	{
-		Play("tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 200", "tap e_goGvgBattleBT", "wait 100", "tap e_healBT", "wait 30", "tap e_commandBT", "wait 60", "wait 1800", "dump", "tap e_recoveryMiniGameBT", "wait 10", "dump",
+		Play("tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 200", "tap e_goGvgBattleBT", "wait 1800", "tap e_healBT", "wait 30", "tap e_commandBT", "wait 60", "dump",
+			"tap e_specialSkillBT", "wait 30", "tap e_commandBT 0", "wait 120", "dump", "tap e_recoveryMiniGameBT", "wait 10", "dump",
 			"wait 50", "tap touchBT", "wait 150", "dump", "tap e_recoveryApBT", "wait 30", "tap e_recoveryMiniGameBT", "wait 10", "dump", "wait 300");
-		Assert.Contains("request POST /api/guildbattle/battle/attack/execute/ 200", lines);
-		// The heal's answer is applied on screen, and the battle goes on polling for a minute.
-		Assert.Contains("text lwfObject text_life: 100/100", lines);
-		Assert.True(lines.Count(l => l.StartsWith("request GET /api/guildbattle/battle/update/data/")) >= 5);
+		// After a minute of polling, the heal's answer (a newer history) is applied on screen, and
+		// the polls and a performance after it keep it.
+		int heal = lines.IndexOf("request POST /api/guildbattle/battle/attack/execute/ 200");
+		Assert.True(heal > 0 && lines.Take(heal).Count(l => l.StartsWith("request GET /api/guildbattle/battle/update/data/")) >= 5);
+		Assert.True(lines.IndexOf("text lwfObject text_life: 100/100", heal) > heal);
+		Assert.True(lines.IndexOf("request POST /api/guildbattle/battle/performance/execute/ 200") > heal);
+		Assert.Equal("text lwfObject text_life: 100/100", lines.Last(l => l.StartsWith("text lwfObject text_life: ")));
 		Assert.Equal("level GvgBattle", lines.Last(l => l.StartsWith("level ")));
 		// The recovery roulette comes in (its frame slides to the middle).
 		Assert.Contains("tween _rouletteFrameLwf lwfObject", lines);
