@@ -139,8 +139,8 @@ namespace GameServer
 				return (404, null);
 			}
 			// A file <file>.<field>-<value> beside the answer answers a request whose body's field has
-			// that value (the card a combine is done on).
-			string chosen = body is JsonObject fields ? fields.Select(kv => file + "." + kv.Key + "-" + kv.Value).FirstOrDefault(f => File.Exists(FileOf(f))) : null;
+			// that value (the card a combine is done on; a list's values joined by commas).
+			string chosen = body is JsonObject fields ? fields.Select(kv => file + "." + kv.Key + "-" + (kv.Value is JsonArray list ? string.Join(",", list) : kv.Value)).FirstOrDefault(f => File.Exists(FileOf(f))) : null;
 			file = chosen ?? file;
 			JsonNode data = Read(file);
 			// A lesson quest's answers tell of the quest entered (its type, id and difficulty) and the
@@ -194,6 +194,28 @@ namespace GameServer
 			}
 			if (file == "api/user/status" && userData.TryGetValue("money", out JsonNode spent)) {
 				data["money"] = spent.DeepClone();
+			}
+			// The guild the player founded (its name, as its leader) or joined by an approved invitation
+			// (the invited guild's own data, as a member), forgotten on leaving: guild/index answers as
+			// for it (data/api/guild/index.founded, index.joined), the status carries the joining.
+			if (path == "api/guild/organizer/organize" && body?["guild_name"] != null) {
+				userData["guild"] = Read("api/guild/index.founded");
+				userData["guild"]["guild"]["name"] = body["guild_name"].DeepClone();
+			}
+			if (path == "api/guild/other/invite/approve") {
+				userData["guild"] = Read("api/guild/index.joined");
+				foreach (KeyValuePair<string, JsonNode> kv in Answer("api/guild/other/index/" + body["guild_id"], null, userData, new JsonArray()).Item2["guild"].AsObject()) {
+					userData["guild"]["guild"][kv.Key] = kv.Value.DeepClone();
+				}
+			}
+			if (path == "api/guild/organizer/leave/voluntary") {
+				userData["guild"] = new JsonObject { ["joined"] = false };
+			}
+			if (file == "api/guild/index" && userData.TryGetValue("guild", out JsonNode guild)) {
+				data = guild.DeepClone();
+			}
+			if (file == "api/user/status" && userData.TryGetValue("guild", out JsonNode joined)) {
+				data["is_guild_join"] = joined["joined"].DeepClone();
 			}
 			if (StatusEvents.TryGetValue(file, out string eventName)) {
 				events.Add(new JsonObject { ["event_name"] = eventName, ["data"] = data.DeepClone() });
