@@ -16,8 +16,8 @@ public class GuildTests : PlayerRun
 		Play("tap e_menuGuildBT", "wait 60", "tap e_kanyuuichiranBT", "wait 20", "tap e_rejectionBT 1", "wait 30", "dump", "tap e_closeBT", "wait 10",
 			"tap e_freePendingBT", "wait 30", "tap e_cancelGuildBT", "wait 20", "tap e_okBT", "wait 30", "dump", "tap e_side_returnBT", "wait 20");
 		Play("tap e_freeSearchBT", "wait 30", "tap e_searchGuildBT", "wait 20", "tap e_iconTraditionChangeBT", "wait 5", "tap e_okBT", "wait 30", "dump", "tap e_applyGuildBT", "wait 30", "dump");
-		Play("tap e_closeBT", "wait 10", "tap e_visitGuildBT", "wait 60", "tap e_requestBT", "wait 30", "dump", "tap e_side_returnBT", "wait 60", "tap e_freeFoundationBT", "wait 30", "tap e_okBT", "wait 20", "dump",
-			"tap e_closeBT", "wait 10", "tap e_freeFoundationBT", "wait 30", "tap e_inputGuildNameBT", "wait 5", "type Book Club", "wait 10", "tap e_okBT", "wait 20", "dump", "tap e_okBT", "wait 5");
+		Play("tap e_closeBT", "wait 10", "tap e_visitGuildBT 1", "wait 60", "tap e_requestBT", "wait 30", "dump", "tap e_side_returnBT", "wait 60", "tap e_freeFoundationBT", "wait 30", "tap e_okBT", "wait 20", "dump",
+			"tap e_closeBT", "wait 10", "tap e_freeFoundationBT", "wait 30", "tap e_inputGuildNameBT", "wait 5", "type Book Club", "wait 10", "tap e_okBT", "wait 20", "dump", "tap e_okBT", "wait 200", "dump");
 		Assert.Contains("request POST /api/guild/other/invite/reject/ 200", lines);
 		Assert.Contains("text lwfObject text_alert: 1", lines);
 		Assert.Contains("list guildInviteScroll: 1 rows of LWFParts", lines);
@@ -29,11 +29,17 @@ public class GuildTests : PlayerRun
 		Assert.Contains("text lwfObject text_guildName: Tea Club", lines);
 		Assert.Contains("request POST /api/guild/other/request/join/ 200", lines);
 		Assert.Contains("text lwfObject text_notify: Your join request was sent.", lines);
-		Assert.Contains("text lwfObject text_1stBattleTime: 19:00 - 20:00", lines);
+		// The search's second guild visited: its own page.
+		Assert.Contains("request GET /api/guild/other/index/8 200", lines);
+		Assert.Contains("text lwfObject text_guildName: Drama Club", lines);
+		Assert.Contains("text lwfObject text_1stBattleTime: 12:00 - 13:00", lines);
 		Assert.Equal(2, lines.Count(l => l == "request POST /api/guild/other/request/join/ 200"));
 		Assert.Contains("text lwfObject text_notify: Please enter a guild name.", lines);
 		Assert.Contains("text lwfObject text_inputGuildNameConfirm: Book Club", lines);
 		Assert.Contains("request POST /api/guild/organizer/organize 200", lines);
+		// The founded guild kept: its guild top with its name.
+		Assert.Equal("level guildTop", lines.Last(l => l.StartsWith("level ")));
+		Assert.Equal("text lwfObject text_guildName: Book Club", lines.Last(l => l.Contains(" text_guildName: ")));
 	}
 }
 
@@ -50,7 +56,7 @@ public class GuildMemberTests : PlayerRun
 	public void GuildButtonOpensTheGuildTopAndItsBoardTakesAPost()
 	{
 		Play("tap e_menuGuildBT", "wait 200", "dump", "tap e_tabBoardBT", "wait 30", "tap e_contributeBT", "wait 20", "tap e_inputContributeBT", "wait 5", "type See you there!", "wait 10", "dump", "tap e_okBT", "wait 30");
-		Play("tap e_dustBoxBT", "wait 20", "dump", "tap e_deleteBT", "wait 30", "tap e_tabInviteBT", "wait 30", "tap e_allApplyBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_sideInfoBT", "wait 100", "dump",
+		Play("tap e_dustBoxBT", "wait 20", "dump", "tap e_deleteBT", "wait 30", "tap e_tabInviteBT", "wait 30", "tap e_allApplyBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_inviteBT 1", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_sideInfoBT", "wait 100", "dump",
 			"tap e_tabSituationBT", "wait 30", "dump", "tap e_tabMemberBT", "wait 30", "dump");
 		// The guild's management: renamed, its tradition set, a vice leader named; its structures: a treasure delivered.
 		Play("tap e_sideManageBT", "wait 100", "tap e_gmChangeNameBT", "wait 20", "tap e_inputGuildNameBT", "wait 5", "type Tea Society", "wait 10", "tap e_okBT", "wait 30",
@@ -64,8 +70,10 @@ public class GuildMemberTests : PlayerRun
 		Assert.Contains("request POST /api/guild/bbs/post/ 200", lines);
 		Assert.Contains("list inviteSrollObject: 2 rows of LWFParts", lines);
 		Assert.Contains("text TextParts(Clone).0 text: Invited by Kaede", lines);
+		// The second player invited alone: the result names only her.
+		Assert.Contains("text TextParts(Clone).0 text: Invited by Nao", lines);
 		// The invite result's OK closes it and searches again.
-		Assert.Equal(2, lines.Count(l => l == "request POST /api/guild/index/invite/search/ 200"));
+		Assert.Equal(3, lines.Count(l => l == "request POST /api/guild/index/invite/search/ 200"));
 		Assert.Contains("text lwfObject text_contributeUser: Hana", lines);
 		Assert.Contains("request POST /api/guild/bbs/delete/ 200", lines);
 		// The guild's info page: its data and its leader.
@@ -94,7 +102,8 @@ public class GuildMemberTests : PlayerRun
 }
 
 // J26: a guild member (not its leader) leaves the guild from the management screen; the leave's
-// success sends the player to the free guild screen, whose check finds the stand-in's guild again.
+// success sends the player to the free guild screen, which stays; an invitation's approval there
+// joins the second inviting guild, whose guild top opens.
 public class GuildLeaveTests : PlayerRun
 {
 	public GuildLeaveTests() : base("guildmember")
@@ -105,10 +114,16 @@ public class GuildLeaveTests : PlayerRun
 	[Fact]
 	public void MemberLeavesTheGuild()
 	{
-		Play("tap e_menuGuildBT", "wait 200", "tap e_sideManageBT", "wait 100", "tap e_mWithdrawalBT", "wait 30", "dump", "tap e_okBT", "wait 150", "dump");
+		Play("tap e_menuGuildBT", "wait 200", "tap e_sideManageBT", "wait 100", "tap e_mWithdrawalBT", "wait 30", "dump", "tap e_okBT", "wait 200", "dump",
+			"tap e_kanyuuichiranBT", "wait 20", "tap e_agreementBT 1", "wait 200", "dump");
 		Assert.Contains("text lwfObject text_traditionComment: Leave Tea Club?", lines);
 		var left = lines.Skip(lines.IndexOf("request POST /api/guild/organizer/leave/voluntary/ 200")).ToList();
 		Assert.Contains("request GET /api/guild/index/ 200", left);
-		Assert.Equal("level guildTop", lines.Last(l => l.StartsWith("level ")));
+		var joined = left.Skip(left.IndexOf("request POST /api/guild/other/invite/approve/ 200")).ToList();
+		Assert.DoesNotContain("level guildTop", left.Take(left.Count - joined.Count));
+		Assert.Contains("level freeGuild", left);
+		Assert.Contains("level guildTop", joined);
+		Assert.Contains("text lwfObject text_guildName: Study Circle", joined);
+		Assert.Contains("text lwfObject text_traditionComment: We study together.", joined);
 	}
 }

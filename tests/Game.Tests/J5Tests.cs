@@ -76,16 +76,19 @@ public class J5Tests : PlayerRun
 		Assert.Equal("text lwfObject text_teacherNum: 1 students", lines.Last(l => l.Contains(" text_teacherNum: ")));
 	}
 
-	// The execute button is disabled until a base card and a material are chosen.
+	// The execute button is disabled until a base card and a material are chosen; the second card
+	// (101) trained gets its own answer.
 	[Fact]
 	public void CombineTrainsTheBaseCardWithAMaterial()
 	{
 		Play("tap e_underMenuStudentBT", "tap e_studentCombineBT", "wait 200", "tap e_SideTokkunBT", "wait 30", "tap e_baseCard_tokkunBT", "wait 60",
-			"tap e_selectCardBT", "wait 30", "tap e_okBT", "wait 60", "tap e_sozaiCard_tokkunBT", "wait 60",
+			"tap e_selectCardBT 1", "wait 30", "tap e_okBT", "wait 60", "tap e_sozaiCard_tokkunBT", "wait 60",
 			"tap e_selectCardBT", "wait 30", "tap e_sideOkBT", "wait 60", "dump", "tap e_SideTokkunBT", "wait 200", "dump");
 		Assert.Equal(2, lines.Count(l => l == "request POST /api/card/limitbreak 200"));
 		Assert.Contains("text lwfObject text_useYen: -300", lines);
-		Assert.Contains(lines, l => l.EndsWith(" text_afterLv: <color=red>5</color>"));
+		Assert.Contains("text lwfObject text_afterLv_tokkun: <color=red>11</color>", lines);
+		Assert.Contains("text lwfObject text_expUpNum: +120%", lines);
+		Assert.Contains(lines, l => l.EndsWith(" text_afterLv: <color=red>11</color>"));
 	}
 
 	// A deck's card slot (a button under the slot's movies) opens the card choice: its card taken

@@ -11,17 +11,20 @@ public class RaidPvpRankingTests : PlayerRun
 
 	// The home's mission opens the raid's prepare screen, where the deck choice takes the second
 	// deck; the free start attacks the boss and loses: the result's pages (a tap each) lead back to
-	// the prepare screen, whose call for help lists the rescuers. The help list's second boss is won:
-	// the result's pages and the subdue reward popup lead back to the help list; the scenario
-	// select's records list the past raids and a row's detail its members.
+	// the prepare screen, whose call for help lists the rescuers. The help list's first boss is
+	// attacked (its own answer) and lost, its second won: the result's pages and the subdue reward
+	// popup lead back to the help list; the scenario select's records list the past raids, a row's
+	// detail its members, and the first row's rival opens that player's page.
 	[Fact]
 	public void RaidMissionAttacksTheBoss()
 	{
 		Play("tap e_missionOccurringBT", "wait 60", "tap e_okBT", "wait 30", "tap e_changeDeckBT", "wait 30", "tap e_deckChangeRBT", "wait 30", "tap e_okBT", "wait 30", "dump",
 			"tap e_startFreePtBT", "wait 600", "dump", "tap e_loseBT", "wait 100", "dump", "tap m_touchArea", "wait 100", "tap m_touchArea", "wait 100",
-			"tap e_callHelpBT", "wait 100", "dump", "tap e_scenarioQuestBT", "wait 200", "tap e_goHelpBT", "wait 100", "tap e_goHelpBT 1", "wait 100",
+			"tap e_callHelpBT", "wait 100", "dump", "tap e_scenarioQuestBT", "wait 200", "tap e_goHelpBT", "wait 100", "tap e_goHelpBT", "wait 100", "tap e_start20PtBT", "wait 600", "dump",
+			"tap e_loseBT", "wait 100", "tap m_touchArea", "wait 100", "tap m_touchArea", "wait 100", "tap e_scenarioQuestBT", "wait 200", "tap e_goHelpBT", "wait 100", "tap e_goHelpBT 1", "wait 100",
 			"tap e_startFreePtBT", "wait 600", "tap e_winBT", "wait 300", "tap m_touchArea", "wait 300", "tap m_touchArea", "wait 300", "tap m_touchArea", "wait 300", "dump",
-			"tap e_okBT", "wait 200", "tap e_scenarioQuestBT", "wait 200", "tap e_solveRecordBT", "wait 100", "dump", "tap e_memberDetailBT 1", "wait 100", "dump");
+			"tap e_okBT", "wait 200", "tap e_scenarioQuestBT", "wait 200", "tap e_solveRecordBT", "wait 100", "dump", "tap e_memberDetailBT 1", "wait 100", "dump",
+			"tap e_side_returnBT", "wait 100", "tap e_memberDetailBT", "wait 100", "tap e_detailTeacherBT", "wait 100", "dump");
 		Assert.Contains("popup Popup.deckSelect", lines);
 		Assert.Contains("text lwfObject text_deck: Deck 2", lines);
 		Assert.Contains("request POST /api/raid/attack/3/7/ 200", lines);
@@ -29,6 +32,9 @@ public class RaidPvpRankingTests : PlayerRun
 		Assert.Contains("text lwfObject text_exp: +10", lines);
 		Assert.Contains("level raidCallHelp", lines);
 		Assert.Contains("text lwfObject text_memberName: Rival", lines);
+		// The help list's first boss's attack answers for that boss.
+		Assert.Contains("request POST /api/raid/attack/2/8/ 200", lines);
+		Assert.Contains("text lwfObject text_bossHpDefault: 650/900", lines);
 		Assert.Contains("request POST /api/raid/attack/2/9/ 200", lines);
 		Assert.Contains("text lwfObject text_lv: Lv.6", lines);
 		Assert.Contains("text lwfObject text_name: Star Orb x500", lines);
@@ -38,6 +44,9 @@ public class RaidPvpRankingTests : PlayerRun
 		Assert.Contains("list raidRecordListScrollArea: 2 rows of LWFParts", lines);
 		Assert.Contains("text lwfObject text_battleName: Exam Ghost (rare)", lines);
 		Assert.Contains("text lwfObject text_damage: 450", lines);
+		// The first record's rival's page is that player's.
+		Assert.Contains("request GET /api/player/detail/2 200", lines);
+		Assert.Contains("text lwfObject text_username_profile: Rival", lines);
 	}
 
 	// The home's PvP button lists the rivals, and its fight record the past battles; the second

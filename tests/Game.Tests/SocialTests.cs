@@ -17,21 +17,22 @@ public class SocialTests : PlayerRun
 		Play("tap e_underMenuConnectBT", "tap e_connectFriendBT", "wait 60",
 			"tap e_greetBT", "wait 30", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "dump",
 			"tap e_closeBT", "wait 30", "tap e_greetBT 1", "wait 30", "tap e_closeBT", "wait 30", "tap e_bulkGreetBT", "wait 30", "dump", "tap e_closeBT", "wait 30",
-			"tap e_tabNoAcceptBT", "wait 60", "tap e_acceptBT 1", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_refuseBT", "wait 30", "tap e_okBT", "wait 30", "dump",
+			"tap e_tabNoAcceptBT", "wait 60", "tap e_acceptBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_refuseBT", "wait 30", "tap e_okBT", "wait 30", "dump",
 			"tap e_okBT", "wait 30", "tap e_tabSearchBT", "wait 60", "tap e_searchBT", "wait 30", "dump", "tap e_okBT", "wait 30",
 			"tap e_inputReferralBT", "type MIO1", "tap e_searchBT", "wait 30", "dump", "tap e_recommendBT", "wait 30", "tap e_applyBT 1", "wait 30", "dump");
 		Assert.Contains("request GET /api/friend/list/ 200", lines);
 		Assert.Contains("text lwfObject text_username_himetomo: Ren", lines);
 		Assert.Contains("text lwfObject text_himetomoNum_himetomo: 8/20 students", lines);
 		Assert.Contains("request POST /api/greet/greet/1003 200", lines);
+		Assert.Contains("text lwfObject text_username_greeting: You greeted Ren.", lines);
 		Assert.Contains("request POST /api/greet/comment/1003 200", lines);
 		Assert.Contains("text lwfObject text_comment_greeting3: Your comment was sent.", lines);
-		// The second friend greeted, then all; of the requests, Sora's approved and Kai's refused.
+		// The second friend greeted, then all; of the requests, Kai's approved and Sora's refused.
 		Assert.Contains("request POST /api/greet/greet/1002 200", lines);
 		Assert.Contains("text lwfObject text_username_greeting: You greeted 2 friends.", lines);
-		Assert.Contains("text lwfObject text_comment_accept: You are now friends with Sora.", lines);
-		Assert.Contains("request POST /api/friend/cancel/1005 200", lines);
-		Assert.Contains("text lwfObject text_notify: You declined Kai's request.", lines);
+		Assert.Contains("text lwfObject text_comment_accept: You are now friends with Kai.", lines);
+		Assert.Contains("request POST /api/friend/cancel/1004 200", lines);
+		Assert.Contains("text lwfObject text_notify: You declined Sora's request.", lines);
 		// The search: an empty code is refused, a code finds its player, the recommended list's
 		// second is sent a request.
 		Assert.Contains("text lwfObject text_notify: Enter a friend's code.", lines);
