@@ -109,7 +109,16 @@ namespace Player
 			// The raid's prepare screen and its deck choice popup (shown by name).
 			{ "raidPrepare", new[] { "CharactorParts", "Popup.deckSelect:LWFParts", "Popup.deckSelect:PopupParts" } },
 			// The deck's rename popup (shown by name; its movie, below it, is DeckTabClass._renamePopupParts).
-			{ "deck", new[] { "Popup.DeckPopUpRenameClass:PopupParts" } },
+			{ "deck", new[] { "Popup.DeckPopUpRenameClass:PopupParts",
+				// The recommend popup (the tab's push button shows it by name), and the chain, class bonus,
+				// tactics and festival skill popups and the favourite's detail and choice, each with its script.
+				"Popup.DeckPopUpAutoSet:LWFParts", "Popup.DeckPopUpAutoSet:PopupParts",
+				"Popup.DeckCheckChain:LWFParts", "Popup.DeckCheckChain:PopupParts", "Popup.DeckCheckChain:DeckPopup_ChainList", "Popup.DeckCheckChain/chainScrollArea:VScrollParts",
+				"Popup.DeckPopUpClassBounus:LWFParts", "Popup.DeckPopUpClassBounus:PopupParts", "Popup.DeckPopUpClassBounus:DeckPopup_ClassBonus",
+				"Popup.DeckPopUpSetTactics:LWFParts", "Popup.DeckPopUpSetTactics:PopupParts", "Popup.DeckPopUpSetTactics:DeckPopup_TacticsBase",
+				"Popup.DeckPopUpCheckSkill:LWFParts", "Popup.DeckPopUpCheckSkill:PopupParts", "Popup.DeckPopUpCheckSkill:DeckPopup_SkillList",
+				"Popup.DeckcharaDetailMC:LWFParts", "Popup.DeckcharaDetailMC:PopupParts", "Popup.DeckcharaDetailMC:DeckPopup_FavoriteBase",
+				"Popup.DeckFavoriteChoice:LWFParts", "Popup.DeckFavoriteChoice:PopupParts", "Popup.DeckFavoriteChoice:DeckPopup_FavoriteChoice" } },
 			// The friend and greeting levels' lists, and their greeting popups (each with its LWF).
 			{ "friend", new[] { "tabHimetomo/himetomoScrollArea:VScrollParts",
 				"tabHimetomo/popupPartsGreet1:LWFParts", "tabHimetomo/popupPartsGreet1:PopupParts",
@@ -177,10 +186,14 @@ namespace Player
 				// The fight record popup and its list (PvpPopupFightRecord finds the list below it when it wakes).
 				"Popup.pvpPopUpFightRecord/fightRecordScrollArea:VScrollParts", "Popup.pvpPopUpFightRecord:LWFParts", "Popup.pvpPopUpFightRecord:PvpPopupFightRecord",
 				"Popup.pvpPopUpFightRecord:PopupParts" } },
-			// The weekly ranking's scroll areas (found by name) and its ranking and reward pages.
-			{ "ranking", new[] { "playerRankingScrollArea:VScrollParts", "guildRankingScrollArea:VScrollParts", "playerRewardScrollArea:VScrollParts",
-				"guildRewardScrollArea:VScrollParts", "tabPlayerRanking:RankingTabPlayer", "tabGuildRanking:RankingTabGuild", "tabStudentRanking:RankingTabStudent",
-				"tabPlayerReward:RankingRewardTabPlayer", "tabGuildReward:RankingRewardTabGuild" } },
+			// The weekly ranking's ranking and reward pages, under the menus that its two modes show
+			// (RankingScene.selectScene), each page's list (found by name) under the page its tab hides
+			// (a page's script first: the scene takes a page's first behaviour for its tab), and the
+			// reward popup (shown by name) with its script.
+			{ "ranking", new[] { "tabMenu/tabPlayerRanking:RankingTabPlayer", "tabMenu/tabGuildRanking:RankingTabGuild", "tabMenu/tabStudentRanking:RankingTabStudent",
+				"tabRewardMenu/tabPlayerReward:RankingRewardTabPlayer", "tabRewardMenu/tabPlayerReward/playerRewardScrollArea:VScrollParts",
+				"tabRewardMenu/tabGuildReward:RankingRewardTabGuild", "tabRewardMenu/tabGuildReward/guildRewardScrollArea:VScrollParts",
+				"popup:LWFParts", "popup:PopupParts", "popup:RankingPopupRankingReward" } },
 			{ "pvpResult", new[] { "PvpResult:LWFParts", "favorite_center:CharactorParts", "favorite_left:CharactorParts", "favorite_right:CharactorParts",
 				"Popup.pvpPopUpBase_GrowUp:LWFParts", "Popup.pvpPopUpBase_GrowUp:PopupParts", "Popup.pvpPopUpBase_GrowUp:PvpPopupGrowUp" } },
 			{ "pvpPrepare", new[] { "PvpMain:LWFParts", "emeny_favorite_center:CharactorParts", "emeny_favorite_left:CharactorParts", "emeny_favorite_right:CharactorParts",
@@ -194,13 +207,22 @@ namespace Player
 			{ "GvgBattle", new[] { "HeaderArea:LWFParts", "FooterArea:LWFParts",
 				// The member change popup with its movie and script (its rows' button reaches the battle).
 				"Popup.GuildChangeMember:LWFParts", "Popup.GuildChangeMember:GvgMember", "Popup.GuildChangeMember:PopupParts",
+				// The comment list (its movie holds the typed comment), the menu, the member list and the
+				// action history popups with their scripts, and the recovery's speak popup (shown by name).
+				"Popup.GvgBattlePopUpComment:LWFParts", "Popup.GvgBattlePopUpComment:PopupParts", "Popup.GvgBattlePopUpComment:GvgBattleCommentList",
+				"Popup.GvgBattlePopUpMenu:LWFParts", "Popup.GvgBattlePopUpMenu:PopupParts", "Popup.GvgBattlePopUpMenu:GvgBattleMenu",
+				"Popup.GuildMember:LWFParts", "Popup.GuildMember:GvgMember", "Popup.GuildMember:PopupParts",
+				"Popup.ActiveHistory:LWFParts", "Popup.ActiveHistory:PopupParts", "Popup.ActiveHistory:GvgBattleActiveHistory",
+				"recoveryAp/PopupRecoveryAPSpeak:LWFParts", "recoveryAp/PopupRecoveryAPSpeak:PopupParts",
 				"_rouletteRootObject/_rouletteFrameLwf:LWFParts", "_rouletteRootObject/_rouletteDiskLwf:LWFParts", "_rouletteRootObject/_rouletteChibiCharaLwf:LWFParts",
 				"_rouletteRootObject/_rouletteCancelLwf:LWFParts", "_rouletteRootObject:GvgBattleRecoveryRoulette" } },
 			{ "gvgTop", new[] { "popUpGvgEntry:PopupParts",
 				"popUpGvgEntryTime:PopupParts",
 				// The record's detail popup with its movie and script, and the record's popup with its script
 				// (its rows' button reaches the script there); a script wakes before its popup hides.
-				"popUpResultDetail:LWFParts", "popUpResultDetail:GvgResultDetail", "popUpResultDetail:PopupParts", "popUpRecord:GvgRecord", "popUpRecord:PopupParts" } },
+				"popUpResultDetail:LWFParts", "popUpResultDetail:GvgResultDetail", "popUpResultDetail:PopupParts", "popUpRecord:GvgRecord", "popUpRecord:PopupParts",
+				// The reward and member popups (shown by name) with their movies and scripts.
+				"popUpReward:LWFParts", "popUpReward:GvgReward", "popUpReward:PopupParts", "popUpMember:LWFParts", "popUpMember:GvgMember", "popUpMember:PopupParts" } },
 			// The guild top's tab, side menu, title and page movies, its board list and post popup, and
 			// its pages (GuildTopScene.pages), each with its tab's part.
 			{ "guildTop", new[] { "LWFParts.guildTopTab:LWFParts", "guildSideMenu:GuildSideMenu", "guildTitle:LWFParts", "guildTitle:GuildTitle", "tabTop/LWFParts.guildTopTop:LWFParts",

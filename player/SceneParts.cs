@@ -74,6 +74,18 @@ namespace Player
 			{ "BlogStoryScrollParts.introPrefab", typeof(LWFParts) },
 			{ "BlogStoryScrollParts.mainPrefab", typeof(LWFParts) },
 			{ "BlogStoryScrollParts.specialPrefab", typeof(LWFParts) },
+			// The deck's festival skill lists and favourite choice list.
+			{ "DeckPopup_SkillList._frontSkillScrollObject", typeof(VScrollParts) },
+			{ "DeckPopup_SkillList._backSkillScrollObject", typeof(VScrollParts) },
+			{ "DeckPopup_SkillList._supportSkillScrollObject", typeof(VScrollParts) },
+			{ "DeckPopup_FavoriteChoice.m_favoriteScrollObject", typeof(VScrollParts) },
+			// The student ranking's rows: the top three's and the others' (RankingStudentScrollParts).
+			{ "RankingStudentScrollParts.top3Prefab", typeof(LWFParts) },
+			{ "RankingStudentScrollParts.under4Prefab", typeof(LWFParts) },
+			// The festival's comment, action history and reward lists.
+			{ "GvgBattleCommentList._scrollArea", typeof(VScrollParts) },
+			{ "GvgBattleActiveHistory._scrollArea", typeof(VScrollParts) },
+			{ "GvgReward.scrollArea", typeof(VScrollParts) },
 		};
 
 		// Scroll lists whose rows the game casts to a part of their own kind (UserHomeFeed.SetFeed):
@@ -195,8 +207,9 @@ namespace Player
 		// Fields that refer to objects of their level (Levels.Held): a list of them, or the part of
 		// the field's type on the one named.
 		static readonly Dictionary<string, string[]> LevelObjects = new Dictionary<string, string[]> {
-			{ "RankingScene.pages", new[] { "ranking/tabPlayerRanking", "ranking/tabGuildRanking", "ranking/tabStudentRanking" } },
-			{ "RankingScene.rewardPages", new[] { "ranking/tabPlayerReward", "ranking/tabGuildReward" } },
+			{ "RankingScene.pages", new[] { "ranking/tabMenu/tabPlayerRanking", "ranking/tabMenu/tabGuildRanking", "ranking/tabMenu/tabStudentRanking" } },
+			{ "RankingScene.rewardPages", new[] { "ranking/tabRewardMenu/tabPlayerReward", "ranking/tabRewardMenu/tabGuildReward" } },
+			{ "RankingScene.popupReward", new[] { "ranking/popup" } },
 			{ "GachaScene.pages", new[] { "gacha/tabEventGacha", "gacha/tabFilmGacha", "gacha/tabPointGachaBtn", "gacha/tabTicketGachaBtn" } },
 			{ "GachaScene.eventTab", new[] { "gacha/tabEventGacha" } },
 			{ "GachaTabTicket.scroll", new[] { "gacha/tabTicketGachaBtn/TicketGachaScrollArea" } },
@@ -204,8 +217,6 @@ namespace Player
 			// The teacher tab's material list (found by name too) and its number popup.
 			{ "CombineSelectTeacher.scrollParts", new[] { "combine/selectTeacherScrollArea" } },
 			{ "CombineScene.popupSelectTeacher", new[] { "combine/Popup.combinePopUpSelectTeacherNum" } },
-			{ "RankingTabPlayer.scrollParts", new[] { "ranking/playerRankingScrollArea" } },
-			{ "RankingTabGuild.scrollParts", new[] { "ranking/guildRankingScrollArea" } },
 			{ "GuildTopScene.pages", new[] { "guildTop/tabTop", "guildTop/tabInvite", "guildTop/tabBoard" } },
 			{ "GuildInfoScene.pages", new[] { "guildInfo/tabInfo", "guildInfo/tabSituation", "guildInfo/tabMember" } },
 			// The result's panels that slide in after the theme character's: the level gauge's board, the special reward and the reward.
@@ -224,8 +235,17 @@ namespace Player
 			{ "GvgTopScene.record", new[] { "gvgTop/popUpRecord" } },
 			{ "GvgTopScene.resultDetail", new[] { "gvgTop/popUpResultDetail" } },
 			{ "GvgRecord.resultDetail", new[] { "gvgTop/popUpResultDetail" } },
+			{ "GvgTopScene.reward", new[] { "gvgTop/popUpReward" } },
+			{ "GvgTopScene.member", new[] { "gvgTop/popUpMember" } },
 			// The festival battle's member change: the script on its popup.
 			{ "GvgBattle.changeMember", new[] { "GvgBattle/Popup.GuildChangeMember" } },
+			{ "GvgBattle.member", new[] { "GvgBattle/Popup.GuildMember" } },
+			// The comment popup's movie: its base window, which holds the typed comment; the menu's.
+			{ "GvgBattle._commentPopup", new[] { "GvgBattle/Popup.GvgBattlePopUpComment" } },
+			{ "GvgBattleCommentList._baseWindows", new[] { "GvgBattle/Popup.GvgBattlePopUpComment" } },
+			{ "GvgBattleMenu._baseWindows", new[] { "GvgBattle/Popup.GvgBattlePopUpMenu" } },
+			// The speak popup's movie (GvgRecoveryAp shows the popup by name).
+			{ "GvgRecoveryAp.recoveryApSpeakParts", new[] { "GvgBattle/recoveryAp/PopupRecoveryAPSpeak" } },
 		};
 
 		// An object of a level by its path, an inactive one (a popup not shown) too.
@@ -241,7 +261,7 @@ namespace Player
 			string[] names;
 			if (LevelObjects.TryGetValue(field.DeclaringType.Name + "." + field.Name, out names)) {
 				List<GameObject> objects = names.Select(Find).ToList();
-				return field.FieldType == typeof(List<GameObject>) ? objects : (object)objects[0].GetComponent(field.FieldType);
+				return field.FieldType == typeof(List<GameObject>) ? objects : field.FieldType == typeof(GameObject) ? objects[0] : (object)objects[0].GetComponent(field.FieldType);
 			}
 			if (field.DeclaringType == typeof(StartTutorialScene) && field.Name == "charactorIDList") {
 				return new List<int>(TutorialCharactors);
@@ -344,6 +364,13 @@ namespace Player
 			// The guild invite result popup lists the invited players' names in one text row.
 			if (part is VScrollParts && part.transform.parent != null && part.transform.parent.name == "Popup.PopUpGuildTopInvite") {
 				((ScrollParts)part).itemPrefab = (GameObject)Resources.Load("Prefabs/TextParts");
+			}
+			// The ranking pages' lists (below their pages), which the pages fill by name (RankingTabPlayer.setRankingScroll).
+			if (part is RankingTabPlayer) {
+				((RankingTabPlayer)part).scrollParts.gameObject.name = "playerRankingScrollArea";
+			}
+			if (part is RankingTabGuild) {
+				((RankingTabGuild)part).scrollParts.gameObject.name = "guildRankingScrollArea";
 			}
 			// The festival entry's time rows are named after their prefab (GvgEntry.e_entryTimeBT reads a row's index from its name).
 			if (part is VScrollParts && part.name == "_entryTimeScroll") {

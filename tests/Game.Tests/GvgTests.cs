@@ -13,7 +13,7 @@ public class GvgTests : PlayerRun
 	[Fact]
 	public void FestivalButtonShowsTheFestivalEntryAndRecord()
 	{
-		Play("tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 60", "dump", "tap e_entryBT", "wait 20", "tap e_timeSet_1stBT", "wait 20", "tap e_entryTimeBT 1", "wait 20",
+		Play("tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 60", "dump", "tap e_gvgRewardBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_entryBT", "wait 20", "tap e_timeSet_1stBT", "wait 20", "tap e_entryTimeBT 1", "wait 20",
 			"tap e_timeSet_2ndBT", "wait 20", "tap e_entryTimeBT 2", "wait 20", "dump", "tap e_setBT", "wait 30", "tap e_gvgRecordBT", "wait 30", "dump",
 			"tap e_entryMenberBT 0", "wait 30", "dump", "tap e_closeBT", "wait 10", "tap e_entryMenberBT 1", "wait 30", "dump", "tap e_closeBT", "wait 10");
 		// The deck setup: the festival's decks listed, the second chosen in the drop-down, the back row chosen and set.
@@ -22,6 +22,12 @@ public class GvgTests : PlayerRun
 		Assert.Contains("text lwfObject text_gvgComment: Your guild has not entered the festival.", lines);
 		Assert.Contains("text lwfObject text_1ndBattleTimeList: 12:00 - 13:00", lines);
 		Assert.Contains("text lwfObject text_2ndBattleTimeList: 19:00 - 20:00", lines);
+		// The rewards' popup lists the win and entry rewards; its close button closes it (the entry's dump shows it no more).
+		var reward = lines.SkipWhile(l => l != "popup popUpReward").TakeWhile(l => l != "request POST /api/guildbattle/entry 200").ToList();
+		Assert.Contains("text lwfObject text_popUpTitle: Rewards", reward);
+		Assert.Contains("text lwfObject text_rewardName: Star Orb x100", reward);
+		Assert.Contains("list scrollArea: 2 rows of LWFParts", reward);
+		Assert.Equal(2, reward.Count(l => l == "popup popUpReward"));
 		Assert.Contains("request POST /api/guildbattle/entry 200", lines);
 		Assert.Contains("popup popUpRecord", lines);
 		Assert.Contains("text lwfObject text_winNum: 4 wins", lines);
@@ -57,7 +63,8 @@ public class GvgBattleTests : PlayerRun
 	public void BattleButtonOpensTheRunningBattleAndPollsIt()
 	{
 		Play("tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 200", "tap e_goGvgBattleBT", "wait 450", "dump",
-			"tap e_commentBT", "wait 30", "dump", "tap e_writeBT", "wait 20", "tap e_inputBT", "wait 5", "type Heal is ready", "wait 10", "tap e_writeBT", "wait 30", "dump");
+			"tap e_commentBT", "wait 30", "dump", "tap e_writeBT", "wait 20", "tap e_inputBT", "wait 5", "type Heal is ready", "wait 10", "tap e_writeBT", "wait 30", "dump",
+			"tap e_closeBT", "wait 30", "dump");
 		// The festival quest: two taps counted, sent on leaving, and counted in its next entry.
 		Play("tap e_recoveryQuestBT", "wait 100", "tap live2DTouchArea", "wait 60", "tap SerifTouchArea", "wait 60", "tap live2DTouchArea", "wait 60", "tap SerifTouchArea", "wait 60", "dump",
 			"tap e_side_returnBT", "wait 200", "tap e_recoveryQuestBT", "wait 100", "dump", "tap e_side_returnBT", "wait 200");
@@ -67,10 +74,16 @@ public class GvgBattleTests : PlayerRun
 		Assert.Contains("level GvgBattle", lines);
 		Assert.Contains("text lwfObject text_enemyGuildName: Chess Club", lines);
 		Assert.Contains("request GET /api/guildbattle/battle/update/data/0/0 200", lines);
-		// The comments: the list, an empty one refused, a typed one written.
+		// The comments: the list in its popup, an empty one refused, a typed one written (the list
+		// shows it, the input is cleared), the popup closed.
+		Assert.Contains("popup Popup.GvgBattlePopUpComment", lines);
+		Assert.Contains("text lwfObject text_popUpTitle: Messages", lines);
 		Assert.Contains("text lwfObject text_comment: Good luck!", lines);
+		int write = lines.IndexOf("request POST /api/guildbattle/battle/comment/write/ 200");
 		Assert.Single(lines, "request POST /api/guildbattle/battle/comment/write/ 200");
-		Assert.Contains("text lwfObject text_comment: Heal is ready", lines);
+		Assert.Equal("text lwfObject text_comment: ", lines.Skip(write).First(l => l.Contains(" text_comment: ")));
+		Assert.Contains("list _scrollArea: 2 rows of LWFParts", lines.Skip(write));
+		Assert.DoesNotContain("popup Popup.GvgBattlePopUpComment", lines.Skip(lines.IndexOf("list _scrollArea: 2 rows of LWFParts")));
 		Assert.Contains("text lwfObject text_area: Festival practice", lines);
 		Assert.Equal("request POST /api/gvgquest/execute/ 200", lines.Single(l => l.StartsWith("request POST /api/gvgquest/")));
 		Assert.Equal("text lwfObject text_areaPer: 20%", lines.Skip(lines.LastIndexOf("level gvgQuest")).First(l => l.StartsWith("text lwfObject text_areaPer: ")));

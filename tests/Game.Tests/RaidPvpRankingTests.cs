@@ -71,14 +71,17 @@ public class RaidPvpRankingTests : PlayerRun
 	// The Connect menu's ranking opens the weekly ranking on its player tab, which sends its bulk
 	// request (the players' status by a reference into the ranking) and lists the ranked player;
 	// the last page has no next-20 button. The guild tab lists the guilds (theirs by a reference
-	// too), the student tab its top three and the rest, the reward tab the player's rewards; last
-	// week's result shows the player's and the guild's places, whose rewards are picked, and its
-	// top players.
+	// too; its second row opens that guild, the hidden player list's row takes no tap), the student
+	// tab its top three and the rest, the reward tabs the player's and the guild's rewards (a second
+	// row's in the popup, closed by its close button); last week's result shows the player's and the
+	// guild's places, whose rewards are picked, and its top players.
 	[Fact]
 	public void WeeklyRankingListsTheRankedPlayers()
 	{
-		Play("tap e_connectRankingBT", "wait 200", "dump", "tap e_next20BT", "wait 60", "tap e_tabGuildRankingBT", "wait 60", "tap e_tabStudentRankingBT", "wait 60", "dump",
-			"tap e_rewardBT", "wait 60", "tap e_tabPlayerRewardBT", "wait 60", "dump", "tap e_returnRankingBT", "wait 60", "tap e_tabPlayerRankingBT", "wait 60",
+		Play("tap e_connectRankingBT", "wait 200", "dump", "tap e_next20BT", "wait 60", "tap e_tabGuildRankingBT", "wait 60", "dump", "tap e_guildDetailBT 1", "wait 100", "dump",
+			"tap e_side_returnBT", "wait 100", "tap e_tabStudentRankingBT", "wait 60", "dump", "tap e_rewardBT", "wait 60", "tap e_tabPlayerRewardBT", "wait 60", "dump",
+			"tap e_playerRewardDetailBT 1", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_tabGuildRewardBT", "wait 60", "tap e_guildRewardDetailBT 1", "wait 30", "dump",
+			"tap e_closeBT", "wait 30", "dump", "tap e_returnRankingBT", "wait 60", "tap e_tabPlayerRankingBT", "wait 60",
 			"tap e_side_goLastWeekBT", "wait 200", "dump", "tap e_getRewardPlayerBT", "wait 60", "tap e_okBT", "wait 30", "tap e_getRewardGuildBT", "wait 60",
 			"tap e_okBT", "wait 30", "tap e_goLastWeekRankerBT", "wait 30", "dump");
 		Assert.Contains("level ranking", lines);
@@ -90,6 +93,14 @@ public class RaidPvpRankingTests : PlayerRun
 		Assert.Contains("text lwfObject text_studentRanking_name3: Mei", lines);
 		Assert.Contains("text lwfObject text_studentRanking_name: Rin", lines);
 		Assert.Contains("text lwfObject text_playerReward_rank: No. 2〜10", lines);
+		Assert.Equal("request GET /api/guild/other/index/6 200", lines.SkipWhile(line => line != "list guildRankingScrollArea: 2 rows of LWFParts").First(line => line.StartsWith("request GET /api/guild/")));
+		// The rewards' second rows: the player's and the guild's, each in the popup; the close button closes it.
+		int guildReward = lines.IndexOf("request GET /api/ranking/weekly/reward/guild 200");
+		Assert.Equal("text lwfObject text_playerRewardNum1: 300", lines.Take(guildReward).Last(line => line.Contains(" text_playerRewardNum1: ")));
+		Assert.Equal("text lwfObject text_playerRewardNum1: 200", lines.Skip(guildReward).First(line => line.Contains(" text_playerRewardNum1: ")));
+		Assert.Contains("popup popup", lines.Take(guildReward));
+		Assert.Contains("popup popup", lines.Skip(guildReward));
+		Assert.DoesNotContain("popup popup", lines.SkipWhile(line => line != "text lwfObject text_guildReward_rank: No. 4〜10").SkipWhile(line => line != "level ranking"));
 		Assert.Contains("level rankingAnnounce", lines);
 		Assert.Contains("text lwfObject text_playerRanking: No. 8", lines);
 		Assert.Contains("text lwfObject text_guildName: Tea Club", lines);
