@@ -91,19 +91,23 @@ public class J5Tests : PlayerRun
 	// The second deck's push button opens the recommend popup, whose recommend fills the deck
 	// (the totals up) and closes it; a deck's card slot (a button under the slot's movies) opens the
 	// card choice: its card taken out (the totals down), put back, taken out again; the deck renamed
-	// and saved.
+	// and saved; the favourites' tab shows a character's detail.
 	[Fact]
 	public void DeckTakesTheRecommendedDeckAndSavesIt()
 	{
 		Play("tap e_underMenuStudentBT", "tap e_studentDeckBT", "wait 60", "tap e_deckChangeRBT", "wait 30", "tap e_deckChangeRBT", "wait 30", "tap e_pushBT", "wait 30", "dump",
 			"tap e_autoRecommendBT", "wait 60", "dump", "tap e_okBT", "wait 30", "tap small_cardSetMC2/cardMC/small_cardSetBT", "wait 30", "dump",
 			"tap e_SelectCardBT", "wait 30", "dump", "tap e_SelectCardBT", "wait 30", "dump", "tap e_SelectCardBT", "wait 30", "tap e_sideOkBT", "wait 30",
-			"tap e_renameClassBT", "wait 30", "tap e_inputClassNameBT", "wait 10", "type Team A", "wait 10", "tap e_okBT", "wait 60", "dump", "tap e_okBT", "wait 60", "dump");
+			"tap e_renameClassBT", "wait 30", "tap e_inputClassNameBT", "wait 10", "type Team A", "wait 10", "tap e_okBT", "wait 60", "dump", "tap e_okBT", "wait 60", "dump",
+			"tap e_tabFavoriteBT", "wait 30", "tap e_centerDetailBT", "wait 30", "dump");
 		int recommend = lines.IndexOf("request GET /api/carddeck/recommend/DECK_02/ 200");
 		Assert.True(recommend > lines.IndexOf("popup Popup.DeckPopUpAutoSet") && lines.IndexOf("popup Popup.DeckPopUpAutoSet") > 0);
 		Assert.Equal("text lwfObject text_totalSports: 50", lines.Take(recommend).Last(l => l.Contains(" text_totalSports: ")));
 		Assert.Equal("text lwfObject text_totalSports: 150", lines.Skip(recommend).First(l => l.Contains(" text_totalSports: ")));
 		Assert.DoesNotContain("popup Popup.DeckPopUpAutoSet", lines.Skip(recommend));
+		// The favourites' detail popup: the character's voices cut short.
+		Assert.Contains("popup Popup.DeckcharaDetailMC", lines);
+		Assert.Contains("text lwfObject text_wishVoice: I want to be ...", lines);
 		Assert.Contains("text lwfObject text_sortElement1: Newest", lines);
 		int choice = lines.IndexOf("text lwfObject text_cardNum: 2/9 students");
 		int outOf = lines.IndexOf("text lwfObject text_cardNum: 1/9 students", choice);
