@@ -204,8 +204,8 @@ namespace Player
 		// The characters of the tutorial's list, in the order of its seven parts.
 		static readonly List<int> TutorialCharactors = new List<int> { 1, 2, 3, 4, 5, 6, 7 };
 
-		// Fields that refer to objects of their level (Levels.Held): a list of them, or the part of
-		// the field's type on the one named.
+		// Fields that refer to objects of their level (Levels.Held): a list of them, the one named, or
+		// the part of the field's type on it.
 		static readonly Dictionary<string, string[]> LevelObjects = new Dictionary<string, string[]> {
 			{ "RankingScene.pages", new[] { "ranking/tabMenu/tabPlayerRanking", "ranking/tabMenu/tabGuildRanking", "ranking/tabMenu/tabStudentRanking" } },
 			{ "RankingScene.rewardPages", new[] { "ranking/tabRewardMenu/tabPlayerReward", "ranking/tabRewardMenu/tabGuildReward" } },
