@@ -91,20 +91,29 @@ public class J5Tests : PlayerRun
 		Assert.Contains(lines, l => l.EndsWith(" text_afterLv: <color=red>11</color>"));
 	}
 
-	// A deck's card slot (a button under the slot's movies) opens the card choice: its card taken
-	// out (the totals down), put back, taken out again; the deck renamed and saved, and refilled by
-	// its own recommend, left unsaved: the return asks, its cancel stays, its OK leaves unsaved.
+	// The second deck's push button opens the recommend popup, whose recommend fills the deck
+	// (the totals up) and closes it; a deck's card slot (a button under the slot's movies) opens the
+	// card choice: its card taken out (the totals down), put back, taken out again; the deck renamed
+	// and saved; a card taken out again, left unsaved: the return asks, its cancel stays; the
+	// favourites' tab shows a character's detail; the return's OK leaves unsaved.
 	[Fact]
 	public void DeckTakesTheRecommendedDeckAndSavesIt()
 	{
-		Play("tap e_underMenuStudentBT", "tap e_studentDeckBT", "wait 60", "tap e_autoRecommendBT", "wait 30", "dump", "tap e_okBT", "wait 30",
-			"tap e_deckChangeRBT", "wait 30", "tap small_cardSetMC2/cardMC/small_cardSetBT", "wait 30", "dump",
+		Play("tap e_underMenuStudentBT", "tap e_studentDeckBT", "wait 60", "tap e_deckChangeRBT", "wait 30", "tap e_deckChangeRBT", "wait 30", "tap e_pushBT", "wait 30", "dump",
+			"tap e_autoRecommendBT", "wait 60", "dump", "tap e_okBT", "wait 30", "tap small_cardSetMC2/cardMC/small_cardSetBT", "wait 30", "dump",
 			"tap e_SelectCardBT", "wait 30", "dump", "tap e_SelectCardBT", "wait 30", "dump", "tap e_SelectCardBT", "wait 30", "tap e_sideOkBT", "wait 30",
 			"tap e_renameClassBT", "wait 30", "tap e_inputClassNameBT", "wait 10", "type Team A", "wait 10", "tap e_okBT", "wait 60", "dump", "tap e_okBT", "wait 60", "dump",
-			"tap e_autoRecommendBT", "wait 30", "dump");
-		Play("tap e_side_returnBT", "wait 30", "dump", "tap e_cancelBT", "wait 30", "tap e_side_returnBT", "wait 30", "tap e_okBT", "wait 100", "dump");
-		Assert.Contains("request GET /api/carddeck/recommend/RECOMMEND_DECK/ 200", lines);
-		Assert.Contains("text lwfObject text_totalSports: 150", lines);
+			"tap small_cardSetMC2/cardMC/small_cardSetBT", "wait 30", "tap e_SelectCardBT", "wait 30", "tap e_sideOkBT", "wait 30",
+			"tap e_side_returnBT", "wait 30", "dump", "tap e_cancelBT", "wait 30",
+			"tap e_tabFavoriteBT", "wait 30", "tap e_centerDetailBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_side_returnBT", "wait 30", "tap e_okBT", "wait 100", "dump");
+		int recommend = lines.IndexOf("request GET /api/carddeck/recommend/DECK_02/ 200");
+		Assert.True(recommend > lines.IndexOf("popup Popup.DeckPopUpAutoSet") && lines.IndexOf("popup Popup.DeckPopUpAutoSet") > 0);
+		Assert.Equal("text lwfObject text_totalSports: 50", lines.Take(recommend).Last(l => l.Contains(" text_totalSports: ")));
+		Assert.Equal("text lwfObject text_totalSports: 150", lines.Skip(recommend).First(l => l.Contains(" text_totalSports: ")));
+		Assert.DoesNotContain("popup Popup.DeckPopUpAutoSet", lines.Skip(recommend));
+		// The favourites' detail popup: the character's voices cut short.
+		Assert.Contains("popup Popup.DeckcharaDetailMC", lines);
+		Assert.Contains("text lwfObject text_wishVoice: I want to be ...", lines);
 		Assert.Contains("text lwfObject text_sortElement1: Newest", lines);
 		int choice = lines.IndexOf("text lwfObject text_cardNum: 2/9 students");
 		int outOf = lines.IndexOf("text lwfObject text_cardNum: 1/9 students", choice);
@@ -116,9 +125,6 @@ public class J5Tests : PlayerRun
 		Assert.True(renamed > outOf && saved > renamed && lines.IndexOf("request POST /api/carddeck/updateall/ 200", renamed) > renamed);
 		Assert.Equal(2, lines.Count(l => l == "request POST /api/carddeck/updateall/ 200"));
 		Assert.True(saved > outOf && lines.IndexOf("text lwfObject text_totalCost: 5/40", saved) > saved && lines[saved - 1] == "request POST /api/carddeck/updateall/ 200");
-		// The recommend from the saved deck fills it again.
-		int recommend = lines.IndexOf("request GET /api/carddeck/recommend/DECK_01/ 200");
-		Assert.True(recommend > saved && lines.IndexOf("text lwfObject text_totalCost: 10/40", recommend) > recommend);
 		var leave = lines.Skip(lines.IndexOf("text lwfObject text_notify: Your deck is not saved. Discard the changes?")).ToList();
 		Assert.Equal(new[] { "popup PopUp_notification(Clone)", "level userHome" }, leave.Where(l => l.StartsWith("popup PopUp_n") || l.StartsWith("level ")).Distinct());
 	}
