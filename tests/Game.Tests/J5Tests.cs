@@ -94,8 +94,8 @@ public class J5Tests : PlayerRun
 	// The second deck's push button opens the recommend popup, whose recommend fills the deck
 	// (the totals up) and closes it; a deck's card slot (a button under the slot's movies) opens the
 	// card choice: its card taken out (the totals down), put back, taken out again; the deck renamed
-	// and saved; a card taken out again, left unsaved: the return asks, its cancel stays; the
-	// favourites' tab shows a character's detail; the return's OK leaves unsaved.
+	// and saved; the favourites' tab shows a character's detail; back on the deck, a card taken out
+	// and left unsaved: the return asks, its cancel stays, its OK leaves unsaved.
 	[Fact]
 	public void DeckTakesTheRecommendedDeckAndSavesIt()
 	{
@@ -103,9 +103,9 @@ public class J5Tests : PlayerRun
 			"tap e_autoRecommendBT", "wait 60", "dump", "tap e_okBT", "wait 30", "tap small_cardSetMC2/cardMC/small_cardSetBT", "wait 30", "dump",
 			"tap e_SelectCardBT", "wait 30", "dump", "tap e_SelectCardBT", "wait 30", "dump", "tap e_SelectCardBT", "wait 30", "tap e_sideOkBT", "wait 30",
 			"tap e_renameClassBT", "wait 30", "tap e_inputClassNameBT", "wait 10", "type Team A", "wait 10", "tap e_okBT", "wait 60", "dump", "tap e_okBT", "wait 60", "dump",
+			"tap e_tabFavoriteBT", "wait 30", "tap e_centerDetailBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_tabClassBT", "wait 30",
 			"tap small_cardSetMC2/cardMC/small_cardSetBT", "wait 30", "tap e_SelectCardBT", "wait 30", "tap e_sideOkBT", "wait 30",
-			"tap e_side_returnBT", "wait 30", "dump", "tap e_cancelBT", "wait 30",
-			"tap e_tabFavoriteBT", "wait 30", "tap e_centerDetailBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_side_returnBT", "wait 30", "tap e_okBT", "wait 100", "dump");
+			"tap e_side_returnBT", "wait 30", "dump", "tap e_cancelBT", "wait 30", "tap e_side_returnBT", "wait 30", "tap e_okBT", "wait 100", "dump");
 		int recommend = lines.IndexOf("request GET /api/carddeck/recommend/DECK_02/ 200");
 		Assert.True(recommend > lines.IndexOf("popup Popup.DeckPopUpAutoSet") && lines.IndexOf("popup Popup.DeckPopUpAutoSet") > 0);
 		Assert.Equal("text lwfObject text_totalSports: 50", lines.Take(recommend).Last(l => l.Contains(" text_totalSports: ")));
