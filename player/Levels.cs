@@ -188,7 +188,8 @@ namespace Player
 			{ "cardList", new[] { "CardListBase" } },
 			{ "combine", new[] { "tabCombineBtn:CombineTabCombine", "tabKakuseiBtn:CombineTabKakusei", "tabTeacherBtn:CombineTabTeacher", "tabSellBtn:CombineTabSell", "Popup.combinePopUpBaseAccept:PopupParts", "Popup.combinePopUpTenkou:PopupParts",
 				"selectCard:CombineSelectCardNomal", "selectTeacherScrollArea:VScrollParts", "Popup.combinePopUpSelectTeacherNum:LWFParts", "Popup.combinePopUpSelectTeacherNum:PopupParts", "Popup.combinePopUpSelectTeacherNum:CombinePopupSelectTeacher" } },
-			{ "treasure", new[] { "detail:LWFParts", "ScrollArea:VScrollParts", "LWFParts.treasuretournamentPt:LWFParts", "Popup.exchangePopup1:PopupParts", "Popup.exchangePopup2:PopupParts", "Popup.exchangePopup3:PopupParts" } },
+			{ "treasure", new[] { "detail:LWFParts", "ScrollArea:VScrollParts", "LWFParts.treasuretournamentPt:LWFParts", "Popup.exchangePopup1:PopupParts", "Popup.exchangePopup2:PopupParts", "Popup.exchangePopup3:PopupParts",
+				"Popup.rewardListPopup:PopupParts", "Popup.rewardListPopup/PopupScrollArea:VScrollParts" } },
 			// The festival battle's header and footer movies (GvgBattle's texts and marks name them).
 			// The battle's recovery roulette, with its frame, disk, character and cancel movies.
 			{ "GvgBattle", new[] { "HeaderArea:LWFParts", "FooterArea:LWFParts",
