@@ -130,7 +130,8 @@ namespace Player
 				"otherListScroll:VScrollParts", "popupInviteGuild:LWFParts", "popupInviteGuild:PopupParts" } },
 			// The skill tree's lesson page list and its acquire and result popups.
 			{ "skillTree", new[] { "tabPlayerSkill/lessonScrollArea:VScrollParts", "popupGetSkill:LWFParts", "popupGetSkill:PopupParts", "popupGetSkillResult:LWFParts", "popupGetSkillResult:PopupParts",
-				"tabMissionSkill/missionScrollArea:VScrollParts", "tabGvgSkill/gvgScrollArea:VScrollParts" } },
+				"tabMissionSkill/missionScrollArea:VScrollParts", "tabGvgSkill/gvgScrollArea:VScrollParts",
+				"popupLock:LWFParts", "popupLock:PopupParts", "popupCondition:LWFParts", "popupCondition:PopupParts" } },
 			// The lesson quest's header and title, and its side menu: the quest kind tabs and the
 			// raid quest button slide in with the quest list (QuestSideMenuController reads them by
 			// name).
@@ -246,7 +247,9 @@ namespace Player
 				// The purchase agreement popup (shown by name) and its text list.
 				"Popup.StartStartPopUp_LFirst_shop:LWFParts", "Popup.StartStartPopUp_LFirst_shop:PopupParts", "Popup.StartStartPopUp_LFirst_shop/ScrollAreaFirst_shop:VScrollParts",
 				// The rare medal exchange's popup and its confirm (shown by name, ShopScene.ShowExchangePopup).
-				"Popup.ShopPopUp_exchange:LWFParts", "Popup.ShopPopUp_exchange:PopupParts", "Popup.ShopPopUp_exchangeConfirm:LWFParts", "Popup.ShopPopUp_exchangeConfirm:PopupParts" } },
+				"Popup.ShopPopUp_exchange:LWFParts", "Popup.ShopPopUp_exchange:PopupParts", "Popup.ShopPopUp_exchangeConfirm:LWFParts", "Popup.ShopPopUp_exchangeConfirm:PopupParts",
+				// The stones' breakdown popup (shown by name, ShopScene.e_aboutStoneBT).
+				"Popup.ShopPopUp_aboutStone:LWFParts", "Popup.ShopPopUp_aboutStone:PopupParts" } },
 			// The popup test's popup, shown (SceneParts.PartValues).
 			{ "PopupTest", new[] { "Popup:PopupParts" } },
 			// The scroll tests' lists, one under another and one across (ScrollTestWithTexture moves a

@@ -100,7 +100,7 @@ public class J2Tests : PlayerRun
 			"tap e_tag_belong1BT", "wait 30", "dump", "tap e_studentBT 2", "wait 60", "dump", "tap e_side_returnBT", "wait 30",
 			"tap e_sortBT", "wait 10", "tap e_list4BT", "wait 30", "tap e_charaListBT 2", "wait 30", "tap e_charaListBT 2", "wait 60", "dump",
 			"tap e_performanceBT", "wait 30", "tap e_switchBT", "wait 30", "tap e_switchBT", "wait 30", "dump", "tap e_closeBT", "wait 30");
-		Play("tap e_voiceBT", "wait 30", "tap e_playVoiceBT", "wait 30", "tap e_closeBT", "wait 30", "tap e_kizunaMemoryBT", "wait 30", "dump",
+		Play("tap e_voiceBT", "wait 30", "dump", "tap e_playVoiceBT", "wait 30", "tap e_closeBT", "wait 30", "tap e_kizunaMemoryBT", "wait 30", "dump",
 			"tap e_side_returnBT", "wait 30", "tap e_storyBT", "wait 30", "tap e_story1BT 1", "wait 200",
 			"tap e_nextBT", "wait 60", "tap e_nextBT", "wait 100", "tap e_okBT", "wait 200", "tap e_relationBT", "wait 30", "dump",
 			"tap e_goBlogBT", "wait 60", "dump", "tap e_albumBT", "wait 30", "tap e_cardBT", "wait 60", "dump");
@@ -122,6 +122,7 @@ public class J2Tests : PlayerRun
 		Assert.Contains("text lwfObject text_name: Aoi", lines);
 		Assert.Contains("text lwfObject text_specialSkillName: Study Buddy Lv.2", lines);
 		Assert.Contains("request POST /api/user/data/set/VOICE_LISTEND_FLAG 200", lines);
+		Assert.Contains("text lwfObject text_serif: I've gone past my limits!", lines);
 		Assert.Contains("text lwfObject text_name1: <color=#666666>Bond with Mei</color>", lines);
 		var story = lines.Skip(lines.IndexOf("popup Popup.BlogStoryScrollParts")).ToList();
 		Assert.Equal(new[] { "request GET /api/story/text/1/1 200", "request POST /api/story/read/ 200" }, story.Where(line => line.Contains("/api/story/")));
@@ -137,10 +138,12 @@ public class J2Tests : PlayerRun
 	[Fact]
 	public void AlbumCountsTheArchivedStudents()
 	{
-		Play("tap e_underMenuStudentBT", "tap e_studentAlbumBT", "wait 60", "dump", "tap e_albumListBT", "wait 60", "dump", "tap e_albumBounusBT", "wait 60",
+		Play("tap e_underMenuStudentBT", "tap e_studentAlbumBT", "wait 60", "tap e_sortYear2BT", "wait 20", "dump", "tap e_sortYear1BT", "wait 20", "dump", "tap e_albumListBT", "wait 60", "dump", "tap e_albumBounusBT", "wait 60",
 			"tap e_lvUpBT 1", "wait 30", "tap e_lvUpBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_getBounusBT", "wait 30", "dump");
 		Assert.Contains("request GET /api/archive/list/ 200", lines);
 		Assert.Contains("text lwfObject text_studentNumber: 1/8 students", lines);
+		// The year filters: no card of year 2, the eight of year 1.
+		Assert.True(lines.IndexOf("list ScrollArea: 8 rows of LWFParts") > lines.IndexOf("text EmptyText text: Nothing to show."));
 		Assert.Contains("level album_detail", lines);
 		Assert.Contains("text lwfObject text_BWH: B/80 W/58 H/82", lines);
 		Assert.Single(lines, "request POST /api/archive/bonus/activate/ 200");

@@ -25,6 +25,7 @@ public class J5Tests : PlayerRun
 		Assert.Contains("request GET /api/card/list 200", lines);
 		Assert.Contains("text lwfObject text_birthday: 4/1", lines);
 		Assert.Contains("text lwfObject text_cardNum: 2/100 students", lines);
+		Assert.Contains("text lwfObject text_skillName_front: First Aid Lv.2", lines);
 		Assert.Equal(new[] { "HN", "N", "N", "HN", "N", "N", "HN", "N" }, lines.Where(l => l.StartsWith("text lwfObject text_name: Aoi [")).Select(l => l.Split('[')[1].TrimEnd(']')));
 		Assert.Equal(new[] { "3", "10", "10", "3", "10", "10", "3", "10" }, lines.Where(l => l.StartsWith("text lwfObject text_level: ")).Select(l => l.Split(' ').Last()));
 		Assert.Contains("text lwfObject text_sortElement1: Exercise", lines);
@@ -116,10 +117,11 @@ public class J5Tests : PlayerRun
 	public void TreasureSeriesIsCompletedForItsReward()
 	{
 		Play("tap e_menuBT", "wait 30", "tap e_u_treasureBT", "wait 60", "dump",
-			"tap e_itemBT", "wait 60", "tap e_completeBT", "wait 10", "dump", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30",
+			"tap e_itemBT", "wait 60", "tap e_rewardListBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_completeBT", "wait 10", "dump", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30",
 			"tap e_otoshimono1BT", "wait 20", "tap e_exchangeBT", "wait 20", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30",
 			"tap e_otoshimono1BT", "wait 20", "tap e_exchangeBT", "wait 20", "tap e_okBT", "wait 30", "dump");
 		Assert.Contains("text lwfObject text_itemName: Lost Diary", lines);
+		Assert.Contains("text lwfObject text_rewardName: Aoi [N] x1", lines);
 		Assert.Contains("text lwfObject text_notify: Complete this series?", lines);
 		Assert.Contains("request POST /api/treasure/complete/ 200", lines);
 		Assert.Contains("popup PopupGetReward(Clone)", lines);

@@ -68,7 +68,8 @@ public class K1Tests : PlayerRun
 			"tap e_minusBT", "wait 10", "tap e_okBT", "wait 30", "tap e_plusBT", "wait 10", "tap e_okBT", "wait 30", "dump",
 			"tap e_closeBT", "wait 30", "tap e_skillListBT", "wait 10", "tap e_allBT", "wait 10", "dump", "tap e_okBT", "wait 30", "dump",
 			"tap e_closeBT", "wait 30", "tap e_tabMissionSkillBT", "wait 30", "tap e_skillListBT", "wait 10", "tap e_okBT", "wait 30", "dump",
-			"tap e_closeBT", "wait 30", "tap e_tabGvgSkillBT", "wait 30", "dump");
+			"tap e_closeBT", "wait 30", "tap e_tabGvgSkillBT", "wait 30", "dump", "tap e_tabPlayerSkillBT", "wait 30", "tap e_skillListBT 1", "wait 10",
+			"tap e_comfirmConditionBT", "wait 10", "dump", "tap e_closeBT", "wait 10", "tap e_closeBT", "wait 30", "tap e_tabGvgBT", "wait 30", "tap e_deckChangeRBT", "wait 10", "dump");
 		Assert.Equal(2, lines.Count(l => l == "request POST /api/player/skill/acquire/level 200"));
 		Assert.Contains("popup popupGetSkillResult", lines);
 		Assert.Contains("text lwfObject text_lessonSkillPt: 2 pt", lines);
@@ -80,6 +81,8 @@ public class K1Tests : PlayerRun
 		Assert.Contains("list missionScrollArea: 1 rows of LWFParts", lines);
 		Assert.Contains("text lwfObject text_skillName: Festival Spirit", lines);
 		Assert.Contains("list gvgScrollArea: 1 rows of LWFParts", lines);
+		Assert.Contains("text lwfObject text_skillCondition: To learn Lesson Mastery, first learn:", lines);
+		Assert.Contains("text lwfObject text_deck: Festival deck 1", lines);
 	}
 }
 

@@ -19,7 +19,7 @@ public class RaidPvpRankingTests : PlayerRun
 	{
 		Play("tap e_missionOccurringBT", "wait 60", "tap e_okBT", "wait 30", "tap e_changeDeckBT", "wait 30", "tap e_deckChangeRBT", "wait 30", "tap e_okBT", "wait 30", "dump",
 			"tap e_startFreePtBT", "wait 600", "dump", "tap e_loseBT", "wait 100", "dump", "tap m_touchArea", "wait 100", "tap m_touchArea", "wait 100",
-			"tap e_callHelpBT", "wait 100", "dump", "tap e_scenarioQuestBT", "wait 200", "tap e_goHelpBT", "wait 100", "tap e_goHelpBT 1", "wait 100",
+			"tap e_recoredBT", "wait 60", "dump", "tap e_side_returnBT", "wait 60", "tap e_callHelpBT", "wait 100", "dump", "tap e_scenarioQuestBT", "wait 200", "tap e_goHelpBT", "wait 100", "tap e_goHelpBT 1", "wait 100",
 			"tap e_startFreePtBT", "wait 600", "tap e_winBT", "wait 300", "tap m_touchArea", "wait 300", "tap m_touchArea", "wait 300", "tap m_touchArea", "wait 300", "dump",
 			"tap e_okBT", "wait 200", "tap e_scenarioQuestBT", "wait 200", "tap e_solveRecordBT", "wait 100", "dump", "tap e_memberDetailBT 1", "wait 100", "dump");
 		Assert.Contains("popup Popup.deckSelect", lines);
@@ -27,6 +27,8 @@ public class RaidPvpRankingTests : PlayerRun
 		Assert.Contains("request POST /api/raid/attack/3/7/ 200", lines);
 		Assert.Contains("text lwfObject text_bossHpDefault: 571/1000", lines);
 		Assert.Contains("text lwfObject text_exp: +10", lines);
+		// The prepare screen's history: the attack's member, its time.
+		Assert.Contains("text lwfObject text_time: 12/13 18:20", lines);
 		Assert.Contains("level raidCallHelp", lines);
 		Assert.Contains("text lwfObject text_memberName: Rival", lines);
 		Assert.Contains("request POST /api/raid/attack/2/9/ 200", lines);
@@ -114,6 +116,7 @@ public class RaidEmptyBpTests : PlayerRun
 		Play("tap e_missionOccurringBT", "wait 60", "tap e_okBT", "wait 30", "tap e_goHelpBT", "wait 100", "tap e_goHelpBT", "wait 100", "tap e_start20PtBT", "wait 100", "dump");
 		Assert.Contains("request POST /api/raid/attack/2/8/ 200", lines);
 		Assert.Contains("popup bpObject", lines);
+		Assert.Contains("text lwfObject text_bp: 0/3", lines);
 		Assert.Contains("text lwfObject text_comment: Use a stone to recover your BP.", lines);
 	}
 }

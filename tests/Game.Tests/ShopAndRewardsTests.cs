@@ -52,7 +52,7 @@ public class ShopAndRewardsTests : PlayerRun
 	{
 		string[] next = { "tap nextBT", "wait 60" };
 		Play("tap e_menuGachaBT", "wait 200", "tap e_tabPointGachaBT", "wait 60", "tap e_pointGacha_largeBT", "wait 60", "dump", "tap e_okBT", "wait 200");
-		Play(next); Play(next); Play(next);
+		Play(next); Play(next); Play("dump"); Play(next);
 		// The points left (20) are short of a second draw: retry is refused.
 		Play("wait 60", "tap e_retryBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_side_returnBT", "wait 100", "tap e_tabFilmGachaBT", "wait 60", "tap e_filmGacha_largeBT", "wait 60", "dump", "tap e_okBT", "wait 200");
 		for (int i = 0; i < 6; i++) Play(next);
@@ -65,6 +65,7 @@ public class ShopAndRewardsTests : PlayerRun
 		Assert.Contains("text lwfObject text_comment2: Points: 120 -> 20", lines);
 		Assert.Contains("request POST /api/gacha/draw_pointgacha 200", lines);
 		Assert.Contains("text lwfObject text_name: Aoi [Calm] [N]", lines);
+		Assert.Contains(lines, l => l.EndsWith("serifMC:text_serif: Nice to meet you, teacher!"));
 		Assert.Contains("text lwfObject text_notify: You do not have enough points.", lines);
 		Assert.Contains("text lwfObject tetext_comment1: Draw Coin Gacha for 0 coins?", lines);
 		int list = lines.IndexOf("list resultScroll: 2 rows of LWFParts");
@@ -134,7 +135,7 @@ public class ShopStonesTests : PlayerRun
 			"tap e_recoveryNekketsuryokuBT", "wait 30", "tap e_bpRecoveryBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_closeBT", "wait 30",
 			"tap e_exchangeListBT 0", "wait 30", "tap e_plusBT", "wait 10", "tap e_plusBT", "wait 10", "tap e_plusBT", "wait 10", "dump",
 			"tap e_okBT", "wait 30", "dump", "tap e_exchangeBT", "wait 60", "dump",
-			"tap e_exchangeListBT 1", "wait 30", "tap e_plusBT", "wait 10", "tap e_okBT", "wait 30", "tap e_exchangeBT", "wait 60", "dump");
+			"tap e_exchangeListBT 1", "wait 30", "tap e_plusBT", "wait 10", "tap e_okBT", "wait 30", "tap e_exchangeBT", "wait 60", "dump", "tap e_aboutStoneBT", "wait 30", "dump");
 		Assert.Contains("popup apObject", lines);
 		Assert.Contains("text lwfObject text_timeAp: Full in 5m 59s", lines);
 		int ap = lines.IndexOf("text lwfObject text_comment: Your AP was recovered.");
@@ -149,6 +150,7 @@ public class ShopStonesTests : PlayerRun
 		Assert.DoesNotContain("text lwfObject text_exchangeNum: 3", lines);
 		Assert.Contains("text lwfObject text_rareSealResultNum: 5", lines);
 		Assert.Equal(2, lines.FindAll(l => l == "request POST /api/shop/use_raremedal/ 200").Count);
+		Assert.Contains("text lwfObject text_freeStoneNum: 3 stones", lines);
 		Assert.True(lines.IndexOf("text lwfObject text_rareSealNum: 0 seals") > lines.IndexOf("text lwfObject text_rareSealNum: 5 seals"));
 	}
 }

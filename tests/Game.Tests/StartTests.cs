@@ -15,6 +15,7 @@ public class StartTests : PlayerRun
 		Assert.Contains("level userHome", lines);
 		Assert.Contains("text lwfObject text_level: 5", lines);
 		Assert.Contains("text lwfObject text_ap: 18/20", lines);
+		Assert.Contains("text lwfObject text_friendNum: 2/20", lines);
 		// With the news popup closed, the character's first motion says its line.
 		Assert.Contains("text lwfObject text_balloonSerif: Shall we study together?", lines);
 		Assert.Contains("text UserHomeFeedItemParts(Clone).0 text: Welcome to the stand-in server.", lines);
