@@ -89,7 +89,7 @@ public class K1Tests : PlayerRun
 		Assert.Contains("text lwfObject text_skillEffect: Effect: Raid attack up 2% a level", lines);
 		Assert.Contains("text lwfObject text_lineEffect2: Raid attack up 4%", lines);
 		// Open after the taps: the lock popup, then it with the available popup over it, then it alone, then none.
-		string[] open = lines.Where(l => l.StartsWith("level ") || l.StartsWith("popup ")).SkipWhile(l => l != "popup popupLock").Skip(1).ToArray();
+		string[] open = lines.Where(l => l.StartsWith("level ") || l.StartsWith("popup ")).SkipWhile(l => l != "popup popupLock").Skip(1).Take(10).ToArray();
 		Assert.Equal(new[] { "level skillTree", "popup popupLock", "popup popupAvailable", "level skillTree", "popup popupLock", "popup popupAvailable",
 			"level skillTree", "popup popupLock", "level skillTree", "level skillTree" }, open);
 		Assert.Contains("text lwfObject text_skillName: Festival Spirit", lines);

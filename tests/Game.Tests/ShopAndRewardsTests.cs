@@ -115,7 +115,7 @@ public class ShopAndRewardsTests : PlayerRun
 		Assert.Contains("text lwfObject _root.charge1MC:text_chargeNum: coin_100", lines);
 		// The store's prices; a price of 3000 or more asks the purchase agreement first.
 		Assert.Contains("text lwfObject _root.charge6MC:text_price: \u00a56000", lines);
-		Assert.Contains("text lwfObject text_stoneSum: 0 stones", lines);
+		Assert.Contains("text lwfObject text_stoneSum: 0 pcs", lines);
 		Assert.Equal(2, lines.FindAll(l => l == "popup Popup.ShopPopUp_aboutStone").Count);
 		Assert.Contains("popup agreementPopup", lines);
 		Assert.Contains("list agreementScroll: 1 rows of TextParts", lines);
@@ -164,7 +164,7 @@ public class ShopStonesTests : PlayerRun
 		Assert.DoesNotContain("text lwfObject text_exchangeNum: 3", lines);
 		Assert.Contains("text lwfObject text_rareSealResultNum: 5", lines);
 		Assert.Equal(2, lines.FindAll(l => l == "request POST /api/shop/use_raremedal/ 200").Count);
-		Assert.Contains("text lwfObject text_freeStoneNum: 3 stones", lines);
+		Assert.Contains("text lwfObject text_freeStoneNum: 3 pcs", lines);
 		Assert.True(lines.IndexOf("text lwfObject text_rareSealNum: 0 seals") > lines.IndexOf("text lwfObject text_rareSealNum: 5 seals"));
 		// The student capacity raised with a stone: the result shows the new capacity.
 		int capacity = lines.IndexOf("text lwfObject text_comment: Your student capacity was raised.");
