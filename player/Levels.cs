@@ -110,15 +110,17 @@ namespace Player
 			{ "raidPrepare", new[] { "CharactorParts", "Popup.deckSelect:LWFParts", "Popup.deckSelect:PopupParts" } },
 			// The deck's rename popup (shown by name; its movie, below it, is DeckTabClass._renamePopupParts).
 			{ "deck", new[] { "Popup.DeckPopUpRenameClass:PopupParts" } },
-			// The friend and greeting levels' lists, and their greeting popups (each with its LWF).
-			{ "friend", new[] { "tabHimetomo/himetomoScrollArea:VScrollParts",
-				"tabHimetomo/popupPartsGreet1:LWFParts", "tabHimetomo/popupPartsGreet1:PopupParts",
-				"tabHimetomo/popupPartsGreet2:LWFParts", "tabHimetomo/popupPartsGreet2:PopupParts",
-				"tabHimetomo/popupPartsGreet3:LWFParts", "tabHimetomo/popupPartsGreet3:PopupParts",
+			// The friend and greeting levels' lists, and their greeting popups (each with its LWF and the
+			// script that sets its texts on it). The friend level's button area (the sort label, the typed
+			// code) lies beside its tabs, shown for each.
+			{ "friend", new[] { "lwfBtnArea:LWFParts", "tabHimetomo/himetomoScrollArea:VScrollParts",
+				"tabHimetomo/popupPartsGreet1:LWFParts", "tabHimetomo/popupPartsGreet1:FriendPopupGreet1", "tabHimetomo/popupPartsGreet1:PopupParts",
+				"tabHimetomo/popupPartsGreet2:LWFParts", "tabHimetomo/popupPartsGreet2:FriendPopupGreet2", "tabHimetomo/popupPartsGreet2:PopupParts",
+				"tabHimetomo/popupPartsGreet3:LWFParts", "tabHimetomo/popupPartsGreet3:FriendPopupGreet3", "tabHimetomo/popupPartsGreet3:PopupParts",
 				// The requests' and the search's lists, their accept (shown by name), refuse and request popups.
-				"tabNoAccept/noAcceptScrollArea:VScrollParts", "tabNoAccept/popupAccept:LWFParts", "tabNoAccept/popupAccept:PopupParts",
-				"refusePopupParts:LWFParts", "refusePopupParts:PopupParts",
-				"tabSearch/searchScrollArea:VScrollParts", "tabSearch/applyPopupParts:LWFParts", "tabSearch/applyPopupParts:PopupParts" } },
+				"tabNoAccept/noAcceptScrollArea:VScrollParts", "tabNoAccept/popupAccept:LWFParts", "tabNoAccept/popupAccept:FriendPopupAccept", "tabNoAccept/popupAccept:PopupParts",
+				"refusePopupParts:LWFParts", "refusePopupParts:FriendPopupRefuse", "refusePopupParts:PopupParts",
+				"tabSearch/searchScrollArea:VScrollParts", "tabSearch/applyPopupParts:LWFParts", "tabSearch/applyPopupParts:FriendPopupApplyFriend", "tabSearch/applyPopupParts:PopupParts" } },
 			{ "blessList", new[] { "ScrollArea:VScrollParts",
 				"popupPartsGreet1:LWFParts", "popupPartsGreet1:PopupParts", "popupPartsGreet2:LWFParts", "popupPartsGreet2:PopupParts",
 				"popupPartsGreet3:LWFParts", "popupPartsGreet3:PopupParts" } },
@@ -230,13 +232,14 @@ namespace Player
 				// The ticket tab's list (its scroll, found by name too: GachaTabTicket.showInitialScreen), there before the tab.
 				"tabTicketGachaBtn/TicketGachaScrollArea:VScrollParts",
 				"tabTicketGachaBtn:GachaTabTicket", "gachaConfirmPopup:PopupParts" } },
-			// The present box's lists, and its history page's movie (the page is not the blank object of
-			// the history tab's button).
 			// The serial code's campaign detail popup (shown by name) with its movie and its list.
 			{ "serialCode", new[] { "popupDetail:LWFParts", "popupDetail:PopupParts", "popupDetail/detailScroll:SerialCodePopupScrollParts" } },
 			// The referral's success list popup (shown by name) and its list.
 			{ "referral", new[] { "Popup.successListPopup:LWFParts", "Popup.successListPopup:PopupParts", "Popup.successListPopup/ScrollArea:VScrollParts" } },
-			{ "PresentBox", new[] { "ScrollArea:VScrollParts", "ScrollAreaCard:VScrollParts", "ScrollAreaHistory:VScrollParts", "tabHistory:LWFParts" } },
+			// The present box's lists, each on the page that the code shows for its tabs (the card tab's
+			// sort page, the other tabs' page, the history page), and the history page's movie (the page
+			// is not the blank object of the history tab's button).
+			{ "PresentBox", new[] { "tabNoSort/ScrollArea:VScrollParts", "tabSort/ScrollAreaCard:VScrollParts", "tabHistory/ScrollAreaHistory:VScrollParts", "tabHistory:LWFParts" } },
 			// The gacha result's list (its rows in resultScroll), its detail page and the retry popup
 			// (GachaResultScene.Init finds the parts below it; GachaManager shows the popup by name).
 			{ "gachaResult", new[] { "resultList:GachaResultScroll", "resultList/resultScroll:VScrollParts", "resultDetail:GachaResultDetailTab", "gachaRetryPopup:PopupParts" } },
@@ -263,7 +266,8 @@ namespace Player
 			// BossBattle/Start, End and Game), each with its movie.
 			{ "BossBattle", new[] { "Start/BossBattleStart:LWFParts", "End/BossBattleEnd:LWFParts", "Game/BossBattleBoss:LWFParts" } },
 			{ "TestParts", new[] { "part:TestParts" } },
-			{ "freeGuild", new[] { "LWFParts.guildFreeTop:LWFParts", "pendingScroll:VScrollParts", "applyScroll:VScrollParts", "Popup.PopUpFreeSearchGuild:PopupParts", "Popup.PopUpFreeFoundation:PopupParts", "Popup.PopUpFreeFoundationConfirm:PopupParts",
+			// The free guild screen's lists lie on the views the code shows for them (pending, search).
+			{ "freeGuild", new[] { "LWFParts.guildFreeTop:LWFParts", "pending/pendingScroll:VScrollParts", "search/applyScroll:VScrollParts", "Popup.PopUpFreeSearchGuild:PopupParts", "Popup.PopUpFreeFoundation:PopupParts", "Popup.PopUpFreeFoundationConfirm:PopupParts",
 				"Popup.popupNewsInfoBase:LWFParts", "Popup.popupNewsInfoBase:PopupParts", "Popup.popupNewsInfoBase/guildInviteScroll:VScrollParts", "search/LWFParts.guildFreeSearch:LWFParts" } },
 			// Another guild's page (OtherGuildScene sets its texts and marks on the level's movie).
 			{ "otherGuild", new[] { "LWFParts.guildOtherTop:LWFParts" } },

@@ -211,10 +211,22 @@ namespace Player
 			// The result's panels that slide in after the theme character's: the level gauge's board, the special reward and the reward.
 			{ "QuestResult.etc_objs", new[] { "questResult/Result1Board", "questResult/ResultSpecialReward", "questResult/Result_reward" } },
 			// The present box's lists, which it fills by their names (PresentBoxScene.renderCurrentPage).
-			{ "PresentBoxScene.presentScroll", new[] { "PresentBox/ScrollArea" } },
-			{ "PresentBoxScene.presentScrollSort", new[] { "PresentBox/ScrollAreaCard" } },
-			{ "PresentBoxScene.historyScroll", new[] { "PresentBox/ScrollAreaHistory" } },
+			{ "PresentBoxScene.presentScroll", new[] { "PresentBox/tabNoSort/ScrollArea" } },
+			{ "PresentBoxScene.presentScrollSort", new[] { "PresentBox/tabSort/ScrollAreaCard" } },
+			{ "PresentBoxScene.historyScroll", new[] { "PresentBox/tabHistory/ScrollAreaHistory" } },
 			{ "OthersPageScene.scrollParts", new[] { "othersPage/otherListScroll" } },
+			// The friend tabs' button area (the level's), their lists, and their popups' scripts (each on its popup).
+			{ "FriendTabHimetomo.lwfBtnArea", new[] { "friend/lwfBtnArea" } },
+			{ "FriendTabNoAccept.lwfBtnArea", new[] { "friend/lwfBtnArea" } },
+			{ "FriendTabHimetomo.scrollParts", new[] { "friend/tabHimetomo/himetomoScrollArea" } },
+			{ "FriendTabNoAccept.scrollParts", new[] { "friend/tabNoAccept/noAcceptScrollArea" } },
+			{ "FriendTabHimetomo.lwfpopupGreet1", new[] { "friend/tabHimetomo/popupPartsGreet1" } },
+			{ "FriendTabHimetomo.greet1Popup", new[] { "friend/tabHimetomo/popupPartsGreet1" } },
+			{ "FriendTabHimetomo.greet2Popup", new[] { "friend/tabHimetomo/popupPartsGreet2" } },
+			{ "FriendTabHimetomo.greet3Popup", new[] { "friend/tabHimetomo/popupPartsGreet3" } },
+			{ "FriendTabNoAccept.acceptPopup", new[] { "friend/tabNoAccept/popupAccept" } },
+			{ "FriendScene.refusePopup", new[] { "friend/refusePopupParts" } },
+			{ "FriendTabSearch.applyPopup", new[] { "friend/tabSearch/applyPopupParts" } },
 			// The serial code's detail popup: its movie and its list.
 			{ "SerialCodeScene.lwfPopupBase", new[] { "serialCode/popupDetail" } },
 			{ "SerialCodeScene.detailScroll", new[] { "serialCode/popupDetail/detailScroll" } },

@@ -15,8 +15,8 @@ public class GuildTests : PlayerRun
 	{
 		Play("tap e_menuGuildBT", "wait 60", "tap e_kanyuuichiranBT", "wait 20", "tap e_rejectionBT 1", "wait 30", "dump", "tap e_closeBT", "wait 10",
 			"tap e_freePendingBT", "wait 30", "tap e_cancelGuildBT", "wait 20", "tap e_okBT", "wait 30", "dump", "tap e_side_returnBT", "wait 20");
-		Play("tap e_freeSearchBT", "wait 30", "tap e_searchGuildBT", "wait 20", "tap e_iconTraditionChangeBT", "wait 5", "tap e_okBT", "wait 30", "dump", "tap e_applyGuildBT", "wait 30", "dump");
-		Play("tap e_closeBT", "wait 10", "tap e_visitGuildBT", "wait 60", "tap e_requestBT", "wait 30", "dump", "tap e_side_returnBT", "wait 60", "tap e_freeFoundationBT", "wait 30", "tap e_okBT", "wait 20", "dump",
+		Play("tap e_freeSearchBT", "wait 30", "tap e_searchGuildBT", "wait 20", "tap e_iconTraditionChangeBT", "wait 5", "tap e_okBT", "wait 30", "dump", "tap e_applyGuildBT 1", "wait 30", "dump");
+		Play("tap e_closeBT", "wait 10", "tap e_visitGuildBT 1", "wait 60", "tap e_requestBT", "wait 30", "dump", "tap e_side_returnBT", "wait 60", "tap e_freeFoundationBT", "wait 30", "tap e_okBT", "wait 20", "dump",
 			"tap e_closeBT", "wait 10", "tap e_freeFoundationBT", "wait 30", "tap e_inputGuildNameBT", "wait 5", "type Book Club", "wait 10", "tap e_okBT", "wait 20", "dump", "tap e_okBT", "wait 5");
 		Assert.Contains("request POST /api/guild/other/invite/reject/ 200", lines);
 		Assert.Contains("text lwfObject text_alert: 1", lines);
@@ -29,6 +29,8 @@ public class GuildTests : PlayerRun
 		Assert.Contains("text lwfObject text_guildName: Tea Club", lines);
 		Assert.Contains("request POST /api/guild/other/request/join/ 200", lines);
 		Assert.Contains("text lwfObject text_notify: Your join request was sent.", lines);
+		// The search list's second row (its own, not the pending view's hidden list) is visited.
+		Assert.Contains("request GET /api/guild/other/index/8 200", lines);
 		Assert.Contains("text lwfObject text_1stBattleTime: 19:00 - 20:00", lines);
 		Assert.Equal(2, lines.Count(l => l == "request POST /api/guild/other/request/join/ 200"));
 		Assert.Contains("text lwfObject text_notify: Please enter a guild name.", lines);

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 // J7, J16, J17, J18, J19: gacha, present box, login bonus calendar, shop and serial code, each
@@ -78,21 +79,25 @@ public class ShopAndRewardsTests : PlayerRun
 		Assert.True(drawn > lines.IndexOf("request POST /api/gacha/draw_gacha 200", ticket) && lines[drawn + 6] == "list resultScroll: 2 rows of LWFParts");
 	}
 
-	// J16: three gifts of different kinds are listed; the second is received, then all the rest,
-	// and the empty box says so; the history lists the three with the one received before.
+	// J16: four gifts of different kinds are listed; the second is received, then the card tab's
+	// second card (its own list, not the hidden All tab's), then all the rest, and the empty box
+	// says so; the history lists the four with the one received before.
 	[Fact]
 	public void PresentBoxReceivesTheListedGift()
 	{
-		Play("tap e_presentBT", "wait 200", "dump", "tap e_receiveBT 1", "wait 60", "dump", "tap e_side_allReceiveBT", "wait 60", "dump",
-			"tap e_tabHistoryBT", "wait 60", "dump");
+		Play("tap e_presentBT", "wait 200", "dump", "tap e_receiveBT 1", "wait 60", "dump", "tap e_tabCardBT", "wait 60", "tap e_receiveBT 1", "wait 60", "dump",
+			"tap e_tabAllBT", "wait 60", "tap e_side_allReceiveBT", "wait 60", "dump", "tap e_tabHistoryBT", "wait 60", "dump");
 		Assert.Contains("text lwfObject text_cardName: Aoi [N] x1", lines);
 		Assert.Contains("text lwfObject text_itemName: Gold x500", lines);
 		Assert.Contains("text lwfObject text_itemName: Star Orb x5", lines);
-		Assert.Equal(2, lines.FindAll(l => l == "request POST /api/gift/pick 200").Count);
-		Assert.Contains("text lwfObject text_presentNum:   2/500 gifts", lines);
+		Assert.Equal(3, lines.FindAll(l => l == "request POST /api/gift/pick 200").Count);
+		Assert.Contains("text lwfObject text_presentNum:   3/500 gifts", lines);
+		int card = lines.IndexOf("text lwfObject text_presentNum:   2/500 gifts");
+		Assert.Equal("list ScrollAreaCard: 1 rows of LWFParts", lines.Skip(card).First(l => l.StartsWith("list ")));
 		Assert.Contains("text lwfObject text_presentNum:   0/500 gifts", lines);
 		Assert.Contains("text noneDataTextArea text: There are no gifts.", lines);
-		Assert.Contains("list ScrollAreaHistory: 4 rows of LWFParts", lines);
+		Assert.Contains("list ScrollAreaHistory: 5 rows of LWFParts", lines);
+		Assert.Contains("text lwfObject text_cardName: Aoi [Calm] [N] x1", lines.Skip(lines.LastIndexOf("level PresentBox")));
 		Assert.Contains("text lwfObject text_itemName: Gold x100", lines);
 	}
 

@@ -15,9 +15,10 @@ public class SocialTests : PlayerRun
 	public void FriendsScreenListsFriendsAndGreetsAndComments()
 	{
 		Play("tap e_underMenuConnectBT", "tap e_connectFriendBT", "wait 60",
-			"tap e_greetBT", "wait 30", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "dump",
+			"tap e_greetBT", "wait 30", "tap e_txtInputBT", "type See you at lunch", "wait 5", "dump", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "dump",
 			"tap e_closeBT", "wait 30", "tap e_greetBT 1", "wait 30", "tap e_closeBT", "wait 30", "tap e_bulkGreetBT", "wait 30", "dump", "tap e_closeBT", "wait 30",
-			"tap e_tabNoAcceptBT", "wait 60", "tap e_acceptBT 1", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_refuseBT", "wait 30", "tap e_okBT", "wait 30", "dump",
+			"tap e_tabNoAcceptBT", "wait 60", "tap e_sortBT", "wait 10", "tap e_list3BT", "wait 30",
+			"tap e_acceptBT 1", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_refuseBT", "wait 30", "tap e_okBT", "wait 30", "dump",
 			"tap e_okBT", "wait 30", "tap e_tabSearchBT", "wait 60", "tap e_searchBT", "wait 30", "dump", "tap e_okBT", "wait 30",
 			"tap e_inputReferralBT", "type MIO1", "tap e_searchBT", "wait 30", "dump", "tap e_recommendBT", "wait 30", "tap e_applyBT 1", "wait 30", "dump");
 		Assert.Contains("request GET /api/friend/list/ 200", lines);
@@ -25,6 +26,7 @@ public class SocialTests : PlayerRun
 		Assert.Contains("text lwfObject text_himetomoNum_himetomo: 8/20 students", lines);
 		Assert.Contains("request POST /api/greet/greet/1003 200", lines);
 		Assert.Contains("request POST /api/greet/comment/1003 200", lines);
+		Assert.Contains("text lwfObject text_comment: See you at lunch", lines);
 		Assert.Contains("text lwfObject text_comment_greeting3: Your comment was sent.", lines);
 		// The second friend greeted, then all; of the requests, Sora's approved and Kai's refused.
 		Assert.Contains("request POST /api/greet/greet/1002 200", lines);
@@ -32,9 +34,14 @@ public class SocialTests : PlayerRun
 		Assert.Contains("text lwfObject text_comment_accept: You are now friends with Sora.", lines);
 		Assert.Contains("request POST /api/friend/cancel/1005 200", lines);
 		Assert.Contains("text lwfObject text_notify: You declined Kai's request.", lines);
+		// The request tab's sort label; the accept and refuse popups' texts went with them.
+		Assert.Contains("text lwfObject text_sort: Last login: recent", lines);
+		var declined = lines.Skip(lines.IndexOf("text lwfObject text_notify: You declined Kai's request.")).TakeWhile(l => !l.StartsWith("level "));
+		Assert.DoesNotContain(declined, l => l.Contains("text_comment_accept") || l.Contains("text_comment_refuse"));
 		// The search: an empty code is refused, a code finds its player, the recommended list's
 		// second is sent a request.
 		Assert.Contains("text lwfObject text_notify: Enter a friend's code.", lines);
+		Assert.Contains("text lwfObject text_referral: MIO1", lines);
 		Assert.Contains("text lwfObject text_username_search: Mio", lines);
 		Assert.Contains("text lwfObject text_username_search: Taro", lines);
 		Assert.Contains("request POST /api/friend/request/1008 200", lines);
