@@ -157,6 +157,10 @@ namespace Player
 			{ "raidRecordList", new[] { "LWFParts", "raidRecordListScrollArea:VScrollParts" } },
 			{ "raidRecordDetail", new[] { "LWFParts", "raidRecordDetailScrollArea:VScrollParts" } },
 			{ "scenarioQuest", new[] { "EncountRaidBoss:LWFParts", "EncountRareRaidBoss:LWFParts" } },
+			// The scenario select's area and raid reward popup (shown by name) with its movie and list's script.
+			{ "scenarioSelect", new[] { "Popup.PopUpAreaClearRewardBase:LWFParts", "Popup.PopUpAreaClearRewardBase:PopupParts", "Popup.PopUpAreaClearRewardBase:PopupScenarioSelectClearReward" } },
+			// The scenario event's reward page with its detail popup (shown by name), the popup's movie and script.
+			{ "scenarioQuestEvent", new[] { "rewardObj/popup:LWFParts", "rewardObj/popup:RankingPopupRankingReward", "rewardObj/popup:PopupParts", "rewardObj:ScenarioQuestEventTabReward" } },
 			{ "album", new[] { "albumBase:LWFParts", "EmptyText:TextParts", "ScrollArea:AlbumScrollParts" } },
 			// The album detail's movie (its marks, texts and rank buttons) and the panels it finds by path.
 			{ "album_detail", new[] { "albumDetail:LWFParts", "Normal/Status:LWFParts", "Normal/Serif:LWFParts", "Normal/Profile:LWFParts", "LargeCard:CardParts" } },
@@ -214,6 +218,10 @@ namespace Player
 			{ "guildInfo", new[] { "LWFParts.guildInfoTab:LWFParts", "guildSideMenu:GuildSideMenu", "guildTitle:LWFParts", "guildTitle:GuildTitle", "tabInfo/LWFParts.guildInfoTop:LWFParts",
 				"tabSituation/LWFParts.guildInfoSituationBase:LWFParts", "tabMember/LWFParts.guildInfoMemberBase:LWFParts", "tabMember/LWFParts.guildInfoMemberBase/memberScroll:VScrollParts",
 				"tabSituation/LWFParts.guildInfoSituationBase/situationScroll:VScrollParts",
+				// The member page's greeting popups (shown by name), each with its movie and the script that sets its texts.
+				"tabMember/Popup.friendPopupPopUpGreeting1:LWFParts", "tabMember/Popup.friendPopupPopUpGreeting1:FriendPopupGreet1", "tabMember/Popup.friendPopupPopUpGreeting1:PopupParts",
+				"tabMember/Popup.friendPopupPopUpGreeting2:LWFParts", "tabMember/Popup.friendPopupPopUpGreeting2:FriendPopupGreet2", "tabMember/Popup.friendPopupPopUpGreeting2:PopupParts",
+				"tabMember/Popup.friendPopupPopUpGreeting3:LWFParts", "tabMember/Popup.friendPopupPopUpGreeting3:FriendPopupGreet3", "tabMember/Popup.friendPopupPopUpGreeting3:PopupParts",
 				"tabInfo:GuildInfoTabTop", "tabSituation:GuildInfoTabSituation", "tabMember:GuildInfoTabMember" } },
 			// The guild management's side menu, title and role movies, and its popups (a member list's
 			// popup carries its list part, PopupGuildManageBase, and the list).

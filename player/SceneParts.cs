@@ -70,6 +70,8 @@ namespace Player
 			{ "ScenarioQuestEventScene.rewardObj", typeof(ScenarioQuestEventTabReward) },
 			{ "ScenarioQuestEventTabRanking.scrollArea", typeof(VScrollParts) },
 			{ "ScenarioQuestEventTabReward.scrollArea", typeof(VScrollParts) },
+			// The scenario select's reward popup's list.
+			{ "PopupScenarioSelectClearReward.clearRewardScrollArea", typeof(VScrollParts) },
 			// The blog's story list's rows: the introduction, main and special stories' (BlogStoryScrollParts.setStoryItems).
 			{ "BlogStoryScrollParts.introPrefab", typeof(LWFParts) },
 			{ "BlogStoryScrollParts.mainPrefab", typeof(LWFParts) },
@@ -208,6 +210,11 @@ namespace Player
 			{ "RankingTabGuild.scrollParts", new[] { "ranking/guildRankingScrollArea" } },
 			{ "GuildTopScene.pages", new[] { "guildTop/tabTop", "guildTop/tabInvite", "guildTop/tabBoard" } },
 			{ "GuildInfoScene.pages", new[] { "guildInfo/tabInfo", "guildInfo/tabSituation", "guildInfo/tabMember" } },
+			// The guild members' greeting popups' scripts and the first's movie (the typed comment).
+			{ "GuildInfoTabMember.greet1Popup", new[] { "guildInfo/tabMember/Popup.friendPopupPopUpGreeting1" } },
+			{ "GuildInfoTabMember.greet2Popup", new[] { "guildInfo/tabMember/Popup.friendPopupPopUpGreeting2" } },
+			{ "GuildInfoTabMember.greet3Popup", new[] { "guildInfo/tabMember/Popup.friendPopupPopUpGreeting3" } },
+			{ "GuildInfoTabMember.greetLwfParts", new[] { "guildInfo/tabMember/Popup.friendPopupPopUpGreeting1" } },
 			// The result's panels that slide in after the theme character's: the level gauge's board, the special reward and the reward.
 			{ "QuestResult.etc_objs", new[] { "questResult/Result1Board", "questResult/ResultSpecialReward", "questResult/Result_reward" } },
 			// The present box's lists, which it fills by their names (PresentBoxScene.renderCurrentPage).
@@ -232,6 +239,9 @@ namespace Player
 			{ "SerialCodeScene.detailScroll", new[] { "serialCode/popupDetail/detailScroll" } },
 			// The blog's story list, in its popup.
 			{ "BlogScene.storyScroll", new[] { "blog/Popup.BlogStoryScrollParts/storyScroll" } },
+			// The scenario select's reward popup and the scenario event's reward detail: the scripts on the popups.
+			{ "ScenarioSelectScene.areaClearRewardPopup", new[] { "scenarioSelect/Popup.PopUpAreaClearRewardBase" } },
+			{ "ScenarioQuestEventTabReward.popupReward", new[] { "scenarioQuestEvent/rewardObj/popup" } },
 			// The festival record and its detail: the scripts on their popups.
 			{ "GvgTopScene.record", new[] { "gvgTop/popUpRecord" } },
 			{ "GvgTopScene.resultDetail", new[] { "gvgTop/popUpResultDetail" } },

@@ -53,7 +53,8 @@ public class GuildMemberTests : PlayerRun
 	{
 		Play("tap e_menuGuildBT", "wait 200", "dump", "tap e_tabBoardBT", "wait 30", "tap e_contributeBT", "wait 20", "tap e_inputContributeBT", "wait 5", "type See you there!", "wait 10", "dump", "tap e_okBT", "wait 30");
 		Play("tap e_dustBoxBT", "wait 20", "dump", "tap e_deleteBT", "wait 30", "tap e_tabInviteBT", "wait 30", "tap e_allApplyBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_sideInfoBT", "wait 100", "dump",
-			"tap e_tabSituationBT", "wait 30", "dump", "tap e_tabMemberBT", "wait 30", "dump");
+			"tap e_tabSituationBT", "wait 30", "dump", "tap e_tabMemberBT", "wait 30", "dump",
+			"tap e_inviteBT 1", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "dump", "tap e_closeBT", "wait 10");
 		// The guild's management: renamed, its tradition set, a vice leader named; its structures: a treasure delivered.
 		Play("tap e_sideManageBT", "wait 100", "tap e_gmChangeNameBT", "wait 20", "tap e_inputGuildNameBT", "wait 5", "type Tea Society", "wait 10", "tap e_okBT", "wait 30",
 			"tap e_gmTraditionSettingBT", "wait 20", "tap e_iconTraditionChangeBT", "wait 5", "tap e_inputCommentBT", "wait 5", "type New members welcome.", "wait 10", "dump", "tap e_okBT", "wait 30",
@@ -78,6 +79,10 @@ public class GuildMemberTests : PlayerRun
 		Assert.Contains("text lwfObject text_info: Hana joined the guild.", lines);
 		Assert.Contains("list memberScroll: 2 rows of LWFParts", lines);
 		Assert.Contains("text lwfObject text_post: Leader", lines);
+		// A member greeted from the members page: the greeting popups with their texts, the comment sent.
+		Assert.Contains("text lwfObject text_username_greeting: You greeted Hana.", lines);
+		Assert.Contains("request POST /api/greet/comment/2 200", lines);
+		Assert.Contains("text lwfObject text_comment_greeting3: Your comment was sent.", lines);
 		Assert.Contains("request POST /api/guild/organizer/name/modify/ 200", lines);
 		Assert.Contains("text lwfObject text_guildName: Tea Society", lines);
 		Assert.Contains("text lwfObject text_traditionComment: New members welcome.", lines);

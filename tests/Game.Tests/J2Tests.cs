@@ -32,7 +32,8 @@ public class J2Tests : PlayerRun
 		Play("tap live2DTouchArea", "wait 60", "dump", "tap SerifTouchArea", "wait 60", "tap touch", "wait 100",
 			"tap SerifTouchArea", "wait 60", "tap live2DTouchArea", "wait 60", "dump", "tap e_side_returnBT", "wait 100", "dump");
 		Play(toQuest);
-		Play("dump", "tap e_side_returnBT", "wait 200", "tap e_eventDetailBT", "wait 100", "dump", "tap e_rewardBT", "wait 60", "dump");
+		Play("dump", "tap e_side_returnBT", "wait 200", "tap e_solveRewardBT", "wait 30", "dump", "tap e_closeBT", "wait 20",
+			"tap e_eventDetailBT", "wait 100", "dump", "tap e_rewardBT", "wait 60", "dump");
 		Assert.Contains("request GET /api/story/text/8000001/1 200", lines);
 		Assert.Contains("request POST /api/scenarioquest/setread/ 200", lines);
 		Assert.Contains("level scenarioQuest", lines);
@@ -46,6 +47,8 @@ public class J2Tests : PlayerRun
 		Assert.Equal("level scenarioSelect", lines.SkipWhile(line => line != "request POST /api/scenarioquest/execute/ 200").First(line => line.StartsWith("level ")));
 		int next = lines.FindLastIndex(line => line.StartsWith("text lwfObject text_areaPer: "));
 		Assert.True(next > lines.IndexOf("request POST /api/scenarioquest/execute/ 200") && lines[next] == "text lwfObject text_areaPer: 30%");
+		// The episode's boss rewards popup.
+		Assert.Contains("text lwfObject text_rewardInfo: Defeat the boss 3 times", lines);
 		Assert.Contains("text lwfObject text_kaiketsuPt: 300pt", lines);
 		Assert.Contains("text lwfObject text_playerRanking_name: Rival", lines);
 		var rewardTab = lines.Skip(lines.LastIndexOf("level scenarioQuestEvent")).ToList();
