@@ -122,12 +122,12 @@ namespace Player
 				"refusePopupParts:LWFParts", "refusePopupParts:FriendPopupRefuse", "refusePopupParts:PopupParts",
 				"tabSearch/searchScrollArea:VScrollParts", "tabSearch/applyPopupParts:LWFParts", "tabSearch/applyPopupParts:FriendPopupApplyFriend", "tabSearch/applyPopupParts:PopupParts" } },
 			{ "blessList", new[] { "ScrollArea:VScrollParts",
-				"popupPartsGreet1:LWFParts", "popupPartsGreet1:PopupParts", "popupPartsGreet2:LWFParts", "popupPartsGreet2:PopupParts",
-				"popupPartsGreet3:LWFParts", "popupPartsGreet3:PopupParts" } },
-			// The other player's page: its greeting popups and the friend request popup (shown by name).
-			{ "othersPage", new[] { "popupPartsGreet1:LWFParts", "popupPartsGreet1:PopupParts", "popupPartsGreet2:LWFParts",
-				"popupPartsGreet2:PopupParts", "popupPartsGreet3:LWFParts", "popupPartsGreet3:PopupParts",
-				"popupApplyFriend:LWFParts", "popupApplyFriend:PopupParts",
+				"popupPartsGreet1:LWFParts", "popupPartsGreet1:FriendPopupGreet1", "popupPartsGreet1:PopupParts", "popupPartsGreet2:LWFParts", "popupPartsGreet2:FriendPopupGreet2",
+				"popupPartsGreet2:PopupParts", "popupPartsGreet3:LWFParts", "popupPartsGreet3:FriendPopupGreet3", "popupPartsGreet3:PopupParts" } },
+			// The other player's page: its greeting popups and the friend request popup (shown by name), each with its script.
+			{ "othersPage", new[] { "popupPartsGreet1:LWFParts", "popupPartsGreet1:FriendPopupGreet1", "popupPartsGreet1:PopupParts", "popupPartsGreet2:LWFParts",
+				"popupPartsGreet2:FriendPopupGreet2", "popupPartsGreet2:PopupParts", "popupPartsGreet3:LWFParts", "popupPartsGreet3:FriendPopupGreet3", "popupPartsGreet3:PopupParts",
+				"popupApplyFriend:LWFParts", "popupApplyFriend:FriendPopupApplyFriend", "popupApplyFriend:PopupParts",
 				// Its greeting log and the guild invite popup (shown by name).
 				"otherListScroll:VScrollParts", "popupInviteGuild:LWFParts", "popupInviteGuild:PopupParts" } },
 			// The skill tree's lesson page list and its acquire and result popups.

@@ -222,6 +222,17 @@ namespace Player
 			{ "PresentBoxScene.presentScrollSort", new[] { "PresentBox/tabSort/ScrollAreaCard" } },
 			{ "PresentBoxScene.historyScroll", new[] { "PresentBox/tabHistory/ScrollAreaHistory" } },
 			{ "OthersPageScene.scrollParts", new[] { "othersPage/otherListScroll" } },
+			// The other player's page's and the greetings' popup scripts (each on its popup) and the first's movie (the typed comment).
+			{ "OthersPageScene.lwfpopupGreet1", new[] { "othersPage/popupPartsGreet1" } },
+			{ "OthersPageScene.greet1Popup", new[] { "othersPage/popupPartsGreet1" } },
+			{ "OthersPageScene.greet2Popup", new[] { "othersPage/popupPartsGreet2" } },
+			{ "OthersPageScene.greet3Popup", new[] { "othersPage/popupPartsGreet3" } },
+			{ "OthersPageScene.applyPopup", new[] { "othersPage/popupApplyFriend" } },
+			{ "BlessListScene.scrollParts", new[] { "blessList/ScrollArea" } },
+			{ "BlessListScene.lwfpopupGreet1", new[] { "blessList/popupPartsGreet1" } },
+			{ "BlessListScene.greet1Popup", new[] { "blessList/popupPartsGreet1" } },
+			{ "BlessListScene.greet2Popup", new[] { "blessList/popupPartsGreet2" } },
+			{ "BlessListScene.greet3Popup", new[] { "blessList/popupPartsGreet3" } },
 			// The friend tabs' button area (the level's), their lists, and their popups' scripts (each on its popup).
 			{ "FriendTabHimetomo.lwfBtnArea", new[] { "friend/lwfBtnArea" } },
 			{ "FriendTabNoAccept.lwfBtnArea", new[] { "friend/lwfBtnArea" } },

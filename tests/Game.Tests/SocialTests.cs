@@ -51,12 +51,16 @@ public class SocialTests : PlayerRun
 	public void GreetingsScreenListsGreetingsAndGreetsBack()
 	{
 		Play("tap e_underMenuConnectBT", "tap e_connectGreetingBT", "wait 60",
-			"tap e_greetBT", "wait 30", "tap e_okBT", "wait 30", "tap e_txtInputBT", "type Thanks!", "tap e_okBT", "wait 30", "dump",
+			"tap e_greetBT", "wait 30", "tap e_txtInputBT", "type Thanks!", "wait 5", "dump", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "dump",
 			"tap e_closeBT", "wait 30", "tap e_profileBT", "wait 60", "dump");
 		Assert.Contains("request GET /api/greet/list/0/10/ 200", lines);
 		Assert.Contains("text lwfObject text_comment_log: Good morning!", lines);
 		Assert.Contains("request POST /api/greet/greet/1002 200", lines);
+		// The first greeting popup's texts with the typed comment, the third's once it is sent.
+		int greeted = lines.IndexOf("popup popupPartsGreet1");
+		Assert.Contains("text lwfObject text_comment: Thanks!", lines.Skip(greeted).TakeWhile(l => l != "popup popupPartsGreet2"));
 		Assert.Contains("text lwfObject text_getpoint_greeting: You got 10 friend points.", lines);
+		Assert.Contains("text lwfObject text_comment_greeting3: Your comment was sent.", lines);
 		Assert.Contains("request POST /api/greet/comment/1002 200", lines);
 		// J21: the greeting row's profile opens the sender's page.
 		Assert.Contains("request GET /api/player/detail/1002 200", lines);
