@@ -229,7 +229,16 @@ namespace Player
 				"guildSideMenu:GuildSideMenu", "guildTitle:LWFParts", "guildTitle:GuildTitle", "Popup.PopUpGuildManageGuildName:LWFParts", "Popup.PopUpGuildManageGuildName:PopupParts",
 				"Popup.PopUpGuildTradition:LWFParts", "Popup.PopUpGuildTradition:PopupParts", "Popup.PopUpGuildManageViceAppoint:LWFParts", "Popup.PopUpGuildManageViceAppoint:PopupParts",
 				"Popup.PopUpGuildManageViceAppoint:PopupGuildManageBase", "Popup.PopUpGuildManageViceAppoint/viceAppointScroll:VScrollParts", "Popup.PopUpGuildManageViceAppointConfirm:LWFParts",
-				"Popup.PopUpGuildManageViceAppointConfirm:PopupParts", "Popup.PopUpGuildManageWithdrawalConfirm:LWFParts", "Popup.PopUpGuildManageWithdrawalConfirm:PopupParts" } },
+				"Popup.PopUpGuildManageViceAppointConfirm:PopupParts", "Popup.PopUpGuildManageWithdrawalConfirm:LWFParts", "Popup.PopUpGuildManageWithdrawalConfirm:PopupParts",
+				// The leader's other member lists (a vice leader removed, the leadership handed over, a member
+				// expelled) with their confirms, the break-up and the favourite character's list.
+				"Popup.PopUpGuildManageViceRemoval:LWFParts", "Popup.PopUpGuildManageViceRemoval:PopupParts", "Popup.PopUpGuildManageViceRemoval:PopupGuildManageBase",
+				"Popup.PopUpGuildManageViceRemoval/viceRemovalScroll:VScrollParts", "Popup.PopUpGuildManageViceRemovalConfirm:LWFParts", "Popup.PopUpGuildManageViceRemovalConfirm:PopupParts",
+				"Popup.PopUpGuildManageNewMaster:LWFParts", "Popup.PopUpGuildManageNewMaster:PopupParts", "Popup.PopUpGuildManageNewMaster:PopupGuildManageBase",
+				"Popup.PopUpGuildManageNewMaster/newMasterScroll:VScrollParts", "Popup.PopUpGuildManageDelegation:LWFParts", "Popup.PopUpGuildManageDelegation:PopupParts",
+				"Popup.PopUpGuildManageWithdrawal:LWFParts", "Popup.PopUpGuildManageWithdrawal:PopupParts", "Popup.PopUpGuildManageWithdrawal:PopupGuildManageBase",
+				"Popup.PopUpGuildManageWithdrawal/forceWithdrawalScroll:VScrollParts", "Popup.PopUpGuildManageBreakUp:LWFParts", "Popup.PopUpGuildManageBreakUp:PopupParts",
+				"Popup.PopUpGuildManageChoiceFavorite:LWFParts", "Popup.PopUpGuildManageChoiceFavorite:PopupParts", "Popup.PopUpGuildManageChoiceFavorite/choiceFavoriteScroll:VScrollParts" } },
 			// The guild structures' top movie, side menu, detail (GuildStructureInfo, its movies and the
 			// treasure list) and the delivery popups.
 			{ "guildStructure", new[] { "LWFParts.guildStructureTop:LWFParts", "guildSideMenu:GuildSideMenu", "guildTitle:LWFParts", "guildTitle:GuildTitle",

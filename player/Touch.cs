@@ -109,7 +109,8 @@ namespace Player
 		}
 
 		// A handler reads the row, or hands its event to a handler of its name (a scene's to its
-		// tab's, a call or callvirt: 0x28, 0x6F; an interface's, its classes') that does.
+		// tab's, a call or callvirt: 0x28, 0x6F; an interface's, its classes') or to a method of its
+		// own class (GuildManageScene.e_removalBT's confirm) that does.
 		static bool ReadsRow(MethodBase handler)
 		{
 			int part = typeof(UIEvent).GetField("parts").MetadataToken;
@@ -126,7 +127,8 @@ namespace Player
 			} catch (System.ArgumentException) {
 				return Enumerable.Empty<MethodBase>();
 			}
-			return method.Name != handler.Name || method == handler ? Enumerable.Empty<MethodBase>() : method.GetMethodBody() != null ? new[] { method }
+			bool passes = handler.Name.StartsWith("e_") && method.DeclaringType == handler.DeclaringType && method.GetParameters().Any(p => p.ParameterType == typeof(UIEvent));
+			return method.Name != handler.Name && !passes || method == handler ? Enumerable.Empty<MethodBase>() : method.GetMethodBody() != null ? new[] { method }
 				: method.DeclaringType.Assembly.GetTypes().Where(t => !t.IsAbstract && method.DeclaringType.IsAssignableFrom(t))
 					.Select(t => t.GetMethod(method.Name, Methods)).Where(m => m != null && m.GetMethodBody() != null);
 		}

@@ -59,7 +59,13 @@ public class GuildMemberTests : PlayerRun
 		Play("tap e_sideManageBT", "wait 100", "tap e_gmChangeNameBT", "wait 20", "tap e_inputGuildNameBT", "wait 5", "type Tea Society", "wait 10", "tap e_okBT", "wait 30",
 			"tap e_gmTraditionSettingBT", "wait 20", "tap e_iconTraditionChangeBT", "wait 5", "tap e_inputCommentBT", "wait 5", "type New members welcome.", "wait 10", "dump", "tap e_okBT", "wait 30",
 			"tap e_gmSubMasterBT", "wait 20", "dump", "tap e_appointBT 0", "wait 20", "dump", "tap e_okBT", "wait 30", "dump", "tap e_closeBT", "wait 10");
+		// The vice leader removed, the member expelled, a favourite student chosen.
+		Play("tap e_gmSubMasterRemovalBT", "wait 20", "tap e_removalBT 0", "wait 20", "dump", "tap e_okBT", "wait 30", "tap e_closeBT", "wait 10",
+			"tap e_gmForceWithdrawalBT", "wait 20", "tap e_kyouseidattaiBT 0", "wait 20", "tap e_okBT", "wait 30", "dump", "tap e_okBT", "wait 10", "tap e_closeBT", "wait 10",
+			"tap e_gmFavoriteSettingBT", "wait 30", "tap e_favoriteSetCBT", "wait 20", "dump", "tap e_choiseFavoriteBT 1", "wait 30", "tap e_side_returnBT", "wait 60");
 		Play("tap e_sideStructureBT", "wait 100", "tap e_structureSchoolRoom1BT", "wait 30", "dump", "tap e_sendBT 0", "wait 20", "tap e_plusBT", "wait 5", "dump", "tap e_okBT", "wait 20", "dump", "tap e_okBT", "wait 30");
+		// Back at the management, the guild disbanded.
+		Play("tap e_sideManageBT", "wait 100", "tap e_gmBreakUpBT", "wait 20", "dump", "tap e_okBT", "wait 100");
 		Assert.Contains("level guildTop", lines);
 		Assert.Contains("text lwfObject text_traditionComment: We meet after class.", lines);
 		Assert.Contains("text lwfObject text_boardComment: Practice is on Friday.", lines);
@@ -91,6 +97,13 @@ public class GuildMemberTests : PlayerRun
 		Assert.Contains("text lwfObject text_viceAppoint: Make Hana vice leader?", lines);
 		Assert.Contains("request POST /api/guild/organizer/assignment/submaster/ 200", lines);
 		Assert.Contains("list viceAppointScroll: 0 rows", lines);
+		Assert.Contains("text lwfObject text_viceRemoval: Remove Hana as vice leader?", lines);
+		Assert.Contains("request POST /api/guild/organizer/removal/submaster/ 200", lines);
+		Assert.Contains("text lwfObject text_notify: Hana was removed from the guild.", lines);
+		Assert.Contains("list choiceFavoriteScroll: 8 rows of LWFParts", lines);
+		Assert.Contains("request POST /api/guild/organizer/favorite/ 200", lines);
+		Assert.Contains("text lwfObject text_breakUp: Disband Tea Club?", lines);
+		Assert.Contains("request POST /api/guild/organizer/disband/ 200", lines);
 		Assert.Contains("level guildStructure", lines);
 		Assert.Contains("text lwfObject text_structureName: Blue classroom", lines);
 		Assert.Contains("list structurePossesScroll: 1 rows of LWFParts", lines);
