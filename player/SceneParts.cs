@@ -89,7 +89,7 @@ namespace Player
 		static readonly string[] Popups = {
 			"Prefabs/PopUp_notification", "Prefabs/PopUpTips", "Prefabs/PopupPlayerCard", "Prefabs/news",
 			"Prefabs/Popup.PopUpMaintenance", "Prefabs/PopupGetReward", "Prefabs/PopupHelp",
-			"Prefabs/Popup.helpDetail", "Prefabs/PopupFullCard", "Prefabs/PopUpGvgDeck",
+			"Prefabs/Popup.helpDetail", "Prefabs/PopupFullCard", "Prefabs/PopUpGvgDeck", "Prefabs/Popup.subTutorial",
 		};
 
 		// A row prefab (of those lists, or the title's text list, FirstLevel) carries its row's part.
@@ -103,6 +103,10 @@ namespace Player
 			// The festival deck popup's script lies on its root with the movie (PopupManager.showGvgDeckPopup).
 			if (path == "Prefabs/PopUpGvgDeck") {
 				return new[] { typeof(LWFParts), typeof(PopupParts), typeof(PopupGvgDeck) };
+			}
+			// So does the screens' first-visit tutorial's (PopupManager.showSubTutorial).
+			if (path == "Prefabs/Popup.subTutorial") {
+				return new[] { typeof(LWFParts), typeof(PopupParts), typeof(SubTutorialPopup) };
 			}
 			return Popups.Contains(path) ? new[] { typeof(LWFParts), typeof(PopupParts) } : row != null ? new[] { row } : null;
 		}

@@ -12,12 +12,14 @@ public class K1Tests : PlayerRun
 	}
 
 	// The quest button opens the lesson quest list: the day's school and its characters, each row
-	// (a copy of one template) with its own name.
+	// (a copy of one template) with its own name; the first visit's tutorial popup, closed.
 	[Fact]
 	public void LessonQuestListsTheDaysCharacters()
 	{
-		Play("tap e_u_questBT", "wait 60", "dump");
+		Play("tap e_u_questBT", "wait 200", "dump", "tap e_closeBT", "wait 20", "dump");
 		Assert.Contains("level questSelect", lines);
+		Assert.Contains("popup Popup.subTutorial(Clone)", lines);
+		Assert.DoesNotContain("popup Popup.subTutorial(Clone)", lines.Skip(lines.LastIndexOf("level questSelect")));
 		Assert.Contains("text lwfObject _root.questTitleMC:text_missionTitle: North Academy", lines);
 		Assert.Contains("text lwfObject text_name: Aoi", lines);
 		Assert.Contains("text lwfObject text_name: Hana", lines);
@@ -27,7 +29,7 @@ public class K1Tests : PlayerRun
 	[Fact]
 	public void LessonQuestLongPressShowsTheRewards()
 	{
-		Play("tap e_u_questBT", "wait 200", "tap e_charactorBT 1", "wait 60", "tap e_lessonBT", "wait 60", "press e_QuestLevelListBT 1", "wait 60", "dump");
+		Play("tap e_u_questBT", "wait 200", "tap e_closeBT", "wait 20", "tap e_charactorBT 1", "wait 60", "tap e_lessonBT", "wait 60", "press e_QuestLevelListBT 1", "wait 60", "dump");
 		Assert.Contains("request GET /api/quest/info/reward/1/2/2 200", lines);
 		Assert.Contains("popup questRewardQuestReward", lines);
 		Assert.Contains("text lwfObject text_bestScore: 500", lines);
@@ -41,7 +43,7 @@ public class K1Tests : PlayerRun
 	public void LessonQuestPlaysALessonToItsResult()
 	{
 		string[] cheers = Enumerable.Range(0, 30).SelectMany(i => new[] { "tap touch", "wait 10" }).ToArray();
-		Play("tap e_u_questBT", "wait 200", "tap e_charactorBT 1", "wait 60", "dump", "tap e_lessonBT", "wait 60",
+		Play("tap e_u_questBT", "wait 200", "tap e_closeBT", "wait 20", "tap e_charactorBT 1", "wait 60", "dump", "tap e_lessonBT", "wait 60",
 			"tap e_QuestLevelListBT 1", "wait 60", "tap e_startBT", "wait 100");
 		Play(cheers);
 		Play("wait 300", "tap e_choice1BT", "wait 200", "tap touchArea", "wait 200", "tap touchArea", "wait 200");
@@ -95,7 +97,7 @@ public class K1ApShortTests : PlayerRun
 	[Fact]
 	public void LessonQuestWithAPShortOpensTheRecoveryPopup()
 	{
-		Play("tap e_menuBT", "tap e_u_questBT", "wait 200", "tap e_charactorBT", "wait 60", "tap e_lessonBT", "wait 60",
+		Play("tap e_menuBT", "tap e_u_questBT", "wait 200", "tap e_closeBT", "wait 20", "tap e_charactorBT", "wait 60", "tap e_lessonBT", "wait 60",
 			"tap e_QuestLevelListBT", "wait 60", "tap e_startBT", "wait 100");
 		Assert.Contains("request POST /api/quest/enter/ 200", lines);
 		Assert.Contains("popup apObject", lines);
