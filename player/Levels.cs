@@ -119,22 +119,24 @@ namespace Player
 				"Popup.DeckPopUpCheckSkill:LWFParts", "Popup.DeckPopUpCheckSkill:PopupParts", "Popup.DeckPopUpCheckSkill:DeckPopup_SkillList",
 				"Popup.DeckcharaDetailMC:LWFParts", "Popup.DeckcharaDetailMC:PopupParts", "Popup.DeckcharaDetailMC:DeckPopup_FavoriteBase",
 				"Popup.DeckFavoriteChoice:LWFParts", "Popup.DeckFavoriteChoice:PopupParts", "Popup.DeckFavoriteChoice:DeckPopup_FavoriteChoice" } },
-			// The friend and greeting levels' lists, and their greeting popups (each with its LWF).
-			{ "friend", new[] { "tabHimetomo/himetomoScrollArea:VScrollParts",
-				"tabHimetomo/popupPartsGreet1:LWFParts", "tabHimetomo/popupPartsGreet1:PopupParts",
-				"tabHimetomo/popupPartsGreet2:LWFParts", "tabHimetomo/popupPartsGreet2:PopupParts",
-				"tabHimetomo/popupPartsGreet3:LWFParts", "tabHimetomo/popupPartsGreet3:PopupParts",
+			// The friend and greeting levels' lists, and their greeting popups (each with its LWF and the
+			// script that sets its texts on it). The friend level's button area (the sort label, the typed
+			// code) lies beside its tabs, shown for each.
+			{ "friend", new[] { "lwfBtnArea:LWFParts", "tabHimetomo/himetomoScrollArea:VScrollParts",
+				"tabHimetomo/popupPartsGreet1:LWFParts", "tabHimetomo/popupPartsGreet1:FriendPopupGreet1", "tabHimetomo/popupPartsGreet1:PopupParts",
+				"tabHimetomo/popupPartsGreet2:LWFParts", "tabHimetomo/popupPartsGreet2:FriendPopupGreet2", "tabHimetomo/popupPartsGreet2:PopupParts",
+				"tabHimetomo/popupPartsGreet3:LWFParts", "tabHimetomo/popupPartsGreet3:FriendPopupGreet3", "tabHimetomo/popupPartsGreet3:PopupParts",
 				// The requests' and the search's lists, their accept (shown by name), refuse and request popups.
-				"tabNoAccept/noAcceptScrollArea:VScrollParts", "tabNoAccept/popupAccept:LWFParts", "tabNoAccept/popupAccept:PopupParts",
-				"refusePopupParts:LWFParts", "refusePopupParts:PopupParts",
-				"tabSearch/searchScrollArea:VScrollParts", "tabSearch/applyPopupParts:LWFParts", "tabSearch/applyPopupParts:PopupParts" } },
+				"tabNoAccept/noAcceptScrollArea:VScrollParts", "tabNoAccept/popupAccept:LWFParts", "tabNoAccept/popupAccept:FriendPopupAccept", "tabNoAccept/popupAccept:PopupParts",
+				"refusePopupParts:LWFParts", "refusePopupParts:FriendPopupRefuse", "refusePopupParts:PopupParts",
+				"tabSearch/searchScrollArea:VScrollParts", "tabSearch/applyPopupParts:LWFParts", "tabSearch/applyPopupParts:FriendPopupApplyFriend", "tabSearch/applyPopupParts:PopupParts" } },
 			{ "blessList", new[] { "ScrollArea:VScrollParts",
-				"popupPartsGreet1:LWFParts", "popupPartsGreet1:PopupParts", "popupPartsGreet2:LWFParts", "popupPartsGreet2:PopupParts",
-				"popupPartsGreet3:LWFParts", "popupPartsGreet3:PopupParts" } },
-			// The other player's page: its greeting popups and the friend request popup (shown by name).
-			{ "othersPage", new[] { "popupPartsGreet1:LWFParts", "popupPartsGreet1:PopupParts", "popupPartsGreet2:LWFParts",
-				"popupPartsGreet2:PopupParts", "popupPartsGreet3:LWFParts", "popupPartsGreet3:PopupParts",
-				"popupApplyFriend:LWFParts", "popupApplyFriend:PopupParts",
+				"popupPartsGreet1:LWFParts", "popupPartsGreet1:FriendPopupGreet1", "popupPartsGreet1:PopupParts", "popupPartsGreet2:LWFParts", "popupPartsGreet2:FriendPopupGreet2",
+				"popupPartsGreet2:PopupParts", "popupPartsGreet3:LWFParts", "popupPartsGreet3:FriendPopupGreet3", "popupPartsGreet3:PopupParts" } },
+			// The other player's page: its greeting popups and the friend request popup (shown by name), each with its script.
+			{ "othersPage", new[] { "popupPartsGreet1:LWFParts", "popupPartsGreet1:FriendPopupGreet1", "popupPartsGreet1:PopupParts", "popupPartsGreet2:LWFParts",
+				"popupPartsGreet2:FriendPopupGreet2", "popupPartsGreet2:PopupParts", "popupPartsGreet3:LWFParts", "popupPartsGreet3:FriendPopupGreet3", "popupPartsGreet3:PopupParts",
+				"popupApplyFriend:LWFParts", "popupApplyFriend:FriendPopupApplyFriend", "popupApplyFriend:PopupParts",
 				// Its greeting log and the guild invite popup (shown by name).
 				"otherListScroll:VScrollParts", "popupInviteGuild:LWFParts", "popupInviteGuild:PopupParts" } },
 			// The skill tree's lesson page list and its acquire and result popups, and its lock, available
@@ -166,6 +168,10 @@ namespace Player
 			{ "raidRecordList", new[] { "LWFParts", "raidRecordListScrollArea:VScrollParts" } },
 			{ "raidRecordDetail", new[] { "LWFParts", "raidRecordDetailScrollArea:VScrollParts" } },
 			{ "scenarioQuest", new[] { "EncountRaidBoss:LWFParts", "EncountRareRaidBoss:LWFParts" } },
+			// The scenario select's area and raid reward popup (shown by name) with its movie and list's script.
+			{ "scenarioSelect", new[] { "Popup.PopUpAreaClearRewardBase:LWFParts", "Popup.PopUpAreaClearRewardBase:PopupParts", "Popup.PopUpAreaClearRewardBase:PopupScenarioSelectClearReward" } },
+			// The scenario event's reward page with its detail popup (shown by name), the popup's movie and script.
+			{ "scenarioQuestEvent", new[] { "rewardObj/popup:LWFParts", "rewardObj/popup:RankingPopupRankingReward", "rewardObj/popup:PopupParts", "rewardObj:ScenarioQuestEventTabReward" } },
 			{ "album", new[] { "albumBase:LWFParts", "EmptyText:TextParts", "ScrollArea:AlbumScrollParts" } },
 			// The album detail's movie (its marks, texts and rank buttons) and the panels it finds by path.
 			{ "album_detail", new[] { "albumDetail:LWFParts", "Normal/Status:LWFParts", "Normal/Serif:LWFParts", "Normal/Profile:LWFParts", "LargeCard:CardParts" } },
@@ -242,6 +248,10 @@ namespace Player
 			{ "guildInfo", new[] { "LWFParts.guildInfoTab:LWFParts", "guildSideMenu:GuildSideMenu", "guildTitle:LWFParts", "guildTitle:GuildTitle", "tabInfo/LWFParts.guildInfoTop:LWFParts",
 				"tabSituation/LWFParts.guildInfoSituationBase:LWFParts", "tabMember/LWFParts.guildInfoMemberBase:LWFParts", "tabMember/LWFParts.guildInfoMemberBase/memberScroll:VScrollParts",
 				"tabSituation/LWFParts.guildInfoSituationBase/situationScroll:VScrollParts",
+				// The member page's greeting popups (shown by name), each with its movie and the script that sets its texts.
+				"tabMember/Popup.friendPopupPopUpGreeting1:LWFParts", "tabMember/Popup.friendPopupPopUpGreeting1:FriendPopupGreet1", "tabMember/Popup.friendPopupPopUpGreeting1:PopupParts",
+				"tabMember/Popup.friendPopupPopUpGreeting2:LWFParts", "tabMember/Popup.friendPopupPopUpGreeting2:FriendPopupGreet2", "tabMember/Popup.friendPopupPopUpGreeting2:PopupParts",
+				"tabMember/Popup.friendPopupPopUpGreeting3:LWFParts", "tabMember/Popup.friendPopupPopUpGreeting3:FriendPopupGreet3", "tabMember/Popup.friendPopupPopUpGreeting3:PopupParts",
 				"tabInfo:GuildInfoTabTop", "tabSituation:GuildInfoTabSituation", "tabMember:GuildInfoTabMember" } },
 			// The guild management's side menu, title and role movies, and its popups (a member list's
 			// popup carries its list part, PopupGuildManageBase, and the list).
@@ -249,7 +259,16 @@ namespace Player
 				"guildSideMenu:GuildSideMenu", "guildTitle:LWFParts", "guildTitle:GuildTitle", "Popup.PopUpGuildManageGuildName:LWFParts", "Popup.PopUpGuildManageGuildName:PopupParts",
 				"Popup.PopUpGuildTradition:LWFParts", "Popup.PopUpGuildTradition:PopupParts", "Popup.PopUpGuildManageViceAppoint:LWFParts", "Popup.PopUpGuildManageViceAppoint:PopupParts",
 				"Popup.PopUpGuildManageViceAppoint:PopupGuildManageBase", "Popup.PopUpGuildManageViceAppoint/viceAppointScroll:VScrollParts", "Popup.PopUpGuildManageViceAppointConfirm:LWFParts",
-				"Popup.PopUpGuildManageViceAppointConfirm:PopupParts", "Popup.PopUpGuildManageWithdrawalConfirm:LWFParts", "Popup.PopUpGuildManageWithdrawalConfirm:PopupParts" } },
+				"Popup.PopUpGuildManageViceAppointConfirm:PopupParts", "Popup.PopUpGuildManageWithdrawalConfirm:LWFParts", "Popup.PopUpGuildManageWithdrawalConfirm:PopupParts",
+				// The leader's other member lists (a vice leader removed, the leadership handed over, a member
+				// expelled) with their confirms, the break-up and the favourite character's list.
+				"Popup.PopUpGuildManageViceRemoval:LWFParts", "Popup.PopUpGuildManageViceRemoval:PopupParts", "Popup.PopUpGuildManageViceRemoval:PopupGuildManageBase",
+				"Popup.PopUpGuildManageViceRemoval/viceRemovalScroll:VScrollParts", "Popup.PopUpGuildManageViceRemovalConfirm:LWFParts", "Popup.PopUpGuildManageViceRemovalConfirm:PopupParts",
+				"Popup.PopUpGuildManageNewMaster:LWFParts", "Popup.PopUpGuildManageNewMaster:PopupParts", "Popup.PopUpGuildManageNewMaster:PopupGuildManageBase",
+				"Popup.PopUpGuildManageNewMaster/newMasterScroll:VScrollParts", "Popup.PopUpGuildManageDelegation:LWFParts", "Popup.PopUpGuildManageDelegation:PopupParts",
+				"Popup.PopUpGuildManageWithdrawal:LWFParts", "Popup.PopUpGuildManageWithdrawal:PopupParts", "Popup.PopUpGuildManageWithdrawal:PopupGuildManageBase",
+				"Popup.PopUpGuildManageWithdrawal/forceWithdrawalScroll:VScrollParts", "Popup.PopUpGuildManageBreakUp:LWFParts", "Popup.PopUpGuildManageBreakUp:PopupParts",
+				"Popup.PopUpGuildManageChoiceFavorite:LWFParts", "Popup.PopUpGuildManageChoiceFavorite:PopupParts", "Popup.PopUpGuildManageChoiceFavorite/choiceFavoriteScroll:VScrollParts" } },
 			// The guild structures' top movie, side menu, detail (GuildStructureInfo, its movies and the
 			// treasure list) and the delivery popups.
 			{ "guildStructure", new[] { "LWFParts.guildStructureTop:LWFParts", "guildSideMenu:GuildSideMenu", "guildTitle:LWFParts", "guildTitle:GuildTitle",
@@ -260,14 +279,15 @@ namespace Player
 				// The ticket tab's list (its scroll, found by name too: GachaTabTicket.showInitialScreen), there before the tab.
 				"tabTicketGachaBtn/TicketGachaScrollArea:VScrollParts",
 				"tabTicketGachaBtn:GachaTabTicket", "gachaConfirmPopup:PopupParts" } },
-			// The present box's lists, and its history page's movie (the page is not the blank object of
-			// the history tab's button).
 			// The serial code's campaign detail popup (shown by name) with its movie and its list.
 			{ "serialCode", new[] { "popupDetail:LWFParts", "popupDetail:PopupParts", "popupDetail/detailScroll:SerialCodePopupScrollParts" } },
 			// The referral's success list popup (shown by name) and its list, and the banner's detail popup with its list.
 			{ "referral", new[] { "Popup.successListPopup:LWFParts", "Popup.successListPopup:PopupParts", "Popup.successListPopup/ScrollArea:VScrollParts",
 				"Popup.detailPopup:LWFParts", "Popup.detailPopup:PopupParts", "Popup.detailPopup/detailScroll:ReferralPopupScrollParts" } },
-			{ "PresentBox", new[] { "ScrollArea:VScrollParts", "ScrollAreaCard:VScrollParts", "ScrollAreaHistory:VScrollParts", "tabHistory:LWFParts" } },
+			// The present box's lists, each on the page that the code shows for its tabs (the card tab's
+			// sort page, the other tabs' page, the history page), and the history page's movie (the page
+			// is not the blank object of the history tab's button).
+			{ "PresentBox", new[] { "tabNoSort/ScrollArea:VScrollParts", "tabSort/ScrollAreaCard:VScrollParts", "tabHistory/ScrollAreaHistory:VScrollParts", "tabHistory:LWFParts" } },
 			// The gacha result's list (its rows in resultScroll), its detail page and the retry popup
 			// (GachaResultScene.Init finds the parts below it; GachaManager shows the popup by name).
 			{ "gachaResult", new[] { "resultList:GachaResultScroll", "resultList/resultScroll:VScrollParts", "resultDetail:GachaResultDetailTab", "gachaRetryPopup:PopupParts" } },
@@ -296,7 +316,8 @@ namespace Player
 			// BossBattle/Start, End and Game), each with its movie.
 			{ "BossBattle", new[] { "Start/BossBattleStart:LWFParts", "End/BossBattleEnd:LWFParts", "Game/BossBattleBoss:LWFParts" } },
 			{ "TestParts", new[] { "part:TestParts" } },
-			{ "freeGuild", new[] { "LWFParts.guildFreeTop:LWFParts", "pendingScroll:VScrollParts", "applyScroll:VScrollParts", "Popup.PopUpFreeSearchGuild:PopupParts", "Popup.PopUpFreeFoundation:PopupParts", "Popup.PopUpFreeFoundationConfirm:PopupParts",
+			// The free guild screen's lists lie on the views the code shows for them (pending, search).
+			{ "freeGuild", new[] { "LWFParts.guildFreeTop:LWFParts", "pending/pendingScroll:VScrollParts", "search/applyScroll:VScrollParts", "Popup.PopUpFreeSearchGuild:PopupParts", "Popup.PopUpFreeFoundation:PopupParts", "Popup.PopUpFreeFoundationConfirm:PopupParts",
 				"Popup.popupNewsInfoBase:LWFParts", "Popup.popupNewsInfoBase:PopupParts", "Popup.popupNewsInfoBase/guildInviteScroll:VScrollParts", "search/LWFParts.guildFreeSearch:LWFParts" } },
 			// Another guild's page (OtherGuildScene sets its texts and marks on the level's movie).
 			{ "otherGuild", new[] { "LWFParts.guildOtherTop:LWFParts" } },

@@ -76,6 +76,8 @@ namespace Player
 			{ "ScenarioQuestEventScene.rewardObj", typeof(ScenarioQuestEventTabReward) },
 			{ "ScenarioQuestEventTabRanking.scrollArea", typeof(VScrollParts) },
 			{ "ScenarioQuestEventTabReward.scrollArea", typeof(VScrollParts) },
+			// The scenario select's reward popup's list.
+			{ "PopupScenarioSelectClearReward.clearRewardScrollArea", typeof(VScrollParts) },
 			// The blog's story list's rows: the introduction, main and special stories' (BlogStoryScrollParts.setStoryItems).
 			{ "BlogStoryScrollParts.introPrefab", typeof(LWFParts) },
 			{ "BlogStoryScrollParts.mainPrefab", typeof(LWFParts) },
@@ -105,7 +107,7 @@ namespace Player
 		static readonly string[] Popups = {
 			"Prefabs/PopUp_notification", "Prefabs/PopUpTips", "Prefabs/PopupPlayerCard", "Prefabs/news",
 			"Prefabs/Popup.PopUpMaintenance", "Prefabs/PopupGetReward", "Prefabs/PopupHelp",
-			"Prefabs/Popup.helpDetail", "Prefabs/PopupFullCard", "Prefabs/PopUpGvgDeck",
+			"Prefabs/Popup.helpDetail", "Prefabs/PopupFullCard", "Prefabs/PopUpGvgDeck", "Prefabs/Popup.subTutorial",
 		};
 
 		// A row prefab (of those lists, or the title's text list, FirstLevel) carries its row's part.
@@ -119,6 +121,10 @@ namespace Player
 			// The festival deck popup's script lies on its root with the movie (PopupManager.showGvgDeckPopup).
 			if (path == "Prefabs/PopUpGvgDeck") {
 				return new[] { typeof(LWFParts), typeof(PopupParts), typeof(PopupGvgDeck) };
+			}
+			// So does the screens' first-visit tutorial's (PopupManager.showSubTutorial).
+			if (path == "Prefabs/Popup.subTutorial") {
+				return new[] { typeof(LWFParts), typeof(PopupParts), typeof(SubTutorialPopup) };
 			}
 			return Popups.Contains(path) ? new[] { typeof(LWFParts), typeof(PopupParts) } : row != null ? new[] { row } : null;
 		}
@@ -225,13 +231,41 @@ namespace Player
 			{ "CombineScene.popupSelectTeacher", new[] { "combine/Popup.combinePopUpSelectTeacherNum" } },
 			{ "GuildTopScene.pages", new[] { "guildTop/tabTop", "guildTop/tabInvite", "guildTop/tabBoard" } },
 			{ "GuildInfoScene.pages", new[] { "guildInfo/tabInfo", "guildInfo/tabSituation", "guildInfo/tabMember" } },
+			// The guild members' greeting popups' scripts and the first's movie (the typed comment).
+			{ "GuildInfoTabMember.greet1Popup", new[] { "guildInfo/tabMember/Popup.friendPopupPopUpGreeting1" } },
+			{ "GuildInfoTabMember.greet2Popup", new[] { "guildInfo/tabMember/Popup.friendPopupPopUpGreeting2" } },
+			{ "GuildInfoTabMember.greet3Popup", new[] { "guildInfo/tabMember/Popup.friendPopupPopUpGreeting3" } },
+			{ "GuildInfoTabMember.greetLwfParts", new[] { "guildInfo/tabMember/Popup.friendPopupPopUpGreeting1" } },
 			// The result's panels that slide in after the theme character's: the level gauge's board, the special reward and the reward.
 			{ "QuestResult.etc_objs", new[] { "questResult/Result1Board", "questResult/ResultSpecialReward", "questResult/Result_reward" } },
 			// The present box's lists, which it fills by their names (PresentBoxScene.renderCurrentPage).
-			{ "PresentBoxScene.presentScroll", new[] { "PresentBox/ScrollArea" } },
-			{ "PresentBoxScene.presentScrollSort", new[] { "PresentBox/ScrollAreaCard" } },
-			{ "PresentBoxScene.historyScroll", new[] { "PresentBox/ScrollAreaHistory" } },
+			{ "PresentBoxScene.presentScroll", new[] { "PresentBox/tabNoSort/ScrollArea" } },
+			{ "PresentBoxScene.presentScrollSort", new[] { "PresentBox/tabSort/ScrollAreaCard" } },
+			{ "PresentBoxScene.historyScroll", new[] { "PresentBox/tabHistory/ScrollAreaHistory" } },
 			{ "OthersPageScene.scrollParts", new[] { "othersPage/otherListScroll" } },
+			// The other player's page's and the greetings' popup scripts (each on its popup) and the first's movie (the typed comment).
+			{ "OthersPageScene.lwfpopupGreet1", new[] { "othersPage/popupPartsGreet1" } },
+			{ "OthersPageScene.greet1Popup", new[] { "othersPage/popupPartsGreet1" } },
+			{ "OthersPageScene.greet2Popup", new[] { "othersPage/popupPartsGreet2" } },
+			{ "OthersPageScene.greet3Popup", new[] { "othersPage/popupPartsGreet3" } },
+			{ "OthersPageScene.applyPopup", new[] { "othersPage/popupApplyFriend" } },
+			{ "BlessListScene.scrollParts", new[] { "blessList/ScrollArea" } },
+			{ "BlessListScene.lwfpopupGreet1", new[] { "blessList/popupPartsGreet1" } },
+			{ "BlessListScene.greet1Popup", new[] { "blessList/popupPartsGreet1" } },
+			{ "BlessListScene.greet2Popup", new[] { "blessList/popupPartsGreet2" } },
+			{ "BlessListScene.greet3Popup", new[] { "blessList/popupPartsGreet3" } },
+			// The friend tabs' button area (the level's), their lists, and their popups' scripts (each on its popup).
+			{ "FriendTabHimetomo.lwfBtnArea", new[] { "friend/lwfBtnArea" } },
+			{ "FriendTabNoAccept.lwfBtnArea", new[] { "friend/lwfBtnArea" } },
+			{ "FriendTabHimetomo.scrollParts", new[] { "friend/tabHimetomo/himetomoScrollArea" } },
+			{ "FriendTabNoAccept.scrollParts", new[] { "friend/tabNoAccept/noAcceptScrollArea" } },
+			{ "FriendTabHimetomo.lwfpopupGreet1", new[] { "friend/tabHimetomo/popupPartsGreet1" } },
+			{ "FriendTabHimetomo.greet1Popup", new[] { "friend/tabHimetomo/popupPartsGreet1" } },
+			{ "FriendTabHimetomo.greet2Popup", new[] { "friend/tabHimetomo/popupPartsGreet2" } },
+			{ "FriendTabHimetomo.greet3Popup", new[] { "friend/tabHimetomo/popupPartsGreet3" } },
+			{ "FriendTabNoAccept.acceptPopup", new[] { "friend/tabNoAccept/popupAccept" } },
+			{ "FriendScene.refusePopup", new[] { "friend/refusePopupParts" } },
+			{ "FriendTabSearch.applyPopup", new[] { "friend/tabSearch/applyPopupParts" } },
 			// The serial code's detail popup: its movie and its list.
 			{ "SerialCodeScene.lwfPopupBase", new[] { "serialCode/popupDetail" } },
 			{ "SerialCodeScene.detailScroll", new[] { "serialCode/popupDetail/detailScroll" } },
@@ -243,6 +277,9 @@ namespace Player
 			{ "ReferralScene.detailScroll", new[] { "referral/Popup.detailPopup/detailScroll" } },
 			// The blog's story list, in its popup.
 			{ "BlogScene.storyScroll", new[] { "blog/Popup.BlogStoryScrollParts/storyScroll" } },
+			// The scenario select's reward popup and the scenario event's reward detail: the scripts on the popups.
+			{ "ScenarioSelectScene.areaClearRewardPopup", new[] { "scenarioSelect/Popup.PopUpAreaClearRewardBase" } },
+			{ "ScenarioQuestEventTabReward.popupReward", new[] { "scenarioQuestEvent/rewardObj/popup" } },
 			// The festival record and its detail: the scripts on their popups.
 			{ "GvgTopScene.record", new[] { "gvgTop/popUpRecord" } },
 			{ "GvgTopScene.resultDetail", new[] { "gvgTop/popUpResultDetail" } },

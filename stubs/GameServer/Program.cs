@@ -196,7 +196,7 @@ namespace GameServer
 				data["money"] = spent.DeepClone();
 			}
 			// The guild the player founded (its name, as its leader) or joined by an approved invitation
-			// (the invited guild's own data, as a member), forgotten on leaving: guild/index answers as
+			// (the invited guild's own data, as a member), forgotten on leaving or disbanding it: guild/index answers as
 			// for it (data/api/guild/index.founded, index.joined), the status carries the joining.
 			if (path == "api/guild/organizer/organize" && body?["guild_name"] != null) {
 				userData["guild"] = Read("api/guild/index.founded");
@@ -208,7 +208,7 @@ namespace GameServer
 					userData["guild"]["guild"][kv.Key] = kv.Value.DeepClone();
 				}
 			}
-			if (path == "api/guild/organizer/leave/voluntary") {
+			if (path == "api/guild/organizer/leave/voluntary" || path == "api/guild/organizer/disband") {
 				userData["guild"] = new JsonObject { ["joined"] = false };
 			}
 			if (file == "api/guild/index" && userData.TryGetValue("guild", out JsonNode guild)) {

@@ -15,7 +15,7 @@ public class GuildTests : PlayerRun
 	{
 		Play("tap e_menuGuildBT", "wait 60", "tap e_kanyuuichiranBT", "wait 20", "tap e_rejectionBT 1", "wait 30", "dump", "tap e_closeBT", "wait 10",
 			"tap e_freePendingBT", "wait 30", "tap e_cancelGuildBT", "wait 20", "tap e_okBT", "wait 30", "dump", "tap e_side_returnBT", "wait 20");
-		Play("tap e_freeSearchBT", "wait 30", "tap e_searchGuildBT", "wait 20", "tap e_iconTraditionChangeBT", "wait 5", "tap e_okBT", "wait 30", "dump", "tap e_applyGuildBT", "wait 30", "dump");
+		Play("tap e_freeSearchBT", "wait 30", "tap e_searchGuildBT", "wait 20", "tap e_iconTraditionChangeBT", "wait 5", "tap e_okBT", "wait 30", "dump", "tap e_applyGuildBT 1", "wait 30", "dump");
 		Play("tap e_closeBT", "wait 10", "tap e_visitGuildBT 1", "wait 60", "tap e_requestBT", "wait 30", "dump", "tap e_side_returnBT", "wait 60", "tap e_freeFoundationBT", "wait 30", "tap e_okBT", "wait 20", "dump",
 			"tap e_closeBT", "wait 10", "tap e_freeFoundationBT", "wait 30", "tap e_inputGuildNameBT", "wait 5", "type Book Club", "wait 10", "tap e_okBT", "wait 20", "dump", "tap e_okBT", "wait 200", "dump");
 		Assert.Contains("request POST /api/guild/other/invite/reject/ 200", lines);
@@ -57,12 +57,19 @@ public class GuildMemberTests : PlayerRun
 	{
 		Play("tap e_menuGuildBT", "wait 200", "dump", "tap e_tabBoardBT", "wait 30", "tap e_contributeBT", "wait 20", "tap e_inputContributeBT", "wait 5", "type See you there!", "wait 10", "dump", "tap e_okBT", "wait 30");
 		Play("tap e_dustBoxBT", "wait 20", "dump", "tap e_deleteBT", "wait 30", "tap e_tabInviteBT", "wait 30", "tap e_allApplyBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_inviteBT 1", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_sideInfoBT", "wait 100", "dump",
-			"tap e_tabSituationBT", "wait 30", "dump", "tap e_tabMemberBT", "wait 30", "dump");
+			"tap e_tabSituationBT", "wait 30", "dump", "tap e_tabMemberBT", "wait 30", "dump",
+			"tap e_inviteBT 1", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "dump", "tap e_closeBT", "wait 10");
 		// The guild's management: renamed, its tradition set, a vice leader named; its structures: a treasure delivered.
 		Play("tap e_sideManageBT", "wait 100", "tap e_gmChangeNameBT", "wait 20", "tap e_inputGuildNameBT", "wait 5", "type Tea Society", "wait 10", "tap e_okBT", "wait 30",
 			"tap e_gmTraditionSettingBT", "wait 20", "tap e_iconTraditionChangeBT", "wait 5", "tap e_inputCommentBT", "wait 5", "type New members welcome.", "wait 10", "dump", "tap e_okBT", "wait 30",
 			"tap e_gmSubMasterBT", "wait 20", "dump", "tap e_appointBT 0", "wait 20", "dump", "tap e_okBT", "wait 30", "dump", "tap e_closeBT", "wait 10");
+		// The vice leader removed, the member expelled, a favourite student chosen.
+		Play("tap e_gmSubMasterRemovalBT", "wait 20", "tap e_removalBT 0", "wait 20", "dump", "tap e_okBT", "wait 30", "tap e_closeBT", "wait 10",
+			"tap e_gmForceWithdrawalBT", "wait 20", "tap e_kyouseidattaiBT 0", "wait 20", "tap e_okBT", "wait 30", "dump", "tap e_okBT", "wait 10", "tap e_closeBT", "wait 10",
+			"tap e_gmFavoriteSettingBT", "wait 30", "tap e_favoriteSetCBT", "wait 20", "dump", "tap e_choiseFavoriteBT 1", "wait 30", "tap e_side_returnBT", "wait 60");
 		Play("tap e_sideStructureBT", "wait 100", "tap e_structureSchoolRoom1BT", "wait 30", "dump", "tap e_sendBT 0", "wait 20", "tap e_plusBT", "wait 5", "dump", "tap e_okBT", "wait 20", "dump", "tap e_okBT", "wait 30");
+		// Back at the management, the guild disbanded.
+		Play("tap e_sideManageBT", "wait 100", "tap e_gmBreakUpBT", "wait 20", "dump", "tap e_okBT", "wait 100");
 		Assert.Contains("level guildTop", lines);
 		Assert.Contains("text lwfObject text_traditionComment: We meet after class.", lines);
 		Assert.Contains("text lwfObject text_boardComment: Practice is on Friday.", lines);
@@ -84,6 +91,10 @@ public class GuildMemberTests : PlayerRun
 		Assert.Contains("text lwfObject text_info: Hana joined the guild.", lines);
 		Assert.Contains("list memberScroll: 2 rows of LWFParts", lines);
 		Assert.Contains("text lwfObject text_post: Leader", lines);
+		// A member greeted from the members page: the greeting popups with their texts, the comment sent.
+		Assert.Contains("text lwfObject text_username_greeting: You greeted Hana.", lines);
+		Assert.Contains("request POST /api/greet/comment/2 200", lines);
+		Assert.Contains("text lwfObject text_comment_greeting3: Your comment was sent.", lines);
 		Assert.Contains("request POST /api/guild/organizer/name/modify/ 200", lines);
 		Assert.Contains("text lwfObject text_guildName: Tea Society", lines);
 		Assert.Contains("text lwfObject text_traditionComment: New members welcome.", lines);
@@ -92,6 +103,13 @@ public class GuildMemberTests : PlayerRun
 		Assert.Contains("text lwfObject text_viceAppoint: Make Hana vice leader?", lines);
 		Assert.Contains("request POST /api/guild/organizer/assignment/submaster/ 200", lines);
 		Assert.Contains("list viceAppointScroll: 0 rows", lines);
+		Assert.Contains("text lwfObject text_viceRemoval: Remove Hana as vice leader?", lines);
+		Assert.Contains("request POST /api/guild/organizer/removal/submaster/ 200", lines);
+		Assert.Contains("text lwfObject text_notify: Hana was removed from the guild.", lines);
+		Assert.Contains("list choiceFavoriteScroll: 8 rows of LWFParts", lines);
+		Assert.Contains("request POST /api/guild/organizer/favorite/ 200", lines);
+		Assert.Contains("text lwfObject text_breakUp: Disband Tea Club?", lines);
+		Assert.Contains("request POST /api/guild/organizer/disband/ 200", lines);
 		Assert.Contains("level guildStructure", lines);
 		Assert.Contains("text lwfObject text_structureName: Blue classroom", lines);
 		Assert.Contains("list structurePossesScroll: 1 rows of LWFParts", lines);
