@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -104,10 +105,23 @@ public class PopupParts : UIParts, UIReceiver
 		PopupHandler handler;
 		if (this.handlerDict.TryGetValue(button.name, out handler) && handler != null) {
 			handler(button.name, this);
-		} else if (button.name == "closeBT") {
-			// 閉じるボタンはハンドラが無ければ閉じる
+		} else if (button.name == "closeBT" || (button.name == "okBT" || button.name == "cancelBT") && !takenInside("e_" + button.name)) {
+			// 閉じる・OK・キャンセルはハンドラが無ければ閉じる（ポップアップ自身のスクリプトが受けるOK・キャンセルはそのスクリプトが閉じる）
 			hide();
 		}
+	}
+
+	/// <summary>
+	/// ポップアップ自身のスクリプト（お知らせ、回復、メンテナンス）がボタンのメッセージを受けるか
+	/// </summary>
+	private bool takenInside(string message)
+	{
+		foreach (UIReceiver receiver in gameObject.GetComponentsInChildren<UIReceiver>(true)) {
+			if (receiver != (UIReceiver)this && receiver.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null) {
+				return true;
+			}
+		}
+		return false;
 	}
 	#endregion
 

@@ -10,8 +10,8 @@ public class RaidPvpRankingTests : PlayerRun
 	}
 
 	// The home's mission opens the raid's prepare screen, where the deck choice takes the second
-	// deck; the free start attacks the boss and loses: the result's pages (a tap each) lead back to
-	// the prepare screen, whose call for help lists the rescuers. The help list's second boss is won:
+	// deck (its OK closes the popup); the free start attacks the boss and loses: the result's pages
+	// (a tap each) lead back to the prepare screen, whose call for help lists the rescuers. The help list's second boss is won:
 	// the result's pages and the subdue reward popup lead back to the help list; the scenario
 	// select's records list the past raids and a row's detail its members.
 	[Fact]
@@ -23,6 +23,8 @@ public class RaidPvpRankingTests : PlayerRun
 			"tap e_startFreePtBT", "wait 600", "tap e_winBT", "wait 300", "tap m_touchArea", "wait 300", "tap m_touchArea", "wait 300", "tap m_touchArea", "wait 300", "dump",
 			"tap e_okBT", "wait 200", "tap e_scenarioQuestBT", "wait 200", "tap e_solveRecordBT", "wait 100", "dump", "tap e_memberDetailBT 1", "wait 100", "dump");
 		Assert.Contains("popup Popup.deckSelect", lines);
+		// The deck choice's OK closes its popup (the dump lists no popup).
+		Assert.NotEqual("popup Popup.deckSelect", lines[lines.IndexOf("level raidPrepare", lines.IndexOf("level raidPrepare") + 1) + 1]);
 		Assert.Contains("text lwfObject text_deck: Deck 2", lines);
 		Assert.Contains("request POST /api/raid/attack/3/7/ 200", lines);
 		Assert.Contains("text lwfObject text_bossHpDefault: 571/1000", lines);
@@ -42,8 +44,8 @@ public class RaidPvpRankingTests : PlayerRun
 
 	// The home's PvP button lists the rivals, and its fight record the past battles; the second
 	// rival's fight button opens the prepare screen with that rival, where the change of class takes
-	// the second deck, and its start sends the battle, which goes on to the result with its growth
-	// popup; the result's search goes back to the top (the home-to-PvP change runs about 120
+	// the second deck (its OK closes the popup), and its start sends the battle, which goes on to
+	// the result with its growth popup; the result's search goes back to the top (the home-to-PvP change runs about 120
 	// frames, so a tap before it ends is dropped by the game).
 	[Fact]
 	public void PvpRivalIsFought()
@@ -58,6 +60,7 @@ public class RaidPvpRankingTests : PlayerRun
 		Assert.Contains("text lwfObject text_rivalName: Second Rival", lines);
 		Assert.Contains("text lwfObject text_rivalRecord: 0W 2L", lines);
 		Assert.Contains("popup Popup.pvpPopUpChangeClass", lines);
+		Assert.NotEqual("popup Popup.pvpPopUpChangeClass", lines[lines.IndexOf("level pvpPrepare", lines.IndexOf("level pvpPrepare") + 1) + 1]);
 		Assert.Contains("text lwfObject text_playerClassName: Deck 2", lines);
 		Assert.Contains("request POST /api/battle/execute/ 200", lines);
 		Assert.Contains("level pvpBattle", lines);
@@ -95,6 +98,8 @@ public class RaidPvpRankingTests : PlayerRun
 		Assert.Contains("text lwfObject text_guildName: Tea Club", lines);
 		Assert.Equal(2, lines.Count(line => line == "request POST /api/ranking/weekly/pick 200"));
 		Assert.Contains("popup PopupGetReward(Clone)", lines);
+		// The reward popup's OK closes it: the last dump lists it no more.
+		Assert.DoesNotContain("popup PopupGetReward(Clone)", lines.Skip(lines.FindLastIndex(line => line.StartsWith("level "))));
 		Assert.Contains("text lwfObject text_playerName: Rival", lines);
 	}
 }
