@@ -3,8 +3,9 @@
 // message (e_NAME), as the part holding that button would be on a drawn screen; an open popup's
 // parts come first, the newest popup's before older ones, then the part whose receivers take the
 // message fewest times, then a list whose rows hold the button, then the screen's other parts,
-// then a list whose rows don't; a tap on a NAME that no part's receivers take lands on the part
-// of that name; else a button no receiver takes by name is a part's own: it acts on it through its
+// then a list whose rows don't (after them all, a part, or a list whose rows, carrying none of the
+// components that the button's handler reads off the part it came from); a tap on a NAME that no part's
+// receivers take lands on the part of that name; else a button no receiver takes by name is a part's own: it acts on it through its
 // callback (LWFParts.singleTapCallback), so the tap lands on a part that has one, or on a list
 // whose rows do. A tap that lands on a list goes to its row N (`tap NAME N`, 0 the first): that
 // row's part takes the touch as the list would hand it over (ScrollParts.onDown picks the row
@@ -52,7 +53,7 @@ namespace Player
 			// screen's other parts, but a list takes from its rows' receivers every button they take,
 			// so it holds a button only where its rows do.
 			List<GestureObserver.IGestureListener> hits = list.Where(l => l is UIParts && !(l is ScrollParts && ((ScrollParts)l).children.All(r => r.GetComponent<TextParts>() != null)) && !(l is TextParts) && !(l is TouchArea) && ((UIParts)l).contains(pos) && Takers((UIParts)l, message) > 0)
-				.OrderByDescending(l => shown.IndexOf(Popup(l))).ThenBy(l => Takers((UIParts)l, message)).ThenBy(l => !Rows(l) ? 1 : RowsHold((UIParts)l, message) ? 0 : 2).ToList();
+				.OrderByDescending(l => shown.IndexOf(Popup(l))).ThenBy(l => Lacks((UIParts)l, message)).ThenBy(l => Takers((UIParts)l, message)).ThenBy(l => !Rows(l) ? 1 : RowsHold((UIParts)l, message) ? 0 : 2).ToList();
 			GestureObserver.IGestureListener hit = hits.FirstOrDefault();
 			// Separate parts that hold the button alike: the N-th of them.
 			if (hit != null && !Rows(hit) && Row > 0) {
@@ -129,6 +130,32 @@ namespace Player
 			return method.Name != handler.Name || method == handler ? Enumerable.Empty<MethodBase>() : method.GetMethodBody() != null ? new[] { method }
 				: method.DeclaringType.Assembly.GetTypes().Where(t => !t.IsAbstract && method.DeclaringType.IsAssignableFrom(t))
 					.Select(t => t.GetMethod(method.Name, Methods)).Where(m => m != null && m.GetMethodBody() != null);
+		}
+
+		// A handler that reads a component off the part it came from (ev.parts.gameObject.GetComponent<T>():
+		// the ldfld, then two calls) takes its button from a part (or a list's row) that carries one
+		// it reads before one that carries none: GuildTopScene.e_userDetailBT reads an invite row's
+		// GuildInviteList.
+		static bool Lacks(UIParts parts, string message)
+		{
+			IEnumerable<GameObject> carriers = Rows(parts) ? RowsOf(parts) : new[] { parts.gameObject };
+			List<System.Type> read = Receivers(parts).SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>(true).Where(c => c.gameObject == r))
+				.Select(c => c.GetType().GetMethod(message, Methods)).Where(m => m != null).SelectMany(PartReads).ToList();
+			return read.Count > 0 && !read.Any(t => carriers.Any(g => g.GetComponentsInChildren<Component>(true).Any(c => c.gameObject == g && t.IsInstanceOfType(c))));
+		}
+
+		static IEnumerable<System.Type> PartReads(MethodInfo handler)
+		{
+			int part = typeof(UIEvent).GetField("parts").MetadataToken;
+			byte[] il = handler.GetMethodBody().GetILAsByteArray();
+			for (int i = 0; i + 15 <= il.Length; i++) {
+				if (il[i] == 0x7B && System.BitConverter.ToInt32(il, i + 1) == part && il[i + 5] == 0x6F && (il[i + 10] == 0x6F || il[i + 10] == 0x28)) {
+					MethodBase get = handler.Module.ResolveMethod(System.BitConverter.ToInt32(il, i + 11));
+					if (get.Name == "GetComponent" && get.IsGenericMethod) {
+						yield return get.GetGenericArguments()[0];
+					}
+				}
+			}
 		}
 
 		static bool Holds(GameObject row, string field)
