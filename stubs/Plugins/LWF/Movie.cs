@@ -37,8 +37,9 @@ namespace LWF
 
 	/// <summary>
 	/// A blank movie clip: children are made on first lookup and kept; a frame or label asked for
-	/// exists (labels get the next frame number); a played movie steps to its last frame within
-	/// three execs, then stops and tells its LWF that it ended (with the label it was played from).
+	/// exists (labels get the next frame number, or the one LabelFrames gives); a played movie steps
+	/// to its last frame within three execs, then stops and tells its LWF that it ended (with the
+	/// label it was played from).
 	/// </summary>
 	public class Movie : IObject
 	{
@@ -55,6 +56,8 @@ namespace LWF
 		// The label of the last GotoAndPlay by label (null after a play by frame number).
 		internal string m_playLabel;
 		private Dictionary<string, int> m_labels = new Dictionary<string, int>();
+		// The frames of the labels that the game reads back as frame numbers ("movie.label"; the start fills it).
+		public static readonly Dictionary<string, int> LabelFrames = new Dictionary<string, int>();
 		// Children, linked through linkInstance, and attached movies by depth (Calc.Walk reads both).
 		private IObject m_instanceHead;
 		private SortedDictionary<int, Movie> m_attachedMovieList = new SortedDictionary<int, Movie>();
@@ -116,7 +119,10 @@ namespace LWF
 			int frame;
 			if (!m_labels.TryGetValue(label, out frame))
 			{
-				frame = ++m_totalFrames;
+				// A label that the game's tables place (LabelFrames, by movie and label) keeps its frame.
+				if (!LabelFrames.TryGetValue(name + "." + label, out frame))
+					frame = m_totalFrames + 1;
+				m_totalFrames = Math.Max(m_totalFrames, frame);
 				m_labels[label] = frame;
 			}
 			return frame;
