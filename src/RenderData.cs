@@ -33,6 +33,14 @@ public class RenderData : MonoBehaviour
 	[HideInInspector]
 	public Dictionary<string, int> sharedLayers = new Dictionary<string, int>();
 
+	/// <summary>
+	/// レイヤーを割り当て直す（作った時と同じ呼び出し）。suspendedの間はレイヤーを返している
+	/// </summary>
+	[HideInInspector]
+	public System.Action retake;
+	[HideInInspector]
+	public bool suspended;
+
 	private void OnDestroy()
 	{
 		if (Singleton<RenderManager>.instance != null) {

@@ -56,6 +56,7 @@ public class RenderManager : Singleton<RenderManager>
 	public UpperRenderData createUpperRenderData(GameObject go, RenderDataSetupFunc func, RenderData parent = null)
 	{
 		UpperRenderData rd = getRenderData<UpperRenderData>(go, parent, upperDepth);
+		rd.retake = () => createUpperRenderData(go, func, parent);
 		rd.layer = sharedLayer(parent, "upper", upperDepth);
 		func(rd);
 		return rd;
@@ -67,6 +68,7 @@ public class RenderManager : Singleton<RenderManager>
 	public Live2DFrontRenderData createLive2DFrontRenderData(GameObject go, RenderDataSetupFunc func, RenderData parent)
 	{
 		Live2DFrontRenderData rd = getRenderData<Live2DFrontRenderData>(go, parent, live2DFrontDepth);
+		rd.retake = () => createLive2DFrontRenderData(go, func, parent);
 		rd.layer = sharedLayer(parent, "live2DFront", live2DFrontDepth);
 		func(rd);
 		return rd;
@@ -78,6 +80,7 @@ public class RenderManager : Singleton<RenderManager>
 	public ScrollRenderData createScrollRenderData(GameObject go, RenderDataSetupFunc func, RenderData parent)
 	{
 		ScrollRenderData rd = getRenderData<ScrollRenderData>(go, parent, scrollDepth);
+		rd.retake = () => createScrollRenderData(go, func, parent);
 		// 初回だけ割り当てる（initRenderが何度呼ばれても同じレイヤー）
 		if (rd.layers.Count == 0) {
 			rd.maskLayer = allocLayer();
@@ -122,6 +125,37 @@ public class RenderManager : Singleton<RenderManager>
 		if (!this.renderDataList.Remove(rd)) {
 			return;
 		}
+		returnLayers(rd);
+	}
+
+	/// <summary>
+	/// 離れたシーン（SceneManagerが残して隠す）の描画データのレイヤーとカメラを返す
+	/// </summary>
+	public void suspend(GameObject scene)
+	{
+		foreach (RenderData rd in scene.GetComponentsInChildren<RenderData>(true)) {
+			if (this.renderDataList.Contains(rd) && !rd.suspended) {
+				returnLayers(rd);
+				rd.suspended = true;
+			}
+		}
+	}
+
+	/// <summary>
+	/// 戻ったシーンの描画データにレイヤーとカメラを割り当て直す（親から順に）
+	/// </summary>
+	public void resume(GameObject scene)
+	{
+		foreach (RenderData rd in scene.GetComponentsInChildren<RenderData>(true)) {
+			if (rd.suspended) {
+				rd.suspended = false;
+				rd.retake();
+			}
+		}
+	}
+
+	private void returnLayers(RenderData rd)
+	{
 		foreach (int layer in rd.layers) {
 			freeLayer(layer);
 		}
@@ -143,6 +177,9 @@ public class RenderManager : Singleton<RenderManager>
 		T rd = go.GetComponent<T>();
 		if (rd == null) {
 			rd = go.AddComponent<T>();
+		}
+		// 既に付いていた描画データも貸し出し中に数える（release、suspendで返せるように）
+		if (!this.renderDataList.Contains(rd)) {
 			this.renderDataList.Add(rd);
 		}
 		rd.parent = parent;

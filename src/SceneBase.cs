@@ -127,11 +127,12 @@ public class SceneBase : MonoBehaviour
 
 	#region テクスチャ
 	/// <summary>
-	/// シーンに戻った時にテクスチャを読み直す。シーン内のLWFPartsもここで登録し直す
+	/// シーンに戻った時にテクスチャと描画レイヤーを取り直す。シーン内のLWFPartsもここで登録し直す
 	/// </summary>
 	public void ReloadTexture()
 	{
 		attachScene();
+		Singleton<RenderManager>.instance.resume(gameObject);
 		foreach (LWFParts parts in gameObject.GetComponentsInChildren<LWFParts>(true)) {
 			if (parts.lwfObject != null) {
 				parts.ReloadTexture();
@@ -139,8 +140,12 @@ public class SceneBase : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// シーンを離れる時（隠して残す）にテクスチャと描画レイヤーを返す
+	/// </summary>
 	public virtual void UnloadTexture()
 	{
+		Singleton<RenderManager>.instance.suspend(gameObject);
 		foreach (LWFParts parts in gameObject.GetComponentsInChildren<LWFParts>(true)) {
 			if (parts.lwfObject != null) {
 				parts.UnloadTexture();
