@@ -1,5 +1,5 @@
 // The start's `dump`: the current level, the open popups, the texts the game set on screen, the
-// scroll lists with their rows and the running tweens.
+// scroll lists with their rows, the running tweens and where a drag left its part.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,6 +10,16 @@ namespace Player
 	public static class Dump
 	{
 		static readonly HashSet<PopupParts> open = new HashSet<PopupParts>();
+		// Where the last `drag` left its part as the finger came up (its moving object,
+		// TweenAnimationDetector.getTranslateObject).
+		static string dragged;
+
+		public static void Dragged(string name)
+		{
+			GameObject part = GameObject.Find(name);
+			Vector3 at = part == null ? Vector3.zero : TweenAnimationDetector.getTweenAnimationDetector(part).getTranslateObject().transform.position;
+			dragged = part == null ? null : "part " + name + " at " + at.x + ", " + at.y;
+		}
 
 		// A line for each popup that opened since the last look.
 		public static void ReportPopups()
@@ -48,6 +58,9 @@ namespace Player
 			// The tweens running (an object moved, scaled or turned by iTween) and what they carry.
 			foreach (iTween tween in UnityEngine.Object.FindObjectsOfType(typeof(iTween))) {
 				Console.WriteLine("tween " + tween.gameObject.name + " " + string.Join(",", tween.transform.Cast<Transform>().Select(t => t.name)));
+			}
+			if (dragged != null) {
+				Console.WriteLine(dragged);
 			}
 			// And the texts of text parts (rows of a text list, such as the home screen's feed).
 			foreach (TextParts part in UnityEngine.Object.FindObjectsOfType(typeof(TextParts))) {

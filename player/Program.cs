@@ -37,16 +37,28 @@ namespace Player
 			EngineHost.SceneText = SceneParts.Text;
 			EngineHost.RunTimeOnly = SceneParts.RunTimeOnly;
 			EngineHost.PartValues = SceneParts.PartValues;
+			// The guild's tradition icons, whose frames the code reads back (GuildManageScene, FreeGuildScene):
+			// an activity's label at its id (GuildConst.ACTIVITY_DICT); of the beginner's two, the label
+			// that a tap on one frame goes to (GuildConst.GetBegginer) at the other.
+			foreach (string icon in new[] { "iconTraditionMC", "searchGuildTraditionMC" }) {
+				foreach (KeyValuePair<int, string> activity in GuildConst.ACTIVITY_DICT) {
+					LWF.Movie.LabelFrames[icon + "." + activity.Value] = activity.Key;
+				}
+			}
+			foreach (string icon in new[] { "iconTraditionBeginnerMC", "searchGuildTraditionBeginnerMC" }) {
+				for (int frame = 1; frame <= 2; frame++) {
+					LWF.Movie.LabelFrames[icon + "." + GuildConst.GetBegginer(frame)] = 3 - frame;
+				}
+			}
 			foreach (KeyValuePair<string, Type> level in Levels.InBuild()) {
 				EngineHost.RegisterLevel(level.Key, level.Value, Levels.OtherNames(level.Key), Levels.Others(level.Key));
 				EngineHost.RegisterLevelObjects(level.Key, Levels.Objects(level.Key));
 			}
-			GameObject camera = new GameObject("Main Camera");
-			camera.tag = "MainCamera";
-			camera.AddComponent<Camera>();
+			// The game's own main camera, with its default settings.
+			Seisyunhime.createMainCamera();
 			if (name != null) {
 				// The camera stands for the one the level holds, so it stays through the load.
-				UnityEngine.Object.DontDestroyOnLoad(camera);
+				UnityEngine.Object.DontDestroyOnLoad(Camera.main.gameObject);
 				Open(name);
 				return;
 			}
@@ -107,10 +119,13 @@ namespace Player
 				return true;
 			case "drag":
 				// A touch on the part NAME moved DX, DY pixels over a press's frames (TestParts.onDrag).
+				// The dump tells where the part was as the finger came up.
 				string[] drag = arg.Split(' ');
 				GestureObserver.instance.hitSelectListener = Touch.Hit;
 				EngineHost.Tap(drag[0], PressFrames, new Vector2(float.Parse(drag[1]), float.Parse(drag[2])));
-				EngineHost.Frames(StepFrames + PressFrames);
+				EngineHost.Frames(1 + PressFrames);
+				Dump.Dragged(drag[0]);
+				EngineHost.Frames(StepFrames - 1);
 				return true;
 			case "type":
 				EngineHost.SetKeyboardText(arg);

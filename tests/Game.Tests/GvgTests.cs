@@ -64,6 +64,8 @@ public class GvgBattleTests : PlayerRun
 		Play("tap e_specialSkillBT", "wait 30", "dump", "tap e_commandBT 0", "wait 120", "dump",
 			"tap e_changeBT", "wait 30", "tap e_memverListlBT 0", "wait 20", "dump", "tap e_okBT", "wait 200");
 		Assert.Contains("request GET /api/guildbattle/battle/index 200", lines);
+		// The screens left behind (kept by the scene changes) gave their render layers back.
+		Assert.DoesNotContain("[Error] RenderManager: no free layer", errors);
 		Assert.Contains("level GvgBattle", lines);
 		Assert.Contains("text lwfObject text_enemyGuildName: Chess Club", lines);
 		Assert.Contains("request GET /api/guildbattle/battle/update/data/0/0 200", lines);

@@ -18,6 +18,8 @@ public abstract class PlayerRun : IDisposable
 	Process player;
 	readonly List<string> output = new List<string>();
 	readonly List<string> exceptions = new List<string>();
+	// The errors the game logged (Debug.LogError) on the player's stderr.
+	protected readonly List<string> errors = new List<string>();
 
 	protected PlayerRun(string variant = null)
 	{
@@ -43,7 +45,10 @@ public abstract class PlayerRun : IDisposable
 		start.Environment["GAME_DATA_DIR"] = dataDir;
 		player = Process.Start(start);
 		player.OutputDataReceived += (sender, line) => { if (line.Data != null) lock (output) output.Add(line.Data); };
-		player.ErrorDataReceived += (sender, line) => { if (line.Data != null && line.Data.StartsWith("[Exception]")) lock (exceptions) exceptions.Add(line.Data); };
+		player.ErrorDataReceived += (sender, line) => {
+			if (line.Data != null && line.Data.StartsWith("[Exception]")) lock (exceptions) exceptions.Add(line.Data);
+			if (line.Data != null && line.Data.StartsWith("[Error]")) lock (errors) errors.Add(line.Data);
+		};
 		player.BeginOutputReadLine();
 		player.BeginErrorReadLine();
 		Play("wait 60");

@@ -3,7 +3,8 @@ using Xunit;
 // The levels no code changes scene to, opened by name on the data folder of a run to the home
 // screen (its master data): the popup test's held Space key scales its popup, the boss battle
 // prototype starts with its boss (Resources/boss.json) and its six cards, which attack when tapped
-// before the boss's turn; the present box test's check boxes act each on its own.
+// before the boss's turn; the present box test's check boxes act each on its own; the test part
+// follows a drag.
 public class TestLevelTests : PlayerRun
 {
 	[Fact]
@@ -23,6 +24,9 @@ public class TestLevelTests : PlayerRun
 		// The second check box only logs its name; the first opens the shop.
 		Reopen("PresentBoxTest");
 		Play("tap checkedBT 1", "wait 30", "dump", "tap checkedBT 0", "wait 100");
+		// The draggable part follows the finger through the game's main camera.
+		Reopen("TestParts");
+		Play("tap part", "wait 30", "drag part 200 100", "dump");
 		var run = string.Join("\n", lines);
 		Assert.Contains("level PopupTest\npopup Popup\nlevel PopupTest\npopup Popup\nlevel PopupTest\npopup Popup\ntween iTweenScale Popup", run);
 		Assert.Contains("text lwfObject text_subjectName: Math testLv.1", run);
@@ -31,5 +35,6 @@ public class TestLevelTests : PlayerRun
 		// The boss's attack picks its targets at random (BossBattleUtils.GetRandom): some are hit.
 		Assert.Contains("text lwfObject text_hp: 20/30", lines);
 		Assert.Matches("level PresentBoxTest\nlevel PresentBoxTest\n(request .*\n)*level shop", run);
+		Assert.Contains("part part at 166.85934, 83.42967", lines);
 	}
 }
