@@ -51,7 +51,7 @@ public class GuildMemberTests : PlayerRun
 	{
 		Play("tap e_menuGuildBT", "wait 200", "dump", "tap e_tabBoardBT", "wait 30", "tap e_contributeBT", "wait 20", "tap e_inputContributeBT", "wait 5", "type See you there!", "wait 10", "dump", "tap e_okBT", "wait 30");
 		Play("tap e_dustBoxBT", "wait 20", "dump", "tap e_deleteBT", "wait 30", "tap e_tabInviteBT", "wait 30", "tap e_allApplyBT", "wait 30", "dump", "tap e_okBT", "wait 30",
-			"tap e_userDetailBT 1", "wait 100", "tap e_side_returnBT", "wait 100", "tap e_sideInfoBT", "wait 100", "dump",
+			"tap e_userDetailBT 1", "wait 100", "tap e_side_returnBT", "wait 200", "tap e_sideInfoBT", "wait 100", "dump",
 			"tap e_tabSituationBT", "wait 30", "dump", "tap e_tabMemberBT", "wait 30", "dump");
 		// The guild's management: renamed, its tradition set, a vice leader named; its structures: a treasure delivered.
 		Play("tap e_sideManageBT", "wait 100", "tap e_gmChangeNameBT", "wait 20", "tap e_inputGuildNameBT", "wait 5", "type Tea Society", "wait 10", "tap e_okBT", "wait 30",
