@@ -74,6 +74,8 @@ public class GvgBattleTests : PlayerRun
 		Assert.True(lines.Contains("text lwfObject text_GvGTime: 0:29:37") && lines.Contains("text lwfObject text_GvGTime: 0:29:35"));
 		Assert.Contains("text lwfObject text_playerGuildName: Tea Club", lines);
 		Assert.Contains("request GET /api/guildbattle/battle/index 200", lines);
+		// The screens left behind (kept by the scene changes) gave their render layers back.
+		Assert.DoesNotContain("[Error] RenderManager: no free layer", errors);
 		Assert.Contains("level GvgBattle", lines);
 		Assert.Contains("text lwfObject text_enemyGuildName: Chess Club", lines);
 		Assert.Contains("request GET /api/guildbattle/battle/update/data/0/0 200", lines);
