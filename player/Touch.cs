@@ -4,7 +4,8 @@
 // parts come first, the newest popup's before older ones, then the part whose receivers take the
 // message fewest times, then a list whose rows hold the button, then the screen's other parts,
 // then a list whose rows don't (after them all, a part, or a list whose rows, carrying none of the
-// components that the button's handler reads off the part it came from); a tap on a NAME that no part's
+// components that the button's handler reads off the part it came from, or none while a list whose rows
+// carry them lies away from the finger: hidden); a tap on a NAME that no part's
 // receivers take lands on the part of that name; else a button no receiver takes by name is a part's own: it acts on it through its
 // callback (LWFParts.singleTapCallback), so the tap lands on a part that has one, or on a list
 // whose rows do. A tap that lands on a list goes to its row N (`tap NAME N`, 0 the first): that
@@ -55,6 +56,10 @@ namespace Player
 			List<GestureObserver.IGestureListener> hits = list.Where(l => l is UIParts && !(l is ScrollParts && ((ScrollParts)l).children.All(r => r.GetComponent<TextParts>() != null)) && !(l is TextParts) && !(l is TouchArea) && ((UIParts)l).contains(pos) && Takers((UIParts)l, message) > 0)
 				.OrderByDescending(l => shown.IndexOf(Popup(l))).ThenBy(l => Lacks((UIParts)l, message)).ThenBy(l => Takers((UIParts)l, message)).ThenBy(l => !Rows(l) ? 1 : RowsHold((UIParts)l, message) ? 0 : 2).ToList();
 			GestureObserver.IGestureListener hit = hits.FirstOrDefault();
+			// A button of a list's rows (they carry what its handler reads, no part under the finger does) while the list lies off the finger (hidden): on none.
+			if (hit != null && Lacks((UIParts)hit, message) && list.Any(l => l is UIParts && Rows(l) && !((UIParts)l).contains(pos) && Takers((UIParts)l, message) > 0 && !Lacks((UIParts)l, message))) {
+				return null;
+			}
 			// Separate parts that hold the button alike: the N-th of them.
 			if (hit != null && !Rows(hit) && Row > 0) {
 				return hits.Where(l => !Rows(l) && Popup(l) == Popup(hit) && Takers((UIParts)l, message) == Takers((UIParts)hit, message)).ElementAtOrDefault(Row);

@@ -108,14 +108,15 @@ public class GvgBattleTests : PlayerRun
 	public void HealCommandIsSent()
 	{
 		Play("tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 200", "tap e_goGvgBattleBT", "wait 1800", "tap e_healBT", "wait 30", "tap e_commandBT", "wait 60", "dump",
-			"tap e_specialSkillBT", "wait 30", "tap e_commandBT 0", "wait 120", "dump", "tap e_recoveryMiniGameBT", "wait 10", "dump",
-			"wait 50", "tap touchBT", "wait 150", "dump", "tap e_recoveryApBT", "wait 30", "tap e_recoveryMiniGameBT", "wait 10", "dump", "wait 300");
+			"tap e_recoveryMiniGameBT", "wait 10", "dump", "wait 50", "tap touchBT", "wait 150", "dump",
+			"tap e_specialSkillBT", "wait 30", "tap e_commandBT 0", "wait 120", "dump", "tap e_changeBT", "wait 30", "tap e_memverListlBT 0", "wait 20", "tap e_okBT", "wait 200", "dump",
+			"tap e_recoveryApBT", "wait 30", "tap e_recoveryMiniGameBT", "wait 10", "dump", "tap e_specialSkillBT", "wait 30", "tap e_commandBT 0", "wait 60", "dump", "wait 300");
 		// After a minute of polling, the heal's answer (a newer history) is applied on screen, and
-		// the polls and a performance after it keep it.
+		// the polls, a performance and a shift after it keep it.
 		int heal = lines.IndexOf("request POST /api/guildbattle/battle/attack/execute/ 200");
 		Assert.True(heal > 0 && lines.Take(heal).Count(l => l.StartsWith("request GET /api/guildbattle/battle/update/data/")) >= 5);
 		Assert.True(lines.IndexOf("text lwfObject text_life: 100/100", heal) > heal);
-		Assert.True(lines.IndexOf("request POST /api/guildbattle/battle/performance/execute/ 200") > heal);
+		Assert.True(lines.IndexOf("request POST /api/guildbattle/battle/shift/ 200") > heal);
 		Assert.Equal("text lwfObject text_life: 100/100", lines.Last(l => l.StartsWith("text lwfObject text_life: ")));
 		Assert.Equal("level GvgBattle", lines.Last(l => l.StartsWith("level ")));
 		// The recovery roulette comes in (its frame slides to the middle).
@@ -126,5 +127,9 @@ public class GvgBattleTests : PlayerRun
 		Assert.True(roulette > 0 && lines.IndexOf("text lwfObject text_ap:  30/ 30", roulette) > roulette);
 		Assert.Contains(lines.Skip(roulette), l => l.StartsWith("request GET /api/guildbattle/battle/update/data/"));
 		Assert.DoesNotContain("tween _rouletteFrameLwf lwfObject", lines.Skip(lines.LastIndexOf("level GvgBattle")));
+		// A performance after the roulette is run; with the AP recovery open again it is refused,
+		// and a tap on the hidden command list reaches none.
+		Assert.True(lines.IndexOf("request POST /api/guildbattle/battle/performance/execute/ 200") > roulette);
+		Assert.Single(lines, "request POST /api/guildbattle/battle/performance/execute/ 200");
 	}
 }
