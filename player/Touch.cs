@@ -137,7 +137,8 @@ namespace Player
 		// A handler that reads a component off the part it came from (ev.parts.gameObject.GetComponent<T>():
 		// the ldfld, then two calls) takes its button from a part (or a list's row) that carries one
 		// it reads before one that carries none: GuildTopScene.e_userDetailBT reads an invite row's
-		// GuildInviteList.
+		// GuildInviteList; a handler that hands its event on reads what the one it hands it to reads
+		// (ScenarioQuestEventScene.e_playerRewardDetailBT, its reward tab's RankingPlayerRewardItem).
 		static bool Lacks(UIParts parts, string message)
 		{
 			IEnumerable<GameObject> carriers = Rows(parts) ? RowsOf(parts) : new[] { parts.gameObject };
@@ -146,12 +147,15 @@ namespace Player
 			return read.Count > 0 && !read.Any(t => carriers.Any(g => g.GetComponentsInChildren<Component>(true).Any(c => c.gameObject == g && t.IsInstanceOfType(c))));
 		}
 
-		static IEnumerable<System.Type> PartReads(MethodInfo handler)
+		static IEnumerable<System.Type> PartReads(MethodBase handler)
 		{
 			int part = typeof(UIEvent).GetField("parts").MetadataToken;
 			byte[] il = handler.GetMethodBody().GetILAsByteArray();
-			for (int i = 0; i + 15 <= il.Length; i++) {
-				if (il[i] == 0x7B && System.BitConverter.ToInt32(il, i + 1) == part && il[i + 5] == 0x6F && (il[i + 10] == 0x6F || il[i + 10] == 0x28)) {
+			for (int i = 0; i + 5 <= il.Length; i++) {
+				foreach (System.Type passed in il[i] == 0x28 || il[i] == 0x6F ? Handlers(handler, System.BitConverter.ToInt32(il, i + 1)).SelectMany(PartReads) : Enumerable.Empty<System.Type>()) {
+					yield return passed;
+				}
+				if (i + 15 <= il.Length && il[i] == 0x7B && System.BitConverter.ToInt32(il, i + 1) == part && il[i + 5] == 0x6F && (il[i + 10] == 0x6F || il[i + 10] == 0x28)) {
 					MethodBase get = handler.Module.ResolveMethod(System.BitConverter.ToInt32(il, i + 11));
 					if (get.Name == "GetComponent" && get.IsGenericMethod) {
 						yield return get.GetGenericArguments()[0];
