@@ -1,8 +1,10 @@
 // Where a tap lands: a blank LWF has no shapes, so every part covers the screen; the part a tap on
 // a named button reaches is one under the finger whose receivers take that button's
 // message (e_NAME), as the part holding that button would be on a drawn screen; an open popup's
-// parts come first, the newest popup's before older ones, then the part whose receivers take the
-// message fewest times, then a list whose rows hold the button, then the screen's other parts,
+// parts come first, the newest popup's before older ones, then one none of whose receivers hands
+// the message on to another's handler of its name (which would get it twice), then one that not only
+// the scene takes it on (a window's, the festival AP recovery's close), then the part whose receivers
+// take the message fewest times, then a list whose rows hold the button, then the screen's other parts,
 // then a list whose rows don't (after them all, a part, or a list whose rows, carrying none of the
 // components that the button's handler reads off the part it came from, or none while a list whose rows
 // carry them lies away from the finger: hidden); a tap on a NAME that no part's
@@ -50,11 +52,12 @@ namespace Player
 			shown.AddRange(open.Except(shown));
 			// An empty scroll list shows no button of its own (its rows do), nor does a list of text rows, a text part or a touch plane. An open popup lies over
 			// the screen and the newest over the others; a button's message reaches its handler once,
-			// so the part whose receivers take it fewest times holds it; a list's rows lie over the
+			// a window's parts lie over the scene's bare ones, and the part whose receivers take it
+			// fewest times holds it; a list's rows lie over the
 			// screen's other parts, but a list takes from its rows' receivers every button they take,
 			// so it holds a button only where its rows do.
 			List<GestureObserver.IGestureListener> hits = list.Where(l => l is UIParts && !(l is ScrollParts && ((ScrollParts)l).children.All(r => r.GetComponent<TextParts>() != null)) && !(l is TextParts) && !(l is TouchArea) && ((UIParts)l).contains(pos) && Takers((UIParts)l, message) > 0)
-				.OrderByDescending(l => shown.IndexOf(Popup(l))).ThenBy(l => Lacks((UIParts)l, message)).ThenBy(l => Takers((UIParts)l, message)).ThenBy(l => !Rows(l) ? 1 : RowsHold((UIParts)l, message) ? 0 : 2).ToList();
+				.OrderByDescending(l => shown.IndexOf(Popup(l))).ThenBy(l => Lacks((UIParts)l, message)).ThenBy(l => Twice((UIParts)l, message)).ThenBy(l => Bare((UIParts)l, message)).ThenBy(l => Takers((UIParts)l, message)).ThenBy(l => !Rows(l) ? 1 : RowsHold((UIParts)l, message) ? 0 : 2).ToList();
 			GestureObserver.IGestureListener hit = hits.FirstOrDefault();
 			// A button of a list's rows (they carry what its handler reads, no part under the finger does) while the list lies off the finger (hidden): on none.
 			if (hit != null && Lacks((UIParts)hit, message) && list.Any(l => l is UIParts && Rows(l) && !((UIParts)l).contains(pos) && Takers((UIParts)l, message) > 0 && !Lacks((UIParts)l, message))) {
@@ -110,8 +113,7 @@ namespace Player
 		// button needs no part. Or the button is a kind of row's (RowData).
 		static bool RowsHold(UIParts list, string message)
 		{
-			return RowData.ContainsKey(message.Substring(2)) || Receivers(list).SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>(true).Where(c => c.gameObject == r))
-				.Select(c => c.GetType().GetMethod(message, Methods)).Where(m => m != null).Any(ReadsRow);
+			return RowData.ContainsKey(message.Substring(2)) || HandlersOf(list, message).Any(ReadsRow);
 		}
 
 		// A handler reads the row, or hands its event to a handler of its name (a scene's to its
@@ -121,8 +123,33 @@ namespace Player
 		{
 			int part = typeof(UIEvent).GetField("parts").MetadataToken;
 			byte[] il = handler.GetMethodBody().GetILAsByteArray();
-			return Enumerable.Range(0, System.Math.Max(0, il.Length - 4)).Any(i => il[i] == 0x7B && System.BitConverter.ToInt32(il, i + 1) == part
-				|| (il[i] == 0x28 || il[i] == 0x6F) && Handlers(handler, System.BitConverter.ToInt32(il, i + 1)).Any(ReadsRow));
+			return Enumerable.Range(0, System.Math.Max(0, il.Length - 4)).Any(i => il[i] == 0x7B && System.BitConverter.ToInt32(il, i + 1) == part) || Passes(handler).Any(ReadsRow);
+		}
+
+		static IEnumerable<MethodBase> Passes(MethodBase handler)
+		{
+			byte[] il = handler.GetMethodBody().GetILAsByteArray();
+			return Enumerable.Range(0, System.Math.Max(0, il.Length - 4)).Where(i => il[i] == 0x28 || il[i] == 0x6F).SelectMany(i => Handlers(handler, System.BitConverter.ToInt32(il, i + 1)));
+		}
+
+		// A part whose receivers' handler hands the button's event to another's of its name (the deck's
+		// to its tab's) would reach that handler twice, so the button lies on none of its kind.
+		static bool Twice(UIParts parts, string message)
+		{
+			return Takers(parts, message) > 1 && HandlersOf(parts, message).Any(m => Passes(m).Any(h => h.Name == message));
+		}
+
+		static IEnumerable<MethodInfo> HandlersOf(UIParts parts, string message)
+		{
+			return Receivers(parts).SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>(true).Where(c => c.gameObject == r))
+				.Select(c => c.GetType().GetMethod(message, Methods)).Where(m => m != null);
+		}
+
+		// A screen's bare part (only the scene takes the button) lies under a window of its own that
+		// takes it too (the festival battle's AP recovery, whose close the battle's handler also gets).
+		static bool Bare(UIParts parts, string message)
+		{
+			return Receivers(parts).Where(r => Takes(parts, r, message)).All(r => r.GetComponentsInChildren<SceneBase>(true).Any(c => c.gameObject == r));
 		}
 
 		static IEnumerable<MethodBase> Handlers(MethodBase handler, int token)
@@ -146,8 +173,7 @@ namespace Player
 		static bool Lacks(UIParts parts, string message)
 		{
 			IEnumerable<GameObject> carriers = Rows(parts) ? RowsOf(parts) : new[] { parts.gameObject };
-			List<System.Type> read = Receivers(parts).SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>(true).Where(c => c.gameObject == r))
-				.Select(c => c.GetType().GetMethod(message, Methods)).Where(m => m != null).SelectMany(PartReads).ToList();
+			List<System.Type> read = HandlersOf(parts, message).SelectMany(PartReads).ToList();
 			return read.Count > 0 && !read.Any(t => carriers.Any(g => g.GetComponentsInChildren<Component>(true).Any(c => c.gameObject == g && t.IsInstanceOfType(c))));
 		}
 

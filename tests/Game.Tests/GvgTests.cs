@@ -68,7 +68,9 @@ public class GvgBattleTests : PlayerRun
 		// The festival quest: two taps counted, sent on leaving, and counted in its next entry.
 		Play("tap e_recoveryQuestBT", "wait 100", "tap live2DTouchArea", "wait 60", "tap SerifTouchArea", "wait 60", "tap live2DTouchArea", "wait 60", "tap SerifTouchArea", "wait 60", "dump",
 			"tap e_side_returnBT", "wait 200", "tap e_recoveryQuestBT", "wait 100", "dump", "tap e_side_returnBT", "wait 200");
-		Play("tap e_specialSkillBT", "wait 30", "dump", "tap e_commandBT 0", "wait 120", "dump",
+		// The AP recovery opened (a performance refused while it is) and closed, then a performance.
+		Play("tap e_recoveryApBT", "dump", "wait 30", "tap e_specialSkillBT", "wait 30", "tap e_commandCloseBT", "dump", "wait 30",
+			"tap e_specialSkillBT", "wait 30", "dump", "tap e_commandBT 0", "wait 120", "dump",
 			"tap e_changeBT", "wait 30", "tap e_memverListlBT 0", "wait 20", "dump", "tap e_okBT", "wait 200");
 		// The home's festival timer counts down (two seconds between the dumps); the festival top names both guilds.
 		Assert.True(lines.Contains("text lwfObject text_GvGTime: 0:29:37") && lines.Contains("text lwfObject text_GvGTime: 0:29:35"));
@@ -92,6 +94,8 @@ public class GvgBattleTests : PlayerRun
 		Assert.Contains("text lwfObject text_area: Festival practice", lines);
 		Assert.Equal("request POST /api/gvgquest/execute/ 200", lines.Single(l => l.StartsWith("request POST /api/gvgquest/")));
 		Assert.Equal("text lwfObject text_areaPer: 20%", lines.Skip(lines.LastIndexOf("level gvgQuest")).First(l => l.StartsWith("text lwfObject text_areaPer: ")));
+		// The AP recovery slid in and, closed, out again.
+		Assert.Equal(2, lines.Count(l => l == "tween iTweenTranslate recoveryAp"));
 		// A performance: the guild's skill listed, run and shown counting down to its start.
 		Assert.Contains("text lwfObject text_title: Festival Spirit", lines);
 		Assert.Contains("request POST /api/guildbattle/battle/performance/execute/ 200", lines);
@@ -116,7 +120,8 @@ public class GvgBattleTests : PlayerRun
 		int heal = lines.IndexOf("request POST /api/guildbattle/battle/attack/execute/ 200");
 		Assert.True(heal > 0 && lines.Take(heal).Count(l => l.StartsWith("request GET /api/guildbattle/battle/update/data/")) >= 5);
 		Assert.True(lines.IndexOf("text lwfObject text_life: 100/100", heal) > heal);
-		Assert.True(lines.IndexOf("request POST /api/guildbattle/battle/shift/ 200") > heal);
+		int shift = lines.IndexOf("request POST /api/guildbattle/battle/shift/ 200");
+		Assert.True(shift > heal);
 		Assert.Equal("text lwfObject text_life: 100/100", lines.Last(l => l.StartsWith("text lwfObject text_life: ")));
 		Assert.Equal("level GvgBattle", lines.Last(l => l.StartsWith("level ")));
 		// The recovery roulette comes in (its frame slides to the middle).
@@ -131,5 +136,7 @@ public class GvgBattleTests : PlayerRun
 		// and a tap on the hidden command list reaches none.
 		Assert.True(lines.IndexOf("request POST /api/guildbattle/battle/performance/execute/ 200") > roulette);
 		Assert.Single(lines, "request POST /api/guildbattle/battle/performance/execute/ 200");
+		// The shift's answer carries the AP it cost (AP: 30 -> 20).
+		Assert.True(lines.IndexOf("text lwfObject text_ap:  20/ 30", shift) > shift);
 	}
 }
