@@ -229,6 +229,8 @@ namespace Player
 			// The teacher tab's material list (found by name too) and its number popup.
 			{ "CombineSelectTeacher.scrollParts", new[] { "combine/selectTeacherScrollArea" } },
 			{ "CombineScene.popupSelectTeacher", new[] { "combine/Popup.combinePopUpSelectTeacherNum" } },
+			// The rare material caution's movie (its title and comment).
+			{ "CombineScene.lwfPopupCaution", new[] { "combine/Popup.combinePopUpCaution" } },
 			{ "GuildTopScene.pages", new[] { "guildTop/tabTop", "guildTop/tabInvite", "guildTop/tabBoard" } },
 			{ "GuildInfoScene.pages", new[] { "guildInfo/tabInfo", "guildInfo/tabSituation", "guildInfo/tabMember" } },
 			// The guild members' greeting popups' scripts and the first's movie (the typed comment).

@@ -153,3 +153,29 @@ public class J5Tests : PlayerRun
 		Assert.Equal(2, lines.Count(l => l == "request POST /api/treasure/exchange/ 200"));
 	}
 }
+
+// J9 for a player who owns a rare card (the server stand-in's stones data).
+public class CombineRareTests : PlayerRun
+{
+	public CombineRareTests() : base("stones")
+	{
+		Play(ToHome);
+	}
+
+	// Training card 101 with the rare card as material asks first: the caution's cancel closes it
+	// unsent (the execute button works again), its OK sends the training, whose result plays.
+	[Fact]
+	public void CombineAsksBeforeARareMaterial()
+	{
+		Play("tap e_underMenuStudentBT", "tap e_studentCombineBT", "wait 200", "tap e_baseCard_tokkunBT", "wait 60", "tap e_selectCardBT 2", "wait 30", "tap e_okBT", "wait 60",
+			"tap e_sozaiCard_tokkunBT", "wait 60", "tap e_selectCardBT", "wait 30", "tap e_sideOkBT", "wait 60", "tap e_SideTokkunBT", "wait 30", "dump",
+			"tap e_cancelBT", "wait 30", "dump", "tap e_SideTokkunBT", "wait 30", "tap e_okBT", "wait 200", "dump");
+		int caution = lines.IndexOf("text lwfObject text_popUpComment: Rare students are selected. Continue?");
+		Assert.Equal("text lwfObject text_popUpTitle: Training", lines[caution - 1]);
+		int cancelled = lines.IndexOf("level combine", caution);
+		Assert.NotEqual("popup Popup.combinePopUpCaution", lines[cancelled + 1]);
+		Assert.Equal(2, lines.Count(l => l == "request POST /api/card/limitbreak 200"));
+		Assert.True(lines.IndexOf("request POST /api/card/limitbreak 200", cancelled) > lines.IndexOf("popup Popup.combinePopUpCaution", cancelled));
+		Assert.Contains("text MovieInstance.2 text_afterLv: <color=red>11</color>", lines);
+	}
+}
