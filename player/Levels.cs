@@ -244,7 +244,9 @@ namespace Player
 			{ "guildTop", new[] { "LWFParts.guildTopTab:LWFParts", "guildSideMenu:GuildSideMenu", "guildTitle:LWFParts", "guildTitle:GuildTitle", "tabTop/LWFParts.guildTopTop:LWFParts",
 				"tabInvite/LWFParts.guildTopInviteBase:LWFParts", "tabBoard/LWFParts.guildTopBoardBase:LWFParts", "tabBoard/LWFParts.guildTopBoardBase/boardScroll:VScrollParts", "Popup.PopUpGuildTopContribute:PopupParts",
 				"Popup.PopUpGuildTopInvite:LWFParts", "Popup.PopUpGuildTopInvite:PopupParts", "Popup.PopUpGuildTopInvite/ScrollArea:VScrollParts", "Popup.PopUpGuildTopDelete:LWFParts", "Popup.PopUpGuildTopDelete:PopupParts",
-				"tabTop:GuildTopTabTop", "tabInvite:GuildTopTabInvite", "tabBoard:GuildTopTabBoard" } },
+				"tabTop:GuildTopTabTop", "tabInvite:GuildTopTabInvite", "tabBoard:GuildTopTabBoard",
+				// The lead's handover to accept (shown by name, GuildTopTabTop.ShowAcceptPopup).
+				"Popup.PopUpGuildAgreement:LWFParts", "Popup.PopUpGuildAgreement:PopupParts" } },
 			// The guild info's tab, side menu, title and page movies, its member list, and its pages
 			// (GuildInfoScene.pages), each with its tab's part.
 			{ "guildInfo", new[] { "LWFParts.guildInfoTab:LWFParts", "guildSideMenu:GuildSideMenu", "guildTitle:LWFParts", "guildTitle:GuildTitle", "tabInfo/LWFParts.guildInfoTop:LWFParts",
@@ -270,7 +272,10 @@ namespace Player
 				"Popup.PopUpGuildManageNewMaster/newMasterScroll:VScrollParts", "Popup.PopUpGuildManageDelegation:LWFParts", "Popup.PopUpGuildManageDelegation:PopupParts",
 				"Popup.PopUpGuildManageWithdrawal:LWFParts", "Popup.PopUpGuildManageWithdrawal:PopupParts", "Popup.PopUpGuildManageWithdrawal:PopupGuildManageBase",
 				"Popup.PopUpGuildManageWithdrawal/forceWithdrawalScroll:VScrollParts", "Popup.PopUpGuildManageBreakUp:LWFParts", "Popup.PopUpGuildManageBreakUp:PopupParts",
-				"Popup.PopUpGuildManageChoiceFavorite:LWFParts", "Popup.PopUpGuildManageChoiceFavorite:PopupParts", "Popup.PopUpGuildManageChoiceFavorite/choiceFavoriteScroll:VScrollParts" } },
+				"Popup.PopUpGuildManageChoiceFavorite:LWFParts", "Popup.PopUpGuildManageChoiceFavorite:PopupParts", "Popup.PopUpGuildManageChoiceFavorite/choiceFavoriteScroll:VScrollParts",
+				// The join requests' list.
+				"Popup.PopUpGuildManageGreement:LWFParts", "Popup.PopUpGuildManageGreement:PopupParts", "Popup.PopUpGuildManageGreement:PopupGuildManageBase",
+				"Popup.PopUpGuildManageGreement/greementScroll:VScrollParts" } },
 			// The guild structures' top movie, side menu, detail (GuildStructureInfo, its movies and the
 			// treasure list) and the delivery popups.
 			{ "guildStructure", new[] { "LWFParts.guildStructureTop:LWFParts", "guildSideMenu:GuildSideMenu", "guildTitle:LWFParts", "guildTitle:GuildTitle",

@@ -60,8 +60,8 @@ public class GuildMemberTests : PlayerRun
 			"tap e_userDetailBT 1", "wait 100", "tap e_side_returnBT", "wait 200", "tap e_sideInfoBT", "wait 100", "dump",
 			"tap e_tabSituationBT", "wait 30", "dump", "tap e_tabMemberBT", "wait 30", "dump",
 			"tap e_inviteBT 1", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "dump", "tap e_closeBT", "wait 10");
-		// The guild's management: renamed, its tradition set, a vice leader named; its structures: a treasure delivered.
-		Play("tap e_sideManageBT", "wait 100", "tap e_gmChangeNameBT", "wait 20", "tap e_inputGuildNameBT", "wait 5", "type Tea Society", "wait 10", "tap e_okBT", "wait 30",
+		// The guild's management: the join requests (one refused, then approved), renamed, its tradition set, a vice leader named; its structures: a treasure delivered.
+		Play("tap e_sideManageBT", "wait 100", "tap e_gmAgreementBT", "wait 20", "dump", "tap e_rejectionBT 0", "wait 30", "tap e_agreementBT 0", "wait 30", "dump", "tap e_closeBT", "wait 10", "tap e_gmChangeNameBT", "wait 20", "tap e_inputGuildNameBT", "wait 5", "type Tea Society", "wait 10", "tap e_okBT", "wait 30",
 			"tap e_gmTraditionSettingBT", "wait 20", "tap e_iconTraditionChangeBT", "wait 5", "tap e_iconTraditionChangeBT", "wait 5", "tap e_iconTraditionBeginnerChangeBT", "wait 5", "tap e_inputCommentBT", "wait 5", "type New members welcome.", "wait 10", "dump", "tap e_okBT", "wait 30",
 			"tap e_gmSubMasterBT", "wait 20", "dump", "tap e_appointBT 0", "wait 20", "dump", "tap e_okBT", "wait 30", "dump", "tap e_closeBT", "wait 10");
 		// The vice leader removed, the member expelled, a favourite student chosen.
@@ -76,6 +76,12 @@ public class GuildMemberTests : PlayerRun
 		Assert.Contains("text lwfObject text_boardComment: Practice is on Friday.", lines);
 		Assert.Contains("text lwfObject text_inputContribute: See you there!", lines);
 		Assert.Contains("request POST /api/guild/bbs/post/ 200", lines);
+		// The join request waiting: told on the guild top, listed in its popup, refused and approved.
+		Assert.Contains("text lwfObject text_information: Join requests: 1", lines);
+		int requests = lines.IndexOf("text lwfObject text_manageTitle: Join requests");
+		Assert.True(requests > 0 && lines[requests + 2] == "text lwfObject text_agreementName: Yuki" && lines[requests + 3] == "list greementScroll: 1 rows of LWFParts");
+		int rejected = lines.IndexOf("request POST /api/guild/organizer/reject/ 200");
+		Assert.True(rejected > requests && lines.IndexOf("request POST /api/guild/organizer/approve/ 200") > rejected);
 		Assert.Contains("list inviteSrollObject: 2 rows of LWFParts", lines);
 		Assert.Contains("text TextParts(Clone).0 text: Invited Kaede", lines);
 		// The second player invited alone: the result names only her.
@@ -122,7 +128,8 @@ public class GuildMemberTests : PlayerRun
 	}
 }
 
-// J26: a guild member (not its leader) leaves the guild from the management screen; the leave's
+// J26: a guild's vice leader, to whom its leader hands the lead, refuses and then accepts it from
+// the guild top's notice, and leaves the guild from the management screen; the leave's
 // success sends the player to the free guild screen, which stays; an invitation's approval there
 // joins the second inviting guild, whose guild top opens.
 public class GuildLeaveTests : PlayerRun
@@ -135,8 +142,16 @@ public class GuildLeaveTests : PlayerRun
 	[Fact]
 	public void MemberLeavesTheGuild()
 	{
-		Play("tap e_menuGuildBT", "wait 200", "tap e_sideManageBT", "wait 100", "tap e_mWithdrawalBT", "wait 30", "dump", "tap e_okBT", "wait 200", "dump",
+		Play("tap e_menuGuildBT", "wait 200", "dump", "tap e_infoBT", "wait 30", "dump", "tap e_refuseBT", "wait 30", "dump", "tap e_okBT", "wait 20",
+			"tap e_infoBT", "wait 30", "tap e_agreementBT", "wait 30", "dump", "tap e_okBT", "wait 20",
+			"tap e_sideManageBT", "wait 100", "tap e_vgmWithdrawalBT", "wait 30", "dump", "tap e_okBT", "wait 200", "dump",
 			"tap e_kanyuuichiranBT", "wait 20", "tap e_agreementBT 1", "wait 200", "dump");
+		// The lead handed over: told on the guild top, its popup refused and then accepted, each closing it.
+		Assert.Contains("text lwfObject text_information: You have been asked to lead the guild.", lines);
+		int denied = lines.IndexOf("request POST /api/guild/organizer/denial/master/ 200"), declined = lines.IndexOf("text lwfObject text_notify: You declined to lead the guild.");
+		int accepted = lines.IndexOf("request POST /api/guild/organizer/accept/master/ 200"), led = lines.IndexOf("text lwfObject text_notify: You are now the guild leader.");
+		Assert.True(denied > lines.IndexOf("text lwfObject text_agreement: Become the guild leader?") && declined > denied && accepted > declined && led > accepted);
+		Assert.DoesNotContain("popup Popup.PopUpGuildAgreement", lines.Skip(denied).Take(declined - denied).Concat(lines.Skip(accepted).Take(led - accepted)));
 		Assert.Contains("text lwfObject text_traditionComment: Leave Tea Club?", lines);
 		var left = lines.Skip(lines.IndexOf("request POST /api/guild/organizer/leave/voluntary/ 200")).ToList();
 		Assert.Contains("request GET /api/guild/index/ 200", left);
