@@ -211,6 +211,16 @@ namespace GameServer
 			if (path == "api/guild/organizer/leave/voluntary" || path == "api/guild/organizer/disband") {
 				userData["guild"] = new JsonObject { ["joined"] = false };
 			}
+			// A guild invitation rejected is kept: the invitation lists (the list, the reject's answer) leave its guild out.
+			if (path == "api/guild/other/invite/reject") {
+				((JsonArray)userData.GetOrAdd("invites_rejected", _ => new JsonArray())).Add(body["guild_id"].ToString());
+				data["guild_list"] = Read("api/guild/other/invite/list")["guild_list"].DeepClone();
+			}
+			if (path.StartsWith("api/guild/other/invite/") && data["guild_list"] is JsonArray invites && userData.TryGetValue("invites_rejected", out JsonNode rejected)) {
+				foreach (JsonNode invite in invites.Where(g => rejected.AsArray().Any(id => (string)id == g["id"].ToString())).ToList()) {
+					invites.Remove(invite);
+				}
+			}
 			if (file == "api/guild/index" && userData.TryGetValue("guild", out JsonNode guild)) {
 				data = guild.DeepClone();
 			}
