@@ -221,6 +221,10 @@ namespace GameServer
 					invites.Remove(invite);
 				}
 			}
+			// A guild renamed: the answer carries the name sent.
+			if (path == "api/guild/organizer/name/modify") {
+				data["guild"]["name"] = body["guild_name"].DeepClone();
+			}
 			if (file == "api/guild/index" && userData.TryGetValue("guild", out JsonNode guild)) {
 				data = guild.DeepClone();
 			}
