@@ -121,6 +121,10 @@ namespace GameServer
 			if (path == "device/migrate" && ((string)body?["migrate_code"] ?? string.Empty).Length < MigrateCodeLength) {
 				return (406, Read("device/migrate_refused"));
 			}
+			// A shop use (a recovery, the student capacity) costs a stone: refused while the player's wallet holds none.
+			if (path == "api/shop/use" && (int)Read("api/wallet/query")["balance"] < 1) {
+				return (406, Read("api/shop/use_refused"));
+			}
 
 			string file = path;
 			foreach ((Regex pattern, string target) in Routes) {
