@@ -235,6 +235,16 @@ namespace GameServer
 			if (file == "api/user/status" && userData.TryGetValue("guild", out JsonNode joined)) {
 				data["is_guild_join"] = joined["joined"].DeepClone();
 			}
+			// A festival comment written is kept: the comment lists (index, the write's answer) carry it after their own, as the battle's player's.
+			if (path == "api/guildbattle/battle/comment/write") {
+				var comments = (JsonArray)userData.GetOrAdd("gvg_comments", _ => new JsonArray());
+				comments.Add(new JsonObject { ["id"] = data["comment_list"].AsArray().Count + comments.Count + 1, ["player_id"] = Read("api/guildbattle/battle/index")["gvg_player"]["player_id"].DeepClone(), ["created_at"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), ["message"] = body["comment"].DeepClone() });
+			}
+			if (path.StartsWith("api/guildbattle/battle/comment/") && userData.TryGetValue("gvg_comments", out JsonNode written)) {
+				foreach (JsonNode comment in written.AsArray()) {
+					data["comment_list"].AsArray().Add(comment.DeepClone());
+				}
+			}
 			if (StatusEvents.TryGetValue(file, out string eventName)) {
 				events.Add(new JsonObject { ["event_name"] = eventName, ["data"] = data.DeepClone() });
 			}
