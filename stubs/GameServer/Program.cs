@@ -245,6 +245,14 @@ namespace GameServer
 					data["comment_list"].AsArray().Add(comment.DeepClone());
 				}
 			}
+			// The login bonus rewards once a day: a later stamp that day answers it received (is_reward false).
+			if (path == "api/loginbonus/stamp") {
+				string today = DateTime.Today.ToString("yyyy-MM-dd");
+				if (userData.TryGetValue("loginbonus_stamped", out JsonNode stamped) && (string)stamped == today) {
+					data["is_reward"] = false;
+				}
+				userData["loginbonus_stamped"] = today;
+			}
 			if (StatusEvents.TryGetValue(file, out string eventName)) {
 				events.Add(new JsonObject { ["event_name"] = eventName, ["data"] = data.DeepClone() });
 			}
