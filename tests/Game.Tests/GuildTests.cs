@@ -61,7 +61,7 @@ public class GuildMemberTests : PlayerRun
 			"tap e_tabSituationBT", "wait 30", "dump", "tap e_tabMemberBT", "wait 30", "dump",
 			"tap e_inviteBT 1", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "dump", "tap e_closeBT", "wait 10");
 		// The guild's management: renamed, its tradition set, a vice leader named; its structures: a treasure delivered.
-		Play("tap e_sideManageBT", "wait 100", "tap e_gmChangeNameBT", "wait 20", "tap e_inputGuildNameBT", "wait 5", "type Tea Society", "wait 10", "tap e_okBT", "wait 30",
+		Play("tap e_sideManageBT", "wait 100", "tap e_gmChangeNameBT", "wait 20", "tap e_inputGuildNameBT", "wait 5", "type Chess Club", "wait 10", "tap e_okBT", "wait 30",
 			"tap e_gmTraditionSettingBT", "wait 20", "tap e_iconTraditionChangeBT", "wait 5", "tap e_iconTraditionChangeBT", "wait 5", "tap e_iconTraditionBeginnerChangeBT", "wait 5", "tap e_inputCommentBT", "wait 5", "type New members welcome.", "wait 10", "dump", "tap e_okBT", "wait 30",
 			"tap e_gmSubMasterBT", "wait 20", "dump", "tap e_appointBT 0", "wait 20", "dump", "tap e_okBT", "wait 30", "dump", "tap e_closeBT", "wait 10");
 		// The vice leader removed, the member expelled, a favourite student chosen.
@@ -99,7 +99,8 @@ public class GuildMemberTests : PlayerRun
 		Assert.Contains("request POST /api/greet/comment/2 200", lines);
 		Assert.Contains("text lwfObject text_comment_greeting3: Your comment was sent.", lines);
 		Assert.Contains("request POST /api/guild/organizer/name/modify/ 200", lines);
-		Assert.Contains("text lwfObject text_guildName: Tea Society", lines);
+		// The rename's answer carries the name typed.
+		Assert.Contains("text lwfObject text_guildName: Chess Club", lines.Skip(lines.IndexOf("request POST /api/guild/organizer/name/modify/ 200")));
 		Assert.Contains("text lwfObject text_traditionComment: New members welcome.", lines);
 		Assert.Contains("request POST /api/guild/organizer/tradition/ 200", lines);
 		Assert.Contains("list viceAppointScroll: 1 rows of LWFParts", lines);

@@ -63,7 +63,7 @@ public class GvgBattleTests : PlayerRun
 	public void BattleButtonOpensTheRunningBattleAndPollsIt()
 	{
 		Play("dump", "wait 60", "dump", "tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 200", "dump", "tap e_goGvgBattleBT", "wait 450", "dump",
-			"tap e_commentBT", "wait 30", "dump", "tap e_writeBT", "wait 20", "tap e_inputBT", "wait 5", "type Heal is ready", "wait 10", "tap e_writeBT", "wait 30", "dump",
+			"tap e_commentBT", "wait 30", "dump", "tap e_writeBT", "wait 20", "tap e_inputBT", "wait 5", "type Meet at the gate", "wait 10", "tap e_writeBT", "wait 30", "dump",
 			"tap e_closeBT", "wait 30", "dump");
 		// The festival quest: two taps counted, sent on leaving, and counted in its next entry.
 		Play("tap e_recoveryQuestBT", "wait 100", "tap live2DTouchArea", "wait 60", "tap SerifTouchArea", "wait 60", "tap live2DTouchArea", "wait 60", "tap SerifTouchArea", "wait 60", "dump",
@@ -90,6 +90,7 @@ public class GvgBattleTests : PlayerRun
 		Assert.Single(lines, "request POST /api/guildbattle/battle/comment/write/ 200");
 		Assert.Equal("text lwfObject text_comment: ", lines.Skip(write).First(l => l.Contains(" text_comment: ")));
 		Assert.Contains("list _scrollArea: 2 rows of LWFParts", lines.Skip(write));
+		Assert.Contains("text lwfObject text_comment: Meet at the gate", lines.Skip(write));
 		Assert.DoesNotContain("popup Popup.GvgBattlePopUpComment", lines.Skip(lines.IndexOf("list _scrollArea: 2 rows of LWFParts")));
 		Assert.Contains("text lwfObject text_area: Festival practice", lines);
 		Assert.Equal("request POST /api/gvgquest/execute/ 200", lines.Single(l => l.StartsWith("request POST /api/gvgquest/")));

@@ -116,7 +116,7 @@ public class ShopAndRewardsTests : PlayerRun
 		Play("tap e_goShopBT", "wait 200", "dump", "tap e_aboutStoneBT", "wait 30", "dump", "tap e_closeBT", "wait 30",
 			"tap e_recoveryTairyokuBT", "wait 30", "tap e_apRecoveryBT", "wait 30", "tap e_okBT", "wait 30", "tap e_okBT", "wait 60", "tap e_charge6BT", "wait 30", "dump",
 			"tap e_notAgreementBT", "wait 30", "tap e_cancelBT", "wait 30", "tap e_closeBT", "wait 30", "tap e_charge1BT", "wait 30", "tap e_charge2BT", "wait 30", "tap e_charge6BT", "wait 30", "dump",
-			"tap e_agreementBT", "wait 30", "tap e_returnBT", "wait 200");
+			"tap e_agreementBT", "wait 30", "tap e_upCapacityBT", "wait 30", "tap e_upCapacityBT", "wait 30", "tap e_okBT", "wait 60", "dump", "tap e_returnBT", "wait 200");
 		Assert.Contains("text lwfObject _root.charge1MC:text_chargeNum: coin_100", lines);
 		// The store's prices; a price of 3000 or more asks the purchase agreement first.
 		Assert.Contains("text lwfObject _root.charge6MC:text_price: \u00a56000", lines);
@@ -128,6 +128,10 @@ public class ShopAndRewardsTests : PlayerRun
 		Assert.Contains("list ScrollAreaFirst_shop: 1 rows of TextParts", lines);
 		Assert.Contains(lines, l => l.StartsWith("text TextParts(Clone).0 text: Purchases of 3000 yen or more"));
 		Assert.DoesNotContain(lines, l => l.Contains("android_verify_receipt"));
+		// The student capacity's raise without stones: the server refuses it, its message shown.
+		Assert.Contains("request POST /api/shop/use/ 406", lines);
+		Assert.Contains("text lwfObject text_notify: You do not have enough stones.", lines);
+		Assert.DoesNotContain("text lwfObject text_comment: Your student capacity was raised.", lines);
 		Assert.True(lines.LastIndexOf("request POST /api/bulk/ 200") > lines.IndexOf("level shop"));
 	}
 }

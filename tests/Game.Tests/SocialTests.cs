@@ -93,7 +93,7 @@ public class SocialTests : PlayerRun
 	[Fact]
 	public void NewsPopupListsNotificationsAndJumpsByType()
 	{
-		Play("tap e_newsBT", "wait 30", "tap e_detailBT 2", "wait 60", "dump", "tap e_rejectionBT 1", "wait 30", "tap e_closeBT", "wait 30", "tap e_detailBT", "wait 60");
+		Play("tap e_newsBT", "wait 30", "tap e_detailBT 2", "wait 60", "dump", "tap e_rejectionBT 1", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_detailBT", "wait 60");
 		Assert.Contains("request GET /api/notification/list 200", lines);
 		Assert.Contains("popup Popup.newsInfoNewInfoBase", lines);
 		Assert.Contains("text lwfObject text_infoName: You earned a new title.", lines);
@@ -103,6 +103,10 @@ public class SocialTests : PlayerRun
 		Assert.Contains("text lwfObject text_guildMember: 20/30 students", lines);
 		Assert.Contains("request POST /api/guild/other/invite/reject/ 200", lines);
 		Assert.Equal(2, lines.Count(line => line == "request GET /api/guild/other/invite/list/ 200"));
+		// Read again, the list has left the rejected guild out.
+		var rejected = lines.Skip(lines.IndexOf("request POST /api/guild/other/invite/reject/ 200")).ToList();
+		Assert.Contains("list guildInviteScroll: 1 rows of LWFParts", rejected);
+		Assert.DoesNotContain("text lwfObject text_guildName: Study Circle", rejected);
 		Assert.Contains("level playerStatus", lines);
 	}
 
