@@ -121,6 +121,10 @@ namespace GameServer
 			if (path == "device/migrate" && ((string)body?["migrate_code"] ?? string.Empty).Length < MigrateCodeLength) {
 				return (406, Read("device/migrate_refused"));
 			}
+			// A shop use (a recovery, the student capacity) costs a stone: refused while the player's wallet holds none.
+			if (path == "api/shop/use" && (int)Read("api/wallet/query")["balance"] < 1) {
+				return (406, Read("api/shop/use_refused"));
+			}
 
 			string file = path;
 			foreach ((Regex pattern, string target) in Routes) {
@@ -211,11 +215,43 @@ namespace GameServer
 			if (path == "api/guild/organizer/leave/voluntary" || path == "api/guild/organizer/disband") {
 				userData["guild"] = new JsonObject { ["joined"] = false };
 			}
+			// A guild invitation rejected is kept: the invitation lists (the list, the reject's answer) leave its guild out.
+			if (path == "api/guild/other/invite/reject") {
+				((JsonArray)userData.GetOrAdd("invites_rejected", _ => new JsonArray())).Add(body["guild_id"].ToString());
+				data["guild_list"] = Read("api/guild/other/invite/list")["guild_list"].DeepClone();
+			}
+			if (path.StartsWith("api/guild/other/invite/") && data["guild_list"] is JsonArray invites && userData.TryGetValue("invites_rejected", out JsonNode rejected)) {
+				foreach (JsonNode invite in invites.Where(g => rejected.AsArray().Any(id => (string)id == g["id"].ToString())).ToList()) {
+					invites.Remove(invite);
+				}
+			}
+			// A guild renamed: the answer carries the name sent.
+			if (path == "api/guild/organizer/name/modify") {
+				data["guild"]["name"] = body["guild_name"].DeepClone();
+			}
 			if (file == "api/guild/index" && userData.TryGetValue("guild", out JsonNode guild)) {
 				data = guild.DeepClone();
 			}
 			if (file == "api/user/status" && userData.TryGetValue("guild", out JsonNode joined)) {
 				data["is_guild_join"] = joined["joined"].DeepClone();
+			}
+			// A festival comment written is kept: the comment lists (index, the write's answer) carry it after their own, as the battle's player's.
+			if (path == "api/guildbattle/battle/comment/write") {
+				var comments = (JsonArray)userData.GetOrAdd("gvg_comments", _ => new JsonArray());
+				comments.Add(new JsonObject { ["id"] = data["comment_list"].AsArray().Count + comments.Count + 1, ["player_id"] = Read("api/guildbattle/battle/index")["gvg_player"]["player_id"].DeepClone(), ["created_at"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), ["message"] = body["comment"].DeepClone() });
+			}
+			if (path.StartsWith("api/guildbattle/battle/comment/") && userData.TryGetValue("gvg_comments", out JsonNode written)) {
+				foreach (JsonNode comment in written.AsArray()) {
+					data["comment_list"].AsArray().Add(comment.DeepClone());
+				}
+			}
+			// The login bonus rewards once a day: a later stamp that day answers it received (is_reward false).
+			if (path == "api/loginbonus/stamp") {
+				string today = DateTime.Today.ToString("yyyy-MM-dd");
+				if (userData.TryGetValue("loginbonus_stamped", out JsonNode stamped) && (string)stamped == today) {
+					data["is_reward"] = false;
+				}
+				userData["loginbonus_stamped"] = today;
 			}
 			if (StatusEvents.TryGetValue(file, out string eventName)) {
 				events.Add(new JsonObject { ["event_name"] = eventName, ["data"] = data.DeepClone() });
