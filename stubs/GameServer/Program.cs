@@ -214,6 +214,10 @@ namespace GameServer
 			if (file == "api/guild/index" && userData.TryGetValue("guild", out JsonNode guild)) {
 				data = guild.DeepClone();
 			}
+			// The board answers with the player's role in the guild that guild/index answers for.
+			if (file == "api/guild/bbs/list") {
+				data["role"] = Answer("api/guild/index", null, userData, new JsonArray()).Item2["role"]?.DeepClone();
+			}
 			if (file == "api/user/status" && userData.TryGetValue("guild", out JsonNode joined)) {
 				data["is_guild_join"] = joined["joined"].DeepClone();
 			}
