@@ -110,10 +110,10 @@ namespace Player
 			"Prefabs/Popup.helpDetail", "Prefabs/PopupFullCard", "Prefabs/PopUpGvgDeck", "Prefabs/Popup.subTutorial",
 		};
 
-		// A row prefab (of those lists, or the title's text list, FirstLevel) carries its row's part.
+		// A row prefab (of those lists, the title's text list, FirstLevel, or the festival's action history) carries its row's part.
 		public static Type[] Prefab(string path)
 		{
-			Type row = Rows.Values.Append(typeof(TextParts)).FirstOrDefault(t => path == "Prefabs/" + t.Name);
+			Type row = Rows.Values.Append(typeof(TextParts)).Append(typeof(GvgBattleActiveHistoryDetail)).FirstOrDefault(t => path == "Prefabs/" + t.Name);
 			// The news popup's movie is its script's, on a child (NewsScript hides its parent by name).
 			if (path == "Prefabs/news") {
 				return new[] { typeof(PopupParts) };
@@ -331,6 +331,10 @@ namespace Player
 			if (field.DeclaringType == typeof(SkillTreeScene) && field.Name == "pages") {
 				return Levels.SkillTreePages.Select(GameObject.Find).ToList();
 			}
+			// The festival's action history rows' frame texture (VHeightScrollItem), which their prefab holds.
+			if (field.DeclaringType == typeof(VHeightScrollItem) && field.Name == "_baseTex") {
+				return new Texture2D(64, 64);
+			}
 			// The Live2D test is on, with its model's settings.
 			if (field.DeclaringType == typeof(Live2DTest) && (field.Name == "isActive" || field.Name == "modelJsons")) {
 				return field.Name == "isActive" ? true : (object)new[] { (TextAsset)Resources.Load("live2d/test.model.json") };
@@ -378,6 +382,10 @@ namespace Player
 			if (part is PopupRecovery) {
 				((PopupRecovery)part).agreementScroll.transform.parent = ((PopupRecovery)part).agreementPopup.transform;
 			}
+			// So does the festival AP recovery's message drop-down, in its speak popup.
+			if (part is GvgRecoveryAp) {
+				((GvgRecoveryAp)part).messageDropDown.transform.parent = ((GvgRecoveryAp)part).recoveryApSpeakParts.transform;
+			}
 			// The sort popup (a prefab without PopupParts) lies in front of the global menu, at the popups' depth.
 			if (part is SortFilterPopup) {
 				part.transform.position = new Vector3(0f, 0f, Seisyunhime.popupDefaultZ);
@@ -414,6 +422,10 @@ namespace Player
 			// The reward popup's lines are one text row (PopupGetReward.setItem).
 			if (part is PopupGetReward) {
 				((PopupGetReward)part).scrollArea.GetComponent<ScrollParts>().itemPrefab = (GameObject)Resources.Load("Prefabs/TextParts");
+			}
+			// The festival's action history rows are its own rows (GvgBattleActiveHistory.SetHistoryItem).
+			if (part is GvgBattleActiveHistory) {
+				((GvgBattleActiveHistory)part)._scrollArea.GetComponent<ScrollParts>().itemPrefab = (GameObject)Resources.Load("Prefabs/GvgBattleActiveHistoryDetail");
 			}
 			// The guild invite result popup lists the invited players' names in one text row.
 			if (part is VScrollParts && part.transform.parent != null && part.transform.parent.name == "Popup.PopUpGuildTopInvite") {
