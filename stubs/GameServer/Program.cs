@@ -121,6 +121,10 @@ namespace GameServer
 			if (path == "device/migrate" && ((string)body?["migrate_code"] ?? string.Empty).Length < MigrateCodeLength) {
 				return (406, Read("device/migrate_refused"));
 			}
+			// A friend code is a player's file under api/friend/search/referral/: a code no player has is refused.
+			if (path.StartsWith("api/friend/search/referral/") && !File.Exists(FileOf(path))) {
+				return (406, Read("api/friend/search/referral_refused"));
+			}
 
 			string file = path;
 			foreach ((Regex pattern, string target) in Routes) {
