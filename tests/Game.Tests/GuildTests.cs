@@ -2,7 +2,8 @@ using System.Linq;
 using Xunit;
 
 // J26, J27: the home screen's guild button; the guild check sends a player without a guild to the
-// free guild screen, whose search lists the server's guilds and sends a join request.
+// free guild screen, whose search lists the server's guilds and sends a join request; the guild
+// founded there shows its board, invite list, news and structures.
 public class GuildTests : PlayerRun
 {
 	public GuildTests()
@@ -18,6 +19,9 @@ public class GuildTests : PlayerRun
 		Play("tap e_freeSearchBT", "wait 30", "tap e_searchGuildBT", "wait 20", "tap e_iconTraditionChangeBT", "wait 5", "tap e_okBT", "wait 30", "dump", "tap e_applyGuildBT 1", "wait 30", "dump");
 		Play("tap e_closeBT", "wait 10", "tap e_visitGuildBT 1", "wait 60", "tap e_requestBT", "wait 30", "dump", "tap e_side_returnBT", "wait 60", "tap e_freeFoundationBT", "wait 30", "tap e_okBT", "wait 20", "dump",
 			"tap e_closeBT", "wait 10", "tap e_freeFoundationBT", "wait 30", "tap e_inputGuildNameBT", "wait 5", "type Book Club", "wait 10", "tap e_okBT", "wait 20", "dump", "tap e_okBT", "wait 200", "dump");
+		// The founded guild's board, invite list, news and structures.
+		Play("tap e_tabBoardBT", "wait 30", "dump", "tap e_tabInviteBT", "wait 30", "dump", "tap e_sideInfoBT", "wait 100", "tap e_tabSituationBT", "wait 30", "dump",
+			"tap e_side_returnBT", "wait 200", "tap e_sideStructureBT", "wait 100", "tap e_structureSchoolRoom1BT", "wait 30", "dump");
 		Assert.Contains("request POST /api/guild/other/invite/reject/ 200", lines);
 		Assert.Contains("text lwfObject text_alert: 1", lines);
 		Assert.Contains("list guildInviteScroll: 1 rows of LWFParts", lines);
@@ -36,10 +40,14 @@ public class GuildTests : PlayerRun
 		Assert.Equal(2, lines.Count(l => l == "request POST /api/guild/other/request/join/ 200"));
 		Assert.Contains("text lwfObject text_notify: Please enter a guild name.", lines);
 		Assert.Contains("text lwfObject text_inputGuildNameConfirm: Book Club", lines);
-		Assert.Contains("request POST /api/guild/organizer/organize 200", lines);
-		// The founded guild kept: its guild top with its name.
-		Assert.Equal("level guildTop", lines.Last(l => l.StartsWith("level ")));
-		Assert.Equal("text lwfObject text_guildName: Book Club", lines.Last(l => l.Contains(" text_guildName: ")));
+		int founded = lines.IndexOf("request POST /api/guild/organizer/organize 200");
+		// The founded guild kept: its guild top with its name; its board, invite list, news and structures.
+		Assert.Equal("level guildTop", lines.Skip(founded).First(l => l.StartsWith("level ")));
+		Assert.Equal("text lwfObject text_guildName: Book Club", lines.Skip(founded).First(l => l.Contains(" text_guildName: ")));
+		Assert.Contains("text lwfObject text_boardComment: Welcome! Say hello here.", lines);
+		Assert.Contains("list inviteSrollObject: 2 rows of LWFParts", lines);
+		Assert.Contains("text lwfObject text_info: Player joined the guild.", lines);
+		Assert.Contains("text lwfObject text_structureName: Blue classroom", lines);
 	}
 }
 

@@ -51,7 +51,7 @@ public class GvgTests : PlayerRun
 
 // J27: while the festival battle runs, the festival screen's battle button opens the battle, which
 // shows both guilds and polls for the battle's news; a front heal chosen from its commands is sent, a
-// performance run and a member shifted.
+// performance run and a member shifted; the AP recovery's speak sent, the action record listed.
 public class GvgBattleTests : PlayerRun
 {
 	public GvgBattleTests() : base("gvgbattle")
@@ -115,6 +115,9 @@ public class GvgBattleTests : PlayerRun
 			"tap e_recoveryMiniGameBT", "wait 10", "dump", "wait 50", "tap touchBT", "wait 150", "dump",
 			"tap e_specialSkillBT", "wait 30", "tap e_commandBT 0", "wait 120", "dump", "tap e_changeBT", "wait 30", "tap e_memverListlBT 0", "wait 20", "tap e_okBT", "wait 200", "dump",
 			"tap e_recoveryApBT", "wait 30", "tap e_recoveryMiniGameBT", "wait 10", "dump", "tap e_specialSkillBT", "wait 30", "tap e_commandBT 0", "wait 60", "dump", "wait 300");
+		// The AP recovery's speak: a second message chosen and sent; then the action record.
+		Play("tap e_recoveryTubuyakiBT", "wait 20", "tap e_selectBT", "wait 10", "tap list2BT", "wait 10", "dump", "tap e_setBT", "wait 150", "dump",
+			"tap e_actionRecordBT", "wait 30", "dump");
 		// After a minute of polling, the heal's answer (a newer history) is applied on screen, and
 		// the polls, a performance and a shift after it keep it.
 		int heal = lines.IndexOf("request POST /api/guildbattle/battle/attack/execute/ 200");
@@ -138,5 +141,14 @@ public class GvgBattleTests : PlayerRun
 		Assert.Single(lines, "request POST /api/guildbattle/battle/performance/execute/ 200");
 		// The shift's answer carries the AP it cost (AP: 30 -> 20).
 		Assert.True(lines.IndexOf("text lwfObject text_ap:  20/ 30", shift) > shift);
+		// The speak's message list (master guildbattle.push_notification), its answer's AP recovered, the speak popup closed.
+		Assert.Contains("text lwfObject text_1ndBattleTimeList: We can win this!", lines);
+		int speak = lines.IndexOf("request POST /api/guildbattle/battle/recovery/push/message/ 200");
+		Assert.True(speak > 0 && lines.IndexOf("text lwfObject text_ap:  30/ 30", speak) > speak);
+		Assert.DoesNotContain("popup PopupRecoveryAPSpeak", lines.Skip(speak));
+		// The action record lists the rival's special move and its damage.
+		int record = lines.IndexOf("request GET /api/guildbattle/battle/history/0/20 200");
+		Assert.True(record > speak && lines.IndexOf("text lwfObject text_name: [front]Ren", record) > record);
+		Assert.Contains("text lwfObject text_ap: 1 hit: <color=red>20</color> damage", lines.Skip(record));
 	}
 }

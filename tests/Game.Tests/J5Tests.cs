@@ -96,7 +96,7 @@ public class J5Tests : PlayerRun
 	// (the totals up) and closes it; a deck's card slot (a button under the slot's movies) opens the
 	// card choice: its card taken out (the totals down), put back, taken out again; the deck renamed
 	// and saved; the favourites' tab shows a character's detail; back on the deck, a card taken out
-	// and left unsaved: the return asks, its cancel stays, its OK leaves unsaved.
+	// and left unsaved, the recommend by exercise fills it again: the return asks, its cancel stays, its OK leaves unsaved.
 	[Fact]
 	public void DeckTakesTheRecommendedDeckAndSavesIt()
 	{
@@ -106,12 +106,17 @@ public class J5Tests : PlayerRun
 			"tap e_renameClassBT", "wait 30", "tap e_inputClassNameBT", "wait 10", "type Team A", "wait 10", "tap e_okBT", "wait 60", "dump", "tap e_okBT", "wait 60", "dump",
 			"tap e_tabFavoriteBT", "wait 30", "tap e_centerDetailBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_tabClassBT", "wait 30",
 			"tap small_cardSetMC2/cardMC/small_cardSetBT", "wait 30", "tap e_SelectCardBT", "wait 30", "tap e_sideOkBT", "wait 30",
+			"tap e_pushBT", "wait 30", "tap e_autoExerciseBT", "wait 60", "dump",
 			"tap e_side_returnBT", "wait 30", "dump", "tap e_cancelBT", "wait 30", "tap e_side_returnBT", "wait 30", "tap e_okBT", "wait 100", "dump");
 		int recommend = lines.IndexOf("request GET /api/carddeck/recommend/DECK_02/ 200");
 		Assert.True(recommend > lines.IndexOf("popup Popup.DeckPopUpAutoSet") && lines.IndexOf("popup Popup.DeckPopUpAutoSet") > 0);
 		Assert.Equal("text lwfObject text_totalSports: 50", lines.Take(recommend).Last(l => l.Contains(" text_totalSports: ")));
 		Assert.Equal("text lwfObject text_totalSports: 150", lines.Skip(recommend).First(l => l.Contains(" text_totalSports: ")));
-		Assert.DoesNotContain("popup Popup.DeckPopUpAutoSet", lines.Skip(recommend));
+		int byStat = lines.IndexOf("request GET /api/carddeck/recommend/para/vit/ 200");
+		Assert.True(byStat > recommend);
+		Assert.DoesNotContain("popup Popup.DeckPopUpAutoSet", lines.Skip(recommend).Take(lines.LastIndexOf("popup Popup.DeckPopUpAutoSet", byStat) - recommend));
+		// The recommend by exercise fills the deck taken down to one card again.
+		Assert.Equal("text lwfObject text_totalSports: 150", lines.Skip(byStat).First(l => l.Contains(" text_totalSports: ")));
 		// The favourites' detail popup: the character's voices cut short.
 		Assert.Contains("popup Popup.DeckcharaDetailMC", lines);
 		Assert.Contains("text lwfObject text_wishVoice: I want to be ...", lines);

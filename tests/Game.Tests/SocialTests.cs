@@ -21,7 +21,7 @@ public class SocialTests : PlayerRun
 			"tap e_tabNoAcceptBT", "wait 60", "tap e_sortBT", "wait 10", "tap e_list3BT", "wait 30",
 			"tap e_acceptBT 1", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_refuseBT", "wait 30", "tap e_okBT", "wait 30", "dump",
 			"tap e_okBT", "wait 30", "tap e_tabSearchBT", "wait 60", "tap e_searchBT", "wait 30", "dump", "tap e_okBT", "wait 30",
-			"tap e_inputReferralBT", "type MIO1", "tap e_searchBT", "wait 30", "dump", "tap e_recommendBT", "wait 30", "tap e_applyBT 1", "wait 30", "dump");
+			"tap e_inputReferralBT", "type ZZ99", "tap e_searchBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_inputReferralBT", "type MIO1", "tap e_searchBT", "wait 30", "dump", "tap e_recommendBT", "wait 30", "tap e_applyBT 1", "wait 30", "dump");
 		Assert.Contains("request GET /api/friend/list/ 200", lines);
 		Assert.Contains("text lwfObject text_username_himetomo: Ren", lines);
 		Assert.Contains("text lwfObject text_himetomoNum_himetomo: 8/20 students", lines);
@@ -45,6 +45,8 @@ public class SocialTests : PlayerRun
 		// The search: an empty code is refused, a code finds its player, the recommended list's
 		// second is sent a request.
 		Assert.Contains("text lwfObject text_notify: Enter a friend's code.", lines);
+		Assert.Contains("request GET /api/friend/search/referral/ZZ99 406", lines);
+		Assert.Contains("text lwfObject text_notify: No player has that code.", lines);
 		Assert.Contains("text lwfObject text_referral: MIO1", lines);
 		Assert.Contains("text lwfObject text_username_search: Mio", lines);
 		Assert.Contains("text lwfObject text_username_search: Taro", lines);
