@@ -125,6 +125,10 @@ namespace GameServer
 			if (path == "api/shop/use" && (int)Read("api/wallet/query")["balance"] < 1) {
 				return (406, Read("api/shop/use_refused"));
 			}
+			// A friend code is a player's file under api/friend/search/referral/: a code no player has is refused.
+			if (path.StartsWith("api/friend/search/referral/") && !File.Exists(FileOf(path))) {
+				return (406, Read("api/friend/search/referral_refused"));
+			}
 
 			string file = path;
 			foreach ((Regex pattern, string target) in Routes) {
@@ -231,6 +235,10 @@ namespace GameServer
 			}
 			if (file == "api/guild/index" && userData.TryGetValue("guild", out JsonNode guild)) {
 				data = guild.DeepClone();
+			}
+			// The board answers with the player's role in the guild that guild/index answers for.
+			if (file == "api/guild/bbs/list") {
+				data["role"] = Answer("api/guild/index", null, userData, new JsonArray()).Item2["role"]?.DeepClone();
 			}
 			if (file == "api/user/status" && userData.TryGetValue("guild", out JsonNode joined)) {
 				data["is_guild_join"] = joined["joined"].DeepClone();
