@@ -212,7 +212,7 @@ namespace Player
 				"Popup.pvpPopUpChangeClass:LWFParts", "Popup.pvpPopUpChangeClass:PopupParts", "Popup.pvpPopUpChangeClass:PvpPopupChangeClass" } },
 			{ "cardList", new[] { "CardListBase" } },
 			{ "combine", new[] { "tabCombineBtn:CombineTabCombine", "tabKakuseiBtn:CombineTabKakusei", "tabTeacherBtn:CombineTabTeacher", "tabSellBtn:CombineTabSell", "Popup.combinePopUpBaseAccept:PopupParts", "Popup.combinePopUpTenkou:PopupParts",
-				"selectCard:CombineSelectCardNomal", "selectTeacherScrollArea:VScrollParts", "Popup.combinePopUpSelectTeacherNum:LWFParts", "Popup.combinePopUpSelectTeacherNum:PopupParts", "Popup.combinePopUpSelectTeacherNum:CombinePopupSelectTeacher" } },
+				"selectCard:CombineSelectCardNomal", "selectCardTeacher/selectTeacherScrollArea:VScrollParts", "selectCardTeacher:CombineSelectTeacher", "Popup.combinePopUpSelectTeacherNum:LWFParts", "Popup.combinePopUpSelectTeacherNum:PopupParts", "Popup.combinePopUpSelectTeacherNum:CombinePopupSelectTeacher" } },
 			// The treasure room's detail, list and header, its exchange popups and the completion reward popup with its list (shown by name).
 			{ "treasure", new[] { "detail:LWFParts", "ScrollArea:VScrollParts", "LWFParts.treasuretournamentPt:LWFParts", "Popup.exchangePopup1:PopupParts", "Popup.exchangePopup2:PopupParts", "Popup.exchangePopup3:PopupParts",
 				"Popup.rewardListPopup:LWFParts", "Popup.rewardListPopup:PopupParts", "Popup.rewardListPopup/PopupScrollArea:VScrollParts" } },

@@ -226,8 +226,8 @@ namespace Player
 			{ "GachaScene.eventTab", new[] { "gacha/tabEventGacha" } },
 			{ "GachaTabTicket.scroll", new[] { "gacha/tabTicketGachaBtn/TicketGachaScrollArea" } },
 			{ "DeckTabClass._renamePopupParts", new[] { "deck/Popup.DeckPopUpRenameClass/deckPopUpRenameClass" } },
-			// The teacher tab's material list (found by name too) and its number popup.
-			{ "CombineSelectTeacher.scrollParts", new[] { "combine/selectTeacherScrollArea" } },
+			// The teacher tab's material list (found by name too), in the panel the scene hides with it, and its number popup.
+			{ "CombineSelectTeacher.scrollParts", new[] { "combine/selectCardTeacher/selectTeacherScrollArea" } },
 			{ "CombineScene.popupSelectTeacher", new[] { "combine/Popup.combinePopUpSelectTeacherNum" } },
 			{ "GuildTopScene.pages", new[] { "guildTop/tabTop", "guildTop/tabInvite", "guildTop/tabBoard" } },
 			{ "GuildInfoScene.pages", new[] { "guildInfo/tabInfo", "guildInfo/tabSituation", "guildInfo/tabMember" } },
