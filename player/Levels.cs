@@ -230,8 +230,9 @@ namespace Player
 				"recoveryAp/PopupRecoveryAPSpeak:LWFParts", "recoveryAp/PopupRecoveryAPSpeak:PopupParts",
 				"_rouletteRootObject/_rouletteFrameLwf:LWFParts", "_rouletteRootObject/_rouletteDiskLwf:LWFParts", "_rouletteRootObject/_rouletteChibiCharaLwf:LWFParts",
 				"_rouletteRootObject/_rouletteCancelLwf:LWFParts", "_rouletteRootObject:GvgBattleRecoveryRoulette" } },
-			{ "gvgTop", new[] { "popUpGvgEntry:PopupParts",
-				"popUpGvgEntryTime:PopupParts",
+			// The festival top's entry (GvgEntry) over its two popups, each with its movie; the time popup holds its list.
+			{ "gvgTop", new[] { "entry/popUpGvgEntry:LWFParts", "entry/popUpGvgEntry:PopupParts", "entry/popUpGvgEntryTime:LWFParts",
+				"entry/popUpGvgEntryTime:PopupParts", "entry/popUpGvgEntryTime/_entryTimeScroll:VScrollParts", "entry:GvgEntry",
 				// The record's detail popup with its movie and script, and the record's popup with its script
 				// (its rows' button reaches the script there); a script wakes before its popup hides.
 				"popUpResultDetail:LWFParts", "popUpResultDetail:GvgResultDetail", "popUpResultDetail:PopupParts", "popUpRecord:GvgRecord", "popUpRecord:PopupParts",
@@ -326,6 +327,8 @@ namespace Player
 		// Objects a level's scene file holds that the code finds by name (GameObject.Find).
 		static readonly Dictionary<string, string[]> Named = new Dictionary<string, string[]> {
 			{ "storyPlayer", new[] { "ScrollArea" } },
+			// The festival top's deck window holds its deck button (off with it: the LWF stand-in's button of a level's object).
+			{ "gvgTop", new[] { "gvgSelectDeckLwf/setDeck" } },
 			{ "freeGuild", new[] { "free", "pending", "search", "popup" } },
 			{ "skillTree", new[] { "tabMissionSkill", "tabGvgSkill" } },
 			{ "scenarioSelect", new[] { "episodeRoot/episodeScrollObj", "areaRoot/areaScrollObj" } },

@@ -53,8 +53,6 @@ namespace Player
 			{ "PopupRecovery.agreementScroll", typeof(VScrollParts) },
 			// The guild top's invite list (so spelled).
 			{ "GuildTopTabInvite.inviteSrollObject", typeof(VScrollParts) },
-			// The festival entry's time list.
-			{ "GvgEntry._entryTimeScroll", typeof(VScrollParts) },
 			// The serial code's detail rows: the campaign's image and its text.
 			{ "SerialCodePopupScrollParts.imagePrefab", typeof(LWFParts) },
 			{ "SerialCodePopupScrollParts.textPrefab", typeof(TextParts) },
@@ -280,6 +278,10 @@ namespace Player
 			// The scenario select's reward popup and the scenario event's reward detail: the scripts on the popups.
 			{ "ScenarioSelectScene.areaClearRewardPopup", new[] { "scenarioSelect/Popup.PopUpAreaClearRewardBase" } },
 			{ "ScenarioQuestEventTabReward.popupReward", new[] { "scenarioQuestEvent/rewardObj/popup" } },
+			// The festival entry's movies and time list: its popups' (Levels.Held).
+			{ "GvgEntry._entryParts", new[] { "gvgTop/entry/popUpGvgEntry" } },
+			{ "GvgEntry._entryTimeParts", new[] { "gvgTop/entry/popUpGvgEntryTime" } },
+			{ "GvgEntry._entryTimeScroll", new[] { "gvgTop/entry/popUpGvgEntryTime/_entryTimeScroll" } },
 			// The festival record and its detail: the scripts on their popups.
 			{ "GvgTopScene.record", new[] { "gvgTop/popUpRecord" } },
 			{ "GvgTopScene.resultDetail", new[] { "gvgTop/popUpResultDetail" } },

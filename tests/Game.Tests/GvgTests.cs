@@ -20,6 +20,9 @@ public class GvgTests : PlayerRun
 		Play("tap e_closeBT", "wait 10", "tap e_setDeckBT", "wait 20", "tap e_deckSetBT", "wait 10", "dump", "tap list2BT", "wait 10", "tap e_backBT", "wait 10", "dump", "tap e_set_deckBT", "wait 30", "dump");
 		Assert.Contains("level gvgTop", lines);
 		Assert.Contains("text lwfObject text_gvgComment: Your guild has not entered the festival.", lines);
+		// The entry's texts show in its popup, not on the top before it opens.
+		Assert.DoesNotContain(lines.TakeWhile(l => l != "popup popUpReward"), l => l.Contains(" text_gvgEntryPopUpComment: "));
+		Assert.Contains("text lwfObject text_gvgEntryPopUpComment: Win twice to reach the final.", lines);
 		Assert.Contains("text lwfObject text_1ndBattleTimeList: 12:00 - 13:00", lines);
 		Assert.Contains("text lwfObject text_2ndBattleTimeList: 19:00 - 20:00", lines);
 		// The rewards' popup lists the win and entry rewards; its close button closes it (the entry's dump shows it no more).
@@ -62,7 +65,7 @@ public class GvgBattleTests : PlayerRun
 	[Fact]
 	public void BattleButtonOpensTheRunningBattleAndPollsIt()
 	{
-		Play("dump", "wait 60", "dump", "tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 200", "dump", "tap e_goGvgBattleBT", "wait 450", "dump",
+		Play("dump", "wait 60", "dump", "tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 200", "dump", "tap e_setDeckBT", "wait 30", "dump", "tap e_goGvgBattleBT", "wait 450", "dump",
 			"tap e_commentBT", "wait 30", "dump", "tap e_writeBT", "wait 20", "tap e_inputBT", "wait 5", "type Heal is ready", "wait 10", "tap e_writeBT", "wait 30", "dump",
 			"tap e_closeBT", "wait 30", "dump");
 		// The festival quest: two taps counted, sent on leaving, and counted in its next entry.
@@ -75,6 +78,11 @@ public class GvgBattleTests : PlayerRun
 		// The home's festival timer counts down (two seconds between the dumps); the festival top names both guilds.
 		Assert.True(lines.Contains("text lwfObject text_GvGTime: 0:29:37") && lines.Contains("text lwfObject text_GvGTime: 0:29:35"));
 		Assert.Contains("text lwfObject text_playerGuildName: Tea Club", lines);
+		// The entry's popups stay shut (their texts unseen), and the deck window hidden during the
+		// battle holds its deck button: a tap on it opens nothing.
+		var top = lines.Skip(lines.IndexOf("level gvgTop")).TakeWhile(l => l != "level GvgBattle").ToList();
+		Assert.DoesNotContain(top, l => l.Contains(" text_gvgEntryPopUpComment: ") || l.StartsWith("list _entryTimeScroll"));
+		Assert.DoesNotContain("popup PopUpGvgDeck(Clone)", top);
 		Assert.Contains("request GET /api/guildbattle/battle/index 200", lines);
 		// The screens left behind (kept by the scene changes) gave their render layers back.
 		Assert.DoesNotContain("[Error] RenderManager: no free layer", errors);
