@@ -102,9 +102,13 @@ namespace Player
 				"feed/Popup.LWFParts.userHomeFeedPopUp/feedInfoScroll:VScrollParts",
 				// The news popup's guild invitations (a news row shows them by name, its list found by name).
 				"Popup.popupNewsInfoBase_Home:LWFParts", "Popup.popupNewsInfoBase_Home:PopupParts", "Popup.popupNewsInfoBase_Home/guildInviteScroll:VScrollParts" } },
-			// My status and its popups (shown by name): the next goal, the comment and its confirm.
+			// My status and its popups (shown by name): the next goal, the comment and its confirm; its tabs
+			// (PlayerStatusTab) with their pages, each holding the movie the tabs find by name.
 			{ "playerStatus", new[] { "LWFParts", "Popup.popupNextGoal:LWFParts", "Popup.popupNextGoal:PopupParts", "Popup.popupEditComment:LWFParts",
-				"Popup.popupEditComment:PopupParts", "Popup.popupCommentConfirm:LWFParts", "Popup.popupCommentConfirm:PopupParts" } },
+				"Popup.popupEditComment:PopupParts", "Popup.popupCommentConfirm:LWFParts", "Popup.popupCommentConfirm:PopupParts",
+				"PlayerStatusTab/tabParts/tab_playerStatus/LWFParts.playerStatusPlayerStatusMain:LWFParts",
+				"PlayerStatusTab/tabParts/tab_records/LWFParts.playerStatusPlayerStatusMainRecords:LWFParts",
+				"PlayerStatusTab/tabParts/tab_comment/LWFParts.playerStatusPlayerStatusMainEditComment:LWFParts", "PlayerStatusTab" } },
 			{ "subject", new[] { "ScrollArea:VScrollParts", "Popup.PopUpTaskDetail:PopupParts" } },
 			// The raid's prepare screen and its deck choice popup (shown by name).
 			{ "raidPrepare", new[] { "CharactorParts", "Popup.deckSelect:LWFParts", "Popup.deckSelect:PopupParts" } },
@@ -327,6 +331,7 @@ namespace Player
 		// Objects a level's scene file holds that the code finds by name (GameObject.Find).
 		static readonly Dictionary<string, string[]> Named = new Dictionary<string, string[]> {
 			{ "storyPlayer", new[] { "ScrollArea" } },
+			{ "playerStatus", new[] { "PlayerStatusTab/tabParts/tab_playerStatus", "PlayerStatusTab/tabParts/tab_records", "PlayerStatusTab/tabParts/tab_comment" } },
 			// The festival top's deck window holds its deck button (off with it: the LWF stand-in's button of a level's object).
 			{ "gvgTop", new[] { "gvgSelectDeckLwf/setDeck" } },
 			{ "freeGuild", new[] { "free", "pending", "search", "popup" } },

@@ -130,11 +130,15 @@ public class SocialTests : PlayerRun
 	[Fact]
 	public void MyStatusShowsThePlayersDetails()
 	{
-		Play("tap e_menuBT", "tap e_u_playerStatusBT", "wait 60", "dump", "tap e_editCommentBT", "wait 30", "tap e_commentInputBT", "type Hello there", "tap e_okBT", "wait 30", "dump",
+		Play("tap e_menuBT", "tap e_u_playerStatusBT", "wait 60", "dump", "tap e_recordsBT", "wait 3", "dump", "wait 30", "tap e_commentBT", "wait 3", "dump", "wait 30",
+			"tap e_playerStatusBT", "wait 3", "dump", "wait 30", "tap e_editCommentBT", "wait 30", "tap e_commentInputBT", "type Hello there", "tap e_okBT", "wait 30", "dump",
 			"tap e_commentOkBT", "wait 30", "tap e_nextBT", "wait 30", "dump", "tap e_rewardGetBT", "wait 30");
 		Assert.Contains("request GET /api/player/detail/ 200", lines);
 		Assert.Contains("text lwfObject text_title: New student", lines);
 		Assert.Contains("text lwfObject text_pvpTotalScore: 5 wins", lines);
+		// The records, comment and status tabs each slide in their own page.
+		Assert.Equal(new[] { "tween tab_records LWFParts.playerStatusPlayerStatusMainRecords", "tween tab_comment LWFParts.playerStatusPlayerStatusMainEditComment",
+			"tween tab_playerStatus LWFParts.playerStatusPlayerStatusMain" }, lines.Where(line => line.StartsWith("tween tab_")));
 		// The comment's OK closes its popup (the one that holds the button) for the confirm.
 		int confirm = lines.IndexOf("text lwfObject text_commentConfirm: Hello there");
 		Assert.Equal(new[] { "popup Popup.popupCommentConfirm" }, lines.Take(confirm).Skip(lines.LastIndexOf("level playerStatus", confirm)).Where(line => line.StartsWith("popup ")));
