@@ -110,6 +110,8 @@ namespace Player
 				"PlayerStatusTab/tabParts/tab_records/LWFParts.playerStatusPlayerStatusMainRecords:LWFParts",
 				"PlayerStatusTab/tabParts/tab_comment/LWFParts.playerStatusPlayerStatusMainEditComment:LWFParts", "PlayerStatusTab" } },
 			{ "subject", new[] { "ScrollArea:VScrollParts", "Popup.PopUpTaskDetail:PopupParts" } },
+			// The story player's backlog list (found by name).
+			{ "storyPlayer", new[] { "ScrollArea:VScrollParts" } },
 			// The raid's prepare screen and its deck choice popup (shown by name).
 			{ "raidPrepare", new[] { "CharactorParts", "Popup.deckSelect:LWFParts", "Popup.deckSelect:PopupParts" } },
 			// The deck's rename popup (shown by name; its movie, below it, is DeckTabClass._renamePopupParts).
@@ -330,7 +332,6 @@ namespace Player
 
 		// Objects a level's scene file holds that the code finds by name (GameObject.Find).
 		static readonly Dictionary<string, string[]> Named = new Dictionary<string, string[]> {
-			{ "storyPlayer", new[] { "ScrollArea" } },
 			{ "playerStatus", new[] { "PlayerStatusTab/tabParts/tab_playerStatus", "PlayerStatusTab/tabParts/tab_records", "PlayerStatusTab/tabParts/tab_comment" } },
 			// The festival top's deck window holds its deck button (off with it: the LWF stand-in's button of a level's object).
 			{ "gvgTop", new[] { "gvgSelectDeckLwf/setDeck" } },

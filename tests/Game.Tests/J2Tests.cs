@@ -66,15 +66,15 @@ public class J2Tests : PlayerRun
 		Assert.Contains(lines, line => line.EndsWith(" text_title: First Day"));
 	}
 
-	// A main story row plays its unread story to its end: the read is sent, its reward popup's OK
-	// goes back to the list; the second row's story has its own text. The special and
+	// A main story row plays its unread story (its backlog, opened the first time, lists the line
+	// read) to its end: the read is sent, its reward popup's OK goes back to the list; the second row's story has its own text. The special and
 	// introduction kinds list their own stories, each read (its package, its text) to its end.
 	[Fact]
 	public void StoryRowPlaysItsStory()
 	{
 		string[] toEnd = { "tap e_nextBT", "wait 60", "tap e_nextBT", "wait 100", "tap e_okBT", "wait 200" };
 		string[] read = { "tap e_story1BT", "wait 200", "dump", "tap e_nextBT", "wait 60", "tap e_nextBT", "wait 200" };
-		Play("tap e_storyBT", "tap e_mainStoryBT", "wait 60", "tap e_story1BT", "wait 200", "dump");
+		Play("tap e_storyBT", "tap e_mainStoryBT", "wait 60", "tap e_story1BT", "wait 200", "dump", "tap e_backlogBT", "wait 10", "dump", "tap e_returnBT", "wait 10");
 		Play(toEnd);
 		Play("tap e_story1BT 1", "wait 200", "dump");
 		Play(toEnd);
@@ -85,6 +85,9 @@ public class J2Tests : PlayerRun
 		Assert.Contains("level storyPlayer", lines);
 		Assert.Contains("request GET /api/story/text/1/1 200", lines);
 		Assert.Contains("text lwfObject text_serif: The first day of school begins.", lines);
+		// The backlog, opened the first time, lists the line read.
+		Assert.Equal("list ScrollArea: 1 rows of LWFParts", lines.Skip(lines.IndexOf("level storyPlayer")).First(line => line.StartsWith("list ScrollArea")));
+		Assert.Contains("text lwfObject text_backlog_serif: The first day of school begins.", lines);
 		Assert.Contains("request GET /api/story/text/1060001/1 200", lines);
 		Assert.Contains("text lwfObject text_serif: A second day, and a new friend.", lines);
 		Assert.Equal(2, lines.Count(line => line == "request POST /api/story/read/ 200"));
