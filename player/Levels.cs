@@ -102,10 +102,16 @@ namespace Player
 				"feed/Popup.LWFParts.userHomeFeedPopUp/feedInfoScroll:VScrollParts",
 				// The news popup's guild invitations (a news row shows them by name, its list found by name).
 				"Popup.popupNewsInfoBase_Home:LWFParts", "Popup.popupNewsInfoBase_Home:PopupParts", "Popup.popupNewsInfoBase_Home/guildInviteScroll:VScrollParts" } },
-			// My status and its popups (shown by name): the next goal, the comment and its confirm.
+			// My status and its popups (shown by name): the next goal, the comment and its confirm; its tabs
+			// (PlayerStatusTab) with their pages, each holding the movie the tabs find by name.
 			{ "playerStatus", new[] { "LWFParts", "Popup.popupNextGoal:LWFParts", "Popup.popupNextGoal:PopupParts", "Popup.popupEditComment:LWFParts",
-				"Popup.popupEditComment:PopupParts", "Popup.popupCommentConfirm:LWFParts", "Popup.popupCommentConfirm:PopupParts" } },
+				"Popup.popupEditComment:PopupParts", "Popup.popupCommentConfirm:LWFParts", "Popup.popupCommentConfirm:PopupParts",
+				"PlayerStatusTab/tabParts/tab_playerStatus/LWFParts.playerStatusPlayerStatusMain:LWFParts",
+				"PlayerStatusTab/tabParts/tab_records/LWFParts.playerStatusPlayerStatusMainRecords:LWFParts",
+				"PlayerStatusTab/tabParts/tab_comment/LWFParts.playerStatusPlayerStatusMainEditComment:LWFParts", "PlayerStatusTab" } },
 			{ "subject", new[] { "ScrollArea:VScrollParts", "Popup.PopUpTaskDetail:PopupParts" } },
+			// The story player's backlog list (found by name).
+			{ "storyPlayer", new[] { "ScrollArea:VScrollParts" } },
 			// The raid's prepare screen and its deck choice popup (shown by name).
 			{ "raidPrepare", new[] { "CharactorParts", "Popup.deckSelect:LWFParts", "Popup.deckSelect:PopupParts" } },
 			// The deck's rename popup (shown by name; its movie, below it, is DeckTabClass._renamePopupParts).
@@ -212,7 +218,7 @@ namespace Player
 				"Popup.pvpPopUpChangeClass:LWFParts", "Popup.pvpPopUpChangeClass:PopupParts", "Popup.pvpPopUpChangeClass:PvpPopupChangeClass" } },
 			{ "cardList", new[] { "CardListBase" } },
 			{ "combine", new[] { "tabCombineBtn:CombineTabCombine", "tabKakuseiBtn:CombineTabKakusei", "tabTeacherBtn:CombineTabTeacher", "tabSellBtn:CombineTabSell", "Popup.combinePopUpBaseAccept:PopupParts", "Popup.combinePopUpTenkou:PopupParts",
-				"selectCard:CombineSelectCardNomal", "selectTeacherScrollArea:VScrollParts", "Popup.combinePopUpSelectTeacherNum:LWFParts", "Popup.combinePopUpSelectTeacherNum:PopupParts", "Popup.combinePopUpSelectTeacherNum:CombinePopupSelectTeacher",
+				"selectCard:CombineSelectCardNomal", "selectCardTeacher/selectTeacherScrollArea:VScrollParts", "selectCardTeacher:CombineSelectTeacher", "Popup.combinePopUpSelectTeacherNum:LWFParts", "Popup.combinePopUpSelectTeacherNum:PopupParts", "Popup.combinePopUpSelectTeacherNum:CombinePopupSelectTeacher",
 				// The rare material caution (shown by name, CombineScene.executeUpdate).
 				"Popup.combinePopUpCaution:LWFParts", "Popup.combinePopUpCaution:PopupParts" } },
 			// The treasure room's detail, list and header, its exchange popups and the completion reward popup with its list (shown by name).
@@ -232,8 +238,9 @@ namespace Player
 				"recoveryAp/PopupRecoveryAPSpeak:LWFParts", "recoveryAp/PopupRecoveryAPSpeak:PopupParts",
 				"_rouletteRootObject/_rouletteFrameLwf:LWFParts", "_rouletteRootObject/_rouletteDiskLwf:LWFParts", "_rouletteRootObject/_rouletteChibiCharaLwf:LWFParts",
 				"_rouletteRootObject/_rouletteCancelLwf:LWFParts", "_rouletteRootObject:GvgBattleRecoveryRoulette" } },
-			{ "gvgTop", new[] { "popUpGvgEntry:PopupParts",
-				"popUpGvgEntryTime:PopupParts",
+			// The festival top's entry (GvgEntry) over its two popups, each with its movie; the time popup holds its list.
+			{ "gvgTop", new[] { "entry/popUpGvgEntry:LWFParts", "entry/popUpGvgEntry:PopupParts", "entry/popUpGvgEntryTime:LWFParts",
+				"entry/popUpGvgEntryTime:PopupParts", "entry/popUpGvgEntryTime/_entryTimeScroll:VScrollParts", "entry:GvgEntry",
 				// The record's detail popup with its movie and script, and the record's popup with its script
 				// (its rows' button reaches the script there); a script wakes before its popup hides.
 				"popUpResultDetail:LWFParts", "popUpResultDetail:GvgResultDetail", "popUpResultDetail:PopupParts", "popUpRecord:GvgRecord", "popUpRecord:PopupParts",
@@ -332,7 +339,9 @@ namespace Player
 
 		// Objects a level's scene file holds that the code finds by name (GameObject.Find).
 		static readonly Dictionary<string, string[]> Named = new Dictionary<string, string[]> {
-			{ "storyPlayer", new[] { "ScrollArea" } },
+			{ "playerStatus", new[] { "PlayerStatusTab/tabParts/tab_playerStatus", "PlayerStatusTab/tabParts/tab_records", "PlayerStatusTab/tabParts/tab_comment" } },
+			// The festival top's deck window holds its deck button (off with it: the LWF stand-in's button of a level's object).
+			{ "gvgTop", new[] { "gvgSelectDeckLwf/setDeck" } },
 			{ "freeGuild", new[] { "free", "pending", "search", "popup" } },
 			{ "skillTree", new[] { "tabMissionSkill", "tabGvgSkill" } },
 			{ "scenarioSelect", new[] { "episodeRoot/episodeScrollObj", "areaRoot/areaScrollObj" } },
