@@ -59,7 +59,9 @@ public class GuildMemberTests : PlayerRun
 		Play("tap e_dustBoxBT", "wait 20", "dump", "tap e_deleteBT", "wait 30", "tap e_tabInviteBT", "wait 30", "tap e_allApplyBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_inviteBT 1", "wait 30", "dump", "tap e_okBT", "wait 30",
 			"tap e_userDetailBT 1", "wait 100", "tap e_side_returnBT", "wait 200", "tap e_sideInfoBT", "wait 100", "dump",
 			"tap e_tabSituationBT", "wait 30", "dump", "tap e_tabMemberBT", "wait 30", "dump",
-			"tap e_inviteBT 1", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "dump", "tap e_closeBT", "wait 10");
+			"tap greetingMC/inviteBT 0", "wait 30", "tap visitMemberMC/visitMemberBT 0", "wait 30",
+			"tap greetingMC/inviteBT 1", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "dump", "tap e_closeBT", "wait 10",
+			"tap e_allGreetingBT", "wait 30", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "tap e_closeBT", "wait 10");
 		// The guild's management: renamed, its tradition set, a vice leader named; its structures: a treasure delivered.
 		Play("tap e_sideManageBT", "wait 100", "tap e_gmChangeNameBT", "wait 20", "tap e_inputGuildNameBT", "wait 5", "type Tea Society", "wait 10", "tap e_okBT", "wait 30",
 			"tap e_gmTraditionSettingBT", "wait 20", "tap e_iconTraditionChangeBT", "wait 5", "tap e_iconTraditionChangeBT", "wait 5", "tap e_iconTraditionBeginnerChangeBT", "wait 5", "tap e_inputCommentBT", "wait 5", "type New members welcome.", "wait 10", "dump", "tap e_okBT", "wait 30",
@@ -94,6 +96,13 @@ public class GuildMemberTests : PlayerRun
 		Assert.Contains("text lwfObject text_info: Hana joined the guild.", lines);
 		Assert.Contains("list memberScroll: 2 rows of LWFParts", lines);
 		Assert.Contains("text lwfObject text_post: Leader", lines);
+		Assert.Contains("text lwfObject text_popularParam: MVP: 120", lines);
+		Assert.Contains("text lwfObject text_lastLogin: Just now", lines);
+		Assert.Contains("text lwfObject text_lastLogin: 2 hours ago", lines);
+		// The player's own row offers no greeting and no visit; greeting all greets the others alone.
+		Assert.DoesNotContain("request POST /api/greet/greet/1 200", lines);
+		Assert.DoesNotContain("request GET /api/player/detail/1 200", lines);
+		Assert.Equal(2, lines.Count(l => l == "request POST /api/greet/greet/2 200"));
 		// A member greeted from the members page: the greeting popups with their texts, the comment sent.
 		Assert.Contains("text lwfObject text_username_greeting: You greeted Hana.", lines);
 		Assert.Contains("request POST /api/greet/comment/2 200", lines);
