@@ -93,7 +93,7 @@ public class J5Tests : PlayerRun
 	}
 
 	// The second deck's push button opens the recommend popup, whose recommend fills the deck
-	// (the totals up) and closes it; a deck's card slot (a button under the slot's movies) opens the
+	// (the totals up) and closes it; its class bonus popup (the cards' base stats); a deck's card slot (a button under the slot's movies) opens the
 	// card choice: its card taken out (the totals down), put back, taken out again; the deck renamed
 	// and saved; the favourites' tab shows a character's detail; back on the deck, a card taken out
 	// and left unsaved: the return asks, its cancel stays, its OK leaves unsaved.
@@ -101,7 +101,8 @@ public class J5Tests : PlayerRun
 	public void DeckTakesTheRecommendedDeckAndSavesIt()
 	{
 		Play("tap e_underMenuStudentBT", "tap e_studentDeckBT", "wait 60", "tap e_deckChangeRBT", "wait 30", "tap e_deckChangeRBT", "wait 30", "tap e_pushBT", "wait 30", "dump",
-			"tap e_autoRecommendBT", "wait 60", "dump", "tap e_okBT", "wait 30", "tap small_cardSetMC2/cardMC/small_cardSetBT", "wait 30", "dump",
+			"tap e_autoRecommendBT", "wait 60", "dump", "tap e_okBT", "wait 30", "tap e_checkBounusBT", "wait 30", "dump", "tap e_closeBT", "wait 30",
+			"tap small_cardSetMC2/cardMC/small_cardSetBT", "wait 30", "dump",
 			"tap e_SelectCardBT", "wait 30", "dump", "tap e_SelectCardBT", "wait 30", "dump", "tap e_SelectCardBT", "wait 30", "tap e_sideOkBT", "wait 30",
 			"tap e_renameClassBT", "wait 30", "tap e_inputClassNameBT", "wait 10", "type Team A", "wait 10", "tap e_okBT", "wait 60", "dump", "tap e_okBT", "wait 60", "dump",
 			"tap e_tabFavoriteBT", "wait 30", "tap e_centerDetailBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_tabClassBT", "wait 30",
@@ -112,9 +113,14 @@ public class J5Tests : PlayerRun
 		Assert.Equal("text lwfObject text_totalSports: 50", lines.Take(recommend).Last(l => l.Contains(" text_totalSports: ")));
 		Assert.Equal("text lwfObject text_totalSports: 150", lines.Skip(recommend).First(l => l.Contains(" text_totalSports: ")));
 		Assert.DoesNotContain("popup Popup.DeckPopUpAutoSet", lines.Skip(recommend));
+		// The class bonus popup: the cards' base stats beside the total.
+		Assert.Contains("text lwfObject text_sportsBaseNum: 150", lines);
+		Assert.Contains("text lwfObject text_sportsTotalNum: 150", lines);
+		Assert.Contains("text lwfObject text_senseBaseNum: 90", lines);
 		// The favourites' detail popup: the character's voices cut short.
 		Assert.Contains("popup Popup.DeckcharaDetailMC", lines);
 		Assert.Contains("text lwfObject text_wishVoice: I want to be ...", lines);
+		Assert.Contains("text lwfObject text_skillPopularity: Popularity 20/100", lines);
 		Assert.Contains("text lwfObject text_sortElement1: Newest", lines);
 		int choice = lines.IndexOf("text lwfObject text_cardNum: 2/9 students");
 		int outOf = lines.IndexOf("text lwfObject text_cardNum: 1/9 students", choice);
