@@ -62,7 +62,9 @@ public class GvgBattleTests : PlayerRun
 	[Fact]
 	public void BattleButtonOpensTheRunningBattleAndPollsIt()
 	{
-		Play("dump", "wait 60", "dump", "tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 200", "dump", "tap e_goGvgBattleBT", "wait 450", "dump",
+		Play("dump", "wait 60", "dump", "tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 200", "dump",
+			"tap e_gvgRewardBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_playerGuildBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_enemyGuildBT", "wait 30", "dump", "tap e_closeBT", "wait 30",
+			"tap e_goGvgBattleBT", "wait 450", "dump",
 			"tap e_commentBT", "wait 30", "dump", "tap e_writeBT", "wait 20", "tap e_inputBT", "wait 5", "type Heal is ready", "wait 10", "tap e_writeBT", "wait 30", "dump",
 			"tap e_closeBT", "wait 30", "dump");
 		// The festival quest: two taps counted, sent on leaving, and counted in its next entry.
@@ -71,10 +73,16 @@ public class GvgBattleTests : PlayerRun
 		// The AP recovery opened (a performance refused while it is) and closed, then a performance.
 		Play("tap e_recoveryApBT", "dump", "wait 30", "tap e_specialSkillBT", "wait 30", "tap e_commandCloseBT", "dump", "wait 30",
 			"tap e_specialSkillBT", "wait 30", "dump", "tap e_commandBT 0", "wait 120", "dump",
-			"tap e_changeBT", "wait 30", "tap e_memverListlBT 0", "wait 20", "dump", "tap e_okBT", "wait 200");
+			"tap e_changeBT", "wait 30", "tap e_memverListlBT 0", "wait 20", "dump", "tap e_okBT", "dump", "wait 200");
 		// The home's festival timer counts down (two seconds between the dumps); the festival top names both guilds.
 		Assert.True(lines.Contains("text lwfObject text_GvGTime: 0:29:37") && lines.Contains("text lwfObject text_GvGTime: 0:29:35"));
 		Assert.Contains("text lwfObject text_playerGuildName: Tea Club", lines);
+		// The festival top's rewards and both guilds' members during the battle.
+		var top = lines.Skip(lines.IndexOf("level gvgTop")).TakeWhile(l => l != "level GvgBattle").ToList();
+		Assert.Contains("text lwfObject text_rewardName: Star Orb x300", top);
+		Assert.Contains("text lwfObject text_name: Mio", top);
+		Assert.Contains("text lwfObject text_name: Ren", top);
+		Assert.Equal(new[] { "list scrollArea: 2 rows of LWFParts", "list scrollArea: 2 rows of LWFParts", "list scrollArea: 1 rows of LWFParts" }, top.Where(l => l.StartsWith("list scrollArea: ")));
 		Assert.Contains("request GET /api/guildbattle/battle/index 200", lines);
 		// The screens left behind (kept by the scene changes) gave their render layers back.
 		Assert.DoesNotContain("[Error] RenderManager: no free layer", errors);
@@ -106,6 +114,9 @@ public class GvgBattleTests : PlayerRun
 		Assert.Contains("popup Popup.GuildChangeMember", lines);
 		Assert.Contains("text lwfObject text_notify: Swap in Mio for 10 AP? AP: 20 -> 10", lines);
 		Assert.Contains("request POST /api/guildbattle/battle/shift/ 200", lines);
+		// The performance's countdown goes on through the shift.
+		int shifted = lines.IndexOf("request POST /api/guildbattle/battle/shift/ 200");
+		Assert.Equal(lines.Take(shifted).Last(l => l.Contains(" text_playerSkillTime: ")), lines.Skip(shifted).First(l => l.Contains(" text_playerSkillTime: ")));
 	}
 
 	[Fact]
