@@ -143,7 +143,8 @@ public class ShopStonesTests : PlayerRun
 	// J18: the shop's AP recovery opens the recovery popup's AP panel (shown by its name) with the
 	// time left; a stone recovers AP, then BP after the popup opens again, each as the server's status
 	// says, and BP full is refused unsent. Two seal items are exchanged, the first at the most the
-	// seals cover (a third is refused), the list and seals renewed; the student capacity raised.
+	// seals cover (a third is refused), the list and seals renewed; the student capacity raised, the stones'
+	// breakdown after it.
 	[Fact]
 	public void ShopRecoversWithStonesAndExchangesSeals()
 	{
@@ -154,7 +155,7 @@ public class ShopStonesTests : PlayerRun
 			"tap e_exchangeListBT 0", "wait 30", "tap e_plusBT", "wait 10", "tap e_plusBT", "wait 10", "tap e_plusBT", "wait 10", "dump",
 			"tap e_okBT", "wait 30", "dump", "tap e_exchangeBT", "wait 60", "dump",
 			"tap e_exchangeListBT 1", "wait 30", "tap e_plusBT", "wait 10", "tap e_okBT", "wait 30", "tap e_exchangeBT", "wait 60", "dump", "tap e_aboutStoneBT", "wait 30", "dump", "tap e_closeBT", "wait 30",
-			"tap e_upCapacityBT", "wait 30", "tap e_upCapacityBT", "wait 30", "tap e_okBT", "wait 60", "dump");
+			"tap e_upCapacityBT", "wait 30", "tap e_upCapacityBT", "wait 30", "tap e_okBT", "wait 60", "dump", "tap e_okBT", "wait 30", "tap e_aboutStoneBT", "wait 30", "dump");
 		Assert.Contains("popup apObject", lines);
 		Assert.Contains("text lwfObject text_timeAp: Full in 5m 59s", lines);
 		int ap = lines.IndexOf("text lwfObject text_comment: Your AP was recovered.");
@@ -174,6 +175,8 @@ public class ShopStonesTests : PlayerRun
 		// The student capacity raised with a stone: the result shows the new capacity.
 		int capacity = lines.IndexOf("text lwfObject text_comment: Your student capacity was raised.");
 		Assert.True(capacity > 0 && lines.IndexOf("text lwfObject text_capacityNum: 110 students", capacity) > capacity);
+		// The stones' breakdown after it: the stone it cost gone from the free ones.
+		Assert.True(lines.IndexOf("text lwfObject text_freeStoneNum: 2 pcs", capacity) > capacity && lines.IndexOf("text lwfObject text_stoneSum: 2 pcs", capacity) > capacity);
 	}
 
 	// J7: the gacha opens on the event tab (the data lists an event gacha), whose gacha is drawn for
