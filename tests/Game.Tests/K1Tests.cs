@@ -66,26 +66,25 @@ public class K1Tests : PlayerRun
 		Assert.Equal("level questSelect", lines.Last(line => line.StartsWith("level ")));
 	}
 
-	// A lesson skill's acquire popup spends a point; its OK is disabled at zero points; the
-	// server's answer shows the new level; all the points left are spent for the levels previewed. The mission tab's skill, not
+	// A lesson skill's acquire popup: its OK is disabled at zero points; a point previews a level,
+	// all the three points three levels, spent for the levels previewed (the server's answer shows them). The mission tab's skill, not
 	// learned, shows the lock popup (it sends nothing) and, over it, the levels available, each closed in turn;
 	// the festival tab lists its skill.
 	[Fact]
 	public void SkillTreeAcquiresALessonSkillLevel()
 	{
 		Play("tap e_u_playerSkillBT", "wait 60", "tap e_playerSkillBT", "wait 30", "tap e_skillListBT", "wait 10",
-			"tap e_minusBT", "wait 10", "tap e_okBT", "wait 30", "tap e_plusBT", "wait 10", "tap e_okBT", "wait 30", "dump",
-			"tap e_closeBT", "wait 30", "tap e_skillListBT", "wait 10", "tap e_allBT", "wait 10", "dump", "tap e_okBT", "wait 30", "dump",
+			"tap e_minusBT", "wait 10", "tap e_okBT", "wait 30", "tap e_plusBT", "wait 10", "dump", "tap e_allBT", "wait 10", "dump", "tap e_okBT", "wait 30", "dump",
 			"tap e_closeBT", "wait 30", "tap e_tabMissionSkillBT", "wait 30", "tap e_skillListBT", "wait 10", "dump",
 			"tap e_confirmAvailableBT", "wait 10", "dump", "tap e_closeBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "dump",
 			"tap e_tabGvgSkillBT", "wait 30", "dump", "tap e_tabPlayerSkillBT", "wait 30", "tap e_skillListBT 1", "wait 10",
 			"tap e_comfirmConditionBT", "wait 10", "dump", "tap e_closeBT", "wait 10", "tap e_closeBT", "wait 30", "tap e_tabGvgBT", "wait 30", "tap e_deckChangeRBT", "wait 10", "dump");
-		Assert.Equal(2, lines.Count(l => l == "request POST /api/player/skill/acquire/level 200"));
+		Assert.Single(lines, "request POST /api/player/skill/acquire/level 200");
 		Assert.Contains("popup popupGetSkillResult", lines);
-		Assert.Contains("text lwfObject text_lessonSkillPt: 2 pt", lines);
-		// All the points left: the preview and the answer both take the skill from Lv.2 to Lv.4.
-		int all = lines.IndexOf("text lwfObject text_upLv: Lv.2 → Lv.4");
-		Assert.True(all > 0 && lines.IndexOf("text lwfObject text_skillLevel: <color=red>LEVEL UP!!</color> Lv.2 → <color=#69FAFA>Lv.4</color>", all) > all);
+		Assert.Contains("text lwfObject text_upLv: Lv.1 → Lv.2", lines);
+		// All the three points: the preview and the answer both take the skill from Lv.1 to Lv.4.
+		int all = lines.IndexOf("text lwfObject text_upLv: Lv.1 → Lv.4");
+		Assert.True(all > 0 && lines.IndexOf("text lwfObject text_skillLevel: <color=red>LEVEL UP!!</color> Lv.1 → <color=#69FAFA>Lv.4</color>", all) > all);
 		Assert.Contains("text lwfObject text_lessonSkillPt: 0 pt", lines);
 		Assert.Contains("text lwfObject text_missionSkillPt: 0 pt", lines);
 		Assert.Contains("list missionScrollArea: 1 rows of LWFParts", lines);
