@@ -50,7 +50,7 @@ public class ShopAndRewardsTests : PlayerRun
 	}
 
 	// J7: a point draw, its retry refused with the points left short, then a coin draw (its rarities' counts shown) of two cards: its movie, the result list, a card's
-	// detail, back to the list, and the retry popup's draw; then a draw of two tickets to its result list.
+	// detail, back to the list, and the retry popup's draw; then a draw of two tickets offered, one ticket drawn.
 	[Fact]
 	public void GachaDrawShowsTheCardDrawn()
 	{
@@ -61,11 +61,13 @@ public class ShopAndRewardsTests : PlayerRun
 		Play("wait 60", "tap e_retryBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_side_returnBT", "wait 100", "tap e_tabFilmGachaBT", "wait 60", "tap e_filmGacha_largeBT", "wait 60", "dump", "tap e_okBT", "wait 200");
 		for (int i = 0; i < 6; i++) Play(next);
 		Play("wait 60", "dump", "tap e_detailBT 1", "wait 30", "dump", "tap e_side_returnBT", "wait 30", "dump", "tap e_retryBT", "wait 30", "tap e_okBT", "wait 60");
-		// Back from the retry's cards to the ticket tab: a draw of both tickets to its result list.
+		// Back from the retry's cards to the ticket tab: a draw of both tickets offered and cancelled, one ticket drawn
+		// (its card), the retry offering the ticket left.
 		Play("wait 200"); for (int i = 0; i < 6; i++) Play(next);
-		Play("wait 60", "tap e_side_returnBT", "wait 100", "tap e_tabTicketGachaBT", "wait 60", "tap e_gachaMultiBT", "wait 60", "dump", "tap e_okBT", "wait 200");
+		Play("wait 60", "tap e_side_returnBT", "wait 100", "tap e_tabTicketGachaBT", "wait 60", "tap e_gachaMultiBT", "wait 60", "dump", "tap e_cancelBT", "wait 30",
+			"tap e_gachaSingleBT", "wait 60", "dump", "tap e_okBT", "wait 200");
 		for (int i = 0; i < 6; i++) Play(next);
-		Play("wait 60", "dump");
+		Play("wait 60", "dump", "tap e_retryBT", "wait 30", "dump", "tap e_closeBT", "wait 30");
 		Assert.Contains("text lwfObject text_comment2: Points: 120 -> 20", lines);
 		Assert.Contains("request POST /api/gacha/draw_pointgacha 200", lines);
 		Assert.Contains("text lwfObject text_name: Aoi [Calm] [N]", lines);
@@ -81,8 +83,13 @@ public class ShopAndRewardsTests : PlayerRun
 		Assert.True(retry > detail && lines.IndexOf("request POST /api/gacha/draw_gacha 200", retry) > retry);
 		int ticket = lines.IndexOf("text lwfObject tetext_comment1: Draw Coin Gacha 2 times for 2 tickets?");
 		Assert.True(ticket > retry && lines[ticket + 1] == "text lwfObject text_comment2: Tickets: 2 -> 0");
-		int drawn = lines.IndexOf("text lwfObject text_multiName: Aoi [Smart] [N]", ticket);
-		Assert.True(drawn > lines.IndexOf("request POST /api/gacha/draw_gacha 200", ticket) && lines[drawn + 6] == "list resultScroll: 2 rows of LWFParts");
+		int single = lines.IndexOf("text lwfObject tetext_comment1: Draw Coin Gacha 1 times for 1 tickets?");
+		Assert.True(single > ticket && lines[single + 1] == "text lwfObject text_comment2: Tickets: 2 -> 1");
+		Assert.Single(lines.Skip(ticket), "request POST /api/gacha/draw_gacha 200");
+		var drawn = lines.Skip(lines.IndexOf("request POST /api/gacha/draw_gacha 200", single)).ToList();
+		Assert.Contains("text lwfObject text_name: Aoi [Bright] [N]", drawn);
+		Assert.DoesNotContain(drawn, l => l.StartsWith("list resultScroll: "));
+		Assert.Contains("text lwfObject text_comment2: Tickets: 1 -> 0", drawn);
 	}
 
 	// J16: four gifts of different kinds are listed; the second is received, then the card tab's
