@@ -143,6 +143,12 @@ namespace GameServer
 			string chosen = body is JsonObject fields ? fields.Select(kv => file + "." + kv.Key + "-" + (kv.Value is JsonArray list ? string.Join(",", list) : kv.Value)).FirstOrDefault(f => File.Exists(FileOf(f))) : null;
 			file = chosen ?? file;
 			JsonNode data = Read(file);
+			// A greeting of all greets the friends the request names, each for a greeting's points.
+			if (path == "api/greet/bulkgreet" && body?["target_player_ids"] is JsonArray greeted) {
+				data["to_player_ids"] = greeted.DeepClone();
+				data["point"] = (int)Read("api/greet/greet")["point"] * greeted.Count;
+				data["after_point"] = (int)data["before_point"] + (int)data["point"];
+			}
 			// A lesson quest's answers tell of the quest entered (its type, id and difficulty) and the
 			// end signal's of the score the lesson sent.
 			if (path == "api/quest/enter") {
