@@ -202,7 +202,7 @@ namespace GameServer
 				data["money"] = spent.DeepClone();
 			}
 			// The guild the player founded (its name, as its leader) or joined by an approved invitation
-			// (the invited guild's own data, as a member), forgotten on leaving or disbanding it: guild/index answers as
+			// (the invited guild's own data and members, as a member), forgotten on leaving or disbanding it: guild/index answers as
 			// for it (data/api/guild/index.founded, index.joined), the status carries the joining.
 			if (path == "api/guild/organizer/organize" && body?["guild_name"] != null) {
 				userData["guild"] = Read("api/guild/index.founded");
@@ -210,9 +210,12 @@ namespace GameServer
 			}
 			if (path == "api/guild/other/invite/approve") {
 				userData["guild"] = Read("api/guild/index.joined");
-				foreach (KeyValuePair<string, JsonNode> kv in Answer("api/guild/other/index/" + body["guild_id"], null, userData, new JsonArray()).Item2["guild"].AsObject()) {
+				JsonNode invited = Answer("api/guild/other/index/" + body["guild_id"], null, userData, new JsonArray()).Item2;
+				foreach (KeyValuePair<string, JsonNode> kv in invited["guild"].AsObject()) {
 					userData["guild"]["guild"][kv.Key] = kv.Value.DeepClone();
 				}
+				// Its members, and the player among them.
+				userData["guild"]["member_list"] = new JsonArray(invited["member_list"].AsArray().Concat(userData["guild"]["member_list"].AsArray()).Select(m => m.DeepClone()).ToArray());
 			}
 			if (path == "api/guild/organizer/leave/voluntary" || path == "api/guild/organizer/disband") {
 				userData["guild"] = new JsonObject { ["joined"] = false };
