@@ -33,6 +33,10 @@ public class GuildTests : PlayerRun
 		Assert.Contains("request GET /api/guild/other/index/8 200", lines);
 		Assert.Contains("text lwfObject text_guildName: Drama Club", lines);
 		Assert.Contains("text lwfObject text_1stBattleTime: 12:00 - 13:00", lines);
+		// Its page counts the members its search row does.
+		int visited = lines.IndexOf("request GET /api/guild/other/index/8 200");
+		Assert.Contains("text lwfObject text_guildMember: 3/30 students", lines.Take(visited));
+		Assert.Contains("text lwfObject text_guildMember: 3/30 students", lines.Skip(visited));
 		Assert.Equal(2, lines.Count(l => l == "request POST /api/guild/other/request/join/ 200"));
 		Assert.Contains("text lwfObject text_notify: Please enter a guild name.", lines);
 		Assert.Contains("text lwfObject text_inputGuildNameConfirm: Book Club", lines);
@@ -57,7 +61,7 @@ public class GuildMemberTests : PlayerRun
 	{
 		Play("tap e_menuGuildBT", "wait 200", "dump", "tap e_tabBoardBT", "wait 30", "tap e_contributeBT", "wait 20", "tap e_inputContributeBT", "wait 5", "type See you there!", "wait 10", "dump", "tap e_okBT", "wait 30");
 		Play("tap e_dustBoxBT", "wait 20", "dump", "tap e_deleteBT", "wait 30", "tap e_tabInviteBT", "wait 30", "tap e_allApplyBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_inviteBT 1", "wait 30", "dump", "tap e_okBT", "wait 30",
-			"tap e_userDetailBT 1", "wait 100", "tap e_side_returnBT", "wait 200", "tap e_sideInfoBT", "wait 100", "dump",
+			"tap e_userDetailBT 1", "wait 100", "dump", "tap e_side_returnBT", "wait 200", "tap e_sideInfoBT", "wait 100", "dump",
 			"tap e_tabSituationBT", "wait 30", "dump", "tap e_tabMemberBT", "wait 30", "dump",
 			"tap e_inviteBT 1", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "dump", "tap e_closeBT", "wait 10");
 		// The guild's management: renamed, its tradition set, a vice leader named; its structures: a treasure delivered.
@@ -84,6 +88,7 @@ public class GuildMemberTests : PlayerRun
 		Assert.Equal(3, lines.Count(l => l == "request POST /api/guild/index/invite/search/ 200"));
 		// The second invited player's profile opens from its row.
 		Assert.Contains("request GET /api/player/detail/22 200", lines);
+		Assert.Contains("text lwfObject text_username_profile: Nao", lines);
 		Assert.Contains("text lwfObject text_contributeUser: Hana", lines);
 		Assert.Contains("request POST /api/guild/bbs/delete/ 200", lines);
 		// The guild's info page: its data and its leader.
@@ -124,7 +129,7 @@ public class GuildMemberTests : PlayerRun
 
 // J26: a guild member (not its leader) leaves the guild from the management screen; the leave's
 // success sends the player to the free guild screen, which stays; an invitation's approval there
-// joins the second inviting guild, whose guild top opens.
+// joins the second inviting guild, whose guild top opens with its own leader and members.
 public class GuildLeaveTests : PlayerRun
 {
 	public GuildLeaveTests() : base("guildmember")
@@ -136,7 +141,7 @@ public class GuildLeaveTests : PlayerRun
 	public void MemberLeavesTheGuild()
 	{
 		Play("tap e_menuGuildBT", "wait 200", "tap e_sideManageBT", "wait 100", "tap e_mWithdrawalBT", "wait 30", "dump", "tap e_okBT", "wait 200", "dump",
-			"tap e_kanyuuichiranBT", "wait 20", "tap e_agreementBT 1", "wait 200", "dump");
+			"tap e_kanyuuichiranBT", "wait 20", "dump", "tap e_agreementBT 1", "wait 200", "dump", "tap e_sideInfoBT", "wait 100", "dump");
 		Assert.Contains("text lwfObject text_traditionComment: Leave Tea Club?", lines);
 		var left = lines.Skip(lines.IndexOf("request POST /api/guild/organizer/leave/voluntary/ 200")).ToList();
 		Assert.Contains("request GET /api/guild/index/ 200", left);
@@ -146,5 +151,9 @@ public class GuildLeaveTests : PlayerRun
 		Assert.Contains("level guildTop", joined);
 		Assert.Contains("text lwfObject text_guildName: Study Circle", joined);
 		Assert.Contains("text lwfObject text_traditionComment: We study together.", joined);
+		// Its own leader and members, the player among them, where its invitation counted two.
+		Assert.Contains("text lwfObject text_guildMember: 2/30 students", left.Take(left.Count - joined.Count));
+		Assert.Contains("text lwfObject text_masterName: Ren", joined);
+		Assert.Contains("text lwfObject text_guildMember: 3/30 students", joined);
 	}
 }

@@ -50,8 +50,8 @@ public class GvgTests : PlayerRun
 }
 
 // J27: while the festival battle runs, the festival screen's battle button opens the battle, which
-// shows both guilds and polls for the battle's news; a front heal chosen from its commands is sent, a
-// performance run and a member shifted.
+// shows both guilds (the enemy's members listed) and polls for the battle's news; a front heal
+// chosen from its commands is sent, a performance run and a member shifted.
 public class GvgBattleTests : PlayerRun
 {
 	public GvgBattleTests() : base("gvgbattle")
@@ -63,7 +63,7 @@ public class GvgBattleTests : PlayerRun
 	public void BattleButtonOpensTheRunningBattleAndPollsIt()
 	{
 		Play("dump", "wait 60", "dump", "tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 200", "dump", "tap e_goGvgBattleBT", "wait 450", "dump",
-			"tap e_commentBT", "wait 30", "dump", "tap e_writeBT", "wait 20", "tap e_inputBT", "wait 5", "type Heal is ready", "wait 10", "tap e_writeBT", "wait 30", "dump",
+			"tap e_enemyGuildBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_commentBT", "wait 30", "dump", "tap e_writeBT", "wait 20", "tap e_inputBT", "wait 5", "type Heal is ready", "wait 10", "tap e_writeBT", "wait 30", "dump",
 			"tap e_closeBT", "wait 30", "dump");
 		// The festival quest: two taps counted, sent on leaving, and counted in its next entry.
 		Play("tap e_recoveryQuestBT", "wait 100", "tap live2DTouchArea", "wait 60", "tap SerifTouchArea", "wait 60", "tap live2DTouchArea", "wait 60", "tap SerifTouchArea", "wait 60", "dump",
@@ -81,6 +81,11 @@ public class GvgBattleTests : PlayerRun
 		Assert.Contains("level GvgBattle", lines);
 		Assert.Contains("text lwfObject text_enemyGuildName: Chess Club", lines);
 		Assert.Contains("request GET /api/guildbattle/battle/update/data/0/0 200", lines);
+		// The enemy guild's member list: its own members, and the enemy guild stays.
+		var enemy = lines.Skip(lines.IndexOf("request GET /api/guildbattle/player/list/2/ 200")).TakeWhile(l => !l.StartsWith("list scrollArea")).ToList();
+		Assert.Contains("text lwfObject text_popUpTitle: Chess Club", enemy);
+		Assert.Equal(new[] { "text lwfObject text_name: Ren" }, enemy.Where(l => l.StartsWith("text lwfObject text_name: ")));
+		Assert.DoesNotContain(lines.Skip(lines.IndexOf("request GET /api/guildbattle/player/list/2/ 200")), l => l == "text lwfObject text_enemyGuildName: Tea Club");
 		// The comments: the list in its popup, an empty one refused, a typed one written (the list
 		// shows it, the input is cleared), the popup closed.
 		Assert.Contains("popup Popup.GvgBattlePopUpComment", lines);

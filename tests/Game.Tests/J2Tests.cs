@@ -99,7 +99,7 @@ public class J2Tests : PlayerRun
 
 	// The drum list is in name order, Mei third; Hana's row opens her page (her comments, her rank)
 	// and her rank-up reward is picked; her club's tag lists the club's students, Mei's row opens
-	// Mei's page; back at the list, the sort drop-down (its own tap callback) orders it by
+	// Mei's page (her own bonds); back at the list, the sort drop-down (its own tap callback) orders it by
 	// popularity, least first, Aoi third: a tap on her row turns the drum to it, the next opens her
 	// page (her specialty), her scores (switched twice: the numbers). From it: a voice played from
 	// her voices, her bonds, a main story played from her stories back to her page, her friends (a
@@ -109,7 +109,7 @@ public class J2Tests : PlayerRun
 	{
 		Play("tap e_underMenuStudentBT", "tap e_studentBlogBT", "wait 60", "dump",
 			"tap e_charaListBT 1", "wait 30", "tap e_charaListBT 1", "wait 60", "tap e_getRewardBT", "wait 30", "dump",
-			"tap e_tag_belong1BT", "wait 30", "dump", "tap e_studentBT 2", "wait 60", "dump", "tap e_side_returnBT", "wait 30",
+			"tap e_tag_belong1BT", "wait 30", "dump", "tap e_studentBT 2", "wait 60", "dump", "tap e_kizunaMemoryBT", "wait 30", "dump", "tap e_side_returnBT", "wait 30", "tap e_side_returnBT", "wait 30",
 			"tap e_sortBT", "wait 10", "tap e_list4BT", "wait 30", "tap e_charaListBT 2", "wait 30", "tap e_charaListBT 2", "wait 60", "dump",
 			"tap e_performanceBT", "wait 30", "tap e_switchBT", "wait 30", "tap e_switchBT", "wait 30", "dump", "tap e_closeBT", "wait 30");
 		Play("tap e_voiceBT", "wait 30", "dump", "tap e_playVoiceBT", "wait 30", "tap e_closeBT", "wait 30", "tap e_kizunaMemoryBT", "wait 30", "dump",
@@ -125,6 +125,9 @@ public class J2Tests : PlayerRun
 		var tag = lines.Skip(lines.IndexOf("text lwfObject text_popUpTitle: Library Club")).ToList();
 		Assert.Equal(new[] { "text lwfObject text_studentName: Aoi", "text lwfObject text_studentName: Hana", "text lwfObject text_studentName: Mei", "list TagList: 3 rows of LWFParts" }, tag.Skip(2).Take(4));
 		Assert.Equal("text lwfObject text_name: Mei", tag.First(line => line.StartsWith("text lwfObject text_name: ")));
+		// Mei's bonds: her own (with Aoi and Hana).
+		var meiBonds = tag.SkipWhile(line => line != "text lwfObject text_name: Mei").TakeWhile(line => !line.StartsWith("list kizunaScrollArea")).Where(line => line.Contains(" text_name1: "));
+		Assert.Equal(new[] { "text lwfObject text_name1: <color=#666666>Bond with Aoi</color>", "text lwfObject text_name1: <color=#666666>Bond with Hana</color>" }, meiBonds);
 		Assert.Contains("text lwfObject text_sort: Least popular", lines);
 		var scores = lines.Skip(lines.IndexOf("popup Popup.blogPopUpSubjectStatus")).ToList();
 		Assert.Contains("text lwfObject text_popUpTitle: Aoi's scores", scores);

@@ -99,7 +99,7 @@ public class RaidPvpRankingTests : PlayerRun
 	// too; its second row opens that guild, the hidden player list's row takes no tap), the student
 	// tab its top three and the rest, the reward tabs the player's and the guild's rewards (a second
 	// row's in the popup, closed by its close button); last week's result shows the player's and the
-	// guild's places, whose rewards are picked, and its top players.
+	// guild's places, whose rewards are picked (each its own), and its top players (the top guild's page).
 	[Fact]
 	public void WeeklyRankingListsTheRankedPlayers()
 	{
@@ -107,8 +107,8 @@ public class RaidPvpRankingTests : PlayerRun
 			"tap e_side_returnBT", "wait 100", "tap e_tabStudentRankingBT", "wait 60", "dump", "tap e_rewardBT", "wait 60", "tap e_tabPlayerRewardBT", "wait 60", "dump",
 			"tap e_playerRewardDetailBT 1", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_tabGuildRewardBT", "wait 60", "tap e_guildRewardDetailBT 1", "wait 30", "dump",
 			"tap e_closeBT", "wait 30", "dump", "tap e_returnRankingBT", "wait 60", "tap e_tabPlayerRankingBT", "wait 60",
-			"tap e_side_goLastWeekBT", "wait 200", "dump", "tap e_getRewardPlayerBT", "wait 60", "tap e_okBT", "wait 30", "tap e_getRewardGuildBT", "wait 60",
-			"tap e_okBT", "wait 30", "tap e_goLastWeekRankerBT", "wait 30", "dump");
+			"tap e_side_goLastWeekBT", "wait 200", "dump", "tap e_getRewardPlayerBT", "wait 60", "dump", "tap e_okBT", "wait 30", "tap e_getRewardGuildBT", "wait 60", "dump",
+			"tap e_okBT", "wait 30", "tap e_goLastWeekRankerBT", "wait 30", "dump", "tap e_visitGuildBT", "wait 100", "dump");
 		Assert.Contains("level ranking", lines);
 		Assert.Equal(2, lines.SkipWhile(line => line != "level ranking").TakeWhile(line => line != "request GET /api/ranking/weekly/charactor 200").Count(line => line == "request POST /api/bulk/ 200"));
 		Assert.Contains("text lwfObject text_playerRanking_name: Rival", lines);
@@ -119,6 +119,7 @@ public class RaidPvpRankingTests : PlayerRun
 		Assert.Contains("text lwfObject text_studentRanking_name: Rin", lines);
 		Assert.Contains("text lwfObject text_playerReward_rank: No. 2〜10", lines);
 		Assert.Equal("request GET /api/guild/other/index/6 200", lines.SkipWhile(line => line != "list guildRankingScrollArea: 2 rows of LWFParts").First(line => line.StartsWith("request GET /api/guild/")));
+		Assert.Contains("text lwfObject text_guildMaster: Second Rival", lines);
 		// The rewards' second rows: the player's and the guild's, each in the popup; the close button closes it.
 		int guildReward = lines.IndexOf("request GET /api/ranking/weekly/reward/guild 200");
 		Assert.Equal("text lwfObject text_playerRewardNum1: 300", lines.Take(guildReward).Last(line => line.Contains(" text_playerRewardNum1: ")));
@@ -131,9 +132,14 @@ public class RaidPvpRankingTests : PlayerRun
 		Assert.Contains("text lwfObject text_guildName: Tea Club", lines);
 		Assert.Equal(2, lines.Count(line => line == "request POST /api/ranking/weekly/pick 200"));
 		Assert.Contains("popup PopupGetReward(Clone)", lines);
+		// Each pick shows its own place's reward: the player's, then the guild's.
+		Assert.Equal(new[] { "text TextParts(Clone).0 text: Star Orb x300", "text TextParts(Clone).0 text: Star Orb x500" }, lines.Where(line => line.StartsWith("text TextParts(Clone).0 text: Star Orb")));
 		// The reward popup's OK closes it: the last dump lists it no more.
 		Assert.DoesNotContain("popup PopupGetReward(Clone)", lines.Skip(lines.FindLastIndex(line => line.StartsWith("level "))));
 		Assert.Contains("text lwfObject text_playerName: Rival", lines);
+		// Last week's top guild visited: its own page.
+		Assert.Contains("request GET /api/guild/other/index/5 200", lines);
+		Assert.Contains("text lwfObject text_guildName: Study Club", lines);
 	}
 }
 

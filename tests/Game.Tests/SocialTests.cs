@@ -16,12 +16,13 @@ public class SocialTests : PlayerRun
 	{
 		Play("tap e_underMenuConnectBT", "tap e_connectFriendBT", "wait 60",
 			"tap e_greetBT", "wait 30", "tap e_txtInputBT", "type See you at lunch", "wait 5", "dump", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "dump",
-			"tap e_closeBT", "wait 30", "tap e_greetBT 1", "wait 30", "tap e_closeBT", "wait 30", "tap e_bulkGreetBT", "wait 30", "dump",
+			"tap e_closeBT", "wait 30", "tap e_greetBT 1", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_bulkGreetBT", "wait 30", "dump",
 			"tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "dump", "tap e_closeBT", "wait 30",
 			"tap e_tabNoAcceptBT", "wait 60", "tap e_sortBT", "wait 10", "tap e_list3BT", "wait 30",
 			"tap e_acceptBT 1", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_refuseBT", "wait 30", "tap e_okBT", "wait 30", "dump",
-			"tap e_okBT", "wait 30", "tap e_tabSearchBT", "wait 60", "tap e_searchBT", "wait 30", "dump", "tap e_okBT", "wait 30",
-			"tap e_inputReferralBT", "type MIO1", "tap e_searchBT", "wait 30", "dump", "tap e_recommendBT", "wait 30", "tap e_applyBT 1", "wait 30", "dump");
+			"tap e_okBT", "wait 30", "tap e_tabHimetomoBT", "wait 60", "tap e_greetBT 2", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_bulkGreetBT", "wait 30", "dump", "tap e_closeBT", "wait 30",
+			"tap e_tabSearchBT", "wait 60", "tap e_searchBT", "wait 30", "dump", "tap e_okBT", "wait 30",
+			"tap e_inputReferralBT", "type MIO1", "tap e_searchBT", "wait 30", "dump", "tap e_recommendBT", "wait 30", "tap e_applyBT 1", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_profileBT 1", "wait 60", "dump");
 		Assert.Contains("request GET /api/friend/list/ 200", lines);
 		Assert.Contains("text lwfObject text_username_himetomo: Ren", lines);
 		Assert.Contains("text lwfObject text_himetomoNum_himetomo: 8/20 students", lines);
@@ -32,6 +33,7 @@ public class SocialTests : PlayerRun
 		Assert.Contains("text lwfObject text_comment_greeting3: Your comment was sent.", lines);
 		// The second friend greeted, then all with a comment; of the requests, Kai's approved and Sora's refused.
 		Assert.Contains("request POST /api/greet/greet/1002 200", lines);
+		Assert.Contains("text lwfObject text_username_greeting: You greeted Hana.", lines);
 		Assert.Contains("text lwfObject text_username_greeting: You greeted 2 friends.", lines);
 		Assert.Contains("request POST /api/greet/bulkcomment/ 200", lines);
 		Assert.Contains("text lwfObject text_comment_greeting3: Your comment was sent to 2 friends.", lines);
@@ -49,6 +51,14 @@ public class SocialTests : PlayerRun
 		Assert.Contains("text lwfObject text_username_search: Mio", lines);
 		Assert.Contains("text lwfObject text_username_search: Taro", lines);
 		Assert.Contains("request POST /api/friend/request/1008 200", lines);
+		// Sora, approved, greeted in the friend list (her own answer), then the three friends; the
+		// recommended row's page is that player's.
+		Assert.Contains("request POST /api/greet/greet/1004 200", lines);
+		Assert.Contains("text lwfObject text_username_greeting: You greeted Sora.", lines);
+		Assert.Contains("text lwfObject text_username_greeting: You greeted 3 friends.", lines);
+		Assert.Contains("request GET /api/player/detail/1008 200", lines);
+		Assert.Contains("text lwfObject text_username_profile: Taro", lines);
+		Assert.Contains("text lwfObject text_level_profile: 21", lines);
 	}
 
 	[Fact]
@@ -100,7 +110,7 @@ public class SocialTests : PlayerRun
 		// A guild invitation lists the inviting guilds; the second is rejected and the list read again.
 		Assert.Contains("popup Popup.popupNewsInfoBase_Home", lines);
 		Assert.Contains("text lwfObject text_guildName: Study Circle", lines);
-		Assert.Contains("text lwfObject text_guildMember: 20/30 students", lines);
+		Assert.Contains("text lwfObject text_guildMember: 2/30 students", lines);
 		Assert.Contains("request POST /api/guild/other/invite/reject/ 200", lines);
 		Assert.Equal(2, lines.Count(line => line == "request GET /api/guild/other/invite/list/ 200"));
 		Assert.Contains("level playerStatus", lines);

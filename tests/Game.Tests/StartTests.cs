@@ -59,7 +59,7 @@ public class StartTests : PlayerRun
 }
 
 // J1 at the start of a week (the newweek data): the login bonus movie, its next-day preview and
-// the last week's ranking movie, which goes on to the ranking announcement.
+// the last week's ranking movie, which goes on to the ranking announcement, its player's reward picked.
 public class NewWeekTests : PlayerRun
 {
 	public NewWeekTests() : base("newweek")
@@ -69,10 +69,12 @@ public class NewWeekTests : PlayerRun
 	[Fact]
 	public void LoginBonusAndWeeklyRankingMoviesPlayToTheAnnouncement()
 	{
-		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900", "dump", "tap e_loginEndBT", "wait 10", "dump", "tap e_loginEndBT", "wait 60", "tap e_next_urlBT", "wait 60", "dump");
+		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900", "dump", "tap e_loginEndBT", "wait 10", "dump", "tap e_loginEndBT", "wait 60", "tap e_next_urlBT", "wait 60", "dump", "tap e_getRewardPlayerBT", "wait 60", "dump");
 		Assert.Contains("text MovieInstance.1 text_comment: Day 3 of your visits: Aoi [N] x1 for you!", lines);
 		Assert.Contains("text MovieInstance.1 text_comment: Tomorrow: Diary page 2 x2.", lines);
 		Assert.Contains("level rankingAnnounce", lines);
 		Assert.Contains("text lwfObject text_playerRanking: No. 12", lines);
+		// The player's reward picked: the one its place lists.
+		Assert.Contains("text TextParts(Clone).0 text: Diary page 1 x1", lines);
 	}
 }
