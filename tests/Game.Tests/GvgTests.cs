@@ -2,7 +2,7 @@ using System.Linq;
 using Xunit;
 
 // J27: a guild member's festival button opens the guild festival screen; its leader enters the
-// festival and looks at the guild's record.
+// festival and looks at the guild's record (a match's player's page).
 public class GvgTests : PlayerRun
 {
 	public GvgTests() : base("guild")
@@ -18,6 +18,8 @@ public class GvgTests : PlayerRun
 			"tap e_entryMenberBT 0", "wait 30", "dump", "tap e_closeBT", "wait 10", "tap e_entryMenberBT 1", "wait 30", "dump", "tap e_closeBT", "wait 10");
 		// The deck setup: the festival's decks listed, the second chosen in the drop-down, the back row chosen and set.
 		Play("tap e_closeBT", "wait 10", "tap e_setDeckBT", "wait 20", "tap e_deckSetBT", "wait 10", "dump", "tap list2BT", "wait 10", "tap e_backBT", "wait 10", "dump", "tap e_set_deckBT", "wait 30", "dump");
+		// A match's player opens that player's page.
+		Play("tap e_gvgRecordBT", "wait 30", "tap e_entryMenberBT 0", "wait 30", "tap e_detailTeacherBT 1", "wait 60", "dump");
 		Assert.Contains("level gvgTop", lines);
 		Assert.Contains("text lwfObject text_gvgComment: Your guild has not entered the festival.", lines);
 		// The entry's texts show in its popup, not on the top before it opens.
@@ -43,6 +45,10 @@ public class GvgTests : PlayerRun
 		Assert.Contains("text lwfObject text_name_list: Ren", lines);
 		Assert.Contains("text lwfObject text_popUpTitle: 2015/3/26 12:00 Go Club", lines);
 		Assert.Contains("text lwfObject text_name_list: Kai", lines);
+		Assert.Contains("text lwfObject text_memberNum: 2/30 students", lines);
+		Assert.Contains("request GET /api/player/detail/5 200", lines);
+		Assert.Contains("text lwfObject text_username_profile: Ren", lines);
+		Assert.Contains("text lwfObject text_guild_profile: Chess Club", lines);
 		Assert.Contains("popup PopUpGvgDeck(Clone)", lines);
 		Assert.Contains("text lwfObject text_list2: Festival deck 1", lines);
 		Assert.Contains("request POST /api/carddeck/guildbattle/setup/ 200", lines);
@@ -53,8 +59,9 @@ public class GvgTests : PlayerRun
 }
 
 // J27: while the festival battle runs, the festival screen's battle button opens the battle, which
-// shows both guilds and polls for the battle's news; a front heal chosen from its commands is sent, a
-// performance run and a member shifted; the AP recovery's speak sent, the action record listed.
+// shows both guilds (the enemy's members listed) and polls for the battle's news; a front heal
+// chosen from its commands is sent, a performance run and a member shifted; the AP recovery's speak
+// sent, the action record listed.
 public class GvgBattleTests : PlayerRun
 {
 	public GvgBattleTests() : base("gvgbattle")
@@ -67,7 +74,7 @@ public class GvgBattleTests : PlayerRun
 	{
 		Play("dump", "wait 60", "dump", "tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 200", "dump", "tap e_setDeckBT", "wait 30", "dump",
 			"tap e_gvgRewardBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_playerGuildBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_enemyGuildBT", "wait 30", "dump", "tap e_closeBT", "wait 30",
-			"tap e_goGvgBattleBT", "wait 450", "dump",
+			"tap e_goGvgBattleBT", "wait 450", "dump", "tap e_enemyGuildBT", "wait 30", "dump", "tap e_closeBT", "wait 30",
 			"tap e_commentBT", "wait 30", "dump", "tap e_writeBT", "wait 20", "tap e_inputBT", "wait 5", "type Meet at the gate", "wait 10", "tap e_writeBT", "wait 30", "dump",
 			"tap e_closeBT", "wait 30", "dump");
 		// The festival quest: two taps counted, sent on leaving, and counted in its next entry.
@@ -96,6 +103,11 @@ public class GvgBattleTests : PlayerRun
 		Assert.Contains("level GvgBattle", lines);
 		Assert.Contains("text lwfObject text_enemyGuildName: Chess Club", lines);
 		Assert.Contains("request GET /api/guildbattle/battle/update/data/0/0 200", lines);
+		// The enemy guild's member list: its own members, and the enemy guild stays.
+		var enemy = lines.Skip(lines.IndexOf("request GET /api/guildbattle/player/list/2/ 200")).TakeWhile(l => !l.StartsWith("list scrollArea")).ToList();
+		Assert.Contains("text lwfObject text_popUpTitle: Chess Club", enemy);
+		Assert.Equal(new[] { "text lwfObject text_name: Ren" }, enemy.Where(l => l.StartsWith("text lwfObject text_name: ")));
+		Assert.DoesNotContain(lines.Skip(lines.IndexOf("request GET /api/guildbattle/player/list/2/ 200")), l => l == "text lwfObject text_enemyGuildName: Tea Club");
 		// The comments: the list in its popup, an empty one refused, a typed one written (the list
 		// shows it, the input is cleared), the popup closed.
 		Assert.Contains("popup Popup.GvgBattlePopUpComment", lines);

@@ -59,7 +59,7 @@ public class StartTests : PlayerRun
 }
 
 // J1 at the start of a week (the newweek data): the login bonus movie, its next-day preview and
-// the last week's ranking movie, which goes on to the ranking announcement.
+// the last week's ranking movie, which goes on to the ranking announcement, its player's reward picked.
 public class NewWeekTests : PlayerRun
 {
 	public NewWeekTests() : base("newweek")
@@ -69,7 +69,7 @@ public class NewWeekTests : PlayerRun
 	[Fact]
 	public void LoginBonusAndWeeklyRankingMoviesPlayToTheAnnouncement()
 	{
-		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900", "dump", "tap e_loginEndBT", "wait 10", "dump", "tap e_loginEndBT", "wait 60", "tap e_next_urlBT", "wait 60", "dump",
+		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900", "dump", "tap e_loginEndBT", "wait 10", "dump", "tap e_loginEndBT", "wait 60", "tap e_next_urlBT", "wait 60", "dump", "tap e_getRewardPlayerBT", "wait 60", "dump",
 			"tap e_menuBT", "wait 30", "tap e_u_shopBT", "wait 200", "tap e_returnBT", "wait 300", "dump");
 		Assert.Contains("text MovieInstance.1 text_comment: Day 3 of your visits: Aoi [N] x1 for you!", lines);
 		Assert.Contains("text MovieInstance.1 text_comment: Tomorrow: Diary page 2 x2.", lines);
@@ -78,5 +78,7 @@ public class NewWeekTests : PlayerRun
 		// Home again the same day: the bonus was received, the news popup opens in its place.
 		Assert.Single(lines, l => l.EndsWith(" text_comment: Day 3 of your visits: Aoi [N] x1 for you!"));
 		Assert.Contains("popup news(Clone)", lines.Skip(lines.IndexOf("level shop")));
+		// The player's reward picked: the one its place lists.
+		Assert.Contains("text TextParts(Clone).0 text: Diary page 1 x1", lines);
 	}
 }
