@@ -68,17 +68,18 @@ public class K1Tests : PlayerRun
 
 	// A lesson skill's acquire popup spends a point; its OK is disabled at zero points; the
 	// server's answer shows the new level; all the points left are spent for the levels previewed. The mission tab's skill, not
-	// learned, shows the lock popup (it sends nothing) and, over it, the levels available, each closed in turn;
-	// the festival tab lists its skill.
+	// learned, shows the lock popup (it sends nothing) and, over it, the levels available, each closed in turn, and
+	// the condition (the tree's first skill); the festival tab lists its skill and its condition.
 	[Fact]
 	public void SkillTreeAcquiresALessonSkillLevel()
 	{
 		Play("tap e_u_playerSkillBT", "wait 60", "tap e_playerSkillBT", "wait 30", "tap e_skillListBT", "wait 10",
 			"tap e_minusBT", "wait 10", "tap e_okBT", "wait 30", "tap e_plusBT", "wait 10", "tap e_okBT", "wait 30", "dump",
 			"tap e_closeBT", "wait 30", "tap e_skillListBT", "wait 10", "tap e_allBT", "wait 10", "dump", "tap e_okBT", "wait 30", "dump",
-			"tap e_closeBT", "wait 30", "tap e_tabMissionSkillBT", "wait 30", "tap e_skillListBT", "wait 10", "dump",
-			"tap e_confirmAvailableBT", "wait 10", "dump", "tap e_closeBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "dump",
-			"tap e_tabGvgSkillBT", "wait 30", "dump", "tap e_tabPlayerSkillBT", "wait 30", "tap e_skillListBT 1", "wait 10",
+			"tap e_closeBT", "wait 30", "tap e_tabMissionSkillBT", "wait 30", "tap e_skillListBT 1", "wait 10", "dump",
+			"tap e_confirmAvailableBT", "wait 10", "dump", "tap e_closeBT", "wait 30", "dump", "tap e_comfirmConditionBT", "wait 10", "dump", "tap e_closeBT", "wait 10", "tap e_closeBT", "wait 30", "dump",
+			"tap e_tabGvgSkillBT", "wait 30", "dump", "tap e_skillListBT 1", "wait 10", "tap e_comfirmConditionBT", "wait 10", "dump", "tap e_closeBT", "wait 10", "tap e_closeBT", "wait 30",
+			"tap e_tabPlayerSkillBT", "wait 30", "tap e_skillListBT 1", "wait 10",
 			"tap e_comfirmConditionBT", "wait 10", "dump", "tap e_closeBT", "wait 10", "tap e_closeBT", "wait 30", "tap e_tabGvgBT", "wait 30", "tap e_deckChangeRBT", "wait 10", "dump");
 		Assert.Equal(2, lines.Count(l => l == "request POST /api/player/skill/acquire/level 200"));
 		Assert.Contains("popup popupGetSkillResult", lines);
@@ -88,15 +89,20 @@ public class K1Tests : PlayerRun
 		Assert.True(all > 0 && lines.IndexOf("text lwfObject text_skillLevel: <color=red>LEVEL UP!!</color> Lv.2 → <color=#69FAFA>Lv.4</color>", all) > all);
 		Assert.Contains("text lwfObject text_lessonSkillPt: 0 pt", lines);
 		Assert.Contains("text lwfObject text_missionSkillPt: 0 pt", lines);
-		Assert.Contains("list missionScrollArea: 1 rows of LWFParts", lines);
+		Assert.Contains("list missionScrollArea: 2 rows of LWFParts", lines);
 		Assert.Contains("text lwfObject text_skillEffect: Effect: Raid attack up 2% a level", lines);
 		Assert.Contains("text lwfObject text_lineEffect2: Raid attack up 4%", lines);
-		// Open after the taps: the lock popup, then it with the available popup over it, then it alone, then none.
-		string[] open = lines.Where(l => l.StartsWith("level ") || l.StartsWith("popup ")).SkipWhile(l => l != "popup popupLock").Skip(1).Take(10).ToArray();
+		// Open after the taps: the lock popup, then it with the available popup over it, then it alone, then it with the condition popup over it, then none.
+		string[] open = lines.Where(l => l.StartsWith("level ") || l.StartsWith("popup ")).SkipWhile(l => l != "popup popupLock").Skip(1).Take(14).ToArray();
 		Assert.Equal(new[] { "level skillTree", "popup popupLock", "popup popupAvailable", "level skillTree", "popup popupLock", "popup popupAvailable",
-			"level skillTree", "popup popupLock", "level skillTree", "level skillTree" }, open);
+			"level skillTree", "popup popupLock", "popup popupCondition", "level skillTree", "popup popupLock", "popup popupCondition", "level skillTree", "level skillTree" }, open);
+		// Each locked skill's condition names the skill of its tree it needs.
+		int mission = lines.IndexOf("text lwfObject text_skillCondition: To learn Mission Drive, first learn:");
+		Assert.True(mission > 0 && lines[mission + 1] == "text lwfObject text_skillName: Mission Basics");
 		Assert.Contains("text lwfObject text_skillName: Festival Spirit", lines);
-		Assert.Contains("list gvgScrollArea: 1 rows of LWFParts", lines);
+		Assert.Contains("list gvgScrollArea: 2 rows of LWFParts", lines);
+		int festival = lines.IndexOf("text lwfObject text_skillCondition: To learn Festival Spirit, first learn:");
+		Assert.True(festival > 0 && lines[festival + 1] == "text lwfObject text_skillName: Festival Basics");
 		Assert.Contains("text lwfObject text_skillCondition: To learn Lesson Mastery, first learn:", lines);
 		Assert.Contains("text lwfObject text_deck: Festival deck 1", lines);
 	}
