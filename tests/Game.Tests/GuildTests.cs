@@ -60,7 +60,7 @@ public class GuildMemberTests : PlayerRun
 			"tap e_userDetailBT 1", "wait 100", "tap e_side_returnBT", "wait 200", "tap e_sideInfoBT", "wait 100", "dump",
 			"tap e_tabSituationBT", "wait 30", "dump", "tap e_tabMemberBT", "wait 30", "dump",
 			"tap e_inviteBT 1", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "dump", "tap e_closeBT", "wait 10");
-		// The guild's management: renamed, its tradition set, a vice leader named; its structures: a treasure delivered.
+		// The guild's management: renamed, its tradition set, a vice leader named; its structures: a treasure delivered to each of two classrooms.
 		Play("tap e_sideManageBT", "wait 100", "tap e_gmChangeNameBT", "wait 20", "tap e_inputGuildNameBT", "wait 5", "type Tea Society", "wait 10", "tap e_okBT", "wait 30",
 			"tap e_gmTraditionSettingBT", "wait 20", "tap e_iconTraditionChangeBT", "wait 5", "tap e_iconTraditionChangeBT", "wait 5", "tap e_iconTraditionBeginnerChangeBT", "wait 5", "tap e_inputCommentBT", "wait 5", "type New members welcome.", "wait 10", "dump", "tap e_okBT", "wait 30",
 			"tap e_gmSubMasterBT", "wait 20", "dump", "tap e_appointBT 0", "wait 20", "dump", "tap e_okBT", "wait 30", "dump", "tap e_closeBT", "wait 10");
@@ -69,6 +69,8 @@ public class GuildMemberTests : PlayerRun
 			"tap e_gmForceWithdrawalBT", "wait 20", "tap e_kyouseidattaiBT 0", "wait 20", "tap e_okBT", "wait 30", "dump", "tap e_okBT", "wait 10", "tap e_closeBT", "wait 10",
 			"tap e_gmFavoriteSettingBT", "wait 30", "tap e_favoriteSetCBT", "wait 20", "dump", "tap e_choiseFavoriteBT 1", "wait 30", "tap e_side_returnBT", "wait 60");
 		Play("tap e_sideStructureBT", "wait 100", "tap e_structureSchoolRoom1BT", "wait 30", "dump", "tap e_sendBT 0", "wait 20", "tap e_plusBT", "wait 5", "dump", "tap e_okBT", "wait 20", "dump", "tap e_okBT", "wait 30");
+		// Back at the structures, the pink classroom's treasure (a page of the same series) delivered.
+		Play("tap e_side_returnBT", "wait 100", "tap e_structureSchoolRoom2BT", "wait 30", "dump", "tap e_sendBT 0", "wait 20", "tap e_okBT", "wait 20", "dump", "tap e_okBT", "wait 30", "dump");
 		// Back at the management, the guild disbanded.
 		Play("tap e_sideManageBT", "wait 100", "tap e_gmBreakUpBT", "wait 20", "dump", "tap e_okBT", "wait 100");
 		Assert.Contains("level guildTop", lines);
@@ -118,7 +120,12 @@ public class GuildMemberTests : PlayerRun
 		Assert.Contains("list structurePossesScroll: 1 rows of LWFParts", lines);
 		Assert.Contains("text lwfObject text_point: 2", lines);
 		Assert.Contains("text lwfObject text_nowBtNum: Send Diary page 1?", lines);
-		Assert.Contains("request POST /api/guild/artifact/deliver/ 200", lines);
+		Assert.Contains("text lwfObject text_structureName: Pink classroom", lines);
+		Assert.Contains("text lwfObject text_name: Diary page 2", lines);
+		Assert.Contains("text lwfObject text_nowBtNum: Send Diary page 2?", lines);
+		int delivered = lines.LastIndexOf("request POST /api/guild/artifact/deliver/ 200");
+		Assert.True(delivered > lines.IndexOf("request POST /api/guild/artifact/deliver/ 200"));
+		Assert.Equal("text lwfObject text_structureName: Pink classroom", lines.Skip(delivered).First(l => l.Contains(" text_structureName: ")));
 	}
 }
 
