@@ -50,7 +50,7 @@ public class ShopAndRewardsTests : PlayerRun
 	}
 
 	// J7: a point draw, its retry refused with the points left short, then a coin draw (its rarities' counts shown) of two cards: its movie, the result list, a card's
-	// detail, back to the list, and the retry popup's draw; then a draw of two tickets to its result list.
+	// detail (its subjects), back to the list, and the retry popup's draw; then a draw of two tickets to its result list.
 	[Fact]
 	public void GachaDrawShowsTheCardDrawn()
 	{
@@ -77,6 +77,9 @@ public class ShopAndRewardsTests : PlayerRun
 		int list = lines.IndexOf("list resultScroll: 2 rows of LWFParts");
 		int detail = lines.IndexOf("text lwfObject text_name: Aoi [Brave] [N]", list);
 		Assert.True(list > 0 && detail > list && lines.IndexOf("list resultScroll: 2 rows of LWFParts", detail) > detail);
+		// The detail's good and bad subjects, the character's own (master charactor.subject).
+		Assert.Contains("text lwfObject text_goodSubject: Literature", lines.Skip(detail));
+		Assert.Contains("text lwfObject text_badSubject: Mathematics", lines.Skip(detail));
 		int retry = lines.IndexOf("popup gachaRetryPopup", detail);
 		Assert.True(retry > detail && lines.IndexOf("request POST /api/gacha/draw_gacha 200", retry) > retry);
 		int ticket = lines.IndexOf("text lwfObject tetext_comment1: Draw Coin Gacha 2 times for 2 tickets?");
