@@ -49,44 +49,46 @@ public class J5Tests : PlayerRun
 		Assert.Contains("text MovieInstance.2 text_afterSports: <color=red>120</color>", lines);
 		int sale = lines.IndexOf("request POST /api/card/sale 200");
 		Assert.True(sale > lines.IndexOf("text lwfObject text_card: 1/100 students"));
-		Assert.True(lines.IndexOf("text lwfObject text_beforeYen: 1200 yen") > lines.LastIndexOf("request POST /api/card/limitbreak 200"));
-		Assert.Contains("text lwfObject text_afterYen_agree_tenkou: 1300 yen", lines);
+		Assert.True(lines.IndexOf("text lwfObject text_beforeYen: 500 yen") > lines.LastIndexOf("request POST /api/card/limitbreak 200"));
+		Assert.Contains("text lwfObject text_afterYen_agree_tenkou: 600 yen", lines);
 		Assert.Equal("text lwfObject text_card: 0/100 students", lines.Last(l => l.Contains(" text_card: ")));
-		Assert.Equal("text lwfObject text_beforeYen: 1300 yen", lines.Last(l => l.Contains(" text_beforeYen: ")));
+		Assert.Equal("text lwfObject text_beforeYen: 600 yen", lines.Last(l => l.Contains(" text_beforeYen: ")));
 	}
 
-	// Teacher training: a material of the list, its number, the preview and the result (the money
+	// Teacher training of card 101 (level 10 of 40): a material of the list, its number, the preview and the result (the money
 	// spent, two teachers used); the sale of two of the teachers left: their number, the popup's
 	// totals, the money gained, one teacher left.
 	[Fact]
 	public void CombineTrainsWithATeacherMaterial()
 	{
 		Play("tap e_underMenuStudentBT", "tap e_studentCombineBT", "wait 200", "tap e_tabTeacherBT", "wait 30", "tap e_baseCard_tokkunBT", "wait 60",
-			"tap e_selectCardBT", "wait 30", "tap e_okBT", "wait 60", "tap e_sozaiCard_tokkunBT", "wait 60", "tap e_selectNumBT", "wait 30",
+			"tap e_selectCardBT 1", "wait 30", "tap e_okBT", "wait 60", "tap e_sozaiCard_tokkunBT", "wait 60", "tap e_selectNumBT", "wait 30",
 			"tap e_plusBT", "wait 10", "tap e_okBT", "wait 60", "dump", "tap e_SideTokkunBT", "wait 200", "dump",
 			"tap e_tabSellBT", "wait 30", "tap e_tabSellBT", "wait 30", "tap e_SideTeacherBT", "wait 30", "tap e_selectNumBT", "wait 30",
 			"tap e_plusBT", "wait 10", "tap e_okBT", "wait 60", "tap e_SideSellBT", "wait 30", "dump", "tap e_okBT", "wait 100", "dump");
 		Assert.Contains("text lwfObject text_teacherName: Study Notes", lines);
 		Assert.Contains("text lwfObject text_choosing: 2/10 students", lines);
-		Assert.Contains("text lwfObject text_expUpNum: +220%", lines);
+		Assert.Contains("text lwfObject text_expUpNum: +120%", lines);
 		Assert.Equal(2, lines.Count(l => l == "request POST /api/card/limitbreak 200"));
-		Assert.Contains("text MovieInstance.2 text_afterLv: <color=red>5</color>", lines);
+		Assert.Contains("text lwfObject text_useYen: -1000", lines);
+		Assert.Contains("text MovieInstance.2 text_afterLv: <color=red>11</color>", lines);
 		int sale = lines.IndexOf("request POST /api/card/sale_buildupmaterial/ 200");
-		Assert.True(sale > lines.IndexOf("text lwfObject text_teacherNum: 3 students") && lines.IndexOf("text lwfObject text_afterYen_agree_tenkou: 1400 yen") < sale);
-		Assert.True(lines.IndexOf("text lwfObject text_beforeYen: 1200 yen") < sale && lines.IndexOf("text lwfObject text_beforeYen: 1400 yen", sale) > sale);
+		Assert.True(sale > lines.IndexOf("text lwfObject text_teacherNum: 3 students") && lines.IndexOf("text lwfObject text_afterYen_agree_tenkou: 700 yen") < sale);
+		Assert.True(lines.IndexOf("text lwfObject text_beforeYen: 500 yen") < sale && lines.IndexOf("text lwfObject text_beforeYen: 700 yen", sale) > sale);
 		Assert.Equal("text lwfObject text_teacherNum: 1 students", lines.Last(l => l.Contains(" text_teacherNum: ")));
 	}
 
 	// The execute button is disabled until a base card and a material are chosen; the second card
-	// (101) trained gets its own answer.
+	// (101, level 10) trained gets its own answer, whose cost the material choice estimated.
 	[Fact]
 	public void CombineTrainsTheBaseCardWithAMaterial()
 	{
 		Play("tap e_underMenuStudentBT", "tap e_studentCombineBT", "wait 200", "tap e_SideTokkunBT", "wait 30", "tap e_baseCard_tokkunBT", "wait 60",
 			"tap e_selectCardBT 1", "wait 30", "tap e_okBT", "wait 60", "tap e_sozaiCard_tokkunBT", "wait 60",
-			"tap e_selectCardBT", "wait 30", "tap e_sideOkBT", "wait 60", "dump", "tap e_SideTokkunBT", "wait 200", "dump");
+			"tap e_selectCardBT", "wait 30", "dump", "tap e_sideOkBT", "wait 60", "dump", "tap e_SideTokkunBT", "wait 200", "dump");
 		Assert.Equal(2, lines.Count(l => l == "request POST /api/card/limitbreak 200"));
-		Assert.Contains("text lwfObject text_useYen: -300", lines);
+		Assert.Contains("text lwfObject text_payment: 1000 yen", lines);
+		Assert.Contains("text lwfObject text_useYen: -1000", lines);
 		Assert.Contains("text lwfObject text_afterLv_tokkun: <color=red>11</color>", lines);
 		Assert.Contains("text lwfObject text_expUpNum: +120%", lines);
 		Assert.Contains(lines, l => l.EndsWith(" text_afterLv: <color=red>11</color>"));
