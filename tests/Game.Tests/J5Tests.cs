@@ -78,15 +78,18 @@ public class J5Tests : PlayerRun
 		Assert.Equal("text lwfObject text_teacherNum: 1 students", lines.Last(l => l.Contains(" text_teacherNum: ")));
 	}
 
-	// The execute button is disabled until a base card and a material are chosen; the second card
+	// The execute button is disabled until a base card and a material are chosen; for the first card
+	// (HN) the automatic choice finds no material (the N card is left out) and says so; the second card
 	// (101, level 10) trained gets its own answer, whose cost the material choice estimated.
 	[Fact]
 	public void CombineTrainsTheBaseCardWithAMaterial()
 	{
 		Play("tap e_underMenuStudentBT", "tap e_studentCombineBT", "wait 200", "tap e_SideTokkunBT", "wait 30", "tap e_baseCard_tokkunBT", "wait 60",
+			"tap e_selectCardBT", "wait 30", "tap e_okBT", "wait 60", "tap e_autoSelectBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_baseCard_tokkunBT", "wait 60",
 			"tap e_selectCardBT 1", "wait 30", "tap e_okBT", "wait 60", "tap e_sozaiCard_tokkunBT", "wait 60",
 			"tap e_selectCardBT", "wait 30", "dump", "tap e_sideOkBT", "wait 60", "dump", "tap e_SideTokkunBT", "wait 200", "dump");
 		Assert.Equal(2, lines.Count(l => l == "request POST /api/card/limitbreak 200"));
+		Assert.Contains("text lwfObject text_notify: No student can be chosen as material.", lines);
 		Assert.Contains("text lwfObject text_payment: 1000 yen", lines);
 		Assert.Contains("text lwfObject text_useYen: -1000", lines);
 		Assert.Contains("text lwfObject text_afterLv_tokkun: <color=red>11</color>", lines);
