@@ -15,7 +15,7 @@ public class GuildTests : PlayerRun
 	{
 		Play("tap e_menuGuildBT", "wait 60", "tap e_kanyuuichiranBT", "wait 20", "tap e_rejectionBT 1", "wait 30", "dump", "tap e_closeBT", "wait 10",
 			"tap e_freePendingBT", "wait 30", "tap e_cancelGuildBT", "wait 20", "tap e_okBT", "wait 30", "dump", "tap e_side_returnBT", "wait 20");
-		Play("tap e_freeSearchBT", "wait 30", "tap e_searchGuildBT", "wait 20", "tap e_iconTraditionChangeBT", "wait 5", "tap e_okBT", "wait 30", "dump", "tap e_applyGuildBT 1", "wait 30", "dump");
+		Play("tap e_freeSearchBT", "wait 30", "tap e_searchGuildBT", "wait 20", "tap e_iconTraditionChangeBT", "wait 5", "tap e_iconPlayGvgChangeBT", "wait 5", "tap e_iconPlayGvgChangeBT", "wait 5", "tap e_okBT", "wait 30", "dump", "tap e_applyGuildBT 1", "wait 30", "dump");
 		Play("tap e_closeBT", "wait 10", "tap e_visitGuildBT 1", "wait 60", "tap e_requestBT", "wait 30", "dump", "tap e_side_returnBT", "wait 60", "tap e_freeFoundationBT", "wait 30", "tap e_okBT", "wait 20", "dump",
 			"tap e_closeBT", "wait 10", "tap e_freeFoundationBT", "wait 30", "tap e_inputGuildNameBT", "wait 5", "type Book Club", "wait 10", "tap e_okBT", "wait 20", "dump", "tap e_okBT", "wait 200", "dump");
 		Assert.Contains("request POST /api/guild/other/invite/reject/ 200", lines);
@@ -24,6 +24,7 @@ public class GuildTests : PlayerRun
 		Assert.Contains("text lwfObject text_guildComment: Anyone welcome", lines);
 		Assert.Contains("request POST /api/guild/other/request/join/delete/ 200", lines);
 		Assert.Contains("text lwfObject text_searchResultTradition: Casual", lines);
+		Assert.Contains("text lwfObject text_searchResultPlayGvg: Once a week", lines);
 		Assert.Contains("level freeGuild", lines);
 		Assert.Contains("request POST /api/guild/other/search/ 200", lines);
 		Assert.Contains("text lwfObject text_guildName: Tea Club", lines);
