@@ -59,8 +59,9 @@ namespace Player
 			List<GestureObserver.IGestureListener> hits = list.Where(l => l is UIParts && !(l is ScrollParts && ((ScrollParts)l).children.All(r => r.GetComponent<TextParts>() != null)) && !(l is TextParts) && !(l is TouchArea) && ((UIParts)l).contains(pos) && Takers((UIParts)l, message) > 0)
 				.OrderByDescending(l => shown.IndexOf(Popup(l))).ThenBy(l => Lacks((UIParts)l, message)).ThenBy(l => Twice((UIParts)l, message)).ThenBy(l => Bare((UIParts)l, message)).ThenBy(l => Takers((UIParts)l, message)).ThenBy(l => !Rows(l) ? 1 : RowsHold((UIParts)l, message) ? 0 : 2).ToList();
 			GestureObserver.IGestureListener hit = hits.FirstOrDefault();
-			// A button of a list's rows (they carry what its handler reads, no part under the finger does) while the list lies off the finger (hidden): on none.
-			if (hit != null && Lacks((UIParts)hit, message) && list.Any(l => l is UIParts && Rows(l) && !((UIParts)l).contains(pos) && Takers((UIParts)l, message) > 0 && !Lacks((UIParts)l, message))) {
+			// A button of the parts that carry what its handler reads, none of which is under the finger (a list switched off
+			// or hidden, or emptied, and its rows with it): on none.
+			if (hit != null && Lacks((UIParts)hit, message)) {
 				return null;
 			}
 			// Separate parts that hold the button alike: the N-th of them.
@@ -186,10 +187,13 @@ namespace Player
 				foreach (System.Type passed in il[i] == 0x28 || il[i] == 0x6F ? Handlers(handler, System.BitConverter.ToInt32(il, i + 1)).SelectMany(PartReads) : Enumerable.Empty<System.Type>()) {
 					yield return passed;
 				}
-				if (i + 15 <= il.Length && il[i] == 0x7B && System.BitConverter.ToInt32(il, i + 1) == part && il[i + 5] == 0x6F && (il[i + 10] == 0x6F || il[i + 10] == 0x28)) {
-					MethodBase get = handler.Module.ResolveMethod(System.BitConverter.ToInt32(il, i + 11));
-					if (get.Name == "GetComponent" && get.IsGenericMethod) {
-						yield return get.GetGenericArguments()[0];
+				// ev.parts.gameObject.GetComponent<T>() or ev.parts.GetComponent<T>().
+				foreach (int at in new[] { i + 10, i + 5 }) {
+					if (at + 5 <= il.Length && il[i] == 0x7B && System.BitConverter.ToInt32(il, i + 1) == part && (at == i + 5 || il[i + 5] == 0x6F) && (il[at] == 0x6F || il[at] == 0x28)) {
+						MethodBase get = handler.Module.ResolveMethod(System.BitConverter.ToInt32(il, at + 1));
+						if (get.Name == "GetComponent" && get.IsGenericMethod) {
+							yield return get.GetGenericArguments()[0];
+						}
 					}
 				}
 			}

@@ -1,6 +1,7 @@
 // Stand-in for the LWF animation runtime: an LWF instance over blank data, its matrix and color types.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 
@@ -71,7 +72,8 @@ namespace LWF
 		/// its path names ("a/b/nameBT"), else the screen's one: in the movie named like it, in the
 		/// LWF where the code made that movie, but not in another copy of this part (each copy
 		/// holds its own, made or not yet). It is not there while a movie holding it is hidden
-		/// or stopped at its "deactivate" frame, nor while its own object is off (Off).
+		/// or stopped at its "deactivate" frame, nor while its own object is off (Off), nor while
+		/// the LWF holding it is switched off.
 		/// </summary>
 		public Button InputPoint(int x, int y)
 		{
@@ -86,10 +88,14 @@ namespace LWF
 				return null;
 			if (path.Length == 1 && movie.Holder(target) == null)
 			{
-				foreach (LWFObject other in UnityEngine.Object.FindObjectsOfType(typeof(LWFObject)))
+				// A shown LWF's holder first; one only a switched-off LWF holds is not there.
+				foreach (GameObject go in EngineHost.AllObjects.OrderBy(o => !o.activeInHierarchy))
 				{
-					if (other.lwf != null && Place(other.transform) != Place(rendererFactory.gameObject.transform) && other.lwf.rootMovie.Holder(target) != null)
+					LWFObject other = go.GetComponent<LWFObject>();
+					if (other != null && other.lwf != null && Place(other.transform) != Place(rendererFactory.gameObject.transform) && other.lwf.rootMovie.Holder(target) != null)
 					{
+						if (!go.activeInHierarchy)
+							return null;
 						movie = other.lwf.rootMovie;
 						break;
 					}
@@ -111,9 +117,9 @@ namespace LWF
 			return t == null ? "" : Place(t.parent) + "/" + t.gameObject.name;
 		}
 
-		// A button that a blank object of the level (the scene file's own object of that button:
-		// next20 or sideNext20 for next20BT) is named for is that object's; it is not there while
-		// every such object is off.
+		// A button that a blank object of the level (the scene file's own object of that button,
+		// holding at most its LWF: next20, sideNext20 or helpObject for helpBT) is named for is
+		// that object's; it is not there while every such object is off.
 		private bool Off(string buttonName)
 		{
 			if (buttonName.Length < 3 || !buttonName.EndsWith("BT"))
@@ -122,8 +128,8 @@ namespace LWF
 			bool off = false;
 			foreach (Transform t in rendererFactory.gameObject.transform.root.GetComponentsInChildren<Transform>(true))
 			{
-				if (!Regex.IsMatch(t.gameObject.name, "^([a-z]+" + char.ToUpperInvariant(stem[0]) + "|" + stem[0] + ")" + Regex.Escape(stem.Substring(1)) + "$")
-					|| Array.Exists(t.GetComponentsInChildren<MonoBehaviour>(true), c => c.gameObject == t.gameObject))
+				if (!Regex.IsMatch(t.gameObject.name, "^([a-z]+" + char.ToUpperInvariant(stem[0]) + "|" + stem[0] + ")" + Regex.Escape(stem.Substring(1)) + "(Object|Container)?$")
+					|| Array.Exists(t.GetComponentsInChildren<MonoBehaviour>(true), c => c.gameObject == t.gameObject && !(c is LWFObject)))
 					continue;
 				if (t.gameObject.activeInHierarchy)
 					return false;

@@ -76,8 +76,8 @@ namespace LWF
 			return Find<Movie>(o => o.name == instanceName, recursive) ?? Link(Adopt(new Movie(), instanceName));
 		}
 
-		// A button is in the movie named like it (okBT in okMC or okBtnMc), if the code made one, as
-		// the button movies of the game's art hold their buttons.
+		// A button is in the movie named like it (okBT in okMC or okBtnMc, arrowRBT in arrowRContainer),
+		// if the code made one, as the button movies of the game's art hold their buttons.
 		internal Button SearchButtonInstance(string instanceName)
 		{
 			Movie holder = Holder(instanceName) ?? this;
@@ -87,7 +87,7 @@ namespace LWF
 		internal Movie Holder(string buttonName)
 		{
 			string stem = Stem(buttonName, "BT");
-			return stem == null ? null : Find<Movie>(o => Stem(o.name, "(Btn|Bt)?M[Cc]") == stem, true);
+			return stem == null ? null : Find<Movie>(o => Stem(o.name, "((Btn|Bt)?M[Cc]|Container)") == stem, true);
 		}
 
 		private static string Stem(string name, string suffix)
