@@ -64,6 +64,10 @@ namespace Player
 			if (hit != null && Lacks((UIParts)hit, message)) {
 				return null;
 			}
+			// A button whose movie the code made in a switched-off part of the same window, not in the part under the finger: on none.
+			if (hit != null && !Rows(hit) && SwitchedOff((UIParts)hit, message)) {
+				return null;
+			}
 			// Separate parts that hold the button alike: the N-th of them.
 			if (hit != null && !Rows(hit) && Row > 0) {
 				return hits.Where(l => !Rows(l) && Popup(l) == Popup(hit) && Takers((UIParts)l, message) == Takers((UIParts)hit, message)).ElementAtOrDefault(Row);
@@ -197,6 +201,17 @@ namespace Player
 					}
 				}
 			}
+		}
+
+		// The combine's sell button lies in its side part, which the scene switches off in teacher mode
+		// (CombineTabSell.setBaseLwfMode); a closed popup's movies are another window's.
+		static bool SwitchedOff(UIParts hit, string message)
+		{
+			string button = message.Substring(2);
+			LWFParts own = hit as LWFParts;
+			return (own == null || own.lwfObject == null || own.lwfObject.lwf == null || !own.lwfObject.lwf.Holds(button))
+				&& hit.transform.root.GetComponentsInChildren<LWFParts>(true).Any(p => !p.gameObject.activeInHierarchy && Popup(p) == Popup(hit)
+					&& p.lwfObject != null && p.lwfObject.lwf != null && p.lwfObject.lwf.Holds(button) && Takers(p, message) > 0);
 		}
 
 		static bool Holds(GameObject row, string field)

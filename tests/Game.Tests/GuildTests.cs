@@ -13,12 +13,16 @@ public class GuildTests : PlayerRun
 	[Fact]
 	public void GuildButtonWithoutAGuildSearchesAndAppliesToJoin()
 	{
-		Play("tap e_menuGuildBT", "wait 60", "tap e_kanyuuichiranBT", "wait 20", "tap e_rejectionBT 1", "wait 30", "dump", "tap e_closeBT", "wait 10",
+		// The rows' buttons of the pages and the invitations' popup, none open: they reach nothing.
+		Play("tap e_menuGuildBT", "wait 60", "tap e_applyGuildBT", "wait 10", "tap e_cancelGuildBT", "wait 10", "tap e_visitGuildBT", "wait 30",
+			"tap e_rejectionBT", "wait 10", "tap e_agreementBT", "wait 10", "tap e_visitGuild_newInfoBT", "wait 30", "tap e_kanyuuichiranBT", "wait 20", "tap e_rejectionBT 1", "wait 30", "dump", "tap e_closeBT", "wait 10",
 			"tap e_freePendingBT", "wait 30", "tap e_cancelGuildBT", "wait 20", "tap e_okBT", "wait 30", "dump", "tap e_side_returnBT", "wait 20");
 		Play("tap e_freeSearchBT", "wait 30", "tap e_searchGuildBT", "wait 20", "tap e_iconTraditionChangeBT", "wait 5", "tap e_okBT", "wait 30", "dump", "tap e_applyGuildBT 1", "wait 30", "dump");
 		Play("tap e_closeBT", "wait 10", "tap e_visitGuildBT 1", "wait 60", "tap e_requestBT", "wait 30", "dump", "tap e_side_returnBT", "wait 60", "tap e_freeFoundationBT", "wait 30", "tap e_okBT", "wait 20", "dump",
 			"tap e_closeBT", "wait 10", "tap e_freeFoundationBT", "wait 30", "tap e_inputGuildNameBT", "wait 5", "type Book Club", "wait 10", "tap e_okBT", "wait 20", "dump", "tap e_okBT", "wait 200", "dump");
-		Assert.Contains("request POST /api/guild/other/invite/reject/ 200", lines);
+		Assert.Single(lines, "request POST /api/guild/other/invite/reject/ 200");
+		Assert.DoesNotContain("request POST /api/guild/other/invite/approve/ 200", lines);
+		Assert.DoesNotContain("level otherGuild", lines.TakeWhile(l => l != "request POST /api/guild/other/request/join/ 200"));
 		Assert.Contains("text lwfObject text_alert: 1", lines);
 		Assert.Contains("list guildInviteScroll: 1 rows of LWFParts", lines);
 		Assert.Contains("text lwfObject text_guildComment: Anyone welcome", lines);
@@ -55,13 +59,13 @@ public class GuildMemberTests : PlayerRun
 	[Fact]
 	public void GuildButtonOpensTheGuildTopAndItsBoardTakesAPost()
 	{
-		Play("tap e_menuGuildBT", "wait 200", "dump", "tap e_tabBoardBT", "wait 30", "tap e_contributeBT", "wait 20", "tap e_inputContributeBT", "wait 5", "type See you there!", "wait 10", "dump", "tap e_okBT", "wait 30");
+		Play("tap e_menuGuildBT", "wait 200", "dump", "tap e_userDetailBT", "wait 30", "tap e_tabBoardBT", "wait 30", "tap e_contributeBT", "wait 20", "tap e_inputContributeBT", "wait 5", "type See you there!", "wait 10", "dump", "tap e_okBT", "wait 30");
 		Play("tap e_dustBoxBT", "wait 20", "dump", "tap e_deleteBT", "wait 30", "tap e_tabInviteBT", "wait 30", "tap e_allApplyBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_inviteBT 1", "wait 30", "dump", "tap e_okBT", "wait 30",
 			"tap e_userDetailBT 1", "wait 100", "tap e_side_returnBT", "wait 200", "tap e_sideInfoBT", "wait 100", "dump",
 			"tap e_tabSituationBT", "wait 30", "dump", "tap e_tabMemberBT", "wait 30", "dump",
 			"tap e_inviteBT 1", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "dump", "tap e_closeBT", "wait 10");
-		// The guild's management: renamed, its tradition set, a vice leader named; its structures: a treasure delivered.
-		Play("tap e_sideManageBT", "wait 100", "tap e_gmChangeNameBT", "wait 20", "tap e_inputGuildNameBT", "wait 5", "type Tea Society", "wait 10", "tap e_okBT", "wait 30",
+		// The guild's management (its popups' rows, none open, take no taps): renamed, its tradition set, a vice leader named; its structures: a treasure delivered.
+		Play("tap e_sideManageBT", "wait 100", "tap e_removalBT", "wait 10", "tap e_kyouseidattaiBT", "wait 10", "tap e_choiseFavoriteBT", "wait 10", "tap e_gmChangeNameBT", "wait 20", "tap e_inputGuildNameBT", "wait 5", "type Tea Society", "wait 10", "tap e_okBT", "wait 30",
 			"tap e_gmTraditionSettingBT", "wait 20", "tap e_iconTraditionChangeBT", "wait 5", "tap e_iconTraditionChangeBT", "wait 5", "tap e_iconTraditionBeginnerChangeBT", "wait 5", "tap e_inputCommentBT", "wait 5", "type New members welcome.", "wait 10", "dump", "tap e_okBT", "wait 30",
 			"tap e_gmSubMasterBT", "wait 20", "dump", "tap e_appointBT 0", "wait 20", "dump", "tap e_okBT", "wait 30", "dump", "tap e_closeBT", "wait 10");
 		// The vice leader removed, the member expelled, a favourite student chosen.
@@ -82,8 +86,8 @@ public class GuildMemberTests : PlayerRun
 		Assert.Contains("text TextParts(Clone).0 text: Invited Nao", lines);
 		// The invite result's OK closes it and searches again.
 		Assert.Equal(3, lines.Count(l => l == "request POST /api/guild/index/invite/search/ 200"));
-		// The second invited player's profile opens from its row.
-		Assert.Contains("request GET /api/player/detail/22 200", lines);
+		// The second invited player's profile opens from its row (the top tab's tap reached no row).
+		Assert.Single(lines, "request GET /api/player/detail/22 200");
 		Assert.Contains("text lwfObject text_contributeUser: Hana", lines);
 		Assert.Contains("request POST /api/guild/bbs/delete/ 200", lines);
 		// The guild's info page: its data and its leader.

@@ -22,8 +22,9 @@ public class J2Tests : PlayerRun
 	// An area row plays its unread start story, which leads to the quest; a tap on the character
 	// counts and she speaks (after her motion starts), a tap on her line brings the next tap: a
 	// chibi character's takes her place and speaks; leaving sends the three taps: the area's next
-	// visit starts from them. The event detail opens the event's ranking, and its reward tab, whose
-	// second row's detail shows its rewards in the popup.
+	// visit starts from them. The event detail opens the event's ranking (sorted "Around me", emptied:
+	// a row's tap reaches nothing), and its reward tab, whose second row's detail shows its rewards in
+	// the popup.
 	[Fact]
 	public void ScenarioAreaPlaysItsStoryThenTheQuestSendsItsTaps()
 	{
@@ -34,7 +35,7 @@ public class J2Tests : PlayerRun
 			"tap SerifTouchArea", "wait 60", "tap live2DTouchArea", "wait 60", "dump", "tap e_side_returnBT", "wait 100", "dump");
 		Play(toQuest);
 		Play("dump", "tap e_side_returnBT", "wait 200", "tap e_solveRewardBT", "wait 30", "dump", "tap e_closeBT", "wait 20",
-			"tap e_eventDetailBT", "wait 100", "dump", "tap e_rewardBT", "wait 60", "tap e_playerRewardDetailBT 1", "wait 30", "dump", "tap e_closeBT", "wait 30");
+			"tap e_eventDetailBT", "wait 100", "dump", "tap e_sortBT", "wait 10", "tap e_list2BT", "wait 60", "dump", "tap e_playerDetailBT 1", "wait 30", "tap e_rewardBT", "wait 60", "tap e_playerRewardDetailBT 1", "wait 30", "dump", "tap e_closeBT", "wait 30");
 		Assert.Contains("request GET /api/story/text/8000001/1 200", lines);
 		Assert.Contains("request POST /api/scenarioquest/setread/ 200", lines);
 		Assert.Contains("level scenarioQuest", lines);
@@ -52,6 +53,8 @@ public class J2Tests : PlayerRun
 		Assert.Contains("text lwfObject text_rewardInfo: Defeat the boss 3 times", lines);
 		Assert.Contains("text lwfObject text_kaiketsuPt: 300pt", lines);
 		Assert.Contains("text lwfObject text_playerRanking_name: Rival", lines);
+		Assert.Contains("list scrollArea: 0 rows", lines);
+		Assert.DoesNotContain("level othersPage", lines);
 		var rewardTab = lines.Skip(lines.LastIndexOf("level scenarioQuestEvent")).ToList();
 		Assert.Contains("text lwfObject text_playerReward_rank: No. 4〜10", rewardTab);
 		Assert.DoesNotContain("text lwfObject text_playerRanking_name: Rival", rewardTab);

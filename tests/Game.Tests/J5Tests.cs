@@ -57,20 +57,22 @@ public class J5Tests : PlayerRun
 
 	// Teacher training: a material of the list, its number, the preview and the result (the money
 	// spent, two teachers used); the sale of two of the teachers left: their number, the popup's
-	// totals, the money gained, one teacher left.
+	// totals, the money gained, one teacher left (the cards' sell button, off with the teachers
+	// shown, sells nothing).
 	[Fact]
 	public void CombineTrainsWithATeacherMaterial()
 	{
 		Play("tap e_underMenuStudentBT", "tap e_studentCombineBT", "wait 200", "tap e_tabTeacherBT", "wait 30", "tap e_baseCard_tokkunBT", "wait 60",
 			"tap e_selectCardBT", "wait 30", "tap e_okBT", "wait 60", "tap e_sozaiCard_tokkunBT", "wait 60", "tap e_selectNumBT", "wait 30",
 			"tap e_plusBT", "wait 10", "tap e_okBT", "wait 60", "dump", "tap e_SideTokkunBT", "wait 200", "dump",
-			"tap e_tabSellBT", "wait 30", "tap e_tabSellBT", "wait 30", "tap e_SideTeacherBT", "wait 30", "tap e_selectNumBT", "wait 30",
+			"tap e_tabSellBT", "wait 30", "tap e_tabSellBT", "wait 30", "tap e_SideTeacherBT", "wait 30", "tap e_SideSellBT", "wait 30", "tap e_okBT", "wait 30", "tap e_selectNumBT", "wait 30",
 			"tap e_plusBT", "wait 10", "tap e_okBT", "wait 60", "tap e_SideSellBT", "wait 30", "dump", "tap e_okBT", "wait 100", "dump");
 		Assert.Contains("text lwfObject text_teacherName: Study Notes", lines);
 		Assert.Contains("text lwfObject text_choosing: 2/10 students", lines);
 		Assert.Contains("text lwfObject text_expUpNum: +220%", lines);
 		Assert.Equal(2, lines.Count(l => l == "request POST /api/card/limitbreak 200"));
 		Assert.Contains("text MovieInstance.2 text_afterLv: <color=red>5</color>", lines);
+		Assert.Single(lines, "request POST /api/card/sale_buildupmaterial/ 200");
 		int sale = lines.IndexOf("request POST /api/card/sale_buildupmaterial/ 200");
 		Assert.True(sale > lines.IndexOf("text lwfObject text_teacherNum: 3 students") && lines.IndexOf("text lwfObject text_afterYen_agree_tenkou: 1400 yen") < sale);
 		Assert.True(lines.IndexOf("text lwfObject text_beforeYen: 1200 yen") < sale && lines.IndexOf("text lwfObject text_beforeYen: 1400 yen", sale) > sale);

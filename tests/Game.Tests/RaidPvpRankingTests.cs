@@ -96,15 +96,16 @@ public class RaidPvpRankingTests : PlayerRun
 	// The Connect menu's ranking opens the weekly ranking on its player tab, which sends its bulk
 	// request (the players' status by a reference into the ranking) and lists the ranked player;
 	// the last page has no next-20 button. The guild tab lists the guilds (theirs by a reference
-	// too; its second row opens that guild, the hidden player list's row takes no tap), the student
-	// tab its top three and the rest, the reward tabs the player's and the guild's rewards (a second
-	// row's in the popup, closed by its close button); last week's result shows the player's and the
-	// guild's places, whose rewards are picked, and its top players.
+	// too; its second row opens that guild, the switched-off player list's row takes no tap, nor on
+	// the student tab the guild list's), the student tab its top three and the rest, the reward tabs
+	// the player's and the guild's rewards (a second row's in the popup, closed by its close button);
+	// last week's result shows the player's and the guild's places, whose rewards are picked, and its
+	// top players.
 	[Fact]
 	public void WeeklyRankingListsTheRankedPlayers()
 	{
-		Play("tap e_connectRankingBT", "wait 200", "dump", "tap e_next20BT", "wait 60", "tap e_tabGuildRankingBT", "wait 60", "dump", "tap e_guildDetailBT 1", "wait 100", "dump",
-			"tap e_side_returnBT", "wait 100", "tap e_tabStudentRankingBT", "wait 60", "dump", "tap e_rewardBT", "wait 60", "tap e_tabPlayerRewardBT", "wait 60", "dump",
+		Play("tap e_connectRankingBT", "wait 200", "dump", "tap e_next20BT", "wait 60", "tap e_tabGuildRankingBT", "wait 60", "dump", "tap e_playerDetailBT", "wait 30", "tap e_guildDetailBT 1", "wait 100", "dump",
+			"tap e_side_returnBT", "wait 100", "tap e_tabStudentRankingBT", "wait 60", "dump", "tap e_guildDetailBT", "wait 30", "tap e_rewardBT", "wait 60", "tap e_tabPlayerRewardBT", "wait 60", "dump",
 			"tap e_playerRewardDetailBT 1", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_tabGuildRewardBT", "wait 60", "tap e_guildRewardDetailBT 1", "wait 30", "dump",
 			"tap e_closeBT", "wait 30", "dump", "tap e_returnRankingBT", "wait 60", "tap e_tabPlayerRankingBT", "wait 60",
 			"tap e_side_goLastWeekBT", "wait 200", "dump", "tap e_getRewardPlayerBT", "wait 60", "tap e_okBT", "wait 30", "tap e_getRewardGuildBT", "wait 60",

@@ -27,19 +27,21 @@ public class ShopAndRewardsTests : PlayerRun
 		Assert.Contains("text lwfObject text_month: 12", lines);
 	}
 
-	// J19: the screen shows the campaign the server lists, ready for a code; its detail popup; an
-	// empty code refused unsent; a typed code sent and its reward shown, the detail popup's rewards
-	// still listed.
+	// J19: the screen shows the campaign the server lists, ready for a code (the hidden arrow to a
+	// next one and the global menu's help, off on a screen without help, reach nothing); its detail
+	// popup; an empty code refused unsent; a typed code sent and its reward shown, the detail popup's
+	// rewards still listed.
 	[Fact]
 	public void SerialCodeScreenShowsTheListedCampaign()
 	{
 		OpenGlobalMenu();
-		Play("tap e_u_serialCodeBT", "wait 60", "dump", "tap e_bannerBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_inputOkBT", "wait 30", "dump",
+		Play("tap e_u_serialCodeBT", "wait 60", "dump", "tap e_arrowRBT", "wait 30", "tap e_helpBT", "wait 30", "tap e_bannerBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_inputOkBT", "wait 30", "dump",
 			"tap e_okBT", "wait 30", "tap e_inputTxtBT", "wait 5", "type SPRING-2026", "wait 10", "tap e_inputOkBT", "wait 60", "dump",
 			"tap e_closeBT", "wait 30", "tap e_bannerBT", "wait 30", "dump");
 		Assert.Contains("request GET /api/serialcode/list 200", lines);
 		Assert.Contains("level serialCode", lines);
 		Assert.Contains("text lwfObject text_cautionTxt: Enter your serial code.", lines);
+		Assert.DoesNotContain("popup PopupHelp(Clone)", lines);
 		Assert.Contains("text lwfObject text_title: Spring Campaign", lines);
 		Assert.Contains("Aoi [N] x 1", lines);
 		int refused = lines.IndexOf("text lwfObject text_notify: Please enter a serial code.");

@@ -1,7 +1,6 @@
 // Stand-in for the LWF animation runtime: an LWF instance over blank data, its matrix and color types.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 
@@ -61,6 +60,13 @@ namespace LWF
 			return rootMovie.SearchButtonInstance(instanceName);
 		}
 
+		// Whether the code made the movie holding the button here (the start's tap rule asks it of a
+		// switched-off part).
+		public bool Holds(string buttonName)
+		{
+			return rootMovie.Holder(buttonName) != null;
+		}
+
 		public int SearchFrame(Movie movie, string label)
 		{
 			return movie.SearchFrame(label);
@@ -72,8 +78,7 @@ namespace LWF
 		/// its path names ("a/b/nameBT"), else the screen's one: in the movie named like it, in the
 		/// LWF where the code made that movie, but not in another copy of this part (each copy
 		/// holds its own, made or not yet). It is not there while a movie holding it is hidden
-		/// or stopped at its "deactivate" frame, nor while its own object is off (Off), nor while
-		/// the LWF holding it is switched off.
+		/// or stopped at its "deactivate" frame, nor while its own object is off (Off).
 		/// </summary>
 		public Button InputPoint(int x, int y)
 		{
@@ -88,14 +93,10 @@ namespace LWF
 				return null;
 			if (path.Length == 1 && movie.Holder(target) == null)
 			{
-				// A shown LWF's holder first; one only a switched-off LWF holds is not there.
-				foreach (GameObject go in EngineHost.AllObjects.OrderBy(o => !o.activeInHierarchy))
+				foreach (LWFObject other in UnityEngine.Object.FindObjectsOfType(typeof(LWFObject)))
 				{
-					LWFObject other = go.GetComponent<LWFObject>();
-					if (other != null && other.lwf != null && Place(other.transform) != Place(rendererFactory.gameObject.transform) && other.lwf.rootMovie.Holder(target) != null)
+					if (other.lwf != null && Place(other.transform) != Place(rendererFactory.gameObject.transform) && other.lwf.rootMovie.Holder(target) != null)
 					{
-						if (!go.activeInHierarchy)
-							return null;
 						movie = other.lwf.rootMovie;
 						break;
 					}
