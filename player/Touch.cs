@@ -60,8 +60,9 @@ namespace Player
 				.OrderByDescending(l => shown.IndexOf(Popup(l))).ThenBy(l => Lacks((UIParts)l, message)).ThenBy(l => Twice((UIParts)l, message)).ThenBy(l => Bare((UIParts)l, message)).ThenBy(l => Takers((UIParts)l, message)).ThenBy(l => !Rows(l) ? 1 : RowsHold((UIParts)l, message) ? 0 : 2).ToList();
 			GestureObserver.IGestureListener hit = hits.FirstOrDefault();
 			// A button of the parts that carry what its handler reads, none of which is under the finger (a list switched off
-			// or hidden, or emptied, and its rows with it): on none.
-			if (hit != null && Lacks((UIParts)hit, message)) {
+			// or hidden, or emptied, and its rows with it), unless the code made its movie in the part under the finger
+			// (OthersPageScene's greet button, on its profile and its log's rows): on none.
+			if (hit != null && Lacks((UIParts)hit, message) && !Made((UIParts)hit, message)) {
 				return null;
 			}
 			// A button whose movie the code made in a switched-off part of the same window, not in the part under the finger: on none.
@@ -204,14 +205,19 @@ namespace Player
 		}
 
 		// The combine's sell button lies in its side part, which the scene switches off in teacher mode
-		// (CombineTabSell.setBaseLwfMode); a closed popup's movies are another window's.
+		// (CombineTabSell.setBaseLwfMode); a closed popup's movies are another window's, and a shown
+		// part that holds it too (another tab's page of the same button) holds it.
 		static bool SwitchedOff(UIParts hit, string message)
 		{
-			string button = message.Substring(2);
-			LWFParts own = hit as LWFParts;
-			return (own == null || own.lwfObject == null || own.lwfObject.lwf == null || !own.lwfObject.lwf.Holds(button))
-				&& hit.transform.root.GetComponentsInChildren<LWFParts>(true).Any(p => !p.gameObject.activeInHierarchy && Popup(p) == Popup(hit)
-					&& p.lwfObject != null && p.lwfObject.lwf != null && p.lwfObject.lwf.Holds(button) && Takers(p, message) > 0);
+			IEnumerable<LWFParts> holders = hit.transform.root.GetComponentsInChildren<LWFParts>(true).Where(p => Made(p, message));
+			return !holders.Any(p => p.gameObject.activeInHierarchy) && holders.Any(p => Popup(p) == Popup(hit) && Takers(p, message) > 0);
+		}
+
+		// The code made the movie holding the button in the part's LWF.
+		static bool Made(UIParts parts, string message)
+		{
+			LWFParts lwf = parts as LWFParts;
+			return lwf != null && lwf.lwfObject != null && lwf.lwfObject.lwf != null && lwf.lwfObject.lwf.Holds(message.Substring(2));
 		}
 
 		static bool Holds(GameObject row, string field)
