@@ -143,14 +143,15 @@ public class ShopStonesTests : PlayerRun
 	}
 
 	// J18: the shop's AP recovery opens the recovery popup's AP panel (shown by its name) with the
-	// time left; a stone recovers AP, then BP after the popup opens again, each as the server's status
-	// says, and BP full is refused unsent. Two seal items are exchanged, the first at the most the
-	// seals cover (a third is refused), the list and seals renewed; the student capacity raised.
+	// time left; a stone recovers AP (the result closed by its OK), then BP after the popup opens
+	// again, each as the server's status says, and BP full is refused unsent. Two seal items are
+	// exchanged, the first at the most the seals cover (a third is refused), the list and seals
+	// renewed; the student capacity raised.
 	[Fact]
 	public void ShopRecoversWithStonesAndExchangesSeals()
 	{
 		Play("tap e_presentBT", "wait 60", "tap e_menuBT", "wait 30", "tap e_u_shopBT", "wait 200", "tap e_recoveryTairyokuBT", "wait 30", "dump",
-			"tap e_apRecoveryBT", "wait 30", "tap e_okBT", "wait 60", "dump", "tap e_closeBT", "wait 30",
+			"tap e_apRecoveryBT", "wait 30", "tap e_okBT", "wait 60", "dump", "tap e_okBT", "wait 30", "dump",
 			"tap e_recoveryNekketsuryokuBT", "wait 30", "tap e_bpRecoveryBT", "wait 30", "tap e_okBT", "wait 60", "dump", "tap e_closeBT", "wait 30",
 			"tap e_recoveryNekketsuryokuBT", "wait 30", "tap e_bpRecoveryBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_closeBT", "wait 30",
 			"tap e_exchangeListBT 0", "wait 30", "tap e_plusBT", "wait 10", "tap e_plusBT", "wait 10", "tap e_plusBT", "wait 10", "dump",
@@ -162,6 +163,8 @@ public class ShopStonesTests : PlayerRun
 		int ap = lines.IndexOf("text lwfObject text_comment: Your AP was recovered.");
 		int bp = lines.IndexOf("text lwfObject text_comment: Your BP was recovered.");
 		Assert.True(ap > 0 && bp > ap && lines.IndexOf("text lwfObject text_notify: Your BP is already full.") > bp);
+		// The AP result's OK closes it.
+		Assert.DoesNotContain("popup resultObject", lines.Skip(lines.IndexOf("level shop", ap)).TakeWhile(l => !l.StartsWith("text ")));
 		Assert.True(lines.IndexOf("text lwfObject text_tairyoku: 20/20") > lines.IndexOf("text lwfObject text_tairyoku: 18/20"));
 		Assert.True(lines.IndexOf("text lwfObject text_nekketsuryoku: 3/3", ap) > lines.IndexOf("text lwfObject text_nekketsuryoku: 1/3", ap));
 		Assert.Contains("text lwfObject text_currencyNum: 3 pcs", lines);
