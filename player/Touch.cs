@@ -6,8 +6,10 @@
 // the scene takes it on (a window's, the festival AP recovery's close), then the part whose receivers
 // take the message fewest times, then a list whose rows hold the button, then the screen's other parts,
 // then a list whose rows don't (after them all, a part, or a list whose rows, carrying none of the
-// components that the button's handler reads off the part it came from, or none while a list whose rows
-// carry them lies away from the finger: hidden); a tap on a NAME that no part's
+// components that the button's handler reads off the part it came from, or none at all unless the code
+// made the button's movie in it: the parts that carry them are switched off, hidden or emptied; nor
+// does a button whose movie the code made only in a switched-off part of the window: a tap on a
+// button no player can see reaches nothing); a tap on a NAME that no part's
 // receivers take lands on the part of that name; else a button no receiver takes by name is a part's own: it acts on it through its
 // callback (LWFParts.singleTapCallback), so the tap lands on a part that has one, or on a list
 // whose rows do. A tap that lands on a list goes to its row N (`tap NAME N`, 0 the first): that
@@ -176,21 +178,37 @@ namespace Player
 		// the ldfld, then two calls) takes its button from a part (or a list's row) that carries one
 		// it reads before one that carries none: GuildTopScene.e_userDetailBT reads an invite row's
 		// GuildInviteList; a handler that hands its event on reads what the one it hands it to reads
-		// (ScenarioQuestEventScene.e_playerRewardDetailBT, its reward tab's RankingPlayerRewardItem).
+		// (ScenarioQuestEventScene.e_playerRewardDetailBT, its reward tab's RankingPlayerRewardItem). One
+		// that reads the popup its part lies in (ev.parts.getRootUIParts(typeof(PopupParts)): the ldfld,
+		// an ldtoken, two calls) takes it from a part inside one (GuildManageScene.e_okBT).
 		static bool Lacks(UIParts parts, string message)
 		{
 			IEnumerable<GameObject> carriers = Rows(parts) ? RowsOf(parts) : new[] { parts.gameObject };
-			List<System.Type> read = HandlersOf(parts, message).SelectMany(PartReads).ToList();
-			return read.Count > 0 && !read.Any(t => carriers.Any(g => g.GetComponentsInChildren<Component>(true).Any(c => c.gameObject == g && t.IsInstanceOfType(c))));
+			List<System.Type> read = HandlersOf(parts, message).SelectMany(h => PartReads(h, false)).ToList();
+			List<System.Type> above = HandlersOf(parts, message).SelectMany(h => PartReads(h, true)).ToList();
+			return read.Count + above.Count > 0 && !read.Any(t => carriers.Any(g => Carries(g, t)))
+				&& !above.Any(t => carriers.Any(g => Carries(g, t, true)));
 		}
 
-		static IEnumerable<System.Type> PartReads(MethodBase handler)
+		static bool Carries(GameObject g, System.Type t, bool above = false)
+		{
+			return g.GetComponentsInChildren<Component>(true).Any(c => c.gameObject == g && t.IsInstanceOfType(c)) || above && g.transform.parent != null && Carries(g.transform.parent.gameObject, t, true);
+		}
+
+		static IEnumerable<System.Type> PartReads(MethodBase handler, bool above)
 		{
 			int part = typeof(UIEvent).GetField("parts").MetadataToken;
 			byte[] il = handler.GetMethodBody().GetILAsByteArray();
 			for (int i = 0; i + 5 <= il.Length; i++) {
-				foreach (System.Type passed in il[i] == 0x28 || il[i] == 0x6F ? Handlers(handler, System.BitConverter.ToInt32(il, i + 1)).SelectMany(PartReads) : Enumerable.Empty<System.Type>()) {
+				foreach (System.Type passed in il[i] == 0x28 || il[i] == 0x6F ? Handlers(handler, System.BitConverter.ToInt32(il, i + 1)).SelectMany(h => PartReads(h, above)) : Enumerable.Empty<System.Type>()) {
 					yield return passed;
+				}
+				if (above) {
+					if (i + 20 <= il.Length && il[i] == 0x7B && System.BitConverter.ToInt32(il, i + 1) == part && il[i + 5] == 0xD0 && il[i + 15] == 0x6F
+						&& handler.Module.ResolveMethod(System.BitConverter.ToInt32(il, i + 16)).Name == "getRootUIParts") {
+						yield return handler.Module.ResolveType(System.BitConverter.ToInt32(il, i + 6));
+					}
+					continue;
 				}
 				// ev.parts.gameObject.GetComponent<T>() or ev.parts.GetComponent<T>().
 				foreach (int at in new[] { i + 10, i + 5 }) {
