@@ -60,8 +60,8 @@ namespace LWF
 			return rootMovie.SearchButtonInstance(instanceName);
 		}
 
-		// Whether the code made the movie holding the button here (the start's tap rule asks it of a
-		// switched-off part).
+		// Whether the code made the movie holding the button here (the start's tap rule asks it of the
+		// part under the finger and of switched-off parts).
 		public bool Holds(string buttonName)
 		{
 			return rootMovie.Holder(buttonName) != null;
