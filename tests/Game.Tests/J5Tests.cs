@@ -58,7 +58,8 @@ public class J5Tests : PlayerRun
 	// Teacher training of card 101 (level 10 of 40): a material of the list, its number, the preview
 	// and the result (the money spent, two teachers used); a card's sale; the sale of two of the
 	// teachers left: their number (their own row's, not the training's hidden list's), the popup's
-	// totals, the money gained, one teacher left.
+	// totals, the money gained, one teacher left (the cards' sell button, off with the teachers
+	// shown, sells nothing).
 	[Fact]
 	public void CombineTrainsWithATeacherMaterial()
 	{
@@ -66,7 +67,7 @@ public class J5Tests : PlayerRun
 			"tap e_selectCardBT 1", "wait 30", "tap e_okBT", "wait 60", "tap e_sozaiCard_tokkunBT", "wait 60", "tap e_selectNumBT", "wait 30",
 			"tap e_plusBT", "wait 10", "tap e_okBT", "wait 60", "dump", "tap e_SideTokkunBT", "wait 200", "dump",
 			"tap e_tabSellBT", "wait 30", "tap e_tabSellBT", "wait 30", "tap e_selectCardBT", "wait 30", "tap e_SideSellBT", "wait 30", "tap e_okBT", "wait 100",
-			"tap e_SideTeacherBT", "wait 30", "tap e_selectNumBT", "wait 30", "dump",
+			"tap e_SideTeacherBT", "wait 30", "tap e_SideSellBT", "wait 30", "tap e_okBT", "wait 30", "tap e_selectNumBT", "wait 30", "dump",
 			"tap e_plusBT", "wait 10", "tap e_okBT", "wait 60", "tap e_SideSellBT", "wait 30", "dump", "tap e_okBT", "wait 100", "dump");
 		Assert.Contains("text lwfObject text_teacherName: Study Notes", lines);
 		Assert.Contains("text lwfObject text_choosing: 2/10 students", lines);
@@ -75,6 +76,7 @@ public class J5Tests : PlayerRun
 		Assert.Contains("text lwfObject text_useYen: -1000", lines);
 		Assert.Contains("text MovieInstance.2 text_afterLv: <color=red>11</color>", lines);
 		int cardSale = lines.IndexOf("request POST /api/card/sale 200");
+		Assert.Single(lines, "request POST /api/card/sale_buildupmaterial/ 200");
 		int sale = lines.IndexOf("request POST /api/card/sale_buildupmaterial/ 200");
 		Assert.True(cardSale > 0 && lines.IndexOf("text lwfObject text_syozokuNum_popUp: Have: 3 students", cardSale) > cardSale);
 		int total = lines.IndexOf("text lwfObject text_afterYen_agree_tenkou: 800 yen");

@@ -27,19 +27,21 @@ public class ShopAndRewardsTests : PlayerRun
 		Assert.Contains("text lwfObject text_month: 12", lines);
 	}
 
-	// J19: the screen shows the campaign the server lists, ready for a code; its detail popup; an
-	// empty code refused unsent; a typed code sent and its reward shown, the detail popup's rewards
-	// still listed.
+	// J19: the screen shows the campaign the server lists, ready for a code (the hidden arrow to a
+	// next one and the global menu's help, off on a screen without help, reach nothing); its detail
+	// popup; an empty code refused unsent; a typed code sent and its reward shown, the detail popup's
+	// rewards still listed.
 	[Fact]
 	public void SerialCodeScreenShowsTheListedCampaign()
 	{
 		OpenGlobalMenu();
-		Play("tap e_u_serialCodeBT", "wait 60", "dump", "tap e_bannerBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_inputOkBT", "wait 30", "dump",
+		Play("tap e_u_serialCodeBT", "wait 60", "dump", "tap e_arrowRBT", "wait 30", "tap e_helpBT", "wait 30", "tap e_bannerBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_inputOkBT", "wait 30", "dump",
 			"tap e_okBT", "wait 30", "tap e_inputTxtBT", "wait 5", "type SPRING-2026", "wait 10", "tap e_inputOkBT", "wait 60", "dump",
 			"tap e_closeBT", "wait 30", "tap e_bannerBT", "wait 30", "dump");
 		Assert.Contains("request GET /api/serialcode/list 200", lines);
 		Assert.Contains("level serialCode", lines);
 		Assert.Contains("text lwfObject text_cautionTxt: Enter your serial code.", lines);
+		Assert.DoesNotContain("popup PopupHelp(Clone)", lines);
 		Assert.Contains("text lwfObject text_title: Spring Campaign", lines);
 		Assert.Contains("Aoi [N] x 1", lines);
 		int refused = lines.IndexOf("text lwfObject text_notify: Please enter a serial code.");
@@ -155,15 +157,15 @@ public class ShopStonesTests : PlayerRun
 	}
 
 	// J18: the shop's AP recovery opens the recovery popup's AP panel (shown by its name) with the
-	// time left; a stone recovers AP, then BP after the popup opens again, each as the server's status
-	// says, and BP full is refused unsent. Two seal items are exchanged, the first at the most the
-	// seals cover (a third is refused), the list and seals renewed; the student capacity raised, the stones'
-	// breakdown after it.
+	// time left; a stone recovers AP (the result closed by its OK), then BP after the popup opens
+	// again, each as the server's status says, and BP full is refused unsent. Two seal items are
+	// exchanged, the first at the most the seals cover (a third is refused), the list and seals
+	// renewed; the student capacity raised, the stones' breakdown after it.
 	[Fact]
 	public void ShopRecoversWithStonesAndExchangesSeals()
 	{
 		Play("tap e_presentBT", "wait 60", "tap e_menuBT", "wait 30", "tap e_u_shopBT", "wait 200", "tap e_recoveryTairyokuBT", "wait 30", "dump",
-			"tap e_apRecoveryBT", "wait 30", "tap e_okBT", "wait 60", "dump", "tap e_closeBT", "wait 30",
+			"tap e_apRecoveryBT", "wait 30", "tap e_okBT", "wait 60", "dump", "tap e_okBT", "wait 30", "dump",
 			"tap e_recoveryNekketsuryokuBT", "wait 30", "tap e_bpRecoveryBT", "wait 30", "tap e_okBT", "wait 60", "dump", "tap e_closeBT", "wait 30",
 			"tap e_recoveryNekketsuryokuBT", "wait 30", "tap e_bpRecoveryBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_closeBT", "wait 30",
 			"tap e_exchangeListBT 0", "wait 30", "tap e_plusBT", "wait 10", "tap e_plusBT", "wait 10", "tap e_plusBT", "wait 10", "dump",
@@ -175,6 +177,8 @@ public class ShopStonesTests : PlayerRun
 		int ap = lines.IndexOf("text lwfObject text_comment: Your AP was recovered.");
 		int bp = lines.IndexOf("text lwfObject text_comment: Your BP was recovered.");
 		Assert.True(ap > 0 && bp > ap && lines.IndexOf("text lwfObject text_notify: Your BP is already full.") > bp);
+		// The AP result's OK closes it.
+		Assert.DoesNotContain("popup resultObject", lines.Skip(lines.IndexOf("level shop", ap)).TakeWhile(l => !l.StartsWith("text ")));
 		Assert.True(lines.IndexOf("text lwfObject text_tairyoku: 20/20") > lines.IndexOf("text lwfObject text_tairyoku: 18/20"));
 		Assert.True(lines.IndexOf("text lwfObject text_nekketsuryoku: 3/3", ap) > lines.IndexOf("text lwfObject text_nekketsuryoku: 1/3", ap));
 		Assert.Contains("text lwfObject text_currencyNum: 3 pcs", lines);

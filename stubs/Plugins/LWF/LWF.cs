@@ -60,6 +60,13 @@ namespace LWF
 			return rootMovie.SearchButtonInstance(instanceName);
 		}
 
+		// Whether the code made the movie holding the button here (the start's tap rule asks it of the
+		// part under the finger and of switched-off parts).
+		public bool Holds(string buttonName)
+		{
+			return rootMovie.Holder(buttonName) != null;
+		}
+
 		public int SearchFrame(Movie movie, string label)
 		{
 			return movie.SearchFrame(label);
@@ -111,9 +118,9 @@ namespace LWF
 			return t == null ? "" : Place(t.parent) + "/" + t.gameObject.name;
 		}
 
-		// A button that a blank object of the level (the scene file's own object of that button:
-		// next20 or sideNext20 for next20BT) is named for is that object's; it is not there while
-		// every such object is off.
+		// A button that a blank object of the level (the scene file's own object of that button,
+		// holding at most its LWF: next20, sideNext20 or helpObject for helpBT) is named for is
+		// that object's; it is not there while every such object is off.
 		private bool Off(string buttonName)
 		{
 			if (buttonName.Length < 3 || !buttonName.EndsWith("BT"))
@@ -122,8 +129,8 @@ namespace LWF
 			bool off = false;
 			foreach (Transform t in rendererFactory.gameObject.transform.root.GetComponentsInChildren<Transform>(true))
 			{
-				if (!Regex.IsMatch(t.gameObject.name, "^([a-z]+" + char.ToUpperInvariant(stem[0]) + "|" + stem[0] + ")" + Regex.Escape(stem.Substring(1)) + "$")
-					|| Array.Exists(t.GetComponentsInChildren<MonoBehaviour>(true), c => c.gameObject == t.gameObject))
+				if (!Regex.IsMatch(t.gameObject.name, "^([a-z]+" + char.ToUpperInvariant(stem[0]) + "|" + stem[0] + ")" + Regex.Escape(stem.Substring(1)) + "(Object|Container)?$")
+					|| Array.Exists(t.GetComponentsInChildren<MonoBehaviour>(true), c => c.gameObject == t.gameObject && !(c is LWFObject)))
 					continue;
 				if (t.gameObject.activeInHierarchy)
 					return false;
