@@ -99,12 +99,12 @@ public class ShopAndRewardsTests : PlayerRun
 
 	// J16: four gifts of different kinds are listed; the second is received, then the card tab's
 	// second card (its own list, not the hidden All tab's), then all the rest, and the empty box
-	// says so; the history lists the four with the one received before.
+	// says so (its list's row, none, takes no tap); the history lists the four with the one received before.
 	[Fact]
 	public void PresentBoxReceivesTheListedGift()
 	{
 		Play("tap e_presentBT", "wait 200", "dump", "tap e_receiveBT 1", "wait 60", "dump", "tap e_tabCardBT", "wait 60", "tap e_receiveBT 1", "wait 60", "dump",
-			"tap e_tabAllBT", "wait 60", "tap e_side_allReceiveBT", "wait 60", "dump", "tap e_tabHistoryBT", "wait 60", "dump");
+			"tap e_tabAllBT", "wait 60", "tap e_side_allReceiveBT", "wait 60", "dump", "tap e_receiveBT 1", "wait 30", "tap e_tabHistoryBT", "wait 60", "dump");
 		Assert.Contains("text lwfObject text_cardName: Aoi [N] x1", lines);
 		Assert.Contains("text lwfObject text_itemName: Gold x500", lines);
 		Assert.Contains("text lwfObject text_itemName: Star Orb x5", lines);
