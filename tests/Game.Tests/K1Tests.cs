@@ -69,7 +69,8 @@ public class K1Tests : PlayerRun
 	// A lesson skill's acquire popup: its OK is disabled at zero points; a point previews a level,
 	// all the three points three levels, spent for the levels previewed (the server's answer shows them). The mission tab's skill, not
 	// learned, shows the lock popup (it sends nothing) and, over it, the levels available, each closed in turn, and
-	// the condition (the tree's first skill); the festival tab lists its skill and its condition.
+	// the condition (the tree's first skill); the festival tab lists its skill and its condition; the lesson tab's
+	// locked skill lists its levels available.
 	[Fact]
 	public void SkillTreeAcquiresALessonSkillLevel()
 	{
@@ -78,7 +79,7 @@ public class K1Tests : PlayerRun
 			"tap e_closeBT", "wait 30", "tap e_tabMissionSkillBT", "wait 30", "tap e_skillListBT 1", "wait 10", "dump",
 			"tap e_confirmAvailableBT", "wait 10", "dump", "tap e_closeBT", "wait 30", "dump", "tap e_comfirmConditionBT", "wait 10", "dump", "tap e_closeBT", "wait 10", "tap e_closeBT", "wait 30", "dump",
 			"tap e_tabGvgSkillBT", "wait 30", "dump", "tap e_skillListBT 1", "wait 10", "tap e_comfirmConditionBT", "wait 10", "dump", "tap e_closeBT", "wait 10", "tap e_closeBT", "wait 30",
-			"tap e_tabPlayerSkillBT", "wait 30", "tap e_skillListBT 1", "wait 10",
+			"tap e_tabPlayerSkillBT", "wait 30", "tap e_skillListBT 1", "wait 10", "tap e_confirmAvailableBT", "wait 10", "dump", "tap e_closeBT", "wait 10",
 			"tap e_comfirmConditionBT", "wait 10", "dump", "tap e_closeBT", "wait 10", "tap e_closeBT", "wait 30", "tap e_tabGvgBT", "wait 30", "tap e_deckChangeRBT", "wait 10", "dump");
 		Assert.Single(lines, "request POST /api/player/skill/acquire/level 200");
 		Assert.Contains("popup popupGetSkillResult", lines);
@@ -91,6 +92,12 @@ public class K1Tests : PlayerRun
 		Assert.Contains("list missionScrollArea: 2 rows of LWFParts", lines);
 		Assert.Contains("text lwfObject text_skillEffect: Effect: Raid attack up 2% a level", lines);
 		Assert.Contains("text lwfObject text_lineEffect2: Raid attack up 4%", lines);
+		// Each skill's maximum on its row is its last level available; the lesson tree's locked skill lists its levels too.
+		var rows = lines.Zip(lines.Skip(1), (name, level) => name + " | " + level).ToList();
+		foreach (string skill in new[] { "Mission Drive", "Festival Spirit" })
+			Assert.Contains("text lwfObject text_skillName: " + skill + " | text lwfObject text_skillLv: Lv. 0 /  5", rows);
+		Assert.Contains("text lwfObject text_lineEffect5: Raid attack up 10%", lines);
+		Assert.Contains("text lwfObject text_lineEffect5: Lesson score up 15%", lines);
 		// Open after the taps: the lock popup, then it with the available popup over it, then it alone, then it with the condition popup over it, then none.
 		string[] open = lines.Where(l => l.StartsWith("level ") || l.StartsWith("popup ")).SkipWhile(l => l != "popup popupLock").Skip(1).Take(14).ToArray();
 		Assert.Equal(new[] { "level skillTree", "popup popupLock", "popup popupAvailable", "level skillTree", "popup popupLock", "popup popupAvailable",
