@@ -36,6 +36,8 @@ public class Popup_notification : MonoBehaviour, UIReceiver
 	#region 設定
 	public void setNotify(string message, string image_path)
 	{
+		// 新しいメッセージはボタンを受け付け直す（前のOKの後に出るエラー表示も閉じられるように）
+		this.isPushed = false;
 		this.lwfParts.SetText("text_notify", message);
 		// 画像が無ければ透明にする
 		this.lwfParts.SetTexture("0_notifyImg", string.IsNullOrEmpty(image_path) ? "Images/1x1transparent" : image_path);

@@ -121,19 +121,20 @@ public class ShopAndRewardsTests : PlayerRun
 
 	// J18: the store's six products are offered; the stones' breakdown popup opens and closes; a pack of 3000
 	// or more bought from the AP recovery popup (no stones) asks the agreement, declined; buying one fails unpaid, as does one after the
-	// agreement popup; no stones are topped up, and the player goes on from the shop to home.
+	// agreement popup; no stones are topped up; the capacity's refusal is closed, and the player goes on from the shop to home.
 	[Fact]
 	public void ShopPurchaseFailsUnpaidAndTheShopGoesOn()
 	{
 		Play("tap e_goShopBT", "wait 200", "dump", "tap e_aboutStoneBT", "wait 30", "dump", "tap e_closeBT", "wait 30",
 			"tap e_recoveryTairyokuBT", "wait 30", "tap e_apRecoveryBT", "wait 30", "tap e_okBT", "wait 30", "tap e_okBT", "wait 60", "tap e_charge6BT", "wait 30", "dump",
 			"tap e_notAgreementBT", "wait 30", "tap e_cancelBT", "wait 30", "tap e_closeBT", "wait 30", "tap e_charge1BT", "wait 30", "tap e_charge2BT", "wait 30", "tap e_charge6BT", "wait 30", "dump",
-			"tap e_agreementBT", "wait 30", "tap e_upCapacityBT", "wait 30", "tap e_upCapacityBT", "wait 30", "tap e_okBT", "wait 60", "dump", "tap e_returnBT", "wait 200");
+			"tap e_agreementBT", "wait 30", "tap e_upCapacityBT", "wait 30", "tap e_upCapacityBT", "wait 30", "tap e_okBT", "wait 60", "dump",
+			"tap e_closeBT", "wait 30", "tap e_aboutStoneBT", "wait 30", "dump", "tap e_returnBT", "wait 200");
 		Assert.Contains("text lwfObject _root.charge1MC:text_chargeNum: coin_100", lines);
 		// The store's prices; a price of 3000 or more asks the purchase agreement first.
 		Assert.Contains("text lwfObject _root.charge6MC:text_price: \u00a56000", lines);
 		Assert.Contains("text lwfObject text_stoneSum: 0 pcs", lines);
-		Assert.Equal(2, lines.FindAll(l => l == "popup Popup.ShopPopUp_aboutStone").Count);
+		Assert.Equal(4, lines.FindAll(l => l == "popup Popup.ShopPopUp_aboutStone").Count);
 		Assert.Contains("popup agreementPopup", lines);
 		Assert.Contains("list agreementScroll: 1 rows of TextParts", lines);
 		Assert.Contains("popup Popup.StartStartPopUp_LFirst_shop", lines);
@@ -144,6 +145,8 @@ public class ShopAndRewardsTests : PlayerRun
 		Assert.Contains("request POST /api/shop/use/ 406", lines);
 		Assert.Contains("text lwfObject text_notify: You do not have enough stones.", lines);
 		Assert.DoesNotContain("text lwfObject text_comment: Your student capacity was raised.", lines);
+		// Its close button closes it, and the shop goes on: the stones' breakdown opens alone.
+		Assert.DoesNotContain("popup PopUp_notification(Clone)", lines.Skip(lines.LastIndexOf("level shop")));
 		Assert.True(lines.LastIndexOf("request POST /api/bulk/ 200") > lines.IndexOf("level shop"));
 	}
 }
