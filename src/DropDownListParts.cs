@@ -56,10 +56,25 @@ public class DropDownListParts : MonoBehaviour
 		if (lwfParts == null) {
 			return;
 		}
-		for (int i = 0; i < this.list.Count; i++) {
-			lwfParts.SetText("text_" + ROW_BUTTON_PREFIX + (i + 1), this.list[i]);
-		}
+		setRowTexts();
 		lwfParts.singleTapCallback = onRowTap;
+	}
+
+	/// <summary>
+	/// A list built while it was inactive gets its texts here: its rows' LWF loads only as it wakes.
+	/// </summary>
+	private void Start()
+	{
+		if (lwfParts != null) {
+			setRowTexts();
+		}
+	}
+
+	private void setRowTexts()
+	{
+		for (int i = 0; i < list.Count; i++) {
+			lwfParts.SetText("text_" + ROW_BUTTON_PREFIX + (i + 1), list[i]);
+		}
 	}
 
 	private void onRowTap(Vector2 pos, LWF.Button button)

@@ -146,8 +146,8 @@ public class GvgBattleTests : PlayerRun
 			"tap e_recoveryMiniGameBT", "wait 10", "dump", "wait 50", "tap touchBT", "wait 150", "dump",
 			"tap e_specialSkillBT", "wait 30", "tap e_commandBT 0", "wait 120", "dump", "tap e_changeBT", "wait 30", "tap e_memverListlBT 0", "wait 20", "tap e_okBT", "wait 200", "dump",
 			"tap e_recoveryApBT", "wait 30", "tap e_recoveryMiniGameBT", "wait 10", "dump", "tap e_specialSkillBT", "wait 30", "tap e_commandBT 0", "wait 60", "dump", "wait 300");
-		// The AP recovery's speak: a second message chosen and sent; then the action record.
-		Play("tap e_recoveryTubuyakiBT", "wait 20", "tap e_selectBT", "wait 10", "tap list2BT", "wait 10", "dump", "tap e_setBT", "wait 150", "dump",
+		// The AP recovery's speak, first opened: its three messages listed, a second chosen and sent; then the action record.
+		Play("tap e_recoveryTubuyakiBT", "wait 20", "tap e_selectBT", "wait 10", "dump", "tap list2BT", "wait 10", "dump", "tap e_setBT", "wait 150", "dump",
 			"tap e_actionRecordBT", "wait 30", "dump");
 		// After a minute of polling, the heal's answer (a newer history) is applied on screen, and
 		// the polls, a performance and a shift after it keep it.
@@ -173,6 +173,9 @@ public class GvgBattleTests : PlayerRun
 		// The shift's answer carries the AP it cost (AP: 30 -> 20).
 		Assert.True(lines.IndexOf("text lwfObject text_ap:  20/ 30", shift) > shift);
 		// The speak's message list (master guildbattle.push_notification), its answer's AP recovered, the speak popup closed.
+		Assert.Equal(new[] { "text lwfObject text_list1: Please send AP!", "text lwfObject text_list2: We can win this!", "text lwfObject text_list3: Cheer for us!" },
+			lines.Where(l => l.StartsWith("text lwfObject text_list")));
+		Assert.Contains("text lwfObject text_comment_speak: Send a message to your guild to recover AP!", lines);
 		Assert.Contains("text lwfObject text_1ndBattleTimeList: We can win this!", lines);
 		int speak = lines.IndexOf("request POST /api/guildbattle/battle/recovery/push/message/ 200");
 		Assert.True(speak > 0 && lines.IndexOf("text lwfObject text_ap:  30/ 30", speak) > speak);
