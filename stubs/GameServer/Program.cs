@@ -242,6 +242,12 @@ namespace GameServer
 			if (path == "api/guild/organizer/name/modify") {
 				data["guild"]["name"] = body["guild_name"].DeepClone();
 			}
+			// So does its tradition set (the request's activity is the guild's activities).
+			if (path == "api/guild/organizer/tradition") {
+				foreach (string field in new[] { "activity", "beginner", "gvg_activity", "is_auto_approve", "comment" }) {
+					data["guild"][field == "activity" ? "activities" : field] = body[field].DeepClone();
+				}
+			}
 			if (file == "api/guild/index" && userData.TryGetValue("guild", out JsonNode guild)) {
 				data = guild.DeepClone();
 			}

@@ -79,9 +79,10 @@ public class GuildMemberTests : PlayerRun
 			"tap greetingMC/inviteBT 0", "wait 30", "tap visitMemberMC/visitMemberBT 0", "wait 30",
 			"tap greetingMC/inviteBT 1", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "dump", "tap e_closeBT", "wait 10",
 			"tap e_allGreetingBT", "wait 30", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "tap e_closeBT", "wait 10");
-		// The guild's management (its popups' rows and OK, none open, take no taps): the join requests (one refused, then approved), renamed, its tradition set, a vice leader named; its structures: a treasure delivered to each of two classrooms.
-		Play("tap e_sideManageBT", "wait 100", "tap e_removalBT", "wait 10", "tap e_kyouseidattaiBT", "wait 10", "tap e_choiseFavoriteBT", "wait 10", "tap e_okBT", "wait 10", "tap e_gmAgreementBT", "wait 20", "dump", "tap e_rejectionBT 0", "wait 30", "tap e_agreementBT 0", "wait 30", "dump", "tap e_closeBT", "wait 10", "tap e_gmChangeNameBT", "wait 20", "tap e_inputGuildNameBT", "wait 5", "type Chess Club", "wait 10", "tap e_okBT", "wait 30",
-			"tap e_gmTraditionSettingBT", "wait 20", "tap e_iconTraditionChangeBT", "wait 5", "tap e_iconTraditionChangeBT", "wait 5", "tap e_iconTraditionBeginnerChangeBT", "wait 5", "tap e_inputCommentBT", "wait 5", "type New members welcome.", "wait 10", "dump", "tap e_okBT", "wait 30",
+		// The guild's management (its popups' rows and OK, none open, take no taps): the join requests (one refused, then approved), its tradition set, renamed, a vice leader named; its structures: a treasure delivered to each of two classrooms.
+		Play("tap e_sideManageBT", "wait 100", "tap e_removalBT", "wait 10", "tap e_kyouseidattaiBT", "wait 10", "tap e_choiseFavoriteBT", "wait 10", "tap e_okBT", "wait 10", "tap e_gmAgreementBT", "wait 20", "dump", "tap e_rejectionBT 0", "wait 30", "tap e_agreementBT 0", "wait 30", "dump", "tap e_closeBT", "wait 10",
+			"tap e_gmTraditionSettingBT", "wait 20", "tap e_iconTraditionChangeBT", "wait 5", "tap e_iconTraditionChangeBT", "wait 5", "tap e_iconTraditionBeginnerChangeBT", "wait 5", "tap e_inputCommentBT", "wait 5", "type Tea on Fridays.", "wait 10", "dump", "tap e_okBT", "wait 30",
+			"tap e_gmTraditionSettingBT", "wait 20", "dump", "tap e_closeBT", "wait 10", "tap e_gmChangeNameBT", "wait 20", "dump", "tap e_inputGuildNameBT", "wait 5", "type Chess Club", "wait 10", "tap e_okBT", "wait 30",
 			"tap e_gmSubMasterBT", "wait 20", "dump", "tap e_appointBT 0", "wait 20", "dump", "tap e_okBT", "wait 30", "dump", "tap e_closeBT", "wait 10");
 		// The vice leader removed, the member expelled, a favourite student chosen.
 		Play("tap e_gmSubMasterRemovalBT", "wait 20", "tap e_removalBT 0", "wait 20", "dump", "tap e_okBT", "wait 30", "tap e_closeBT", "wait 10",
@@ -136,8 +137,11 @@ public class GuildMemberTests : PlayerRun
 		Assert.Contains("request POST /api/guild/organizer/name/modify/ 200", lines);
 		// The rename's answer carries the name typed.
 		Assert.Contains("text lwfObject text_guildName: Chess Club", lines.Skip(lines.IndexOf("request POST /api/guild/organizer/name/modify/ 200")));
-		Assert.Contains("text lwfObject text_traditionComment: New members welcome.", lines);
-		Assert.Contains("request POST /api/guild/organizer/tradition/ 200", lines);
+		// The tradition's answer carries what was sent: its popup opens again with the comment typed, the rename's with the guild's name.
+		int tradition = lines.IndexOf("request POST /api/guild/organizer/tradition/ 200");
+		Assert.True(tradition > 0);
+		Assert.Equal("text lwfObject text_traditionComment: Tea on Fridays.", lines.Skip(tradition).First(l => l.Contains(" text_traditionComment: ")));
+		Assert.Equal("text lwfObject text_inputSearchName: Tea Club", lines.Skip(tradition).First(l => l.Contains(" text_inputSearchName: ")));
 		Assert.Contains("list viceAppointScroll: 1 rows of LWFParts", lines);
 		Assert.Contains("text lwfObject text_viceAppoint: Make Hana vice leader?", lines);
 		Assert.Contains("request POST /api/guild/organizer/assignment/submaster/ 200", lines);

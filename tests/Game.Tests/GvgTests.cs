@@ -102,6 +102,8 @@ public class GvgBattleTests : PlayerRun
 		Assert.DoesNotContain("[Error] RenderManager: no free layer", errors);
 		Assert.Contains("level GvgBattle", lines);
 		Assert.Contains("text lwfObject text_enemyGuildName: Chess Club", lines);
+		// It opens with its guild's front and back counts.
+		Assert.Equal(new[] { "text lwfObject text_entryMemberNum_front: 1 members", "text lwfObject text_entryMemberNum_back: 1 members" }, lines.Skip(lines.IndexOf("level GvgBattle")).Where(l => l.Contains(" text_entryMemberNum_")).Take(2));
 		Assert.Contains("request GET /api/guildbattle/battle/update/data/0/0 200", lines);
 		// The enemy guild's member list: its own members, and the enemy guild stays.
 		var enemy = lines.Skip(lines.IndexOf("request GET /api/guildbattle/player/list/2/ 200")).TakeWhile(l => !l.StartsWith("list scrollArea")).ToList();

@@ -38,20 +38,21 @@ public class K1Tests : PlayerRun
 	// A character's row (a button of the row's own) opens that character's lessons; a lesson's
 	// difficulty and the start button enter the quest; the player's taps on the running chibi
 	// characters score, the subject's number moving by the master's fractions; after the rest
-	// time's question its end signal shows the result with the lesson's score, and the result's
-	// pages lead back to the list. A second lesson (its AP not dropped) plays likewise.
+	// time's question its end signal shows the result with the lesson's score and its reward list,
+	// and the result's pages lead back to the list; the character's status shows her subjects. A
+	// second lesson (its AP not dropped) plays likewise.
 	[Fact]
 	public void LessonQuestPlaysALessonToItsResult()
 	{
 		string[] cheers = Enumerable.Range(0, 30).SelectMany(i => i == 5 ? new[] { "dump", "tap touch", "wait 10" } : new[] { "tap touch", "wait 10" }).ToArray();
 		for (int lesson = 0; lesson < 2; lesson++) {
 			// The first visit opens the lessons' tutorial popup.
-			Play("tap e_u_questBT", "wait 200", lesson == 0 ? "tap e_closeBT" : "wait 1", "wait 20", "tap e_charactorBT 1", "wait 60", "dump", "tap e_lessonBT", "wait 60",
+			Play("tap e_u_questBT", "wait 200", lesson == 0 ? "tap e_closeBT" : "wait 1", "wait 20", "tap e_charactorBT 1", "wait 60", "dump", "tap e_statusBT", "wait 30", "dump", "tap e_questBT", "wait 30", "tap e_lessonBT", "wait 60",
 				"tap e_QuestLevelListBT 1", "wait 60", "tap e_startBT", "wait 100");
 			Play(cheers);
 			Play("wait 300", "tap e_choice1BT", "wait 200", "tap touchArea", "wait 200", "tap touchArea", "wait 200");
 			Play(cheers);
-			Play("wait 600", "dump", "tap e_nextBT", "wait 60", "tap e_nextBT", "wait 60", "tap e_nextBT", "wait 60", "tap e_nextBT", "wait 200", "dump");
+			Play("wait 600", "dump", "tap e_rewardListBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_nextBT", "wait 60", "tap e_nextBT", "wait 60", "tap e_nextBT", "wait 60", "tap e_nextBT", "wait 200", "dump");
 		}
 		Assert.Contains("text lwfObject text_charaName: Hana", lines);
 		Assert.Contains("text lwfObject text_hour: 1/9", lines);
@@ -63,6 +64,11 @@ public class K1Tests : PlayerRun
 		Assert.Contains("level questRestTime", lines);
 		Assert.Contains("level questResult", lines);
 		Assert.Contains("text lwfObject text_score: 500", lines);
+		// The character's status radar (her subjects and bonuses) and the result's reward list (the bests and clears).
+		Assert.Contains("text lwfObject _root.upDownNumMC1:text_upDownNum: <color=#666666>10.0</color>", lines);
+		Assert.Contains("text lwfObject text_knowledgeNum: 1.50%", lines);
+		Assert.Contains("popup rewardDetailPopup", lines);
+		Assert.True(lines.Contains("text lwfObject text_bestScore: 500") && lines.Contains("text lwfObject text_bestChain: 4") && lines.Contains("text lwfObject text_totalClear: 2"));
 		Assert.Equal("level questSelect", lines.Last(line => line.StartsWith("level ")));
 	}
 

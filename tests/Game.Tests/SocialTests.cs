@@ -21,7 +21,7 @@ public class SocialTests : PlayerRun
 			"tap e_tabNoAcceptBT", "wait 60", "tap e_sortBT", "wait 10", "tap e_list3BT", "wait 30",
 			"tap e_acceptBT 1", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_refuseBT", "wait 30", "tap e_okBT", "wait 30", "dump",
 			"tap e_okBT", "wait 30", "tap e_tabHimetomoBT", "wait 60", "tap e_greetBT 2", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_bulkGreetBT", "wait 30", "dump", "tap e_closeBT", "wait 30",
-			"tap e_tabSearchBT", "wait 60", "tap e_searchBT", "wait 30", "dump", "tap e_okBT", "wait 30",
+			"tap e_sortBT", "wait 10", "tap e_list3BT", "wait 30", "dump", "tap e_tabSearchBT", "wait 60", "tap e_searchBT", "wait 30", "dump", "tap e_okBT", "wait 30",
 			"tap e_inputReferralBT", "type ZZ99", "tap e_searchBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_inputReferralBT", "type MIO1", "tap e_searchBT", "wait 30", "dump", "tap e_recommendBT", "wait 30", "tap e_applyBT 1", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_profileBT 1", "wait 60", "dump");
 		Assert.Contains("request GET /api/friend/list/ 200", lines);
 		Assert.Contains("text lwfObject text_username_himetomo: Ren", lines);
@@ -58,6 +58,8 @@ public class SocialTests : PlayerRun
 		Assert.Contains("request POST /api/greet/greet/1004 200", lines);
 		Assert.Contains("text lwfObject text_username_greeting: You greeted Sora.", lines);
 		Assert.Contains("text lwfObject text_username_greeting: You greeted 3 friends.", lines);
+		// The three sorted by the date each became a friend, Sora the newest.
+		Assert.Equal(new[] { "Sora", "Ren", "Hana" }, lines.Skip(lines.IndexOf("text lwfObject text_sort: Newest friends")).Where(l => l.StartsWith("text lwfObject text_username_himetomo: ")).Take(3).Select(l => l.Split(": ")[1]));
 		Assert.Contains("request GET /api/player/detail/1008 200", lines);
 		Assert.Contains("text lwfObject text_username_profile: Taro", lines);
 		Assert.Contains("text lwfObject text_level_profile: 21", lines);
@@ -87,14 +89,18 @@ public class SocialTests : PlayerRun
 	public void OtherPlayersPageFromAFriendsProfileGreetsAndAppliesAsFriend()
 	{
 		Play("tap e_underMenuConnectBT", "tap e_connectFriendBT", "wait 60", "tap e_profileBT", "wait 60",
-			"tap e_greetBT", "wait 30", "tap e_applyFriendBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_applyFriendBT", "wait 30",
-			"tap e_applyGuildBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_logBT", "wait 60", "dump");
+			"tap e_greetBT", "wait 30", "tap e_closeBT", "wait 30", "tap e_applyFriendBT", "wait 30",
+			"tap e_applyGuildBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_logBT", "wait 60", "dump",
+			"tap e_side_returnBT", "wait 30", "tap e_side_returnBT", "wait 100", "tap e_tabSearchBT", "wait 60", "tap e_recommendBT", "wait 30", "tap e_profileBT 1", "wait 60",
+			"tap e_applyFriendBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_applyFriendBT", "wait 30");
 		Assert.Contains("request GET /api/player/detail/1003 200", lines);
 		Assert.Contains("text lwfObject text_username_profile: Ren", lines);
 		Assert.Contains("text lwfObject text_win_pvp: 9 wins", lines);
 		Assert.Contains("request POST /api/greet/greet/1003 200", lines);
-		Assert.Single(lines, "request POST /api/friend/request/1003 200");
-		Assert.Contains("text lwfObject text_comment_applyFriend: Send a friend request to Ren?", lines);
+		// A friend's page offers no friend request; a recommended player's takes one, once.
+		Assert.DoesNotContain(lines, l => l.StartsWith("request POST /api/friend/request/1003"));
+		Assert.Single(lines, "request POST /api/friend/request/1008 200");
+		Assert.Contains("text lwfObject text_comment_applyFriend: Send a friend request to Taro?", lines);
 		// The guild invite is sent and confirmed; the greeting log lists the player's greetings.
 		Assert.Contains("request POST /api/guild/index/invite/send 200", lines);
 		Assert.Contains("text lwfObject text_comment_invite: Invite Ren to your guild?", lines);
