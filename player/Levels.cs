@@ -109,7 +109,8 @@ namespace Player
 				"PlayerStatusTab/tabParts/tab_playerStatus/LWFParts.playerStatusPlayerStatusMain:LWFParts",
 				"PlayerStatusTab/tabParts/tab_records/LWFParts.playerStatusPlayerStatusMainRecords:LWFParts",
 				"PlayerStatusTab/tabParts/tab_comment/LWFParts.playerStatusPlayerStatusMainEditComment:LWFParts", "PlayerStatusTab" } },
-			{ "subject", new[] { "ScrollArea:VScrollParts", "Popup.PopUpTaskDetail:PopupParts" } },
+			// The homework screen's movie (its guide) beside its list and the task detail popup.
+			{ "subject", new[] { "LWFParts", "ScrollArea:VScrollParts", "Popup.PopUpTaskDetail:PopupParts" } },
 			// The story player's backlog list (found by name).
 			{ "storyPlayer", new[] { "ScrollArea:VScrollParts" } },
 			// The raid's prepare screen and its deck choice popup (shown by name).
@@ -143,8 +144,9 @@ namespace Player
 			{ "othersPage", new[] { "popupPartsGreet1:LWFParts", "popupPartsGreet1:FriendPopupGreet1", "popupPartsGreet1:PopupParts", "popupPartsGreet2:LWFParts",
 				"popupPartsGreet2:FriendPopupGreet2", "popupPartsGreet2:PopupParts", "popupPartsGreet3:LWFParts", "popupPartsGreet3:FriendPopupGreet3", "popupPartsGreet3:PopupParts",
 				"popupApplyFriend:LWFParts", "popupApplyFriend:FriendPopupApplyFriend", "popupApplyFriend:PopupParts",
-				// Its greeting log and the guild invite popup (shown by name).
-				"otherListScroll:VScrollParts", "popupInviteGuild:LWFParts", "popupInviteGuild:PopupParts" } },
+				// Its greeting log under the log view that the page switches (the profile's movie lies under
+				// the profile view: Named), and the guild invite popup (shown by name).
+				"otherList/otherListScroll:VScrollParts", "popupInviteGuild:LWFParts", "popupInviteGuild:PopupParts" } },
 			// The skill tree's lesson page list and its acquire and result popups, and its lock, available
 			// and condition popups (all shown by name, SkillTreeScene.bootPopup).
 			{ "skillTree", new[] { "tabPlayerSkill/lessonScrollArea:VScrollParts", "popupGetSkill:LWFParts", "popupGetSkill:PopupParts", "popupGetSkillResult:LWFParts", "popupGetSkillResult:PopupParts",
@@ -351,6 +353,8 @@ namespace Player
 			{ "tutorialQuestRestTime", new[] { "charactor", "choiceMenu", "footer", "effects", "MC" } },
 			{ "questResult", new[] { "ResultSpecialReward" } },
 			{ "album", new[] { "GroupDrop", "RarityDrop", "ETCDrop", "RankDrop" } },
+			// The other player's profile movie (OthersPageScene.lwfMain) under the profile view.
+			{ "othersPage", new[] { "mainScene/lwfMain" } },
 			{ "blog", new[] { "list/ScrollArea", "detail", "kizunaList", "SortDrop", "BlogTab/tabParts/profile", "BlogTab/tabParts/attribute", "BlogTab/tabParts/goal" } },
 		};
 

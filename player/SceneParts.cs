@@ -30,6 +30,7 @@ namespace Player
 			{ "CombineTabSell.sellTeacherScrollArea", typeof(VScrollParts) },
 			{ "DeckTabClass._deckScrollArea", typeof(DeckSelectScrollParts) },
 			{ "DeckTabClass._tacticsScrollArea", typeof(DeckSelectScrollParts) },
+			{ "DeckTabGvg._deckScrollArea", typeof(DeckSelectScrollParts) },
 			// The deck's card choice list (DeckCardBase.SetScrollItem).
 			{ "DeckCardBase._scrollObject", typeof(VArrangeScrollParts_light) },
 			// The lesson quest's lists: their row templates are LWF parts (ScrollParts.initRowGameObject).
@@ -242,7 +243,7 @@ namespace Player
 			{ "PresentBoxScene.presentScroll", new[] { "PresentBox/tabNoSort/ScrollArea" } },
 			{ "PresentBoxScene.presentScrollSort", new[] { "PresentBox/tabSort/ScrollAreaCard" } },
 			{ "PresentBoxScene.historyScroll", new[] { "PresentBox/tabHistory/ScrollAreaHistory" } },
-			{ "OthersPageScene.scrollParts", new[] { "othersPage/otherListScroll" } },
+			{ "OthersPageScene.scrollParts", new[] { "othersPage/otherList/otherListScroll" } },
 			// The other player's page's and the greetings' popup scripts (each on its popup) and the first's movie (the typed comment).
 			{ "OthersPageScene.lwfpopupGreet1", new[] { "othersPage/popupPartsGreet1" } },
 			{ "OthersPageScene.greet1Popup", new[] { "othersPage/popupPartsGreet1" } },

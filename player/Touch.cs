@@ -67,8 +67,9 @@ namespace Player
 			if (hit != null && Lacks((UIParts)hit, message) && !Made((UIParts)hit, message)) {
 				return null;
 			}
-			// A button whose movie the code made in a switched-off part of the same window, not in the part under the finger: on none.
-			if (hit != null && !Rows(hit) && SwitchedOff((UIParts)hit, message)) {
+			// A button whose movie the code made in a switched-off part of the same window, not in the part under the finger
+			// (nor in a list's rows, for a button no row holds: the other player's invite, off in its log view): on none.
+			if (hit != null && (!Rows(hit) || !RowsHold((UIParts)hit, message)) && SwitchedOff((UIParts)hit, message)) {
 				return null;
 			}
 			// Separate parts that hold the button alike: the N-th of them.

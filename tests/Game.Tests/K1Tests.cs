@@ -39,7 +39,8 @@ public class K1Tests : PlayerRun
 	// difficulty and the start button enter the quest; the player's taps on the running chibi
 	// characters score, the subject's number moving by the master's fractions; after the rest
 	// time's question its end signal shows the result with the lesson's score, and the result's
-	// pages lead back to the list. A second lesson (its AP not dropped) plays likewise.
+	// pages lead back to the list. A second lesson (its AP not dropped) plays likewise, with the
+	// confirm panel's second deck (its arrow), whose card's detail the panel opens.
 	[Fact]
 	public void LessonQuestPlaysALessonToItsResult()
 	{
@@ -47,7 +48,11 @@ public class K1Tests : PlayerRun
 		for (int lesson = 0; lesson < 2; lesson++) {
 			// The first visit opens the lessons' tutorial popup.
 			Play("tap e_u_questBT", "wait 200", lesson == 0 ? "tap e_closeBT" : "wait 1", "wait 20", "tap e_charactorBT 1", "wait 60", "dump", "tap e_lessonBT", "wait 60",
-				"tap e_QuestLevelListBT 1", "wait 60", "tap e_startBT", "wait 100");
+				"tap e_QuestLevelListBT 1", "wait 60");
+			if (lesson == 1) {
+				Play("tap e_rightArrowBT", "wait 30", "tap cardSetMC1/cardBT", "wait 30", "dump", "tap e_closeBT", "wait 30");
+			}
+			Play("tap e_startBT", "wait 100");
 			Play(cheers);
 			Play("wait 300", "tap e_choice1BT", "wait 200", "tap touchArea", "wait 200", "tap touchArea", "wait 200");
 			Play(cheers);
@@ -64,6 +69,11 @@ public class K1Tests : PlayerRun
 		Assert.Contains("level questResult", lines);
 		Assert.Contains("text lwfObject text_score: 500", lines);
 		Assert.Equal("level questSelect", lines.Last(line => line.StartsWith("level ")));
+		// The second lesson's deck: Deck 2 on the panel, its first card's detail; its chain and score.
+		Assert.Contains("text lwfObject text_param: Deck 2", lines);
+		Assert.Contains("popup PopupPlayerCard(Clone)", lines);
+		Assert.Contains("text lwfObject text_chainNum: 1", lines.Skip(second));
+		Assert.Contains("text lwfObject text_score: 400", lines.Skip(second));
 	}
 
 	// A lesson skill's acquire popup: its OK is disabled at zero points; a point previews a level,

@@ -87,8 +87,9 @@ public class SocialTests : PlayerRun
 	public void OtherPlayersPageFromAFriendsProfileGreetsAndAppliesAsFriend()
 	{
 		Play("tap e_underMenuConnectBT", "tap e_connectFriendBT", "wait 60", "tap e_profileBT", "wait 60",
-			"tap e_greetBT", "wait 30", "tap e_applyFriendBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_applyFriendBT", "wait 30",
-			"tap e_applyGuildBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_logBT", "wait 60", "dump");
+			"tap e_greetBT", "wait 30", "tap e_closeBT", "wait 30", "tap e_applyFriendBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_applyFriendBT", "wait 30",
+			"tap e_logBT", "wait 60", "dump", "tap e_applyGuildBT", "wait 30", "tap e_side_returnBT", "wait 30", "tap e_profileBT", "wait 60",
+			"tap e_applyGuildBT", "wait 30", "dump", "tap e_okBT", "wait 30");
 		Assert.Contains("request GET /api/player/detail/1003 200", lines);
 		Assert.Contains("text lwfObject text_username_profile: Ren", lines);
 		Assert.Contains("text lwfObject text_win_pvp: 9 wins", lines);
@@ -100,6 +101,11 @@ public class SocialTests : PlayerRun
 		Assert.Contains("text lwfObject text_comment_invite: Invite Ren to your guild?", lines);
 		Assert.Contains("list otherListScroll: 1 rows of LWFParts", lines);
 		Assert.Contains("text lwfObject text_comment_log: Good morning!", lines);
+		// Each view takes only its own buttons: the log view no invite, the profile view no log row's page, nor shows its rows.
+		Assert.Single(lines, "request POST /api/guild/index/invite/send 200");
+		Assert.True(lines.IndexOf("request POST /api/guild/index/invite/send 200") > lines.IndexOf("request GET /api/greet/list/0/10/1003/ 200"));
+		Assert.DoesNotContain("request GET /api/player/detail/1002 200", lines);
+		Assert.DoesNotContain("text lwfObject text_comment_log: Good morning!", lines.Skip(lines.LastIndexOf("level othersPage")));
 	}
 
 	[Fact]
