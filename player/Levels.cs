@@ -242,8 +242,9 @@ namespace Player
 			{ "gvgTop", new[] { "entry/popUpGvgEntry:LWFParts", "entry/popUpGvgEntry:PopupParts", "entry/popUpGvgEntryTime:LWFParts",
 				"entry/popUpGvgEntryTime:PopupParts", "entry/popUpGvgEntryTime/_entryTimeScroll:VScrollParts", "entry:GvgEntry",
 				// The record's detail popup with its movie and script, and the record's popup with its script
-				// (its rows' button reaches the script there); a script wakes before its popup hides.
-				"popUpResultDetail:LWFParts", "popUpResultDetail:GvgResultDetail", "popUpResultDetail:PopupParts", "popUpRecord:GvgRecord", "popUpRecord:PopupParts",
+				// (its rows' button reaches the script there); a script wakes before its popup hides. The detail's
+				// action history popup (GvgResultDetail.popupActiveHistory) with its script, made before it.
+				"popUpResultDetail/popupActiveHistory:LWFParts", "popUpResultDetail/popupActiveHistory:PopupParts", "popUpResultDetail/popupActiveHistory:GvgBattleActiveHistory", "popUpResultDetail:LWFParts", "popUpResultDetail:GvgResultDetail", "popUpResultDetail:PopupParts", "popUpRecord:GvgRecord", "popUpRecord:PopupParts",
 				// The reward and member popups (shown by name) with their movies and scripts.
 				"popUpReward:LWFParts", "popUpReward:GvgReward", "popUpReward:PopupParts", "popUpMember:LWFParts", "popUpMember:GvgMember", "popUpMember:PopupParts" } },
 			// The guild top's tab, side menu, title and page movies, its board list and post popup, and

@@ -228,6 +228,10 @@ namespace GameServer
 			if (path == "api/guild/organizer/leave/voluntary" || path == "api/guild/organizer/disband") {
 				userData["guild"] = new JsonObject { ["joined"] = false };
 			}
+			// A guild's rename and tradition answer with the guild that guild/index answers for.
+			if (path == "api/guild/organizer/name/modify" || path == "api/guild/organizer/tradition") {
+				data["guild"] = Answer("api/guild/index", null, userData, new JsonArray()).Item2["guild"].DeepClone();
+			}
 			// A guild invitation rejected is kept: the invitation lists (the list, the reject's answer) leave its guild out.
 			if (path == "api/guild/other/invite/reject") {
 				((JsonArray)userData.GetOrAdd("invites_rejected", _ => new JsonArray())).Add(body["guild_id"].ToString());

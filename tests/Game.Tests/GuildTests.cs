@@ -3,7 +3,7 @@ using Xunit;
 
 // J26, J27: the home screen's guild button; the guild check sends a player without a guild to the
 // free guild screen, whose search lists the server's guilds and sends a join request; the guild
-// founded there shows its board, invite list, news and structures.
+// founded there shows its board, invite list, news and structures, and is renamed and disbanded.
 public class GuildTests : PlayerRun
 {
 	public GuildTests()
@@ -24,6 +24,9 @@ public class GuildTests : PlayerRun
 		// The founded guild's board, invite list, news and structures.
 		Play("tap e_tabBoardBT", "wait 30", "dump", "tap e_tabInviteBT", "wait 30", "dump", "tap e_sideInfoBT", "wait 100", "tap e_tabSituationBT", "wait 30", "dump",
 			"tap e_side_returnBT", "wait 200", "tap e_sideStructureBT", "wait 100", "tap e_structureSchoolRoom1BT", "wait 30", "dump");
+		// Its management: its tradition set, renamed, disbanded.
+		Play("tap e_sideManageBT", "wait 100", "tap e_gmTraditionSettingBT", "wait 20", "tap e_iconTraditionChangeBT", "wait 5", "tap e_okBT", "wait 30",
+			"tap e_gmChangeNameBT", "wait 20", "tap e_inputGuildNameBT", "wait 5", "type Poem Club", "wait 10", "tap e_okBT", "wait 30", "tap e_gmBreakUpBT", "wait 20", "dump", "tap e_okBT", "wait 100", "dump");
 		Assert.Single(lines, "request POST /api/guild/other/invite/reject/ 200");
 		Assert.DoesNotContain("request POST /api/guild/other/invite/approve/ 200", lines);
 		Assert.DoesNotContain("level otherGuild", lines.TakeWhile(l => l != "request POST /api/guild/other/request/join/ 200"));
@@ -57,6 +60,10 @@ public class GuildTests : PlayerRun
 		Assert.Contains("list inviteSrollObject: 2 rows of LWFParts", lines);
 		Assert.Contains("text lwfObject text_info: Player joined the guild.", lines);
 		Assert.Contains("text lwfObject text_structureName: Blue classroom", lines);
+		Assert.Contains("request POST /api/guild/organizer/tradition/ 200", lines);
+		Assert.Contains("text lwfObject text_guildName: Poem Club", lines.Skip(lines.IndexOf("request POST /api/guild/organizer/name/modify/ 200")));
+		Assert.Contains("text lwfObject text_breakUp: Disband Poem Club?", lines);
+		Assert.Equal("level freeGuild", lines.Skip(lines.IndexOf("request POST /api/guild/organizer/disband/ 200")).Last(l => l.StartsWith("level ")));
 	}
 }
 
@@ -79,8 +86,8 @@ public class GuildMemberTests : PlayerRun
 			"tap greetingMC/inviteBT 0", "wait 30", "tap visitMemberMC/visitMemberBT 0", "wait 30",
 			"tap greetingMC/inviteBT 1", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "dump", "tap e_closeBT", "wait 10",
 			"tap e_allGreetingBT", "wait 30", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "tap e_closeBT", "wait 10");
-		// The guild's management (its popups' rows and OK, none open, take no taps): the join requests (one refused, then approved), renamed, its tradition set, a vice leader named; its structures: a treasure delivered to each of two classrooms.
-		Play("tap e_sideManageBT", "wait 100", "tap e_removalBT", "wait 10", "tap e_kyouseidattaiBT", "wait 10", "tap e_choiseFavoriteBT", "wait 10", "tap e_okBT", "wait 10", "tap e_gmAgreementBT", "wait 20", "dump", "tap e_rejectionBT 0", "wait 30", "tap e_agreementBT 0", "wait 30", "dump", "tap e_closeBT", "wait 10", "tap e_gmChangeNameBT", "wait 20", "tap e_inputGuildNameBT", "wait 5", "type Chess Club", "wait 10", "tap e_okBT", "wait 30",
+		// The guild's management (its popups' rows and OK, none open, take no taps): the join requests (the requester's page; one refused, then approved), renamed, its tradition set, a vice leader named; its structures: a treasure delivered to each of two classrooms.
+		Play("tap e_sideManageBT", "wait 100", "tap e_removalBT", "wait 10", "tap e_kyouseidattaiBT", "wait 10", "tap e_choiseFavoriteBT", "wait 10", "tap e_okBT", "wait 10", "tap e_gmAgreementBT", "wait 20", "dump", "tap e_userDetailBT 0", "wait 100", "dump", "tap e_side_returnBT", "wait 100", "tap e_gmAgreementBT", "wait 20", "tap e_rejectionBT 0", "wait 30", "tap e_agreementBT 0", "wait 30", "dump", "tap e_closeBT", "wait 10", "tap e_gmChangeNameBT", "wait 20", "tap e_inputGuildNameBT", "wait 5", "type Chess Club", "wait 10", "tap e_okBT", "wait 30",
 			"tap e_gmTraditionSettingBT", "wait 20", "tap e_iconTraditionChangeBT", "wait 5", "tap e_iconTraditionChangeBT", "wait 5", "tap e_iconTraditionBeginnerChangeBT", "wait 5", "tap e_inputCommentBT", "wait 5", "type New members welcome.", "wait 10", "dump", "tap e_okBT", "wait 30",
 			"tap e_gmSubMasterBT", "wait 20", "dump", "tap e_appointBT 0", "wait 20", "dump", "tap e_okBT", "wait 30", "dump", "tap e_closeBT", "wait 10");
 		// The vice leader removed, the member expelled, a favourite student chosen.
@@ -101,6 +108,9 @@ public class GuildMemberTests : PlayerRun
 		Assert.Contains("text lwfObject text_information: Join requests: 1", lines);
 		int requests = lines.IndexOf("text lwfObject text_manageTitle: Join requests");
 		Assert.True(requests > 0 && lines[requests + 2] == "text lwfObject text_agreementName: Yuki" && lines[requests + 3] == "list greementScroll: 1 rows of LWFParts");
+		// The requester's row opens her own page.
+		Assert.Contains("request GET /api/player/detail/23 200", lines);
+		Assert.Contains("text lwfObject text_username_profile: Yuki", lines);
 		int rejected = lines.IndexOf("request POST /api/guild/organizer/reject/ 200");
 		Assert.True(rejected > requests && lines.IndexOf("request POST /api/guild/organizer/approve/ 200") > rejected);
 		Assert.Contains("list inviteSrollObject: 2 rows of LWFParts", lines);
@@ -164,7 +174,7 @@ public class GuildMemberTests : PlayerRun
 }
 
 // J26: a guild's vice leader, to whom its leader hands the lead, refuses and then accepts it from
-// the guild top's notice, and leaves the guild from the management screen; the leave's
+// the guild top's notice, sets a favourite student and leaves the guild from the management screen; the leave's
 // success sends the player to the free guild screen, which stays; an invitation's approval there
 // joins the second inviting guild, whose guild top opens with its own leader and members.
 public class GuildLeaveTests : PlayerRun
@@ -179,7 +189,7 @@ public class GuildLeaveTests : PlayerRun
 	{
 		Play("tap e_menuGuildBT", "wait 200", "dump", "tap e_infoBT", "wait 30", "dump", "tap e_refuseBT", "wait 30", "dump", "tap e_okBT", "wait 20",
 			"tap e_infoBT", "wait 30", "tap e_agreementBT", "wait 30", "dump", "tap e_okBT", "wait 20",
-			"tap e_sideManageBT", "wait 100", "tap e_vgmWithdrawalBT", "wait 30", "dump", "tap e_okBT", "wait 200", "dump",
+			"tap e_sideManageBT", "wait 100", "tap e_vgmFavoriteSettingBT", "wait 30", "tap e_favoriteSetCBT", "wait 20", "tap e_choiseFavoriteBT 1", "wait 30", "tap e_side_returnBT", "wait 60", "tap e_vgmWithdrawalBT", "wait 30", "dump", "tap e_okBT", "wait 200", "dump",
 			"tap e_kanyuuichiranBT", "wait 20", "dump", "tap e_agreementBT 1", "wait 200", "dump", "tap e_sideInfoBT", "wait 100", "dump");
 		// The lead handed over: told on the guild top, its popup refused and then accepted, each closing it.
 		Assert.Contains("text lwfObject text_information: You have been asked to lead the guild.", lines);
@@ -187,6 +197,8 @@ public class GuildLeaveTests : PlayerRun
 		int accepted = lines.IndexOf("request POST /api/guild/organizer/accept/master/ 200"), led = lines.IndexOf("text lwfObject text_notify: You are now the guild leader.");
 		Assert.True(denied > lines.IndexOf("text lwfObject text_agreement: Become the guild leader?") && declined > denied && accepted > declined && led > accepted);
 		Assert.DoesNotContain("popup Popup.PopUpGuildAgreement", lines.Skip(denied).Take(declined - denied).Concat(lines.Skip(accepted).Take(led - accepted)));
+		// A favourite student set by the vice leader.
+		Assert.Contains("request POST /api/guild/organizer/favorite/ 200", lines);
 		Assert.Contains("text lwfObject text_traditionComment: Leave Tea Club?", lines);
 		var left = lines.Skip(lines.IndexOf("request POST /api/guild/organizer/leave/voluntary/ 200")).ToList();
 		Assert.Contains("request GET /api/guild/index/ 200", left);

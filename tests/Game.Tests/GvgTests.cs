@@ -2,7 +2,7 @@ using System.Linq;
 using Xunit;
 
 // J27: a guild member's festival button opens the guild festival screen; its leader enters the
-// festival and looks at the guild's record (a match's player's page).
+// festival and looks at the guild's record (a match's battle log, a player's page).
 public class GvgTests : PlayerRun
 {
 	public GvgTests() : base("guild")
@@ -18,8 +18,8 @@ public class GvgTests : PlayerRun
 			"tap e_entryMenberBT 0", "wait 30", "dump", "tap e_closeBT", "wait 10", "tap e_entryMenberBT 1", "wait 30", "dump", "tap e_closeBT", "wait 10");
 		// The deck setup: the festival's decks listed, the second chosen in the drop-down, the back row chosen and set.
 		Play("tap e_closeBT", "wait 10", "tap e_setDeckBT", "wait 20", "tap e_deckSetBT", "wait 10", "dump", "tap list2BT", "wait 10", "tap e_backBT", "wait 10", "dump", "tap e_set_deckBT", "wait 30", "dump");
-		// A match's player opens that player's page.
-		Play("tap e_gvgRecordBT", "wait 30", "tap e_entryMenberBT 0", "wait 30", "tap e_detailTeacherBT 1", "wait 60", "dump");
+		// A match's battle log; its player opens that player's page.
+		Play("tap e_gvgRecordBT", "wait 30", "tap e_entryMenberBT 0", "wait 30", "tap e_actionRecordBT", "wait 30", "dump", "tap e_closeBT", "wait 10", "tap e_detailTeacherBT 1", "wait 60", "dump");
 		Assert.Contains("level gvgTop", lines);
 		Assert.Contains("text lwfObject text_gvgComment: Your guild has not entered the festival.", lines);
 		// The entry's texts show in its popup, not on the top before it opens.
@@ -46,6 +46,11 @@ public class GvgTests : PlayerRun
 		Assert.Contains("text lwfObject text_popUpTitle: 2015/3/26 12:00 Go Club", lines);
 		Assert.Contains("text lwfObject text_name_list: Kai", lines);
 		Assert.Contains("text lwfObject text_memberNum: 2/30 students", lines);
+		// The past match's battle log: its own guilds' moves.
+		var log = lines.Skip(lines.IndexOf("request GET /api/guildbattle/history/3_9/0/20 200")).ToList();
+		Assert.Contains("text lwfObject text_name: [front]Ren", log);
+		Assert.Contains("text lwfObject text_ap: 1 hit: <color=red>40</color> damage", log);
+		Assert.Contains("list _scrollArea: 2 rows of GvgBattleActiveHistoryDetail", log);
 		Assert.Contains("request GET /api/player/detail/5 200", lines);
 		Assert.Contains("text lwfObject text_username_profile: Ren", lines);
 		Assert.Contains("text lwfObject text_guild_profile: Chess Club", lines);

@@ -102,9 +102,9 @@ public class J2Tests : PlayerRun
 		Assert.True(intro > lines.IndexOf("request GET /data/resource/latest/story_1410001_01 200") && lines.IndexOf("request GET /api/story/list 200", intro) > intro);
 	}
 
-	// The drum list is in name order, Mei third; Hana's row opens her page (her comments, her rank)
-	// and her rank-up reward is picked; her club's tag lists the club's students, Mei's row opens
-	// Mei's page (her own bonds); back at the list, the sort drop-down (its own tap callback) orders it by
+	// The drum list is in name order, Mei third; Hana's row opens her page (her comments, her rank,
+	// her own stories) and her rank-up reward is picked; her club's tag lists the club's students, Mei's row opens
+	// Mei's page (her own album, introduction story and bonds); back at the list, the sort drop-down (its own tap callback) orders it by
 	// popularity, least first, Aoi third: a tap on her row turns the drum to it, the next opens her
 	// page (her specialty), her scores (switched twice: the numbers). From it: a voice played from
 	// her voices, her bonds, a main story played from her stories back to her page, her friends (a
@@ -113,8 +113,9 @@ public class J2Tests : PlayerRun
 	public void StudentBlogListsTheStudents()
 	{
 		Play("tap e_underMenuStudentBT", "tap e_studentBlogBT", "wait 60", "dump",
-			"tap e_charaListBT 1", "wait 30", "tap e_charaListBT 1", "wait 60", "tap e_getRewardBT", "wait 30", "dump",
-			"tap e_tag_belong1BT", "wait 30", "dump", "tap e_studentBT 2", "wait 60", "dump", "tap e_kizunaMemoryBT", "wait 30", "dump", "tap e_side_returnBT", "wait 30", "tap e_side_returnBT", "wait 30",
+			"tap e_charaListBT 1", "wait 30", "tap e_charaListBT 1", "wait 60", "tap e_getRewardBT", "wait 30", "dump", "tap e_storyBT", "wait 30", "dump", "tap e_closeBT", "wait 30",
+			"tap e_tag_belong1BT", "wait 30", "dump", "tap e_studentBT 2", "wait 60", "dump", "tap e_albumBT", "wait 30", "tap e_closeBT", "wait 30",
+			"tap e_storyBT", "wait 30", "tap e_play_squareBT", "wait 200", "dump", "tap e_nextBT", "wait 60", "tap e_nextBT", "wait 100", "tap e_okBT", "wait 200", "tap e_kizunaMemoryBT", "wait 30", "dump", "tap e_side_returnBT", "wait 30", "tap e_side_returnBT", "wait 30",
 			"tap e_sortBT", "wait 10", "tap e_list4BT", "wait 30", "tap e_charaListBT 2", "wait 30", "tap e_charaListBT 2", "wait 60", "dump",
 			"tap e_performanceBT", "wait 30", "tap e_switchBT", "wait 30", "tap e_switchBT", "wait 30", "dump", "tap e_closeBT", "wait 30");
 		Play("tap e_voiceBT", "wait 30", "dump", "tap e_playVoiceBT", "wait 30", "tap e_closeBT", "wait 30", "tap e_kizunaMemoryBT", "wait 30", "dump",
@@ -127,6 +128,12 @@ public class J2Tests : PlayerRun
 		Assert.Contains("text lwfObject text_name: Hana", lines);
 		Assert.Contains("text lwfObject text_rank: 1", lines);
 		Assert.Contains("request POST /api/charactor/pick/rankupreward 200", lines);
+		// Hana's stories, Mei's album card and introduction story: each her own.
+		var hanaStories = lines.Skip(lines.IndexOf("text lwfObject text_popUpTitle: Hana's stories")).ToList();
+		Assert.Equal(new[] { "text lwfObject text_title: Meet Hana", "text lwfObject text_name: Hana [Brave] [N]", "text lwfObject text_title: Practice Match" }, hanaStories.Skip(2).Take(3));
+		Assert.Contains("request GET /static/resource/singular/Images/Card/Medium/3410001_r1.png 200", lines);
+		Assert.Contains("request GET /api/story/text/3410001/1 200", lines);
+		Assert.Contains("text lwfObject text_serif: Hello, I am Mei. I like to draw.", lines);
 		var tag = lines.Skip(lines.IndexOf("text lwfObject text_popUpTitle: Library Club")).ToList();
 		Assert.Equal(new[] { "text lwfObject text_studentName: Aoi", "text lwfObject text_studentName: Hana", "text lwfObject text_studentName: Mei", "list TagList: 3 rows of LWFParts" }, tag.Skip(2).Take(4));
 		Assert.Equal("text lwfObject text_name: Mei", tag.First(line => line.StartsWith("text lwfObject text_name: ")));
@@ -144,7 +151,7 @@ public class J2Tests : PlayerRun
 		Assert.Contains("request POST /api/user/data/set/VOICE_LISTEND_FLAG 200", lines);
 		Assert.Contains("text lwfObject text_serif: I've gone past my limits!", lines);
 		Assert.Contains("text lwfObject text_name1: <color=#666666>Bond with Mei</color>", lines);
-		var story = lines.Skip(lines.IndexOf("popup Popup.BlogStoryScrollParts")).ToList();
+		var story = lines.Skip(lines.IndexOf("popup Popup.BlogStoryScrollParts", lines.IndexOf("text lwfObject text_popUpTitle: Aoi's scores"))).ToList();
 		Assert.Equal(new[] { "request GET /api/story/text/1/1 200", "request POST /api/story/read/ 200" }, story.Where(line => line.Contains("/api/story/")));
 		var friends = story.Skip(story.IndexOf("text lwfObject text_popUpTitle: Aoi's friends")).ToList();
 		Assert.Contains("text lwfObject text_serif: Mei beats me at every test.", friends);
@@ -161,9 +168,9 @@ public class J2Tests : PlayerRun
 		Play("tap e_underMenuStudentBT", "tap e_studentAlbumBT", "wait 60", "tap e_sortYear2BT", "wait 20", "dump", "tap e_sortYear1BT", "wait 20", "dump", "tap e_albumListBT", "wait 60", "dump", "tap e_albumBounusBT", "wait 60",
 			"tap e_lvUpBT 1", "wait 30", "tap e_lvUpBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_getBounusBT", "wait 30", "dump");
 		Assert.Contains("request GET /api/archive/list/ 200", lines);
-		Assert.Contains("text lwfObject text_studentNumber: 1/8 students", lines);
-		// The year filters: no card of year 2, the eight of year 1.
-		Assert.True(lines.IndexOf("list ScrollArea: 8 rows of LWFParts") > lines.IndexOf("text EmptyText text: Nothing to show."));
+		Assert.Contains("text lwfObject text_studentNumber: 1/11 students", lines);
+		// The year filters: no card of year 2, the eleven of year 1.
+		Assert.True(lines.IndexOf("list ScrollArea: 11 rows of LWFParts") > lines.IndexOf("text EmptyText text: Nothing to show."));
 		Assert.Contains("level album_detail", lines);
 		Assert.Contains("text lwfObject text_BWH: B/80 W/58 H/82", lines);
 		Assert.Single(lines, "request POST /api/archive/bonus/activate/ 200");

@@ -108,7 +108,7 @@ public class J5Tests : PlayerRun
 	// The second deck's push button opens the recommend popup, whose recommend fills the deck
 	// (the totals up) and closes it; its class bonus popup (the cards' base stats); a deck's card slot (a button under the slot's movies) opens the
 	// card choice: its card taken out (the totals down), put back, taken out again; the deck renamed
-	// and saved; the favourites' tab shows a character's detail; back on the deck, a card taken out
+	// and saved; the favourites' tab shows a character's detail, the centre's changed and saved; back on the deck, a card taken out
 	// and left unsaved, the recommend by exercise fills it again: the return asks, its cancel stays, its OK leaves unsaved.
 	[Fact]
 	public void DeckTakesTheRecommendedDeckAndSavesIt()
@@ -118,7 +118,8 @@ public class J5Tests : PlayerRun
 			"tap small_cardSetMC2/cardMC/small_cardSetBT", "wait 30", "dump",
 			"tap e_SelectCardBT", "wait 30", "dump", "tap e_SelectCardBT", "wait 30", "dump", "tap e_SelectCardBT", "wait 30", "tap e_sideOkBT", "wait 30",
 			"tap e_renameClassBT", "wait 30", "tap e_inputClassNameBT", "wait 10", "type Team A", "wait 10", "tap e_okBT", "wait 60", "dump", "tap e_okBT", "wait 60", "dump",
-			"tap e_tabFavoriteBT", "wait 30", "tap e_centerDetailBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_tabClassBT", "wait 30",
+			"tap e_tabFavoriteBT", "wait 30", "tap e_centerDetailBT", "wait 30", "dump", "tap e_closeBT", "wait 30",
+			"tap e_centerChangeBT", "wait 30", "tap e_setBT 1", "wait 30", "tap e_okBT", "wait 60", "dump", "tap e_tabClassBT", "wait 30",
 			"tap small_cardSetMC2/cardMC/small_cardSetBT", "wait 30", "tap e_SelectCardBT", "wait 30", "tap e_sideOkBT", "wait 30",
 			"tap e_pushBT", "wait 30", "tap e_autoExerciseBT", "wait 60", "dump",
 			"tap e_side_returnBT", "wait 30", "dump", "tap e_cancelBT", "wait 30", "tap e_side_returnBT", "wait 30", "tap e_okBT", "wait 100", "dump");
@@ -140,6 +141,9 @@ public class J5Tests : PlayerRun
 		Assert.Contains("text lwfObject text_wishVoice: I want to be ...", lines);
 		Assert.Contains("text lwfObject text_skillPopularity: Popularity 20/100", lines);
 		Assert.Contains("text lwfObject text_sortElement1: Newest", lines);
+		// The favourites changed (the centre's second choice) and saved.
+		Assert.Contains("text lwfObject text_centerMemberName: Mei", lines);
+		Assert.Contains("request POST /api/carddeck/update/FAVORITE/ 200", lines);
 		int choice = lines.IndexOf("text lwfObject text_cardNum: 2/9 students");
 		int outOf = lines.IndexOf("text lwfObject text_cardNum: 1/9 students", choice);
 		Assert.True(choice > 0 && outOf > choice && lines[outOf + 1] == "text lwfObject text_tacticsCost: 5/40");

@@ -97,7 +97,7 @@ public class RaidPvpRankingTests : PlayerRun
 	// request (the players' status by a reference into the ranking) and lists the ranked player;
 	// the last page has no next-20 button. The guild tab lists the guilds (theirs by a reference
 	// too; its second row opens that guild, the switched-off player list's row takes no tap, nor on
-	// the student tab the guild list's), the student tab its top three and the rest, the reward tabs
+	// the student tab the guild list's; sorted "Around me", the player's guild), the student tab its top three and the rest, the reward tabs
 	// the player's and the guild's rewards (a second row's in the popup, closed by its close button);
 	// last week's result shows the player's and the guild's places, whose rewards are picked (each its
 	// own), and its top players (the top guild's page).
@@ -105,13 +105,13 @@ public class RaidPvpRankingTests : PlayerRun
 	public void WeeklyRankingListsTheRankedPlayers()
 	{
 		Play("tap e_connectRankingBT", "wait 200", "dump", "tap e_next20BT", "wait 60", "tap e_tabGuildRankingBT", "wait 60", "dump", "tap e_playerDetailBT", "wait 30", "tap e_guildDetailBT 1", "wait 100", "dump",
-			"tap e_side_returnBT", "wait 100", "tap e_tabStudentRankingBT", "wait 60", "dump", "tap e_guildDetailBT", "wait 30", "tap e_rewardBT", "wait 60", "tap e_tabPlayerRewardBT", "wait 60", "dump",
+			"tap e_side_returnBT", "wait 100", "tap e_sortBT", "wait 10", "tap list2BT", "wait 60", "dump", "tap e_tabStudentRankingBT", "wait 60", "dump", "tap e_guildDetailBT", "wait 30", "tap e_rewardBT", "wait 60", "tap e_tabPlayerRewardBT", "wait 60", "dump",
 			"tap e_playerRewardDetailBT 1", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_tabGuildRewardBT", "wait 60", "tap e_guildRewardDetailBT 1", "wait 30", "dump",
 			"tap e_closeBT", "wait 30", "dump", "tap e_returnRankingBT", "wait 60", "tap e_tabPlayerRankingBT", "wait 60",
 			"tap e_side_goLastWeekBT", "wait 200", "dump", "tap e_getRewardPlayerBT", "wait 60", "dump", "tap e_okBT", "wait 30", "tap e_getRewardGuildBT", "wait 60", "dump",
 			"tap e_okBT", "wait 30", "tap e_goLastWeekRankerBT", "wait 30", "dump", "tap e_visitGuildBT", "wait 100", "dump");
 		Assert.Contains("level ranking", lines);
-		Assert.Equal(2, lines.SkipWhile(line => line != "level ranking").TakeWhile(line => line != "request GET /api/ranking/weekly/charactor 200").Count(line => line == "request POST /api/bulk/ 200"));
+		Assert.Equal(3, lines.SkipWhile(line => line != "level ranking").TakeWhile(line => line != "request GET /api/ranking/weekly/charactor 200").Count(line => line == "request POST /api/bulk/ 200"));
 		Assert.Contains("text lwfObject text_playerRanking_name: Rival", lines);
 		Assert.Contains("text lwfObject text_playerRanking_pt: 900 pt", lines);
 		Assert.Contains("list guildRankingScrollArea: 2 rows of LWFParts", lines);
@@ -121,6 +121,10 @@ public class RaidPvpRankingTests : PlayerRun
 		Assert.Contains("text lwfObject text_playerReward_rank: No. 2〜10", lines);
 		Assert.Equal("request GET /api/guild/other/index/6 200", lines.SkipWhile(line => line != "list guildRankingScrollArea: 2 rows of LWFParts").First(line => line.StartsWith("request GET /api/guild/")));
 		Assert.Contains("text lwfObject text_guildMaster: Second Rival", lines);
+		// The guild tab's sort "Around me": the player's guild at its place.
+		var around = lines.Skip(lines.IndexOf("text lwfObject text_sort: Around me")).ToList();
+		Assert.Equal("list guildRankingScrollArea: 1 rows of LWFParts", around.First(line => line.StartsWith("list guildRankingScrollArea")));
+		Assert.Contains("text lwfObject text_guildRanking_rank: No. 2", around);
 		// The rewards' second rows: the player's and the guild's, each in the popup; the close button closes it.
 		int guildReward = lines.IndexOf("request GET /api/ranking/weekly/reward/guild 200");
 		Assert.Equal("text lwfObject text_playerRewardNum1: 300", lines.Take(guildReward).Last(line => line.Contains(" text_playerRewardNum1: ")));

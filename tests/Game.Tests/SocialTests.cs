@@ -88,18 +88,22 @@ public class SocialTests : PlayerRun
 	{
 		Play("tap e_underMenuConnectBT", "tap e_connectFriendBT", "wait 60", "tap e_profileBT", "wait 60",
 			"tap e_greetBT", "wait 30", "tap e_applyFriendBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_applyFriendBT", "wait 30",
-			"tap e_applyGuildBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_logBT", "wait 60", "dump");
+			"tap e_applyGuildBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_logBT", "wait 60", "dump",
+			"tap e_cancelvBT", "wait 30", "tap e_profileBT", "wait 60", "tap e_logBT", "wait 60", "dump");
 		Assert.Contains("request GET /api/player/detail/1003 200", lines);
 		Assert.Contains("text lwfObject text_username_profile: Ren", lines);
 		Assert.Contains("text lwfObject text_win_pvp: 9 wins", lines);
 		Assert.Contains("request POST /api/greet/greet/1003 200", lines);
 		Assert.Single(lines, "request POST /api/friend/request/1003 200");
 		Assert.Contains("text lwfObject text_comment_applyFriend: Send a friend request to Ren?", lines);
-		// The guild invite is sent and confirmed; the greeting log lists the player's greetings.
+		// The guild invite is sent and confirmed; the greeting log lists the player's greetings, its row opens
+		// the sender's page (Hana's), whose log lists hers.
 		Assert.Contains("request POST /api/guild/index/invite/send 200", lines);
 		Assert.Contains("text lwfObject text_comment_invite: Invite Ren to your guild?", lines);
 		Assert.Contains("list otherListScroll: 1 rows of LWFParts", lines);
-		Assert.Contains("text lwfObject text_comment_log: Good morning!", lines);
+		int hana = lines.IndexOf("request GET /api/player/detail/1002 200");
+		Assert.Contains("text lwfObject text_comment_log: See you in the library, Ren.", lines.Take(hana));
+		Assert.Contains("text lwfObject text_comment_log: Morning, Hana! Practice today?", lines.Skip(hana));
 	}
 
 	[Fact]
