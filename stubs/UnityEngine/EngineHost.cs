@@ -542,7 +542,9 @@ namespace UnityEngine
 				blank.transform.parent = parent.transform;
 				// A scene file's part lies at its parent's own place, as a prefab's children do,
 				// wherever the parent has moved to since.
-				blank.transform.localPosition = Vector3.zero; blank.transform.localRotation = Quaternion.identity; blank.transform.localScale = Vector3.one;
+				blank.transform.localPosition = Vector3.zero;
+				blank.transform.localRotation = Quaternion.identity;
+				blank.transform.localScale = Vector3.one;
 			}
 			return type == typeof(GameObject) ? (object)blank : SceneFile(blank, type, chain);
 		}
