@@ -48,6 +48,12 @@ namespace Player
 
 		public static GestureObserver.IGestureListener Hit(Vector2 pos, List<GestureObserver.IGestureListener> list)
 		{
+			// A bare plane in front of every part under the finger (the scene change's mask,
+			// SceneManager.createEffectMesh) takes the tap: no part behind it gets it.
+			GestureObserver.IGestureListener front = UIParts.hitSelectUIParts(pos, list);
+			if (front != null && front.GetType() == typeof(PlaneParts)) {
+				return front;
+			}
 			string message = "e_" + EngineHost.TouchTarget.Substring(EngineHost.TouchTarget.LastIndexOf('/') + 1);
 			PopupParts[] open = UnityEngine.Object.FindObjectsOfType(typeof(PopupParts)).Cast<PopupParts>().ToArray();
 			shown.RemoveAll(p => !open.Contains(p));

@@ -76,9 +76,9 @@ public class GuildMemberTests : PlayerRun
 		Play("tap e_dustBoxBT", "wait 20", "dump", "tap e_deleteBT", "wait 30", "tap e_tabInviteBT", "wait 30", "tap e_allApplyBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_inviteBT 1", "wait 30", "dump", "tap e_okBT", "wait 30",
 			"tap e_userDetailBT 1", "wait 100", "dump", "tap e_side_returnBT", "wait 200", "tap e_sideInfoBT", "wait 100", "dump",
 			"tap e_tabSituationBT", "wait 30", "dump", "tap e_tabMemberBT", "wait 30", "dump",
-			"tap greetingMC/inviteBT 0", "wait 30", "tap visitMemberMC/visitMemberBT 0", "wait 30",
+			"tap greetingMC/inviteBT 0", "wait 30", "tap e_visitMemberBT 0", "wait 30",
 			"tap greetingMC/inviteBT 1", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "dump", "tap e_closeBT", "wait 10",
-			"tap e_allGreetingBT", "wait 30", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "tap e_closeBT", "wait 10");
+			"tap e_allGreetingBT", "wait 30", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "tap e_closeBT", "wait 10", "tap e_visitMemberBT 1", "wait 100", "dump", "tap e_side_returnBT", "wait 200");
 		// The guild's management (its popups' rows and OK, none open, take no taps): the join requests (one refused, then approved), renamed, its tradition set, a vice leader named; its structures: a treasure delivered to each of two classrooms.
 		Play("tap e_sideManageBT", "wait 100", "tap e_removalBT", "wait 10", "tap e_kyouseidattaiBT", "wait 10", "tap e_choiseFavoriteBT", "wait 10", "tap e_okBT", "wait 10", "tap e_gmAgreementBT", "wait 20", "dump", "tap e_rejectionBT 0", "wait 30", "tap e_agreementBT 0", "wait 30", "dump", "tap e_closeBT", "wait 10", "tap e_gmChangeNameBT", "wait 20", "tap e_inputGuildNameBT", "wait 5", "type Chess Club", "wait 10", "tap e_okBT", "wait 30",
 			"tap e_gmTraditionSettingBT", "wait 20", "tap e_iconTraditionChangeBT", "wait 5", "tap e_iconTraditionChangeBT", "wait 5", "tap e_iconTraditionBeginnerChangeBT", "wait 5", "tap e_inputCommentBT", "wait 5", "type New members welcome.", "wait 10", "dump", "tap e_okBT", "wait 30",
@@ -128,6 +128,8 @@ public class GuildMemberTests : PlayerRun
 		// The player's own row offers no greeting and no visit; greeting all greets the others alone.
 		Assert.DoesNotContain("request POST /api/greet/greet/1 200", lines);
 		Assert.DoesNotContain("request GET /api/player/detail/1 200", lines);
+		// A member's visit (Hana's row) opens her page.
+		Assert.Contains("text lwfObject text_username_profile: Hana", lines.SkipWhile(l => l != "request GET /api/player/detail/2 200"));
 		Assert.Equal(2, lines.Count(l => l == "request POST /api/greet/greet/2 200"));
 		// A member greeted from the members page: the greeting popups with their texts, the comment sent.
 		Assert.Contains("text lwfObject text_username_greeting: You greeted Hana.", lines);

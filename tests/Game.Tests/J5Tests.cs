@@ -160,7 +160,7 @@ public class J5Tests : PlayerRun
 		Play("tap e_menuBT", "wait 30", "tap e_u_treasureBT", "wait 60", "dump",
 			"tap e_itemBT", "wait 60", "tap e_rewardListBT", "wait 20", "dump", "tap e_closeBT", "wait 30", "tap e_completeBT", "wait 10", "dump", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30",
 			"tap e_otoshimono1BT", "wait 20", "tap e_exchangeBT", "wait 20", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30",
-			"tap e_otoshimono1BT", "wait 20", "tap e_exchangeBT", "wait 20", "tap e_okBT", "wait 30", "dump");
+			"tap e_otoshimono1BT", "wait 20", "tap e_exchangeBT", "wait 20", "tap e_okBT", "wait 30", "dump", "tap e_goGuildBT", "wait 100");
 		Assert.Contains("text lwfObject text_itemName: Lost Diary", lines);
 		// The series' completion rewards (master treasure.completereward), in their popup that the close button closes (once listed in a dump).
 		Assert.Contains("text lwfObject text_comment: Reward for completing 1 times", lines);
@@ -173,6 +173,8 @@ public class J5Tests : PlayerRun
 		Assert.Contains("popup PopupGetReward(Clone)", lines);
 		// The reward popup's OK closes it and reloads the list (its handler).
 		Assert.Contains("request GET /api/treasure/list/ 200", lines.SkipWhile(line => line != "popup PopupGetReward(Clone)"));
+		// Without a guild the guild button is off: it opens no guild screen.
+		Assert.DoesNotContain("level freeGuild", lines);
 		// The result popup's OK closes it: a second exchange in the same visit is sent.
 		Assert.Equal(2, lines.Count(l => l == "request POST /api/treasure/exchange/ 200"));
 	}

@@ -11,7 +11,7 @@ public class RaidPvpRankingTests : PlayerRun
 
 	// The home's mission opens the raid's prepare screen, where the deck choice takes the second
 	// deck (its OK closes the popup); the free start attacks the boss and loses: the result's pages (a tap each) lead back to
-	// the prepare screen, whose call for help lists the rescuers. The help list's first boss is
+	// the prepare screen, whose hidden help button takes no tap and whose call for help lists the rescuers. The help list's first boss is
 	// attacked (its own answer) and lost, its second won: the result's pages and the subdue reward
 	// popup lead back to the help list; the scenario select's records list the past raids, a row's
 	// detail its members, and the first row's rival opens that player's page.
@@ -19,7 +19,7 @@ public class RaidPvpRankingTests : PlayerRun
 	public void RaidMissionAttacksTheBoss()
 	{
 		Play("tap e_missionOccurringBT", "wait 60", "tap e_okBT", "wait 30", "tap e_changeDeckBT", "wait 30", "tap e_deckChangeRBT", "wait 30", "tap e_okBT", "wait 30", "dump",
-			"tap e_startFreePtBT", "wait 600", "dump", "tap e_loseBT", "wait 100", "dump", "tap m_touchArea", "wait 100", "tap m_touchArea", "wait 100",
+			"tap e_startFreePtBT", "wait 600", "dump", "tap e_loseBT", "wait 100", "dump", "tap m_touchArea", "wait 100", "tap m_touchArea", "wait 100", "tap e_goHelpBT", "wait 100",
 			"tap e_recoredBT", "wait 60", "dump", "tap e_side_returnBT", "wait 60", "tap e_callHelpBT", "wait 100", "dump", "tap e_scenarioQuestBT", "wait 200", "tap e_goHelpBT", "wait 100", "tap e_goHelpBT", "wait 100", "tap e_start20PtBT", "wait 600", "dump",
 			"tap e_loseBT", "wait 100", "tap m_touchArea", "wait 100", "tap m_touchArea", "wait 100", "tap e_scenarioQuestBT", "wait 200", "tap e_goHelpBT", "wait 100", "tap e_goHelpBT 1", "wait 100",
 			"tap e_startFreePtBT", "wait 600", "tap e_winBT", "wait 300", "tap m_touchArea", "wait 300", "tap m_touchArea", "wait 300", "tap m_touchArea", "wait 300", "dump",
@@ -32,6 +32,8 @@ public class RaidPvpRankingTests : PlayerRun
 		Assert.Contains("request POST /api/raid/attack/3/7/ 200", lines);
 		Assert.Contains("text lwfObject text_bossHpDefault: 571/1000", lines);
 		Assert.Contains("text lwfObject text_exp: +10", lines);
+		// Back on the prepare screen with no boss met, its help button is hidden: no help list.
+		Assert.DoesNotContain("level raidGoHelp", lines.TakeWhile(l => l != "level raidCallHelp"));
 		// The prepare screen's history: the attack's member, its time.
 		Assert.Contains("text lwfObject text_time: 12/13 18:20", lines);
 		Assert.Contains("level raidCallHelp", lines);
@@ -55,7 +57,7 @@ public class RaidPvpRankingTests : PlayerRun
 
 	// The home's PvP button lists the rivals, and its fight record the past battles; the second
 	// rival's fight button opens the prepare screen with that rival, where the change of class takes
-	// the second deck (its OK closes the popup), and its start sends the battle, which goes on to the result with its growth
+	// the second deck (its OK closes the popup), and its start (tapped twice) sends the battle once, which goes on to the result with its growth
 	// popup; the result's return goes back to the top (the home-to-PvP change runs about 120
 	// frames, so a tap before it ends is dropped by the game), whose ranking button opens the
 	// ranking around the player.
@@ -63,7 +65,7 @@ public class RaidPvpRankingTests : PlayerRun
 	public void PvpRivalIsFought()
 	{
 		Play("tap e_menuPvpBT", "wait 200", "tap e_fightRecordBT", "wait 60", "dump", "tap e_closeBT", "wait 30", "tap e_fightBT 1", "wait 200",
-			"tap e_changeClassBT", "wait 30", "tap e_deckChangeRBT", "wait 30", "tap e_okBT", "wait 30", "dump", "tap e_startBT", "wait 200", "dump",
+			"tap e_changeClassBT", "wait 30", "tap e_deckChangeRBT", "wait 30", "tap e_okBT", "wait 30", "dump", "tap e_startBT", "wait 20", "tap e_startBT", "wait 180", "dump",
 			"tap e_closeBT", "wait 30", "tap e_playerCheckSkillBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_rivalCheckSkillBT", "wait 30", "dump", "tap e_closeBT", "wait 30",
 			"tap e_fightRecordBT", "wait 60", "dump", "tap e_closeBT", "wait 30", "tap e_side_returnBT", "wait 200", "dump", "tap e_toRankingBT", "wait 200", "dump");
 		Assert.Contains("request GET /api/battle/history/ 200", lines);
@@ -75,7 +77,8 @@ public class RaidPvpRankingTests : PlayerRun
 		Assert.Contains("popup Popup.pvpPopUpChangeClass", lines);
 		Assert.NotEqual("popup Popup.pvpPopUpChangeClass", lines[lines.IndexOf("level pvpPrepare", lines.IndexOf("level pvpPrepare") + 1) + 1]);
 		Assert.Contains("text lwfObject text_playerClassName: Deck 2", lines);
-		Assert.Contains("request POST /api/battle/execute/ 200", lines);
+		// The start tapped again as the screen changes to the battle meets the change's mask: one execute.
+		Assert.Equal(1, lines.Count(l => l == "request POST /api/battle/execute/ 200"));
 		Assert.Contains("level pvpBattle", lines);
 		Assert.Contains("level pvpResult", lines);
 		Assert.Contains("text lwfObject text_pt: 15 pt", lines);

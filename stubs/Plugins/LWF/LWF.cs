@@ -112,14 +112,15 @@ namespace LWF
 		}
 
 		// An object's place in the tree, by the names along its path: copies of one part (the rows
-		// of a list, the decks of a battle) share it, and each holds its own movies.
+		// of a list, which ScrollParts numbers "row.N", the decks of a battle) share it, and each
+		// holds its own movies.
 		private static string Place(Transform t)
 		{
-			return t == null ? "" : Place(t.parent) + "/" + t.gameObject.name;
+			return t == null ? "" : Place(t.parent) + "/" + Regex.Replace(t.gameObject.name, @"\.\d+(-\d+)?$", "");
 		}
 
 		// A button that a blank object of the level (the scene file's own object of that button,
-		// holding at most its LWF: next20, sideNext20 or helpObject for helpBT) is named for is
+		// holding at most its LWF: next20, sideNext20 or helpObject for helpBT, goGuildBT) is named for is
 		// that object's; it is not there while every such object is off.
 		private bool Off(string buttonName)
 		{
@@ -129,7 +130,7 @@ namespace LWF
 			bool off = false;
 			foreach (Transform t in rendererFactory.gameObject.transform.root.GetComponentsInChildren<Transform>(true))
 			{
-				if (!Regex.IsMatch(t.gameObject.name, "^([a-z]+" + char.ToUpperInvariant(stem[0]) + "|" + stem[0] + ")" + Regex.Escape(stem.Substring(1)) + "(Object|Container)?$")
+				if (!Regex.IsMatch(t.gameObject.name, "^([a-z]+" + char.ToUpperInvariant(stem[0]) + "|" + stem[0] + ")" + Regex.Escape(stem.Substring(1)) + "(Object|Container|BT)?$")
 					|| Array.Exists(t.GetComponentsInChildren<MonoBehaviour>(true), c => c.gameObject == t.gameObject && !(c is LWFObject)))
 					continue;
 				if (t.gameObject.activeInHierarchy)

@@ -76,8 +76,10 @@ namespace LWF
 			return Find<Movie>(o => o.name == instanceName, recursive) ?? Link(Adopt(new Movie(), instanceName));
 		}
 
-		// A button is in the movie named like it (okBT in okMC or okBtnMc, arrowRBT in arrowRContainer),
-		// if the code made one, as the button movies of the game's art hold their buttons.
+		// A button is in the movie named like it (okBT in okMC or okBtnMc, arrowRBT in arrowRContainer,
+		// arrow_RBT2 in arrow_RBtnMC2; one of no number in a numbered one where the code made none of
+		// no number: goHelpBT in goHelpBtnMC2), if the code made one, as the button movies of the
+		// game's art hold their buttons.
 		internal Button SearchButtonInstance(string instanceName)
 		{
 			Movie holder = Holder(instanceName) ?? this;
@@ -87,7 +89,8 @@ namespace LWF
 		internal Movie Holder(string buttonName)
 		{
 			string stem = Stem(buttonName, "BT");
-			return stem == null ? null : Find<Movie>(o => Stem(o.name, "((Btn|Bt)?M[Cc]|Container)") == stem, true);
+			return stem == null ? null : Find<Movie>(o => Stem(o.name, "((Btn|Bt)?M[Cc]|Container)") == stem, true)
+				?? (stem.EndsWith("#") ? Find<Movie>(o => (Stem(o.name, "((Btn|Bt)?M[Cc]|Container)") ?? "").StartsWith(stem), true) : null);
 		}
 
 		private static string Stem(string name, string suffix)
