@@ -1,4 +1,5 @@
-// Where a tap lands: a blank LWF has no shapes, so every part covers the screen; the part a tap on
+// Where a tap lands: a bare plane in front of the part it would land on (the scene change's mask)
+// takes it; a blank LWF has no shapes, so every part covers the screen; the part a tap on
 // a named button reaches is one under the finger whose receivers take that button's
 // message (e_NAME), as the part holding that button would be on a drawn screen; an open popup's
 // parts come first, the newest popup's before older ones, then one none of whose receivers hands
@@ -46,14 +47,17 @@ namespace Player
 		// in which they came up is seen here.
 		static readonly List<PopupParts> shown = new List<PopupParts>();
 
+		// A bare plane in front of the part the tap lands on (the scene change's mask, on for each
+		// change: SceneManager.createEffectMesh) takes the tap: no part behind it gets it.
 		public static GestureObserver.IGestureListener Hit(Vector2 pos, List<GestureObserver.IGestureListener> list)
 		{
-			// A bare plane in front of every part under the finger (the scene change's mask,
-			// SceneManager.createEffectMesh) takes the tap: no part behind it gets it.
-			GestureObserver.IGestureListener front = UIParts.hitSelectUIParts(pos, list);
-			if (front != null && front.GetType() == typeof(PlaneParts)) {
-				return front;
-			}
+			GestureObserver.IGestureListener hit = Land(pos, list);
+			PlaneParts plane = list.OfType<PlaneParts>().FirstOrDefault(p => p.GetType() == typeof(PlaneParts) && p.contains(pos));
+			return plane != null && hit is UIParts && plane.getPriority() < ((UIParts)hit).getPriority() ? plane : hit;
+		}
+
+		static GestureObserver.IGestureListener Land(Vector2 pos, List<GestureObserver.IGestureListener> list)
+		{
 			string message = "e_" + EngineHost.TouchTarget.Substring(EngineHost.TouchTarget.LastIndexOf('/') + 1);
 			PopupParts[] open = UnityEngine.Object.FindObjectsOfType(typeof(PopupParts)).Cast<PopupParts>().ToArray();
 			shown.RemoveAll(p => !open.Contains(p));

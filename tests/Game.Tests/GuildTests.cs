@@ -15,11 +15,11 @@ public class GuildTests : PlayerRun
 	public void GuildButtonWithoutAGuildSearchesAndAppliesToJoin()
 	{
 		// The rows' buttons of the pages and the invitations' popup, none open: they reach nothing.
-		Play("tap e_menuGuildBT", "wait 60", "tap e_applyGuildBT", "wait 10", "tap e_cancelGuildBT", "wait 10", "tap e_visitGuildBT", "wait 30",
+		Play("tap e_menuGuildBT", "wait 150", "tap e_applyGuildBT", "wait 10", "tap e_cancelGuildBT", "wait 10", "tap e_visitGuildBT", "wait 30",
 			"tap e_rejectionBT", "wait 10", "tap e_agreementBT", "wait 10", "tap e_visitGuild_newInfoBT", "wait 30", "tap e_kanyuuichiranBT", "wait 20", "tap e_rejectionBT 1", "wait 30", "dump", "tap e_closeBT", "wait 10",
 			"tap e_freePendingBT", "wait 30", "tap e_cancelGuildBT", "wait 20", "tap e_okBT", "wait 30", "dump", "tap e_side_returnBT", "wait 20");
 		Play("tap e_freeSearchBT", "wait 30", "tap e_searchGuildBT", "wait 20", "tap e_iconTraditionChangeBT", "wait 5", "tap e_iconPlayGvgChangeBT", "wait 5", "tap e_iconPlayGvgChangeBT", "wait 5", "tap e_okBT", "wait 30", "dump", "tap e_applyGuildBT 1", "wait 30", "dump");
-		Play("tap e_closeBT", "wait 10", "tap e_visitGuildBT 1", "wait 60", "tap e_requestBT", "wait 30", "dump", "tap e_side_returnBT", "wait 60", "tap e_freeFoundationBT", "wait 30", "tap e_okBT", "wait 20", "dump",
+		Play("tap e_closeBT", "wait 10", "tap e_visitGuildBT 1", "wait 60", "tap e_requestBT", "wait 30", "dump", "tap e_side_returnBT", "wait 150", "tap e_freeFoundationBT", "wait 30", "tap e_okBT", "wait 20", "dump",
 			"tap e_closeBT", "wait 10", "tap e_freeFoundationBT", "wait 30", "tap e_inputGuildNameBT", "wait 5", "type Book Club", "wait 10", "tap e_okBT", "wait 20", "dump", "tap e_okBT", "wait 200", "dump");
 		// The founded guild's board, invite list, news and structures.
 		Play("tap e_tabBoardBT", "wait 30", "dump", "tap e_tabInviteBT", "wait 30", "dump", "tap e_sideInfoBT", "wait 100", "tap e_tabSituationBT", "wait 30", "dump",

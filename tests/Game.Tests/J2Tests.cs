@@ -28,10 +28,10 @@ public class J2Tests : PlayerRun
 	public void ScenarioAreaPlaysItsStoryThenTheQuestSendsItsTaps()
 	{
 		string[] toQuest = { "tap e_episodeListBT", "wait 60", "tap e_areaListBT", "wait 200", "tap e_nextBT", "wait 30", "tap e_nextBT", "wait 200" };
-		Play("tap e_menuQuestBT", "tap e_scenarioQuestBT", "wait 60");
+		Play("tap e_menuQuestBT", "tap e_scenarioQuestBT", "wait 150");
 		Play(toQuest);
 		Play("tap live2DTouchArea", "wait 60", "dump", "tap SerifTouchArea", "wait 60", "tap touch", "wait 100",
-			"tap SerifTouchArea", "wait 60", "tap live2DTouchArea", "wait 60", "dump", "tap e_side_returnBT", "wait 100", "dump");
+			"tap SerifTouchArea", "wait 60", "tap live2DTouchArea", "wait 60", "dump", "tap e_side_returnBT", "wait 150", "dump");
 		Play(toQuest);
 		Play("dump", "tap e_side_returnBT", "wait 200", "tap e_solveRewardBT", "wait 30", "dump", "tap e_closeBT", "wait 20",
 			"tap e_eventDetailBT", "wait 100", "dump", "tap e_sortBT", "wait 10", "tap list2BT", "wait 60", "dump", "tap e_rewardBT", "wait 60", "tap e_playerRewardDetailBT 1", "wait 30", "dump", "tap e_closeBT", "wait 30");
@@ -185,7 +185,7 @@ public class ScenarioRaidTests : PlayerRun
 	[Fact]
 	public void ScenarioRaidBossWonGoesBackToTheQuest()
 	{
-		Play("tap e_menuQuestBT", "tap e_scenarioQuestBT", "wait 60", "tap e_episodeListBT", "wait 60", "tap e_areaListBT", "wait 200",
+		Play("tap e_menuQuestBT", "tap e_scenarioQuestBT", "wait 150", "tap e_episodeListBT", "wait 60", "tap e_areaListBT", "wait 200",
 			"tap e_nextBT", "wait 30", "tap e_nextBT", "wait 200", "tap live2DTouchArea", "wait 60", "tap SerifTouchArea", "wait 200", "dump",
 			"tap e_raidBossNextBT", "wait 200", "tap e_okBT", "wait 30", "tap e_startFreePtBT", "wait 600", "tap e_winBT", "wait 300",
 			"tap m_touchArea", "wait 300", "tap m_touchArea", "wait 300", "tap m_touchArea", "wait 300", "tap e_okBT", "wait 300", "tap live2DTouchArea", "wait 60", "dump");

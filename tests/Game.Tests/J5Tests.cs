@@ -113,7 +113,7 @@ public class J5Tests : PlayerRun
 	[Fact]
 	public void DeckTakesTheRecommendedDeckAndSavesIt()
 	{
-		Play("tap e_underMenuStudentBT", "tap e_studentDeckBT", "wait 60", "tap e_deckChangeRBT", "wait 30", "tap e_deckChangeRBT", "wait 30", "tap e_pushBT", "wait 30", "dump",
+		Play("tap e_underMenuStudentBT", "tap e_studentDeckBT", "wait 150", "tap e_deckChangeRBT", "wait 30", "tap e_deckChangeRBT", "wait 30", "tap e_pushBT", "wait 30", "dump",
 			"tap e_autoRecommendBT", "wait 60", "dump", "tap e_okBT", "wait 30", "tap e_checkBounusBT", "wait 30", "dump", "tap e_closeBT", "wait 30",
 			"tap small_cardSetMC2/cardMC/small_cardSetBT", "wait 30", "dump",
 			"tap e_SelectCardBT", "wait 30", "dump", "tap e_SelectCardBT", "wait 30", "dump", "tap e_SelectCardBT", "wait 30", "tap e_sideOkBT", "wait 30",

@@ -69,7 +69,7 @@ public class NewWeekTests : PlayerRun
 	[Fact]
 	public void LoginBonusAndWeeklyRankingMoviesPlayToTheAnnouncement()
 	{
-		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900", "dump", "tap e_loginEndBT", "wait 10", "dump", "tap e_loginEndBT", "wait 60", "tap e_next_urlBT", "wait 60", "dump", "tap e_getRewardPlayerBT", "wait 60", "dump",
+		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900", "dump", "tap e_loginEndBT", "wait 10", "dump", "tap e_loginEndBT", "wait 60", "tap e_next_urlBT", "wait 150", "dump", "tap e_getRewardPlayerBT", "wait 60", "dump",
 			"tap e_menuBT", "wait 30", "tap e_u_shopBT", "wait 200", "tap e_returnBT", "wait 300", "dump");
 		Assert.Contains("text MovieInstance.1 text_comment: Day 3 of your visits: Aoi [N] x1 for you!", lines);
 		Assert.Contains("text MovieInstance.1 text_comment: Tomorrow: Diary page 2 x2.", lines);
