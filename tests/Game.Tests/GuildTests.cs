@@ -15,11 +15,11 @@ public class GuildTests : PlayerRun
 	public void GuildButtonWithoutAGuildSearchesAndAppliesToJoin()
 	{
 		// The rows' buttons of the pages and the invitations' popup, none open: they reach nothing.
-		Play("tap e_menuGuildBT", "wait 60", "tap e_applyGuildBT", "wait 10", "tap e_cancelGuildBT", "wait 10", "tap e_visitGuildBT", "wait 30",
+		Play("tap e_menuGuildBT", "wait 150", "tap e_applyGuildBT", "wait 10", "tap e_cancelGuildBT", "wait 10", "tap e_visitGuildBT", "wait 30",
 			"tap e_rejectionBT", "wait 10", "tap e_agreementBT", "wait 10", "tap e_visitGuild_newInfoBT", "wait 30", "tap e_kanyuuichiranBT", "wait 20", "tap e_rejectionBT 1", "wait 30", "dump", "tap e_closeBT", "wait 10",
 			"tap e_freePendingBT", "wait 30", "tap e_cancelGuildBT", "wait 20", "tap e_okBT", "wait 30", "dump", "tap e_side_returnBT", "wait 20");
 		Play("tap e_freeSearchBT", "wait 30", "tap e_searchGuildBT", "wait 20", "tap e_iconTraditionChangeBT", "wait 5", "tap e_iconPlayGvgChangeBT", "wait 5", "tap e_iconPlayGvgChangeBT", "wait 5", "tap e_okBT", "wait 30", "dump", "tap e_applyGuildBT 1", "wait 30", "dump");
-		Play("tap e_closeBT", "wait 10", "tap e_visitGuildBT 1", "wait 60", "tap e_requestBT", "wait 30", "dump", "tap e_side_returnBT", "wait 60", "tap e_freeFoundationBT", "wait 30", "tap e_okBT", "wait 20", "dump",
+		Play("tap e_closeBT", "wait 10", "tap e_visitGuildBT 1", "wait 60", "tap e_requestBT", "wait 30", "dump", "tap e_side_returnBT", "wait 150", "tap e_freeFoundationBT", "wait 30", "tap e_okBT", "wait 20", "dump",
 			"tap e_closeBT", "wait 10", "tap e_freeFoundationBT", "wait 30", "tap e_inputGuildNameBT", "wait 5", "type Book Club", "wait 10", "tap e_okBT", "wait 20", "dump", "tap e_okBT", "wait 200", "dump");
 		// The founded guild's board, invite list, news and structures.
 		Play("tap e_tabBoardBT", "wait 30", "dump", "tap e_tabInviteBT", "wait 30", "dump", "tap e_sideInfoBT", "wait 100", "tap e_tabSituationBT", "wait 30", "dump",
@@ -83,9 +83,9 @@ public class GuildMemberTests : PlayerRun
 		Play("tap e_dustBoxBT", "wait 20", "dump", "tap e_deleteBT", "wait 30", "tap e_tabInviteBT", "wait 30", "tap e_allApplyBT", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_inviteBT 1", "wait 30", "dump", "tap e_okBT", "wait 30",
 			"tap e_userDetailBT 1", "wait 100", "dump", "tap e_side_returnBT", "wait 200", "tap e_sideInfoBT", "wait 100", "dump",
 			"tap e_tabSituationBT", "wait 30", "dump", "tap e_tabMemberBT", "wait 30", "dump",
-			"tap greetingMC/inviteBT 0", "wait 30", "tap visitMemberMC/visitMemberBT 0", "wait 30",
+			"tap greetingMC/inviteBT 0", "wait 30", "tap e_visitMemberBT 0", "wait 30",
 			"tap greetingMC/inviteBT 1", "wait 30", "dump", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "dump", "tap e_closeBT", "wait 10",
-			"tap e_allGreetingBT", "wait 30", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "tap e_closeBT", "wait 10");
+			"tap e_allGreetingBT", "wait 30", "tap e_okBT", "wait 30", "tap e_okBT", "wait 30", "tap e_closeBT", "wait 10", "tap e_visitMemberBT 1", "wait 100", "dump", "tap e_side_returnBT", "wait 200");
 		// The guild's management (its popups' rows and OK, none open, take no taps): the join requests (the requester's page; one refused, then approved), its tradition set, renamed, a vice leader named; its structures: a treasure delivered to each of two classrooms.
 		Play("tap e_sideManageBT", "wait 100", "tap e_removalBT", "wait 10", "tap e_kyouseidattaiBT", "wait 10", "tap e_choiseFavoriteBT", "wait 10", "tap e_okBT", "wait 10", "tap e_gmAgreementBT", "wait 20", "dump", "tap e_userDetailBT 0", "wait 100", "dump", "tap e_side_returnBT", "wait 100", "tap e_gmAgreementBT", "wait 20", "tap e_rejectionBT 0", "wait 30", "tap e_agreementBT 0", "wait 30", "dump", "tap e_closeBT", "wait 10",
 			"tap e_gmTraditionSettingBT", "wait 20", "tap e_iconTraditionChangeBT", "wait 5", "tap e_iconTraditionChangeBT", "wait 5", "tap e_iconTraditionBeginnerChangeBT", "wait 5", "tap e_inputCommentBT", "wait 5", "type Tea on Fridays.", "wait 10", "dump", "tap e_okBT", "wait 30",
@@ -139,6 +139,8 @@ public class GuildMemberTests : PlayerRun
 		// The player's own row offers no greeting and no visit; greeting all greets the others alone.
 		Assert.DoesNotContain("request POST /api/greet/greet/1 200", lines);
 		Assert.DoesNotContain("request GET /api/player/detail/1 200", lines);
+		// A member's visit (Hana's row) opens her page.
+		Assert.Contains("text lwfObject text_username_profile: Hana", lines.SkipWhile(l => l != "request GET /api/player/detail/2 200"));
 		Assert.Equal(2, lines.Count(l => l == "request POST /api/greet/greet/2 200"));
 		// A member greeted from the members page: the greeting popups with their texts, the comment sent.
 		Assert.Contains("text lwfObject text_username_greeting: You greeted Hana.", lines);
