@@ -50,6 +50,9 @@ namespace Player
 					LWF.Movie.LabelFrames[icon + "." + GuildConst.GetBegginer(frame)] = 3 - frame;
 				}
 			}
+			// The festival battle's command row holds its button in the movie that the code enables and
+			// disables (GvgBattleCommandItem.SetItem), as LWFParts.isButtonEnable keys a button by its parent.
+			LWF.Movie.ButtonMovies["commandBT"] = "actionListMC";
 			foreach (KeyValuePair<string, Type> level in Levels.InBuild()) {
 				EngineHost.RegisterLevel(level.Key, level.Value, Levels.OtherNames(level.Key), Levels.Others(level.Key));
 				EngineHost.RegisterLevelObjects(level.Key, Levels.Objects(level.Key));

@@ -150,6 +150,7 @@ public class GvgBattleTests : PlayerRun
 	public void HealCommandIsSent()
 	{
 		Play("tap e_underMenuGuildBT", "wait 20", "tap e_guildFestivalBT", "wait 200", "tap e_goGvgBattleBT", "wait 1800", "tap e_healBT", "wait 30", "tap e_commandBT", "wait 60", "dump",
+			"tap e_healBT", "wait 30", "tap e_commandBT", "wait 60", "tap e_commandCloseBT", "wait 30",
 			"tap e_recoveryMiniGameBT", "wait 10", "dump", "wait 50", "tap touchBT", "wait 150", "dump",
 			"tap e_specialSkillBT", "wait 30", "tap e_commandBT 0", "wait 120", "dump", "tap e_changeBT", "wait 30", "tap e_memverListlBT 0", "wait 20", "tap e_okBT", "wait 200", "dump",
 			"tap e_recoveryApBT", "wait 30", "tap e_recoveryMiniGameBT", "wait 10", "dump", "tap e_specialSkillBT", "wait 30", "tap e_commandBT 0", "wait 60", "dump", "wait 300");
@@ -159,6 +160,8 @@ public class GvgBattleTests : PlayerRun
 		// After a minute of polling, the heal's answer (a newer history) is applied on screen, and
 		// the polls, a performance and a shift after it keep it.
 		int heal = lines.IndexOf("request POST /api/guildbattle/battle/attack/execute/ 200");
+		// The heal list opened again with the party's HP full: its greyed-out row, tapped, sends nothing.
+		Assert.Single(lines, "request POST /api/guildbattle/battle/attack/execute/ 200");
 		Assert.True(heal > 0 && lines.Take(heal).Count(l => l.StartsWith("request GET /api/guildbattle/battle/update/data/")) >= 5);
 		Assert.True(lines.IndexOf("text lwfObject text_life: 100/100", heal) > heal);
 		int shift = lines.IndexOf("request POST /api/guildbattle/battle/shift/ 200");

@@ -53,6 +53,7 @@ public class SocialTests : PlayerRun
 		Assert.Contains("text lwfObject text_username_search: Mio", lines);
 		Assert.Contains("text lwfObject text_username_search: Taro", lines);
 		Assert.Contains("request POST /api/friend/request/1008 200", lines);
+		Assert.Contains("text lwfObject text_comment_applyFriend: Sent a friend request to Taro.", lines);
 		// Sora, approved, greeted in the friend list (her own answer), then the three friends; the
 		// recommended row's page is that player's.
 		Assert.Contains("request POST /api/greet/greet/1004 200", lines);
@@ -101,11 +102,11 @@ public class SocialTests : PlayerRun
 		// A friend's page offers no friend request; a recommended player's takes one, once.
 		Assert.DoesNotContain(lines, l => l.StartsWith("request POST /api/friend/request/1003"));
 		Assert.Single(lines, "request POST /api/friend/request/1008 200");
-		Assert.Contains("text lwfObject text_comment_applyFriend: Send a friend request to Taro?", lines);
+		Assert.Contains("text lwfObject text_comment_applyFriend: Sent a friend request to Taro.", lines);
 		// The guild invite is sent and confirmed; the greeting log lists the player's greetings, its row opens
 		// the sender's page (Hana's), whose log lists hers.
 		Assert.Contains("request POST /api/guild/index/invite/send 200", lines);
-		Assert.Contains("text lwfObject text_comment_invite: Invite Ren to your guild?", lines);
+		Assert.Contains("text lwfObject text_comment_invite: Invited Ren to your guild.", lines);
 		Assert.Contains("list otherListScroll: 1 rows of LWFParts", lines);
 		int hana = lines.IndexOf("request GET /api/player/detail/1002 200");
 		Assert.Contains("text lwfObject text_comment_log: See you in the library, Ren.", lines.Take(hana));

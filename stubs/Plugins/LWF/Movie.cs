@@ -58,6 +58,8 @@ namespace LWF
 		private Dictionary<string, int> m_labels = new Dictionary<string, int>();
 		// The frames of the labels that the game reads back as frame numbers ("movie.label"; the start fills it).
 		public static readonly Dictionary<string, int> LabelFrames = new Dictionary<string, int>();
+		// The movies that the game's art holds a button in under another name (button, movie; the start fills it).
+		public static readonly Dictionary<string, string> ButtonMovies = new Dictionary<string, string>();
 		// Children, linked through linkInstance, and attached movies by depth (Calc.Walk reads both).
 		private IObject m_instanceHead;
 		private SortedDictionary<int, Movie> m_attachedMovieList = new SortedDictionary<int, Movie>();
@@ -76,10 +78,10 @@ namespace LWF
 			return Find<Movie>(o => o.name == instanceName, recursive) ?? Link(Adopt(new Movie(), instanceName));
 		}
 
-		// A button is in the movie named like it (okBT in okMC or okBtnMc, arrowRBT in arrowRContainer,
-		// arrow_RBT2 in arrow_RBtnMC2; one of no number in a numbered one where the code made none of
-		// no number: goHelpBT in goHelpBtnMC2), if the code made one, as the button movies of the
-		// game's art hold their buttons.
+		// A button is in the movie ButtonMovies names for it, else in the movie named like it (okBT in
+		// okMC or okBtnMc, arrowRBT in arrowRContainer, arrow_RBT2 in arrow_RBtnMC2; one of no number in
+		// a numbered one where the code made none of no number: goHelpBT in goHelpBtnMC2), if the code
+		// made one, as the button movies of the game's art hold their buttons.
 		internal Button SearchButtonInstance(string instanceName)
 		{
 			Movie holder = Holder(instanceName) ?? this;
@@ -88,6 +90,9 @@ namespace LWF
 
 		internal Movie Holder(string buttonName)
 		{
+			string movie;
+			if (ButtonMovies.TryGetValue(buttonName, out movie))
+				return Find<Movie>(o => o.name == movie, true);
 			string stem = Stem(buttonName, "BT");
 			return stem == null ? null : Find<Movie>(o => Stem(o.name, "((Btn|Bt)?M[Cc]|Container)") == stem, true)
 				?? (stem.EndsWith("#") ? Find<Movie>(o => (Stem(o.name, "((Btn|Bt)?M[Cc]|Container)") ?? "").StartsWith(stem), true) : null);
