@@ -10,6 +10,11 @@ public class J5Tests : PlayerRun
 		Play(ToHome);
 	}
 
+	J5Tests(string variant) : base(variant)
+	{
+		Play(ToHome);
+	}
+
 	// The screen's right arrow (not a button of the card list's rows) shows the next card; the sort
 	// popup sorts by a stat (the strongest first), the order button turns it round; its filter tab
 	// (its close button, not the global menu's, applies it) keeps the N card alone (the arrow finds
@@ -105,23 +110,26 @@ public class J5Tests : PlayerRun
 		Assert.Contains(lines, l => l.EndsWith(" text_afterLv: <color=red>11</color>"));
 	}
 
-	// The second deck's push button opens the recommend popup, whose recommend fills the deck
+	// The festival tab's decks (the arrow's next one with its cards' totals): the deck set, a card taken
+	// out unsaved and the deck set again, the recommends (by exercise too), saved. The second deck's push button opens the recommend popup, whose recommend fills the deck
 	// (the totals up) and closes it; its class bonus popup (the cards' base stats); a deck's card slot (a button under the slot's movies) opens the
 	// card choice: its card taken out (the totals down), put back, taken out again; the deck renamed
-	// and saved; the favourites' tab shows a character's detail, the centre's changed and saved; the festival
-	// tab its decks (the arrow's next one with its cards' totals); back on the deck, a card taken out
+	// and saved; the favourites' tab shows a character's detail, the centre's changed and saved; back on the deck, a card taken out
 	// and left unsaved, the recommend by exercise fills it again: the return asks, its cancel stays, its OK leaves unsaved.
 	[Fact]
 	public void DeckTakesTheRecommendedDeckAndSavesIt()
 	{
-		Play("tap e_underMenuStudentBT", "tap e_studentDeckBT", "wait 150", "tap e_deckChangeRBT", "wait 30", "tap e_deckChangeRBT", "wait 30", "tap e_pushBT", "wait 30", "dump",
+		Play("tap e_underMenuStudentBT", "tap e_studentDeckBT", "wait 150", "tap e_tabGvgBT", "wait 30", "tap e_deckChangeRBT", "wait 30", "dump",
+			"tap e_deckSetBT", "wait 30", "tap e_set_deckBT", "wait 30", "tap small_cardSetMC2/cardMC/small_cardSetBT", "wait 30", "tap e_SelectCardBT", "wait 30", "tap e_sideOkBT", "wait 30",
+			"tap e_deckSetBT", "wait 30", "dump", "tap e_set_deckBT", "wait 30", "dump", "tap e_pushBT", "wait 30", "tap e_autoExerciseBT", "wait 60", "dump",
+			"tap e_pushBT", "wait 30", "tap e_autoRecommendBT", "wait 60", "tap e_okBT", "wait 60", "tap e_tabClassBT", "wait 30",
+			"tap e_deckChangeRBT", "wait 30", "tap e_deckChangeRBT", "wait 30", "tap e_pushBT", "wait 30", "dump",
 			"tap e_autoRecommendBT", "wait 60", "dump", "tap e_okBT", "wait 30", "tap e_checkBounusBT", "wait 30", "dump", "tap e_closeBT", "wait 30",
 			"tap small_cardSetMC2/cardMC/small_cardSetBT", "wait 30", "dump",
 			"tap e_SelectCardBT", "wait 30", "dump", "tap e_SelectCardBT", "wait 30", "dump", "tap e_SelectCardBT", "wait 30", "tap e_sideOkBT", "wait 30",
 			"tap e_renameClassBT", "wait 30", "tap e_inputClassNameBT", "wait 10", "type Team A", "wait 10", "tap e_okBT", "wait 60", "dump", "tap e_okBT", "wait 60", "dump",
 			"tap e_tabFavoriteBT", "wait 30", "tap e_centerDetailBT", "wait 30", "dump", "tap e_closeBT", "wait 30",
-			"tap e_centerChangeBT", "wait 30", "tap e_setBT 1", "wait 30", "tap e_okBT", "wait 60", "dump",
-			"tap e_tabGvgBT", "wait 30", "tap e_deckChangeRBT", "wait 30", "dump", "tap e_tabClassBT", "wait 30",
+			"tap e_centerChangeBT", "wait 30", "tap e_setBT 1", "wait 30", "tap e_okBT", "wait 60", "dump", "tap e_tabClassBT", "wait 30",
 			"tap small_cardSetMC2/cardMC/small_cardSetBT", "wait 30", "tap e_SelectCardBT", "wait 30", "tap e_sideOkBT", "wait 30",
 			"tap e_pushBT", "wait 30", "tap e_autoExerciseBT", "wait 60", "dump",
 			"tap e_side_returnBT", "wait 30", "dump", "tap e_cancelBT", "wait 30", "tap e_side_returnBT", "wait 30", "tap e_okBT", "wait 100", "dump");
@@ -160,6 +168,23 @@ public class J5Tests : PlayerRun
 		Assert.True(saved > outOf && lines.IndexOf("text lwfObject text_totalCost: 5/40", saved) > saved && lines[saved - 1] == "request POST /api/carddeck/updateall/ 200");
 		var leave = lines.Skip(lines.IndexOf("text lwfObject text_notify: Your deck is not saved. Discard the changes?")).ToList();
 		Assert.Equal(new[] { "popup PopUp_notification(Clone)", "level userHome" }, leave.Where(l => l.StartsWith("popup PopUp_n") || l.StartsWith("level ")).Distinct());
+		// The festival deck set, then (a card of deck 1 taken out unsaved) set again: its popup lists deck 2 and closes; the
+		// recommend by exercise fills deck 1 again; the recommend, saved.
+		Assert.Equal(2, lines.Count(l => l == "request POST /api/carddeck/guildbattle/setup/ 200"));
+		Assert.Contains("text PopUpGvgDeck(Clone) text_deck: Festival deck 2", lines);
+		Assert.Equal(3, lines.Count(l => l == "popup PopUpGvgDeck(Clone)"));
+		int gvgByStat = lines.IndexOf("request GET /api/carddeck/guildbattle/recommend/para/vit/ 200");
+		Assert.Equal("text lwfObject text_totalSports: 100", lines.Take(gvgByStat).Last(l => l.Contains(" text_totalSports: ")));
+		Assert.Equal("text lwfObject text_totalSports: 150", lines.Skip(gvgByStat).First(l => l.Contains(" text_totalSports: ")));
+		Assert.True(lines.IndexOf("request POST /api/carddeck/guildbattle/updateall/ 200") > lines.IndexOf("request GET /api/carddeck/guildbattle/recommend 200", gvgByStat));
+		// A guild's player (the guild data's status): a deck's cost, the festival deck's leader chosen within it and decided.
+		using (var guild = new J5Tests("guild")) {
+			guild.Play("tap e_underMenuStudentBT", "tap e_studentDeckBT", "wait 150", "dump", "tap e_tabGvgBT", "wait 30", "tap e_deckChangeRBT", "wait 30",
+				"tap small_cardSetMC1/cardMC/small_cardSetBT", "wait 30", "tap e_SelectCardBT 1", "wait 30", "dump", "tap e_sideOkBT", "wait 30", "dump");
+			Assert.Equal("text lwfObject text_totalCost: 0/40", guild.lines.First(l => l.Contains(" text_totalCost: ")));
+			Assert.Contains("text lwfObject text_tacticsCost: 10/40", guild.lines);
+			Assert.Equal("text lwfObject text_totalCost: 10/40", guild.lines.Last(l => l.Contains(" text_totalCost: ")));
+		}
 	}
 
 	[Fact]
