@@ -40,20 +40,21 @@ public class K1Tests : PlayerRun
 	// characters score, the subject's number moving by the master's fractions; after the rest
 	// time's question its end signal shows the result with the lesson's score and its reward list,
 	// and the result's pages lead back to the list; the character's status shows her subjects. A
-	// second lesson (its AP not dropped) plays likewise, with the confirm panel's second deck (its
-	// arrow), whose card's detail the panel opens.
+	// second lesson, the other character's (its AP not dropped), plays likewise, with the confirm
+	// panel's second deck (its arrow), whose card's detail the panel opens.
 	[Fact]
 	public void LessonQuestPlaysALessonToItsResult()
 	{
 		string[] cheers = Enumerable.Range(0, 30).SelectMany(i => i == 5 ? new[] { "dump", "tap touch", "wait 10" } : new[] { "tap touch", "wait 10" }).ToArray();
 		for (int lesson = 0; lesson < 2; lesson++) {
 			// The first visit opens the lessons' tutorial popup.
-			Play("tap e_u_questBT", "wait 200", lesson == 0 ? "tap e_closeBT" : "wait 1", "wait 20", "tap e_charactorBT 1", "wait 60", "dump", "tap e_statusBT", "wait 30", "dump", "tap e_questBT", "wait 30", "tap e_lessonBT", "wait 60",
+			Play("tap e_u_questBT", "wait 200", lesson == 0 ? "tap e_closeBT" : "wait 1", "wait 20", "tap e_charactorBT " + (1 - lesson), "wait 60", "dump", "tap e_statusBT", "wait 30", "dump", "tap e_questBT", "wait 30", "tap e_lessonBT", "wait 60",
 				"tap e_QuestLevelListBT 1", "wait 60");
 			if (lesson == 1) {
 				Play("tap e_rightArrowBT", "wait 30", "tap cardSetMC1/cardBT", "wait 30", "dump", "tap e_closeBT", "wait 30");
 			}
-			Play("tap e_startBT", "wait 100");
+			// The taps start as the scene change's mask goes, on the lesson's first chibi character.
+			Play("tap e_startBT", "wait 102");
 			Play(cheers);
 			Play("wait 300", "tap e_choice1BT", "wait 200", "tap touchArea", "wait 200", "tap touchArea", "wait 200");
 			Play(cheers);
@@ -72,14 +73,20 @@ public class K1Tests : PlayerRun
 		// The character's status radar (her subjects and bonuses) and the result's reward list (the bests and clears).
 		Assert.Contains("text lwfObject _root.upDownNumMC1:text_upDownNum: <color=#666666>10.0</color>", lines);
 		Assert.Contains("text lwfObject text_knowledgeNum: 1.50%", lines);
+		// Each result's radar and bonus lines are her own: Hana's Literature up 1.5 (her knowledge bonus 1.75%), then Aoi's up 1.0 (3.10%).
+		Assert.Contains("text lwfObject _root.raderSubjectGrafMC.upDownNumMC1:text_upDownNum: <color=#ff3300>+1.5</color>", lines.Take(second));
+		Assert.Contains("text lwfObject _root.upDownNumMC_knowledge:text_upDownNum: <color=#ff3300>+0.25</color>", lines.Take(second));
+		Assert.Contains("text lwfObject text_knowledgeNum: 1.75%", lines.Take(second));
+		Assert.Contains("text lwfObject _root.raderSubjectGrafMC.upDownNumMC1:text_upDownNum: <color=#ff3300>+1.0</color>", lines.Skip(second));
+		Assert.Contains("text lwfObject text_knowledgeNum: 3.10%", lines.Skip(second));
 		Assert.Contains("popup rewardDetailPopup", lines);
 		Assert.True(lines.Contains("text lwfObject text_bestScore: 500") && lines.Contains("text lwfObject text_bestChain: 4") && lines.Contains("text lwfObject text_totalClear: 2"));
 		Assert.Equal("level questSelect", lines.Last(line => line.StartsWith("level ")));
-		// The second lesson's deck: Deck 2 on the panel, its first card's detail; its chain and score.
+		// The second lesson's (Aoi's) deck: Deck 2 on the panel, its first card's detail; its chain and score.
 		Assert.Contains("text lwfObject text_param: Deck 2", lines);
 		Assert.Contains("popup PopupPlayerCard(Clone)", lines);
 		Assert.Contains("text lwfObject text_chainNum: 1", lines.Skip(second));
-		Assert.Contains("text lwfObject text_score: 400", lines.Skip(second));
+		Assert.Contains("text lwfObject text_score: 200", lines.Skip(second));
 	}
 
 	// A lesson skill's acquire popup: its OK is disabled at zero points; a point previews a level,
