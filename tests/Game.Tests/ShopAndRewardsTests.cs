@@ -61,7 +61,7 @@ public class ShopAndRewardsTests : PlayerRun
 		Play(next); Play(next); Play("dump"); Play(next);
 		// The points left (20) are short of a second draw: retry is refused.
 		Play("wait 60", "tap e_retryBT", "wait 30", "dump", "tap e_closeBT", "wait 30", "tap e_side_returnBT", "wait 100", "tap e_tabFilmGachaBT", "wait 60", "tap e_filmGacha_largeBT", "wait 60", "dump", "tap e_okBT", "wait 200");
-		for (int i = 0; i < 6; i++) Play(next);
+		Play(next); Play("dump"); for (int i = 1; i < 6; i++) Play(next);
 		Play("wait 60", "dump", "tap e_detailBT 1", "wait 30", "dump", "tap e_side_returnBT", "wait 30", "dump", "tap e_retryBT", "wait 30", "tap e_okBT", "wait 60");
 		// Back from the retry's cards to the ticket tab: a draw of both tickets offered and cancelled, one ticket drawn
 		// (its card), the retry offering the ticket left.
@@ -78,6 +78,9 @@ public class ShopAndRewardsTests : PlayerRun
 		Assert.Contains("text lwfObject tetext_comment1: Draw Coin Gacha for 0 coins?", lines);
 		Assert.Contains("text lwfObject text_info_rank_R: 3 cards", lines);
 		Assert.Contains("text lwfObject text_info_rank_SR: 2 cards", lines);
+		// The reveal's count: the two cards held and those drawn.
+		Assert.EndsWith(" text_studentNum: 3/100 students", lines.Skip(lines.IndexOf("request POST /api/gacha/draw_pointgacha 200")).First(l => l.Contains(" text_studentNum: ")));
+		Assert.EndsWith(" text_studentNum: 4/100 students", lines.Skip(lines.IndexOf("request POST /api/gacha/draw_gacha 200")).First(l => l.Contains(" text_studentNum: ")));
 		int list = lines.IndexOf("list resultScroll: 2 rows of LWFParts");
 		int detail = lines.IndexOf("text lwfObject text_name: Aoi [Brave] [N]", list);
 		Assert.True(list > 0 && detail > list && lines.IndexOf("list resultScroll: 2 rows of LWFParts", detail) > detail);
@@ -206,12 +209,13 @@ public class ShopStonesTests : PlayerRun
 	public void GachaEventTabDrawsAndCoinShortageIsRefused()
 	{
 		Play("tap e_menuGachaBT", "wait 200", "tap e_filmGacha_largeBT", "wait 60", "dump", "tap e_okBT", "wait 200");
-		for (int i = 0; i < 6; i++) Play("tap nextBT", "wait 60");
+		Play("tap nextBT", "wait 60", "dump"); for (int i = 1; i < 6; i++) Play("tap nextBT", "wait 60");
 		Play("wait 60", "dump", "tap e_side_returnBT", "wait 100", "tap e_tabFilmGachaBT", "wait 60", "tap e_filmGacha_largeBT", "wait 60", "dump");
 		int eventDraw = lines.IndexOf("text lwfObject tetext_comment1: Draw Summer Gacha for 3 coins?");
 		Assert.True(eventDraw > 0 && lines[eventDraw + 1] == "text lwfObject text_comment2: Coins: 5 -> 2");
 		Assert.Contains("text lwfObject text_info_rank_UR: 2 cards", lines);
 		Assert.Single(lines, "request POST /api/gacha/draw_gacha 200");
+		Assert.Contains(lines, l => l.EndsWith(" text_studentNum: 5/100 students"));
 		Assert.True(lines.IndexOf("list resultScroll: 2 rows of LWFParts") > eventDraw);
 		Assert.Contains("text lwfObject text_notify: You do not have enough coins.", lines);
 	}
