@@ -147,9 +147,12 @@ namespace GameServer
 				return (404, null);
 			}
 			// A file <file>.<field>-<value> beside the answer answers a request whose body's field has
-			// that value (the card a combine is done on; a list's values joined by commas).
-			string chosen = body is JsonObject fields ? fields.Select(kv => file + "." + kv.Key + "-" + (kv.Value is JsonArray list ? string.Join(",", list) : kv.Value)).FirstOrDefault(f => File.Exists(FileOf(f))) : null;
-			file = chosen ?? file;
+			// that value (the card a combine is done on; a list's values joined by commas), and one
+			// beside that (<file>.<field>-<value>.<field>-<value>) a request with both values.
+			for (string chosen = file; chosen != null; ) {
+				file = chosen;
+				chosen = body is JsonObject fields ? fields.Select(kv => file + "." + kv.Key + "-" + (kv.Value is JsonArray list ? string.Join(",", list) : kv.Value)).FirstOrDefault(f => File.Exists(FileOf(f))) : null;
+			}
 			JsonNode data = Read(file);
 			// A greeting of all greets the friends the request names, each for a greeting's points.
 			if (path == "api/greet/bulkgreet" && body?["target_player_ids"] is JsonArray greeted) {

@@ -199,23 +199,28 @@ public class CombineRareTests : PlayerRun
 	// Training card 101 with the rare card as material asks first: the caution's cancel closes it
 	// unsent (the execute button works again), its OK sends the training, whose result plays. The
 	// material choice's estimate is the preview's cost; a second material, costed after the first's
-	// experience (to level 11), adds 1100, and taken off again leaves the estimate as it was.
+	// experience (to level 11), adds 1100, and taken off again leaves the estimate as it was. A second
+	// training of the trained card (level 11, the answer's experience) is estimated as its preview asks.
 	[Fact]
 	public void CombineAsksBeforeARareMaterial()
 	{
 		Play("tap e_underMenuStudentBT", "tap e_studentCombineBT", "wait 200", "tap e_baseCard_tokkunBT", "wait 60", "tap e_selectCardBT 2", "wait 30", "tap e_okBT", "wait 60",
 			"tap e_sozaiCard_tokkunBT", "wait 60", "tap e_selectCardBT", "wait 30", "tap e_selectCardBT 1", "wait 30", "dump", "tap e_selectCardBT 1", "wait 30", "dump",
 			"tap e_sideOkBT", "wait 60", "tap e_SideTokkunBT", "wait 30", "dump",
-			"tap e_cancelBT", "wait 30", "dump", "tap e_SideTokkunBT", "wait 30", "tap e_okBT", "wait 200", "dump");
+			"tap e_cancelBT", "wait 30", "dump", "tap e_SideTokkunBT", "wait 30", "tap e_okBT", "wait 200", "dump",
+			"tap e_sozaiCard_tokkunBT", "wait 60", "tap e_sozaiCard_tokkunBT", "wait 60", "tap e_selectCardBT", "wait 30", "dump", "tap e_sideOkBT", "wait 60", "dump");
 		int caution = lines.IndexOf("text lwfObject text_popUpComment: Rare students are selected. Continue?");
 		Assert.Equal("text lwfObject text_popUpTitle: Training", lines[caution - 1]);
 		int cancelled = lines.IndexOf("level combine", caution);
 		Assert.NotEqual("popup Popup.combinePopUpCaution", lines[cancelled + 1]);
-		Assert.Equal(2, lines.Count(l => l == "request POST /api/card/limitbreak 200"));
+		Assert.Equal(3, lines.Count(l => l == "request POST /api/card/limitbreak 200"));
 		Assert.True(lines.IndexOf("request POST /api/card/limitbreak 200", cancelled) > lines.IndexOf("popup Popup.combinePopUpCaution", cancelled));
 		Assert.Contains("text MovieInstance.2 text_afterLv: <color=red>11</color>", lines);
 		Assert.Contains("text lwfObject text_payment: 2100 yen", lines);
-		Assert.Equal("text lwfObject text_payment: 1000 yen", lines.Last(l => l.Contains(" text_payment: ")));
+		int trained = lines.IndexOf("request POST /api/card/limitbreak 200", cancelled);
+		Assert.Equal("text lwfObject text_payment: 1000 yen", lines.Take(trained).Last(l => l.Contains(" text_payment: ")));
 		Assert.Contains("text lwfObject text_useYen: -1000", lines);
+		Assert.Equal("text lwfObject text_payment: 1100 yen", lines.Skip(trained).Last(l => l.Contains(" text_payment: ")));
+		Assert.Contains("text lwfObject text_useYen: -1100", lines.Skip(trained));
 	}
 }
