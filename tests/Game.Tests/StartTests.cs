@@ -59,7 +59,8 @@ public class StartTests : PlayerRun
 }
 
 // J1 at the start of a week (the newweek data): the login bonus movie, its next-day preview and
-// the last week's ranking movie, which goes on to the ranking announcement, its player's reward picked.
+// the last week's ranking movie, which goes on to the ranking announcement, its player's reward picked;
+// the ranking's guild tab then names its guilds, a row opening its guild's page.
 public class NewWeekTests : PlayerRun
 {
 	public NewWeekTests() : base("newweek")
@@ -70,7 +71,8 @@ public class NewWeekTests : PlayerRun
 	public void LoginBonusAndWeeklyRankingMoviesPlayToTheAnnouncement()
 	{
 		Play("tap e_startBT", "wait 100", "tap e_agreementBT", "wait 900", "dump", "tap e_loginEndBT", "wait 10", "dump", "tap e_loginEndBT", "wait 60", "tap e_next_urlBT", "wait 150", "dump", "tap e_getRewardPlayerBT", "wait 60", "dump",
-			"tap e_menuBT", "wait 30", "tap e_u_shopBT", "wait 200", "tap e_returnBT", "wait 300", "dump");
+			"tap e_menuBT", "wait 30", "tap e_u_shopBT", "wait 200", "tap e_returnBT", "wait 300", "dump",
+			"tap e_closeBT", "wait 30", "tap e_connectRankingBT", "wait 200", "tap e_tabGuildRankingBT", "wait 60", "dump", "tap e_guildDetailBT 1", "wait 100");
 		Assert.Contains("text MovieInstance.1 text_comment: Day 3 of your visits: Aoi [N] x1 for you!", lines);
 		Assert.Contains("text MovieInstance.1 text_comment: Tomorrow: Diary page 2 x2.", lines);
 		Assert.Contains("level rankingAnnounce", lines);
@@ -80,5 +82,8 @@ public class NewWeekTests : PlayerRun
 		Assert.Contains("popup news(Clone)", lines.Skip(lines.IndexOf("level shop")));
 		// The player's reward picked: the one its place lists.
 		Assert.Contains("text TextParts(Clone).0 text: Diary page 1 x1", lines);
+		Assert.Contains("text lwfObject text_guildRanking_name: Study Club", lines);
+		Assert.Contains("text lwfObject text_guildRanking_lv: 2", lines);
+		Assert.Contains("request GET /api/guild/other/index/6 200", lines);
 	}
 }
