@@ -98,8 +98,10 @@ public class GuildMemberTests : PlayerRun
 		Play("tap e_sideStructureBT", "wait 100", "tap e_structureSchoolRoom1BT", "wait 30", "dump", "tap e_sendBT 0", "wait 20", "tap e_plusBT", "wait 5", "dump", "tap e_okBT", "wait 20", "dump", "tap e_okBT", "wait 30");
 		// Back at the structures, the pink classroom's treasure (a page of the same series) delivered.
 		Play("tap e_side_returnBT", "wait 100", "tap e_structureSchoolRoom2BT", "wait 30", "dump", "tap e_sendBT 0", "wait 20", "tap e_okBT", "wait 20", "dump", "tap e_okBT", "wait 30", "dump");
-		// Back at the management, the guild disbanded.
-		Play("tap e_sideManageBT", "wait 100", "tap e_gmBreakUpBT", "wait 20", "dump", "tap e_okBT", "wait 100");
+		// Back at the management, Hana named vice leader again and handed the lead: the vice leaders' list's row (the player's) opens the player's own page; the guild disbanded.
+		Play("tap e_sideManageBT", "wait 100", "tap e_gmSubMasterBT", "wait 20", "tap e_appointBT 0", "wait 20", "tap e_okBT", "wait 30", "tap e_closeBT", "wait 10",
+			"tap e_gmDelegationBT", "wait 20", "tap e_appointBT 0", "wait 20", "tap e_okBT", "wait 30", "tap e_closeBT", "wait 10", "tap e_gmSubMasterRemovalBT", "wait 20", "tap e_userDetailBT 0", "wait 100", "dump",
+			"tap e_side_returnBT", "wait 100", "tap e_gmBreakUpBT", "wait 20", "dump", "tap e_okBT", "wait 100");
 		Assert.Contains("level guildTop", lines);
 		Assert.Contains("text lwfObject text_traditionComment: We meet after class.", lines);
 		Assert.Contains("text lwfObject text_boardComment: Practice is on Friday.", lines);
@@ -138,7 +140,12 @@ public class GuildMemberTests : PlayerRun
 		Assert.Contains("text lwfObject text_lastLogin: 2 hours ago", lines);
 		// The player's own row offers no greeting and no visit; greeting all greets the others alone.
 		Assert.DoesNotContain("request POST /api/greet/greet/1 200", lines);
-		Assert.DoesNotContain("request GET /api/player/detail/1 200", lines);
+		int handedOver = lines.IndexOf("request POST /api/guild/organizer/assignment/master/ 200");
+		Assert.DoesNotContain("request GET /api/player/detail/1 200", lines.Take(handedOver));
+		// The player's own page: in the guild, at the level its member lists give.
+		var own = lines.Skip(lines.IndexOf("request GET /api/player/detail/1 200", handedOver)).ToList();
+		Assert.Contains("text lwfObject text_guild_profile: Tea Club", own);
+		Assert.Contains("text lwfObject text_level_profile: 10", own);
 		// A member's visit (Hana's row) opens her page.
 		Assert.Contains("text lwfObject text_username_profile: Hana", lines.SkipWhile(l => l != "request GET /api/player/detail/2 200"));
 		Assert.Equal(2, lines.Count(l => l == "request POST /api/greet/greet/2 200"));
@@ -180,7 +187,7 @@ public class GuildMemberTests : PlayerRun
 }
 
 // J26: a guild's vice leader, to whom its leader hands the lead, refuses and then accepts it from
-// the guild top's notice, sets a favourite student and leaves the guild from the management screen; the leave's
+// the guild top's notice, opens its own page from the management's expel list, sets a favourite student and leaves the guild from the management screen; the leave's
 // success sends the player to the free guild screen, which stays; an invitation's approval there
 // joins the second inviting guild, whose guild top opens with its own leader and members.
 public class GuildLeaveTests : PlayerRun
@@ -195,7 +202,7 @@ public class GuildLeaveTests : PlayerRun
 	{
 		Play("tap e_menuGuildBT", "wait 200", "dump", "tap e_infoBT", "wait 30", "dump", "tap e_refuseBT", "wait 30", "dump", "tap e_okBT", "wait 20",
 			"tap e_infoBT", "wait 30", "tap e_agreementBT", "wait 30", "dump", "tap e_okBT", "wait 20",
-			"tap e_sideManageBT", "wait 100", "tap e_vgmFavoriteSettingBT", "wait 30", "tap e_favoriteSetCBT", "wait 20", "tap e_choiseFavoriteBT 1", "wait 30", "tap e_side_returnBT", "wait 60", "tap e_vgmWithdrawalBT", "wait 30", "dump", "tap e_okBT", "wait 200", "dump",
+			"tap e_sideManageBT", "wait 100", "tap e_vgmForceWithdrawalBT", "wait 20", "tap e_userDetailBT 0", "wait 100", "dump", "tap e_side_returnBT", "wait 100", "tap e_vgmFavoriteSettingBT", "wait 30", "tap e_favoriteSetCBT", "wait 20", "tap e_choiseFavoriteBT 1", "wait 30", "tap e_side_returnBT", "wait 60", "tap e_vgmWithdrawalBT", "wait 30", "dump", "tap e_okBT", "wait 200", "dump",
 			"tap e_kanyuuichiranBT", "wait 20", "dump", "tap e_agreementBT 1", "wait 200", "dump", "tap e_sideInfoBT", "wait 100", "dump");
 		// The lead handed over: told on the guild top, its popup refused and then accepted, each closing it.
 		Assert.Contains("text lwfObject text_information: You have been asked to lead the guild.", lines);
@@ -203,6 +210,10 @@ public class GuildLeaveTests : PlayerRun
 		int accepted = lines.IndexOf("request POST /api/guild/organizer/accept/master/ 200"), led = lines.IndexOf("text lwfObject text_notify: You are now the guild leader.");
 		Assert.True(denied > lines.IndexOf("text lwfObject text_agreement: Become the guild leader?") && declined > denied && accepted > declined && led > accepted);
 		Assert.DoesNotContain("popup Popup.PopUpGuildAgreement", lines.Skip(denied).Take(declined - denied).Concat(lines.Skip(accepted).Take(led - accepted)));
+		// The expel list's row of the player (not the leader) opens the player's own page: in the guild, at its member list's level.
+		var own = lines.Skip(lines.IndexOf("request GET /api/player/detail/1 200")).ToList();
+		Assert.Contains("text lwfObject text_guild_profile: Tea Club", own);
+		Assert.Contains("text lwfObject text_level_profile: 10", own);
 		// A favourite student set by the vice leader.
 		Assert.Contains("request POST /api/guild/organizer/favorite/ 200", lines);
 		Assert.Contains("text lwfObject text_traditionComment: Leave Tea Club?", lines);
