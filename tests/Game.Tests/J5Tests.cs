@@ -5,9 +5,8 @@ using Xunit;
 // reach each screen, which sends its request to the server stand-in and shows the answer.
 public class J5Tests : PlayerRun
 {
-	public J5Tests()
+	public J5Tests() : this(null)
 	{
-		Play(ToHome);
 	}
 
 	J5Tests(string variant) : base(variant)
