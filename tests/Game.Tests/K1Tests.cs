@@ -39,9 +39,9 @@ public class K1Tests : PlayerRun
 	// difficulty and the start button enter the quest; the player's taps on the running chibi
 	// characters score, the subject's number moving by the master's fractions; after the rest
 	// time's question its end signal shows the result with the lesson's score and its reward list,
-	// and the result's pages lead back to the list; the character's status shows her subjects. A
-	// second lesson, the other character's (its AP not dropped), plays likewise, with the confirm
-	// panel's second deck (its arrow), whose card's detail the panel opens.
+	// and the result's pages lead back to the list, its AP spent (Hana's noon lesson, 3); the
+	// character's status shows her subjects. A second lesson, the other character's, plays
+	// likewise, with the confirm panel's second deck (its arrow), whose card's detail the panel opens.
 	[Fact]
 	public void LessonQuestPlaysALessonToItsResult()
 	{
@@ -53,8 +53,10 @@ public class K1Tests : PlayerRun
 			if (lesson == 1) {
 				Play("tap e_rightArrowBT", "wait 30", "tap cardSetMC1/cardBT", "wait 30", "dump", "tap e_closeBT", "wait 30");
 			}
-			// The taps start as the scene change's mask goes, on the lesson's first chibi character.
-			Play("tap e_startBT", "wait 102");
+			// The taps start as the scene change's mask goes, on the lesson's first chibi character;
+			// the list first counts the AP down, a third of a second a point for Hana's 3 (18 -> 15),
+			// none for Aoi's (the stand-in's fixed status, 16).
+			Play("tap e_startBT", lesson == 0 ? "wait 112" : "wait 57");
 			Play(cheers);
 			Play("wait 300", "tap e_choice1BT", "wait 200", "tap touchArea", "wait 200", "tap touchArea", "wait 200");
 			Play(cheers);
@@ -63,8 +65,9 @@ public class K1Tests : PlayerRun
 		Assert.Contains("text lwfObject text_charaName: Hana", lines);
 		Assert.Contains("text lwfObject text_hour: 1/9", lines);
 		Assert.Equal(2, lines.Count(l => l == "request POST /api/quest/endsignal/ 200"));
-		// The master's subject_1 of 0.5 (a fraction) in each lesson.
 		int second = lines.LastIndexOf("request POST /api/quest/enter/ 200");
+		Assert.Equal("text lwfObject text_ap: 15/20", lines.Take(second).Last(l => l.StartsWith("text lwfObject text_ap: ")));
+		// The master's subject_1 of 0.5 (a fraction) in each lesson.
 		Assert.True(lines.IndexOf("text lwfObject text_subjectNum1: 0.5") > 0 && lines.IndexOf("text lwfObject text_subjectNum1: 0.5", second) > second);
 		Assert.Contains("level questLesson", lines);
 		Assert.Contains("level questRestTime", lines);
@@ -138,7 +141,7 @@ public class K1Tests : PlayerRun
 }
 
 // J2 with the player's activity points short (the server stand-in's apshort data): the quest's
-// enter answers that they are empty, and the recovery popup opens.
+// enter (Hana's lesson) answers that they are empty, with the status (AP 1), and the recovery popup opens.
 public class K1ApShortTests : PlayerRun
 {
 	public K1ApShortTests() : base("apshort")
@@ -149,10 +152,11 @@ public class K1ApShortTests : PlayerRun
 	[Fact]
 	public void LessonQuestWithAPShortOpensTheRecoveryPopup()
 	{
-		Play("tap e_menuBT", "tap e_u_questBT", "wait 200", "tap e_closeBT", "wait 20", "tap e_charactorBT", "wait 60", "tap e_lessonBT", "wait 60",
-			"tap e_QuestLevelListBT", "wait 60", "tap e_startBT", "wait 100");
+		Play("tap e_menuBT", "tap e_u_questBT", "wait 200", "tap e_closeBT", "wait 20", "tap e_charactorBT 1", "wait 60", "tap e_lessonBT", "wait 60",
+			"tap e_QuestLevelListBT", "wait 60", "tap e_startBT", "wait 100", "dump");
 		Assert.Contains("request POST /api/quest/enter/ 200", lines);
 		Assert.Contains("popup apObject", lines);
+		Assert.Equal("text lwfObject text_ap: 1/20", lines.Last(l => l.StartsWith("text lwfObject text_ap: ")));
 		Assert.DoesNotContain("level questLesson", lines);
 	}
 }
