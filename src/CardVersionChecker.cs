@@ -152,6 +152,7 @@ public class CardVersionChecker
 		}
 
 		isRunning = true;
+		downloadCounter = 0;
 
 		Singleton<DLCManager>.instance.StartCoroutine(_StartCheckCard());
 	}
