@@ -8,7 +8,7 @@ public struct ChainBonus
 	/// Reads one chain bonus object. Every key is read whether or not it is present, and the
 	/// "target" elements are copied as ints into a fresh list.
 	/// </summary>
-	public ChainBonus (JsonParse data)
+	public ChainBonus (JsonParse data) : this()
 	{
 		priorityLevel = data["priority_level"].ToInt();
 		effectLevel = data["effect_level"].ToInt();
