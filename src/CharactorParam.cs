@@ -386,7 +386,7 @@ public class CharactorParam
 		/*補正値を算出する*/
 		float effect = BossBattleParam.SubjectResistanceBase[reality];
 		/*教科耐性効果（ゲーム固有加算効果）*/
-		effect *= BossBattleParam.SubjectResistanceEffect[SubjectSpecialEffectEffect[boss_subject].lv];
+		effect *= BossBattleParam.SubjectResistanceEffect[SubjectResistanceEffect[boss_subject].lv];
 
 		return effect;
 	}
