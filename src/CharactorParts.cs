@@ -275,8 +275,7 @@ public class CharactorParts : UIParts
 			float lerp = Mathf.Lerp(0f, 1f, currentTime / time);
 			float oneminslerp = 1f - lerp;
 			this.currentColor = new Color(Mathf.Clamp(startColor.r * oneminslerp + this.targetColor.r * lerp, 0f, 1f), Mathf.Clamp(startColor.g * oneminslerp + this.targetColor.g * lerp, 0f, 1f), Mathf.Clamp(startColor.b * oneminslerp + this.targetColor.b * lerp, 0f, 1f), Mathf.Clamp(startColor.a * oneminslerp + this.targetColor.a * lerp, 0f, 1f));
-			this.property.Clear();
-			this.property.AddColor("_Color", this.currentColor);
+			this.setPropertyColor(this.currentColor);
 		}
 		yield break;
 	}
