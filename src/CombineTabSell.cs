@@ -713,6 +713,7 @@ public class CombineTabSell : MonoBehaviour, UIReceiver, ICombineTab
 			// a card, and materialCardNo records the order in which cards were accepted.
 			if (select < 11 && info.PlayerCard.Data["ability_level"].ToInt() == 0 && !info.PlayerCard.Data["is_locked"].ToBoolean())
 			{
+				info.materialCardNo = 0;
 				if (BuildupCalc.instance.Touch(info.PlayerCard))
 				{
 					select++;
