@@ -338,9 +338,9 @@ public class CombineTabTeacher : MonoBehaviour, ICombineTab {
 			for (int i = 0; i < _data.consumeNumber; i++){
 				count++;
 
-				// The slot index restarts at 1 for each material type, so a second material type
-				// reuses slots from 1. count, however, keeps adding across all types.
-				string movieName = "cardImg_smallMC" + (i + 1);
+				// The slot index follows count, which keeps adding across all material types, so
+				// each thumbnail gets its own slot.
+				string movieName = "cardImg_smallMC" + count;
 				LWF.Movie smallMC = lwfBase.lwfSearchMovieInstance(movieName);
 				smallMC.SetVisible(true);
 				lwfBase.SetTexture("0_cardImg_small",_data.BuildupMaterial.GetThumbnailPath(ImageSize.Small),smallMC);
