@@ -57,7 +57,7 @@ public class CreateMesh
 										v [6] = hole [2];
 										v [7] = new Vector3 (hole [3].x, box [3].y, 0);
 								} else if ((flag & EdgeFlag.top) != 0) {
-										idx = new int[]{0, 1, 4, 4, 1, 5, 5, 1, 3, 3, 7, 5, 7, 2, 3, 2, 7, 6};
+										idx = new int[]{0, 1, 4, 4, 1, 5, 5, 1, 3, 3, 7, 5, 7, 3, 2, 2, 6, 7};
 										v [4] = new Vector3 (hole [0].x, box [0].y, 0);
 										v [5] = hole [1];
 										v [6] = new Vector3 (hole [2].x, box [2].y, 0);
@@ -212,10 +212,10 @@ public class CreateMesh
 										uvs [1] = uv [1];
 										uvs [2] = uv [2];
 										uvs [3] = uv [3];
-										uvs [4] = makeUV (bw, bh, uvw, uvh, box [3], v [4]);
-										uvs [5] = makeUV (bw, bh, uvw, uvh, box [3], v [5]);
-										uvs [6] = makeUV (bw, bh, uvw, uvh, box [3], v [6]);
-										uvs [7] = makeUV (bw, bh, uvw, uvh, box [3], v [7]);
+										uvs [4] = uv [3] + makeUV (bw, bh, uvw, uvh, box [3], v [4]);
+										uvs [5] = uv [3] + makeUV (bw, bh, uvw, uvh, box [3], v [5]);
+										uvs [6] = uv [3] + makeUV (bw, bh, uvw, uvh, box [3], v [6]);
+										uvs [7] = uv [3] + makeUV (bw, bh, uvw, uvh, box [3], v [7]);
 								} else if (count == 6) {
 										// For six-vertex meshes the first three UVs must follow
 										// the same box corners that were copied into v[0..2]
@@ -238,30 +238,30 @@ public class CreateMesh
 												uvs [2] = uv [3];
 										}
 
-										uvs [3] = makeUV (bw, bh, uvw, uvh, box [3], v [3]);
-										uvs [4] = makeUV (bw, bh, uvw, uvh, box [3], v [4]);
-										uvs [5] = makeUV (bw, bh, uvw, uvh, box [3], v [5]);
+										uvs [3] = uv [3] + makeUV (bw, bh, uvw, uvh, box [3], v [3]);
+										uvs [4] = uv [3] + makeUV (bw, bh, uvw, uvh, box [3], v [4]);
+										uvs [5] = uv [3] + makeUV (bw, bh, uvw, uvh, box [3], v [5]);
 								} else if (count == 4) {
 										if (flag == (EdgeFlag.right | EdgeFlag.under | EdgeFlag.top)) {
-												uvs [0] = makeUV (bw, bh, uvw, uvh, box [3], v [0]);
-												uvs [1] = makeUV (bw, bh, uvw, uvh, box [3], v [1]);
+												uvs [0] = uv [3] + makeUV (bw, bh, uvw, uvh, box [3], v [0]);
+												uvs [1] = uv [3] + makeUV (bw, bh, uvw, uvh, box [3], v [1]);
 												uvs [2] = uv [2];
 												uvs [3] = uv [3];
 										} else if (flag == (EdgeFlag.under | EdgeFlag.top | EdgeFlag.left)) {
 												uvs [0] = uv [0];
 												uvs [1] = uv [1];
-												uvs [2] = makeUV (bw, bh, uvw, uvh, box [3], v [2]);
-												uvs [3] = makeUV (bw, bh, uvw, uvh, box [3], v [3]);
+												uvs [2] = uv [3] + makeUV (bw, bh, uvw, uvh, box [3], v [2]);
+												uvs [3] = uv [3] + makeUV (bw, bh, uvw, uvh, box [3], v [3]);
 										} else if (flag == (EdgeFlag.right | EdgeFlag.top | EdgeFlag.left)) {
-												uvs [0] = makeUV (bw, bh, uvw, uvh, box [3], v [0]);
+												uvs [0] = uv [3] + makeUV (bw, bh, uvw, uvh, box [3], v [0]);
 												uvs [1] = uv [1];
-												uvs [2] = makeUV (bw, bh, uvw, uvh, box [3], v [2]);
+												uvs [2] = uv [3] + makeUV (bw, bh, uvw, uvh, box [3], v [2]);
 												uvs [3] = uv [3];
 										} else if (flag == (EdgeFlag.right | EdgeFlag.under | EdgeFlag.left)) {
 												uvs [0] = uv [0];
-												uvs [1] = makeUV (bw, bh, uvw, uvh, box [3], v [1]);
+												uvs [1] = uv [3] + makeUV (bw, bh, uvw, uvh, box [3], v [1]);
 												uvs [2] = uv [2];
-												uvs [3] = makeUV (bw, bh, uvw, uvh, box [3], v [3]);
+												uvs [3] = uv [3] + makeUV (bw, bh, uvw, uvh, box [3], v [3]);
 										}
 								}
 						}
