@@ -85,7 +85,7 @@ public class CardVersionChecker
 															package_name));
 		
 		request.SetLoading(LOADING_TYPE.NONE);
-		request.Send(getList, null);
+		request.Send(getList, (response) => { if (response != null) { isRunning = false; } });
 	}
 
 	private void	getList(ResponseMessage response)

@@ -28,8 +28,8 @@ public class	DLCDownloader
 
 	#region fetch
 	/// <summary>
-	/// Sends the list request at once. isRunning stays true until getList runs, and DLCManager
-	/// polls it before summing sizes.
+	/// Sends the list request at once. isRunning stays true until getList runs or the list request
+	/// fails outright; a retried error keeps it true. DLCManager polls it before summing sizes.
 	/// </summary>
 	public DLCDownloader(string name)
 	{
@@ -79,7 +79,7 @@ public class	DLCDownloader
 															name));
 
 		request.SetLoading(LOADING_TYPE.NONE);
-		request.Send(getList, null);
+		request.Send(getList, (response) => { if (response != null) { isRunning = false; } });
 	}
 
 	/// <summary>
