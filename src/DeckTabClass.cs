@@ -269,7 +269,7 @@ public class DeckTabClass : UnityEngine.MonoBehaviour, UIReceiver, IDeckTabBase 
 		var deck = this._deckList[deckIndex];
 		var deckTactics = this._deckListTactics[deckIndex];
 		int cardCost = deck.Cost;
-		int tacticsCost = deck.Cost;
+		int tacticsCost = 0;
 		if (deckTactics != null) {
 			tacticsCost = deckTactics.Cost;
 		}
@@ -701,7 +701,9 @@ public class DeckTabClass : UnityEngine.MonoBehaviour, UIReceiver, IDeckTabBase 
 		if( recommendTacticsJson != null ) {
 			this._deckListTactics[deckIndex] = new MUserDeck.MTacticsDeck(recommendTacticsJson, this._deckList[deckIndex].Type, this._data._playerTacticsList);
 		} else {
-			this._deckListTactics[deckIndex] = null;
+			for (int i = 0; i < QUEST_TACTICS_DECK_MAX_COUNT; i++) {
+				this._deckListTactics[deckIndex][i + 1] = null;
+			}
 		}
 		this.ChengeDeck(deckIndex);
 		this.ChengeTactics (deckIndex);
