@@ -10,10 +10,10 @@ public class Device :Singleton<Device>
 		#endregion
 
 		/// <summary>
-		/// A value of -1 means the original brightness has not been saved yet, so it is saved only
+		/// A value of NaN means the original brightness has not been saved yet, so it is saved only
 		/// once, before the first dimming.
 		/// </summary>
-		private float SystemSettingBrightness = -1;
+		private float SystemSettingBrightness = float.NaN;
 		private static AndroidJavaClass cUnityPlayer = new AndroidJavaClass ("com.unity3d.player.UnityPlayer");
 		private static AndroidJavaObject oCurrentActivity = cUnityPlayer.GetStatic<AndroidJavaObject> ("currentActivity");
 		private string language {
@@ -104,16 +104,17 @@ public class Device :Singleton<Device>
 		{
 				using (AndroidJavaObject android = _getCurrentActivity()) {
 						using (AndroidJavaObject window = android.Call<AndroidJavaObject> ("getWindow")) {
-								AndroidJavaClass attribute = new AndroidJavaClass ("android.view.WindowManager.LayoutParams");
-								attribute.Set<float> ("screenBrightness", brightness);
-								window.Call ("setAttributes", attribute);
+								using (AndroidJavaObject attribute = window.Call<AndroidJavaObject> ("getAttributes")) {
+										attribute.Set<float> ("screenBrightness", brightness);
+										window.Call ("setAttributes", attribute);
+								}
 						}
 				}
 		}
 
 		public static void DownDisplayBrightness ()
 		{
-				if (Device.instance.SystemSettingBrightness < 0) {
+				if (float.IsNaN (Device.instance.SystemSettingBrightness)) {
 						Device.instance.SystemSettingBrightness = _getDisplayBrightness ();
 				}
 				
@@ -124,7 +125,7 @@ public class Device :Singleton<Device>
 		public static void ResetDisplayBrightness ()
 		{
 				// Does nothing unless DownDisplayBrightness has already saved a value.
-				if (Device.instance.SystemSettingBrightness >= 0) {
+				if (!float.IsNaN (Device.instance.SystemSettingBrightness)) {
 						_setDisplayBrightness (Device.instance.SystemSettingBrightness);
 				}
 		}

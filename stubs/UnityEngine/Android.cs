@@ -15,6 +15,7 @@ namespace UnityEngine
 		}
 		public T Call<T>(string methodName, params object[] args) { return Answer<T>(); }
 		public T Get<T>(string fieldName) { return Answer<T>(); }
+		public void Set<T>(string fieldName, T value) { }
 		internal static T Answer<T>()
 		{
 			if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject("java.lang.Object");
@@ -28,7 +29,6 @@ namespace UnityEngine
 		public AndroidJavaClass(string className) : base(className) { }
 		public T CallStatic<T>(string methodName, params object[] args) { return Answer<T>(); }
 		public T GetStatic<T>(string fieldName) { return Answer<T>(); }
-		public void Set<T>(string fieldName, T value) { }
 	}
 
 	public static class AndroidJNI
