@@ -52,7 +52,7 @@ public class DiskClass
 	public byte[] LoadBytes(string path,string ext, bool nonApplicationDependent = false) {
 		
 		if (nonApplicationDependent) {
-			return _loadBytes (path, ext, true);
+			return _loadBytes (path + ext, null, true);
 		} else {
 			return _loadBytes (getPathWithDLC (path, ext), null, true);
 		}
@@ -575,12 +575,12 @@ public class DiskClass
 		}
 		if (is_success && www != null) {
 				foreach(DownloadRequestData data in downloadRequests[url]) {
-					// The bundle is unloaded after each callback with Unload(false). A callback
+					// The bundle is unloaded after all callbacks with Unload(false). A callback
 					// must take its assets out at once and must not keep the bundle.
 					data.as_succes_callback(www.assetBundle);
-					if(www.assetBundle!=null)	//AssetBundleはアンロード可能
-						www.assetBundle.Unload(false);
 				}
+				if(www.assetBundle!=null)	//AssetBundleはアンロード可能
+					www.assetBundle.Unload(false);
 		} else {
 				foreach(DownloadRequestData data in downloadRequests[url]) {
 					data.as_succes_callback(null);
