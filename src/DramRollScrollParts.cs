@@ -25,7 +25,7 @@ public class DramRollScrollParts : VScrollParts
 		
 		// The drum reports the row at the selection line, so the position is shifted by
 		// SelectIndex rows.
-		return rowIndex(rowHeight * SelectIndex);
+		return rowIndex((int)((rowHeight + vMargin) * SelectIndex));
 		
 	}
 	public override void initDirection()
@@ -152,17 +152,17 @@ public class DramRollScrollParts : VScrollParts
 		int rowIndex = 0;
 		if(rowHeight> 0)
 		{
-			// Adding half a row before dividing rounds to the nearest row; the result is clamped
-			// to the existing rows.
-			rowIndex = (((int)(worldPos.y - getTop()) + rowHeight/2) / rowHeight );
+			// Adding half a row step (rowHeight + vMargin) before dividing rounds to the nearest
+			// row; the result is clamped to the existing rows.
+			rowIndex = (int)((localPos.y - getTop() + (rowHeight + vMargin) / 2f) / (rowHeight + vMargin));
 		}
 		if (rowIndex < 0)
 			rowIndex = 0;
 		else if (rowIndex >= children.Count)
 			rowIndex = children.Count - 1;
 		
-		// Snapped target: with rowHeight 40 and row 3 this is 120 past getTop().
-		worldPos.y = rowIndex * rowHeight + getTop();
+		// Snapped target: with rowHeight 40, vMargin 0 and row 3 this is 120 past getTop().
+		worldPos.y = rowIndex * (rowHeight + vMargin) + getTop();
 
 		if (localPos.y < limitTop)
 		{
@@ -302,7 +302,7 @@ public class DramRollScrollParts : VScrollParts
 		float y = v.y - defaultY - rowDriScale + offset;
 		// Ceiling after subtracting half a row picks the nearest row; the result is clamped to the
 		// existing rows.
-		int rowIndex = (int)Math.Ceiling(y / rowHeight);
+		int rowIndex = (int)Math.Ceiling(y / (rowHeight + vMargin));
 		if (rowIndex < 0)
 			return 0;
 		if (rowIndex >= children.Count)
