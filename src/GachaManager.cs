@@ -189,7 +189,7 @@ public class GachaProcess
             var popupMenuName = (is_retry == true) ? "gachaRetryPopup" : "gachaConfirmPopup";
             this.confirmPopup = Singleton<PopupManager>.instance.show(popupMenuName);
             this.confirmPopup.setHandler("okBT", SendAPI);
-            this.confirmPopup.SetText("tetext_comment1", confirmTextList[0]);
+            this.confirmPopup.SetText("text_comment1", confirmTextList[0]);
             this.confirmPopup.SetText("text_comment2", confirmTextList[1]);
             this.confirmPopup.setDelegateUIReceiver();
         }

@@ -75,7 +75,7 @@ public class ShopAndRewardsTests : PlayerRun
 		Assert.Contains("text lwfObject text_name: Aoi [Calm] [N]", lines);
 		Assert.Contains(lines, l => l.EndsWith("serifMC:text_serif: Nice to meet you, teacher!"));
 		Assert.Contains("text lwfObject text_notify: You do not have enough points.", lines);
-		Assert.Contains("text lwfObject tetext_comment1: Draw Coin Gacha for 0 coins?", lines);
+		Assert.Contains("text lwfObject text_comment1: Draw Coin Gacha for 0 coins?", lines);
 		Assert.Contains("text lwfObject text_info_rank_R: 3 cards", lines);
 		Assert.Contains("text lwfObject text_info_rank_SR: 2 cards", lines);
 		// The reveal's count: the two cards held and those drawn.
@@ -89,9 +89,9 @@ public class ShopAndRewardsTests : PlayerRun
 		Assert.Contains("text lwfObject text_badSubject: Mathematics", lines.Skip(detail));
 		int retry = lines.IndexOf("popup gachaRetryPopup", detail);
 		Assert.True(retry > detail && lines.IndexOf("request POST /api/gacha/draw_gacha 200", retry) > retry);
-		int ticket = lines.IndexOf("text lwfObject tetext_comment1: Draw Coin Gacha 2 times for 2 tickets?");
+		int ticket = lines.IndexOf("text lwfObject text_comment1: Draw Coin Gacha 2 times for 2 tickets?");
 		Assert.True(ticket > retry && lines[ticket + 1] == "text lwfObject text_comment2: Tickets: 2 -> 0");
-		int single = lines.IndexOf("text lwfObject tetext_comment1: Draw Coin Gacha 1 times for 1 tickets?");
+		int single = lines.IndexOf("text lwfObject text_comment1: Draw Coin Gacha 1 times for 1 tickets?");
 		Assert.True(single > ticket && lines[single + 1] == "text lwfObject text_comment2: Tickets: 2 -> 1");
 		Assert.Single(lines.Skip(ticket), "request POST /api/gacha/draw_gacha 200");
 		var drawn = lines.Skip(lines.IndexOf("request POST /api/gacha/draw_gacha 200", single)).ToList();
@@ -211,7 +211,7 @@ public class ShopStonesTests : PlayerRun
 		Play("tap e_menuGachaBT", "wait 200", "tap e_filmGacha_largeBT", "wait 60", "dump", "tap e_okBT", "wait 200");
 		Play("tap nextBT", "wait 60", "dump"); for (int i = 1; i < 6; i++) Play("tap nextBT", "wait 60");
 		Play("wait 60", "dump", "tap e_side_returnBT", "wait 100", "tap e_tabFilmGachaBT", "wait 60", "tap e_filmGacha_largeBT", "wait 60", "dump");
-		int eventDraw = lines.IndexOf("text lwfObject tetext_comment1: Draw Summer Gacha for 3 coins?");
+		int eventDraw = lines.IndexOf("text lwfObject text_comment1: Draw Summer Gacha for 3 coins?");
 		Assert.True(eventDraw > 0 && lines[eventDraw + 1] == "text lwfObject text_comment2: Coins: 5 -> 2");
 		Assert.Contains("text lwfObject text_info_rank_UR: 2 cards", lines);
 		Assert.Single(lines, "request POST /api/gacha/draw_gacha 200");
