@@ -952,6 +952,10 @@ public class GachaMovie : AbstractMovie {
             {
                 // Set first so that frame events still queued are ignored by the handlers.
                 m_isReverseAnimSkip = true;
+                m_isWaitNewCardOpen = false;
+                m_isWaitNewCardIn = false;
+                m_isWaitNewCardMCStatusIn = false;
+                m_isWaitNewCardMCOut = false;
 
                 m_previousCardIndex = -1;
                 // Setting the index to the full count makes the loop below cover every card, and
@@ -1005,6 +1009,7 @@ public class GachaMovie : AbstractMovie {
 				}
 
 				lwfParts.lwfObject.lwf.rootMovie.GotoAndStop(241);
+				FinishedCardReverseAnim(lwfParts);
 			}
 			else
 			{
