@@ -16,14 +16,14 @@ public class GachaTicketTab : UnityEngine.MonoBehaviour, UIReceiver {
 
 	// Use this for initialization
 	void Awake () {
-		// The page lookup is built only when tabParts was not set in the inspector; otherwise
-		// tabPages stays null and SetupScroll and tweenComplete would throw.
+		// tabParts falls back to the component on this object when not set in the inspector;
+		// the page lookup is built in either case.
 		if ( tabParts == null ) {
 			tabParts = gameObject.GetComponent< TabParts >();
-			tabPages = new Dictionary< string, UnityEngine.GameObject >();
-			foreach ( UnityEngine.GameObject page in tabParts.pages ) {
-				tabPages[page.name] = page;
-			}
+		}
+		tabPages = new Dictionary< string, UnityEngine.GameObject >();
+		foreach ( UnityEngine.GameObject page in tabParts.pages ) {
+			tabPages[page.name] = page;
 		}
 
 		// Snaps pages back to their recorded positions. On first Awake nothing is recorded yet, so
@@ -107,9 +107,10 @@ public class GachaTicketTab : UnityEngine.MonoBehaviour, UIReceiver {
 
 	private void tweenComplete() {
 		// Runs once for each page whose slide-out finished, since every page's tween names this
-		// callback. An empty target page shows a caution tab instead and slides it back in.
+		// callback. The target page, or a caution tab when it is empty, is shown and slid back in.
 		if ( tabPages[nextTabName].GetComponent<VScrollParts>().children.Count > 0 ){
 			tabParts.setTab( nextTabName );
+			slideIn();
 		} else {
 			GetText text = new GetText( "ui_gacha" );
 			tabParts.setTab( "LWFParts.gachaNoListCaution" );
