@@ -6,12 +6,12 @@ using System;
 using HTTP;
 
 /// <summary>
-/// Singleton that owns the one embedded web view and keeps a queue of earlier URLs for the back
-/// button.
+/// Singleton that owns the one embedded web view and keeps a stack of earlier URLs for the back
+/// button (the last page visited is popped first).
 /// </summary>
 public class GalnovoWebTest : Singleton<GalnovoWebTest>
 {
-    private Queue<string> url_queue = new Queue<string>();
+    private Stack<string> url_queue = new Stack<string>();
     private string current_url = null;
     private GalnovoWebView _webView = null;
     private GalnovoWebView webViewTemp = null;
@@ -110,9 +110,9 @@ public class GalnovoWebTest : Singleton<GalnovoWebTest>
         if (_webView != null)
         {
             // History step: current_url is cleared first so that OnLoadBegin for the reloaded page
-            // does not push it back onto the queue. Dequeue throws when the queue is empty.
+            // does not push it back onto the queue. Pop throws when the queue is empty.
             current_url = null;
-            _webView.url = url_queue.Dequeue();
+            _webView.url = url_queue.Pop();
             if(_webView.url == null)
             {
                 _webView.url = current_url;
@@ -160,7 +160,7 @@ public class GalnovoWebTest : Singleton<GalnovoWebTest>
     {
         webViewTemp = webView;
         // nativepage and openurl schemes close the view instead of being followed. Each http or
-        // https load pushes the previous page onto the queue, which is what the back button uses.
+        // https load pushes the previous page onto the stack, which is what the back button uses.
         switch(message.scheme)
         {
             // NATIVE遷移処理
@@ -174,14 +174,14 @@ public class GalnovoWebTest : Singleton<GalnovoWebTest>
             case "http":
                 if(!string.IsNullOrEmpty(current_url))
                 {
-                    url_queue.Enqueue(current_url);
+                    url_queue.Push(current_url);
                 }
                 current_url = message.rawMessage;
                 break;
             case "https":
                 if(!string.IsNullOrEmpty(current_url))
                 {
-                    url_queue.Enqueue(current_url);
+                    url_queue.Push(current_url);
                 }
                 current_url = message.rawMessage;
                 break;
