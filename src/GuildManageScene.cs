@@ -570,9 +570,10 @@ public class GuildManageScene : SceneBase, UIReceiver {
 			okCallback = () => {
 				HTTP.RequestMessage request = HTTP.RequestManager.API.post("/api/guild/organizer/disband/");
 				request.Send((response) => {
-					// Disbanding clears the join flag locally before leaving to freeGuild, so the
-					// next GetSendAPI-style checks see no guild.
+					// Disbanding clears the join flag and the cached guild data before leaving to
+					// freeGuild, so the next guild screen fetches /api/guild/index/ again.
 					User.Data.Set("is_guild_join", false);
+					GuildData.data = null;
 					SceneManager.instance.changeScene("freeGuild");
 				});
 			};
@@ -642,6 +643,7 @@ public class GuildManageScene : SceneBase, UIReceiver {
 				// popup just closes.
 				if (response.data["is_leave_success"].ToBoolean()) {
 					User.Data.Set("is_guild_join", false);
+					GuildData.data = null;
 					SceneManager.instance.changeScene("freeGuild");
 				}
 			});
