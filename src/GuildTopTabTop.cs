@@ -153,9 +153,10 @@ public class GuildTopTabTop : MonoBehaviour, UIReceiver,IGuildTopTab {
             RequestMessage req = RequestManager.API.post("/api/guild/organizer/accept/master/");
             req.Send(response => {
                 // The agreement popup is closed before the result message is shown, and the tab is
-                // then redrawn.
+                // then redrawn from a fresh /api/guild/index/ (the cache is cleared first).
                 Singleton<PopupManager>.instance.hide(popupParts);
                 Singleton<PopupManager>.instance.showErrorPopup(textDict["MESSAGE_GUILD_MASTER_ACCEPT"].ToString());
+                GuildData.data = null;
                 InitScreen();
             });
         }
@@ -168,6 +169,7 @@ public class GuildTopTabTop : MonoBehaviour, UIReceiver,IGuildTopTab {
             req.Send(response => {
                 Singleton<PopupManager>.instance.hide(popupParts);
                 Singleton<PopupManager>.instance.showErrorPopup(textDict["MESSAGE_GUILD_MASTER_DENIAL"].ToString());
+                GuildData.data = null;
                 InitScreen();
             });
         }
