@@ -120,9 +120,8 @@ public partial class GvgBattle : SceneBase, UIReceiver {
 				break;
 		}
 
-		// The popup looks up the text by the error name itself, not by the text chosen in the
-		// switch above.
-		Singleton<PopupManager>.instance.showErrorPopup(errorText[error_id.ToString()].ToString());
+		// The popup shows the text chosen in the switch above.
+		Singleton<PopupManager>.instance.showErrorPopup(text);
 	}
 
 	// ギルバトのデバッグログ用ファイルを作る
