@@ -112,8 +112,9 @@ public class GvgBattleActiveHistoryData
 		get
 		{
 			// The rarity is read only after a skill has set both the attribute and a positive
-			// attribute type; otherwise -1 is returned, which is also the value from initialize.
-			if (!string.IsNullOrEmpty(_attribute) && _attributeType > 0)
+			// attribute type and a skill card is set; otherwise -1 is returned, which is also the
+			// value from initialize.
+			if (!string.IsNullOrEmpty(_attribute) && _attributeType > 0 && _skillCardId > 0)
 			{
 				MCard card = MCard.Get(_skillCardId);
 				return card.Rarity.pk;
