@@ -271,6 +271,9 @@ public class GvgBattleCommandScrollParts : ScrollParts
 	/// </summary>
 	public void scrollPage(int page)
 	{
+		if(isScrollLocked) {
+			return;
+		}
 		int resultPage = page;
 		
 		// ページ数を制限
