@@ -42,8 +42,8 @@ namespace HTTP
 			req.SetParam( "ak", Singleton<ServerManager>.instance.getGalnovoLiveApplicationKey() );
 			req.Send( 
 				delegate(ResponseMessage response) {
+					Singleton<GalnovoLiveManager>.instance.isGuestLoginSending = false;
 					if( response.json["status"].ToString() == "successful" ) {
-						Singleton<GalnovoLiveManager>.instance.isGuestLoginSending = false;
 						
 						Environ.Token   = response.json["token"].ToString();
 						
@@ -57,7 +57,9 @@ namespace HTTP
 						FiveRocksUnity.FiveRocks.SetUserId(user_id);
 						FiveRocksUnity.FiveRocks.SetUserCohortVariable(1, "Android");
 					}
-				}, null /* failure callback */
+				}, delegate(ResponseMessage response) /* failure callback */ {
+					Singleton<GalnovoLiveManager>.instance.isGuestLoginSending = false;
+				}
 				);
         }
         
@@ -82,8 +84,8 @@ namespace HTTP
 			req.SetParam( "password", Environ.Password );
 			req.Send( 
 				delegate(ResponseMessage response) {
+					Singleton<GalnovoLiveManager>.instance.isGalnovoLoginSending = false;
 					if( response.json["status"].ToString() == "successful" ) {
-						Singleton<GalnovoLiveManager>.instance.isGalnovoLoginSending = false;
 						
 						Environ.Token   = response.json["token"].ToString();
 						
@@ -92,7 +94,9 @@ namespace HTTP
 						//PUSH通知に使うデバイストークンの登録
 						PushNotificationBindDevice(GlobalObject.Config.deviceToken);
 					}
-				}, null /* failure callback */
+				}, delegate(ResponseMessage response) /* failure callback */ {
+					Singleton<GalnovoLiveManager>.instance.isGalnovoLoginSending = false;
+				}
 				);
         }
 
@@ -118,8 +122,8 @@ namespace HTTP
 			req.SetParam( "password", password );
 			req.Send( 
 				delegate(ResponseMessage response) {
+					Singleton<GalnovoLiveManager>.instance.isGalnovoSignupSending = false;
 					if( response.json["status"].ToString() == "successful" ) {
-						Singleton<GalnovoLiveManager>.instance.isGalnovoSignupSending = false;
 						
 						Environ.Token    = response.json["token"].ToString();
 						Environ.Username = username;
@@ -127,7 +131,9 @@ namespace HTTP
 						
 						callback(response);
 					}
-				}, null /* failure callback */
+				}, delegate(ResponseMessage response) /* failure callback */ {
+					Singleton<GalnovoLiveManager>.instance.isGalnovoSignupSending = false;
+				}
 				);
         }
 
