@@ -296,7 +296,8 @@ namespace HTTP
 				// a single frame.
 				this.httpRequestCoroutine.MoveNext();
 			}
-			catch ( System.Exception ) {
+			catch ( System.Exception e ) {
+				Logger.error( e.ToString() );
 				// Any exception restarts the loop. The request being processed is lost, and queued
 				// messages remain.
 				this.httpRequestCoroutine = HttpRequestCoroutine();
