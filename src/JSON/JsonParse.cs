@@ -266,12 +266,12 @@ namespace JSON
                 else
                     return 0;
             }
-            // Anything other than Int32 and Boolean is parsed from its text as a float and
-            // truncated toward zero, so "3.9" gives 3. Text that is not numeric makes float.Parse
+            // Anything other than Int32 and Boolean is parsed from its text as a double and
+            // truncated toward zero, so "3.9" gives 3. Text that is not numeric makes double.Parse
             // throw.
             if (valueType != "Int32")
             {
-                return (int)float.Parse(this.ToString());
+                return (int)double.Parse(this.ToString());
             }
             else {
                 return (int)_value;
@@ -284,11 +284,15 @@ namespace JSON
         }
 
         /// <summary>
-        /// Only Single values keep their fraction; every other type goes through ToInt, so 2.5 held
-        /// as any other type becomes 2.
+        /// Only Single and Double values keep their fraction; every other type goes through ToInt,
+        /// so 2.5 held as any other type becomes 2.
         /// </summary>
         public float ToFloat()
         {
+            if (valueType == "Double")
+            {
+                return (float)(double)_value;
+            }
             if (valueType != "Single")
             {
                 return ToInt();
