@@ -27,7 +27,7 @@ public class KeyboardManager : Singleton<KeyboardManager>
 		// Ignored while a keyboard or callback is already active, so nested opens do nothing and
 		// the first callback stays.
 		if( this.mTextSetCallback == null && keyboard == null ) {
-			keyboard = TouchScreenKeyboard.Open( text, type, multilie, autocorrection, secure, alert, textPlaceholder );
+			keyboard = TouchScreenKeyboard.Open( text, type, autocorrection, multilie, secure, alert, textPlaceholder );
 			mTextSetCallback = testSetCallback;
 			
 			// Each open resets the limit, so SetLimit must be called after OpenKeyboard.
