@@ -138,8 +138,8 @@ namespace LWF.DrawMeshRenderer
                 if (material.name.IndexOf("story/face01") > 0)
                 {
                     material = material_;
-                    // This writes the UVs of the shared context mesh, not only the copy.
-                    mesh.uv = new Vector2[]
+                    // These UVs go only to the copy, not to the shared context mesh.
+                    Vector2[] faceUv = new Vector2[]
                     {
                         new Vector2(1,1),
                         new Vector2(1,0),
@@ -166,7 +166,7 @@ namespace LWF.DrawMeshRenderer
                     {
                         uniqueMesh = new Mesh();
                         uniqueMesh.vertices = v3;
-                        uniqueMesh.uv = mesh.uv;
+                        uniqueMesh.uv = faceUv;
                         uniqueMesh.triangles = mesh.triangles;
                     }
                     else
@@ -179,7 +179,7 @@ namespace LWF.DrawMeshRenderer
                 else if (material.name.IndexOf("story/body01") > 0)
                 {
                     material = material_;
-                    mesh.uv = new Vector2[]
+                    Vector2[] uvs = new Vector2[]
                     {
                         new Vector2(1,1),
                         new Vector2(1,0),
@@ -198,28 +198,28 @@ namespace LWF.DrawMeshRenderer
                     if (asp != bsp)
                     {
                         float space = bsp - asp;
-                        Vector2[] uvs = new Vector2[]
+                        uvs = new Vector2[]
                         {
                             new Vector2(1-space/2,1),
                             new Vector2(1-space/2,0),
                             new Vector2(space/2,1),
                             new Vector2(space/2,0)
                         };
-
-                        if (uniqueMesh == null)
-                        {
-                            uniqueMesh = new Mesh();
-                            uniqueMesh.vertices = mesh.vertices;
-                            uniqueMesh.uv = uvs;
-                            uniqueMesh.triangles = mesh.triangles;
-                        }
-                        else
-                        {
-                            uniqueMesh.uv = uvs;
-                        }
-                        uniqueMesh.RecalculateBounds();
-                        mesh = uniqueMesh;
                     }
+
+                    if (uniqueMesh == null)
+                    {
+                        uniqueMesh = new Mesh();
+                        uniqueMesh.vertices = mesh.vertices;
+                        uniqueMesh.uv = uvs;
+                        uniqueMesh.triangles = mesh.triangles;
+                    }
+                    else
+                    {
+                        uniqueMesh.uv = uvs;
+                    }
+                    uniqueMesh.RecalculateBounds();
+                    mesh = uniqueMesh;
                     
                 }
                 else
