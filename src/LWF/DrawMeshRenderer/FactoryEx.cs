@@ -228,14 +228,13 @@ namespace LWF.DrawMeshRenderer
 
         private Renderer constructBitmap(LWF lwf, int objectId, Movie movie,BitmapContext context)
         {
-            var objects = lwf.data.bitmaps;
-            var bitmap = objects[objectId];
+            bool isEx = objectId < m_bitmapExContexts.Length && context == m_bitmapExContexts[objectId];
+            int fragmentId = isEx ? lwf.data.bitmapExs[objectId].textureFragmentId : lwf.data.bitmaps[objectId].textureFragmentId;
             
-            var textureFragment = lwf.data.textureFragments[bitmap.textureFragmentId];
+            var textureFragment = lwf.data.textureFragments[fragmentId];
             string filename = textureFragment.filename;
-            // The layer always comes from m_bitmapContexts, even when context is a BitmapEx
-            // context.
-            int layer = m_bitmapContexts[objectId].factory.gameObject.layer;
+            // The layer comes from the factory of the given context, whether Bitmap or BitmapEx.
+            int layer = context.factory.gameObject.layer;
 
 
             int textureFragmentId = textureFragment.textureId;
