@@ -164,7 +164,7 @@ public class TextRendererEx : Renderer {
 		}
 
 		m_textMesh.transform.position   = new Vector3( posX + offsetX, posY + lineOffset - wordOffset, posZ );
-		m_textMesh.transform.localRotation = Quaternion.Euler( 0f, 0f, Mathf.Atan2( m_baseMatrix.skew1, m_baseMatrix.skew0 ) );
+		m_textMesh.transform.localRotation = Quaternion.Euler( 0f, 0f, Mathf.Atan2( -m_baseMatrix.skew1, m_baseMatrix.scaleX ) * Mathf.Rad2Deg );
 		m_textMesh.transform.localScale = new Vector3( m_baseMatrix.scaleX*m_textWrap.scale, m_baseMatrix.scaleY*m_textWrap.scale, 1f );
 	}
 	
