@@ -125,10 +125,10 @@ public class LWFManager : Singleton<LWFManager>
 		for(int i = 0; i < lwfPartsArray.Count; i++) {
 			var parts = lwfPartsArray[i];
 			// A null or empty lwfname matches every part. Otherwise parts whose LWF name differs
-			// are skipped, and a part with no loaded LWF throws here.
+			// are skipped, and a part with no loaded LWF is skipped as well.
 			if (!string.IsNullOrEmpty(lwfname))
 			{
-				if (parts.lwfObject.lwf.name != lwfname)
+				if (parts.lwfObject.lwf == null || parts.lwfObject.lwf.name != lwfname)
 				{
 					continue;
 				}
@@ -180,7 +180,7 @@ public class LWFManager : Singleton<LWFManager>
 			var parts = lwfPartsArray[i];
 			if (!string.IsNullOrEmpty(lwfname))
 			{
-				if (parts.lwfObject.lwf.name != lwfname)
+				if (parts.lwfObject.lwf == null || parts.lwfObject.lwf.name != lwfname)
 				{
 					continue;
 				}
@@ -232,7 +232,7 @@ public class LWFManager : Singleton<LWFManager>
 			var parts = lwfPartsArray[i];
 			if (!string.IsNullOrEmpty(lwfname))
 			{
-				if (parts.lwfObject.lwf.name != lwfname)
+				if (parts.lwfObject.lwf == null || parts.lwfObject.lwf.name != lwfname)
 				{
 					continue;
 				}
@@ -251,7 +251,7 @@ public class LWFManager : Singleton<LWFManager>
 			var parts = lwfPartsArray[i];
 			if (!string.IsNullOrEmpty(lwfname))
 			{
-				if (parts.lwfObject.lwf.name != lwfname)
+				if (parts.lwfObject.lwf == null || parts.lwfObject.lwf.name != lwfname)
 				{
 					continue;
 				}
@@ -267,7 +267,7 @@ public class LWFManager : Singleton<LWFManager>
 			var parts = lwfPartsArray[i];
 			if (!string.IsNullOrEmpty(lwfname))
 			{
-				if (parts.lwfObject.lwf.name != lwfname)
+				if (parts.lwfObject.lwf == null || parts.lwfObject.lwf.name != lwfname)
 				{
 					continue;
 				}
