@@ -64,7 +64,8 @@ public class LWFObjectEx : LWFObject
 		texturePrefix = "LWF/" + dir_name + "/";
 
 		// Load needs the directory prefix so texture names resolve relative to the data folder.
-		Load(lwfPath, texturePrefix, string.Empty);
+		if (!Load(lwfPath, texturePrefix, string.Empty))
+			return;
 
 		FitForHeight((int)lwf.height);
 	}
