@@ -32,6 +32,7 @@ public class LWFParts : UIParts
     private List<ChainData> m_CurrentList;
     private Queue<List<ChainData>> m_ChainQueue;
     private bool isWait;
+    private HashSet<ChainData> m_EndCalledChains = new HashSet<ChainData>();
 
     /// <summary>
     /// ボタン名と、SE再生フラグのDictionary
@@ -1082,9 +1083,8 @@ public class LWFParts : UIParts
             return;
         }
 
-        // A group counts as finished only when none of its targets are still playing. End
-        // callbacks fire for each finished entry on every frame until the whole group finishes, so
-        // a callback can run more than once.
+        // A group counts as finished only when none of its targets are still playing. Each
+        // finished entry's end callback fires once, even while other entries are still playing.
         bool isStartNext = true;
         if (m_CurrentList != null)
         {
@@ -1097,7 +1097,7 @@ public class LWFParts : UIParts
                 }
                 else
                 {
-                    if (chain.m_EndCallback != null)
+                    if (chain.m_EndCallback != null && m_EndCalledChains.Add(chain))
                     {
                         chain.m_EndCallback(chain.m_Target, chain.m_Label, chain.m_EndCallbackArgs);
                     }
@@ -1106,6 +1106,7 @@ public class LWFParts : UIParts
 
             if (isStartNext)
             {
+                m_EndCalledChains.Clear();
                 m_CurrentList.Clear();
                 m_CurrentList = null;
             }
@@ -1145,18 +1146,23 @@ public class LWFParts : UIParts
     {
         // isWait blocks ChainUpdate until every target in the group has been sent to its label.
         isWait = true;
+        List<ChainData> startList = m_CurrentList;
         while (!lwfObject.IsTextureLoadComplete())
         {
             // Polls roughly every 0.033 s, which is about 30 times per second, until the textures
             // finish loading.
             yield return new WaitForSeconds(0.033f);
         }
-        foreach (ChainData chain in m_CurrentList)
+        foreach (ChainData chain in startList)
         {
+            if (chain.m_Target == null)
+            {
+                continue;
+            }
             if (chain.m_GotoAndStop)
             {
-                // m_Target is used without a null check. Only skip markers have null targets, and
-                // they are removed from m_CurrentList before this coroutine starts.
+                // Skip markers are removed from m_CurrentList before this coroutine starts, and
+                // entries without a target are passed over above.
                 chain.m_Target.GotoAndStop(chain.m_Label);
             }
             else
@@ -1191,6 +1197,7 @@ public class LWFParts : UIParts
         }
         if(m_CurrentList != null)
         {
+            m_EndCalledChains.Clear();
             m_CurrentList.Clear();
             m_CurrentList = null;
         }
@@ -1286,6 +1293,10 @@ public class LWFParts : UIParts
             {
                 foreach (ChainData chain in m_CurrentList)
                 {
+                    if (chain.m_Target == null)
+                    {
+                        continue;
+                    }
                     if (chain.m_GotoAndStop)
                     {
                         chain.m_Target.GotoAndStop(chain.m_Label);
@@ -1303,9 +1314,7 @@ public class LWFParts : UIParts
                 isPlay = false;
                 foreach (ChainData chain in m_CurrentList)
                 {
-                    // Every group drained here must have a non-null m_Target. Only skip markers
-                    // have a null target, and the outer loop condition stops on those.
-                    if (chain.m_Target.playing)
+                    if (chain.m_Target != null && chain.m_Target.playing)
                     {
                         isPlay = true;
                     }
@@ -1322,11 +1331,12 @@ public class LWFParts : UIParts
 
             foreach (ChainData chain in m_CurrentList)
             {
-                if (chain.m_EndCallback != null)
+                if (chain.m_EndCallback != null && m_EndCalledChains.Add(chain))
                 {
                     chain.m_EndCallback(chain.m_Target, chain.m_Label, chain.m_EndCallbackArgs);
                 }
             }
+            m_EndCalledChains.Clear();
             m_CurrentList.Clear();
             // Dequeue throws when the queue is empty. The earlier scan guarantees a skip marker is
             // still ahead, so the loop reaches it before the queue runs out.
@@ -1387,15 +1397,19 @@ public class LWFParts : UIParts
 
         // Repeats the SkipChain drain until no skip marker is left in the queue, so every segment
         // up to the last skip point is played through at once.
+        bool startFlag = false;
         while (!skipEnable)
         {
-            bool startFlag = false;
             while (m_CurrentList != null && (m_CurrentList.Count != 1 || m_CurrentList[0].m_Target != null || m_CurrentList[0].m_Label != "skip"))
             {
                 if (startFlag)
                 {
                     foreach (ChainData chain in m_CurrentList)
                     {
+                        if (chain.m_Target == null)
+                        {
+                            continue;
+                        }
                         if (chain.m_GotoAndStop)
                         {
                             chain.m_Target.GotoAndStop(chain.m_Label);
@@ -1413,7 +1427,7 @@ public class LWFParts : UIParts
                     isPlay = false;
                     foreach (ChainData chain in m_CurrentList)
                     {
-                        if (chain.m_Target.playing)
+                        if (chain.m_Target != null && chain.m_Target.playing)
                         {
                             isPlay = true;
                         }
@@ -1428,11 +1442,12 @@ public class LWFParts : UIParts
 
                 foreach (ChainData chain in m_CurrentList)
                 {
-                    if (chain.m_EndCallback != null)
+                    if (chain.m_EndCallback != null && m_EndCalledChains.Add(chain))
                     {
                         chain.m_EndCallback(chain.m_Target, chain.m_Label, chain.m_EndCallbackArgs);
                     }
                 }
+                m_EndCalledChains.Clear();
                 m_CurrentList.Clear();
                 m_CurrentList = m_ChainQueue.Dequeue();
                 startFlag = true;
@@ -1464,10 +1479,9 @@ public class LWFParts : UIParts
             }
         }
 
-        // If nothing is queued after the last skip point, no new group is started. m_CurrentList
-        // may still hold the last dequeued group, and ChainUpdate resolves that group on its next
-        // frame.
-        if (m_ChainQueue.Count > 0)
+        // The group after the last skip point is already current here, and it is started through
+        // waitStart even when nothing else is queued behind it.
+        if (m_CurrentList != null)
         {
             //skip連続対応
             while (m_CurrentList.Count == 1 && m_CurrentList[0].m_Target == null && m_CurrentList[0].m_Label == "skip")
