@@ -369,7 +369,9 @@ public class Live2DModel : BaseModelUnity {
 
     // byte[]でモデルをロードする
     public void loadModel(byte[] mocBytes) {
-        unloadTextures();
+        if (live2DModel != null) {
+            live2DModel.deleteTextures();
+        }
         try {
             live2DModel = Live2DModelUnity.loadModel(mocBytes);
 
@@ -389,6 +391,7 @@ public class Live2DModel : BaseModelUnity {
         if (modelPath == null || texFiles == null) {
             return;
         }
+        unloadTextures();
         textures = loadTextures(texFiles);
         byte[] mocBytes = FileManager.loadBytes(modelPath);
         loadModel(mocBytes);
