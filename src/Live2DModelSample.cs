@@ -240,9 +240,10 @@ public class Live2DModelSample : MonoBehaviour
 
 		expressions = modelSetting.getExpressionNames();
 
-		// A new helper is created per model; OnEnable sets it up and binds its texture to
-		// planeObject.
-		textureHelper = new Live2DToTextureHelper();
+		// One helper serves every model: the model component stays the same, so OnEnable's setup and
+		// its binding to planeObject keep working after a model change.
+		if (textureHelper == null)
+			textureHelper = new Live2DToTextureHelper();
 		
 		isInitializing = false;
 	}
