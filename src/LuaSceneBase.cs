@@ -19,7 +19,9 @@ public class LuaSceneBase : SceneBase
         // Application.dataPath is the APK file on Android, so the jar:file URL with !/assets/
         // reads scripts packed inside it.
         string luaPath = string.Format("jar:file://{0}!/assets/", Application.dataPath);
-        l.DoFile(luaPath + "Lua/gacha/GachaScene.lua");
+        WWW www = new WWW(luaPath + "Lua/gacha/GachaScene.lua");
+        while (!www.isDone) { }
+        l.DoString(www.text);
         LuaFunction luaFunc = l.GetFunction("test");
         object[] r = luaFunc.Call();
 

@@ -15,6 +15,8 @@ namespace LuaInterface
 
 		public object[] DoFile(string fileName) { return lua.DoFile(fileName); }
 
+		public object[] DoString(string chunk) { return lua.DoString(chunk); }
+
 		public LuaFunction GetFunction(string fullPath)
 		{
 			NLua.LuaFunction function = lua.GetFunction(fullPath);
