@@ -57,7 +57,7 @@ public partial class MasterData : Singleton<MasterData> {
 
 	public	void					InitLocaleText()
 	{
-		var	text	= Resources.Load ("LocaleText.json") as TextAsset;
+		var	text	= Resources.Load ("LocaleText") as TextAsset;
 
 		var		parse	= new JsonParse(text.text);
 
