@@ -83,8 +83,8 @@ public partial class MasterData : Singleton<MasterData> {
 	}
 
 	/// <summary>
-	/// Collects garbage before and after starting the quest loader. The loader runs as its own
-	/// coroutine, so this method does not wait for it.
+	/// Collects garbage before and after running the quest loader. The loader runs as its own
+	/// coroutine, and this method waits for it to finish.
 	/// </summary>
 	private	IEnumerator	QuestDataLoad()
 	{
@@ -93,7 +93,7 @@ public partial class MasterData : Singleton<MasterData> {
 		
 		var	questmanager = Singleton<Quest.QuestManager>.instance;
 			
-		StartCoroutine(questmanager.QuestDataLoader());
+		yield return StartCoroutine(questmanager.QuestDataLoader());
 
 		System.GC.Collect();
 		yield return null;
