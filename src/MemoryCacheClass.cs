@@ -172,8 +172,15 @@ class MemoryCacheClass<T> {
 	
 	public void ClearCacheAll()
 	{
-		// Destroy callbacks are not invoked, and currentSize is not reset.
+		// Destroy callbacks are invoked for every entry, and currentSize is reset.
+		if (destoryFunc != null) {
+			foreach (CacheItem cacheItem in dict.Values) {
+				destoryFunc(cacheItem.item);
+			}
+		}
 		dict.Clear();
+		currentSize = 0;
+		isExistNonRefObject = false;
 	}
 	
 	private string GetKeyByValue(T val)
