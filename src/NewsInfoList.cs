@@ -63,9 +63,9 @@ public class NewsInfoList : MonoBehaviour, UIReceiver
 	private void changeScene(string scene, object[] args = null)
 	{
 		Singleton<SceneManager>.instance.changeScene(scene, args);
-        // m_parent is null when the row comes from NewsInfoScene, so hide() here would throw for
+        // m_parent is null when the row comes from NewsInfoScene, so there is nothing to hide for
         // those rows.
-        m_parent.hide();
+        if (m_parent != null) m_parent.hide();
 	}
 
     // 遷移処理
