@@ -136,12 +136,12 @@ public class OptionScene : SceneBase,UIReceiver
 
 		float v = volume.voiceVolume;
 		// Steps are 0.1 in float, so after many steps v can sit slightly above 0 or below 1 and
-		// the check allows one more step past the end; the display label is still rounded.
+		// the check allows one more step, which is clamped to the range; the display label is still rounded.
 		if (v > 0)
 		{
 			// The clip is played only when the volume actually changed, as an audible preview at
 			// the new level.
-			volume.voiceVolume = v -= 0.1f;
+			volume.voiceVolume = v = Mathf.Max(0f, v - 0.1f);
 			config.Save();
 			Singleton<SoundManager>.instance.playVoice(voiceClip, 1);
 		}
@@ -159,7 +159,7 @@ public class OptionScene : SceneBase,UIReceiver
 		float v = volume.voiceVolume;
 		if (v < 1f)
 		{
-			volume.voiceVolume = v += 0.1f;
+			volume.voiceVolume = v = Mathf.Min(1f, v + 0.1f);
 			config.Save();
 			Singleton<SoundManager>.instance.playVoice(voiceClip, 1);
 		}
@@ -176,7 +176,7 @@ public class OptionScene : SceneBase,UIReceiver
 		float v = volume.bgmVolume;
 		if (v > 0)
 		{
-			volume.bgmVolume = v -= 0.1f;
+			volume.bgmVolume = v = Mathf.Max(0f, v - 0.1f);
 			config.Save();
 		}
 		setVolumeMC("bgmVolMC", v);
@@ -192,7 +192,7 @@ public class OptionScene : SceneBase,UIReceiver
 		float v = volume.bgmVolume;
 		if (v < 1f)
 		{
-			volume.bgmVolume = v += 0.1f;
+			volume.bgmVolume = v = Mathf.Min(1f, v + 0.1f);
 			config.Save();
 		}
 		setVolumeMC("bgmVolMC", v);
@@ -208,7 +208,7 @@ public class OptionScene : SceneBase,UIReceiver
 		float v = volume.seVolume;
 		if (v > 0)
 		{
-			volume.seVolume = v -= 0.1f;
+			volume.seVolume = v = Mathf.Max(0f, v - 0.1f);
 			config.Save();
 		}
 		setVolumeMC("seVolMC", v);
@@ -224,7 +224,7 @@ public class OptionScene : SceneBase,UIReceiver
 		float v = volume.seVolume;
 		if (v < 1f)
 		{
-			volume.seVolume = v += 0.1f;
+			volume.seVolume = v = Mathf.Min(1f, v + 0.1f);
 			config.Save();
 		}
 		setVolumeMC("seVolMC", v);
