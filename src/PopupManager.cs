@@ -662,7 +662,7 @@ public class PopupManager : Singleton<PopupManager>
             this.popupGvgDeckObj = (Instantiate(Resources.Load("Prefabs/PopUpGvgDeck")) as GameObject);
             this.popupGvgDeck = this.popupGvgDeckObj.GetComponentInChildren<PopupGvgDeck>();
         }
-        this.show(this.popupGvgDeck.name, this.popupGvgDeckObj.gameObject);
+        this.show(this.popupGvgDeckObj.name, this.popupGvgDeckObj.gameObject);
         this.popupGvgDeck.setItem(keys, key, position, handler);
     }
 
