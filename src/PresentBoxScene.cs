@@ -620,7 +620,7 @@ public class PresentBoxScene : SceneBase, UIReceiver
 	{
 		Singleton<LWFManager>.instance.SetPushedButton();
 		// 一括受取
-		executePick( m_canPickDataList );
+		executePick( new List<JSON.JsonParse>(m_canPickDataList) );
 
 	}
 
