@@ -142,8 +142,8 @@ public class PvpResultScene : SceneBase, UIReceiver
 		// Favourites use keys 1 to 3.
 		for (int i = 1; i <= 3; i++) {
 			MCharactor favoCharData = favoriteData [i];
-			if (favoriteData != null) {
-				int id = favoriteData [i].pk;
+			if (favoCharData != null) {
+				int id = favoCharData.pk;
 				favoriteParts [i - 1].changeId (id.ToString (), false);
 				favoriteParts [i - 1].changePoseId ("11", true);
 			}
