@@ -18,7 +18,7 @@ public class QuestCharactorDetail : MonoBehaviour
 	{
 		textDict = new GetText("ui_quest_deckselect");
 
-		var container = baseLWF.lwfSearchMovieInstance ("arrowLeftContainer2");
+		var container = baseLWF.lwfSearchMovieInstance ("arrowLeftContainer");
 		// The arrow movies may be absent from this LWF, so each is checked before hiding.
 		if (!ReferenceEquals (container, null)) {
 			container.SetVisible(false);
