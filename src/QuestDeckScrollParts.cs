@@ -210,7 +210,7 @@ public class QuestDeckScrollParts : ScrollParts
 		var top = TweenAnimationDetector.getTweenAnimationDetector(scrollObject).getTranslateObject();
 		// Converts position to a page number and clamps it into 1 to page_max_count, so this count
 		// starts at 1 unlike currentPage.
-		int page = Mathf.FloorToInt((top.transform.position.x + width/2) / width);
+		int page = Mathf.FloorToInt((top.transform.position.x - top.transform.parent.transform.position.x + width/2) / width);
 		if (page > 0) {
 			page = 0;
 		}
