@@ -35,8 +35,8 @@ public class QuestSubScroll : MonoBehaviour
 			break;
 		}
 		gameObject.GetComponent<VScrollParts>().itemPrefab = prefab;
-		// Scrolling input stays off while rows slide in; FinishedScrollPartsItemAnimation or
-		// ResetScroll turns it back on.
+		// Scrolling input stays off while rows slide in; FinishedScrollPartsItemAnimation,
+		// ResetScroll, or this method itself when no row slides in, turns it back on.
 		gameObject.GetComponent<VScrollParts>().removeListener();
 
 		int delayCount = 0;
@@ -122,6 +122,10 @@ public class QuestSubScroll : MonoBehaviour
 				
 				(parts.gameObject).GetComponent<QuestSubList>().questData = j;
 			});
+		if(delayCount == 0) {
+			gameObject.GetComponent<VScrollParts>().setListener();
+			this.is_animetion = false;
+		}
 	}
 	/// <summary>
 	/// Same row fill as setScroll, but without slide-in animation or listener changes, so input
