@@ -44,6 +44,7 @@ public class RaidBattleScene : SceneBase, UIReceiver
     Dictionary<int, BattleDeckData> playerDeck;
     PaymentProduct m_product;
     private bool is_enable_touch = true;
+    private bool is_sending_retry = false;
     string[] zokuseiEffectLabel = new string[] { "", "blue", "red", "green" };
     string[] questResultLabel = new string[] { "", "bad", "good", "great", "excellent" };
 
@@ -505,11 +506,13 @@ public class RaidBattleScene : SceneBase, UIReceiver
                     targetIndex = relation.targetList[i];
                 }
             }
-            // Always two entries are added, so setCutinAnime plays "cutIn2". When only one
-            // character matched, the second entry stays 0.
+            // One entry per matched character, so setCutinAnime plays "cutIn1" or "cutIn2".
             List<int> relationCutinCharaList = new List<int>();
             relationCutinCharaList.Add(targetIndex);
-            relationCutinCharaList.Add(targetIndex2);
+            if (targetCharaID2 != 0)
+            {
+                relationCutinCharaList.Add(targetIndex2);
+            }
             // カットインアニメ追加
             setCutinAnime(lwfParts_raidBattle, "announceBoostStart", "text_boost", relation.name, relationCutinCharaList);
             lwfParts_raidBattle.SetSkipPoint();
@@ -789,6 +792,7 @@ public class RaidBattleScene : SceneBase, UIReceiver
         //死亡演出追加
         if (isDead)
         {
+            chain_list = new List<ChainData>();
             foreach (KeyValuePair<int, int> damageList2 in damageList)
             {
                 int targePosition = BattleSkillCommon.GetTargetPosition(damageList2.Key);
@@ -1193,6 +1197,7 @@ public class RaidBattleScene : SceneBase, UIReceiver
     {
         // Touch was closed by e_okBT; it is opened again for either outcome.
         is_enable_touch = true;
+        is_sending_retry = false;
         // レスポンスが成功していればバトル演出を再生
         if (response.data["is_succeeded"].ToBoolean())
         {
@@ -1213,6 +1218,7 @@ public class RaidBattleScene : SceneBase, UIReceiver
     private void SendFailed(HTTP.ResponseMessage response)
     {
         is_enable_touch = true;
+        is_sending_retry = false;
         GetText popupText = new GetText("ui_quest_send_error");
         Singleton<PopupManager>.instance.showPopup(popupText["MESSAGE"].ToString(),
                                                    popupText["TITLE"].ToString(),
@@ -1223,6 +1229,7 @@ public class RaidBattleScene : SceneBase, UIReceiver
                                                        message.SetData("quest_id", Singleton<Quest.QuestManager>.instance.GetQuestID());
                                                        message.SetData("quest_type", Singleton<Quest.QuestManager>.instance.GetQuestType());
                                                        message.SetData("deck_name", Singleton<Quest.QuestManager>.instance.GetCurrentDeck().Type);
+                                                       is_sending_retry = true;
                                                        message.Send(SendSuccess, SendFailed);
 
                                                        // ポップアップを閉じる
@@ -1374,6 +1381,10 @@ public class RaidBattleScene : SceneBase, UIReceiver
     {
         if (!ev.singleTapEventp() && !ev.longPressEventp())
             return;
+
+        if (is_sending_retry)
+            return;
+        is_sending_retry = true;
 
         Singleton<LWFManager>.instance.SetPushedButton();
         is_enable_touch = false;
