@@ -116,8 +116,16 @@ public class RaidRewardListScene : SceneBase, UIReceiver
         LWF.Movie ballonMC1 = MC("charaBalloonMC1");
         LWF.Movie ballonMC2 = MC("charaBalloonMC2");
 
-        // Exactly two entries show two balloons. Any other count shows only the first, and an
-        // empty list throws at index 0.
+        // Exactly two entries show two balloons. An empty list shows none, and any other count
+        // shows only the first.
+        if (raidRewardData.Count == 0)
+        {
+            ballonMC1.SetVisible(false);
+            ballonMC2.SetVisible(false);
+            SetTag(Tag.CLEAR_REWARD);
+            return;
+        }
+
         if (raidRewardData.Count == 2)
         {
             ballonMC1.SetVisible(true);
