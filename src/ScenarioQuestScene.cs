@@ -304,7 +304,9 @@ public class ScenarioQuestScene : SceneBase, UIReceiver
 		SetTeacherSkillBtn();
 
 		chibiProgress.SetTexture("0_chibi", mcharactor.GetChibiCharaImagePath(), null);
-		SetChibiProgress();
+		if(floorData["execute_count"].ToInt() > 0){
+			SetChibiProgress();
+		}
 
 		CreateLive2DTex();
 	}
@@ -591,17 +593,20 @@ public class ScenarioQuestScene : SceneBase, UIReceiver
 		request.SetData("money", get_money);
 		is_update = false;
 		request.Send(delegate (HTTP.ResponseMessage response) {
+			bool server_ap_empty = false;
 			if(response.data["is_time"].ToBoolean()){
-				// When stamina ran out server-side, the callback returns without UpdateLocalData,
-				// so is_update stays false and the gauges stop refreshing.
+				// When stamina ran out server-side the returned player data is ignored and the
+				// local copy is kept.
 				if(response.data["is_ap_empty"].ToBoolean()){
 					is_ap_empty = true;
-					return;
+					server_ap_empty = true;
 				}
 			}
-			playerAreaData = response.data["player_area"];
-			raidData = response.data["encount_data"];
-			available_point = response.data["available_point"].ToInt();
+			if(!server_ap_empty){
+				playerAreaData = response.data["player_area"];
+				raidData = response.data["encount_data"];
+				available_point = response.data["available_point"].ToInt();
+			}
 			UpdateLocalData();
 
 			// After any popup or animation the flow returns to the chibi selection.
