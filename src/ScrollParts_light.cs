@@ -135,9 +135,12 @@ public abstract class ScrollParts_light : UIParts
 			sc.ClearChildren();
 		}
 		// An empty or negative count leaves the list cleared with childrenNum at 0 and no rows,
-		// scroll bar or callback set.
+		// scroll bar or callback set, and shows the empty-list message.
 		if (itemNum <= 0)
+		{
+			sc.ShowNoneDataText(true);
 			return sc;
+		}
 		
 		// ２のたくさんのスクロールに比んでのパフォーマンスを改善のリスト用
 		GameObject first = sc.addChild(sc.createItem());
