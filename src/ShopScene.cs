@@ -195,7 +195,7 @@ public class ShopScene : SceneBase, UIReceiver
 
 			phd.productId = log ["product_id"].ToString ();
 
-			foreach (PaymentProduct product in PaymentProductManager.products) {
+			foreach (PaymentProduct product in PaymentProductManager.products ?? new List<PaymentProduct> ()) {
 				if (product.ProductId == log ["product_id"].ToString ()) {
 					phd.title = product.Title;
 					break;
@@ -344,6 +344,7 @@ public class ShopScene : SceneBase, UIReceiver
             Singleton<LWFManager>.instance.SetPushedButton();
             // productNo comes from the chargeNBT handler (0..5); fewer than six products would
             // make the higher buttons index past the list.
+            if (this.products == null || productNo >= this.products.Count) { return; }
             m_product = this.products[productNo];
             this.exexutePayment();
         }
@@ -461,20 +462,20 @@ public class ShopScene : SceneBase, UIReceiver
         JSON.JsonParse history = rareMedalHistory[this.exchangeSelectedData["id"].ToString()];
         if (history != null)
         {
-            // The checks run day, month, total in order and each overwrites cmax, so the last
-            // positive limit wins rather than the smallest one.
+            // The checks run day, month, total in order and each keeps the smaller of cmax and
+            // its remaining allowance, so the smallest positive limit wins.
             if (this.exchangeSelectedData["limit_of_day"].ToInt() > 0)
             {
                 // Remaining allowance, e.g. limit_of_day 3 with count_of_day 1 gives 2.
-                cmax = this.exchangeSelectedData["limit_of_day"].ToInt() - history ["count_of_day"].ToInt ();
+                cmax = Math.Min(cmax, this.exchangeSelectedData["limit_of_day"].ToInt() - history ["count_of_day"].ToInt ());
             }
             if (this.exchangeSelectedData["limit_of_month"].ToInt() > 0)
             {
-                cmax = this.exchangeSelectedData["limit_of_month"].ToInt() - history ["count_of_month"].ToInt ();
+                cmax = Math.Min(cmax, this.exchangeSelectedData["limit_of_month"].ToInt() - history ["count_of_month"].ToInt ());
             }
             if (this.exchangeSelectedData["limit"].ToInt() > 0)
             {
-                cmax = this.exchangeSelectedData["limit"].ToInt() - history ["count"].ToInt ();
+                cmax = Math.Min(cmax, this.exchangeSelectedData["limit"].ToInt() - history ["count"].ToInt ());
             }
         }
         else
