@@ -60,6 +60,8 @@ public class SoundManager : Singleton<SoundManager>
 	
 	private int mainBGMChannel = 0;
 	
+	private Coroutine[] bgmFadeOut = new Coroutine[Seisyunhime.MaxBGM];
+	
 	//Factory that makes and spawns sound engine components
 	private UnityEngine.GameObject audioObject;
 	
@@ -142,6 +144,12 @@ public class SoundManager : Singleton<SoundManager>
 	//===========================================================
 	public void playBGM(AudioClip clip)
 	{
+		if (bgmFadeOut[mainBGMChannel] != null)
+		{
+			StopCoroutine(bgmFadeOut[mainBGMChannel]);
+			bgmFadeOut[mainBGMChannel] = null;
+		}
+		bgmSource[mainBGMChannel].volume = volume.bgmVolume;
 		bgmSource[mainBGMChannel].clip = clip;
 		bgmSource[mainBGMChannel].Play();
 		// Starts the restart-on-stop coroutine by name, so StopCoroutine("checkLoopBGM") can stop
@@ -215,10 +223,15 @@ public class SoundManager : Singleton<SoundManager>
 	{
 		if (bgmSource[mainBGMChannel].isPlaying)
 		{
-			StartCoroutine(FadeOut(bgmSource[mainBGMChannel], Seisyunhime.BgmCrossFadeTime));
+			bgmFadeOut[mainBGMChannel] = StartCoroutine(FadeOut(bgmSource[mainBGMChannel], Seisyunhime.BgmCrossFadeTime));
 			// Two channels alternate: the old one fades out while the new one fades in, e.g.
 			// channel 0 fades out and channel 1 fades in.
 			mainBGMChannel = (mainBGMChannel + 1) % Seisyunhime.MaxBGM;
+		}
+		if (bgmFadeOut[mainBGMChannel] != null)
+		{
+			StopCoroutine(bgmFadeOut[mainBGMChannel]);
+			bgmFadeOut[mainBGMChannel] = null;
 		}
 		bgmSource[mainBGMChannel].volume = 0f;
 		bgmSource[mainBGMChannel].clip = clip;
@@ -251,7 +264,7 @@ public class SoundManager : Singleton<SoundManager>
 				});
 		}
 		else {
-			StartCoroutine(FadeOut(bgmSource[mainBGMChannel], Seisyunhime.BgmCrossFadeTime));
+			bgmFadeOut[mainBGMChannel] = StartCoroutine(FadeOut(bgmSource[mainBGMChannel], Seisyunhime.BgmCrossFadeTime));
 			bgmPath = shortPath;
 		}
 	}
@@ -357,11 +370,12 @@ public class SoundManager : Singleton<SoundManager>
 	public int getVoiceAudioChannel()
 	{
 		int index = 0;
-		// Skips the currently reserved channel and reserves the result, so two callers do not get
-		// the same free channel; -1 clears the reservation.
+		// Skips the currently reserved channel and channels whose clip is still loading, and
+		// reserves the result, so two callers do not get the same free channel; -1 clears the
+		// reservation.
 		for (; index< voiceSources.Length; index++ ) {
 			if (index != reserveVoiceAudioChannel &&
-			    !voiceSources[index].isPlaying) {
+			    !voiceSources[index].isPlaying && !shouldVoicePlay[index]) {
 				break;
 			}
 		}
@@ -388,7 +402,9 @@ public class SoundManager : Singleton<SoundManager>
 	{
 		// チャンネルを指定されていなければ 空いてそうなチャンネルを選択
 		if (-1 == channel) {
+			int reserved = reserveVoiceAudioChannel;
 			channel = getVoiceAudioChannel();
+			reserveVoiceAudioChannel = reserved;
 		}
 		
 		// Playing on the reserved channel uses up the reservation.
@@ -408,7 +424,9 @@ public class SoundManager : Singleton<SoundManager>
 	{
 		// チャンネルを指定されていなければ 空いてそうなチャンネルを選択
 		if (-1 == channel) {
+			int reserved = reserveVoiceAudioChannel;
 			channel = getVoiceAudioChannel();
+			reserveVoiceAudioChannel = reserved;
 		}
 		
 		if (channel == reserveVoiceAudioChannel) {
