@@ -523,7 +523,7 @@ public class StoryPlayerScene :SceneBase , UIReceiver
         /// nothing after it still matches with an empty command. A line with no prefix fails to
         /// match and is treated as dialogue.
         /// </summary>
-        static Regex lineRegexp = new Regex("(?<prefix>(#|@))\\s*((?<command>\\S+)\\s+(?<args>.*)|(?<command>\\S+)|)");
+        static Regex lineRegexp = new Regex("^(?<prefix>(#|@))\\s*((?<command>\\S+)\\s+(?<args>.*)|(?<command>\\S+)|)");
 
         public void cleanup(){
             for(int i=0; i<personBases.Length; ++i){
