@@ -17,6 +17,7 @@ public class TotalResultDisp : MonoBehaviour
 		titleMC.GotoAndStop(type);
 		titleLwf.SetText("text_score", score);
 		if(rank>0){
+			medalMC.SetVisible(true);
 			medalMC.GotoAndStop(rank);
 		}else{
 			medalMC.SetVisible(false);
