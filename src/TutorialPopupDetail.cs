@@ -18,9 +18,9 @@ public class TutorialPopupDetail : MonoBehaviour
 		lwfParts.SetText("text_schoolName", mCharactor.Text["GROUP_NAME"]);
 		lwfParts.SetText("text_schoolYear", mCharactor.Text["CLASS_NAME"]);
 		lwfParts.SetText("text_studentNumber", mCharactor.Text["STUDENT_NUMBER"]);
-		lwfParts.SetText("text_birthday", mCharactor.Text["GROUP_NAME"]);
+		lwfParts.SetText("text_birthday", mCharactor.Text["BIRTHDAY"]);
 		lwfParts.SetText("text_constellation", mCharactor.Text["CONSTELLATION"]);
-		lwfParts.SetText("text_blood", mCharactor.Text["BIRTHDAY"]);
+		lwfParts.SetText("text_blood", mCharactor.Text["BLOOD_TYPE"]);
 		lwfParts.SetText("text_graduate", mCharactor.Text["BIRTHPLACE_DETAIL"]);
 		// Height, weight and three sizes share one field, separated by single spaces.
 		lwfParts.SetText("text_size", mCharactor.Text["HEIGHT"] + " " + mCharactor.Text["WEIGHT"] + " " + mCharactor.Text["THREE_SIZE"]);
