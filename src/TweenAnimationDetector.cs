@@ -63,8 +63,8 @@ public class TweenAnimationDetector : MonoBehaviour {
 		if (tweenObjects.ContainsKey (o.name)) {
 			tweenObjects.Remove (o.name);
 			// Children are handed to the wrapper's parent so only the wrapper itself is destroyed.
-			foreach(Transform t in o.transform){
-				t.parent = o.transform.parent;
+			while(o.transform.childCount > 0){
+				o.transform.GetChild(0).parent = o.transform.parent;
 			}
 		}
 		GameObject.Destroy (o);
