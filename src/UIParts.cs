@@ -274,6 +274,9 @@ public abstract class UIParts : MonoBehaviour, GestureObserver.IGestureListener,
 		if (detector != null) {
 			detector.stopAnimations();
 			obj = detector.getRoot();
+			if (obj == null) {
+				obj = gameObject;
+			}
 		}else{
 			obj = gameObject;
 		}
