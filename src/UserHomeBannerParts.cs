@@ -150,6 +150,12 @@ public class UserHomeBannerParts : UIParts
 
 		max_index = data_list.Count;
 		bannerTextures = new Texture2D[max_index];
+		if (max_index == 0) {
+			current_index = 0;
+			is_down = false;
+			is_sleep = true;
+			return;
+		}
 
 		//バナー本体の画像作成
 		foreach (JSON.JsonParse banner_data in data_list) {
@@ -536,9 +542,11 @@ public class UserHomeBannerParts : UIParts
 		wait_time = 0;
 		is_anime = false;
 		GameObject obj = TweenAnimationDetector.getTweenAnimationDetector(scrollObject).getTranslateObject();
-		// This hard-coded -186 plays the role of the -width/2 rest position, so it only lines up
-		// when width is 372.
-		obj.transform.localPosition = new Vector3 (-186f , 0f, 0f);
+		// The strip rests at -width/2, the same rest position used by slides and snap-back.
+		obj.transform.localPosition = new Vector3 (-width / 2 , 0f, 0f);
+		if (max_index == 0) {
+			return;
+		}
 
 		// Three items are reused as previous, current and next. Item i shows the texture at
 		// current_index + i - 1, and the index wraps at both ends.
