@@ -24,6 +24,12 @@ public class UserHomeCharaMessage : MonoBehaviour
 		}
 	}
 
+	public void OnEnable() {
+		if(!isInit) {
+			StartCoroutine(localInit());
+		}
+	}
+
 	/// <summary>
 	/// 初期化
 	/// </summary>
@@ -32,7 +38,7 @@ public class UserHomeCharaMessage : MonoBehaviour
 		// The loop waits frame by frame until the LWF instance exists, then replays the text
 		// cached before that point.
 		while(true) {
-			if(null != lwfParts.lwfObject.lwf) {
+			if(null != lwfParts.lwfObject && null != lwfParts.lwfObject.lwf) {
 				break;
 			}
 			yield return null;
@@ -57,6 +63,10 @@ public class UserHomeCharaMessage : MonoBehaviour
 	}
 
 	private void SetText(string name, string text) {
+		if(!isInit) {
+			textCache[name] = text;
+			return;
+		}
 		lwfParts.SetText(name, text);
 	}
 }
