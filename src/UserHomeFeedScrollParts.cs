@@ -35,9 +35,10 @@ public class UserHomeFeedScrollParts : ScrollParts
 		}
 		
 		float width = 0f;
-		// Every child's width is summed, not only the preceding ones, so each position depends on
-		// the whole list.
+		// Only the widths of the children before this one are summed, so each position depends on
+		// the preceding children.
 		foreach( GameObject obj in this.children ){
+			if( obj == o ) break;
 			UIParts p = obj.GetComponent<UIParts>();
 			width += p.getWidth();
 		}
