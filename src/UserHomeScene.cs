@@ -268,7 +268,7 @@ public class UserHomeScene : SceneBase, UIReceiver
 							{
 									// Update starts the random motion only once this flag is set
 									// and the model reports it is initialized.
-									if (!model.isInitialized()) isFirstMotion = true;
+									isFirstMotion = true;
 							}
 					}
 			});
@@ -281,7 +281,7 @@ public class UserHomeScene : SceneBase, UIReceiver
 			// 「あなたと御奉仕しているわ」モーション
 			if (DispNewsPopup() == false)
 			{
-					if (model.isInitialized()) isFirstMotion = true;
+					isFirstMotion = true;
 			}
 		}
 		
