@@ -328,14 +328,11 @@ public class VScrollParts : ScrollParts, SwipeDetector.ISwipeUpDownListener {
 	public void toBottom() {
 		GameObject translateObject = TweenAnimationDetector.getTweenAnimationDetector(scrollObject).getTranslateObject();
 
-		var spos = Camera.main.WorldToScreenPoint(translateObject.transform.position);
-		// Uses the content height as a screen y, then converts it to world space. With time 0 the
+		// Moves to the bottom stop in local space, as the drag and fling clamps do. With time 0 the
 		// move is applied at once.
-		float y = getScrollObjectHeight();
-		Vector3 pos = Camera.main.ScreenToWorldPoint(new Vector3(spos.x, y, spos.z));
-		pos.z = translateObject.transform.position.z;
+		float y = getFixedYWhenOverTail();
 
-		iTween.MoveTo(translateObject, iTween.Hash("y", pos.y, "time", 0f, 
+		iTween.MoveTo(translateObject, iTween.Hash("y", y, "time", 0f, "islocal", true, 
 			"onupdate", "scrollUpdateCallback", "onupdatetarget", this.gameObject,
 			"oncomplete", "scrollEndCallback", "oncompletetarget", this.gameObject));
 	}
@@ -357,9 +354,9 @@ public class VScrollParts : ScrollParts, SwipeDetector.ISwipeUpDownListener {
 		var top = getTop();
 		var tail = getTail();
 		var childHeight = child.getHeight();
-		// topMargin is counted again on top of getTop(). With top 380, height 100, vMargin 10 and
-		// index 3, y = 380 + 330 + 20 = 730, then it is clamped to the tail.
-		float y = top + index*childHeight + vMargin*index + topMargin;
+		// getTop() already includes topMargin. With top 380, height 100, vMargin 10 and
+		// index 3, y = 380 + 330 = 710, then it is clamped to the tail.
+		float y = top + index*childHeight + vMargin*index;
 		if (y < top) {
 			y = top;
 		}
