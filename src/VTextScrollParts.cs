@@ -36,10 +36,12 @@ public class VTextScrollParts : ScrollParts, SwipeDetector.ISwipeUpDownListener 
 			return Vector3.zero;
 		}
 
-		// y is the total height of all children, not only those above o, so every child gets the
-		// same base before the index margin.
+		// y is the total height of the children above o, before the index margin.
 		float y = 0f;
 		foreach (var child in children) {
+			if (child == o) {
+				break;
+			}
 			var childUIParts = child.GetComponent<UIParts>();
 			y += childUIParts.getHeight();
 		}
