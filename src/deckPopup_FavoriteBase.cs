@@ -42,15 +42,18 @@ public class DeckPopup_FavoriteBase : MonoBehaviour, UIReceiver {
 		lwfParts.SetText("text_popularity", data.Data["popularity"].ToString());
 		lwfParts.SetText("text_title", data.Text["TITLE_NAME"]);
 		lwfParts.SetTexture("0_memberImg", data.Charactor.GetImagePath(ImageSize.Medium));
-		// The preview keeps the first 13 characters plus "..."; Substring throws if the comment is
-		// shorter than 13 characters.
-		string aboutMe = data.Charactor.Comments["about_me"].ToString().Substring(0, 13);
+		// The preview keeps the first 13 characters plus "..."; a comment shorter than 13
+		// characters is kept whole.
+		string aboutMe = data.Charactor.Comments["about_me"].ToString();
+		aboutMe = aboutMe.Substring(0, Mathf.Min(13, aboutMe.Length));
 		aboutMe += "...";
 		lwfParts.SetText("text_myProfileVoice", aboutMe);
-		string appeal = data.Charactor.Comments["appeal"].ToString().Substring(0, 13);
+		string appeal = data.Charactor.Comments["appeal"].ToString();
+		appeal = appeal.Substring(0, Mathf.Min(13, appeal.Length));
 		appeal += "...";
 		lwfParts.SetText("text_appealVoice", appeal);
-		string aspiration = data.Charactor.Comments["aspiration"].ToString().Substring(0, 13);
+		string aspiration = data.Charactor.Comments["aspiration"].ToString();
+		aspiration = aspiration.Substring(0, Mathf.Min(13, aspiration.Length));
 		aspiration += "...";
 		lwfParts.SetText("text_wishVoice", aspiration);
 		lwfParts.SetText("text_belong1", data.Charactor.Text["CLUB_CATEGORY"]);
