@@ -410,6 +410,7 @@ public class PopupRecovery : MonoBehaviour, UIReceiver {
 		LWFManager.instance.SetPushedButton();
 		// Buttons charge1 to charge6 map to indexes 0 to 5. These must match the order used by
 		// processPaymentOfItem, where charge i shows products[i-1].
+		if (PaymentProductManager.products == null || productNo >= PaymentProductManager.products.Count) { return; }
 		m_product = PaymentProductManager.products[productNo];
 
 		this.executePayment();
@@ -526,7 +527,7 @@ public class PopupRecovery : MonoBehaviour, UIReceiver {
 	private void processPaymentOfItem(LWFParts newpopup){
 		var i = 1;
 		// The movie names count up from 1, so product n is shown in "charge{n}MC".
-		foreach (var product in PaymentProductManager.products)
+		foreach (var product in PaymentProductManager.products ?? new List<PaymentProduct>())
 		{
 			// Movieの取得.
 			var popUp = newpopup.lwfSearchMovieInstance("charge" + i.ToString() + "MC");

@@ -1321,7 +1321,7 @@ public class RaidBattleScene : SceneBase, UIReceiver
     {
         // 課金商品を取得し，ポップへ設定
         int count = 1;
-        foreach (PaymentProduct product in PaymentProductManager.products)
+        foreach (PaymentProduct product in PaymentProductManager.products ?? new List<PaymentProduct>())
         {
             LWF.Movie mc = newpopup.lwfSearchMovieInstance("charge" + count.ToString() + "MC");
             newpopup.SetTextFit(mc, "text_chargeNum", product.Title);
@@ -1456,6 +1456,7 @@ public class RaidBattleScene : SceneBase, UIReceiver
             return;
 
         Singleton<LWFManager>.instance.SetPushedButton();
+        if (PaymentProductManager.products == null || productNo >= PaymentProductManager.products.Count) { return; }
         m_product = PaymentProductManager.products[productNo];
         exexutePayment();
     }
