@@ -114,7 +114,7 @@ public class BossBattleScene : SceneBase , UIReceiver
 
 		// Boss data is reloaded on every start, which resets its points, clear flag and skill use
 		// counts.
-		TextAsset bossfile = Resources.Load("boss.json") as TextAsset;
+		TextAsset bossfile = Resources.Load("boss") as TextAsset;
 		this.boss = new BossParam(new JsonParse(bossfile.text));
 
 		InitParam ();
