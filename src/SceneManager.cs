@@ -866,7 +866,7 @@ public class SceneManager : Singleton<SceneManager> {
 		
 		//クエストサーバからデータ取ってくる
 		Quest.QuestManager tmp = Singleton<Quest.QuestManager>.instance;
-		StartCoroutine(tmp.QuestDataLoader());
+		yield return StartCoroutine(tmp.QuestDataLoader());
 		
 		yield return null;
 
