@@ -212,7 +212,7 @@ public class AlbumScrollParts : ScrollParts {
 		GameObject translateObject = TweenAnimationDetector.getTweenAnimationDetector(scrollObject).getTranslateObject();
 		// Rounds to the nearest page. With width 640, x = -320 gives page 1 and x = -960 gives
 		// page 2. The result is clamped to between 1 and page_max_count.
-		int pageNumber = Mathf.FloorToInt((translateObject.transform.position.x + (float)width / 2.0f) / (float)width + 0.5f);
+		int pageNumber = Mathf.FloorToInt((translateObject.transform.position.x - translateObject.transform.parent.transform.position.x + (float)width / 2.0f) / (float)width + 0.5f);
 		if(pageNumber > 0){
 			pageNumber = 0;
 		}else if(pageNumber <= -page_max_count){
