@@ -210,6 +210,9 @@ public class GuildLeaveTests : PlayerRun
 		int accepted = lines.IndexOf("request POST /api/guild/organizer/accept/master/ 200"), led = lines.IndexOf("text lwfObject text_notify: You are now the guild leader.");
 		Assert.True(denied > lines.IndexOf("text lwfObject text_agreement: Become the guild leader?") && declined > denied && accepted > declined && led > accepted);
 		Assert.DoesNotContain("popup Popup.PopUpGuildAgreement", lines.Skip(denied).Take(declined - denied).Concat(lines.Skip(accepted).Take(led - accepted)));
+		// Each answer redraws the guild top from the guild fetched again, not from the one cached before it.
+		int deniedIndex = lines.IndexOf("request GET /api/guild/index/ 200", denied), acceptedIndex = lines.IndexOf("request GET /api/guild/index/ 200", accepted);
+		Assert.True(deniedIndex > denied && deniedIndex < accepted && acceptedIndex > accepted && acceptedIndex < lines.IndexOf("request GET /api/player/detail/1 200"));
 		// The expel list's row of the player (not the leader) opens the player's own page: in the guild, at its member list's level.
 		var own = lines.Skip(lines.IndexOf("request GET /api/player/detail/1 200")).ToList();
 		Assert.Contains("text lwfObject text_guild_profile: Tea Club", own);
