@@ -149,14 +149,14 @@ public class GachaMovie : AbstractMovie {
             string targetMovieName = "blue";
             switch (card.Rarity.pk)
             {
-                case (int)c.RARITY.PRINCESS:
-                case (int)c.RARITY.ULTIMATE:
+                case (int)CardConst.RARITY.PRINCESS:
+                case (int)CardConst.RARITY.ULTIMATE:
                     targetMovieName = "rainbow";
                     break;
-                case (int)c.RARITY.SUPER:
+                case (int)CardConst.RARITY.SUPER:
                     targetMovieName = "gold";
                     break;
-                case (int)c.RARITY.RARE:
+                case (int)CardConst.RARITY.RARE:
                     targetMovieName = "silver";
                     break;
             }
@@ -174,16 +174,16 @@ public class GachaMovie : AbstractMovie {
                 
                     switch (card.Rarity.pk)
                     {
-                        case (int)c.RARITY.PRINCESS:
+                        case (int)CardConst.RARITY.PRINCESS:
                             movie_serifAnim = 213;
                             break;
-                        case (int)c.RARITY.ULTIMATE:
+                        case (int)CardConst.RARITY.ULTIMATE:
                             movie_serifAnim = 170;
                             break;
-                        case (int)c.RARITY.SUPER:
+                        case (int)CardConst.RARITY.SUPER:
                             movie_serifAnim = 127;
                             break;
-                        case (int)c.RARITY.RARE:
+                        case (int)CardConst.RARITY.RARE:
                             movie_serifAnim = 84;
                             break;
                         default:
@@ -336,11 +336,11 @@ public class GachaMovie : AbstractMovie {
 		}
 		
 		// 背景を変える
-        if (highestRarityCard.Rarity.pk > (int)c.RARITY.ULTIMATE)
+        if (highestRarityCard.Rarity.pk > (int)CardConst.RARITY.ULTIMATE)
         {
             lwfParts.SetTexture("_bg_image", "Images/Background/bg_rainbow");
         }
-        else if (highestRarityCard.Rarity.pk > (int)c.RARITY.RARE)
+        else if (highestRarityCard.Rarity.pk > (int)CardConst.RARITY.RARE)
         {
 			lwfParts.SetTexture("_bg_image", "Images/Background/bg_yuyake");
         }
@@ -379,14 +379,14 @@ public class GachaMovie : AbstractMovie {
                 string targetMovieName = "blue";
                 switch (rarity)
                 {
-                    case (int)c.RARITY.PRINCESS:
-                    case (int)c.RARITY.ULTIMATE:
+                    case (int)CardConst.RARITY.PRINCESS:
+                    case (int)CardConst.RARITY.ULTIMATE:
                         targetMovieName = "rainbow";
                         break;
-                    case (int)c.RARITY.SUPER:
+                    case (int)CardConst.RARITY.SUPER:
                         targetMovieName = "gold";
                         break;
-                    case (int)c.RARITY.RARE:
+                    case (int)CardConst.RARITY.RARE:
                         targetMovieName = "silver";
                         break;
                 }
@@ -465,16 +465,16 @@ public class GachaMovie : AbstractMovie {
                 string movie_movieReverseAnim = "reverse_newCard";
                 switch (rarity)
                 {
-                    case (int)c.RARITY.PRINCESS:
+                    case (int)CardConst.RARITY.PRINCESS:
                         movie_movieReverseAnim = "princessRareReverse_newCard";
                         break;
-                    case (int)c.RARITY.ULTIMATE:
+                    case (int)CardConst.RARITY.ULTIMATE:
                         movie_movieReverseAnim = "ultimateRareReverse_newCard";
                         break;
-                    case (int)c.RARITY.SUPER:
+                    case (int)CardConst.RARITY.SUPER:
                         movie_movieReverseAnim = "superRareReverse_newCard";
                         break;
-                    case (int)c.RARITY.RARE:
+                    case (int)CardConst.RARITY.RARE:
                         movie_movieReverseAnim = "rareReverse_newCard";
                         break;
                     default:
@@ -566,16 +566,16 @@ public class GachaMovie : AbstractMovie {
 
             switch (rarity)
             {
-                case (int)c.RARITY.PRINCESS:
+                case (int)CardConst.RARITY.PRINCESS:
                     movie_movieReverseAnim = "princessRareReverse_newCard";
                     break;
-                case (int)c.RARITY.ULTIMATE:
+                case (int)CardConst.RARITY.ULTIMATE:
                     movie_movieReverseAnim = "ultimateRareReverse_newCard";
                     break;
-                case (int)c.RARITY.SUPER:
+                case (int)CardConst.RARITY.SUPER:
                     movie_movieReverseAnim = "superRareReverse_newCard";
                     break;
-                case (int)c.RARITY.RARE:
+                case (int)CardConst.RARITY.RARE:
                     movie_movieReverseAnim = "rareReverse_newCard";
                     break;
                 default:
@@ -749,16 +749,16 @@ public class GachaMovie : AbstractMovie {
 
         switch (rarity)
         {
-            case (int)c.RARITY.RARE:
+            case (int)CardConst.RARITY.RARE:
                 targetFrameName = "r";
                 break;
-            case (int)c.RARITY.SUPER:
+            case (int)CardConst.RARITY.SUPER:
                 targetFrameName = "sr";
                 break;
-            case (int)c.RARITY.ULTIMATE:
+            case (int)CardConst.RARITY.ULTIMATE:
                 targetFrameName = "ur";
                 break;
-            case (int)c.RARITY.PRINCESS:
+            case (int)CardConst.RARITY.PRINCESS:
                 targetFrameName = "pr";
                 break;
         }
@@ -793,16 +793,16 @@ public class GachaMovie : AbstractMovie {
 
             switch (rarity)
             {
-                case (int)c.RARITY.PRINCESS:
+                case (int)CardConst.RARITY.PRINCESS:
                     movie_movieAnim = "princessRareReverse";
                     break;
-                case (int)c.RARITY.ULTIMATE:
+                case (int)CardConst.RARITY.ULTIMATE:
                     movie_movieAnim = "ultimateRareReverse";
                     break;
-                case (int)c.RARITY.SUPER:
+                case (int)CardConst.RARITY.SUPER:
                     movie_movieAnim = "superRareReverse";
                     break;
-                case (int)c.RARITY.RARE:
+                case (int)CardConst.RARITY.RARE:
                     movie_movieAnim = "rareReverse";
                     break;
                 default:
@@ -867,7 +867,7 @@ public class GachaMovie : AbstractMovie {
 
         chibi.parent.GotoAndPlay(nextFrameLabel);
 
-        if (highestRarityCard.Rarity.pk > (int)c.RARITY.RARE)
+        if (highestRarityCard.Rarity.pk > (int)CardConst.RARITY.RARE)
 		{
             LWF.Movie bgMC = chibi.parent.SearchMovieInstance("bg1_2", true);
             bgMC.GotoAndPlay(2);
@@ -922,7 +922,7 @@ public class GachaMovie : AbstractMovie {
                 
                 // This value is always replaced by the odds roll below. Only the roll decides
                 // which chibi plays.
-                if (highestRarityCard.Rarity.pk >= (int)c.RARITY.RARE)
+                if (highestRarityCard.Rarity.pk >= (int)CardConst.RARITY.RARE)
                 {
                     targetMovieName = up;
                 }
@@ -1074,16 +1074,16 @@ public class GachaMovie : AbstractMovie {
 
                 switch (rarity)
                 {
-                    case (int)c.RARITY.PRINCESS:
+                    case (int)CardConst.RARITY.PRINCESS:
                         movie_movieAnimEnd = "princessRareReverse_newCardEnd";
                         break;
-                    case (int)c.RARITY.ULTIMATE:
+                    case (int)CardConst.RARITY.ULTIMATE:
                         movie_movieAnimEnd = "ultimateRareReverse_newCardEnd";
                         break;
-                    case (int)c.RARITY.SUPER:
+                    case (int)CardConst.RARITY.SUPER:
                         movie_movieAnimEnd = "superRareReverse_newCardEnd";
                         break;
-                    case (int)c.RARITY.RARE:
+                    case (int)CardConst.RARITY.RARE:
                         movie_movieAnimEnd = "rareReverse_newCardEnd";
                         break;
                     default:
@@ -1128,16 +1128,16 @@ public class GachaMovie : AbstractMovie {
 
                     switch (rarity)
                     {
-                        case (int)c.RARITY.PRINCESS:
+                        case (int)CardConst.RARITY.PRINCESS:
                             movie_movieAnimEnd = "princessRareReverseEnd";
                             break;
-                        case (int)c.RARITY.ULTIMATE:
+                        case (int)CardConst.RARITY.ULTIMATE:
                             movie_movieAnimEnd = "ultimateRareReverseEnd";
                             break;
-                        case (int)c.RARITY.SUPER:
+                        case (int)CardConst.RARITY.SUPER:
                             movie_movieAnimEnd = "superRareReverseEnd";
                             break;
-                        case (int)c.RARITY.RARE:
+                        case (int)CardConst.RARITY.RARE:
                             movie_movieAnimEnd = "rareReverseEnd";
                             break;
                         default:
@@ -1165,18 +1165,18 @@ public class GachaMovie : AbstractMovie {
     {
         // Thresholds must ascend and end at 100 so every roll from 0 to 99 matches one. NOMAL
         // {100,0,0,0} mostly chooses index 0, which means no stars.
-        m_FirstEffectOdds.Add((int)c.RARITY.NOMAL, new int[]{100, 0, 0, 0});
-        m_FirstEffectOdds.Add((int)c.RARITY.HIGH_NOMAL, new int[]{100, 0, 0, 0});
-        m_FirstEffectOdds.Add((int)c.RARITY.RARE, new int[]{80, 99, 100, 0});
-        m_FirstEffectOdds.Add((int)c.RARITY.SUPER, new int[]{30, 75, 95, 100});
-        m_FirstEffectOdds.Add((int)c.RARITY.ULTIMATE, new int[]{10, 25, 45, 100});
-        m_FirstEffectOdds.Add((int)c.RARITY.PRINCESS, new int[]{5, 15, 30, 100});
+        m_FirstEffectOdds.Add((int)CardConst.RARITY.NOMAL, new int[]{100, 0, 0, 0});
+        m_FirstEffectOdds.Add((int)CardConst.RARITY.HIGH_NOMAL, new int[]{100, 0, 0, 0});
+        m_FirstEffectOdds.Add((int)CardConst.RARITY.RARE, new int[]{80, 99, 100, 0});
+        m_FirstEffectOdds.Add((int)CardConst.RARITY.SUPER, new int[]{30, 75, 95, 100});
+        m_FirstEffectOdds.Add((int)CardConst.RARITY.ULTIMATE, new int[]{10, 25, 45, 100});
+        m_FirstEffectOdds.Add((int)CardConst.RARITY.PRINCESS, new int[]{5, 15, 30, 100});
         
-        m_chibiSuccessOdds.Add((int)c.RARITY.NOMAL, 0);
-        m_chibiSuccessOdds.Add((int)c.RARITY.HIGH_NOMAL, 0);
-        m_chibiSuccessOdds.Add((int)c.RARITY.RARE, 1);
-        m_chibiSuccessOdds.Add((int)c.RARITY.SUPER, 60);
-        m_chibiSuccessOdds.Add((int)c.RARITY.ULTIMATE, 80);
-        m_chibiSuccessOdds.Add((int)c.RARITY.PRINCESS, 95);
+        m_chibiSuccessOdds.Add((int)CardConst.RARITY.NOMAL, 0);
+        m_chibiSuccessOdds.Add((int)CardConst.RARITY.HIGH_NOMAL, 0);
+        m_chibiSuccessOdds.Add((int)CardConst.RARITY.RARE, 1);
+        m_chibiSuccessOdds.Add((int)CardConst.RARITY.SUPER, 60);
+        m_chibiSuccessOdds.Add((int)CardConst.RARITY.ULTIMATE, 80);
+        m_chibiSuccessOdds.Add((int)CardConst.RARITY.PRINCESS, 95);
     }
 }

@@ -1,7 +1,7 @@
 /// <summary>
 /// Card constants as GachaMovie names them.
 /// </summary>
-public class c
+public class CardConst
 {
 	/// <summary>
 	/// The card rarity ids of CommonConst.
