@@ -245,7 +245,7 @@ public class CombineScene : SceneBase, UIReceiver
 		if (!m_isBaseSelected) { return; }
 		GetText textDict = new GetText("ui_combine");
 		Singleton<LWFManager>.instance.SetPushedButton();
-		bool isSuccess = true;
+		bool noneSelected = true;
 
 		Singleton<LWFManager>.instance.SetPushedButton();
 		
@@ -427,8 +427,8 @@ public class CombineScene : SceneBase, UIReceiver
 		}
 		
 		// フルでセレクトされなかったケース
-		isSuccess = (sortedDatas.Count == 0);
-		if (isSuccess)
+		noneSelected = (sortedDatas.Count == 0);
+		if (noneSelected)
 		{
 			//ここまでに選択されている部分を復元する
 			BuildupCalc.instance.Reset();
