@@ -243,26 +243,26 @@ public class BlogScene : SceneBase, UIReceiver
 				if (m_readStoryItem.storyData.rankList.Count == m_readStoryItem.storyData.readRankList.Count) {
 					// Here true means every story is fully read, so the alert is hidden when the
 					// value is true.
-					bool alertActive = true;
+					bool allRead = true;
 					foreach (StoryData data in m_storyList) {
 						if (data.rankList.Count != data.readRankList.Count) //rankListの数もある（ストーリーの件数とその既読件数が同数の場合）
 						{
-							alertActive = false;
+							allRead = false;
 							break;
 						}
 					}
-					if (alertActive) {
+					if (allRead) {
 						foreach (StoryData data in m_introStoryList) {
 							if (data.rankList.Count != data.readRankList.Count) //rankListの数もある（ストーリーの件数とその既読件数が同数の場合）
 							{
-								alertActive = false;
+								allRead = false;
 							}
 						}
 					}
-					baseLWF.lwfSearchMovieInstance("alert_storyMC").SetVisible(!alertActive);
+					baseLWF.lwfSearchMovieInstance("alert_storyMC").SetVisible(!allRead);
 
 					// 生徒の方のフラグもかえる
-					current.isStoryAllRead = alertActive;
+					current.isStoryAllRead = allRead;
 				}
 			}
 		}
@@ -633,9 +633,9 @@ public class BlogScene : SceneBase, UIReceiver
 		Singleton<LWFManager>.instance.SetPushedButton();
 
 		var scroll = e.parts.gameObject.GetComponent<BlogScrollArchive>();
-		var uno = new AlbumScene.ArchiveCardData(scroll.data);
+		var archiveCard = new AlbumScene.ArchiveCardData(scroll.data);
 		Singleton<SceneManager>.instance.changeScene(
-			"album_detail", new object[]{uno}, false, false, false);
+			"album_detail", new object[]{archiveCard}, false, false, false);
 	}
 
     
