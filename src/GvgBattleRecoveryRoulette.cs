@@ -4,18 +4,18 @@ using System.Collections;
 public class GvgBattleRecoveryRoulette: MonoBehaviour, UIReceiver
 {
 	/// <summary>
-	/// Despite the name this is degrees per second: Update subtracts it times deltaTime from an
+	/// Degrees per second: Update subtracts it times deltaTime from an
 	/// angle wrapped to ±180, so one full turn takes 360/270 ≈ 1.33 s.
 	/// </summary>
-	private const float rotation_ragian_sec = 270.0f;
+	private const float rotation_degree_sec = 270.0f;
 	public System.Action<int> callback;
 
 	//Layout
 	private Vector3 _baseRouletteFramePos;
 
 	private float _totalFrame;
-	private float _rotationRadian;
-	private float _desideRadian;
+	private float _rotationDegree;
+	private float _desideDegree;
 	private bool _isStartRotation;
 	private bool _isStopBTTouched;
 
@@ -36,18 +36,18 @@ public class GvgBattleRecoveryRoulette: MonoBehaviour, UIReceiver
 	}
 	void Update () {
 		if (_isStartRotation && _isStopBTTouched == false) {
-			float addRadian = Time.deltaTime * rotation_ragian_sec;
+			float addDegree = Time.deltaTime * rotation_degree_sec;
 			// Subtracting turns the disk clockwise; at 60 fps each frame moves 4.5 degrees, so
 			// only the lower bound is normally crossed.
-			_rotationRadian -= addRadian; 
+			_rotationDegree -= addDegree; 
 			//正規化
-			if (_rotationRadian > 180) {
-				_rotationRadian -= 360.0f;
+			if (_rotationDegree > 180) {
+				_rotationDegree -= 360.0f;
 			}
-			if (_rotationRadian < -180) {
-				_rotationRadian += 360.0f;
+			if (_rotationDegree < -180) {
+				_rotationDegree += 360.0f;
 			}
-			_rouletteDiskLwf.transform.localEulerAngles = new Vector3 (0, 0, _rotationRadian);
+			_rouletteDiskLwf.transform.localEulerAngles = new Vector3 (0, 0, _rotationDegree);
 		}
 	}
 	
@@ -158,7 +158,7 @@ public class GvgBattleRecoveryRoulette: MonoBehaviour, UIReceiver
 
 	void onFrameInAnimationFinished () {
 		_isStartRotation = true;
-		_rotationRadian = 0.0f;
+		_rotationDegree = 0.0f;
 		if (this._rouletteRotation != null) {
 			_rouletteRotationChannel = Singleton<SoundManager>.instance.playSE(this._rouletteRotation, true, false);
 		}
@@ -181,13 +181,13 @@ public class GvgBattleRecoveryRoulette: MonoBehaviour, UIReceiver
 	/// </summary>
 	private int calcAPRecoveryPoint () {
 		int ret = 0;
-		if (-22.5f < _rotationRadian && _rotationRadian < 22.5f) {
+		if (-22.5f < _rotationDegree && _rotationDegree < 22.5f) {
 			ret = 80;
-		}else if (-67.5f < _rotationRadian && _rotationRadian < 67.5f) {
+		}else if (-67.5f < _rotationDegree && _rotationDegree < 67.5f) {
 			ret = 20;
-		}else if (-112.5f < _rotationRadian && _rotationRadian < 112.5f) {
+		}else if (-112.5f < _rotationDegree && _rotationDegree < 112.5f) {
 			ret = 45;
-		}else if (-157.5f < _rotationRadian && _rotationRadian < 157.5f) {
+		}else if (-157.5f < _rotationDegree && _rotationDegree < 157.5f) {
 			ret = 35;
 		}else {
 			ret = 50;
@@ -248,7 +248,7 @@ public class GvgBattleRecoveryRoulette: MonoBehaviour, UIReceiver
 		_rouletteFrameLwf.SetEnableButtonMC("touchMC", false, 1);
 		_totalFrame = 0;
 		// The current angle is frozen as the result, and calcAPRecoveryPoint reads it later.
-		_desideRadian = this._rotationRadian;
+		_desideDegree = this._rotationDegree;
 
 		this.onDiskRotationFinished ();
 	}
