@@ -93,10 +93,10 @@ public static class Calc {
 	}
 
 	/// <summary>
-	/// Despite its name, this uses the quartic curve. The result is clamped between from and to
+	/// Uses the quartic ease-out curve. The result is clamped between from and to
 	/// whichever direction they run, so an overshoot never leaves the range.
 	/// </summary>
-	public static float calcEaseOutQuad(float from, float to, float t) {
+	public static float calcEaseOutQuart(float from, float to, float t) {
 		float norm = easeOutQuart(Mathf.Clamp(t, 0f, 1f), 0f, 1f, 1f);
 		float v = from + (to - from) * norm;
 		if (to > from) {

@@ -962,9 +962,9 @@ public class LWFParts : UIParts
             yield return null;
             current_time += Time.deltaTime;
             // The ratio current_time/time passes 1 after the duration. The loop ends only when the
-            // eased value equals the target exactly, so it depends on calcEaseOutQuad returning
+            // eased value equals the target exactly, so it depends on calcEaseOutQuart returning
             // the target for ratios of 1 or more.
-            current_scale = Calc.calcEaseOutQuad(start_scale, target_scale, current_time/time);
+            current_scale = Calc.calcEaseOutQuart(start_scale, target_scale, current_time/time);
             mc.scaleX = current_scale;
         } while (current_scale != target_scale);
     }
