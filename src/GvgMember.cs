@@ -67,7 +67,7 @@ public class GvgMember : MonoBehaviour
 	public void setItems(JsonParse members, Mode mode, bool isPlayer, bool isFront)
 	{
 		List<JsonParse>				memberList 		= members.ToList();
-		List<JsonParse>				removeList		= new List<JsonParse>();
+		List<JsonParse>				swapCandidates		= new List<JsonParse>();
 		ScrollParts					scroll 			= scrollArea.GetComponent<ScrollParts>();
 		if(scroll != null)
 		{
@@ -132,15 +132,15 @@ public class GvgMember : MonoBehaviour
 				foreach(var member in memberList)
 				{
 					// Keeps only members on the opposite side to isFront, i.e. the candidates to
-					// swap in; despite its name removeList holds the kept members.
+					// swap in.
 					if(isFront != member["is_front"].ToBoolean())
 					{
-						removeList.Add(member);
+						swapCandidates.Add(member);
 					}
 				}
 				// The filtered list may be empty, in which case the change-specific "no data" text
 				// is shown.
-				memberList = removeList;
+				memberList = swapCandidates;
 				
 				// テキスト表示
 				memberBaseLwf.SetText("text_popUpTitle", _textDict["LABEL_MEMBER_CHANGE_TITLE"].ToString());	// メンバーチェンジ
