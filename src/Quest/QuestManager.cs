@@ -1866,15 +1866,15 @@ namespace Quest {
 			// Subtracts each passed rank's require_experience to get the experience inside the
 			// current rank. Example: rows (1, total 0, req 0) and (2, total 100, req 100), exp 50
 			// gives 50 * 100 / 100 = 50%.
-			float junk = rank_exp;
+			float expInRank = rank_exp;
 			// 総量より多くなるまで現れるランクを計算する
 			foreach (RankExpData data in rankExperience) {
 				if (data.total_experience > rank_exp) {
 					// A require_experience of 0 on the first row above rank_exp would divide by
 					// zero and give Infinity or NaN for a float.
-					return junk * 100 / data.require_experience;
+					return expInRank * 100 / data.require_experience;
 				}
-				junk -= data.require_experience;
+				expInRank -= data.require_experience;
 			}
 			// Experience at or beyond the last row's total gives 0, not 100.
 			return 0;
