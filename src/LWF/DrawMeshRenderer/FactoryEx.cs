@@ -212,8 +212,7 @@ namespace LWF.DrawMeshRenderer
         {
             var context = GetTextContext(objectId, text);
             string key =lwf.data.strings[lwf.data.texts[text.objectId].nameStringId];
-            var tengine = new UnityRenderer.TextRendererEx(lwf,key,context,lwf.data.texts[text.objectId],text);
-            return tengine;
+            return new UnityRenderer.TextRendererEx(lwf,key,context,lwf.data.texts[text.objectId],text);
         }
 
         public override Renderer ConstructBitmap(LWF lwf,int objectId,Bitmap bitmap)
