@@ -112,7 +112,7 @@ public class AlbumDetailScene : SceneBase, UIReceiver
 		MC("leaderMarkMC").SetVisible(false);
 		// The screen always opens on the first rank entry, matching the Rank1 set on the large
 		// card below.
-		SetStatusFromRank(myData.rank_info[(int)RANK_1], targetData);
+		SetStatusFromRank(myData.rank_info[RANK_1], targetData);
 
 		SetText("text_cost", targetData["cost"].ToString());
 	
@@ -724,7 +724,7 @@ public class AlbumDetailScene : SceneBase, UIReceiver
 		}
 		else
 		{
-			SetStatusFromRank(myData.rank_info[(int)RANK_1], CardMaster.Data);
+			SetStatusFromRank(myData.rank_info[RANK_1], CardMaster.Data);
 		}
 	}
 
@@ -737,7 +737,7 @@ public class AlbumDetailScene : SceneBase, UIReceiver
 		}
 		else
 		{
-			SetStatusFromRank(myData.rank_info[(int)RANK_2], CardMaster.Data);
+			SetStatusFromRank(myData.rank_info[RANK_2], CardMaster.Data);
 		}
 	}
 
@@ -750,7 +750,7 @@ public class AlbumDetailScene : SceneBase, UIReceiver
 		}
 		else
 		{
-			SetStatusFromRank(myData.rank_info[(int)RANK_3], CardMaster.Data);
+			SetStatusFromRank(myData.rank_info[RANK_3], CardMaster.Data);
 		}
 	}
 
@@ -763,7 +763,7 @@ public class AlbumDetailScene : SceneBase, UIReceiver
 		}
 		else
 		{
-			SetStatusFromRank(myData.rank_info[(int)RANK_4], CardMaster.Data);
+			SetStatusFromRank(myData.rank_info[RANK_4], CardMaster.Data);
 		}
 	}
 
@@ -776,7 +776,7 @@ public class AlbumDetailScene : SceneBase, UIReceiver
 		}
 		else
 		{
-			SetStatusFromRank(myData.rank_info[(int)RANK_5], CardMaster.Data);
+			SetStatusFromRank(myData.rank_info[RANK_5], CardMaster.Data);
 		}
 	}
 

@@ -502,7 +502,7 @@ public class FreeGuildScene : SceneBase, UIReceiver
 
                 SetText("text_searchResultTradition", GetTranditionLabel(_searchGuildTraditionFrame));
                 SetText("text_searchResultBeginner", GetBegginerLabel(_beginnerFlag));
-                SetText("text_searchResultPlayGvg", GetGvGActivityLabel((int)_searchGuildPlayGvgFrame));
+                SetText("text_searchResultPlayGvg", GetGvGActivityLabel(_searchGuildPlayGvgFrame));
                 SetText("text_searchAutoAccept", GetAutoApproveLabel(_autoAcceptFlag));
 
                 searchGuild(this.searchLevel, _searchGuildTraditionFrame, _beginnerFlag,

@@ -99,7 +99,7 @@ public class GachaTabTicket : AbstractGachaTab {
 
         ScrollParts.setScroll<TicketData>( "TicketGachaScrollArea", m_ticketAry, ( item, parts )
             => {
-                (parts.gameObject.GetComponent<GachaListTicket>() as GachaListTicket).setup( item as TicketData );
+                parts.gameObject.GetComponent<GachaListTicket>().setup( item as TicketData );
         });
         
     }

@@ -10,7 +10,7 @@ public partial class GvgBattle : SceneBase, UIReceiver {
 		// Rounds the float countdown to whole seconds, so 59.6 shows as 1:00 and 125.2 as 2:05.
 		int restSec = Mathf.RoundToInt(_restSecUntilClearParaUp);
 		
-		LWFParts partsScript = _footerGameObject.GetComponent<LWFParts>() as LWFParts;
+		LWFParts partsScript = _footerGameObject.GetComponent<LWFParts>();
 		// Once cleared the parameter movie rests on frame 0 and the timer text is blanked;
 		// otherwise it rests on the "dead" label and shows the countdown.
 		if (_isCleared) {
@@ -232,7 +232,7 @@ public partial class GvgBattle : SceneBase, UIReceiver {
 		LWFManager.instance.SetPushedButton();
 
 		PopupParts parts = PopupManager.instance.show("Popup.GvgBattlePopUpMenu");
-		GvgBattleMenu scriptPopupMenu = parts.gameObject.GetComponent<GvgBattleMenu>() as GvgBattleMenu;
+		GvgBattleMenu scriptPopupMenu = parts.gameObject.GetComponent<GvgBattleMenu>();
 		scriptPopupMenu.InitScreen();
 	}
 	
@@ -264,7 +264,7 @@ public partial class GvgBattle : SceneBase, UIReceiver {
 				comment = string.Empty;
 
 				PopupParts partsCommentList = PopupManager.instance.show("Popup.GvgBattlePopUpComment");
-				GvgBattleCommentList scriptPopupComment = partsCommentList.gameObject.GetComponent<GvgBattleCommentList>() as GvgBattleCommentList;
+				GvgBattleCommentList scriptPopupComment = partsCommentList.gameObject.GetComponent<GvgBattleCommentList>();
 				scriptPopupComment.InitScreen();
 				scriptPopupComment.SetItem(response.data["comment_list"], data.MyGuildInfo.PlayerDict);
 			}
@@ -343,7 +343,7 @@ public partial class GvgBattle : SceneBase, UIReceiver {
 			// Uses get rather than show, so the comment list popup opened by e_commentBT is
 			// expected to be open already.
 			PopupParts partsCommentList = PopupManager.instance.get("Popup.GvgBattlePopUpComment");
-			GvgBattleCommentList scriptPopupComment = partsCommentList.gameObject.GetComponent<GvgBattleCommentList>() as GvgBattleCommentList;
+			GvgBattleCommentList scriptPopupComment = partsCommentList.gameObject.GetComponent<GvgBattleCommentList>();
 			scriptPopupComment.SetItem(response.data["comment_list"], data.MyGuildInfo.PlayerDict);
 			
 			comment = string.Empty;
@@ -1217,7 +1217,7 @@ public partial class GvgBattle : SceneBase, UIReceiver {
 			// コメントが溜まっている時は倍速で流す
 			float speed = (_commentDataList.Count >= 5) ? 2.0f : 1.0f;
 
-			LWFParts parts = _commentGameObject.GetComponent<LWFParts>() as LWFParts;
+			LWFParts parts = _commentGameObject.GetComponent<LWFParts>();
 			
 			currentComment = _commentDataList[0];
 			_commentDataList.Remove(currentComment);

@@ -558,7 +558,7 @@ public partial class GvgBattle : SceneBase, UIReceiver
 								_battleLeastSeconds = sceneData["entry_info"]["rest_second_until_battle_end"].ToFloat();
 								// The display is rounded to the nearest second, e.g. 12.6s shows
 								// 13.
-								SetLeastTime((int) Mathf.RoundToInt(_battleLeastSeconds));
+								SetLeastTime(Mathf.RoundToInt(_battleLeastSeconds));
 								
 								_canBattleTimeCountDown = true;
 								
@@ -677,7 +677,7 @@ public partial class GvgBattle : SceneBase, UIReceiver
 								_restSecUntilClearParaUp = 0;
 							}
 							
-							SetLeastTime((int)Mathf.RoundToInt(_battleLeastSeconds));
+							SetLeastTime(Mathf.RoundToInt(_battleLeastSeconds));
 							
 							setRestSecUntilClearParaUp();
 							
@@ -685,7 +685,7 @@ public partial class GvgBattle : SceneBase, UIReceiver
 								
 												LWF.Movie attackBtnLwfMovie = commandBtnLwf.lwfSearchMovieInstance("normalAttackBtnMC");
 
-													setComboTime(attackBtnLwfMovie, (int)Mathf.RoundToInt(_normalComboRestTime), "text_comboTime_normal");
+													setComboTime(attackBtnLwfMovie, Mathf.RoundToInt(_normalComboRestTime), "text_comboTime_normal");
 												// The label is drawn before the decrement, so the
 												// last frame shows the rounded value (e.g. 0.4s
 												// shows 0) and the branch then stops once the time
@@ -696,21 +696,21 @@ public partial class GvgBattle : SceneBase, UIReceiver
 							
 												LWF.Movie attackBtnLwfMovie = commandBtnLwf.lwfSearchMovieInstance("assistBtnMC");
 
-													setComboTime(attackBtnLwfMovie, (int)Mathf.RoundToInt(_assistComboRestTime), "text_comboTime_all");
+													setComboTime(attackBtnLwfMovie, Mathf.RoundToInt(_assistComboRestTime), "text_comboTime_all");
 												_assistComboRestTime -= Time.deltaTime;
 											}
 											if(_supportComboRestTime > 0) {
 							
 												LWF.Movie attackBtnLwfMovie = commandBtnLwf.lwfSearchMovieInstance("healBtnMC");
 
-													setComboTime(attackBtnLwfMovie, (int)Mathf.RoundToInt(_supportComboRestTime), "text_comboTime_heal");
+													setComboTime(attackBtnLwfMovie, Mathf.RoundToInt(_supportComboRestTime), "text_comboTime_heal");
 												_supportComboRestTime -= Time.deltaTime;
 											}
 											
 											if (data.TargetGuildInfo.IsPerformanceBootAttack)
 											{
 															if (_enemyGuildPerformanceDoneTime > 0) {
-																			setPerformanceTimeText (false, (int)Mathf.RoundToInt (_enemyGuildPerformanceDoneTime));
+																			setPerformanceTimeText (false, Mathf.RoundToInt (_enemyGuildPerformanceDoneTime));
 																			
 																			// The pre time is also run down during the boot
 																			// attack so both timers stay measured from the same
@@ -731,7 +731,7 @@ public partial class GvgBattle : SceneBase, UIReceiver
 															// seconds pass -1 and odd ones pass 0, so it
 															// alternates once per second while waiting for the
 															// reload.
-															int nowSeconds = (int) Mathf.RoundToInt (_battleLeastSeconds);
+															int nowSeconds = Mathf.RoundToInt (_battleLeastSeconds);
 															
 															if (nowSeconds % 2 == 0) {
 																			setPerformanceTimeText (false, -1);
@@ -741,7 +741,7 @@ public partial class GvgBattle : SceneBase, UIReceiver
 											}
 								} else {
 												if(_enemyGuildPerformancePreTime > 0) {
-																setPerformanceTimeText (false, (int)Mathf.RoundToInt (_enemyGuildPerformancePreTime));
+																setPerformanceTimeText (false, Mathf.RoundToInt (_enemyGuildPerformancePreTime));
 
 																_enemyGuildPerformancePreTime -= Time.deltaTime;
 																// The done time runs down together with the pre
@@ -762,13 +762,13 @@ public partial class GvgBattle : SceneBase, UIReceiver
                         LWF.Movie infoSetLwf = _lwfParts.lwfSearchMovieInstance ("performanceInfoTxtMC");
                         infoSetLwf.GotoAndStop ("left");
                         
-                        setPerformanceTimeText (false, (int)Mathf.RoundToInt (_enemyGuildPerformanceDoneTime));
+                        setPerformanceTimeText (false, Mathf.RoundToInt (_enemyGuildPerformanceDoneTime));
 																				
 																				startPerformanceInfoAnimation (data.TargetGuildInfo, true);
 																				}
 																}
 												} else if (_enemyGuildPerformanceDoneTime > 0) {
-																setPerformanceTimeText (false, (int)Mathf.RoundToInt (_enemyGuildPerformanceDoneTime));
+																setPerformanceTimeText (false, Mathf.RoundToInt (_enemyGuildPerformanceDoneTime));
 
 																_enemyGuildPerformanceDoneTime -= Time.deltaTime;
 																if (_enemyGuildPerformanceDoneTime <= 0) {
@@ -785,7 +785,7 @@ public partial class GvgBattle : SceneBase, UIReceiver
 											if (data.MyGuildInfo.IsPerformanceBootAttack)
 											{
 															if (_myGuildPerformanceDoneTime > 0) {
-																			setPerformanceTimeText (true, (int)Mathf.RoundToInt (_myGuildPerformanceDoneTime));
+																			setPerformanceTimeText (true, Mathf.RoundToInt (_myGuildPerformanceDoneTime));
 
 																			_myGuildPerformancePreTime -= Time.deltaTime;
 																			_myGuildPerformanceDoneTime -= Time.deltaTime;
@@ -796,7 +796,7 @@ public partial class GvgBattle : SceneBase, UIReceiver
 																							data.MyGuildInfo.IsWaitPerformanceBootAttackReload = true;
 																			}
 															} else if (data.MyGuildInfo.IsWaitPerformanceBootAttackReload) {
-															int nowSeconds = (int) Mathf.RoundToInt (_battleLeastSeconds);
+															int nowSeconds = Mathf.RoundToInt (_battleLeastSeconds);
 															
 															if (nowSeconds % 2 == 0) {
 																			setPerformanceTimeText (true, -1);
@@ -806,7 +806,7 @@ public partial class GvgBattle : SceneBase, UIReceiver
 											}
 								} else {
 												if(_myGuildPerformancePreTime > 0) {
-																setPerformanceTimeText (true, (int)Mathf.RoundToInt (_myGuildPerformancePreTime));
+																setPerformanceTimeText (true, Mathf.RoundToInt (_myGuildPerformancePreTime));
 
 																_myGuildPerformancePreTime -= Time.deltaTime;
 																_myGuildPerformanceDoneTime -= Time.deltaTime;
@@ -819,7 +819,7 @@ public partial class GvgBattle : SceneBase, UIReceiver
                         LWF.Movie infoSetLwf = _lwfParts.lwfSearchMovieInstance ("performanceInfoTxtMC");
                         infoSetLwf.GotoAndStop ("left");
 
-                        setPerformanceTimeText (true, (int)Mathf.RoundToInt (_myGuildPerformanceDoneTime));
+                        setPerformanceTimeText (true, Mathf.RoundToInt (_myGuildPerformanceDoneTime));
 																				
                         LWF.Movie performanceAttentionMovie = commandBtnLwf.lwfSearchMovieInstance ("attentionPerformanceMC");
                         performanceAttentionMovie.GotoAndStop ("during");
@@ -828,7 +828,7 @@ public partial class GvgBattle : SceneBase, UIReceiver
 																				}
 																}
 												} else if (_myGuildPerformanceDoneTime > 0){
-																setPerformanceTimeText (true, (int)Mathf.RoundToInt (_myGuildPerformanceDoneTime));
+																setPerformanceTimeText (true, Mathf.RoundToInt (_myGuildPerformanceDoneTime));
 
 																_myGuildPerformanceDoneTime -= Time.deltaTime;
 																if (_myGuildPerformanceDoneTime <= 0) {
@@ -985,7 +985,7 @@ public partial class GvgBattle : SceneBase, UIReceiver
 								// and reload loops in Update for good.
 								_battleLeastSeconds = -1;
 								
-								SetLeastTime ((int)0);
+								SetLeastTime (0);
 								
 								_isConnectHttp = false;
 								_isConnectHttpBack = false;

@@ -83,11 +83,11 @@ public class GvgBattleActiveHistory : MonoBehaviour, UIReceiver
         // 改ページ関連
         {
             // 最大ページ取得
-            int odd = (int)jsonData["history_count"].ToInt() % (int)LIMIT_ITEM_COUNT;
+            int odd = jsonData["history_count"].ToInt() % LIMIT_ITEM_COUNT;
             // The page count is rounded up. For example, a history_count of 41 gives 41 / 20 = 2
             // with a remainder of 1, so there are 3 pages. A count of 0 gives 0 pages, and the
             // pager stays hidden.
-            _maxPage = (int)jsonData["history_count"].ToInt() / (int)LIMIT_ITEM_COUNT;
+            _maxPage = jsonData["history_count"].ToInt() / LIMIT_ITEM_COUNT;
             if (odd != 0)
             {
                 ++_maxPage;
@@ -156,7 +156,7 @@ public class GvgBattleActiveHistory : MonoBehaviour, UIReceiver
         Singleton<LWFManager>.instance.SetPushedButton();
 
         _currentPage--;
-        int indexNum = (_currentPage - 1) * (int)LIMIT_ITEM_COUNT;
+        int indexNum = (_currentPage - 1) * LIMIT_ITEM_COUNT;
 
         List<JsonParse> tempList = new List<JsonParse>();
 

@@ -11,7 +11,7 @@ public static class MovieManager
 	public static MovieChainer NewChain()
 	{
 		GameObject obj = new GameObject( string.Format( "MovieChainer.{0}", m_chainerInstanceId++ ) );
-		return (MovieChainer)obj.AddComponent<MovieChainer>();
+		return obj.AddComponent<MovieChainer>();
 	}
 
 }

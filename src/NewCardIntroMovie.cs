@@ -127,7 +127,7 @@ public class NewCardIntroMovie : AbstractMovie
 		movieLWFParts.SetTexture("0_storyTitleTxt",data.sampleStoryTitleImg);
 		movieLWFParts.SetTexture("0_cardImg", data.baseCard.GetImagePath( ImageSize.Medium ) );
 		movieLWFParts.SetTexture("0_charaName", data.sampleCharaNameImg );
-		LWF.Movie charaN = movieLWFParts.lwfSearchMovieInstance ("charaName") as LWF.Movie;
+		LWF.Movie charaN = movieLWFParts.lwfSearchMovieInstance ("charaName");
 		if(charaN != null){
 			// Rarity pk 6 uses the pr frame and pk 5 uses ur; any other rarity uses sr.
 			string subfix ="sr";
@@ -186,7 +186,7 @@ public class NewCardIntroMovie : AbstractMovie
 				break;
 		}
 
-		LWF.Movie frontMovie = movieLWFParts.lwfSearchMovieInstance("frontSkill") as LWF.Movie;
+		LWF.Movie frontMovie = movieLWFParts.lwfSearchMovieInstance("frontSkill");
 		if(frontMovie != null)
 		{
 			if( data.baseCard.Data["fskill_id"].ToInt() > 0 ){
@@ -198,7 +198,7 @@ public class NewCardIntroMovie : AbstractMovie
 				frontMovie.SetVisible(false);
 			}
 		}
-		LWF.Movie backMovie = movieLWFParts.lwfSearchMovieInstance("backSkill") as LWF.Movie;
+		LWF.Movie backMovie = movieLWFParts.lwfSearchMovieInstance("backSkill");
 		if(backMovie != null)
 		{
 			if( data.baseCard.Data["bskill_id"].ToInt() > 0 ){
@@ -223,7 +223,7 @@ public class NewCardIntroMovie : AbstractMovie
 		LWF.Movie paramMC = movieLWFParts.lwfSearchMovieInstance(txtPath);
 		if( paramMC != null )
 		{
-			LWF.Movie innerMV = paramMC.SearchMovieInstance("zokusei") as LWF.Movie;
+			LWF.Movie innerMV = paramMC.SearchMovieInstance("zokusei");
 			if(innerMV != null){
 				if(type == 2){
 					innerMV.GotoAndStop("sports");

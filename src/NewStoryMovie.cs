@@ -76,8 +76,8 @@ public class NewStoryMovie : AbstractMovie
 
 		lwfParts.SetTexture("chara_img" ,card.GetImagePathNF(ImageSize.Medium,rank_id));
 
-		LWF.Movie txt1MC = lwfParts.lwfSearchMovieInstance ("txtMC1") as LWF.Movie;
-		LWF.Movie txt2MC = lwfParts.lwfSearchMovieInstance ("txtMC2") as LWF.Movie;
+		LWF.Movie txt1MC = lwfParts.lwfSearchMovieInstance ("txtMC1");
+		LWF.Movie txt2MC = lwfParts.lwfSearchMovieInstance ("txtMC2");
 		//newStoryと通常ストーリー開放時でテキストが異なる。
 		if(is_newStory)
 		{

@@ -216,7 +216,7 @@ public class PopupManager : Singleton<PopupManager>
         popup.gameObject.SetActive(false);
         popup.UnloadTexture();
         GameObject translateObject = popup.getTranslateObject();
-        translateObject.transform.Translate(0f, (float)(-(float)Calc.LWFHeight), 0f);
+        translateObject.transform.Translate(0f, -(float)Calc.LWFHeight, 0f);
     }
 
     // Token: 0x06004E19 RID: 19993 RVA: 0x0019E048 File Offset: 0x0019C448

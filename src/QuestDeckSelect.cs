@@ -422,13 +422,13 @@ public class QuestDeckSelect : MonoBehaviour, UIReceiver
 			}
 			switch (effect_name) {
 			case "IntUp":
-				bonus += (int)Mathf.CeilToInt(deck[target].Int * effect_value);
+				bonus += Mathf.CeilToInt(deck[target].Int * effect_value);
 				break;
 			case "VitUp":
-				bonus += (int)Mathf.CeilToInt(deck[target].Vit * effect_value);
+				bonus += Mathf.CeilToInt(deck[target].Vit * effect_value);
 				break;
 			case "ChrUp":
-				bonus += (int)Mathf.CeilToInt(deck[target].Chr * effect_value);
+				bonus += Mathf.CeilToInt(deck[target].Chr * effect_value);
 				break;
 			default:
 				break;

@@ -472,7 +472,7 @@ public class ScenarioQuestScene : SceneBase, UIReceiver
 		// a real floor row.
 		int per = current_execute * 100 / floorData["execute_count"].ToInt();
 
-		float anim_rate = (float)current_execute / (float)floorData["execute_count"].ToFloat();
+		float anim_rate = (float)current_execute / floorData["execute_count"].ToFloat();
 		// Maps progress onto the bar track from x 20 to 180. Example: 50% gives 20 + 80 = 100.
 		float anim_x = chibi_progress_start_x + (anim_rate * chibi_progress_width);
 
