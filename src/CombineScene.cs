@@ -254,11 +254,11 @@ public class CombineScene : SceneBase, UIReceiver
 		// Rarity cap for auto-select: base rarity 1 or 2 keeps its own value, anything above is
 		// capped at 2; the rare checkbox raises the cap to 3. Example: base rarity 4 gives a cap
 		// of 2, so only rarity 1–2 materials qualify unless the box is ticked.
-		int fRarity = m_defaultBaseCard.PlayerCard.Card.Rarity.pk > 2 ? 2 : m_defaultBaseCard.PlayerCard.Card.Rarity.pk;
+		int fRarity = m_defaultBaseCard.PlayerCard.Card.Rarity.pk > CommonConst.RARITY_HIGH_NOMAL ? CommonConst.RARITY_HIGH_NOMAL : m_defaultBaseCard.PlayerCard.Card.Rarity.pk;
 		// A rarity-1 base uses the element-based priority (CalcTokkunN); any other base uses the
 		// skill-based priority (CalcTokkunHN), and in the training tab it also excludes rarity-1
 		// materials.
-		bool bRn = m_defaultBaseCard.PlayerCard.Card.Rarity.pk == 1;
+		bool bRn = m_defaultBaseCard.PlayerCard.Card.Rarity.pk == CommonConst.RARITY_NOMAL;
 		if (m_isRare)
 		{
 			fRarity = 3;
@@ -298,7 +298,7 @@ public class CombineScene : SceneBase, UIReceiver
 			{
 				continue;
 			}
-			if (m_activeTab.name == TAB_TOKKUN && !bRn && data.PlayerCard.Card.Rarity.pk == 1)
+			if (m_activeTab.name == TAB_TOKKUN && !bRn && data.PlayerCard.Card.Rarity.pk == CommonConst.RARITY_NOMAL)
 			{
 				continue;
 			}
@@ -392,7 +392,7 @@ public class CombineScene : SceneBase, UIReceiver
 				//選択されていなければ追加
 				sortedDatas.Add(sd._data);
 				//素材は最大10枚まで
-				if (sortedDatas.Count >= 10)
+				if (sortedDatas.Count >= BuildupCalc.MAX_CARD)
 				{
 					break;
 				}
@@ -418,7 +418,7 @@ public class CombineScene : SceneBase, UIReceiver
 					break;
 				}
 				sortedDatas.Add(data);
-				if (sortedDatas.Count >= 10)
+				if (sortedDatas.Count >= BuildupCalc.MAX_CARD)
 				{
 					break;
 				}

@@ -69,7 +69,7 @@ public class CombineSelectCardNomal : MonoBehaviour,UIReceiver {
 
         // Shows the chosen count against a fixed cap of ten, for example "3/10" followed by the
         // unit label.
-        lwfBase.SetText("text_choosing2", BuildupCalc.instance.PlayerCardList.Count.ToString() + "/" + 10 + _unitDict["UNIT_HUMAN"].ToString());
+        lwfBase.SetText("text_choosing2", BuildupCalc.instance.PlayerCardList.Count.ToString() + "/" + BuildupCalc.MAX_CARD + _unitDict["UNIT_HUMAN"].ToString());
         lwfBase.SetText("text_payment", BuildupCalc.instance.ConsumeMoney.ToString() + _unitDict["UNIT_YEN"].ToString());
 		lwfBase.SetText ("text_nowYen",User.Data ["money"].ToString() + _unitDict ["UNIT_YEN"].ToString ());
 
@@ -317,7 +317,7 @@ public class CombineSelectCardNomal : MonoBehaviour,UIReceiver {
                 releaseSideMenu.SetEnableButtonMC("SideReleaseBtnMC", false, "deactivate");
             }
             
-            lwfBase.SetText("text_choosing2", count + "/" + 10 + _unitDict["UNIT_HUMAN"].ToString());
+            lwfBase.SetText("text_choosing2", count + "/" + BuildupCalc.MAX_CARD + _unitDict["UNIT_HUMAN"].ToString());
             lwfBase.SetText("text_payment", BuildupCalc.instance.ConsumeMoney + _unitDict["UNIT_YEN"].ToString());
 			
 			// 選択カードを保存しておく配列を用意しておく、
@@ -423,7 +423,7 @@ public class CombineSelectCardNomal : MonoBehaviour,UIReceiver {
         }
 
         if (isReset) {
-            lwfBase.SetText("text_choosing2", BuildupCalc.instance.PlayerCardList.Count.ToString() + "/" + 10 + _unitDict["UNIT_HUMAN"].ToString());
+            lwfBase.SetText("text_choosing2", BuildupCalc.instance.PlayerCardList.Count.ToString() + "/" + BuildupCalc.MAX_CARD + _unitDict["UNIT_HUMAN"].ToString());
             lwfBase.SetText("text_payment", BuildupCalc.instance.ConsumeMoney.ToString() + _unitDict["UNIT_YEN"].ToString());
             lwfBase.SetText ("text_nowYen", User.Data ["money"].ToString() + _unitDict ["UNIT_YEN"].ToString ());
         }
@@ -506,7 +506,7 @@ public class CombineSelectCardNomal : MonoBehaviour,UIReceiver {
     /// </summary>
     public void SetMaterialCardSelect() {
         // Only refreshes the labels and the list. The current selection is kept.
-        lwfBase.SetText("text_choosing2", BuildupCalc.instance.PlayerCardList.Count.ToString() + "/" + 10 + _unitDict["UNIT_HUMAN"].ToString());
+        lwfBase.SetText("text_choosing2", BuildupCalc.instance.PlayerCardList.Count.ToString() + "/" + BuildupCalc.MAX_CARD + _unitDict["UNIT_HUMAN"].ToString());
         lwfBase.SetText("text_payment", BuildupCalc.instance.ConsumeMoney.ToString() + _unitDict["UNIT_YEN"].ToString());
         lwfBase.SetText ("text_nowYen",User.Data ["money"].ToString() + _unitDict ["UNIT_YEN"].ToString ());
 

@@ -1122,8 +1122,8 @@ public class GlobalMenuParts : UIParts, SwipeDetector.ISwipeLeftRightListener, U
 
         Mesh mesh = new Mesh();
 
-        int worldWidth = 1080; 
-        int worldHeight = 720;
+        int worldWidth = Calc.LWFWidth;
+        int worldHeight = Calc.LWFHeight;
 
         int n = 0;
         float x = -worldWidth*0.5f;

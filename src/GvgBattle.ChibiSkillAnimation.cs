@@ -90,7 +90,7 @@ public partial class GvgBattle : SceneBase, UIReceiver{
 			case CommandType.FrontNormal:
 			case CommandType.FrontAll: {
 				// 前列 通常/全体
-				if( historyData.AttributeType > 0 && historyData.SkillCardRarity >= 5 ) {
+				if( historyData.AttributeType > 0 && historyData.SkillCardRarity >= RareAnimationCardRarity ) {
 					// n属性レア
 					yield return StartCoroutineWrapper( "chibiCharaRareAppealAnim", new object[]{ currentChibi, historyData } );
 				}
@@ -132,7 +132,7 @@ public partial class GvgBattle : SceneBase, UIReceiver{
 			break;
 			case CommandType.BackNormal: {
 				// 後列 通常
-				if( historyData.AttributeType > 0 && historyData.SkillCardRarity >= 5 ) {
+				if( historyData.AttributeType > 0 && historyData.SkillCardRarity >= RareAnimationCardRarity ) {
 					// n属性レア
 					yield return StartCoroutineWrapper( "chibiCharaRareAppealAnim", new object[]{ currentChibi, historyData } );
 				} else {
@@ -162,7 +162,7 @@ public partial class GvgBattle : SceneBase, UIReceiver{
 			break;
 			case CommandType.BackCheer: {
 				// 後列 応援
-				if( historyData.AttributeType > 0 && historyData.SkillCardRarity >= 5 ) {
+				if( historyData.AttributeType > 0 && historyData.SkillCardRarity >= RareAnimationCardRarity ) {
 					// n属性レア
 					yield return StartCoroutineWrapper( "chibiCharaRareCheerAnim", new object[]{ currentChibi, historyData } );
 				} else {

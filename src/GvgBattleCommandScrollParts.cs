@@ -115,7 +115,7 @@ public class GvgBattleCommandScrollParts : ScrollParts
 			return 0;
 		}
 		// それぞれの幅にmarginを提供した幅を返す
-		scrollObjectWidth = 3 * page_count * p.getWidth() + (3 * page_count - 1) * hMargin;
+		scrollObjectWidth = NumItemInPage * page_count * p.getWidth() + (NumItemInPage * page_count - 1) * hMargin;
 		return scrollObjectWidth;
 	}
 

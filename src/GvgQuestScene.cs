@@ -411,7 +411,7 @@ public class GvgQuestScene : SceneBase, UIReceiver
 			int v = progress - prev_progress;
 			// Each percent of movement takes 0.02 seconds, which matches
 			// QUEST_PROGRESS_ANIME_BASETIME over 100.
-			float time = v / 100f * 2f;
+			float time = v / 100f * QUEST_PROGRESS_ANIME_BASETIME;
 
 
 			iTween.MoveTo(chibiProgress.gameObject, iTween.Hash("x", now_progress_x, "islocal", true, "easetype", iTween.EaseType.linear, "time", time));

@@ -131,9 +131,9 @@ public class NewCardIntroMovie : AbstractMovie
 		if(charaN != null){
 			// Rarity pk 6 uses the pr frame and pk 5 uses ur; any other rarity uses sr.
 			string subfix ="sr";
-			if(data.baseCard.Rarity.pk == 6){
+			if(data.baseCard.Rarity.pk == CommonConst.RARITY_P_RARE){
 				subfix ="pr";
-			}else if(data.baseCard.Rarity.pk == 5){
+			}else if(data.baseCard.Rarity.pk == CommonConst.RARITY_U_RARE){
 				subfix ="ur";
 			}
 			charaN.GotoAndStop(subfix);

@@ -984,7 +984,7 @@ public class StoryPlayerScene :SceneBase , UIReceiver
                 // the slots below cc.
                 if(isChangeCharactor)
                 {
-                    for (int i = cc; i < 7; i ++)
+                    for (int i = cc; i < PERSON_LIMIT; i ++)
                     {
                         var pb = new PersonBase();
                         pb.charNo = i;
@@ -1000,7 +1000,7 @@ public class StoryPlayerScene :SceneBase , UIReceiver
                     // Without ChangeCharactor every slot is replaced by a copy of the running
                     // person at the same index, which overwrites what the line loop wrote into
                     // Persons.
-                    for (int i = 0; i < 7; i++)
+                    for (int i = 0; i < PERSON_LIMIT; i++)
                     {
                         scene.Persons[i] = persons[i].Copy();
                     }
@@ -1365,7 +1365,7 @@ public class StoryPlayerScene :SceneBase , UIReceiver
         private const string BACKGROUND_PATH_PREFIX = "Story/Background/";
 
         public string name;
-        public StoryPerson[] Persons = new StoryPerson[7];
+        public StoryPerson[] Persons = new StoryPerson[PERSON_LIMIT];
         public string text = string.Empty;
         public string bgm = string.Empty;
         public StoryFadeEffect fadeEffect = StoryFadeEffect.None;
