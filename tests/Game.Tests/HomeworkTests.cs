@@ -2,7 +2,7 @@ using System.Linq;
 using Xunit;
 
 // J15 (homework): from the home screen as a player goes, against the server stand-in.
-public class LessonTests : PlayerRun
+public class HomeworkTests : PlayerRun
 {
 	// The side menu's homework button lists the tasks, completed first, under its guide; a completed task's reward
 	// is taken and its popup names it; its close button closes it, and the second row's task, not

@@ -3,9 +3,9 @@ using Xunit;
 
 // J3, J4, J12, J13: the player's taps from the home screen reach each screen, which sends its
 // request to the server stand-in and shows the answer.
-public class J2Tests : PlayerRun
+public class ScenarioStoryBlogAlbumTests : PlayerRun
 {
-	public J2Tests()
+	public ScenarioStoryBlogAlbumTests()
 	{
 		Play(ToHome);
 	}

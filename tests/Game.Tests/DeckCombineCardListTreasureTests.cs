@@ -3,13 +3,13 @@ using Xunit;
 
 // J8 deck, J9 combine, J10 card list, J14 treasure room: the player's taps from the home screen
 // reach each screen, which sends its request to the server stand-in and shows the answer.
-public class J5Tests : PlayerRun
+public class DeckCombineCardListTreasureTests : PlayerRun
 {
-	public J5Tests() : this(null)
+	public DeckCombineCardListTreasureTests() : this(null)
 	{
 	}
 
-	J5Tests(string variant) : base(variant)
+	DeckCombineCardListTreasureTests(string variant) : base(variant)
 	{
 		Play(ToHome);
 	}
@@ -177,7 +177,7 @@ public class J5Tests : PlayerRun
 		Assert.Equal("text lwfObject text_totalSports: 150", lines.Skip(gvgByStat).First(l => l.Contains(" text_totalSports: ")));
 		Assert.True(lines.IndexOf("request POST /api/carddeck/guildbattle/updateall/ 200") > lines.IndexOf("request GET /api/carddeck/guildbattle/recommend 200", gvgByStat));
 		// A guild's player (the guild data's status): a deck's cost, the festival deck's leader chosen within it and decided.
-		using (var guild = new J5Tests("guild")) {
+		using (var guild = new DeckCombineCardListTreasureTests("guild")) {
 			guild.Play("tap e_underMenuStudentBT", "tap e_studentDeckBT", "wait 150", "dump", "tap e_tabGvgBT", "wait 30", "tap e_deckChangeRBT", "wait 30",
 				"tap small_cardSetMC1/cardMC/small_cardSetBT", "wait 30", "tap e_SelectCardBT 1", "wait 30", "dump", "tap e_sideOkBT", "wait 30", "dump");
 			Assert.Equal("text lwfObject text_totalCost: 0/40", guild.lines.First(l => l.Contains(" text_totalCost: ")));

@@ -3,9 +3,9 @@ using Xunit;
 
 // J2 (lesson quest) and J11 (skill tree): reached from the home screen's global menu, against the
 // server stand-in.
-public class K1Tests : PlayerRun
+public class LessonQuestSkillTreeTests : PlayerRun
 {
-	public K1Tests()
+	public LessonQuestSkillTreeTests()
 	{
 		Play(ToHome);
 		Play("tap e_menuBT");
@@ -142,9 +142,9 @@ public class K1Tests : PlayerRun
 
 // J2 with the player's activity points short (the server stand-in's apshort data): the quest's
 // enter (Hana's lesson) answers that they are empty, with the status (AP 1), and the recovery popup opens.
-public class K1ApShortTests : PlayerRun
+public class LessonQuestApShortTests : PlayerRun
 {
-	public K1ApShortTests() : base("apshort")
+	public LessonQuestApShortTests() : base("apshort")
 	{
 		Play(ToHome);
 	}
