@@ -41,13 +41,13 @@ namespace LWF.DrawMeshRenderer
         private bool isInit;
         private int m_layer;
         private UnityEngine.Mesh uniqueMesh;
-        private int m_textureFragmentId;
+        private int m_textureId;
         /// <summary>
         /// Key of the TextureMap entry found on the previous frame, passed back to CheckTexture so
         /// the lookup can hit it directly; stays null until a replacement is first found.
         /// </summary>
         private string changeTextureKey;
-        public BitmapRendererEx(LWF lwf, BitmapContext context,int layer, int objectId, Movie movie,string filename,int textureFragmentId) : base(lwf)
+        public BitmapRendererEx(LWF lwf, BitmapContext context,int layer, int objectId, Movie movie,string filename,int textureId) : base(lwf)
         {
             m_context = context;
             m_objectId = objectId;
@@ -59,7 +59,7 @@ namespace LWF.DrawMeshRenderer
             m_renderMatrix = new Matrix4x4();
             m_colorMult = new Color();
             isInit = false;
-            m_textureFragmentId = textureFragmentId;
+            m_textureId = textureId;
             changeTextureKey = null;
         }
 

@@ -236,9 +236,9 @@ namespace LWF.DrawMeshRenderer
             int layer = context.factory.gameObject.layer;
 
 
-            int textureFragmentId = textureFragment.textureId;
+            int textureId = textureFragment.textureId;
 
-            var render = new BitmapRendererEx(lwf, context, layer, objectId, movie, filename,textureFragmentId);
+            var render = new BitmapRendererEx(lwf, context, layer, objectId, movie, filename,textureId);
             return render;
         }
 
