@@ -85,7 +85,7 @@ public class CardVersionChecker
 															package_name));
 		
 		request.SetLoading(LOADING_TYPE.NONE);
-		request.Send(getList, null);
+		request.Send(getList, (response) => { if (response != null) { isRunning = false; } });
 	}
 
 	private void	getList(ResponseMessage response)
@@ -152,6 +152,7 @@ public class CardVersionChecker
 		}
 
 		isRunning = true;
+		downloadCounter = 0;
 
 		Singleton<DLCManager>.instance.StartCoroutine(_StartCheckCard());
 	}

@@ -216,7 +216,7 @@ public class PopupManager : Singleton<PopupManager>
         popup.gameObject.SetActive(false);
         popup.UnloadTexture();
         GameObject translateObject = popup.getTranslateObject();
-        translateObject.transform.Translate(0f, (float)(-(float)Calc.LWFHeight), 0f);
+        translateObject.transform.Translate(0f, -(float)Calc.LWFHeight, 0f);
     }
 
     // Token: 0x06004E19 RID: 19993 RVA: 0x0019E048 File Offset: 0x0019C448
@@ -662,7 +662,7 @@ public class PopupManager : Singleton<PopupManager>
             this.popupGvgDeckObj = (Instantiate(Resources.Load("Prefabs/PopUpGvgDeck")) as GameObject);
             this.popupGvgDeck = this.popupGvgDeckObj.GetComponentInChildren<PopupGvgDeck>();
         }
-        this.show(this.popupGvgDeck.name, this.popupGvgDeckObj.gameObject);
+        this.show(this.popupGvgDeckObj.name, this.popupGvgDeckObj.gameObject);
         this.popupGvgDeck.setItem(keys, key, position, handler);
     }
 
