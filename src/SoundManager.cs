@@ -139,16 +139,22 @@ public class SoundManager : Singleton<SoundManager>
 		}
 	}
 	
+	// A fade-out still running on the channel would stop the music put on it next.
+	private void stopBGMFadeOut(int channel)
+	{
+		if (bgmFadeOut[channel] != null)
+		{
+			StopCoroutine(bgmFadeOut[channel]);
+			bgmFadeOut[channel] = null;
+		}
+	}
+
 	//===========================================================
 	// BGM再生
 	//===========================================================
 	public void playBGM(AudioClip clip)
 	{
-		if (bgmFadeOut[mainBGMChannel] != null)
-		{
-			StopCoroutine(bgmFadeOut[mainBGMChannel]);
-			bgmFadeOut[mainBGMChannel] = null;
-		}
+		stopBGMFadeOut(mainBGMChannel);
 		bgmSource[mainBGMChannel].volume = volume.bgmVolume;
 		bgmSource[mainBGMChannel].clip = clip;
 		bgmSource[mainBGMChannel].Play();
@@ -228,11 +234,7 @@ public class SoundManager : Singleton<SoundManager>
 			// channel 0 fades out and channel 1 fades in.
 			mainBGMChannel = (mainBGMChannel + 1) % Seisyunhime.MaxBGM;
 		}
-		if (bgmFadeOut[mainBGMChannel] != null)
-		{
-			StopCoroutine(bgmFadeOut[mainBGMChannel]);
-			bgmFadeOut[mainBGMChannel] = null;
-		}
+		stopBGMFadeOut(mainBGMChannel);
 		bgmSource[mainBGMChannel].volume = 0f;
 		bgmSource[mainBGMChannel].clip = clip;
 		bgmSource[mainBGMChannel].Play();
