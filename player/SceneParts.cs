@@ -169,15 +169,6 @@ namespace Player
 			if (field.DeclaringType == typeof(GvgQuestScene) && field.Name == "chibiCharaList") {
 				return Enumerable.Repeat(typeof(ScenarioQuestChibiCharaController), 3).ToArray();
 			}
-			// The guild info's top page finds its movie and the guild's title itself when its field is
-			// empty (GuildInfoTabTop.Awake).
-			if (field.DeclaringType == typeof(GuildInfoTabTop) && field.Name == "lwfParts") {
-				return new Type[0];
-			}
-			// So does the guild info's member row (GuildInfoMemberList.Awake, which then reads its texts).
-			if (field.DeclaringType == typeof(GuildInfoMemberList) && field.Name == "lwfParts") {
-				return new Type[0];
-			}
 			// A ScrollParts field holds a VScrollParts, the game's plain list (rows one under another).
 			if (type == typeof(ScrollParts)) {
 				return new[] { typeof(VScrollParts) };
@@ -232,6 +223,8 @@ namespace Player
 			{ "CombineScene.lwfPopupCaution", new[] { "combine/Popup.combinePopUpCaution" } },
 			{ "GuildTopScene.pages", new[] { "guildTop/tabTop", "guildTop/tabInvite", "guildTop/tabBoard" } },
 			{ "GuildInfoScene.pages", new[] { "guildInfo/tabInfo", "guildInfo/tabSituation", "guildInfo/tabMember" } },
+			// The info page's movie, set in the scene file (the page finds it by name when it is not).
+			{ "GuildInfoTabTop.lwfParts", new[] { "guildInfo/tabInfo/LWFParts.guildInfoTop" } },
 			// The guild members' greeting popups' scripts and the first's movie (the typed comment).
 			{ "GuildInfoTabMember.greet1Popup", new[] { "guildInfo/tabMember/Popup.friendPopupPopUpGreeting1" } },
 			{ "GuildInfoTabMember.greet2Popup", new[] { "guildInfo/tabMember/Popup.friendPopupPopUpGreeting2" } },

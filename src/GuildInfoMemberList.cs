@@ -15,11 +15,8 @@ public class GuildInfoMemberList : MonoBehaviour {
     private void Awake() {
         if (lwfParts == null) {
             lwfParts = gameObject.GetComponent<LWFParts>();
-
-            // textDict is only created when lwfParts was not assigned in the inspector; setItem
-            // reads textDict for every row.
-            textDict = new GetText("ui_guild");
         }
+        textDict = new GetText("ui_guild");
     }
 
     // レベル、名前、役職、ログイン時刻設定

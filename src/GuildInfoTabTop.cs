@@ -28,12 +28,10 @@ public class GuildInfoTabTop : MonoBehaviour, IGuildInfoTab
 	public void Awake() {
 
 		if (lwfParts == null) {
-			// title is found only when lwfParts was not set in the inspector; setScreenData always
-			// uses it.
 			lwfParts = lwfParts ?? GameObject.Find("LWFParts.guildInfoTop").GetComponent<LWFParts>();
-            // タイトルのゲームオブジェクト
-            title = title ?? GameObject.Find("guildTitle").GetComponent<GuildTitle>();
         }
+        // タイトルのゲームオブジェクト
+        title = title ?? GameObject.Find("guildTitle").GetComponent<GuildTitle>();
         
         // 文言取得
         textDict = new GetText("ui_guild");
