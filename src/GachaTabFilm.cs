@@ -90,19 +90,19 @@ public class GachaTabFilm : AbstractGachaTab {
 	}
 
 	/// <summary>
-	/// True when one more draw still fits under the daily limit or the total limit. A limit of 0
-	/// means that limit is not checked. Example: a limit of 3 with 2 draws done gives 3 &gt;= 3,
-	/// which is true.
+	/// True when this draw reaches the daily limit or the total limit, so no further draw fits. A
+	/// limit of 0 means that limit is not checked. Example: a limit of 3 with 2 draws done gives
+	/// 3 &lt;= 3, which is true.
 	/// </summary>
 	private bool isCommodityLimit(JSON.JsonParse commodity) {
 		bool isLimit = false;
 		int limit = commodity["limit"].ToInt();
 		int limitOfDay = commodity["limit_of_day"].ToInt();
 		// チェックの順番はツールにあわしています
-		if(limitOfDay > 0 && limitOfDay >= (commodity["execute_count_of_today"].ToInt() + 1)) {
+		if(limitOfDay > 0 && limitOfDay <= (commodity["execute_count_of_today"].ToInt() + 1)) {
 			isLimit = true;
 		}
-		if(limit > 0 && limit >= (commodity["execute_count"].ToInt() + 1)) {
+		if(limit > 0 && limit <= (commodity["execute_count"].ToInt() + 1)) {
 			isLimit = true;
 		}
 		return isLimit;
@@ -113,7 +113,7 @@ public class GachaTabFilm : AbstractGachaTab {
 		// index 1 and needs two commodities.
 		JSON.JsonParse commodity = m_commodityList[0];
 
-		// The retry button is offered only when no limit still has room.
+		// The retry button is offered only when this draw leaves room under every limit.
 		this.doConfirm(commodity, isCommodityLimit(commodity) == false);
 	}
 	public override void drawGachaMulti() {
