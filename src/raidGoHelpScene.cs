@@ -55,9 +55,6 @@ public class RaidGoHelpScene : SceneBase, UIReceiver
     public override void backTo(object[] args)
     {
         base.backTo(args);
-        // Coming back always resets back to the previous screen, whatever startTo was given
-        // before.
-        _backScene = true;
         // 初期化
         RaidGoHelpSceneInit();
 
