@@ -556,9 +556,6 @@ public class BossBattleScene : SceneBase , UIReceiver
 		is_done = false;
 
 		BossSkillParam skill = this.boss.BossAttack ();
-		// BossAttack has already counted a use for the skill it returns, so after this line the
-		// skill has two uses counted.
-		skill.addUsed ();
 		MC ("bossMC").GotoAndPlay (skill.attack_frame);
 
 		Singleton<SoundManager>.instance.playSE ("Sound/SE/g_quize", false);

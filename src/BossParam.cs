@@ -104,6 +104,7 @@ public class BossParam
 
 		// Reached only when the weights do not cover the roll, such as when all are zero. With no
 		// usable skills at all the list is empty and this throws.
+		list [0].addUsed ();
 		return list [0];
 	}
 
