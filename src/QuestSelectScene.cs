@@ -498,7 +498,9 @@ public class QuestSelectScene : SceneBase, UIReceiver
 				StartCoroutine("SubAP", old_ap);
 			}
 		}, (response) => {
+			is_sub_animetion = false;
 			touchArea.removeListener();
+			Singleton<SceneManager>.instance.EnableHardKey();
 		});
 		
 	}
