@@ -8,6 +8,8 @@ namespace HTTP
 		public bool isGuestLoginSending{ get; private set; }
 	    public bool isGalnovoLoginSending{ get; private set; }
 		public bool isGalnovoSignupSending{ get; private set; }
+		// ログイン中に届いたコールバック (そのログインの結果で呼ぶ)
+		private GalnovoLiveCallback pendingCallback;
 	    
 	    public GalnovoLiveManager() : base()
 	    {
@@ -27,6 +29,7 @@ namespace HTTP
         public static void GuestLogin( GalnovoLiveCallback callback )
         {
 			if( Singleton<GalnovoLiveManager>.instance.isGuestLoginSending ) {
+				Singleton<GalnovoLiveManager>.instance.pendingCallback += callback;
 				return;
 			}
 			Singleton<GalnovoLiveManager>.instance.isGuestLoginSending = true;
@@ -43,6 +46,8 @@ namespace HTTP
 			req.Send( 
 				delegate(ResponseMessage response) {
 					Singleton<GalnovoLiveManager>.instance.isGuestLoginSending = false;
+					callback += Singleton<GalnovoLiveManager>.instance.pendingCallback;
+					Singleton<GalnovoLiveManager>.instance.pendingCallback = null;
 					if( response.json["status"].ToString() == "successful" ) {
 						
 						Environ.Token   = response.json["token"].ToString();
@@ -59,6 +64,7 @@ namespace HTTP
 					}
 				}, delegate(ResponseMessage response) /* failure callback */ {
 					Singleton<GalnovoLiveManager>.instance.isGuestLoginSending = false;
+					Singleton<GalnovoLiveManager>.instance.pendingCallback = null;
 				}
 				);
         }
@@ -67,6 +73,7 @@ namespace HTTP
         public static void GalnovoLogin( GalnovoLiveCallback callback )
         {
 			if( Singleton<GalnovoLiveManager>.instance.isGalnovoLoginSending ) {
+				Singleton<GalnovoLiveManager>.instance.pendingCallback += callback;
 				return;
 			}
 			Singleton<GalnovoLiveManager>.instance.isGalnovoLoginSending = true;
@@ -74,17 +81,20 @@ namespace HTTP
 	        string relativeURL = "/accounts/login/galnovo/";
 			string absoluteURL = Singleton<ServerManager>.instance.getGalnovoLiveServer() + relativeURL;
 		
-			RequestMessage req = new RequestMessage( "GET", absoluteURL );
+			RequestMessage req = new RequestMessage( "POST", absoluteURL );
+			req.SetHeader( "Content-Type", "application/json" );
 			req.SetParam( "dn", string.Empty );
 			req.SetParam( "dp", Environ.DevicePlatform );
 			req.SetParam( "vid", Environ.VID );
 			req.SetParam( "v", Environ.OS );
 			req.SetParam( "ak", Singleton<ServerManager>.instance.getGalnovoLiveApplicationKey() );
-			req.SetParam( "username", Environ.Username );
-			req.SetParam( "password", Environ.Password );
+			req.SetData( "username", Environ.Username );
+			req.SetData( "password", Environ.Password );
 			req.Send( 
 				delegate(ResponseMessage response) {
 					Singleton<GalnovoLiveManager>.instance.isGalnovoLoginSending = false;
+					callback += Singleton<GalnovoLiveManager>.instance.pendingCallback;
+					Singleton<GalnovoLiveManager>.instance.pendingCallback = null;
 					if( response.json["status"].ToString() == "successful" ) {
 						
 						Environ.Token   = response.json["token"].ToString();
@@ -96,6 +106,7 @@ namespace HTTP
 					}
 				}, delegate(ResponseMessage response) /* failure callback */ {
 					Singleton<GalnovoLiveManager>.instance.isGalnovoLoginSending = false;
+					Singleton<GalnovoLiveManager>.instance.pendingCallback = null;
 				}
 				);
         }
@@ -111,15 +122,16 @@ namespace HTTP
 
 			string absoluteURL = "/accounts/bind/galnovo/";
 		
-			RequestMessage req = new RequestMessage( "GET", absoluteURL );
+			RequestMessage req = new RequestMessage( "POST", absoluteURL );
+			req.SetHeader( "Content-Type", "application/json" );
 			req.SetParam( "token", string.Empty );
 			req.SetParam( "dn", string.Empty );
 			req.SetParam( "dp", Environ.DevicePlatform );
 			req.SetParam( "vid", Environ.VID );
 			req.SetParam( "v", Environ.OS );
 			req.SetParam( "ak", Singleton<ServerManager>.instance.getGalnovoLiveApplicationKey() );
-			req.SetParam( "username", username );
-			req.SetParam( "password", password );
+			req.SetData( "username", username );
+			req.SetData( "password", password );
 			req.Send( 
 				delegate(ResponseMessage response) {
 					Singleton<GalnovoLiveManager>.instance.isGalnovoSignupSending = false;
