@@ -148,12 +148,10 @@ public class RaidPrepareScene : SceneBase, UIReceiver {
 		base.backTo(args);
 
 		// パラメータ取得
-		m_isBackScenarioQuest = false;
-		m_isBackHelp = false;
 		m_isSelectDeckPopup = true;
 
-		// This rebuilds the screen from the last battle data on return. The return flags are reset
-		// to defaults here, not restored from the ARGS.
+		// This rebuilds the screen from the last battle data on return. The return flags keep what
+		// startTo was given.
 		if(m_battleData != null)
 		{
 			RaidPrepareSceneInit(m_battleData);

@@ -55,12 +55,14 @@ public class RaidPvpRankingTests : PlayerRun
 		Assert.Contains("text lwfObject text_username_profile: Rival", lines);
 	}
 
-	// The help list that a won battle leads to, left for a boss's prepare screen and come back to:
-	// its back still goes home, not back to the battle.
+	// A help list boss's prepare screen, left for its records and come back to, still leads back to
+	// the help list after a win; that list, left for a boss's prepare screen and come back to: its
+	// back still goes home, not back to the battle.
 	[Fact]
 	public void RaidHelpListAfterAWinGoesHome()
 	{
 		Play("tap e_missionOccurringBT", "wait 60", "tap e_okBT", "wait 30", "tap e_scenarioQuestBT", "wait 200", "tap e_goHelpBT", "wait 100", "tap e_goHelpBT 1", "wait 100",
+			"tap e_okBT", "wait 30", "tap e_recoredBT", "wait 60", "tap e_side_returnBT", "wait 60",
 			"tap e_startFreePtBT", "wait 600", "tap e_winBT", "wait 300", "tap m_touchArea", "wait 300", "tap m_touchArea", "wait 300", "tap m_touchArea", "wait 300",
 			"tap e_okBT", "wait 200", "dump", "tap e_goHelpBT", "wait 100", "tap e_okBT", "wait 30", "tap e_side_returnBT", "wait 100", "tap e_side_returnBT", "wait 200", "dump");
 		Assert.Equal(new[] { "level raidBattle", "level raidGoHelp", "level userHome" }, lines.SkipWhile(l => l != "request POST /api/raid/attack/2/9/ 200").Where(l => l.StartsWith("level ")).Distinct());
